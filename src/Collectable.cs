@@ -1,0 +1,105 @@
+using System.Collections;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+
+public class Collectable : MonoBehaviour
+{
+    [SerializeField] GameObject rendererObject;
+    [SerializeField] Color normalColor; 
+    [SerializeField] Color highLightColor;
+    public int type;
+    public AudioClip collectClip, ringHitClip;
+    public int objectId = 0, sequence;
+    bool Collected = false;
+    public static event System.Action<Collectable> OnRingCollected = delegate { };
+    public TMP_Text ringSequenceText;
+    private Material material;
+
+    void Start()
+    {
+        if(rendererObject != null)
+        {
+            material = rendererObject.GetComponent<Renderer>().material;
+        }
+    }
+    #region Highlight
+    public void Highlight()
+    {
+        // StartCoroutine fails on inactive objects, so collected or hidden rings are skipped.
+        if (rendererObject != null && gameObject.activeInHierarchy)
+            StartCoroutine(HighLightRoutine());
+    }
+    IEnumerator HighLightRoutine()
+    {
+        yield return new WaitForSeconds(1);
+        // Each tween frame also drives the sequence text and emission colour. This needs
+        // ringSequenceText and the material set in Start, so rendererObject must already exist
+        // when Start runs.
+        LeanTween.color(rendererObject, highLightColor, 0.1f).setOnUpdate(ApplyColourToAll);
+        yield return new WaitForSeconds(2);
+        LeanTween.color(rendererObject, normalColor,1).setOnUpdate(ApplyColourToAll);
+    }
+    void ApplyColourToAll(Color newColor)
+    {
+        ringSequenceText.color = newColor;
+
+        material.SetColor("_EmissionColor", newColor);
+    }
+    #endregion
+    public void Collect()
+    {
+        Done();
+        SoundManager.instance.PlaySfxOnPoint(collectClip,transform.position);
+    }
+    void Done()
+    {
+        Collected = true;
+        // Type 0 collectables are never reported for performance tracking.
+        if (GameStateManager.IsPerformanceTracking && type != 0)
+            RacingController.instance.SendObjectCollected(objectId, sequence);
+        gameObject.SetActive(false);
+        // Advancing the expected sequence makes the next ring collectable; the static event lets
+        // other listeners react.
+        GameStateManager.previousGeoFenceState++;
+        OnRingCollected?.Invoke(this);
+    }
+    private void OnTriggerEnter(Collider other)
+    {
+        
+        // Only the ring whose sequence matches the expected next one reacts, so rings must be
+        // flown in order and nothing counts after mission completion.
+        if (sequence != GameStateManager.previousGeoFenceState || GameStateManager.instace.isMissionCompleted)
+            return;
+        if (other.transform.tag == "Player")
+        {
+            // Guards against a trigger and a collision in the same frame both counting one ring.
+            if (!Collected)
+            {
+                Done();
+                SoundManager.instance.PlaySfxOnPoint(collectClip, transform.position);
+            }
+        }
+    }
+    private void OnCollisionEnter(Collision collision)
+    {
+
+        if (sequence != GameStateManager.previousGeoFenceState || GameStateManager.instace.isMissionCompleted)
+            return;
+        Debug.Log("collision " + collision.collider.name);
+        if (collision.collider.transform.tag == "Player")
+        {
+            if (!Collected)
+            {
+                Done();
+                SoundManager.instance.PlaySfxOnPointOneShot(ringHitClip, transform.position);
+                RacingController.instance.ApplyVibration("front", 0.5f);
+                RacingController.instance.ApplyVibration("back", 0.5f);
+                RacingController.instance.ApplyVibration("left", 0.5f);
+                RacingController.instance.ApplyVibration("right", 0.5f);
+                WarningMessages.Instance.ShowGeneralMessage(WarningIds.RingHit);
+            }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class CompassDisplay : MonoBehaviour
+{
+    [SerializeField] Transform yawCircle;
+    Quaternion moveTowards = Quaternion.identity;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        SmartfoxManager.onDroneHeading += OnDroneHeading;
+    }
+
+    void OnDestroy()
+    {
+        SmartfoxManager.onDroneHeading -= OnDroneHeading;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // Eases 20% of the remaining angle each frame, so the dial settles over several frames
+        // rather than jumping.
+        yawCircle.localRotation = Quaternion.Slerp(yawCircle.localRotation, moveTowards, 0.2f);
+    }
+
+    public void OnDroneHeading(float yaw, float pitch, float roll, int direction)
+    {
+        // Only pitch is used, applied as Z rotation of the dial. Yaw, roll and direction are
+        // ignored.
+        moveTowards = Quaternion.Euler(0, 0, pitch);
+    }
+}

@@ -1,0 +1,318 @@
+using Sfs2X.Entities.Data;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using SGCore.Video;
+namespace Enterprise
+{
+    /// <summary>
+    /// all the features related to cockpit display .
+    /// reference set
+    /// lidar scan
+    /// photo
+    /// video
+    /// panorama
+    /// distance meter 
+    /// shared media count
+    /// </summary>
+    public class RightPanel : MonoBehaviour
+    {
+        ToggleButton referenceSetButton;
+        ToggleButtonColor scanButton;
+        ToggleButton recordButton;
+        ToggleButton panoramaButton;
+        ToggleButton photoButton;
+        ToggleButton photoMultiButton;
+        TMP_Text distanceMText;
+        TMP_Text mediaCountText;
+        /// <summary>
+        /// Looks up each child by name and skips any that is missing. It subscribes to the server
+        /// events once at the end, and OnDestroy removes exactly the same set.
+        /// </summary>
+        public void Load()
+        {
+            GameObject main;
+            main = transform.Find("ReferenceSet")?.gameObject;
+            if (main != null)
+            {
+                referenceSetButton= main.AddComponent<ToggleButton>();
+                referenceSetButton.SetImage("reference_set_button.png", "reference_set__done_button.png", "reference_set_button_gp.png", "reference_set__done_button_gp.png");
+               
+                // Observers get the button image but no click handler, so they see the state
+                // without being able to change it.
+                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
+                {
+                    main.GetComponent<Button>().onClick.AddListener(OnReferenceSetClicked);
+                }
+
+                // The initial state comes from the manager's cached flag, because later changes
+                // only arrive as events.
+                referenceSetButton.isOn = SmartfoxManager.instance.isRefPointSet;
+                Debug.Log("basic mode " + StToClient.basicMode.ToString());
+                // In basic mode the reference button is hidden. Its handlers below return early
+                // for the same reason.
+                if (StToClient.basicMode)  // disble basic functions for vtol cam,truck
+                {
+                    main.SetActive(false);
+                }
+            }
+
+            main = transform.Find("Scan").gameObject;
+            if (main != null)
+            {
+                scanButton = main.GetComponent<ToggleButtonColor>();
+                // Scan is enabled only once a reference point exists.
+                scanButton.SetStatus(SmartfoxManager.instance.isRefPointSet);
+                
+
+                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
+                {
+                    main.GetComponent<Button>().onClick.AddListener(OnScanClicked);
+                }
+
+                if (StToClient.basicMode)  // disble basic functions for vtol cam,truck
+                {
+                    main.SetActive(false);
+                }
+
+            }
+            main = transform.Find("photo/TakePhoto")?.gameObject;
+            if (main != null)
+            {
+                photoButton = main.AddComponent<ToggleButton>();
+                photoButton.SetImage("take_picture_button.png", "taking_picture_button.png", "take_picture_button_gp.png", "taking_picture_button_gp.png");
+                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
+                {
+                    main.GetComponent<Button>().onClick.AddListener(OnPhotoClicked);
+                }
+            }
+            main = transform.Find("photo/TakePhotoMulti")?.gameObject;
+            if (main != null)
+            {
+                photoMultiButton = main.AddComponent<ToggleButton>();
+                photoMultiButton.SetImage("take_single_picture_multi_button.png", "take_single_picture_multi_active_button.png", "take_picture_multi_button_gp.png", "take_single_picture_multi_button.png");
+                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
+                {
+                    main.GetComponent<Button>().onClick.AddListener(OnPhotoMultiClicked);
+                }
+
+                if (StToClient.basicMode)  // disble basic functions for vtol cam,truck
+                {
+                    main.SetActive(false);
+                }
+            }
+
+            main = transform.Find("RecordVideo")?.gameObject;
+            if (main != null)
+            {
+                recordButton = main.AddComponent<ToggleButton>();
+                recordButton.SetImage("start_recording_button.png", "stop_recording_button.png","start_recording_button_gp.png", "stop_recording_button_gp.png");
+                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
+                {
+                    main.GetComponent<Button>().onClick.AddListener(OnRecordVideoClicked);
+                }
+            }
+
+            main = transform.Find("Panorama")?.gameObject;
+            if (main != null)
+            {
+                panoramaButton = main.AddComponent<ToggleButton>();
+                panoramaButton.SetImage("panorama_button.png", "panorama_button_stop.png", "panorama_button_gp.png", "panorama_button_gp_stop.png");
+                // Panorama gets no click listener here, so OnPanoramaClicked must be hooked up
+                // elsewhere to run.
+                panoramaButton.SetDisabledImage("panorama_button_disabled.png", false);
+            }
+
+            main = transform.Find("ReferenceSet/RadiusfText")?.gameObject;
+            if (main != null)
+            {
+                distanceMText = main.GetComponent<TMP_Text>();
+            }
+            main = transform.Find("photo/MediaCountText")?.gameObject;
+            if (main != null)
+            {
+                mediaCountText = main.GetComponent<TMP_Text>();
+                // Seeds the count that is already known, since the change event only fires on
+                // later updates.
+                mediaCountText.text = SfsEvents.sharedMediaCount.ToString();
+
+            }
+            SfsEvents.onServerMediaStatusChange += OnMediaStatusChange;////video
+            SfsEvents.onDistanceMChange += OnDistanceMChange;
+
+            SfsEvents.onLocationAndRefPointChange += OnLocationSetChange;
+            SfsEvents.onScanStatusChange += OnScanStatusChange;
+            SfsEvents.onPhotoMultiChange += OnPhotoMultiChange;
+            SfsEvents.onSharedMediaCountChange += OnSharedMediaCountChange;
+            MissionSelection.OnMissionChanged += OnMissionChanged;
+            SfsEvents.onRefPointSetChange += OnRefPointSetChange;
+        }
+
+        void OnSharedMediaCountChange()
+        {
+            if (mediaCountText!=null)
+            {
+                mediaCountText.text = SfsEvents.sharedMediaCount.ToString();
+            }
+        }
+
+        public void OnDistanceMChange(int distanceM)
+        {
+            // The unit suffix is chosen by the StToClient.isUSA flag. The number itself is shown
+            // unconverted.
+            if (StToClient.isUSA)
+            {
+                distanceMText.text = distanceM.ToString() + "m";
+            }
+            else
+            {
+                distanceMText.text = distanceM.ToString() + "ft";
+            }
+        }
+
+        void OnDestroy()
+        {
+            SfsEvents.onServerMediaStatusChange -= OnMediaStatusChange;////video
+            SfsEvents.onDistanceMChange -= OnDistanceMChange;
+            SfsEvents.onLocationAndRefPointChange -= OnLocationSetChange;
+            SfsEvents.onScanStatusChange -= OnScanStatusChange;
+            SfsEvents.onPhotoMultiChange -= OnPhotoMultiChange;
+            SfsEvents.onSharedMediaCountChange -= OnSharedMediaCountChange;
+            MissionSelection.OnMissionChanged -= OnMissionChanged;
+            SfsEvents.onRefPointSetChange -= OnRefPointSetChange;
+        }
+
+        /// <summary>
+        /// byUser 0 brings back the reference button and ties scan to the reference point. Any
+        /// other value hides the reference button and always enables scan.
+        /// </summary>
+        public void OnMissionChanged(int byUser, int missionId)
+        {
+            if (StToClient.basicMode)
+                return;
+            if (byUser == 0)
+            {
+                referenceSetButton.gameObject.SetActive(true);
+                scanButton.SetStatus(SmartfoxManager.instance.isRefPointSet);
+            }
+            else
+            {
+                referenceSetButton.gameObject.SetActive(false);
+                scanButton.SetStatus(true);
+            }
+
+        }
+
+        void OnRefPointSetChange(bool isSet)
+        {
+            scanButton.SetStatus(isSet);
+        }
+        public void OnLocationSetChange(bool isSet, double longi, double lat)
+        {
+            if (StToClient.basicMode)
+                return;
+            // The button reflects the server state and does not send anything, unlike the click
+            // handler.
+            referenceSetButton.isOn = isSet;
+            scanButton.SetStatus(isSet);
+        }
+
+        void OnScanStatusChange(bool isSet)
+        {
+            // The server's scan state overwrites the local toggle, so it wins over any local
+            // guess.
+            scanButton.userSelected = isSet;
+            StToClient.isMediaSharingEnabled = isSet;
+        }
+        void OnMediaStatusChange(int status)
+        {
+            // Only status 1 counts as recording. Any other value shows the record button as off.
+            bool newStatus = status == 1;
+            recordButton.isOn = newStatus;
+            StToClient.isMediaSharingEnabled = newStatus;
+        }
+
+        EventTrigger.Entry EntryMaker(EventTriggerType type, UnityAction action) /// single pointer trigger setup
+        {
+            EventTrigger.Entry eventTrigger = new EventTrigger.Entry
+            {
+                eventID = type
+            };
+            eventTrigger.callback.AddListener((eventData) => { action.Invoke(); });
+
+            return eventTrigger;
+        }
+
+        public void OnReferenceSetClicked()
+        {
+            Debug.Log("OnReferenceSetClicked"); 
+            // Flip first, then send a set or clear to match the new state. The position sent is
+            // the manager's last known longitude and latitude.
+            referenceSetButton.isOn = !referenceSetButton.isOn;
+            if (referenceSetButton.isOn)
+            {
+                SmartfoxManager.instance.sfsPublicMessages.RefPointSend(SmartfoxManager.instance.current_longitude, SmartfoxManager.instance.current_latitude);
+            }
+            else
+            {
+                SmartfoxManager.instance.sfsPublicMessages.RefPointClear();
+            }
+            SoundManager.instance.PlayOnClickGenericButtonSfx();
+        }
+
+        public void OnScanClicked()
+        {
+            Debug.Log("OnScanClicked");
+            // The scan state flips and the server is told only if the user confirms. Cancelling
+            // changes nothing.
+            PopupWindowManager.Instance.ShowConfirmation(scanButton.userSelected ? "Stop Scan ?":"Start Scan ?", ()=> {              
+                                                                                        scanButton.userSelected = !scanButton.userSelected;                                                                                        
+                                                                                                SmartfoxManager.instance.sfsPublicMessages.ScanButtonClick();
+                                                                                    },
+                                                                                    () => {});
+            SoundManager.instance.PlayOnClickGenericButtonSfx();
+        }
+
+        public void OnPhotoClicked()
+        {
+            SoundManager.instance.PlayOnClickGenericButtonSfx();
+            photoButton.VibrateOnce();
+            SmartfoxManager.instance.sfsPublicMessages.TakePhoto();
+            Debug.Log("take photo");
+        }
+        public void OnPhotoMultiClicked()
+        {
+            // The new on/off state is sent, so the server gets the desired state rather than a
+            // plain toggle request.
+            photoMultiButton.isOn = !photoMultiButton.isOn;
+            SoundManager.instance.PlayOnClickGenericButtonSfx();
+            SmartfoxManager.instance.sfsPublicMessages.TakePhotoMulti(photoMultiButton.isOn);
+            Debug.Log("take photo");
+        }
+        void OnPhotoMultiChange(bool status)
+        {
+            photoMultiButton.isOn = status;
+            StToClient.isMediaSharingEnabled = status;
+        }
+      
+        public void OnRecordVideoClicked()
+        {
+            Debug.Log("OnRecordVideoClicked");
+            // The visual is flipped locally. VideoRecord sends no state, and OnMediaStatusChange
+            // later overwrites the visual with the server's state.
+            recordButton.isOn = !recordButton.isOn;
+            SmartfoxManager.instance.sfsPublicMessages.VideoRecord();
+            SoundManager.instance.PlayOnClickGenericButtonSfx();
+        }
+
+        public void OnPanoramaClicked()
+        {
+            Debug.Log("OnPanoramaClicked");
+            panoramaButton.isOn = !panoramaButton.isOn;
+            SmartfoxManager.instance.sfsPublicMessages.Panorama();
+            SoundManager.instance.PlayOnClickGenericButtonSfx();
+        }
+    }
+}

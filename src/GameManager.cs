@@ -1,0 +1,251 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Sfs2X.Entities.Data;
+
+/// <summary>
+/// Process-wide session state and settings. Everything is static, so values persist across scene
+/// loads until overwritten.
+/// </summary>
+public class GameManager
+{
+    public const int requested_play = 1;
+    public const int requested_watch = 2;
+    public const int requested_practice = 3;
+    public static bool practice_Sim = true;
+    public static bool isClientTest = false;
+    public static ClientDataServer loginData;
+    public static RoomInfo masterPilotRoom;
+    public static Texture meshTexture;
+    public static int isDevelopment = -1;
+    public static string GS_room_appId;
+    public static int GS_room_Id;
+    public static int GS_room_missionId;
+    public static string missionNameMainPilot;
+    public static Color highlightColor = new Color(143f, 239f, 242f, 255f);
+    public static Color selectedColor = new Color(0f, 150f, 0f);
+    public static int currentMenuIndex = 0;
+    public static SessionInfo currentSession;
+
+    public static int destinationWidth = 1920;
+    public static int destinationHeight = 1080;
+
+    public static int videoWidth = 1280;
+    public static int videoHeight = 720;
+
+    public static string currentUserMail;
+    public static string currentPasscode;
+    public static string selected_joystick;
+    public static string room_mission_selected_joystick;
+    public static string privateSessionPassword = "";
+    public static ClientDataServer presetsData;
+    public static string logFileName;
+
+    /// <summary>
+    /// The IsDevelopmentUser, IsPreProductionUser and IsProductionUser checks below compare against
+    /// these codes.
+    /// </summary>
+    public static int userType;//1-dev;2-ppd;3-prod
+    public static bool rememberMe;
+    public static bool fpsDrone = true;
+    public static string tipsContent;
+    public static bool isClientProduction = true;
+    public static bool log_enabled = true;
+    public static bool activeSct = true;
+    public static bool showClosingWindow = true;
+    public static bool iAmLeft = false;
+    public static bool flight_completed = false;
+    public static bool isMissionChanged = false;
+    public static int currentSector = 0;
+    public static bool joystickSelectionVisible = false;
+    public static bool viewClientLogs = false;
+    public static bool autoPilotSelected;
+    public static int crewIndex;
+    /// <summary>
+    /// Count of video parts. The index equal to this count means the live-comment panel, and
+    /// DroneModelManager supports at most 4 parts.
+    /// </summary>
+    public static int numberOfVideo = 1;
+    public static int currentVideopart=0;
+    public static int screen2Part=0;
+    public static int player_id = 0;
+    public static bool liveData = false;
+    public static SpatialController yawController;
+    public static bool rightHandsGaming = false;
+    public static bool oneHandController = false;
+    public static bool tourMode = false;
+    public static bool guiVisible = true;
+    public static string version = "1.0";
+    public static bool soundEnabled = false;
+    public static int player_missionId = 0;
+    public static string serverName = "";
+    public static string serverGPS = "";
+    public static string appVersion = "";
+    public static int GS_room_riskLevelId;
+    public static int GS_room_riskCategoryId;
+    public static int GS_room_locationId;
+    public static int room_mission_selected_joystick_layout;
+    public static int currentPilotId;
+    public static float joyStickDeadZone = 0.2f;
+    public static int UPS_Priority = 2;
+    public static bool useWindController = false;
+    public static bool monitorLiveStream = true;
+    public static float fieldOfViewX = 75f;
+    public static float fieldOfViewY = 42f;
+    public static float zoomFieldOfViewX = 52.5f;
+    public static float zoomFieldOfViewY = 29.4f;
+    public static float defaultFieldOfViewX = 75f;
+    public static float defaultFieldOfViewY = 42f;
+    public static bool ndi2Output = false;
+    public static string ndi2outputName;
+    public static bool airConditioner = false;
+    public static bool airRefresher;
+    public static bool playFromSimulator;
+    public static ClientDataServer currentDataServerData = null;
+    public static string requredAppVersion = "";
+    public static float controllerDistance = 0f;
+    public static float controllerTargetDistance = 0f;
+    public static int lastSceneIndex = 0;
+    public static MediaPlayerCtrl videoMediaPlayer;
+    public static DroneSeat currentDroneSeat;
+    public static DroneSeat opponentDroneSeat;
+
+    //Pan Tilt Video
+    public static int panVideo = 0;
+    public static int tiltVideo = 0;
+
+    public static float broadCastGlobleVolume = 1;
+    public static int  liveCommentNoOfMicDistribution = 150;
+    public static int liveCommentMicDistributionAngel = 5;
+    public static float pilotTimerPosX = 1;
+    public static float pilotTimerPosY = 1;
+    public static float joyStickToggleButtonOpacity = 0.5f;
+
+
+    public static float joyStickInputDamper = 1;
+    public static int simulatorFrom = 0;
+    public static SimWind simWind;
+    public static ClientDataServer weatherData;
+    public static float simFieldOfView = 30;
+    public static bool copyLeftToRight = false;
+
+    public static float  maxCameraZoom;
+    public static float minCameraZoom;
+    public static float cameraZoomDirection = 30;
+    public static bool useNewCameraZoom;
+    public static float microPhoneLevel;
+    public static int HotKeyAction1 = -2;
+    public static int HotKeyAction2 = 1;
+    public static bool checkVersion = true;
+    public static int moventAreaRight = 1;
+    public static bool isLeftOperator;
+    public static bool drone1Passenger;
+    public static bool androidHack = false;
+    public static bool otherDroneController;
+    public static bool hasLiveData;
+    public static bool appVersionMatched = true;
+    public static string currentDataServer;
+    public static bool show_pilot_changed_popup = true;
+    public static string room_missionMode = "";
+
+    /// <summary>
+    /// Keys listed here also get the current data server's id appended in GetApiUrl. Their paths
+    /// duplicate the entries in serverApis, which is where the path is actually read from.
+    /// </summary>
+    public static Dictionary<string, string> serverApiBaseUrls = new Dictionary<string, string>() {
+        {"Map","admin/apisessions.php?action=getmaps&sfsRoomId=" },
+        {"FlightPath","admin/apisessions.php?action=getFlightPositionRecords&sfsRoomId=" },
+        {"ActiveMissions","admin/apisessions.php?action=getSectorActiveMissionList&sfsRoomId=" },
+        {"ScanMissions","admin/apisessions.php?action=getScanMissionList&sfsRoomId=" },
+        {"WeatherReport","admin/apisessions.php?action=getWeather&sfsRoomId=" },
+        {"VideoStreams","admin/apisessions.php?action=getRTMPURLS&sfsRoomId=" },
+    };
+
+    public static Dictionary<string, string> serverApis = new Dictionary<string, string>() {
+        {"Passcode","admin/apisessions.php?action=checkpasscodewithpassword&code=" },
+
+        {"VersionCheck","admin/apisessions.php?action=clientversion&clientType=" },
+        {"Joincrew","admin/apisessions.php?action=join_crew" },
+        {"StartSimulator","admin/apisessions.php?action=start_simulator" },
+        {"SimulatorCode","admin/apisessions.php?action=simulator_code&missionId=" },
+        {"SimulatorCopilotCode","admin/apisessions.php?action=get_right_simulator_code&leftCodeRId=" },
+
+        {"LastRace","admin/apisessions.php?action=getleftpilotslastrace&code=" },
+        {"Map","admin/apisessions.php?action=getmaps&sfsRoomId=" },
+        {"FlightPath","admin/apisessions.php?action=getFlightPositionRecords&sfsRoomId=" },
+        {"WeaponSettings","admin/apisessions.php?action=weaponslevelsettings" },
+        {"Presets","admin/apisessions.php?action=getpilotpresets&code=" },
+        {"PresetsDefaults","admin/apisessions.php?action=getdefaultpresets" },
+        {"LeaderboardPilot","admin/apisessions.php?action=getleftpilotsracehistory&code=" },
+        {"Leaderboard","admin/apisessions.php?action=getleftpilotsraceleaderboard&missionId=" },
+        {"PresetSave","admin/apisessions.php?action=clientupdateallpilotpresets" },
+        {"Calibration","admin/apisessions.php?action=updateComposeVideoLag&compose=" },
+        {"MissionMarkers","admin/apisessions_tour.php?action=getMissionMarker&mission_id=" },
+        {"MarkersLoad","admin/apisessions.php?action=getPilotIdMarkerLocations&pilotId=" },
+        {"LocationAddress","admin/apisessions.php?action=getLatLngAddress&" },
+        {"ActiveMissions","admin/apisessions.php?action=getSectorActiveMissionList&sfsRoomId=" },
+        {"ScheduleLoader","admin/apisessions.php?action=getPublicFlightsSchedule"},
+        {"ScanMissions","admin/apisessions.php?action=getScanMissionList&sfsRoomId=" },
+        {"Replaycode","admin/apisessions.php?action=watchReplay" },
+        {"ReplayStart","admin/apisessions.php?action=replayVideoStart&flightId="},
+        {"WeatherReport","admin/apisessions.php?action=getWeather&sfsRoomId=" },
+        {"ImageCategory","admin/apisessions.php?action=getPilotCategories&pilotId="},
+        {"ImageCatUpload","admin/apisessions.php?action=setCategoryForImage&pilotId="},
+        {"VideoStreams","admin/apisessions.php?action=getRTMPURLS&sfsRoomId=" },
+        {"AutoFlight","admin/apisessions.php?action=getScanMissionGroupAndStepsInfo&scan_mission_id=" },
+        {"ConnectionCount","admin/apisessions.php?action=updateServerConnectionCount&ip=" },
+
+    };
+
+    public static string baseServerUrl = "https://admin.flightsim.example/";
+    public static string serverLoc = "game.flightsim.example";
+
+    /// <summary>
+    /// Port numbers for the game, master and data servers.
+    /// </summary>
+    public static int gameServer = 9933;
+    public static int MasterServer = 8888;
+    public static int dataServer = 9936;
+
+    public static string API_LastRace = "https://admin.flightsim.example/admin/api.php?action=getleftpilotslastrace&code=";
+    public static string API_Clientversion = "https://admin.flightsim.example/admin/api.php?action=clientversion&clientType=";
+    public static string API_PassCode = "https://admin.flightsim.example/admin/api.php?action=checkpasscode&code=";
+    public static string serversLocationUrl = "https://admin.flightsim.example/admin/apisessions.php?action=getServersLocation";
+    public const string login_port = "https://admin.flightsim.example/admin/apisessions.php?action=getPastSessions";
+
+    public static string ipAddressUrl = "http://global.flightvideo.example/getipaddress.php?key=YOUR_API_KEY";
+
+    public static bool IsDevelopmentUser() {
+        return userType == 1;
+    }
+
+    public static bool IsPreProductionUser() {
+        return userType == 2;
+    }
+
+    public static bool IsProductionUser() {
+        return userType == 3;
+    }
+
+    /// <summary>
+    /// Builds baseServerUrl + path + suffix + currentDataServer. For "Map" with suffix "12" and
+    /// data server id 3, the result ends in "...getmaps&amp;sfsRoomId=12" followed by
+    /// currentDataServer, then "&amp;data_server_id=3". An unknown key logs an error, then the
+    /// dictionary indexer throws KeyNotFoundException.
+    /// </summary>
+    public static string GetApiUrl(string key, string suffix = "") {
+        if (!serverApis.ContainsKey(key)) {
+            Debug.LogError("url key not defined " + key); 
+        }
+
+        string url = baseServerUrl + serverApis[key] + suffix + currentDataServer;
+
+        // The id is only added when server data has been loaded, and only for keys listed in
+        // serverApiBaseUrls.
+        if (serverApiBaseUrls.ContainsKey(key) && currentDataServerData != null)
+        {
+            url = url + "&data_server_id=" + currentDataServerData["id"].IntValue.ToString();
+        }
+        return url;
+    }
+}

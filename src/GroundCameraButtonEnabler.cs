@@ -1,0 +1,28 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+/// <summary>
+/// Hides the ground camera object until a mission has loaded.
+/// </summary>
+public class GroundCameraButtonEnabler : MonoBehaviour
+{
+    [SerializeField]
+    private GameObject groundCamera;
+    // Start is called before the first frame update
+    void Start()
+    {
+        groundCamera.SetActive(false);
+        MissionSelection.OnMissionLoad += EnableButton;
+    }
+
+    private void OnDestroy()
+    {
+        MissionSelection.OnMissionLoad -= EnableButton;
+    }
+
+    void EnableButton()
+    {
+        groundCamera.SetActive(true);
+    }
+    
+}

@@ -1,0 +1,482 @@
+using System;
+using System.Collections.Generic;
+using Sfs2X.Core;
+using Sfs2X.Entities.Data;
+using Sfs2X.Entities.Variables;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using EventTrigger = UnityEngine.EventSystems.EventTrigger;
+
+/// <summary>
+/// Lists crew as HandRaiseItem rows rebuilt from the server's "cockpitSeats" list, and sends seat,
+/// voice and hand-down commands for the selected crew member.
+/// </summary>
+public class HandRaiseController : MonoBehaviour
+{
+    [SerializeField] private GameObject panel;
+    [SerializeField] private HandRaiseItem itemPrefab;
+    [SerializeField] private Transform contentRoot;
+    /// <summary>
+    /// Static so a seat list that arrives before any instance exists is kept and replayed in Start.
+    /// </summary>
+    private static ISFSObject cockpitSeats;
+
+    [SerializeField] private Button leftButton;
+
+    [SerializeField] private Image leftIcon;
+
+    [SerializeField] private Button rightButton;
+
+    [SerializeField] private Image rightIcon;
+
+    [SerializeField] private TMP_Text selectedNameText;
+
+    [SerializeField] private Button voiceEnableButton;
+
+    [SerializeField] private Button voiceDisableButton;
+
+    [SerializeField] private Button allHandsDownButton;
+
+    public static event Action<ISFSObject> OnCockpitSeatListUpdated = _ => {};
+    public static event Action OnSeatChanged = () => {};
+    public static event Action<bool> OnMyHandRaiseUpdated = _ => {};
+
+    /// <summary>
+    /// Runs once per app domain, so the "cockpitSeats" listener is never removed and stays bound to
+    /// static state only.
+    /// </summary>
+    static HandRaiseController()
+    {
+        Debug.Log("static block ");
+        Network.Singleton.SFSConnection.AddEventListener("cockpitSeats", OnCockpitSeatsReceived);
+    }
+
+    /// <summary>
+    /// Private bridge from the static receiver to live instances; the no-op default lets it be
+    /// raised with no subscriber.
+    /// </summary>
+    private static event Action<ISFSObject> OnCockpitSeatsUpdated = _ => {};
+
+    private bool leftPilotAssigned;
+    private bool rightPilotAssigned;
+    private bool leftCrewAvailable;
+    private bool rightCrewAvailable;
+    public string selectedPasscode;
+    private Dictionary<string, HandRaiseItem> crewItems = new();
+    private int versionCount;
+    private int versionId = 1;
+    public static bool isPilotCockpit;
+
+    private void Start()
+    {
+        Network.Singleton.SFSConnection.AddEventListener("seatpromote", OnSeatPromoted);
+        Network.Singleton.SFSConnection.AddEventListener("CrewVoice", OnCrewVoice);
+        // The room variable keeps every client's panel open state in step with the lead's toggle.
+        Network.Singleton.SFSConnection.AddRoomVariableUpdateHandler("cockpitSeatListOpened", cockpitSeatListOpened);
+        // Applies the current value now, because the handler only fires on later changes.
+        RoomVariable cockpitSeatVar = Network.Singleton.SFSConnection.GetRoomVariable("cockpitSeatListOpened");
+        if (cockpitSeatVar != null)
+        {
+            cockpitSeatListOpened(cockpitSeatVar);
+        }
+
+        OnCockpitSeatsUpdated += CockpitSeatsUpdated;
+        // Replays a list received before this instance subscribed.
+        if (cockpitSeats != null)
+        {
+            CockpitSeatsUpdated(cockpitSeats);
+        }
+
+        leftButton.onClick.AddListener(OnLeftButtonClicked);
+        rightButton.onClick.AddListener(OnRightButtonClicked);
+        panel.SetActive(false);
+
+        UserPanelButton.OnButtonClicked += OnButtonClicked;
+
+        voiceEnableButton.onClick.AddListener(OnVoiceEnableButtonClicked);
+        voiceDisableButton.onClick.AddListener(OnVoiceDisableButtonClicked);
+        allHandsDownButton.onClick.AddListener(OnAllHandDownButtonClicked);
+        Debug.Log("Hand Raise start");
+    }
+
+    private void OnDestroy()
+    {
+        Debug.Log("Hand Raise Destroy");
+        OnCockpitSeatsUpdated -= CockpitSeatsUpdated;
+        UserPanelButton.OnButtonClicked -= OnButtonClicked;
+        Network.Singleton.SFSConnection.RemoveEventListener("CrewVoice", OnCrewVoice);
+        Network.Singleton.SFSConnection.RemoveEventListener("seatpromote", OnSeatPromoted);
+        Network.Singleton.SFSConnection.RemoveRoomVariableUpdateHandler("cockpitSeatListOpened", cockpitSeatListOpened);
+
+        // Leaving while seated frees the seat on the server, drops this user back to a public
+        // observer and tells the crew list the seat is now "0".
+        if (isPilotCockpit)
+        {
+            ISFSObject sfso3 = new SFSObject();
+            sfso3.PutInt("rId", DroneSettings.myRoomID);
+            sfso3.PutInt("sessionId", Network.Singleton.SFSConnection.MySessionID);
+            sfso3.PutUtfString("code", selectedPasscode);
+            sfso3.PutUtfString("seat", DroneSettings.activeSeatPosition == ActiveSeat.LEFT ? "LEFT" : "RIGHT");
+            Network.Singleton.SFSConnection.ExtensionSend("$Unity.removefromcockpitseat", sfso3);
+
+            DroneSettings.activeSeatPosition = ActiveSeat.BACK;
+            isPilotCockpit = false;
+            DroneSettings.isCockpitPilot = false;
+            DroneSettings.playerRole = Role.PUBLIC_OBSERVER;
+            DroneSettings.isObserverSeat = true;
+            DroneSettings.seatManagable = false;
+            AvatarManager.Instance.SetCockpitSeat();
+            OnSeatChanged();
+
+            DroneSettings.canMove = true;
+            DroneSettings.micEnable = false;
+            ISFSObject sfso2 = new SFSObject();
+            sfso2.PutUtfString("seat", "0");
+            sfso2.PutInt("sId", SmartfoxManager.instance.myID);
+            sfso2.PutUtfString("name", DroneSettings.myNickName);
+            Network.Singleton.SFSConnection.SendExtension("crewseatupdate", sfso2);
+        }
+    }
+
+    public static void SeatChangeComplete()
+    {
+        OnSeatChanged();
+    }
+
+    private void cockpitSeatListOpened(RoomVariable roomVar)
+    {
+        // Any value other than 1 closes the panel.
+        bool my_bool = (roomVar.GetIntValue() == 1);
+        panel.SetActive(my_bool);
+        Debug.Log("list open " + my_bool);
+    }
+
+    /// <summary>
+    /// Toggles the panel locally, then shares the new state by room variable and by extension
+    /// message; the read must follow the toggle so both carry the new state.
+    /// </summary>
+    private void OnButtonClicked()
+    {
+        panel.SetActive(!panel.activeSelf);
+        // Built but never sent.
+        SFSObject sfso = new SFSObject();
+        sfso.PutBool("enabled", panel.activeSelf);
+        RoomVariable my_roomVar = new SFSRoomVariable("cockpitSeatListOpened", panel.activeSelf ? 1 : 0);
+        Network.Singleton.SFSConnection.SetRoomVariables(my_roomVar);
+        ISFSObject sfso2 = new SFSObject();
+        sfso2.PutInt("s", panel.activeSelf ? 1 : 0);
+        Network.Singleton.SFSConnection.SendExtension("cockpitSeatListOpenedStatus", sfso2);
+    }
+
+    /// <summary>
+    /// Caches the list first so later instances can replay it, then updates this user's own voice
+    /// and hand state if they are crew.
+    /// </summary>
+    private static void OnCockpitSeatsReceived(BaseEvent evt)
+    {
+        cockpitSeats = (SFSObject)evt.Params["data"];
+        Debug.Log("cockpitSeats " + cockpitSeats.ToJson());
+        OnCockpitSeatsUpdated(cockpitSeats);
+
+        if (!DroneSettings.isCrewMember)
+        {
+            return;
+        }
+
+        var seatList = cockpitSeats.GetSFSArray("list");
+        for (int i = 0; i < seatList.Count; i++)
+        {
+            ISFSObject data = seatList.GetSFSObject(i);
+            // Only the entry whose passcode matches this user's drives the mic and hand-raise
+            // state.
+            if (data.GetUtfString("passcode") == DroneSettings.passcode)
+            {
+                OnCockpitSeatListUpdated(data);
+                DroneSettings.isCockpitVoiceEnabled = data.GetBool("crewVoice");
+                UIMic.UpdateMicState();
+                int handraise_seq = data.GetInt("handraise_seq");
+                // A non-zero handraise_seq means the hand is up.
+                OnMyHandRaiseUpdated(handraise_seq != 0);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Reconciles rows by passcode: matching rows are updated, new ones created, and any row not
+    /// stamped with this pass's versionCount is destroyed.
+    /// </summary>
+    private void CockpitSeatsUpdated(ISFSObject data)
+    {
+        Debug.Log("cockpitSeats load");
+        var seatList = data.GetSFSArray("list");
+        // Seat flags are rebuilt from scratch on every list so a freed seat clears its icon.
+        leftPilotAssigned = false;
+        rightPilotAssigned = false;
+        leftCrewAvailable = false;
+        rightCrewAvailable = false;
+
+        versionCount++;
+        for (int i = 0; i < seatList.Count; i++)
+        {
+            ISFSObject element = seatList.GetSFSObject(i);
+            string passcode = element.GetUtfString("passcode");
+            if (crewItems.ContainsKey(passcode))
+            {
+                UpdateCrew(i, passcode, crewItems[passcode], element);
+            }
+            else
+            {
+                AddCrew(i, passcode, element);
+            }
+        }
+
+        // Iterates a copy of the keys because entries are removed inside the loop.
+        foreach (string passcode in new List<string>(crewItems.Keys))
+        {
+            if (crewItems[passcode].versionCount != versionCount)
+            {
+                HandRaiseItem item = crewItems[passcode];
+                crewItems.Remove(passcode);
+                Destroy(item.gameObject);
+            }
+        }
+
+        // A seat icon is lit when the seat holds a pilot or offers an available crew seat.
+        leftIcon.color = leftPilotAssigned || leftCrewAvailable ? new Color(0.3294118f, 1f, 1f, 1f) : Color.black;
+        rightIcon.color = rightPilotAssigned || rightCrewAvailable ? new Color(0.3294118f, 1f, 1f, 1f) : Color.black;
+    }
+
+    /// <summary>
+    /// Pilot and copilot entries only mark their seat as taken and get no row, so they are never in
+    /// crewItems and are not removed by the stale sweep.
+    /// </summary>
+    private void AddCrew(int i, string passcode, ISFSObject element)
+    {
+        switch (element.GetUtfString("pilotType"))
+        {
+            case "pilot":
+                leftPilotAssigned = true;
+                return;
+            case "copilot":
+                rightPilotAssigned = true;
+                return;
+        }
+
+        var item = Instantiate(itemPrefab, contentRoot);
+        versionId++;
+        crewItems.Add(passcode, item);
+        // Locals captured by the click delegates so each row keeps its own passcode and name.
+        string newPasscode = passcode;
+        string nickName = element.GetUtfString("nickName");
+        item.gameObject.AddComponent<EventTrigger>().triggers.Add(EventTriggerHelper.CreateTrigger(EventTriggerType.PointerClick, delegate
+        {
+            // Observers can see the list but cannot select crew.
+            if (DroneSettings.isObserverSeat)
+            {
+                return;
+            }
+
+            selectedPasscode = newPasscode;
+            selectedNameText.text = nickName;
+        }));
+        item.micButton.onClick.AddListener(delegate { OnCrewToggled(newPasscode, item); });
+        UpdateCrew(i, passcode, item, element);
+    }
+
+    private void UpdateCrew(int i, string passcode, HandRaiseItem item, ISFSObject element)
+    {
+        // Sibling order follows the server list order; the serial number shown is that index plus
+        // one, so the third entry reads "3".
+        item.transform.SetSiblingIndex(i);
+        item.nameText.text = element.GetUtfString("nickName");
+        string pilotType = element.GetUtfString("pilotType");
+        item.SerialNumberText.text = (i + 1).ToString() ?? "";
+        item.UpdatePilot(pilotType);
+        int handraiseSeq = element.GetInt("handraise_seq");
+        item.UpdateHandRaise(handraiseSeq != 0);
+        item.isMicEnabled = element.GetBool("crewVoice");
+        item.UpdateMic();
+
+        string availableSeat = element.GetUtfString("availableSeat");
+        if (availableSeat == "LEFT")
+        {
+            leftCrewAvailable = true;
+        }
+        else if (availableSeat == "RIGHT")
+        {
+            rightCrewAvailable = true;
+        }
+
+        // Stamps the row as seen in this pass so the stale sweep keeps it.
+        crewItems[passcode].versionCount = versionCount;
+    }
+
+    private void OnSeatPromoted(BaseEvent e)
+    {
+        // Echo of a seat command from the lead; it syncs the selection to whoever was last
+        // promoted or removed.
+        ISFSObject data = (SFSObject)e.Params["data"];
+        selectedPasscode = data.GetUtfString("code");
+        if (data.ContainsKey("name"))
+        {
+            selectedNameText.text = data.GetUtfString("name");
+        }
+    }
+
+    private void OnCrewVoice(BaseEvent e)
+    {
+        if (!DroneSettings.isCrewMember)
+        {
+            return;
+        }
+
+        ISFSObject sfso = (SFSObject)e.Params["data"];
+        Debug.Log("voice " + sfso.ToJson());
+        bool enabled = sfso.GetBool("enabled");
+        string code = sfso.GetUtfString("code");
+        // An empty code targets all crew; otherwise only the crew member with that passcode.
+        if (code == "" || code == DroneSettings.passcode)
+        {
+            DroneSettings.isCockpitVoiceEnabled = enabled;
+            UIMic.UpdateMicState();
+        }
+    }
+
+    /// <summary>
+    /// Sends remove when the left seat is already offered and promote otherwise, so each click
+    /// toggles it.
+    /// </summary>
+    private void OnLeftButtonClicked()
+    {
+        if (DroneSettings.isObserverSeat)
+        {
+            return;
+        }
+
+        // The lead cannot assign themselves.
+        if (selectedPasscode == DroneSettings.passcode)
+        {
+            return;
+        }
+
+        // A seat held by a pilot cannot be changed.
+        if (leftPilotAssigned)
+        {
+            return;
+        }
+
+        ISFSObject sfso = new SFSObject();
+        sfso.PutInt("rId", DroneSettings.myRoomID);
+        sfso.PutInt("sessionId", Network.Singleton.SFSConnection.MySessionID);
+        sfso.PutUtfString("code", selectedPasscode);
+        sfso.PutUtfString("seat", "LEFT");
+        if (leftCrewAvailable)
+        {
+            Network.Singleton.SFSConnection.ExtensionSend("$Unity.removefromcockpitseat", sfso);
+        }
+        else
+        {
+            Network.Singleton.SFSConnection.ExtensionSend("$Unity.cockpitseatpromote", sfso);
+        }
+
+        // The name is added after the server call so only the "seatpromote" broadcast carries it.
+        sfso.PutUtfString("name", selectedNameText.text);
+        Network.Singleton.SFSConnection.SendExtension("seatpromote", sfso);
+        // Flips the flag locally for instant feedback; the next seat list overwrites it.
+        leftCrewAvailable = !leftCrewAvailable;
+        leftIcon.color = leftPilotAssigned || leftCrewAvailable ? new Color(0.3294118f, 1f, 1f, 1f) : Color.black;
+    }
+
+    /// <summary>
+    /// Same toggle as the left seat, without the pilot-assigned check.
+    /// </summary>
+    private void OnRightButtonClicked()
+    {
+        if (DroneSettings.isObserverSeat)
+        {
+            return;
+        }
+
+        if (selectedPasscode == DroneSettings.passcode)
+        {
+            return;
+        }
+
+        ISFSObject sfso = new SFSObject();
+        sfso.PutInt("rId", DroneSettings.myRoomID);
+        sfso.PutInt("sessionId", Network.Singleton.SFSConnection.MySessionID);
+        sfso.PutUtfString("code", selectedPasscode);
+        sfso.PutUtfString("seat", "RIGHT");
+        if (rightCrewAvailable)
+        {
+            Network.Singleton.SFSConnection.ExtensionSend("$Unity.removefromcockpitseat", sfso);
+        }
+        else
+        {
+            Network.Singleton.SFSConnection.ExtensionSend("$Unity.cockpitseatpromote", sfso);
+        }
+
+        sfso.PutUtfString("name", selectedNameText.text);
+        Network.Singleton.SFSConnection.SendExtension("seatpromote", sfso);
+        rightCrewAvailable = !rightCrewAvailable;
+        rightIcon.color = rightPilotAssigned || rightCrewAvailable ? new Color(0.3294118f, 1f, 1f, 1f) : Color.black;
+    }
+
+    private void OnVoiceEnableButtonClicked()
+    {
+        SendVoiceCommand(true);
+    }
+
+    private void OnVoiceDisableButtonClicked()
+    {
+        SendVoiceCommand(false);
+    }
+
+    private void OnAllHandDownButtonClicked()
+    {
+        SendHandDownCommand();
+    }
+
+    /// <summary>
+    /// An empty code sets voice for all crew at once.
+    /// </summary>
+    private void SendVoiceCommand(bool enable)
+    {
+        ISFSObject sfso = new SFSObject();
+        sfso.PutUtfString("code", "");
+        sfso.PutBool("enabled", enable);
+        Network.Singleton.SFSConnection.SendExtension("CrewVoice", sfso);
+        Debug.Log(" all crew voice " + enable);
+    }
+
+    private void OnCrewToggled(string passcode, HandRaiseItem item)
+    {
+        if (DroneSettings.isObserverSeat)
+        {
+            return;
+        }
+
+        // Flipped locally before sending so the icon changes right away; the next seat list resets
+        // it to the server value.
+        item.isMicEnabled = !item.isMicEnabled;
+        item.UpdateMic();
+
+        ISFSObject sfso = new SFSObject();
+        sfso.PutUtfString("code", passcode);
+        sfso.PutBool("enabled", item.isMicEnabled);
+        Network.Singleton.SFSConnection.SendExtension("CrewVoice", sfso);
+    }
+
+    private void SendHandDownCommand()
+    {
+        ISFSObject sfso = new SFSObject();
+        sfso.PutInt("rId", DroneSettings.myRoomID);
+        sfso.PutInt("sessionId", Network.Singleton.SFSConnection.MySessionID);
+        // An empty code lowers every raised hand.
+        sfso.PutUtfString("code", "");
+        Network.Singleton.SFSConnection.ExtensionSend("$Unity.handraising_clear", sfso);
+    }
+}

@@ -1,0 +1,55 @@
+using Dissonance;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Entities.Data;
+using TelriZa.RalveLix;
+
+/// <summary>
+/// Spawns the observer seat and crew objects for the mission scene and shows the crew help once.
+/// </summary>
+public class LoadObjectsMission3D : MonoBehaviour
+{
+    [SerializeField]
+    GameObject publicObserverSeat;
+    [SerializeField]
+    GameObject observerCrewPrefab;
+
+    [SerializeField]
+    GameObject observerCrewMobilePrefab;
+
+    [SerializeField]
+    GameObject crewHelp;
+
+    // Start is called before the first frame update
+    private void Start()
+    {
+        // The public observer seat is only created outside tutorials.
+        if ( ! MissionState.IsTutorial && MissionState.IsPublicObserver)
+        {
+            Instantiate(publicObserverSeat);
+        }
+
+        if (MissionState.HasCurrentDetail)
+        {
+			
+            if (MissionState.seatType == SeatType.PUBLIC_OBSERVER || MissionState.IsCrewOrObserver)
+            {
+                Instantiate(observerCrewPrefab);
+            }
+        }
+        else
+        {
+            // The help is shown once per device: the PlayerPrefs flag is set and saved at once so
+            // later sessions skip it.
+            if (MissionState.IsCrewSeat && PlayerPrefs.GetInt("crewHelpB", 0) == 0)
+            {
+                crewHelp.SetActive(true);
+                PlayerPrefs.SetInt("crewHelpB", 1);
+                PlayerPrefs.Save();
+            }
+        }
+    }
+}

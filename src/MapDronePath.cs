@@ -1,0 +1,83 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Map icon for another drone: moves between the drone's last two reported positions and drops
+/// colored trail dots.
+/// </summary>
+public class MapDronePath : MonoBehaviour
+{
+    RectTransform rectTransform;
+
+    public GameObject pathDot;
+    
+    [HideInInspector]
+    public RemoteDroneData droneData;
+    [HideInInspector]
+    public Transform dotParent;
+
+    [HideInInspector]
+    public Color color;
+
+    GameObject pathDotInstance;
+
+    float lastX;
+    float lastZ;
+    float xGlobal_diff;
+    float zGlobal_diff;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        rectTransform = GetComponent<RectTransform>();
+
+        // X scale is negative, matching the flipped longitude axis of the main map.
+        xScale = (float)(-(GameData.RealWorldPosRange / (GameData.instance.realWorldPosMaxX - GameData.instance.realWorldPosMinX)));
+        zScale = (float)(GameData.RealWorldPosRangeZ / (GameData.instance.realWorldPosMaxZ - GameData.instance.realWorldPosMinZ));
+    }
+
+    public void SetColor(Color color)
+    {
+        // A hidden colored template; each trail dot is cloned from it so dots take the drone's
+        // color.
+        pathDotInstance = Instantiate(pathDot);
+        pathDotInstance.GetComponent<Image>().color = color;
+    }
+
+    float xScale = 1;
+    float zScale = 1;
+
+    // Update is called once per frame
+    void Update()
+    {
+        // Hides the icon after 7 seconds without an update; Update keeps running and does not show
+        // it again.
+        if (Time.time - droneData.timeStamp > 7)
+        {
+            gameObject.SetActive(false);
+        }
+
+        // The lerp factor is seconds since the last update, so the icon reaches the target after
+        // one second and then stays there.
+        rectTransform.anchoredPosition = Vector2.Lerp(droneData.StartMapPos, droneData.TargetMapPos, Time.time - droneData.timeStamp);
+        xGlobal_diff = rectTransform.anchoredPosition.x;
+        zGlobal_diff = rectTransform.anchoredPosition.y;
+
+        var xdiff = xGlobal_diff - lastX;
+        var zdiff = zGlobal_diff - lastZ;
+
+        // Squared distance, so dots are about 14 map units apart (sqrt 200).
+        if (xdiff * xdiff + zdiff * zdiff > 200)
+        {
+            lastX = xGlobal_diff;
+            lastZ = zGlobal_diff;
+            if (pathDotInstance != null)
+            {
+                Instantiate(pathDotInstance, dotParent, false).GetComponent<RectTransform>().anchoredPosition = new Vector2(xGlobal_diff, zGlobal_diff);
+            }
+        }
+        
+        transform.localRotation = Quaternion.Euler(0, 0, 180 - (droneData.TargetRotAngle + 90));
+
+    }
+}

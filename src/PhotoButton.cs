@@ -1,0 +1,118 @@
+using Sfs2X.Entities.Data;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+/// <summary>
+/// Photo, multi-photo and media counter controls; each child is optional and is skipped when
+/// absent.
+/// </summary>
+public class PhotoButton : MonoBehaviour
+{
+    private ToggleButton takePhotoButton;
+    private ToggleButton takePhotoMultiButton;
+
+    private TMP_Text counterText;
+
+    void Awake()
+    {
+        GameObject btn = transform.Find("TakePhoto")?.gameObject;
+        if (btn != null)
+        {
+            takePhotoButton = btn.AddComponent<ToggleButton>();
+            takePhotoButton.Init("take_picture_button.png", "taking_picture_button.png", "take_picture_button_gp.png", "taking_picture_button_gp.png");
+            // Observers get the images but no click handler, so the button only mirrors server
+            // events.
+            if (!GlobalConfig.isObserverVS)
+            {
+                btn.GetComponent<Button>().onClick.AddListener(OnPhotoClicked);
+            }
+        }
+
+        btn = transform.Find("TakePhotoMulti")?.gameObject;
+        if (btn != null)
+        {
+            takePhotoMultiButton = btn.AddComponent<ToggleButton>();
+            // The fourth image repeats the first file name rather than a separate active image.
+            takePhotoMultiButton.Init("take_single_picture_multi_button.png", "take_single_picture_multi_active_button.png", "take_picture_multi_button_gp.png", "take_single_picture_multi_button.png");
+            if (!GlobalConfig.isObserverVS)
+            {
+                btn.GetComponent<Button>().onClick.AddListener(OnPhotoMultiClicked);
+            }
+        }
+
+        btn = transform.Find("MediaCountText")?.gameObject;
+        if (btn != null)
+        {
+            counterText = btn.GetComponent<TMP_Text>();
+            // Starts from the current maximum and is refreshed on each badge counter event.
+            counterText.text = Media.maxMediaCount.ToString();
+        }
+
+
+        Media.onTakePhotoEvent += OnTakePhoto;
+        Media.onResetPhotoCounterEvent += OnResetPhotoCounter;
+        Media.onUpdateBadgeCounterEvent += OnBadgeCounterUpdated;
+
+    }
+
+    /// <summary>
+    /// Assumes the TakePhotoMulti child was found; without it this throws.
+    /// </summary>
+    public void OnObserverTakePhotoEvent(bool isActive)
+    {
+        takePhotoMultiButton.gameObject.SetActive(isActive);
+    }
+    void OnDestroy()
+    {
+        Media.onTakePhotoEvent -= OnTakePhoto;
+        Media.onResetPhotoCounterEvent -= OnResetPhotoCounter;
+        Media.onUpdateBadgeCounterEvent -= OnBadgeCounterUpdated;
+    }
+    public void OnPhotoClicked()
+    {
+        SoundManager.instance.PlayButtonClickedSound();
+        takePhotoButton.SetActivePointerUp();
+
+
+        // Tells the other participants first, then asks the native side to capture with no
+        // payload.
+        SmartfoxManager.instance.sfsPublicMessages.SendTakePhotoEvent();
+        Debug.Log("take photo");
+        NativeBridge.SendEvent("imageCapture", null);
+    }
+
+    void OnResetPhotoCounter()
+    {
+        takePhotoButton.SetActivePointerUp();
+    }
+
+    public void OnPhotoMultiClicked()
+    {
+        // Local flip for feedback; the server echo through OnTakePhoto sets the final state.
+        takePhotoMultiButton.isOn = !takePhotoMultiButton.isOn;
+
+        SoundManager.instance.PlayButtonClickedSound();
+
+        SmartfoxManager.instance.sfsPublicMessages.SendTakeMultiplePhotoEvent(takePhotoMultiButton.isOn);
+        Debug.Log("take photo");
+    }
+
+    /// <summary>
+    /// Also sets the global multi-photo flag, which ScanButton writes too, so the last event wins.
+    /// </summary>
+    private void OnTakePhoto(bool state)
+    {
+       
+        takePhotoMultiButton.isOn = state;
+        GlobalConfig.isTakeMultiplePhoto = state;
+    }
+
+    void OnBadgeCounterUpdated()
+    {
+        if (counterText != null)
+        {
+            counterText.text = Media.maxMediaCount.ToString();
+        }
+    }
+}

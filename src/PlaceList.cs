@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PlaceList : MonoBehaviour
+{
+    [SerializeField]
+    private Transform placeListParent;
+    [SerializeField]
+    private GameObject placeListItemPrefab;
+  
+
+    Dictionary<int, PlaceListItem> items = new Dictionary<int, PlaceListItem>();
+
+    bool isMappingMap;
+
+    private void Awake()
+    {
+        isMappingMap = true;
+       
+    }
+
+    // At the Scene Loaded 
+    void Start()
+    {
+       
+
+        // Entries whose objectID is 0 get no list item.
+        var cities = AppSettings.BuildingData["objects"];
+
+        if (cities == null)
+            return;
+
+       for(int i = 0;i < cities.Count ;i++)
+        {
+            int objectId = (int)cities[i]["objectID"].AsDouble;
+
+            int id = (int)cities[i]["id"].AsDouble;
+            
+            if(objectId != 0)
+            {
+                string cityName = cities[i]["place_name"].Value;
+
+                var item = Instantiate(placeListItemPrefab, placeListParent, false);
+
+                PlaceListItem placeListItem = item.GetComponent<PlaceListItem>();
+                
+                // Dictionary.Add throws on a duplicate id, so ids in the data must be unique.
+                items.Add(id, placeListItem);
+
+                placeListItem.SetLabels(id.ToString(), cityName);            
+
+                // The lambda captures this iteration's id, so each button navigates to its own
+                // place.
+                item.GetComponent<Button>().onClick.AddListener(() => {
+                    MapControl.instance.BtnNavigateToSelectedID(id);
+                });
+            }
+         
+        }
+
+        // The subscription comes after the list is built, so selections only arrive once items
+        // exist.
+        MapControl.mapTargetChanged += OnPlaceSelected;
+
+    }
+
+    private void OnDestroy()
+    {
+        MapControl.mapTargetChanged -= OnPlaceSelected;
+
+    }
+    /// <summary>
+    /// Both selectedPlace and id must be keys in items; selectedPlace starts at 1, so a place with
+    /// id 1 must exist.
+    /// </summary>
+    public void OnPlaceSelected(int id)
+    {
+        items[selectedPlace].SetSelected(false);
+        items[id].SetSelected(true);
+        selectedPlace = id;
+    }
+
+    public void HidePanel()
+    {
+        this.gameObject.SetActive(false); 
+   }
+
+   
+    int selectedPlace = 1;
+    
+}

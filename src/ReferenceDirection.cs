@@ -1,0 +1,7 @@
+/// <summary>
+/// Forward is 0, making it the default direction.
+/// </summary>
+public enum ReferenceDirection : int
+{
+	Forward, Up, Right
+}

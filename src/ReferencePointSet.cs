@@ -1,0 +1,115 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+/// <summary>
+/// Reference point toggle; setting sends the current coordinates and clearing deletes the point on
+/// the server.
+/// </summary>
+public class ReferencePointSet : MonoBehaviour
+{
+
+    private ToggleButton referenceButton;
+    private TMP_Text radiusText;
+
+    void Awake()
+    {
+        GameObject btn = gameObject;
+
+        referenceButton = btn.AddComponent<ToggleButton>();
+        referenceButton.Init("reference_set_button.png", "reference_set__done_button.png", "reference_set_button_gp.png", "reference_set__done_button_gp.png");
+        if (!GlobalConfig.isObserverVS)
+        {
+            btn.GetComponent<Button>().onClick.AddListener(OnReferenceSetClicked);
+        }
+
+        // Starts from the server's known state so a rebuilt screen matches the session.
+        referenceButton.isOn = SmartfoxManager.instance.isRefPointSet;
+
+        Debug.Log("basic mode " + GlobalConfig.basicSession.ToString());
+
+        GameObject radiustxt = transform.Find("RadiusfText")?.gameObject;
+        if (radiustxt != null)
+        {
+            radiusText = radiustxt.GetComponent<TMP_Text>();
+        }
+
+        MissionSelection.onSessionModeUpdate += OnSessionModeUpdated;
+        Media.onReferenceUpdated += OnReferenceUpdated;
+        Media.onRadiusUpdated += OnRadiusUpdated;
+    }
+    void OnDestroy()
+    {
+        MissionSelection.onSessionModeUpdate -= OnSessionModeUpdated;
+        Media.onReferenceUpdated -= OnReferenceUpdated;
+        Media.onRadiusUpdated -= OnRadiusUpdated;
+    }
+
+    public void OnReferenceSetClicked()
+    {
+        if (GlobalConfig.isObserverVS)
+        {
+            return;
+        }
+
+        Debug.Log("OnReferenceSetClicked");
+
+        referenceButton.isOn = !referenceButton.isOn;
+
+        if (referenceButton.isOn)
+        {
+            // Longitude goes before latitude, the order SendReferenceSet takes here.
+            SmartfoxManager.instance.sfsPublicMessages.SendReferenceSet(SmartfoxManager.instance.current_longitude, SmartfoxManager.instance.current_latitude);
+        }
+        else
+        {
+            SmartfoxManager.instance.sfsPublicMessages.SendReferenceDelete();
+        }
+
+        SoundManager.instance.PlayButtonClickedSound();
+    }
+
+    /// <summary>
+    /// Outside the demo scene this event does not change the button.
+    /// </summary>
+    public void OnReferenceUpdated(bool isRefPointSet, double lon, double lat)
+    {
+        if (ConfigLoader.IsDemoScene)
+        {
+            referenceButton.isOn = isRefPointSet;
+        }
+    }
+
+    /// <summary>
+    /// In the demo scene the button shows only in mode 0; option is ignored.
+    /// </summary>
+    public void OnSessionModeUpdated(int mode, int option)
+    {
+        if (ConfigLoader.IsDemoScene)
+        {
+            if (mode == 0)
+            {
+                gameObject.SetActive(true);
+            }
+            else
+            {
+                gameObject.SetActive(false);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Throws if the RadiusfText child was not found, since radiusText stays null.
+    /// </summary>
+    public void OnRadiusUpdated(int val)
+    {
+        if (GlobalConfig.isMetric)
+        {
+            radiusText.text = val.ToString() + "m";
+        }
+        else
+        {
+            radiusText.text = val.ToString() + "ft";
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shows collected rings against the total ring count.
+/// </summary>
+public class RingCountText : MonoBehaviour
+{
+    [SerializeField]
+    private Text ringText;
+    [SerializeField]
+    private Text totalRingText;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        // The total is read once at start, so a later change to it is not shown.
+        totalRingText.text = ClientARObjectManager.instance.totalRingCount.ToString();
+        GateCollider.ObjectDestrod += OnRingDestroy;
+    }
+
+    private void OnDestroy()
+    {
+        GateCollider.ObjectDestrod -= OnRingDestroy;
+    }
+    private void OnRingDestroy()
+    {
+        ringText.text = GameStateManager.instace.droneMissionState.ringCount.ToString();
+    }
+}

@@ -1,0 +1,102 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Scan toggle confirmed through a popup; its colour follows reference point and scanning state.
+/// </summary>
+public class ScanButton : MonoBehaviour
+{
+    private ToggleButtonColor scanButton;
+
+    void Awake()
+    {
+        scanButton = gameObject.GetComponent<ToggleButtonColor>();
+
+        scanButton.UpdateColor(SmartfoxManager.instance.isRefPointSet);
+
+        if (!GlobalConfig.isObserverVS)
+        {
+            gameObject.GetComponent<Button>().onClick.AddListener(OnScanClicked);
+        }
+
+
+        Media.onReferenceUpdated += OnReferenceUpdated;
+        Media.onScanningEvent += OnScanningEvent;
+        MissionSelection.onSessionModeUpdate += onObserverScanEvent;
+        Media.onScanningStateUpdated += OnScanningEventState;
+    }
+
+    void OnDestroy()
+    {
+        Media.onReferenceUpdated -= OnReferenceUpdated;
+        Media.onScanningEvent -= OnScanningEvent;
+        MissionSelection.onSessionModeUpdate -= onObserverScanEvent;
+        Media.onScanningStateUpdated -= OnScanningEventState;
+    }
+   
+    public void OnScanClicked()
+    {
+        if (GlobalConfig.isObserverVS)
+        {
+            return;
+        }
+        Debug.Log("OnScanClicked");
+
+        // The prompt is based on the current state, and only Yes changes it.
+        PopupWindowManager.Instance.ShowPopup(scanButton.isActive ? "Stop Scan ?" : "Start Scan ?", OnYesAction, OnNoAction);
+        SoundManager.instance.PlayButtonClickedSound();
+    }
+
+    /// <summary>
+    /// Flipped locally; OnScanningEvent later sets the state from the server.
+    /// </summary>
+    private void OnYesAction()
+    {
+        scanButton.isActive = !scanButton.isActive;
+
+        SmartfoxManager.instance.sfsPublicMessages.SendScanningEvent();
+    }
+
+    private void OnNoAction()
+    {
+
+    }
+
+    void OnScanningEvent(bool state)
+    {
+        scanButton.isActive = state;
+        // Scanning also turns multi-photo on or off, shared with PhotoButton.
+        GlobalConfig.isTakeMultiplePhoto = state;
+    }
+
+    /// <summary>
+    /// Demo scene only: mode 0 colours by reference point state, any other mode always colours as
+    /// active.
+    /// </summary>
+    public void onObserverScanEvent(int val, int references)
+    {
+        if (!ConfigLoader.IsDemoScene)
+        {
+            return;
+        }
+
+        if (val == 0)
+        {
+            scanButton.UpdateColor(SmartfoxManager.instance.isRefPointSet);
+        }
+        else
+        {
+            scanButton.UpdateColor(true);
+        }
+
+    }
+    void OnScanningEventState(bool state)
+    {
+        scanButton.UpdateColor(state);
+    }
+
+    public void OnReferenceUpdated(bool isRefPointSet, double lon, double lat)
+    {
+        scanButton.UpdateColor(isRefPointSet);
+    }
+}

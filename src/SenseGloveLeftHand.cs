@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class SenseGloveLeftHand : SenseGloveHandLink {
+    public static bool isLoaded;
+
+    /// <summary>
+    /// Sets the static instance and subscribes to the left-hand haptic events from SmartfoxManager.
+    /// </summary>
+    private void Awake()
+
+    {
+        Instance = this;
+        isLoaded = true;
+        Init(false);
+
+        SmartfoxManager.onReceivedHapticsLeft += onReceivedHaptics;
+        SmartfoxManager.onReceivedHapticsBuzzLeft += onReceivedHapticsBuzz;
+    }
+
+    private void OnDestroy() {
+        SmartfoxManager.onReceivedHapticsLeft -= onReceivedHaptics;
+        SmartfoxManager.onReceivedHapticsBuzzLeft -= onReceivedHapticsBuzz;
+    }
+    private void Update() {
+        UpdateGlove();
+    }
+
+    public static SenseGloveLeftHand Instance;
+}

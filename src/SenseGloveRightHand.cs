@@ -1,0 +1,31 @@
+using UnityEngine;
+using SGCore;
+using SGCore.Haptics;
+using Sfs2X.Entities.Data;
+using Sfs2X.Entities;
+
+public class SenseGloveRightHand : SenseGloveHandLink {
+    public static bool isLoaded;
+
+    /// <summary>
+    /// Sets the static instance and subscribes to the right-hand haptic events.
+    /// </summary>
+    private void Awake()
+    {
+        Instance = this;
+        Init(true);
+        isLoaded = true;
+        SmartfoxManager.onReceivedHapticsRight += onReceivedHaptics;
+        SmartfoxManager.onReceivedHapticsBuzzRight += onReceivedHapticsBuzz;
+    }
+
+    private void OnDestroy() {
+        SmartfoxManager.onReceivedHapticsRight -= onReceivedHaptics;
+        SmartfoxManager.onReceivedHapticsBuzzRight -= onReceivedHapticsBuzz;
+    }
+    private void Update() {
+        UpdateGlove();
+    }
+
+    public static SenseGloveRightHand Instance;
+}

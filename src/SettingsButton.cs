@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class SettingsButton : MonoBehaviour
+{
+    public static event System.Action SettingsModeChange = delegate { };
+    public static GameObject settingsButtonObject;
+
+    void Start()
+    {
+        // Static reference to the most recently started instance.
+        settingsButtonObject = gameObject;
+        GetComponent<UnityEngine.UI.Button>().onClick.AddListener(()=>SettingsModeChange());
+        
+        // On mobile the button stays clickable only in setup mode.
+        if (!Portrait.setupMode && Portrait.mobileDevice)
+        {
+            GetComponent<UnityEngine.UI.Button>().interactable = false;
+        }
+
+        // Cobra hides the button whatever the other flags say.
+        if (Portrait.isCobra)
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class ShareGPSButton : MonoBehaviour, ISelectHandler, IDeselectHandler
+{
+    [SerializeField]
+    private Image iconImage;
+
+    [SerializeField]
+    private Color normalColor = Color.white;
+    [SerializeField]
+    private Color selectedColor = Color.white;
+    [SerializeField]
+    private Color highlightColor = Color.white;
+    [SerializeField]
+    private Color highlightSelectColor = Color.white;
+
+    private bool isSelect;
+
+    /// <summary>
+    /// Restores the saved sharing state; PlayerPrefs key "location" holds 1 for on, 0 or missing
+    /// for off.
+    /// </summary>
+    void Start()
+    {
+        Global.isAdminDeviceMode = (PlayerPrefs.GetInt("location",0) == 1);
+        UpdateColor();
+    }
+
+    public void Toggle()
+    {
+        Global.isAdminDeviceMode = !Global.isAdminDeviceMode;
+        UpdateColor();
+        // Saved right away so the choice survives a restart.
+        PlayerPrefs.SetInt("location", Global.isAdminDeviceMode?1:0);
+        PlayerPrefs.Save();
+    }
+    /// <summary>
+    /// Four colours: one pair per sharing state, with the highlight colour used while the event
+    /// system has this button selected.
+    /// </summary>
+    private void UpdateColor(){
+        if(!Global.isAdminDeviceMode){
+            iconImage.color = isSelect?highlightColor:normalColor;
+        }else{
+            iconImage.color = isSelect?highlightSelectColor:selectedColor;
+        }
+    }
+
+    public void OnSelect(BaseEventData eventData)
+    {
+        isSelect = true;
+        UpdateColor();
+
+    }
+
+    public void OnDeselect(BaseEventData eventData)
+    {
+        isSelect = false;
+        UpdateColor();
+    }
+}

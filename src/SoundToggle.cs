@@ -1,0 +1,74 @@
+using UnityEngine;
+
+/// <summary>
+/// 3D toggle that mirrors its state into DroneManager.SoundOn and shows either the on or the off
+/// object.
+/// </summary>
+public class SoundToggle : Button3D
+{
+    public GameObject onObject;
+    public GameObject offObject;
+    public new bool isOn;
+
+    #region UNITY_METHODS
+
+    void Awake()
+    {
+        Debug.Log(" awake button toggle");
+        audioSource = GetComponent<AudioSource>();
+        UpdateLook();
+        Gaze(false);
+
+    }
+
+    public void Toggle()
+    {
+        // Flips state, refreshes the look and stores the choice as 1 or 0 under this button's id.
+        isOn = !isOn;
+        UpdateLook();
+        ButtonManager.instance.SetOption(buttonID, (isOn ? 1 : 0) );
+    }
+
+    void UpdateLook()
+    {
+        // Sound state is pushed globally here, so every look refresh also changes the sound
+        // setting.
+        DroneManager.SoundOn = isOn;
+
+        onObject.SetActive(isOn);
+        offObject.SetActive(!isOn);
+        if (isOn)
+            myMaterial = onObject.GetComponent<Renderer>().material;
+        else
+            myMaterial = offObject.GetComponent<Renderer>().material;
+
+        // Reapplies the gaze state so the newly selected material gets the current highlight.
+        Gaze(isGazed);
+    }
+
+    #endregion UNITY_METHODS
+
+    #region OTHER_FUNCTIONS
+
+    /// <summary>
+    /// Any nonzero value means on; only the objects are switched, so DroneManager.SoundOn and the
+    /// material are not updated here.
+    /// </summary>
+    public override void SetOption(int value)
+    {
+        Debug.Log(" sound SetOption " + value);
+        if (value == 0)
+            isOn = false;
+        else
+            isOn = true;
+
+        onObject.SetActive(isOn);
+        offObject.SetActive(!isOn);
+    }
+
+    public override void Action()
+    {
+    }
+
+    #endregion OTHER_FUNCTIONS
+}

@@ -1,0 +1,112 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Flight telemetry panel showing heading, speed, altitude, battery level and wifi strength.
+/// </summary>
+public class UIGunner : MonoBehaviour
+{
+    [Header("Left panel")]
+    [SerializeField]
+    private Transform yawCircle;
+    [SerializeField]
+    private Text speedText;
+    [SerializeField]
+    private Text AltitudeText;
+
+    [SerializeField]
+    private Text speedUnits;
+    [SerializeField]
+    private Text AltitudeUnits;
+
+    [Header("Left Lower")]
+
+    [SerializeField]
+    private Image battery;
+    [SerializeField]
+    private Image wifiSignal;
+    [SerializeField]
+    private Sprite[] wifiSprites;
+    void Start()
+    {
+        // If no instance exists at start, none of the events are subscribed, including the static
+        // ones.
+        if (SmartfoxManager.instance != null)
+        {
+            SmartfoxManager.DronePosition += UpdatePosition;
+            SmartfoxManager.DroneSpeed += UpdateSpeed;
+            SmartfoxManager.instance.DroneAltitudeChanged += UpdateAltitude;
+            SmartfoxManager.DroneBattery += UpdateBattery;
+            SmartfoxManager.WifiSignal += UpdateWifi;
+        }
+    }
+
+    void OnDestroy()
+    {
+        SmartfoxManager.DronePosition -= UpdatePosition;
+        SmartfoxManager.DroneSpeed -= UpdateSpeed;
+        // Only the altitude event is on the instance, so only it needs the null check.
+        if (SmartfoxManager.instance != null)
+            SmartfoxManager.instance.DroneAltitudeChanged -= UpdateAltitude;
+        SmartfoxManager.DroneBattery -= UpdateBattery;
+        SmartfoxManager.WifiSignal -= UpdateWifi;
+    }
+
+    private void OnEnable()
+    {
+        // Unit labels are refreshed each time the panel is enabled, so a change to isMetric shows
+        // on the next enable.
+        if (GameStateManager.instace.isMetric)
+        {
+            speedUnits.text = "km/hr";
+            AltitudeUnits.text = "meters";
+        }
+        else{
+            speedUnits.text = "miles/hr";
+            AltitudeUnits.text = "feet";
+        }
+    }
+
+    public void UpdatePosition(float yaw, float pitch, float roll, int ID)
+    {
+        // The dial turns on its Z axis by the pitch value, not by yaw.
+        yawCircle.localRotation = Quaternion.Euler(0, 0, pitch);
+    }
+
+    public void UpdateSpeed(float speed, int ID)
+    {
+        speedText.text = string.Format("{0:0.00}", speed);
+    }
+
+    public void UpdateAltitude(float alt)
+    {
+        AltitudeText.text = string.Format("{0:0.00}", alt);
+    }
+
+    public void UpdateBattery(int battery, int ID)
+    {
+        // Battery arrives as a percentage, so 75 gives a fill of 0.75.
+        this.battery.fillAmount = battery*0.01f;
+    }
+
+    public void UpdateWifi(int signal, int ID)
+    {
+        // Signal is compared against decibel steps: above -50 uses sprite 0, above -60 sprite 1,
+        // above -70 sprite 2, else sprite 3. wifiSprites needs at least four entries.
+        if(signal > - 50)
+        {
+            wifiSignal.sprite = wifiSprites[0];
+        }else if(signal > - 60)
+        {
+            wifiSignal.sprite = wifiSprites[1];
+        }
+        else if (signal > -70)
+        {
+            wifiSignal.sprite = wifiSprites[2];
+        }
+        else
+        {
+            wifiSignal.sprite = wifiSprites[3];
+        }
+    }
+}

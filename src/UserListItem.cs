@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds the name label filled in by UserList.
+/// </summary>
+public class UserListItem : MonoBehaviour
+{
+    public Text userName;
+}

@@ -1,0 +1,71 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using UnityEngine.Networking;
+
+public class ValidatePasscode : MonoBehaviour
+{
+    void Awake()
+    {
+        Debug.Log("Validate passcode");
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        Debug.Log("Validate passcode");
+    }
+
+    void OnApplicationFocus(bool hasFocus)
+    {
+        Debug.Log("Validate passcode");
+        StartCoroutine(ValidateServer(AppSettings.passcode));
+    }
+
+    void OnApplicationPause(bool pauseStatus)
+    {
+        StartCoroutine(ValidateServer(AppSettings.passcode));
+    }
+
+    IEnumerator ValidateServer(string passcode)
+    {
+        AppSettings.passcode = passcode;
+
+        string url = "http://drone.zenbemex.example/admin/api.php?action=passcode&code=" + UnityWebRequest.EscapeURL(passcode ?? string.Empty);
+
+        WWW www = new WWW(url);
+
+        yield return www;
+
+        if (string.IsNullOrEmpty(www.error))
+        {
+            var obj = new ConfigNode(www.text, -2, false, false);
+
+            Debug.Log(www.text);
+
+            Debug.Log("result  " + obj["result"].Number.ToString());
+
+            switch ((int)obj["result"].Number)
+            {
+                case 0: OnPasscodeValidateFailed(); break;
+            }
+        }
+        else
+        {
+
+            Debug.Log(www.error);
+
+            SceneManager.LoadSceneAsync("LoadingScene");
+
+        }
+
+    }
+
+    void OnPasscodeValidateFailed()
+    {
+        SceneManager.LoadSceneAsync("LoadingScene");
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+using RenderHeads.Media.AVProVideo.Demos;
+
+public class VideoPlayerControls : MonoBehaviour
+{
+    public Button playButton;
+    public Button prevButton;
+    public Button nextButton;
+    bool play=true;
+    Image image;
+    [SerializeField] private Sprite PlaySprite, PauseSprite;
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+}

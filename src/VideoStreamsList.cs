@@ -1,0 +1,64 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+
+/// <summary>
+/// Fetches the stream list once into a static field shared by all scenes.
+/// </summary>
+public class VideoStreamsList : MonoBehaviour
+{
+    public static ES3Object streams;
+
+    void Start()
+	{
+        SmartfoxManager.onStreamsDownloaded += OnStreamsDownloaded;
+    }
+
+	private void OnDestroy()
+	{
+        SmartfoxManager.onStreamsDownloaded -= OnStreamsDownloaded;
+    }
+
+    void OnStreamsDownloaded()
+    {
+        // Once the list has been stored, later notifications do nothing.
+        if (streams == null)
+       	    StartCoroutine(GetMissionContent());
+    }
+	
+	IEnumerator GetMissionContent()
+	{
+		using (UnityWebRequest request = UnityWebRequest.Get(GameData.GetURL("VideoStreams", GameData.gameId.ToString())))
+		{
+			yield return request.SendWebRequest();
+
+			// On a network error or a reply without success 1, it retries every five seconds with
+			// no limit.
+			if (request.isNetworkError || request.isHttpError)
+			{
+				 Debug.Log("Error");
+				 yield return new WaitForSeconds(5);
+				 // The retry starts as a new coroutine, so this request is disposed before the
+				 // next one begins.
+				 StartCoroutine(GetMissionContent());
+			}
+			else
+			{
+				ES3Object resp = new ES3Object(request.downloadHandler.text);
+				int success = (int)resp["success"];
+				Debug.Log("success " + success.ToString()); 
+				if (success == 1)
+				{
+					streams = resp["info"];
+				}
+				else
+				{
+					yield return new WaitForSeconds(5);
+					StartCoroutine(GetMissionContent());
+				}
+			}
+		}
+	}
+}
