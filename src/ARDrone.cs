@@ -6,7 +6,6 @@ using Sfs2X.Requests;
 using Sfs2X.Util;
 using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
-using Messages;
 /// <summary>
 /// Drone model that follows the selected drone's updates until a fixed camera is selected.
 /// </summary>
@@ -70,8 +69,8 @@ public class ARDrone : DroneTransform
         double lon = 0;
         double lat = 0;
         // Values that fail to parse become 0 through TryParse.
-        double.TryParse(control.customComponent["camera_lat"].stringValue, out lat);
-        double.TryParse(control.customComponent["camera_lng"].stringValue, out lon);
+        double.TryParse(control.customComponent["camera_lat"].str, out lat);
+        double.TryParse(control.customComponent["camera_lng"].str, out lon);
         
         
         // Longitude degrees shrink by cos(latitude); at 60 degrees one degree east counts for half
@@ -87,8 +86,8 @@ public class ARDrone : DroneTransform
         int tilt = 0;
         int camera_degrees= 0;
         
-        int.TryParse(control.customComponent["tilt"].stringValue, out tilt);
-        int.TryParse(control.customComponent["camera_degrees"].stringValue, out camera_degrees);
+        int.TryParse(control.customComponent["tilt"].str, out tilt);
+        int.TryParse(control.customComponent["camera_degrees"].str, out camera_degrees);
 
         // Tilt is pitch about X and camera_degrees is yaw about Y.
         transform.localRotation = Quaternion.Euler(tilt,camera_degrees,0f);

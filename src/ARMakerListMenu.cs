@@ -79,9 +79,9 @@ public class ARMakerListMenu : MonoBehaviour
 			AddMarker(marker);
 		}
 		// Without the "autoflight" key, auto-fly stays off and its container is never shown.
-		if (ConfigLoader.configData.HasKey("autoflight"))
+		if (ConfigLoader.configData.HasField("autoflight"))
 		{
-			enabledAutoFly = ConfigLoader.configData["autoflight"].AsBool;
+			enabledAutoFly = ConfigLoader.configData["autoflight"].b;
 		}
 		ARMarkerManager.OnAddARMarker += AddMarker;
 		ARMarkerManager.OnRemoveARMarker += RemoveMarker;

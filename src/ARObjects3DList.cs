@@ -19,11 +19,11 @@ public class ARObjects3DList : MonoBehaviour
             double lat = 0;
             double lng = 0;
             
-            double.TryParse(list["markers"][i]["latitude"].stringValue, out lat);
-            double.TryParse(list["markers"][i]["longitude"].stringValue, out lng);
+            double.TryParse(list["markers"][i]["latitude"].str, out lat);
+            double.TryParse(list["markers"][i]["longitude"].str, out lng);
 
-            string markerName = list["markers"][i]["short_name"].stringValue;
-            string seq_no = list["markers"][i]["sequence_number"].stringValue;
+            string markerName = list["markers"][i]["short_name"].str;
+            string seq_no = list["markers"][i]["sequence_number"].str;
 
             float x=0f;
             float z=0f;

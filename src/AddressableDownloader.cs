@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.AddressableAssets.ResourceLocators;
 using UnityEngine.ResourceManagement.AsyncOperations;
-using UnityEngine.ResourceManagement.ResourceProviders;
 
 /// <summary>
 /// Single shared instance that loads remote Addressables catalogs.
@@ -39,13 +38,13 @@ public class AddressableDownloader
     /// Each entry needs "url" and "fileName"; the platform folder sits between them, and catalogs
     /// load one after another.
     /// </summary>
-    public async void Load(ESFSArray data)
+    public async void Load(JSONObject data)
     {
         string os = "StandaloneWindows64/";
-        for (int i = 0; i < data.Size; i++)
+        for (int i = 0; i < data.Count; i++)
         {
-            string url = data[i]["url"].Utf + os;
-            AsyncOperationHandle<IResourceLocator> catalogHandle = Addressables.LoadContentCatalogAsync(url+data[i]["fileName"].Utf);
+            string url = data[i]["url"].str + os;
+            AsyncOperationHandle<IResourceLocator> catalogHandle = Addressables.LoadContentCatalogAsync(url+data[i]["fileName"].str);
             await catalogHandle.Task;
         }
     }

@@ -108,7 +108,7 @@ public class AlertIcons : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		if (ConfigLoader.configData.HasKey("alerticons"))
+		if (ConfigLoader.configData.HasField("alerticons"))
 		{
 			compassImage.gameObject.SetActive(false);
 			gpsImage.gameObject.SetActive(false);
@@ -122,10 +122,10 @@ public class AlertIcons : MonoBehaviour
 			adminImage.gameObject.SetActive(false);
 			phoneBatteryImage.gameObject.SetActive(false);
 			phoneTempImage.gameObject.SetActive(false);
-			ConfigNode elements = ConfigLoader.configData["alerticons"]["elements"];
+			JSONObject elements = ConfigLoader.configData["alerticons"]["elements"];
 			for (int i = 0; i < elements.Count; i++)
 			{
-				switch (elements[i]["key"].Value)
+				switch (elements[i]["key"].str)
 				{
 				case "compass":
 					compassImage.gameObject.SetActive(true);

@@ -250,7 +250,7 @@ public class AutoFlight : MonoBehaviour
             scanSteps = new JSONObject(uww.downloadHandler.text);
             // A failed request or a response without success == 1 keeps the old group list,
             // although scanSteps has already been replaced.
-            bool success = scanSteps["success"].IntValue == 1;
+            bool success = scanSteps["success"].i == 1;
 
             if (success)
             {
@@ -260,10 +260,10 @@ public class AutoFlight : MonoBehaviour
                 for (int i = 0; i < scanSteps["info"].Count; i++)
                 {
                     JSONObject group = scanSteps["info"][i];
-                    int guid = (int)group["id"].IntValue;
+                    int guid = (int)group["id"].i;
                     string title = group["scan_step_name"].str;
                     string description = group["scan_step_description"].str;
-                    int state = (int)group["scan_step_status"].IntValue;
+                    int state = (int)group["scan_step_status"].i;
 
                     // Passes the loop index i rather than guid, so button ids line up with
                     // currentGroup and with groupItems indexes.

@@ -91,7 +91,7 @@ public class AutoFlightButtons : MonoBehaviour
         // step 4 is shown next, and slot 2 is empty.
         if (nextStepPos < steps.Count)
         {
-            int subAuto = (int)steps[nextStepPos]["sub_isauto"].IntValue;
+            int subAuto = (int)steps[nextStepPos]["sub_isauto"].i;
             nextStepText.text = FormatStep(steps, nextStepPos);
             // The arrow shows only when the next step has "sub_isauto" == 1.
             nextStepArrow.SetActive(subAuto == 1);
@@ -107,7 +107,7 @@ public class AutoFlightButtons : MonoBehaviour
 
         if (nextStepPos2 < steps.Count)
         {
-            int subAuto = (int)steps[nextStepPos2]["sub_isauto"].IntValue;
+            int subAuto = (int)steps[nextStepPos2]["sub_isauto"].i;
             nextStepText2.text = FormatStep(steps, nextStepPos2);
             nextStepArrow2.SetActive(subAuto == 1);
         }
@@ -137,7 +137,7 @@ public class AutoFlightButtons : MonoBehaviour
             Debug.Log("step Category ");
             if (ExtraSettings.categoryData != null)
             {
-                index = (int)steps[stepId]["sub_value"].IntValue;
+                index = (int)steps[stepId]["sub_value"].i;
                 // Category ids in categoryData are strings, so the int value is turned into text
                 // before comparing. No match leaves the text empty.
                 string catId = index.ToString() ?? "";
@@ -154,7 +154,7 @@ public class AutoFlightButtons : MonoBehaviour
         }
         else if (key == "CAMERA_EXPOSURE")
         {
-            index = (int)steps[stepId]["sub_value"].IntValue;
+            index = (int)steps[stepId]["sub_value"].i;
             // Only the upper bound is checked, so the value must not be negative.
             if (index < ScanSettings.cameraExposure.Length)
             {
@@ -165,7 +165,7 @@ public class AutoFlightButtons : MonoBehaviour
         {
             Debug.Log("step camera diretion ");
 
-            index = (int)steps[stepId]["sub_value"].IntValue;
+            index = (int)steps[stepId]["sub_value"].i;
             if (index < ScanSettings.cameraDirection.Length)
             {
                 txt = ScanSettings.cameraDirection[index];
@@ -181,7 +181,7 @@ public class AutoFlightButtons : MonoBehaviour
             // value show nothing, and all other keys show the raw JSON value.
             if (unit != "")
             {
-                index = (int)steps[stepId]["sub_value"].IntValue;
+                index = (int)steps[stepId]["sub_value"].i;
                 txt = index.ToString() + unit;
             }
             // forward/back/gimble tilt/ if yaw entered use entered value

@@ -207,7 +207,7 @@ public class AvatarManager : MonoBehaviour
 
         if (GameState.isCockpitView)
         {
-            if (XRManager.xrType == XR_Type.AR)
+            if (XRManager.xrType == XRType.AR)
             {
                 // In AR, avatars with an xrType of 2 keep their default position.
                 if (xrType != 2)
@@ -262,7 +262,7 @@ public class AvatarManager : MonoBehaviour
     {
         if (remoteCustomAvatars.ContainsKey(userData.uId))
         {
-            remoteCustomAvatars[userData.uId].InItUserData(userData.dataPara,XRManager.xrType == XR_Type.AR);
+            remoteCustomAvatars[userData.uId].InItUserData(userData.dataPara,XRManager.xrType == XRType.AR);
         }
     }
 

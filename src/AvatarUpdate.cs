@@ -3,7 +3,6 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Logging;
 using Sfs2X.Util;
 using UnityEngine;
-using Unity.Profiling;
 
 /// <summary>
 /// Handles the avatar pose packet: builds and sends the local pilot's pose over UDP and parses the

@@ -10,7 +10,7 @@ public class BasicModeHelpGimbal : MonoBehaviour
 
     void Awake() {       
         // Switches the background only when the config's help value is "gimbal".
-        if(ConfigLoader.configData["help"].Value == "gimbal") {
+        if(ConfigLoader.configData["help"].str == "gimbal") {
             bg.sprite = gimbal;
         }
     }

@@ -1,13 +1,9 @@
-using Ookii.Dialogs;
 using UnityEngine;
 using Sfs2X.Entities.Data;
 using UnityEngine.UI;
 using Sfs2X.Core;
 using Sfs2X.Requests;
-using SimpleJSON;
 using System;
-using Proyecto26;
-using UnityEngine.SocialPlatforms;
 using System.Security.Cryptography;
 using Unity.WebRTC.AntMedia.SDK;
 using UnityEngine.Rendering.Universal;
@@ -187,7 +183,7 @@ public class CockpitLoader : MonoBehaviour
         InstanceCockpit();
 
         // With startmode "fpv" the cockpit is hidden, and OnCockpitChange can show it again.
-        if (ConfigLoader.configData.dxp("startmode") && ConfigLoader.configData["startmode"].tmd == "fpv")
+        if (ConfigLoader.configData.HasField("startmode") && ConfigLoader.configData["startmode"].str == "fpv")
         {
             cockpitObject.SetActive(false);
         }
@@ -225,7 +221,7 @@ public class CockpitLoader : MonoBehaviour
     {
         if (cockpitObject != null)
             GameObject.Destroy(cockpitObject);
-        if (XRManager.xrType == XRManager.XRType.None)
+        if (XRManager.xrType == XRType.None)
         {
             // The prefab path comes from the index. For example, index 1 loads
             // "Cockpits/cockpit1", which must exist under Resources.

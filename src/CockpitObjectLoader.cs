@@ -157,41 +157,41 @@ public class CockpitObjectLoader : MonoBehaviour
         // Section keys other than left, right, markers and buttons are ignored.
         for (int j = 0; j < ConfigLoader.configData["cockpit"].Count; j++)
         {
-            if (ConfigLoader.configData["cockpit"][j]["key"].Value == "left")
+            if (ConfigLoader.configData["cockpit"][j]["key"].str == "left")
             {
                 AddLeftElements(ConfigLoader.configData["cockpit"][j]["elements"]);
             }
-            else if (ConfigLoader.configData["cockpit"][j]["key"].Value == "right")
+            else if (ConfigLoader.configData["cockpit"][j]["key"].str == "right")
             {
                 AddRightElements(ConfigLoader.configData["cockpit"][j]["elements"]);
             }
-            else if (ConfigLoader.configData["cockpit"][j]["key"].Value == "markers")
+            else if (ConfigLoader.configData["cockpit"][j]["key"].str == "markers")
             {
                 if (ConfigLoader.bIsEnterpriseMode)
                 {
                     // "height" and "visibleheight" are read together; a section with "height" but
                     // without "visibleheight" is not guarded.
-                    if (ConfigLoader.configData["cockpit"][j].Contains("height"))
+                    if (ConfigLoader.configData["cockpit"][j].HasField("height"))
                     {
-                        AppState.maxMarkerCount = (int)ConfigLoader.configData["cockpit"][j]["height"].Number;
-                        AppState.menuListViewCount = (int)ConfigLoader.configData["cockpit"][j]["visibleheight"].Number;
+                        AppState.maxMarkerCount = (int)ConfigLoader.configData["cockpit"][j]["height"].n;
+                        AppState.menuListViewCount = (int)ConfigLoader.configData["cockpit"][j]["visibleheight"].n;
                     }
                     Instantiate(autoFlightPrefab, rootGlobal);
                     Instantiate(EnterprizeMiniPanelPrefab, root);
                 }
             }
-            else if (ConfigLoader.configData["cockpit"][j]["key"].Value == "buttons")
+            else if (ConfigLoader.configData["cockpit"][j]["key"].str == "buttons")
             {
                 AddButtonElements(ConfigLoader.configData["cockpit"][j]["elements"]);
             }
         }
     }
 
-    private void AddButtonElements(I_Data jSONArray)
+    private void AddButtonElements(JSONObject jSONArray)
     {
         for (int j = 0; j < jSONArray.Count; j++)
         {
-            switch (jSONArray[j]["key"].Value)
+            switch (jSONArray[j]["key"].str)
             {
                 // These mobile camera keys are listed in config but never turn on their buttons
                 // here.
@@ -231,19 +231,19 @@ public class CockpitObjectLoader : MonoBehaviour
         }
     }
 
-    private void AddRightElements(I_Data jSONArray)
+    private void AddRightElements(JSONObject jSONArray)
     {
         for (int j = 0; j < jSONArray.Count; j++)
         {
-            I_Data iData = jSONArray[j];
-            if (iData["key"].Value == "photo")
+            JSONObject iData = jSONArray[j];
+            if (iData["key"].str == "photo")
             {
                 _photoButton = Instantiate(photoButtonPrefab, rightParent).GetComponent<PhotoButton>();
                 // Photo setup uses the multi flag as it stands now; a "multiphoto" entry listed
                 // later calls setup again.
                 _photoButton.PhotoButtonSetup(_isMultiOn);
             }
-            else if (iData["key"].Value == "multiphoto")
+            else if (iData["key"].str == "multiphoto")
             {
                 _isMultiOn = true;
                 if (_photoButton != null)
@@ -253,7 +253,7 @@ public class CockpitObjectLoader : MonoBehaviour
             }
             else
             {
-                GameObject objectToInstantiate = GetGameObject(iData["key"].Value);
+                GameObject objectToInstantiate = GetGameObject(iData["key"].str);
                 if (objectToInstantiate != null)
                 {
                     Instantiate(objectToInstantiate, rightParent);
@@ -264,18 +264,18 @@ public class CockpitObjectLoader : MonoBehaviour
         rightParent.gameObject.SetActive(true);
     }
 
-    private void AddLeftElements(I_Data jSONArray)
+    private void AddLeftElements(JSONObject jSONArray)
     {
         for (int j = 0; j < jSONArray.Count; j++)
         {
-            I_Data iData = jSONArray[j];
-            if (iData["key"].Value == "dynamic")
+            JSONObject iData = jSONArray[j];
+            if (iData["key"].str == "dynamic")
             {
-                DynamicCheck(iData["subkey"].Value, leftParent);
+                DynamicCheck(iData["subkey"].str, leftParent);
             }
             else
             {
-                GameObject objectToInstantiate = GetGameObject(iData["key"].Value);
+                GameObject objectToInstantiate = GetGameObject(iData["key"].str);
                 if (objectToInstantiate != null)
                 {
                     Instantiate(objectToInstantiate, leftParent);

@@ -83,18 +83,18 @@ public class CockpitSettingConfig : MonoBehaviour
     {
 
         // Top-level keys are matched exactly; unknown keys are ignored.
-        ES2Array config = ConfigLoader.GetDefaultConfig();
+        JSONObject config = ConfigLoader.GetDefaultConfig();
         for (int i = 0; i < config.Count; i++)
         {
-            if (config[i]["key"].sVal == "settings")
+            if (config[i]["key"].str == "settings")
             {
                 LoadSettings(config[i]["elements"]);
             }
-            else if (config[i]["key"].sVal == "mission")
+            else if (config[i]["key"].str == "mission")
             {
                 LoadMission(config[i]["elements"]);
             }
-            else if (config[i]["key"].sVal == "photopreview")
+            else if (config[i]["key"].str == "photopreview")
             {
                 photoPreview.SetActive(true);
             }
@@ -106,14 +106,14 @@ public class CockpitSettingConfig : MonoBehaviour
     /// The mission tab is shown whenever a "mission" entry exists, even if none of its sub-entries
     /// match.
     /// </summary>
-    void LoadMission(ES2Array missionArray)
+    void LoadMission(JSONObject missionArray)
     {
 
         missionTab.SetActive(true);
 
         for (int i = 0; i < missionArray.Count; i++)
         {
-            switch (missionArray[i]["key"].sVal)
+            switch (missionArray[i]["key"].str)
             {
                 case "circle":
                     circle.SetActive(true);
@@ -139,18 +139,18 @@ public class CockpitSettingConfig : MonoBehaviour
     /// Turns on the settings tab, then passes the "general" and "enterprise" groups on to their own
     /// loaders.
     /// </summary>
-    void LoadSettings(ES2Array settingsArray)
+    void LoadSettings(JSONObject settingsArray)
     {
         settingsTab.SetActive(true);
 
         for (int i = 0; i < settingsArray.Count; i++)
         {
-            if (settingsArray[i]["key"].sVal == "general")
+            if (settingsArray[i]["key"].str == "general")
             {
                 LoadGeneral(settingsArray[i]["elements"]); // load general option
 
             }
-            else if (settingsArray[i]["key"].sVal == "enterprise")
+            else if (settingsArray[i]["key"].str == "enterprise")
             {
                 loadEnterprise(settingsArray[i]["elements"]); // load enterprise option
 
@@ -158,12 +158,12 @@ public class CockpitSettingConfig : MonoBehaviour
         }
     }
 
-    void LoadGeneral(ES2Array general)
+    void LoadGeneral(JSONObject general)
     {
 
         for (int i = 0; i < general.Count; i++)
         {
-            switch (general[i]["key"].sVal)
+            switch (general[i]["key"].str)
             {
                 case "pushtotalk":
                     pushtotalk.SetActive(true);
@@ -175,7 +175,7 @@ public class CockpitSettingConfig : MonoBehaviour
                     videovolume.SetActive(true);
 
                     // The volume entry is only checked for here; its value is not applied.
-                    if(general[i].Exists("volume"))
+                    if(general[i].HasField("volume"))
                     {
                         Debug.Log(" volume updated");
                     }
@@ -194,14 +194,14 @@ public class CockpitSettingConfig : MonoBehaviour
     /// <summary>
     /// Each matching key turns on one enterprise control; unknown keys are skipped.
     /// </summary>
-    void loadEnterprise(ES2Array enterpriseArray)
+    void loadEnterprise(JSONObject enterpriseArray)
     {
         enterpriseTab.SetActive(true);
 
 
         for (int i = 0; i < enterpriseArray.Count; i++)
         {
-            switch (enterpriseArray[i]["key"].sVal)
+            switch (enterpriseArray[i]["key"].str)
             {
 
                 case "waypoint_speed":
@@ -214,8 +214,8 @@ public class CockpitSettingConfig : MonoBehaviour
                     photofrequency.SetActive(true);
                     // This entry must carry both format0min and format1min; the number values are
                     // cut to ints.
-                    photofreqformat0min = (int)enterpriseArray[i]["format0min"].nVal;
-                    photofreqformat1min = (int)enterpriseArray[i]["format1min"].nVal;
+                    photofreqformat0min = (int)enterpriseArray[i]["format0min"].n;
+                    photofreqformat1min = (int)enterpriseArray[i]["format1min"].n;
                     break;
                 case "waypointphoto_distance":
                     waypointphoto_distance.SetActive(true);

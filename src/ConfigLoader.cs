@@ -18,7 +18,7 @@ public class ConfigLoader : MonoBehaviour
     public const int CONFIG_PRO = 1;
     public const int CONFIG_BASIC = 0;
 
-    public static ESObject configData;
+    public static JSONObject configData;
 
     public static bool leftStick = false;
     public static bool rightStick = false;
@@ -178,42 +178,42 @@ public class ConfigLoader : MonoBehaviour
     /// </summary>
     private static void configChanges(string configdata)
     {
-        configData = new ESObject(configdata, -2, false, false);
+        configData = new JSONObject(configdata, -2, false, false);
 
         // standardMode is only ever set to true here; applying a tier without "standard" does not
         // clear it.
-        if (configData.dxp("mode") && configData["mode"].tmd == "standard")
+        if (configData.HasField("mode") && configData["mode"].str == "standard")
         {
             standardMode = true;
         }
 
-        if (configData.dxp("presets"))
+        if (configData.HasField("presets"))
         {
-            presetsEnable = configData["presets"].tmh;
+            presetsEnable = configData["presets"].b;
         }
 
         // "cockpit" has no presence check, so every tier's configuration needs it. The last
         // "controls" entry wins if there are several.
-        for (int i = 0; i < configData["cockpit"].bdbx; i++)
+        for (int i = 0; i < configData["cockpit"].Count; i++)
         {
-            if (configData["cockpit"][i]["key"].tmd == "controls")
+            if (configData["cockpit"][i]["key"].str == "controls")
             {
-                ESObject settings = configData["cockpit"][i];
-                leftStick = settings["leftstick"].tmh;
-                rightStick = settings["rightstick"].tmh;
-                xrController = settings["xrcontroller"].tmh;
-                xrHead = settings["xrhead"].tmh;
+                JSONObject settings = configData["cockpit"][i];
+                leftStick = settings["leftstick"].b;
+                rightStick = settings["rightstick"].b;
+                xrController = settings["xrcontroller"].b;
+                xrHead = settings["xrhead"].b;
             }
         }
 
-        if (configData.dxp("forcevectorscale"))
+        if (configData.HasField("forcevectorscale"))
         {
-            forcevectorscale = configData["forcevectorscale"].tme;
+            forcevectorscale = configData["forcevectorscale"].n;
         }
 
         // Video quality index 0, 1 or 2 chooses "high", "medium" or "low"; any other value leaves
         // the video sizes and fields of view unchanged.
-        if (configData.dxp("videodetails"))
+        if (configData.HasField("videodetails"))
         {
             switch (hb.ult.ulu)
             {
@@ -239,23 +239,23 @@ public class ConfigLoader : MonoBehaviour
     /// </summary>
     private static void applyConfig(string key)
     {
-        hq.uqb = (int)configData["videodetails"][key]["width"].tme;
-        hq.uqc = (int)configData["videodetails"][key]["height"].tme;
-        hq.urz = (float)configData["videodetails"][key]["fovh"].tme;
-        hq.usa = (float)configData["videodetails"][key]["fovv"].tme;
-        hq.usb = (float)configData["videodetails"][key]["fovhzoom"].tme;
-        hq.usc = (float)configData["videodetails"][key]["fovvzoom"].tme;
+        hq.uqb = (int)configData["videodetails"][key]["width"].n;
+        hq.uqc = (int)configData["videodetails"][key]["height"].n;
+        hq.urz = (float)configData["videodetails"][key]["fovh"].n;
+        hq.usa = (float)configData["videodetails"][key]["fovv"].n;
+        hq.usb = (float)configData["videodetails"][key]["fovhzoom"].n;
+        hq.usc = (float)configData["videodetails"][key]["fovvzoom"].n;
     }
 
 
     /// <summary>
     /// Returns the elements of the first cockpit entry keyed "left", or null if none exists.
     /// </summary>
-    public static ESObject ctd()
+    public static JSONObject ctd()
     {
-        for (int i = 0; i < configData["cockpit"].bdbx; i++)
+        for (int i = 0; i < configData["cockpit"].Count; i++)
         {
-            if (configData["cockpit"][i]["key"].tmd == "left")
+            if (configData["cockpit"][i]["key"].str == "left")
             {
                 return configData["cockpit"][i]["elements"];
             }
@@ -267,11 +267,11 @@ public class ConfigLoader : MonoBehaviour
     /// <summary>
     /// Returns the elements of the first cockpit entry keyed "right", or null if none exists.
     /// </summary>
-    public static ESObject cte()
+    public static JSONObject cte()
     {
-        for (int i = 0; i < configData["cockpit"].bdbx; i++)
+        for (int i = 0; i < configData["cockpit"].Count; i++)
         {
-            if (configData["cockpit"][i]["key"].tmd == "right")
+            if (configData["cockpit"][i]["key"].str == "right")
             {
                 return configData["cockpit"][i]["elements"];
             }
@@ -283,11 +283,11 @@ public class ConfigLoader : MonoBehaviour
     /// <summary>
     /// Returns the elements of the first cockpit entry keyed "settings", or null if none exists.
     /// </summary>
-    public static ESObject ctf()
+    public static JSONObject ctf()
     {
-        for (int i = 0; i < configData["cockpit"].bdbx; i++)
+        for (int i = 0; i < configData["cockpit"].Count; i++)
         {
-            if (configData["cockpit"][i]["key"].tmd == "settings")
+            if (configData["cockpit"][i]["key"].str == "settings")
             {
                 return configData["cockpit"][i]["elements"];
             }

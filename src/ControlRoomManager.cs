@@ -39,7 +39,7 @@ public class ControlRoomMarker
     public ControlListItem listItem;
     public DroneMarker mapMarker;
     public MissionMarker missionMarker;
-    public ESObject missionInfo;
+    public JSONObject missionInfo;
     public DroneMarker3D vps;
 }
 
@@ -48,7 +48,7 @@ public class ControlRoomMarker
 /// </summary>
 public class MissionInfo
 {
-    public ESObject info;
+    public JSONObject info;
 }
 
 
@@ -70,7 +70,7 @@ public class ControlRoomManager : MonoBehaviour
     public static double bottomrightLat;
     public static double bottomrightLon;
 
-    public static ESObject CameraListInfo;
+    public static JSONObject CameraListInfo;
 
     [SerializeField]
     private AbstractMap _mapManager;
@@ -190,29 +190,29 @@ public class ControlRoomManager : MonoBehaviour
             }
             else
             {
-                ESObject cameraObject = new ESObject(webRequest.downloadHandler.text, -2, false, false);
-                if ((int)cameraObject["success"].tme == 1)
+                JSONObject cameraObject = new JSONObject(webRequest.downloadHandler.text, -2, false, false);
+                if ((int)cameraObject["success"].n == 1)
                 {
-                    for (int i = 0; i < cameraObject["info"][url].bdbx; i++)
+                    for (int i = 0; i < cameraObject["info"][url].Count; i++)
                     {
                         // Compared as strings, so "07" would not match mission 7.
-                        string a = cameraObject["info"][url][i]["missionId"].tmd;
+                        string a = cameraObject["info"][url][i]["missionId"].str;
                         string b = missionNum.ToString();
                         if (a == b)
                         {
 
-                            ESObject missionData = cameraObject["info"][url][i];
+                            JSONObject missionData = cameraObject["info"][url][i];
                             // A mission with no points gets no map marker but still stores its
                             // info.
-                            if (cameraObject["info"][url][i]["sequence_points"].bdbx >0)
+                            if (cameraObject["info"][url][i]["sequence_points"].Count >0)
                             {
-                                Vector2d[] points = new Vector2d[missionData["sequence_points"].bdbx];
-                                for (int j = 0; j < missionData["sequence_points"].bdbx; j++)
+                                Vector2d[] points = new Vector2d[missionData["sequence_points"].Count];
+                                for (int j = 0; j < missionData["sequence_points"].Count; j++)
                                 {
                                     // Coordinates that fail to parse become 0 instead of aborting
                                     // the mission.
-                                    double.TryParse(missionData["sequence_points"][j]["latitude"].tmd, out points[j].x);
-                                    double.TryParse(missionData["sequence_points"][j]["longitude"].tmd, out points[j].y);
+                                    double.TryParse(missionData["sequence_points"][j]["latitude"].str, out points[j].x);
+                                    double.TryParse(missionData["sequence_points"][j]["longitude"].str, out points[j].y);
                                 }
                                 _roomMarkers[roomId].missionMarker = markerManager.AddMissionMarker(points);
                             }
@@ -238,15 +238,15 @@ public class ControlRoomManager : MonoBehaviour
     /// </summary>
     void LoadCameras()
     {
-        Debug.Log("load list " + CameraListInfo.bdbx);
-        for (int i = 0; i < CameraListInfo.bdbx; i++)
+        Debug.Log("load list " + CameraListInfo.Count);
+        for (int i = 0; i < CameraListInfo.Count; i++)
         {
             ControlListItem item =null;
             GameObject button = Instantiate(listItemPrefab, controlListRoot);
             item = button.GetComponent<ControlListItem>();
             // The "camerea_name" key is kept as spelled because lookups must match the data
             // exactly.
-            item.itemName.text = CameraListInfo[i]["camerea_name"].tmd;
+            item.itemName.text = CameraListInfo[i]["camerea_name"].str;
 
             buttonSN++;
             item.snText.text = buttonSN.ToString();
@@ -260,10 +260,10 @@ public class ControlRoomManager : MonoBehaviour
             int degree = 0;
             int type = 0;
             // Values that fail to parse become 0: position 0,0, bearing 0 and the 2D icon.
-            double.TryParse(CameraListInfo[i]["camera_lat"].tmd, out lat);
-            double.TryParse(CameraListInfo[i]["camera_lng"].tmd, out lon);
-            int.TryParse(CameraListInfo[i]["camera_degrees"].tmd, out degree);
-            int.TryParse(CameraListInfo[i]["camera_type"].tmd, out type);
+            double.TryParse(CameraListInfo[i]["camera_lat"].str, out lat);
+            double.TryParse(CameraListInfo[i]["camera_lng"].str, out lon);
+            int.TryParse(CameraListInfo[i]["camera_degrees"].str, out degree);
+            int.TryParse(CameraListInfo[i]["camera_type"].str, out type);
             item.status1.sprite =type ==0? cameraIcon2d : cameraIcon360;
             item.status1.SetNativeSize();
             
@@ -277,7 +277,7 @@ public class ControlRoomManager : MonoBehaviour
                 ListItemSelected(bnSN);
             });
             CameraMarker mapCameraMarker = markerManager.CreateCamera(lat, lon);
-            mapCameraMarker.markerName.text = CameraListInfo[i]["camerea_name"].tmd;
+            mapCameraMarker.markerName.text = CameraListInfo[i]["camerea_name"].str;
             mapCameraMarker.markerSN.text = buttonSN.ToString();
             mapCameraMarker.ctg(degree,type);
 

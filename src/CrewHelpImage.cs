@@ -12,7 +12,7 @@ public class CrewHelpImage : MonoBehaviour
 
     private void Awake()
     {
-        if (ConfigLoader.configData["help"].cameraType == "gimbal")
+        if (ConfigLoader.configData["help"].str == "gimbal")
         {
             bg.sprite = gimbal;
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 /// <summary>

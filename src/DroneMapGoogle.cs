@@ -167,23 +167,23 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
         if (String.IsNullOrEmpty(www.error))
         {
             string jsonResult = www.text;
-            ES3Array result = new ES3Array(jsonResult, -2, false, false);
+            JSONObject result = new JSONObject(jsonResult, -2, false, false);
             Debug.Log(jsonResult);
-            Debug.Log("result  " + result["success"].sbyteval);
+            Debug.Log("result  " + result["success"].n);
 
-            if ((int)result["success"].sbyteval == 1)
+            if ((int)result["success"].n == 1)
             {
-                StartCoroutine(GetSatelliteImage(result["info"][0]["map_satellite_download_link"].strval));
-                StartCoroutine(GetMapImage(result["info"][0]["map_download_link"].strval));
+                StartCoroutine(GetSatelliteImage(result["info"][0]["map_satellite_download_link"].str));
+                StartCoroutine(GetMapImage(result["info"][0]["map_download_link"].str));
 
                 // A value that fails to parse leaves its field at 0, which moves the computed
                 // centre without any error.
-                double.TryParse(result["info"][0]["top_left"]["longitude"].strval, out cLongitude);
-                double.TryParse(result["info"][0]["top_left"]["latitude"].strval, out cLatitude);
+                double.TryParse(result["info"][0]["top_left"]["longitude"].str, out cLongitude);
+                double.TryParse(result["info"][0]["top_left"]["latitude"].str, out cLatitude);
                 double rightLongitude = 0;
-                double.TryParse(result["info"][0]["bottom_right"]["longitude"].strval, out rightLongitude);
+                double.TryParse(result["info"][0]["bottom_right"]["longitude"].str, out rightLongitude);
                 double bottomLatitude = 0;
-                double.TryParse(result["info"][0]["bottom_right"]["latitude"].strval, out bottomLatitude);
+                double.TryParse(result["info"][0]["bottom_right"]["latitude"].str, out bottomLatitude);
 
                 // The centre is the midpoint of the two corners, e.g. longitudes 10.0 and 10.2
                 // give 10.1; MoveObject and CreateObject measure from it.
@@ -200,7 +200,7 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
 
     private void UpdateFromFlightObjects()
     {
-        ES3Array objectsJson = hq.flightManager.mapData;
+        JSONObject objectsJson = hq.flightManager.mapData;
         if(objectsJson == null)
         {
             return;
@@ -208,7 +208,7 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
 
         for (int i = 0; i < objectsJson.Count; i++)
         {
-            int objectID = (int)objectsJson[i]["objectID"].intval;
+            int objectID = (int)objectsJson[i]["objectID"].i;
             // Object id 0 is skipped and never gets an icon.
             if (objectID == 0)
             {
@@ -219,10 +219,10 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
             double lon = 0;
             double alt = 0;
             double rot = 0;
-            double.TryParse(objectsJson[i]["latitude"].strval, out lat);
-            double.TryParse(objectsJson[i]["longitude"].strval, out lon);
-            double.TryParse(objectsJson[i]["altitude"].strval, out alt);
-            double.TryParse(objectsJson[i]["rotation"].strval, out rot);
+            double.TryParse(objectsJson[i]["latitude"].str, out lat);
+            double.TryParse(objectsJson[i]["longitude"].str, out lon);
+            double.TryParse(objectsJson[i]["altitude"].str, out alt);
+            double.TryParse(objectsJson[i]["rotation"].str, out rot);
 
             Debug.Log("lat " + lat.ToString() + " lon" + lon.ToString() + " alt" + alt.ToString());
 
@@ -256,7 +256,7 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
             {
                 icon.transform.localPosition = new Vector3(posX, posY, 0);
                 // Dictionary.Add throws on a duplicate id, which stops the rest of the loop.
-                iconDict.Add((int)objectsJson[i]["id"].intval, icon.GetComponent<SpriteRenderer>());
+                iconDict.Add((int)objectsJson[i]["id"].i, icon.GetComponent<SpriteRenderer>());
             }
 
         }
@@ -303,20 +303,20 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
             double alt = 0;
             double rot = 0;
 
-            ES3Array result = new ES3Array(www.text, -2, false, false);
+            JSONObject result = new JSONObject(www.text, -2, false, false);
 
             for (int i = 0; i < result["objects"].Count; i++)
             {
-                int objectID = (int)result["objects"][i]["objectID"].intval;
+                int objectID = (int)result["objects"][i]["objectID"].i;
                 if (objectID == 0)
                 {
                     continue;
                 }
 
-                double.TryParse(result["objects"][i]["latitude"].strval, out lat);
-                double.TryParse(result["objects"][i]["longitude"].strval, out lon);
-                double.TryParse(result["objects"][i]["altitude"].strval, out alt);
-                double.TryParse(result["objects"][i]["rotation"].strval, out rot);
+                double.TryParse(result["objects"][i]["latitude"].str, out lat);
+                double.TryParse(result["objects"][i]["longitude"].str, out lon);
+                double.TryParse(result["objects"][i]["altitude"].str, out alt);
+                double.TryParse(result["objects"][i]["rotation"].str, out rot);
 
                 Debug.Log("lat " + lat.ToString() + " lon" + lon.ToString() + " alt" + alt.ToString());
 
@@ -375,11 +375,11 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
         if (String.IsNullOrEmpty(www.error))
         {
             string jsonResult = www.text;
-            ES3Array result = new ES3Array(jsonResult, -2, false, false);
+            JSONObject result = new JSONObject(jsonResult, -2, false, false);
             Debug.Log(jsonResult);
-            Debug.Log("result  " + result["success"].sbyteval);
+            Debug.Log("result  " + result["success"].n);
 
-            if ((int)result["success"].sbyteval == 1)
+            if ((int)result["success"].n == 1)
             {
                 Debug.Log("data count" + result["data"].Count);
 
@@ -387,8 +387,8 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
                 {
                     double longitude = 0;
                     double latitude = 0;
-                    double.TryParse(result["data"][i]["longitude"].strval, out longitude);
-                    double.TryParse(result["data"][i]["latitude"].strval, out latitude);
+                    double.TryParse(result["data"][i]["longitude"].str, out longitude);
+                    double.TryParse(result["data"][i]["latitude"].str, out latitude);
 
                     // Each recorded point is replayed as the pilot's own position, which lays the
                     // past trail down as dots.

@@ -229,7 +229,7 @@ public class DroneSoundManager : MonoBehaviour
                 right = -1;
                 // In tilt mode, or for a camera observer, vertical input plays tilt cues instead
                 // of forward and back.
-                if ((ConfigLoader.configData["messages"]["inputvertical"].tmd == "tilt" || type == ControlType.CAMERA_OBSERVER))
+                if ((ConfigLoader.configData["messages"]["inputvertical"].str == "tilt" || type == ControlType.CAMERA_OBSERVER))
                 {
                     PlaySound(VoiceCommandsManager.instance.tiltUpClip, 2);
                 }
@@ -240,7 +240,7 @@ public class DroneSoundManager : MonoBehaviour
             }
             else
             {
-                if ((ConfigLoader.configData["messages"]["inputvertical"].tmd == "tilt" || type == ControlType.CAMERA_OBSERVER))
+                if ((ConfigLoader.configData["messages"]["inputvertical"].str == "tilt" || type == ControlType.CAMERA_OBSERVER))
                 {
                     PlaySound(VoiceCommandsManager.instance.tiltDownClip, 3);
                 }

@@ -24,7 +24,7 @@ public class DualCockpitController : MonoBehaviour
         mode = "1";
 
         bool isOn = true;
-        if (ConfigLoader.configData.Has("startmode") && ConfigLoader.configData["startmode"].mode == "fpv") {
+        if (ConfigLoader.configData.HasField("startmode") && ConfigLoader.configData["startmode"].str == "fpv") {
             isOn = false;      
         }
         // Applying the start mode before syncing the button state keeps the two consistent. "fpv"

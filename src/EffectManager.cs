@@ -228,7 +228,7 @@ public class EffectManager : MonoBehaviour
     /// Called by PowerUp when its flight ends. Nothing happens when no RacingController instance
     /// exists.
     /// </summary>
-    public void OnPowerUpAcheved(PowerUpType powerUpType)
+    public void OnPowerUpAcheved(HudIndicator powerUpType)
     {
         if (RacingController.instance != null)
         {

@@ -23,7 +23,7 @@ public class ExtraSettings : MonoBehaviour
     /// <summary>
     /// Static so the category list fetched once is reused by later instances; OnDestroy clears it.
     /// </summary>
-    public static ES2Array categoryData;
+    public static JSONObject categoryData;
 
 
     // Dropdown options
@@ -124,9 +124,9 @@ public class ExtraSettings : MonoBehaviour
 
                 // The cache is set before success is checked, so a failed response stays in
                 // categoryData.
-                categoryData = new ES2Array(result, -2, false, false);
+                categoryData = new JSONObject(result, -2, false, false);
 
-                if (categoryData["success"].nVal == 1)
+                if (categoryData["success"].n == 1)
                 {
                     ParseImageCategoryJSON();
                 }
@@ -152,7 +152,7 @@ public class ExtraSettings : MonoBehaviour
         List<string> strings = new List<string>(categoryData["info"].Count);
         for (int i = 0; i < categoryData["info"].Count; i++)
         {
-            string categroyName = categoryData["info"][i]["catName"].sVal;
+            string categroyName = categoryData["info"][i]["catName"].str;
 
 
             strings.Add(categroyName);
@@ -174,7 +174,7 @@ public class ExtraSettings : MonoBehaviour
         if (categoryData != null)
         {
             // The category id is read by dropdown index and sent as the pilotCatId query value.
-            string catId = categoryData["info"][imageCategoryDropdown.value]["id"].sVal;
+            string catId = categoryData["info"][imageCategoryDropdown.value]["id"].str;
 
             using (UnityWebRequest webRequest = UnityWebRequest.Get(AppSession.PATH("ImageCatUpload", AppSession.UserId.ToString() + ("&pilotCatId=" + catId))))
             {
@@ -227,7 +227,7 @@ public class ExtraSettings : MonoBehaviour
         SFSObject sfo = new SFSObject();
 
         int imageCategoryOption = 0;
-        int.TryParse(categoryData["info"][imageCategoryDropdown.value]["id"].sVal, out imageCategoryOption);
+        int.TryParse(categoryData["info"][imageCategoryDropdown.value]["id"].str, out imageCategoryOption);
 
         sfo.PutInt("cat", imageCategoryOption);
         sfo.PutInt("dh", returnHomeTimeOptions[hoverTimeDropdown.value]);
@@ -285,7 +285,7 @@ public class ExtraSettings : MonoBehaviour
             {
                 for (int i = 0; i < categoryData["info"].Count; i++)
                 {
-                    if ("" + categoryData["info"][i]["id"].sVal == iccstring)
+                    if ("" + categoryData["info"][i]["id"].str == iccstring)
                     {
                         imageCategoryDropdown.value = i;
                         break;

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Keeps running totals per resource and flashes a side glow for each completed power-up.
 /// </summary>
-public class GameManager : MonoBehaviour
+public partial class GameManager : MonoBehaviour
 {
     [SerializeField] float powerValue;
     [SerializeField] float healthValue;
@@ -28,9 +28,9 @@ public class GameManager : MonoBehaviour
 	[SerializeField] Color colorAmmo;
 	[SerializeField] Color colorSocial;
 
-    public void OnPowerUpAcheved(PowerUpType powerUpType)
+    public void OnPowerUpAcheved(HudIndicator powerUpType)
     {
-        if (powerUpType == PowerUpType.Power)
+        if (powerUpType == HudIndicator.Power)
         {
             recGlowRight.color = colorPower;
             // A single ping-pong loop fades the glow in over 0.3 s and back out.
@@ -40,14 +40,14 @@ public class GameManager : MonoBehaviour
             powerValue += 0.05f;
             powerCollect.AddCount(powerValue);
 		}
-		else if (powerUpType == PowerUpType.Health)
+		else if (powerUpType == HudIndicator.Health)
 		{
 			recGlowRight.color = colorHealth;
 			LeanTween.alpha(recGlowRight.gameObject, 1, 0.3f).setLoopPingPong(1);
 			healthValue += 0.05f;
 			healthCollect.AddCount(healthValue);
 		}
-		else if (powerUpType == PowerUpType.Ammo)
+		else if (powerUpType == HudIndicator.Ammo)
 		{
 			recGlowRight.color = colorAmmo;
 			LeanTween.alpha(recGlowRight.gameObject, 1, 0.3f).setLoopPingPong(1);

@@ -7,14 +7,14 @@ using Sfs2X.Entities.Data;
 /// Process-wide session state and settings. Everything is static, so values persist across scene
 /// loads until overwritten.
 /// </summary>
-public class GameManager
+public partial class GameManager
 {
     public const int requested_play = 1;
     public const int requested_watch = 2;
     public const int requested_practice = 3;
     public static bool practice_Sim = true;
     public static bool isClientTest = false;
-    public static ClientDataServer loginData;
+    public static JSONObject loginData;
     public static RoomInfo masterPilotRoom;
     public static Texture meshTexture;
     public static int isDevelopment = -1;
@@ -38,7 +38,7 @@ public class GameManager
     public static string selected_joystick;
     public static string room_mission_selected_joystick;
     public static string privateSessionPassword = "";
-    public static ClientDataServer presetsData;
+    public static JSONObject presetsData;
     public static string logFileName;
 
     /// <summary>
@@ -101,7 +101,7 @@ public class GameManager
     public static bool airConditioner = false;
     public static bool airRefresher;
     public static bool playFromSimulator;
-    public static ClientDataServer currentDataServerData = null;
+    public static JSONObject currentDataServerData = null;
     public static string requredAppVersion = "";
     public static float controllerDistance = 0f;
     public static float controllerTargetDistance = 0f;
@@ -125,7 +125,7 @@ public class GameManager
     public static float joyStickInputDamper = 1;
     public static int simulatorFrom = 0;
     public static SimWind simWind;
-    public static ClientDataServer weatherData;
+    public static JSONObject weatherData;
     public static float simFieldOfView = 30;
     public static bool copyLeftToRight = false;
 
@@ -244,7 +244,7 @@ public class GameManager
         // serverApiBaseUrls.
         if (serverApiBaseUrls.ContainsKey(key) && currentDataServerData != null)
         {
-            url = url + "&data_server_id=" + currentDataServerData["id"].IntValue.ToString();
+            url = url + "&data_server_id=" + currentDataServerData["id"].i.ToString();
         }
         return url;
     }

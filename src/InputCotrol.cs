@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.XR;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.Layouts;
 
 /// <summary>
 /// Turns stick input into drone command strings and handles take-off, landing and the virtual

@@ -36,11 +36,11 @@ public class LastRaceDisplay : MonoBehaviour
         var    www         = new WWW(hq.FormatUrl(raceListUrl, hq.fcPilotID + "&missionId=" + hq.fcMissionTemplate.id));
         yield return www;
         if (string.IsNullOrEmpty(www.error)) {
-            SimpleJSON.JSONNode dataNode = SimpleJSON.JSON.Parse(www.text);
-            if (dataNode["success"].AsInt == 1) {
+            JSONObject dataNode = new JSONObject(www.text);
+            if (dataNode["success"].i == 1) {
                 for (int i = 0; i < dataNode["info"].Count; i++) {
                     LastRaceItem item = Instantiate(LastRaceItemPrefab).GetComponent<LastRaceItem>();
-                    int          time = dataNode["info"][i]["duration"].AsInt;
+                    int          time = (int)dataNode["info"][i]["duration"].i;
                     // Duration is in whole seconds, e.g. 125 shows as "2:05".
                     int          minutes = (int)(time / 60);
                     int          seconds = (int)(time % 60);
@@ -48,8 +48,8 @@ public class LastRaceDisplay : MonoBehaviour
                     // Rank is the row position, so it relies on the server returning results in
                     // rank order.
                     item.rank.text = (i + 1).ToString() ?? "";
-                    item.nickName.text = dataNode["info"][i]["pilotName"].Value;
-                    item.rings.text = dataNode["info"][i]["ringsCollected"].AsInt.ToString() ?? "";
+                    item.nickName.text = dataNode["info"][i]["pilotName"].str;
+                    item.rings.text = dataNode["info"][i]["ringsCollected"].i.ToString() ?? "";
                     // worldPositionStays false lets the new row take its layout from the list
                     // parent.
                     item.transform.SetParent(listParent, false);

@@ -108,13 +108,13 @@ public class Loading : MonoBehaviour
 	{
 		if (ServerSettingsPopup.privateServerSelected == 1)
 		{
-			GameData.serverIP = ServerSettingsPopup.serverip;
+			GameManager.serverLoc = ServerSettingsPopup.serverip;
 			// With a private server, both the server address and the HTTP base URL come from the
 			// settings popup.
-			GameData.URL = "http://" + ServerSettingsPopup.serverip + "/";
+			GameManager.baseServerUrl = "http://" + ServerSettingsPopup.serverip + "/";
 		}
 		
-		Database.instance.Load();
+		ServerInfo.instance.Load();
 		SceneManager.LoadScene( "LoadingScene");
 	}
 }

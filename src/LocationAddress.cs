@@ -101,13 +101,13 @@ public class LocationAddress : MonoBehaviour
                 yield break;
             }
             string responseText = uwr.downloadHandler.text;
-            ESObject res = new ESObject(responseText);
+            JSONObject res = new JSONObject(responseText);
             // The address is shown only when "success" equals 1; any other value is ignored
             // without a message.
-            if (res["success"].Float == 1)
+            if (res["success"].n == 1)
             {
-                addressLabel.SetAddress(position_in_esuit, res["formatted_address"].String);
-                SmartfoxManager.instance.sfsPublicMessages.showMessage(position_in_esuit, res["formatted_address"].String);
+                addressLabel.SetAddress(position_in_esuit, res["formatted_address"].str);
+                SmartfoxManager.instance.sfsPublicMessages.showMessage(position_in_esuit, res["formatted_address"].str);
 
                 Debug.Log("Address Debug\n angles:" + GameStateManager.instace.mainDrone.localEulerAngles
                     + "\n compass:" + SmartfoxManager.instance.current_yaw
@@ -120,7 +120,7 @@ public class LocationAddress : MonoBehaviour
                     + "\n lon: " + longi
                     + "\n drone lat:" + SmartfoxManager.instance.current_latitude
                     + "\n drone lon:" + SmartfoxManager.instance.current_longitude
-                    + "\n Address:" + res["formatted_address"].String
+                    + "\n Address:" + res["formatted_address"].str
                     );
 
             }

@@ -91,8 +91,8 @@ public class MainDrone : DroneTransform
 
         // A field that fails to parse stays at 0.
         double longitude = 0, latitude = 0;
-        double.TryParse(MissionSelection.groundCameraData["camera_lat"].value, out latitude);
-        double.TryParse(MissionSelection.groundCameraData["camera_lng"].value, out longitude);
+        double.TryParse(MissionSelection.groundCameraData["camera_lat"].str, out latitude);
+        double.TryParse(MissionSelection.groundCameraData["camera_lng"].str, out longitude);
 
         // This is the same equirectangular conversion as the drone's non-landmark branch, but at
         // height 0.
@@ -103,8 +103,8 @@ public class MainDrone : DroneTransform
 
         int tilt = 0;
         int deg = 0;
-        int.TryParse(MissionSelection.groundCameraData["tilt"].value, out tilt);
-        int.TryParse(MissionSelection.groundCameraData["camera_degrees"].value, out deg);
+        int.TryParse(MissionSelection.groundCameraData["tilt"].str, out tilt);
+        int.TryParse(MissionSelection.groundCameraData["camera_degrees"].str, out deg);
 
         // tilt is applied about X and camera_degrees about Y, with no roll.
         transform.localRotation = Quaternion.Euler(tilt, deg, 0);

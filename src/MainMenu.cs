@@ -191,7 +191,7 @@ public class MainMenu : MonoBehaviour
         // Reached only when not in replay mode and not a cockpit client; "fpv" and "cockpit" both
         // go straight to the cockpit and set directCockpitflag, anything else goes to the control
         // room.
-        if(ConfigLoader.configData["startmode"].Str == "fpv" || ConfigLoader.configData["startmode"].Str == "cockpit")
+        if(ConfigLoader.configData["startmode"].str == "fpv" || ConfigLoader.configData["startmode"].str == "cockpit")
         {
             directCockpitflag = true;
             GameStateManager.instace.gotoCockpit();
@@ -222,13 +222,13 @@ public class MainMenu : MonoBehaviour
         else
         {
             // Show results as text
-            JSONNode data = new JSONNode(uwr.downloadHandler.text);
+            JSONObject data = new JSONObject(uwr.downloadHandler.text);
             // A flag of 1 shows the server message and stops, so versionChecked stays false and
             // OnSubmitClicked does nothing.
             if (data["flag"].n == 1)
             {
 
-                connectingStatus.text = data["msg"].Str;
+                connectingStatus.text = data["msg"].str;
             }
             else
             {
@@ -286,7 +286,7 @@ public class MainMenu : MonoBehaviour
         if (string.IsNullOrEmpty(uwr.error))
         {
             var txttime1 = uwr.downloadHandler.text;
-            JSONNode data = new JSONNode(txttime1);
+            JSONObject data = new JSONObject(txttime1);
            
             Debug.Log(txttime1);
             int result = (int)data["result"].n;
@@ -295,7 +295,7 @@ public class MainMenu : MonoBehaviour
             if (result == 0)
             {
                 //error
-                connectingStatus.text = data["message"].Str;
+                connectingStatus.text = data["message"].str;
                 passcodeKeyboard.SetActive(true);
                 loadingObject.SetActive(false);
                 
@@ -317,7 +317,7 @@ public class MainMenu : MonoBehaviour
                     PasscodeSuccess(data);
                     // simulator_mode "1" overrides the droneType that PasscodeSuccess has just
                     // read.
-                    if (data["info"]["simulator_mode"].Str == "1")
+                    if (data["info"]["simulator_mode"].str == "1")
                     {
                         ApplicationConfig.droneType = 3;
                     }
@@ -362,32 +362,32 @@ public class MainMenu : MonoBehaviour
     /// <summary>
     /// Sector sign-in: reads room, pilot and map bounds; fields that fail to parse are left at 0.
     /// </summary>
-    void SecPasscodeSuccess(JSONNode data)
+    void SecPasscodeSuccess(JSONObject data)
     {
-        ApplicationConfig.passcode = data["info"]["passcode"].Str;
+        ApplicationConfig.passcode = data["info"]["passcode"].str;
         int res;
-        int.TryParse(data["info"]["passcode"].Str, out res);
+        int.TryParse(data["info"]["passcode"].str, out res);
         ApplicationConfig.actualPasscode = res;
         // This reset has no effect, because res is not read again.
         res = 0;
-        int.TryParse(data["info"]["roomId"].Str, out ApplicationConfig.roomId);
-        Debug.Log(data["info"]["roomId"].Str + " room id " + ApplicationConfig.roomId);
+        int.TryParse(data["info"]["roomId"].str, out ApplicationConfig.roomId);
+        Debug.Log(data["info"]["roomId"].str + " room id " + ApplicationConfig.roomId);
         if (data["info"]["pilotInfo"].HasField("pilotId"))
         {
             ApplicationConfig.pilotId = (int)data["info"]["pilotInfo"]["pilotId"].n;
         }
         if (data["info"]["pilotInfo"].HasField("nickName"))
         {
-            ApplicationConfig.pilotName = data["info"]["pilotInfo"]["nickName"].Str;
+            ApplicationConfig.pilotName = data["info"]["pilotInfo"]["nickName"].str;
         }
-        ControlRoomManager.sectorName = data["info"]["sectorInfo"]["sector_name"].Str;
-        double.TryParse(data["info"]["sectorInfo"]["center_lng"].Str, out ControlRoomManager.centerLon);
-        double.TryParse(data["info"]["sectorInfo"]["center_lat"].Str, out ControlRoomManager.centerLat);
-        double.TryParse(data["info"]["sectorInfo"]["top_left_lng"].Str, out ControlRoomManager.topleftLon);
-        double.TryParse(data["info"]["sectorInfo"]["top_left_lat"].Str, out ControlRoomManager.topleftLat);
-        double.TryParse(data["info"]["sectorInfo"]["bottom_right_lng"].Str, out ControlRoomManager.bottomrightLon);
-        double.TryParse(data["info"]["sectorInfo"]["bottom_right_lat"].Str, out ControlRoomManager.bottomrightLat);
-        int.TryParse(data["info"]["sectorInfo"]["zoom_level"].Str, out ControlRoomManager.zoomLevel);
+        ControlRoomManager.sectorName = data["info"]["sectorInfo"]["sector_name"].str;
+        double.TryParse(data["info"]["sectorInfo"]["center_lng"].str, out ControlRoomManager.centerLon);
+        double.TryParse(data["info"]["sectorInfo"]["center_lat"].str, out ControlRoomManager.centerLat);
+        double.TryParse(data["info"]["sectorInfo"]["top_left_lng"].str, out ControlRoomManager.topleftLon);
+        double.TryParse(data["info"]["sectorInfo"]["top_left_lat"].str, out ControlRoomManager.topleftLat);
+        double.TryParse(data["info"]["sectorInfo"]["bottom_right_lng"].str, out ControlRoomManager.bottomrightLon);
+        double.TryParse(data["info"]["sectorInfo"]["bottom_right_lat"].str, out ControlRoomManager.bottomrightLat);
+        int.TryParse(data["info"]["sectorInfo"]["zoom_level"].str, out ControlRoomManager.zoomLevel);
 
         ControlRoomManager.CameraListInfo = data["info"]["cameraInfo"];
         ApplicationConfig.userType = UserType.PILOT;
@@ -398,35 +398,35 @@ public class MainMenu : MonoBehaviour
 	/// Copies the sign-in reply into global state; it is shared by code sign-in, crew join and the
 	/// simulator.
 	/// </summary>
-	public void PasscodeSuccess(JSONNode data)
+	public void PasscodeSuccess(JSONObject data)
 	{
         // Clearing isMapLoaded makes the next session load its map again.
         GameStateManager.isMapLoaded = false;
         ApplicationConfig.datamain = data;
-        Debug.Log("info time " + data["info"]["rtmp_link"].Str);
-        int.TryParse(data["info"]["droneType"].Str, out ApplicationConfig.droneType);
-        Debug.Log(ApplicationConfig.droneType.ToString() + "   type    " + data["info"]["droneType"].Str);
-        ApplicationConfig.streamId = data["info"]["rtmp_stream_webrtc_stream_id"].Str;
+        Debug.Log("info time " + data["info"]["rtmp_link"].str);
+        int.TryParse(data["info"]["droneType"].str, out ApplicationConfig.droneType);
+        Debug.Log(ApplicationConfig.droneType.ToString() + "   type    " + data["info"]["droneType"].str);
+        ApplicationConfig.streamId = data["info"]["rtmp_stream_webrtc_stream_id"].str;
         ApplicationConfig.allStreams = data["info"]["streams"];
         if (data["info"].HasField("stereo_stream_url"))
         {
-            ApplicationConfig.stream1Url = data["info"]["stereo_stream_url"].Str;
-            ApplicationConfig.stream2Url = data["info"]["stereo_stream_small_url"].Str;
+            ApplicationConfig.stream1Url = data["info"]["stereo_stream_url"].str;
+            ApplicationConfig.stream2Url = data["info"]["stereo_stream_small_url"].str;
         }
         if (data["info"].HasField("is_gimbal_rvr_mode"))
         {
-            ApplicationConfig.isRVR = data["info"]["is_gimbal_rvr_mode"].Str == "1";
+            ApplicationConfig.isRVR = data["info"]["is_gimbal_rvr_mode"].str == "1";
         }
-        ApplicationConfig.teamName = data["info"]["team_name"].Str;
+        ApplicationConfig.teamName = data["info"]["team_name"].str;
         
         // A missing or unreadable is_single_player sets isSingle to 0 through TryParse, so the 1
         // set here does not survive and the session counts as multiplayer.
         int isSingle = 1;
-		int.TryParse (data ["info"]["is_single_player"].Str, out isSingle);
+		int.TryParse (data ["info"]["is_single_player"].str, out isSingle);
         ApplicationConfig.isMultiplayer = isSingle != 1;
         if (data["info"].HasField("is_replay_room"))
         {
-            ApplicationConfig.isReplayMode = data["info"]["is_replay_room"].Str == "1";
+            ApplicationConfig.isReplayMode = data["info"]["is_replay_room"].str == "1";
             Debug.Log("is replay room " + ApplicationConfig.isReplayMode.ToString());
         }
         
@@ -437,7 +437,7 @@ public class MainMenu : MonoBehaviour
         // while GroundVehicle sets GameStateManager.IsRvr.
         if (data["info"].HasField("Mode"))
         {
-            switch (data["info"]["Mode"].Str)
+            switch (data["info"]["Mode"].str)
             {
                 case "Race":
                     GameStateManager.gameMode = "0";
@@ -449,7 +449,7 @@ public class MainMenu : MonoBehaviour
                     GameStateManager.gameMode = "1";
                     if (data["info"].HasField("enterprise_mode"))
                     {
-                        ApplicationConfig.isEnterpriseBasicMode = data["info"]["enterprise_mode"].Str == "BASIC";
+                        ApplicationConfig.isEnterpriseBasicMode = data["info"]["enterprise_mode"].str == "BASIC";
                     }
                     break;
                 case "Robot":
@@ -460,7 +460,7 @@ public class MainMenu : MonoBehaviour
                     ApplicationConfig.isRVR = true;
                     if (data["info"].HasField("enterprise_mode"))
                     {
-                        ApplicationConfig.isEnterpriseBasicMode = data["info"]["enterprise_mode"].Str == "BASIC";
+                        ApplicationConfig.isEnterpriseBasicMode = data["info"]["enterprise_mode"].str == "BASIC";
                     }
                     break;
                 case "GroundVehicle":
@@ -470,9 +470,9 @@ public class MainMenu : MonoBehaviour
             }
         }
 
-        ApplicationConfig.roomJoinAccessKey = data["info"]["roomJoinAccessKey"].Str;
+        ApplicationConfig.roomJoinAccessKey = data["info"]["roomJoinAccessKey"].str;
         // An unknown pilotType changes nothing here and keeps the userType from earlier code.
-        switch (data ["info"]["pilotType"].Str) {
+        switch (data ["info"]["pilotType"].str) {
             //pilot,copilot,observer,pilot_observer
         case "pilot":
             ApplicationConfig.userType = UserType.PILOT;
@@ -510,11 +510,11 @@ public class MainMenu : MonoBehaviour
                 // "LEFT" or "RIGHT"; other values keep the BACK panel.
                 if (ApplicationConfig.isEnterpriseBasicMode)
                 {
-                    if(data["info"]["seat_role"].Str == "LEFT")
+                    if(data["info"]["seat_role"].str == "LEFT")
                     {
                         ApplicationConfig.currentPanel = SelectPanelPosition.LEFT;
                         ApplicationConfig.isPilotActiveType = true;
-                    } else if (data["info"]["seat_role"].Str == "RIGHT")
+                    } else if (data["info"]["seat_role"].str == "RIGHT")
                     {
                         ApplicationConfig.currentPanel = SelectPanelPosition.RIGHT;
                         ApplicationConfig.isPilotActiveType = true;
@@ -543,44 +543,44 @@ public class MainMenu : MonoBehaviour
             ApplicationConfig.showGetHelp = false;
         }
         Debug.Log("userType read " + ApplicationConfig.userType.ToString());
-        ApplicationConfig.domainCCTV= "&sessionkey=" + data["info"]["session_api_key"].Str;
-        int.TryParse(data["info"]["roomId"].Str, out ApplicationConfig.roomId);
-        Debug.Log(data["info"]["roomId"].Str+ " room id "+ ApplicationConfig.roomId);
+        ApplicationConfig.domainCCTV= "&sessionkey=" + data["info"]["session_api_key"].str;
+        int.TryParse(data["info"]["roomId"].str, out ApplicationConfig.roomId);
+        Debug.Log(data["info"]["roomId"].str+ " room id "+ ApplicationConfig.roomId);
         isSingle = 0;
-        int.TryParse(data["info"]["is_gunner"].Str, out isSingle);
+        int.TryParse(data["info"]["is_gunner"].str, out isSingle);
         ApplicationConfig.isGunner = isSingle != 0;
-        ApplicationConfig.passcode = data["info"]["passcode"].Str;
-        int.TryParse(data["info"]["passcode"].Str, out ApplicationConfig.actualPasscode);
+        ApplicationConfig.passcode = data["info"]["passcode"].str;
+        int.TryParse(data["info"]["passcode"].str, out ApplicationConfig.actualPasscode);
         isSingle = 0;
-        ApplicationConfig.version = data["info"]["apk_version"].Str;
+        ApplicationConfig.version = data["info"]["apk_version"].str;
         // An observer with a "can_speak" field has its own voice turned off and can speak only
         // through the conference; isVoiceOn is read just below for voiceType.
         if (ApplicationConfig.isObserverType && data["info"].HasField("can_speak"))
         {
             ApplicationConfig.isVoiceOn = false;
-            int.TryParse(data["info"]["can_speak"].Str, out isSingle);
+            int.TryParse(data["info"]["can_speak"].str, out isSingle);
             ApplicationConfig.canSpeak = isSingle != 0;
             ApplicationConfig.isObserverAudioConferenceOn = true;
             Debug.Log("can speak" + ApplicationConfig.canSpeak.ToString());
         }
-        ApplicationConfig.groupChatChannel = data["info"]["room"].Str;
+        ApplicationConfig.groupChatChannel = data["info"]["room"].str;
         if (ApplicationConfig.isVoiceOn)
             ApplicationConfig.voiceType = true;
         else
             ApplicationConfig.voiceType = false;
         // threshold_joystick is stored in tenths: 7 becomes 0.7, and the raw 7 is kept as well; a
         // missing value gives 0.
-        int.TryParse(data["info"]["threshold_joystick"].Str, out isSingle);
+        int.TryParse(data["info"]["threshold_joystick"].str, out isSingle);
         ApplicationConfig.thresoldValue = isSingle / 10f;
         ApplicationConfig.thresoldValueNumeric = isSingle;
         Debug.Log("thresold " + ApplicationConfig.thresoldValue.ToString());
-        if (data["info"].HasField("is_recorded_room") && data["info"]["is_recorded_room"].Str == "1")
+        if (data["info"].HasField("is_recorded_room") && data["info"]["is_recorded_room"].str == "1")
         {
             ApplicationConfig.isRecordedRoom = true;
-            ApplicationConfig.stereoFileName = data["info"]["stereo_stream_video_source"].Str;
+            ApplicationConfig.stereoFileName = data["info"]["stereo_stream_video_source"].str;
         } else
             ApplicationConfig.isRecordedRoom = false;
-        string tempChannel = data["info"]["channel_name"].Str;
+        string tempChannel = data["info"]["channel_name"].str;
 
         Debug.Log("chanelName " + tempChannel);
         // The voice channel is made only for a non-empty channel_name; otherwise
@@ -591,7 +591,7 @@ public class MainMenu : MonoBehaviour
             GameStateManager.instace.Createchannel(tempChannel);
         }
         isSingle = 0;
-        int.TryParse(data["info"]["debug_mode"].Str,out isSingle);
+        int.TryParse(data["info"]["debug_mode"].str,out isSingle);
         ApplicationConfig.debugMode = isSingle != 0;
         if (data["info"]["pilotInfo"].HasField("pilotId"))
         {
@@ -599,10 +599,10 @@ public class MainMenu : MonoBehaviour
         }
         if (data["info"]["pilotInfo"].HasField("nickName"))
         {
-            ApplicationConfig.pilotName = data["info"]["pilotInfo"]["nickName"].Str;
+            ApplicationConfig.pilotName = data["info"]["pilotInfo"]["nickName"].str;
         }
         int avatarId = 0;
-        int.TryParse(data["info"]["pilotInfo"]["avatar"].Str, out avatarId);
+        int.TryParse(data["info"]["pilotInfo"]["avatar"].str, out avatarId);
         // Avatar ids above 2 fall back to 0; negative values are not changed.
         if (avatarId > 2)
             avatarId = 0;
@@ -623,14 +623,14 @@ public class MainMenu : MonoBehaviour
         Debug.Log(ApplicationConfig.isEnterpriseBasicMode.ToString() + " place" + ApplicationConfig.currentPanel.ToString() + " " + ApplicationConfig.pilotName + " name " + ApplicationConfig.pilotName_Right);
         if (data["info"].HasField("logo_url1"))
         {
-            string temp = data["info"]["logo_url1"].Str;
+            string temp = data["info"]["logo_url1"].str;
             if (!string.IsNullOrEmpty(temp))
             {
                 GameStateManager.instace.OnLogoLoad(temp);
             }
             if (data["info"].HasField("logo_txt1"))
             {
-                GameStateManager.logoStr = data["info"]["logo_txt1"].Str;
+                GameStateManager.logoStr = data["info"]["logo_txt1"].str;
             }
 
         }
@@ -640,7 +640,7 @@ public class MainMenu : MonoBehaviour
         }
         // A STEREO main stream sets a 3840 by 1080 frame, which is two 1920 by 1080 views side by
         // side.
-        if (data["info"].HasField("main_stream") && data["info"]["main_stream"].Str == "STEREO")
+        if (data["info"].HasField("main_stream") && data["info"]["main_stream"].str == "STEREO")
         {
             ApplicationConfig.STREAM_WIDTH = 3840;
             ApplicationConfig.STREAM_HEIGHT = 1080;
@@ -655,14 +655,14 @@ public class MainMenu : MonoBehaviour
         if (data["info"].HasField("data_server"))
         {
             ApplicationConfig.dataServerDetails = data["info"]["data_server"];
-            ApplicationConfig.currentServerIP = data["info"]["data_server"]["domain"].Str;
+            ApplicationConfig.currentServerIP = data["info"]["data_server"]["domain"].str;
             ApplicationConfig.currenttcpPort = (int)data["info"]["data_server"]["tcp_port"].n;
             ApplicationConfig.currentudpPort =(int)data["info"]["data_server"]["udp_port"].n;
             ApplicationConfig.currentwsPort = (int)data["info"]["data_server"]["ws_port"].n;
         }
         if (data["info"].HasField("ip"))
         {
-            ApplicationConfig.pilotIp = data["info"]["ip"].Str;
+            ApplicationConfig.pilotIp = data["info"]["ip"].str;
             ApplicationConfig.pilotLongitude = data["info"]["longitude"].n;
             ApplicationConfig.pilotLatitude = data["info"]["latitude"].n;
         }
@@ -671,16 +671,16 @@ public class MainMenu : MonoBehaviour
         // loaded it is not loaded again.
         if (data["info"].HasField("uiconf"))
         {
-            ConfigLoader.configurl = data["info"]["uiconf"].Str;
+            ConfigLoader.configurl = data["info"]["uiconf"].str;
         }
         if (data["info"].HasField("pro_uiconf"))
         {
-            ConfigLoader.configurlPro = data["info"]["pro_uiconf"].Str;
+            ConfigLoader.configurlPro = data["info"]["pro_uiconf"].str;
             Debug.Log("pro config url " + ConfigLoader.configurlPro);
         }
         if(data["info"].HasField("enterprise_uiconf"))
         {
-            ConfigLoader.configurlEnterprise = data["info"]["enterprise_uiconf"].Str;
+            ConfigLoader.configurlEnterprise = data["info"]["enterprise_uiconf"].str;
         }
 
         if (!ConfigLoader.isConfigLoaded)
@@ -703,14 +703,14 @@ public class MainMenu : MonoBehaviour
         else
         {
             // Show results as text
-            JSONNode data = new JSONNode(uwr.downloadHandler.text);
+            JSONObject data = new JSONObject(uwr.downloadHandler.text);
             int success = (int)data["success"].n;
             Debug.Log("success " + success);
             // Any "success" other than 1, including a missing field, counts as no replay.
             if (success == 1)
             {
-                Debug.Log("replay flight id" + data["flightID"].Str + "   "+data["passcode"].Str);
-                StartCoroutine(ReplayserverResponseMethod(data["flightID"].Str, data["passcode"].Str));
+                Debug.Log("replay flight id" + data["flightID"].str + "   "+data["passcode"].str);
+                StartCoroutine(ReplayserverResponseMethod(data["flightID"].str, data["passcode"].str));
             }
             else
             {
@@ -754,7 +754,7 @@ public class MainMenu : MonoBehaviour
         else
         {
             // Show results as text
-            JSONNode data = new JSONNode(uwr.downloadHandler.text);
+            JSONObject data = new JSONObject(uwr.downloadHandler.text);
             int val = (int)data["result"].n;
             Debug.Log("result " + data.ToString());
             // Codes 3 to 6 are refusals that show the loading menu with a message; any other
@@ -775,7 +775,7 @@ public class MainMenu : MonoBehaviour
                 loadingMenuObject.SetActive(true);
             }else if(val == 6)
             {
-                connectingStatus.text = data["msg"].Str;
+                connectingStatus.text = data["msg"].str;
                 loadingMenuObject.SetActive(true);
             }
             else
@@ -869,7 +869,7 @@ public class MainMenu : MonoBehaviour
     /// The simulator reply uses normal sign-in, and droneType is then forced to 3 whatever the
     /// reply held.
     /// </summary>
-    public void StartSimulator(JSONNode data)
+    public void StartSimulator(JSONObject data)
     {
         PasscodeSuccess(data);
         ApplicationConfig.droneType = 3;

@@ -358,9 +358,9 @@ public class MapControl : MonoBehaviour
             DebugText.instance.AppendLogText("objects Loading");
         }
 
-        for (int i = 0; i < jSONArray.ChildCount; i++)
+        for (int i = 0; i < jSONArray.Count; i++)
         {
-            int objectId = (int)jSONArray[i]["objectID"].floatValue;
+            int objectId = (int)jSONArray[i]["objectID"].n;
             if (DebugText.instance != null)
             {
                 DebugText.instance.AppendLogText("objectid:" + objectId.ToString());
@@ -373,10 +373,10 @@ public class MapControl : MonoBehaviour
                 double alt = 0;
                 double rotAngle = 0;
 
-                double.TryParse(jSONArray[i]["latitude"].stringValue, out lattitude);
-                double.TryParse(jSONArray[i]["longitude"].stringValue, out longitude);
-                double.TryParse(jSONArray[i]["altitude"].stringValue, out alt);
-                double.TryParse(jSONArray[i]["rotation"].stringValue, out rotAngle);
+                double.TryParse(jSONArray[i]["latitude"].str, out lattitude);
+                double.TryParse(jSONArray[i]["longitude"].str, out longitude);
+                double.TryParse(jSONArray[i]["altitude"].str, out alt);
+                double.TryParse(jSONArray[i]["rotation"].str, out rotAngle);
                 Debug.Log("lat " + lattitude.ToString() + " lon" + longitude.ToString() + " alt" + alt.ToString());
                 GameObject gameObject = null;
                 if (objectId == (int)GameStateManager.ObjectTypes.Portal)
@@ -388,7 +388,7 @@ public class MapControl : MonoBehaviour
                     gameObject = Instantiate(defenseIconPrefab, objectsRoot, false);
                     // Restores mission progress, so objects already destroyed or collected show
                     // their done sprite after a reload.
-                    if(ms.destroyedObjects.Contains((int)jSONArray[i]["objectID"].floatValue))
+                    if(ms.destroyedObjects.Contains((int)jSONArray[i]["objectID"].n))
                     {
                         gameObject.GetComponent<Image>().sprite = defenseDestroyedSprite;
                     }
@@ -405,7 +405,7 @@ public class MapControl : MonoBehaviour
                     // If the sequence fails to parse it becomes 0, so the ring shows as collected
                     // whenever completedRings is 0 or more.
                     int sequence = -1;
-                    int.TryParse(jSONArray[i]["sequence"].stringValue, out sequence);
+                    int.TryParse(jSONArray[i]["sequence"].str, out sequence);
                     if (sequence <= ms.completedRings)
                     {
                         gameObject.GetComponent<Image>().sprite = ringCollectedSprite;
@@ -418,7 +418,7 @@ public class MapControl : MonoBehaviour
                     float tmapPosY = (float)((GameData.instance.maxLat - lattitude) * GameData.instance.mapHeightRatio);
                     gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(tmapPosX, tmapPosY);
                     // Add throws on a duplicate "id" in the data, stopping the rest of the load.
-                    mapMissionObjects.Add((int)jSONArray[i]["id"].floatValue, gameObject.GetComponent<Image>()) ;
+                    mapMissionObjects.Add((int)jSONArray[i]["id"].n, gameObject.GetComponent<Image>()) ;
                 }
 
                 if (DebugText.instance != null)
@@ -432,7 +432,7 @@ public class MapControl : MonoBehaviour
     public void LoadTourismMap()
     {
         // The audience countdown is read here, so it is only set when the tourism map loads.
-        GameData.instance.audienceTimeCountDown = GameData.instance.jsonData["audienceCountDown"].floatValue;
+        GameData.instance.audienceTimeCountDown = GameData.instance.jsonData["audienceCountDown"].n;
         Debug.Log("audienceCountDown " + GameData.instance.audienceTimeCountDown.ToString());
         JSONObject jSONArray = GameData.instance.jsonData["objects"];
         AddTakeOffLocation();
@@ -441,10 +441,10 @@ public class MapControl : MonoBehaviour
             return;
         }
         mapTourishItems.Clear();
-        for (int i = 0; i < jSONArray.ChildCount; i++)
+        for (int i = 0; i < jSONArray.Count; i++)
         {
-            int objectId = (int)jSONArray[i]["objectID"].floatValue;
-            var placeId = (int)jSONArray[i]["id"].floatValue;
+            int objectId = (int)jSONArray[i]["objectID"].n;
+            var placeId = (int)jSONArray[i]["id"].n;
             if (objectId != 0)
             {
                 double lat = 0;
@@ -453,14 +453,14 @@ public class MapControl : MonoBehaviour
                 double alt = 0;
                 double rotAngle = 0;
 
-                double.TryParse(jSONArray[i]["latitude"].stringValue, out lat);
-                double.TryParse(jSONArray[i]["longitude"].stringValue, out lon);
-                double.TryParse(jSONArray[i]["altitude"].stringValue, out alt);
-                double.TryParse(jSONArray[i]["rotation"].stringValue, out rotAngle);
+                double.TryParse(jSONArray[i]["latitude"].str, out lat);
+                double.TryParse(jSONArray[i]["longitude"].str, out lon);
+                double.TryParse(jSONArray[i]["altitude"].str, out alt);
+                double.TryParse(jSONArray[i]["rotation"].str, out rotAngle);
 
-                string pName = jSONArray[i]["place_name"].stringValue;
-                string desc = jSONArray[i]["place_description"].stringValue;
-                string imageUrl = jSONArray[i]["place_image"].stringValue;
+                string pName = jSONArray[i]["place_name"].str;
+                string desc = jSONArray[i]["place_description"].str;
+                string imageUrl = jSONArray[i]["place_image"].str;
 
                 Debug.Log("lat " + lat.ToString() + " lon" + lon.ToString() + " alt" + alt.ToString());
                 var dotButton = Instantiate(tourismButtonPrefab, objectsRoot, false);
@@ -610,17 +610,17 @@ public class MapControl : MonoBehaviour
         {
             var receivedData = new JSONObject(www.text);
 
-            if ((int)receivedData["success"].longValue == 1)
+            if ((int)receivedData["success"].i == 1)
             {
-                Debug.Log("data count" + receivedData["data"].ChildCount);
-                for (int i = 0; i < receivedData["data"].ChildCount; i++)
+                Debug.Log("data count" + receivedData["data"].Count);
+                for (int i = 0; i < receivedData["data"].Count; i++)
                 {
                     double lon = 0;
                     
                     double lat = 0;
 
-                    double.TryParse(receivedData["data"][i]["longitude"].stringValue, out lon);
-                    double.TryParse(receivedData["data"][i]["latitude"].stringValue, out lat);
+                    double.TryParse(receivedData["data"][i]["longitude"].str, out lon);
+                    double.TryParse(receivedData["data"][i]["latitude"].str, out lat);
                     OnMapPositionUpdate(lon, lat, 0, GameStateManager.playerId);
                 }
             }

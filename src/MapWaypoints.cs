@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Mapbox.Json;
 using Mapbox.Utils;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Draws a mission's waypoints and connecting lines in a UI rect, rebuilt on each segment load.
@@ -56,8 +55,8 @@ public class MapWaypoints : MonoBehaviour
                 // latitude and longitude 0.
                 Double lat = 0.0f;
                 Double lon = 0.0f;
-                double.TryParse(MissionSelection.missionData["sequence_points"][i]["latitude"].Value, out lat);
-                double.TryParse(MissionSelection.missionData["sequence_points"][i]["longitude"].Value, out lon);
+                double.TryParse(MissionSelection.missionData["sequence_points"][i]["latitude"].str, out lat);
+                double.TryParse(MissionSelection.missionData["sequence_points"][i]["longitude"].str, out lon);
                 GameObject wayPoint = Instantiate(wayPointPrefab, _root);
                 // Pixel offset from the south-west corner scaled by the config's per-degree
                 // factor.

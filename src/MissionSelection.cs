@@ -38,9 +38,9 @@ public class MissionSelection : MonoBehaviour
     /// </summary>
     public string[] scanModes = { "CIRCLE", "PANORAMA", "WAYPOINT", "AREA" };
 
-    ConfigNode missionESObj;
-    public static ConfigNode missionData;
-    public static ConfigNode groundCameraData;
+    JSONObject missionESObj;
+    public static JSONObject missionData;
+    public static JSONObject groundCameraData;
     Transform[] parents;
     /// <summary>
     /// Outer key is the scan mode name. Inner key is the mission's position in that mode's "info"
@@ -130,7 +130,7 @@ public class MissionSelection : MonoBehaviour
         int targetScanIndex = GetScanModeIndexOf(scanMode);
         missionData = missionESObj["info"][scanMode][myescanIndex];
         MissionIndexChanged.Invoke(targetScanIndex, myescanIndex);
-        EventBus.Instance.Publish(new MissionSelectedEvent { missionName = missionData["mission_name"].String });
+        EventBus.Instance.Publish(new MissionSelectedEvent { missionName = missionData["mission_name"].str });
     }
 
     /// <summary>
@@ -141,7 +141,7 @@ public class MissionSelection : MonoBehaviour
     {
         for (int m = 0; m < missionESObj["info"][scanMode].Count; m++)
         {
-            if (missionId == missionESObj["info"][scanMode][m]["missionId"].String)
+            if (missionId == missionESObj["info"][scanMode][m]["missionId"].str)
             {
                 return m;
             }
@@ -183,9 +183,9 @@ public class MissionSelection : MonoBehaviour
             }
             else
             {
-                missionESObj = new ConfigNode(missionRequest.downloadHandler.text);
+                missionESObj = new JSONObject(missionRequest.downloadHandler.text);
                 // The value is truncated to int, so 1.0 passes and 0.9 becomes 0 and fails.
-                if ((int)missionESObj["success"].Double == 1)
+                if ((int)missionESObj["success"].n == 1)
                 {
                     string selectedMissionScanMode = "";
                     int selectedScanIndex = 0;
@@ -200,7 +200,7 @@ public class MissionSelection : MonoBehaviour
                         missionData = missionESObj["info"][selectedMissionScanMode][missionESIndex];
                         MissionIndexChanged.Invoke(scanModeIndex, missionESIndex);
                         ShowMarkers(selectedMissionScanMode, missionESIndex);
-                        EventBus.Instance.Publish(new MissionSelectedEvent { missionName = missionData["mission_name"].String });
+                        EventBus.Instance.Publish(new MissionSelectedEvent { missionName = missionData["mission_name"].str });
                     }
                     else
                     {
@@ -213,11 +213,11 @@ public class MissionSelection : MonoBehaviour
                                 {
                                     MissionItem missionItem;
                                     missionItem = Instantiate(missionItemPrefab, parents[i]).GetComponent<MissionItem>();
-                                    string missionIdString = missionESObj["info"][scanMode][j]["missionId"].String;
+                                    string missionIdString = missionESObj["info"][scanMode][j]["missionId"].str;
                                     int missionId = -2;
                                     int.TryParse(missionIdString, out missionId);
-                                    missionItem.missionIdText.text = missionESObj["info"][scanMode][j]["missionId"].String;
-                                    missionItem.missionNameText.text = missionESObj["info"][scanMode][j]["mission_name"].String;
+                                    missionItem.missionIdText.text = missionESObj["info"][scanMode][j]["missionId"].str;
+                                    missionItem.missionNameText.text = missionESObj["info"][scanMode][j]["mission_name"].str;
                                     missionItemDictionary[scanMode].Add(j, missionItem);
 
                                     // Copies for the listener below: a for-loop variable is shared
@@ -237,7 +237,7 @@ public class MissionSelection : MonoBehaviour
 
                                         MissionIndexChanged.Invoke(selectedMissionIndex, selectedScanIndex);
                                         ShowMarkers(selectedMissionScanMode, selectedScanIndex);
-                                        EventBus.Instance.Publish(new MissionSelectedEvent { missionName = missionData["mission_name"].String });
+                                        EventBus.Instance.Publish(new MissionSelectedEvent { missionName = missionData["mission_name"].str });
                                         selected = true;
                                         break;
                                     }
@@ -278,7 +278,7 @@ public class MissionSelection : MonoBehaviour
                 MissionItem missionItem;
                 missionItem = Instantiate(missionItemPrefab, groundCamerasParent).GetComponent<MissionItem>();
                 missionItem.missionIdText.text = i.ToString();
-                missionItem.missionNameText.text = missionESObj["info"][scanMode][scanModeIndex]["cameraInfo"][i]["camerea_name"].String;
+                missionItem.missionNameText.text = missionESObj["info"][scanMode][scanModeIndex]["cameraInfo"][i]["camerea_name"].str;
 
                 int id = i; //To prevent capture of varibale i
                 missionItem.GetComponent<Button>().onClick.AddListener(delegate () { SelectGroundCamera(id); });
@@ -332,10 +332,10 @@ public class MissionSelection : MonoBehaviour
         {
             double latitude = 0;
             double longitude = 0;
-            double.TryParse(missionESObj["info"][scanMode][scanModeIndex]["markers"][i]["latitude"].String, out latitude);
-            double.TryParse(missionESObj["info"][scanMode][scanModeIndex]["markers"][i]["longitude"].String, out longitude);
+            double.TryParse(missionESObj["info"][scanMode][scanModeIndex]["markers"][i]["latitude"].str, out latitude);
+            double.TryParse(missionESObj["info"][scanMode][scanModeIndex]["markers"][i]["longitude"].str, out longitude);
 
-            string markerLabel = missionESObj["info"][scanMode][scanModeIndex]["markers"][i]["short_name"].String;
+            string markerLabel = missionESObj["info"][scanMode][scanModeIndex]["markers"][i]["short_name"].str;
             // Longitude is passed first, latitude second.
             int id = ARMarkerManager.AddARMarkerWithCoordinate(longitude, latitude, markerLabel);
 
@@ -349,13 +349,13 @@ public class MissionSelection : MonoBehaviour
     /// </summary>
     public void SelectGroundCamera(int id)
     {
-        CockpitLoader.instance.ChangeGroundCamera(missionData["cameraInfo"][id]["publish_url"].String);
+        CockpitLoader.instance.ChangeGroundCamera(missionData["cameraInfo"][id]["publish_url"].str);
         groundCameraData = missionData["cameraInfo"][id];
 
         var horizontalFOV = 75;
         var verticalFOV = 42;
-        int.TryParse(groundCameraData["hfov"].String, out horizontalFOV);
-        int.TryParse(groundCameraData["vfov"].String, out verticalFOV);
+        int.TryParse(groundCameraData["hfov"].str, out horizontalFOV);
+        int.TryParse(groundCameraData["vfov"].str, out verticalFOV);
         AppSettings.horizontalFOV = horizontalFOV;
         AppSettings.verticalFOV = verticalFOV;
         // The highlight moves before GroundCameraChanged fires. currentCameraIndex is updated
@@ -393,11 +393,11 @@ public class MissionSelection : MonoBehaviour
         string currentScanMode = scanModes[tabControlScanMode.tab_index];
         if (missionESObj["info"][currentScanMode].Count > 0)
         {
-            int.TryParse(missionESObj["info"][currentScanMode][selectedIndex[tabControlScanMode.tab_index]]["missionId"].String, out missionId);
+            int.TryParse(missionESObj["info"][currentScanMode][selectedIndex[tabControlScanMode.tab_index]]["missionId"].str, out missionId);
             SmartfoxManager.instance.sfsPublicMessages.OnClickMission(scanModes[tabControlScanMode.tab_index], missionId);
             missionData = missionESObj["info"][currentScanMode][selectedIndex[tabControlScanMode.tab_index]];
             MissionIndexChanged.Invoke(tabControlScanMode.tab_index, selectedIndex[tabControlScanMode.tab_index]);
-            EventBus.Instance.Publish(new MissionSelectedEvent { missionName = missionData["mission_name"].String });
+            EventBus.Instance.Publish(new MissionSelectedEvent { missionName = missionData["mission_name"].str });
             if (AppSettings.showMissionMarkers)
             {
                 int myIndex = selectedIndex[tabControlScanMode.tab_index];

@@ -108,20 +108,20 @@ public class MouseFuntionSelection : MonoBehaviour
         // level simply leaves the button hidden.
         if (ConfigLoader.init && ConfigLoader.isLoaded)
         {
-            JsonData fields = ConfigLoader.getConfig();
+            JSONObject fields = ConfigLoader.getConfig();
             for (int i = 0; i < fields.Count; i++)
             {
-                if (fields[i]["key"].stringValue == "settings")
+                if (fields[i]["key"].str == "settings")
                 {
-                    JsonData data = fields[i]["elements"];
+                    JSONObject data = fields[i]["elements"];
                     for (int j = 0; j < data.Count; j++)
                     {
-                        if (data[j]["key"].stringValue == "general")
+                        if (data[j]["key"].str == "general")
                         {
-                            JsonData element = data[j]["elements"];
+                            JSONObject element = data[j]["elements"];
                             for (int k = 0; k < element.Count; k++)
                             {
-                                if (element[k]["key"].stringValue == "videofocus")
+                                if (element[k]["key"].str == "videofocus")
                                 {
                                     videoFocusButton.gameObject.SetActive(true);
                                 }

@@ -11,7 +11,7 @@ public class NegateTracking : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		if ( XRManager.xrType == XRManager.ShuttXrType.NORMAL )
+		if ( XRManager.xrType == XRType.NORMAL )
 		{
 			// Offsets of 0.5 or less are ignored and the target is the origin.
 			if (eyeTrabsform.localPosition.magnitude > 0.5f)

@@ -55,8 +55,8 @@ public class PastSessionsLoader : MonoBehaviour
             else
             {
                 var resultString = www.downloadHandler.text;
-                var obj = new ConfigNode(resultString, -2, false, false);
-                if (obj["success"].Number == 1)
+                var obj = new JSONObject(resultString, -2, false, false);
+                if (obj["success"].n == 1)
                 {   
                     for (int i = 0; i < obj["info"].Count; i++)
                     {
@@ -64,10 +64,10 @@ public class PastSessionsLoader : MonoBehaviour
                         
                         GameObject go = Instantiate(pastSessionItemPrefab, contentParent);
                         PastSessionItem item = go.GetComponent<PastSessionItem>();
-                        item.descriptionText.text = info["title"].Text;
-                        var videoDate = info["created_at"].Text;
+                        item.descriptionText.text = info["title"].str;
+                        var videoDate = info["created_at"].str;
                         item.dateText.text = videoDate.Replace("\\", "");
-                        item.url = info["video_url"].Text;
+                        item.url = info["video_url"].str;
                         item.url = item.url.Replace("\\", "");
                         item.GetComponent<Button>().onClick.AddListener(() => { PastSessionVideoManager.Instance.PlayUrl(item.url); });
                         items.Add(go);

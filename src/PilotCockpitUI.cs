@@ -110,7 +110,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public RectTransform leftDot,rightDot;
 
-    Preset preset;
+    JSONObject preset;
     
     [SerializeField]
     private RectTransform p1Rect, p2Rect, p3Rect;
@@ -1526,7 +1526,7 @@ public class PilotCockpitUI : MonoBehaviour
         Debug.Log("mission presets request finished");
         if (string.IsNullOrEmpty(request.error))
         {
-           Preset gwWeaponUI = new Preset(request.text, -2, false, false);
+           JSONObject gwWeaponUI = new JSONObject(request.text, -2, false, false);
             preset = gwWeaponUI;
             // Only the camera observer pushes the initial preset, so the first preset_change is
             // sent by one client rather than by every client that loads the presets.
@@ -1613,14 +1613,14 @@ public class PilotCockpitUI : MonoBehaviour
             // Preset fields are sent crossed: the outgoing "left_right_speed" carries the preset's
             // forward_backward_speed and the outgoing "forward_backward_speed" carries its
             // left_right_speed. The axis mapping downstream depends on this pairing.
-            f.PutUtfString("pilot_preset_name", preset["info"][index]["pilot_preset_name"].Value);
-            f.PutInt("left_right_speed", (int)preset["info"][index]["forward_backward_speed"].AsDouble);
-            f.PutInt("up_down_speed", (int)preset["info"][index]["up_down_speed"].AsDouble);
-            f.PutInt("forward_backward_speed", (int)preset["info"][index]["left_right_speed"].AsDouble);
-            f.PutInt("minimum_threshold", (int)preset["info"][index]["minimum_threshold"].AsDouble);
-            f.PutInt("rotation_speed", (int)preset["info"][index]["rotation_speed"].AsDouble);
-            f.PutInt("drone_max_speeds", (int)preset["info"][index]["drone_max_speeds"].AsDouble);
-            f.PutInt("dead_zones", (int)preset["info"][index]["dead_zones"].AsDouble);
+            f.PutUtfString("pilot_preset_name", preset["info"][index]["pilot_preset_name"].str);
+            f.PutInt("left_right_speed", (int)preset["info"][index]["forward_backward_speed"].n);
+            f.PutInt("up_down_speed", (int)preset["info"][index]["up_down_speed"].n);
+            f.PutInt("forward_backward_speed", (int)preset["info"][index]["left_right_speed"].n);
+            f.PutInt("minimum_threshold", (int)preset["info"][index]["minimum_threshold"].n);
+            f.PutInt("rotation_speed", (int)preset["info"][index]["rotation_speed"].n);
+            f.PutInt("drone_max_speeds", (int)preset["info"][index]["drone_max_speeds"].n);
+            f.PutInt("dead_zones", (int)preset["info"][index]["dead_zones"].n);
             f.PutInt("index", index);
             SmartfoxManager.instance.SendEvent("preset_change", f);
             Debug.Log("preset_change");

@@ -33,13 +33,13 @@ public class PlaceList : MonoBehaviour
 
        for(int i = 0;i < cities.Count ;i++)
         {
-            int objectId = (int)cities[i]["objectID"].AsDouble;
+            int objectId = (int)cities[i]["objectID"].n;
 
-            int id = (int)cities[i]["id"].AsDouble;
+            int id = (int)cities[i]["id"].n;
             
             if(objectId != 0)
             {
-                string cityName = cities[i]["place_name"].Value;
+                string cityName = cities[i]["place_name"].str;
 
                 var item = Instantiate(placeListItemPrefab, placeListParent, false);
 

@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class PopupWindow : MonoBehaviour
+public partial class PopupWindow : MonoBehaviour
 {
     [SerializeField] private TMP_Text messageText;
     [SerializeField] private Button yesButton;

@@ -5,7 +5,7 @@ using TMPro;
 /// <summary>
 /// Yes/No dialog that forwards each click to an optional callback.
 /// </summary>
-public class PopupWindow : MonoBehaviour
+public partial class PopupWindow : MonoBehaviour
 {
     [SerializeField] TMP_Text message;
     [SerializeField] Button yes;

@@ -12,7 +12,7 @@ public class PowerUp : MonoBehaviour
     public BGCcMath math { get; set; }
     public EffectManager effectManager { get; set; }
 
-    public PowerUpType powerUpType;
+    public HudIndicator powerUpType;
 
     float clock;
 

@@ -16,7 +16,7 @@ public class PresetControls : MonoBehaviour
     /// Null until the web request succeeds; selecting a preset before then only updates the
     /// highlight and sends nothing.
     /// </summary>
-    JsonData preset;
+    JSONObject preset;
 
     [SerializeField] RectTransform p1Rect;
     [SerializeField] RectTransform p2Rect;
@@ -86,7 +86,7 @@ public class PresetControls : MonoBehaviour
         if (request.result == UnityWebRequest.Result.Success)
         {
 
-            var fd = new JsonData(request.downloadHandler.text, -2, false, false);
+            var fd = new JSONObject(request.downloadHandler.text, -2, false, false);
 
             preset = fd;
 
@@ -168,14 +168,14 @@ public class PresetControls : MonoBehaviour
         if (preset != null)
         {
             ISFSObject req = new SFSObject();
-            req.PutUtfString("pilot_preset_name", preset["info"][index]["pilot_preset_name"].stringValue);
-            req.PutInt("left_right_speed", (int)preset["info"][index]["forward_backward_speed"].numberValue);
-            req.PutInt("up_down_speed", (int)preset["info"][index]["up_down_speed"].numberValue);
-            req.PutInt("forward_backward_speed", (int)preset["info"][index]["left_right_speed"].numberValue);
-            req.PutInt("minimum_threshold", (int)preset["info"][index]["minimum_threshold"].numberValue);
-            req.PutInt("rotation_speed", (int)preset["info"][index]["rotation_speed"].numberValue);
-            req.PutInt("drone_max_speeds", (int)preset["info"][index]["drone_max_speeds"].numberValue);
-            req.PutInt("dead_zones", (int)preset["info"][index]["dead_zones"].numberValue);
+            req.PutUtfString("pilot_preset_name", preset["info"][index]["pilot_preset_name"].str);
+            req.PutInt("left_right_speed", (int)preset["info"][index]["forward_backward_speed"].n);
+            req.PutInt("up_down_speed", (int)preset["info"][index]["up_down_speed"].n);
+            req.PutInt("forward_backward_speed", (int)preset["info"][index]["left_right_speed"].n);
+            req.PutInt("minimum_threshold", (int)preset["info"][index]["minimum_threshold"].n);
+            req.PutInt("rotation_speed", (int)preset["info"][index]["rotation_speed"].n);
+            req.PutInt("drone_max_speeds", (int)preset["info"][index]["drone_max_speeds"].n);
+            req.PutInt("dead_zones", (int)preset["info"][index]["dead_zones"].n);
             req.PutInt("index", index);
             SmartfoxManager.instance.SendRoomVariables("preset_change", req);
             Debug.Log("preset_change");

@@ -10,7 +10,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.XR.OpenXR.Input;
 
 /// <summary>
 /// Panel for one mission step: shows its value, lets the operator change it, and applies values the
@@ -264,20 +263,20 @@ public class ScanSteps : MonoBehaviour
     /// step's id must match or the panel shows "InValid" and leaves buttons and texts from the
     /// previous load.
     /// </summary>
-    public void Load(int stepToLoad, string text, int stepIndex, JsonNode data, Action<int> okaction, Action<int> closeAction) {
+    public void Load(int stepToLoad, string text, int stepIndex, JSONObject data, Action<int> okaction, Action<int> closeAction) {
         headerText.text = text;
 
         // Display is 1-based: stepIndex 2 of 5 shows "STEP 3/5".
         scanCountText.text = "STEP " + (stepIndex + 1) + "/" + data.Count;
 
 
-        stepSubKey = data[stepIndex]["sub_key"].Value;
+        stepSubKey = data[stepIndex]["sub_key"].str;
         stepNameText.text = stepSubKey;
 
         stepUnit =  GetUnit(stepSubKey);
 
         // The id is read as a float and truncated, so 4.9 becomes 4.
-        stepId = (int)data[stepIndex]["id"].AsFloat;
+        stepId = (int)data[stepIndex]["id"].n;
         
 
         valueText.text = "";    
@@ -305,13 +304,13 @@ public class ScanSteps : MonoBehaviour
                 Debug.Log("step Category ");
 
                 if(ExtraSettings.categoryData != null) {
-                    stepValue = (int)data[stepIndex]["sub_value"].AsFloat;
+                    stepValue = (int)data[stepIndex]["sub_value"].n;
 
                     string stepValueStr = stepValue.ToString() ?? "";
 
                     for(int i = 0 ; i < ExtraSettings.categoryData["info"].Count ; i++) {
-                        if(stepValueStr == ExtraSettings.categoryData["info"][i]["id"].Value) {
-                            valueText.text = ExtraSettings.categoryData["info"][i]["catName"].Value;
+                        if(stepValueStr == ExtraSettings.categoryData["info"][i]["id"].str) {
+                            valueText.text = ExtraSettings.categoryData["info"][i]["catName"].str;
                             break;
                         }
                     }
@@ -319,11 +318,11 @@ public class ScanSteps : MonoBehaviour
             } else if(stepSubKey == "CAMERA_EXPOSURE") {
                 dropdown.gameObject.SetActive(true);    
                 Debug.Log("step camera ev ");
-                stepValue = (int)data[stepIndex]["sub_value"].AsFloat;
+                stepValue = (int)data[stepIndex]["sub_value"].n;
                 SetCameraExposure();
             } else if(stepSubKey == "CAMERA_SCAN_DIRECTION") {
                 Debug.Log("step camera diretion ");
-                stepValue = (int)data[stepIndex]["sub_value"].AsFloat;
+                stepValue = (int)data[stepIndex]["sub_value"].n;
                 SetScanStepValue();
             }  else if(stepSubKey == "POSITION" || stepSubKey == "WAYPOINT") {
                 // Waypoint and rotate steps reuse the current stepValue and stepValue2; this path
@@ -332,7 +331,7 @@ public class ScanSteps : MonoBehaviour
             }  else if(stepSubKey == "ROTATE_POINT" || stepSubKey == "ROTATE_TO_REF_POINT") {
                 SetRotateStep();
             } else if(stepUnit != "") { // standard input
-                stepValue = (int)data[stepIndex]["sub_value"].AsFloat;
+                stepValue = (int)data[stepIndex]["sub_value"].n;
                 UpdateStepValue();
                 timePressed = true;
                 upButton.SetActive(true);
@@ -343,7 +342,7 @@ public class ScanSteps : MonoBehaviour
                 valueText.text = data[stepIndex]["sub_value"].ToString();
             }
 
-            descriptionText.text = data[stepIndex]["sub_description"].Value; 
+            descriptionText.text = data[stepIndex]["sub_description"].str; 
 
 
             // Both are hidden first and re-shown only when a neighbour exists, so the last step
@@ -353,7 +352,7 @@ public class ScanSteps : MonoBehaviour
 
             if(stepIndex + 1 < data.Count) {
                 nextStepObject.SetActive(true);
-                nextStepText.text = data[stepIndex + 1]["sub_key"].Value;
+                nextStepText.text = data[stepIndex + 1]["sub_key"].str;
                 nextButton.SetActive(true);
             } else {
                 nextStepObject.SetActive(false);                
@@ -363,7 +362,7 @@ public class ScanSteps : MonoBehaviour
                 previousStepObject.SetActive(false);
             } else {
                 previousStepObject.SetActive(true);
-                previousStepText.text = data[stepIndex - 1]["sub_key"].Value;
+                previousStepText.text = data[stepIndex - 1]["sub_key"].str;
                 prevButton.SetActive(true);
             }
 

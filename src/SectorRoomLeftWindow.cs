@@ -121,18 +121,18 @@ public class SectorRoomLeftWindow : MonoBehaviour
 
         // Each key is read from markerDetails as spelled here; a different key name yields no
         // value.
-        cameraNameText.text = cam.markerDetails["camerea_name"].Value;
-        vFOVText.text = cam.markerDetails["vfov"].Value;
-        hFOVText.text = cam.markerDetails["hfov"].Value;
+        cameraNameText.text = cam.markerDetails["camerea_name"].str;
+        vFOVText.text = cam.markerDetails["vfov"].str;
+        hFOVText.text = cam.markerDetails["hfov"].str;
         int _conttructor_type = 0;
         // A failed parse leaves 0, so an unreadable type shows the first sprite; a number past the
         // array throws.
-        int.TryParse(cam.markerDetails["camera_type"].Value, out _conttructor_type);
+        int.TryParse(cam.markerDetails["camera_type"].str, out _conttructor_type);
         cameraTypeImage.sprite = cameraTypeSprite[_conttructor_type];
         cameraTypeImage.SetNativeSize();
-        cameraTiltText.text = cam.markerDetails["tilt"].Value;
-        cameraAngleText.text = cam.markerDetails["camera_degrees"].Value;
-        SetVideoURL(cam.markerDetails["publish_url"].Value);
+        cameraTiltText.text = cam.markerDetails["tilt"].str;
+        cameraAngleText.text = cam.markerDetails["camera_degrees"].str;
+        SetVideoURL(cam.markerDetails["publish_url"].str);
     }
 
     private string lastVideoURL = "";

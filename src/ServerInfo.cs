@@ -42,11 +42,11 @@ public class ServerInfo
     /// </summary>
     async void loadServer()
     {
-        string formUrl = MainApplication.SERVER_INFO;
+        string formUrl = GameManager.serversLocationUrl;
         // A private server choice switches both requests to the local server base.
         if(ServerSettingsPopup.privateServerSelected == 1)
         {
-            formUrl = MainApplication.SERVER_LOCAL + "admin/apisessions.php?action=getServersLocation";
+            formUrl = GameManager.baseServerUrl + "admin/apisessions.php?action=getServersLocation";
         }
         using (UnityWebRequest www = UnityWebRequest.Get(formUrl))
         {
@@ -81,10 +81,10 @@ public class ServerInfo
 
     async void loadIp()
     {
-        string formUrl = MainApplication.IP_INFO;
+        string formUrl = GameManager.ipAddressUrl;
         if (ServerSettingsPopup.privateServerSelected == 1)
         {
-            formUrl = MainApplication.SERVER_LOCAL + "ipcheck.php";
+            formUrl = GameManager.baseServerUrl + "ipcheck.php";
         }
         using (UnityWebRequest www = UnityWebRequest.Get(formUrl))
         {
@@ -103,7 +103,7 @@ public class ServerInfo
                 {
                     // ServerSelection matches this value against each server's domain to pick the
                     // initial option.
-                    MainApplication.SERVER = jsonResult["ip"].str;
+                    GameManager.serverName = jsonResult["ip"].str;
                 }
                 else
                 {

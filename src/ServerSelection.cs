@@ -42,7 +42,7 @@ public class ServerSelection : MonoBehaviour {
             // A server missing threshold fields is still selected but keeps the previous
             // thresholds.
             try {
-                if (MainApplication.SERVER == dns) {
+                if (GameManager.serverName == dns) {
                     selectedIndex = i;
 
                     thresholdNormal = (int)list[i]["threshold"]["normal"].n;
@@ -73,7 +73,7 @@ public class ServerSelection : MonoBehaviour {
     public void OnValueChanged(int value) {
         JSONObject list = ServerInfo.Instance.servBalanceInfo["info"]["video_servers"];
 
-        MainApplication.SERVER = list[value]["domain"].str;
+        GameManager.serverName = list[value]["domain"].str;
 
         thresholdNormal = (int)list[value]["threshold"]["normal"].n;
         thresholdLow = (int)list[value]["threshold"]["low"].n;

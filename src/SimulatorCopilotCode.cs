@@ -63,7 +63,7 @@ public class SimulatorCopilotCode : MonoBehaviour
                 // empty string.
                 if ((int)json["success"].n == 1)
                 {
-                    codeText.text = json["rightPasscode"].s??"";
+                    codeText.text = json["rightPasscode"].str??"";
                 }
 
         }

@@ -123,13 +123,13 @@ public class SimulatorMenu : MonoBehaviour
                 // Assumes json holds a successful StartSimulator response; locationIndexSelected
                 // indexes info directly with no bounds check.
                 JSONObject locationData = json["info"][locationIndexSelected];
-                locationResource = json["info"][locationIndexSelected]["locationResource"].s;
+                locationResource = json["info"][locationIndexSelected]["locationResource"].str;
                 // A location with zero courses leaves cbList possibly empty, and the cbList[0]
                 // access below then throws.
                 for (int i = 0; i < locationData["courses"].Count; i++)
                 {
                     CourseButton tempcb = CreateCourseButton(i);
-                    tempcb.courseNameText.text = locationData["courses"][i]["courseName"].s;
+                    tempcb.courseNameText.text = locationData["courses"][i]["courseName"].str;
 
                 }
 
@@ -150,7 +150,7 @@ public class SimulatorMenu : MonoBehaviour
                 for (int i = 0; i < courseData["missions"].Count; i++)
                 {
                     MissionButton tempmb = CreateMissionButton(i);
-                    tempmb.missionNameText.text = courseData["missions"][i]["missionName"].s;
+                    tempmb.missionNameText.text = courseData["missions"][i]["missionName"].str;
 
 
                 }
@@ -223,8 +223,8 @@ public class SimulatorMenu : MonoBehaviour
                         JSONObject data = json["info"][i];
 
                         LocationButton tempButton = Instantiate(locationButtonPrefab, locationMenuTrans).GetComponent<LocationButton>();
-                        tempButton.locationText.text = data["locationName"].s;
-                        tempButton.cityandStateText.text = data["locationCity"].s + " , " + data["locationState"].s;
+                        tempButton.locationText.text = data["locationName"].str;
+                        tempButton.cityandStateText.text = data["locationCity"].str + " , " + data["locationState"].str;
                         lbList.Add(tempButton);
                         // Copies i so each listener captures its own index rather than the final
                         // loop value.
@@ -347,7 +347,7 @@ public class SimulatorMenu : MonoBehaviour
                 mainMenu.StartSimulator(json);
                 // leftCodeRID is set after StartSimulator is called, so anything reading it
                 // synchronously inside that call sees the previous value.
-                leftCodeRID = json["info"]["rid"].s;
+                leftCodeRID = json["info"]["rid"].str;
 
             }
             else

@@ -162,7 +162,7 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
                     SmartfoxManager.instance.SendObjectMessage("t1");
                     // The takeoff voice cue plays only when the loaded config's start message is
                     // "takeoff".
-                    if (ConfigLoader.isLoaded && ConfigLoader.configData["messages"]["startmessage"].s == "takeoff")
+                    if (ConfigLoader.isLoaded && ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
                         SoundManager.instance.StartSpeakNormal(takeoffClip, true);
                     break;
                 case TakeOffLandState.Home:

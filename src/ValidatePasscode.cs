@@ -42,13 +42,13 @@ public class ValidatePasscode : MonoBehaviour
 
         if (string.IsNullOrEmpty(www.error))
         {
-            var obj = new ConfigNode(www.text, -2, false, false);
+            var obj = new JSONObject(www.text, -2, false, false);
 
             Debug.Log(www.text);
 
-            Debug.Log("result  " + obj["result"].Number.ToString());
+            Debug.Log("result  " + obj["result"].n.ToString());
 
-            switch ((int)obj["result"].Number)
+            switch ((int)obj["result"].n)
             {
                 case 0: OnPasscodeValidateFailed(); break;
             }

@@ -29,7 +29,7 @@ public class VideoBox : MonoBehaviour
     public void Load()
     {
         // Looks up the URL by stream id; the null check covers only the list, not a missing key.
-        media.m_strFileName = VideoStreamsList.streams?[streamId].Url;
+        media.m_strFileName = VideoStreamsList.streams?[streamId].str;
         isLoading = true;
         isLoaded = false;
         isError = false;

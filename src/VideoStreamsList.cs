@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// </summary>
 public class VideoStreamsList : MonoBehaviour
 {
-    public static ES3Object streams;
+    public static JSONObject streams;
 
     void Start()
 	{
@@ -46,8 +46,8 @@ public class VideoStreamsList : MonoBehaviour
 			}
 			else
 			{
-				ES3Object resp = new ES3Object(request.downloadHandler.text);
-				int success = (int)resp["success"];
+				JSONObject resp = new JSONObject(request.downloadHandler.text);
+				int success = (int)resp["success"].n;
 				Debug.Log("success " + success.ToString()); 
 				if (success == 1)
 				{

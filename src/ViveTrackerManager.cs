@@ -138,20 +138,20 @@ public class ViveTrackerManager : MonoBehaviour
     /// Each of the twelve tracker names is looked up, and its flag is set before any prefab is
     /// created.
     /// </summary>
-    public void ApplyTrackerStates(ConfigNode trackers)
+    public void ApplyTrackerStates(JSONObject trackers)
     {
-        leftElbowConnected = trackers["leftelbow"].isTracked;
-        rightElbowConnected = trackers["rightelbow"].isTracked;
-        leftFootConnected = trackers["leftfoot"].isTracked;
-        rightFootConnected = trackers["rightfoot"].isTracked;
-        leftShoulderConnected = trackers["leftshoulder"].isTracked;
-        rightShoulderConnected = trackers["rightshoulder"].isTracked;
-        leftKneeConnected = trackers["leftknee"].isTracked;
-        rightKneeConnected = trackers["rightknee"].isTracked;
-        waistConnected = trackers["waist"].isTracked;
-        chestConnected = trackers["chest"].isTracked;
-        cameraConnected = trackers["camera"].isTracked;
-        keyboardConnected = trackers["keyboard"].isTracked;
+        leftElbowConnected = trackers["leftelbow"].b;
+        rightElbowConnected = trackers["rightelbow"].b;
+        leftFootConnected = trackers["leftfoot"].b;
+        rightFootConnected = trackers["rightfoot"].b;
+        leftShoulderConnected = trackers["leftshoulder"].b;
+        rightShoulderConnected = trackers["rightshoulder"].b;
+        leftKneeConnected = trackers["leftknee"].b;
+        rightKneeConnected = trackers["rightknee"].b;
+        waistConnected = trackers["waist"].b;
+        chestConnected = trackers["chest"].b;
+        cameraConnected = trackers["camera"].b;
+        keyboardConnected = trackers["keyboard"].b;
 
 
         if (leftElbowConnected)

@@ -155,7 +155,7 @@ public class WarningMessages : MonoBehaviour
             case Warnings.Takeoff:
                 // The "startmessage" config entry switches between takeoff and session wording;
                 // the audio in Update makes the same check so sound and text agree.
-                if (ConfigLoader.configData["messages"]["startmessage"].Value == "takeoff")
+                if (ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
                 {
                     _warningMessage.Text = "Takeoff Started";
                 }
@@ -226,7 +226,7 @@ public class WarningMessages : MonoBehaviour
 
                 break;
             case Warnings.ReturningToBase:
-                if (ConfigLoader.configData["messages"]["startmessage"].Value == "takeoff")
+                if (ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
                 {
                     _warningMessage.Text = "Returning To Base";
                 }
@@ -384,7 +384,7 @@ public class WarningMessages : MonoBehaviour
                     case Warnings.Takeoff:
                         // Mirrors the text choice in showWarningMessage so the clip matches the
                         // displayed wording.
-                        if (ConfigLoader.configData["messages"]["startmessage"].Value == "takeoff")
+                        if (ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
                         {
                             SoundManager.instance.PlayAudio(takeOffClip, true);
                         }
@@ -440,7 +440,7 @@ public class WarningMessages : MonoBehaviour
 
                         break;
                     case Warnings.ReturningToBase:
-                        if (ConfigLoader.configData["messages"]["startmessage"].Value == "takeoff")
+                        if (ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
                         {
                             SoundManager.instance.PlayAudio(ReturningToBaseClip, true);
                         }

@@ -42,7 +42,7 @@ public class WeatherReport : MonoBehaviour
     /// </summary>
     private bool isMetric = false;
 
-    CustomJsonReader weatherReport = null;
+    JSONObject weatherReport = null;
 
     // Start is called before the first frame update
     void Start()
@@ -95,7 +95,7 @@ public class WeatherReport : MonoBehaviour
                     SmartfoxManager.instance.sfsPublicMessages.SendRaceWeatherInfoRequest(txt);
                 }
 
-                weatherReport = new CustomJsonReader(txt);
+                weatherReport = new JSONObject(txt);
 
                 UpdateValues();
             }
@@ -174,7 +174,7 @@ public class WeatherReport : MonoBehaviour
             // the previous value.
             if (weatherReport["info"].HasField("wind_deg"))
             {
-                windDirectionText.text = weatherReport["info"]["wind_deg"].s;
+                windDirectionText.text = weatherReport["info"]["wind_deg"].str;
             }
             humidityText.text = weatherReport["info"]["humidity"].n.ToString() + "%";
             rainText.text = weatherReport["info"]["rain"].n.ToString() + "%";
@@ -193,7 +193,7 @@ public class WeatherReport : MonoBehaviour
         if (RacingManager.weatherReport != null)
         {
             string weatherText = RacingManager.weatherReport.GetUtfString("report");
-            weatherReport = new CustomJsonReader(weatherText);
+            weatherReport = new JSONObject(weatherText);
 
             UpdateValues();
         }

@@ -95,7 +95,7 @@ public class XRManager : MonoBehaviour
 
     public ControllerType controllerType;
 
-    public static XrType xrType;
+    public static XRType xrType;
 
     void Awake()
     {

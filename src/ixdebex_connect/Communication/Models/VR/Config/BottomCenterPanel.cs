@@ -21,10 +21,10 @@ namespace ixdebex_connect.Communication.Models.VR.Config
         private void Awake()
         {
 
-            if (ConfigLoader.configData.Has("autoflight"))
+            if (ConfigLoader.configData.HasField("autoflight"))
             {
                 // A false isManual hides the mission tab and switches to the markers page.
-                bool autoFlight = ConfigLoader.configData["autoflight"].isManual;
+                bool autoFlight = ConfigLoader.configData["autoflight"].b;
                 autoMissionTab.SetActive(autoFlight);
                 if (!autoFlight)
                 {

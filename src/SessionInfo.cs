@@ -1,0 +1,6 @@
+/// <summary>
+/// Held by GameManager as session state; no member of it is read yet.
+/// </summary>
+public class SessionInfo
+{
+}

@@ -1,0 +1,66 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static SceneBuilder;
+
+/// <summary>Start the app and accept the terms; use a private server (jobs A1, A2).</summary>
+public class StartUpTests : StartTest
+{
+    [Fact]
+    public void SplashHandsOnToLoadingAfterOneSecond()
+    {
+        Launch();
+        Engine.Seconds(0.9f);
+        Assert.Equal(Scenes.First, Scene);
+        Engine.Seconds(0.2f);
+        Assert.Equal("Loading2d", Scene);
+    }
+}
+
+/// <summary>Use a private server (job A2): the settings popup opens with the I key and keeps the choice.</summary>
+public class ServerSettingsTests : StartTest
+{
+    [Fact]
+    public void SaveStoresThePrivateServerAndTheNextStartOpensThePopupWithIt()
+    {
+        Launch();
+        RunUntilScene("Loading2d");
+        var settings = Find<ServerSettingsPopup>();
+        var popup = (GameObject)settings.Get("popupObject");
+        popup.SetActive(true);
+        ((TMPro.TMP_InputField)settings.Get("inputField")).text = "127.0.0.1:8085";
+        ((Toggle)settings.Get("privateToggle")).isOn = true;
+        Find<Button>("Save").Click();
+        Engine.Seconds(0.4f);
+
+        Assert.False(popup.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("prs_selected"));
+        Assert.Equal("127.0.0.1:8085", PlayerPrefs.GetString("serverip"));
+
+        Restart();
+        ServerSettingsPopup.privateServerSelected = 0;
+        RunUntilScene("Loading2d");
+        Engine.Frames(2);
+        settings = Find<ServerSettingsPopup>();
+        Assert.Equal(1, ServerSettingsPopup.privateServerSelected);
+        Assert.Equal("127.0.0.1:8085", ServerSettingsPopup.serverip);
+        Assert.True(((GameObject)settings.Get("popupObject")).activeSelf);
+        Assert.True(((Toggle)settings.Get("privateToggle")).isOn);
+    }
+
+    [Fact]
+    public void CloseKeepsTheChoiceForThisRunOnly()
+    {
+        Launch();
+        RunUntilScene("Loading2d");
+        var settings = Find<ServerSettingsPopup>();
+        ((TMPro.TMP_InputField)settings.Get("inputField")).text = "127.0.0.1:9000";
+        ((Toggle)settings.Get("privateToggle")).isOn = true;
+        settings.CloseClicked();
+
+        Assert.Equal(1, ServerSettingsPopup.privateServerSelected);
+        Assert.Equal("127.0.0.1:9000", ServerSettingsPopup.serverip);
+        Assert.False(PlayerPrefs.HasKey("prs_selected"));
+    }
+}
