@@ -12,7 +12,7 @@ public class ClientARObjectManager : MonoBehaviour
     private Dictionary<int, GameObject> instObjectDict = new Dictionary<int, GameObject>();
     private Dictionary<int, ARObject> arObjectDictionary = new Dictionary<int, ARObject>();
 
-    Dictionary<WeaponCategory, WeaponSettings> weaponSettings = new Dictionary<WeaponCategory, WeaponSettings>();
+    Dictionary<WeaponType, WeaponSettings> weaponSettings = new Dictionary<WeaponType, WeaponSettings>();
 
     public List<Weapon> enegyBalls = new List<Weapon>();
     public List<Collectable> ringCollection = new List<Collectable>();
@@ -101,7 +101,7 @@ public class ClientARObjectManager : MonoBehaviour
             // Replaced wholesale, so settings for a category are absent until the download
             // succeeds. GetWeaponSettings throws until then, and Add throws if a weapon name
             // repeats.
-            weaponSettings = new Dictionary<WeaponCategory, WeaponSettings>();
+            weaponSettings = new Dictionary<WeaponType, WeaponSettings>();
             JSONObject someObj = new JSONObject(jsonData, -2, false, false);
             for (int i = 0; i < someObj["info"].Count; i++)
             {
@@ -123,17 +123,17 @@ public class ClientARObjectManager : MonoBehaviour
                 settings.dragForce = (float)someObj["info"][i]["levels"][0]["drag_force"].n;
                 if (someObj["info"][i]["name"].str == "Missile")
                 {
-                    weaponSettings.Add(WeaponCategory.Missile, settings);
+                    weaponSettings.Add(WeaponType.Missile, settings);
                     missileSalvo = settings.noOfshotsPerSalvo;
                     missileLoadingTime = settings.salvoLoadingTime;
                 }
                 else if (someObj["info"][i]["name"].str == "Lazer")
                 {
-                    weaponSettings.Add(WeaponCategory.Lazer, settings);
+                    weaponSettings.Add(WeaponType.Lazer, settings);
                 }
                 else if (someObj["info"][i]["name"].str == "Flare")
                 {
-                    weaponSettings.Add(WeaponCategory.Flare, settings);
+                    weaponSettings.Add(WeaponType.Flare, settings);
                     flareSalvo = settings.noOfshotsPerSalvo;
                     flareLoadingTime = settings.salvoLoadingTime;
                 }
@@ -141,13 +141,13 @@ public class ClientARObjectManager : MonoBehaviour
                 // mutually exclusive, so behaviour matches.
                 if (someObj["info"][i]["name"].str == "Energy Balls")
                 {
-                    weaponSettings.Add(WeaponCategory.EnergyBall, settings);
+                    weaponSettings.Add(WeaponType.EnergyBall, settings);
                 }
             }
             WeaponSelection.instance.RefreshWeapons();
         }
     }
-    public WeaponSettings GetWeaponSettings(WeaponCategory category)
+    public WeaponSettings GetWeaponSettings(WeaponType category)
     {
         // Throws KeyNotFoundException for a category with no downloaded settings.
         return weaponSettings[category];
@@ -526,17 +526,17 @@ public class ClientARObjectManager : MonoBehaviour
         float velZ = response.GetFloat("vz");
 
         int targetObjectID = response.GetInt("targetobjectId");
-        WeaponCategory weaponType = (WeaponCategory)response.GetInt("weaponType");
+        WeaponType weaponType = (WeaponType)response.GetInt("weaponType");
 
         // Any category other than Missile or Flare, including EnergyBall, is shown with the laser
         // prefab and sound.
         GameObject weaponPrefab = laserPrefab;
-        if (weaponType == WeaponCategory.Missile)
+        if (weaponType == WeaponType.Missile)
         {
             weaponPrefab = missilePrefab;
             SoundManager.instance.PlaySfx(missileClip);
         }
-        else if (weaponType == WeaponCategory.Flare)
+        else if (weaponType == WeaponType.Flare)
         {
             weaponPrefab = flarePrefab;
             SoundManager.instance.PlaySfx(flareClip);
@@ -557,7 +557,7 @@ public class ClientARObjectManager : MonoBehaviour
         // -1 means an untargeted shot. Any other id must exist locally or the lookup throws.
         if (targetObjectID != -1 && arObjectDictionary[targetObjectID] != null)
         {
-            missileGameObject.GetComponent<MissileBehaviours.Controller.MissileController>().target = arObjectDictionary[targetObjectID].transform;
+            missileGameObject.GetComponent<MissileBehaviours.Controller.MissileController>().Target = arObjectDictionary[targetObjectID].transform;
         }
         missileGameObject.transform.localScale = Vector3.one * GameStateManager.defenceObjectsScaleFactor;
     }

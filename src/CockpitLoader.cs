@@ -29,7 +29,7 @@ public class CockpitLoader : MonoBehaviour
     public static GameObject pilotcockPit;
     public static SimulationManager simulationManager;
     public static CockpitLoader instance;
-    public MediaPlayerCtrl.FFmpegError videoErrorCode;
+    public MediaPlayerCtrl.MEDIA_ERROR videoErrorCode;
     public MediaPlayerCtrl groundCameraPlayer;
     public static WebRTCPlayer webRTCPlayer;
     bool isLoaded = false;
@@ -212,7 +212,7 @@ public class CockpitLoader : MonoBehaviour
         }
         WebRTCPlayer net_player = player.GetComponent<WebRTCPlayer>();
         net_player.streamingId = hq.uqd;
-        net_player.Play();
+        net_player.InitializedStreaming();
         webRTCPlayer = net_player;
         isVideoLoaded = true;
     }

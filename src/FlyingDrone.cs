@@ -103,7 +103,7 @@ public class FlyingDrone : MonoBehaviour
 
                             // The eased value is divided by flyTime to give a spline fraction from
                             // 0 to 1.
-                            transform.position = math.mSpline.GetPositionOnSplineByControlPointAndT(BansheeGz.BGSpline.Curve.BGCurve.Field.Position, spd / flyTime);
+                            transform.position = math.CalcByDistanceRatio(BansheeGz.BGSpline.Curve.CurveEvaluator.SplineProperty.Position, spd / flyTime);
                             if (_speed > flyTime)
                             {
                                    droneState = DroneState.Wait;
@@ -133,7 +133,7 @@ public class FlyingDrone : MonoBehaviour
                             }
                             // The return path is not eased, so the drone moves at constant speed
                             // except below 2.5, where it goes at half rate.
-                            transform.position = math.mSpline.GetPositionOnSplineByControlPointAndT(BansheeGz.BGSpline.Curve.BGCurve.Field.Position, _speed / flyTime);
+                            transform.position = math.CalcByDistanceRatio(BansheeGz.BGSpline.Curve.CurveEvaluator.SplineProperty.Position, _speed / flyTime);
                             // A final negative fraction may be passed to the spline on the last
                             // frame before the state resets.
                             if (_speed < 0)

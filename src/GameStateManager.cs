@@ -24,8 +24,8 @@ public class GameStateManager : MonoBehaviour
 
 
     // ---------------------       Game Progress Status         -----------------
-    public gameStates gameState = gameStates.CodeEntry;
-    public gameStates nextState = gameStates.CodeEntry;
+    public RoomView gameState = RoomView.CodeEntry;
+    public RoomView nextState = RoomView.CodeEntry;
     /// <summary>
     /// Mode IDs are compared as strings against gameMode.
     /// </summary>
@@ -274,7 +274,7 @@ public class GameStateManager : MonoBehaviour
 
                 if (LoadScene())
                 {
-                    if (gameState == gameStates.MissionRoom)
+                    if (gameState == RoomView.MissionRoom)
                     {
                         curState = states.Waiting;
                         // MissionRoom waits 5 s after loading, and every other scene waits 1 s.
@@ -300,7 +300,7 @@ public class GameStateManager : MonoBehaviour
 
                 Transform camT = CameraController.Instance.transform;
 
-                if (gameState == gameStates.ControlRoom)
+                if (gameState == RoomView.ControlRoom)
                 {
                     camT.localPosition = Vector3.zero;
                     camT.rotation = Quaternion.identity;
@@ -314,7 +314,7 @@ public class GameStateManager : MonoBehaviour
                     return;
                 }
 
-                if (gameState == gameStates.CodeEntry)
+                if (gameState == RoomView.CodeEntry)
                 {                  
                     CameraController.Instance.foceCameraDefault();
                     return;
@@ -368,7 +368,7 @@ public class GameStateManager : MonoBehaviour
                     // fully finished.
                     AvatarManager.Instance.SetAvatars(true);
 
-                    if (gameState == gameStates.Cockpit)
+                    if (gameState == RoomView.Cockpit)
                     {
                         RalveLixInputManager.leftStickMovementEnable = true;
                         droneSound.SetActive(true);
@@ -402,18 +402,18 @@ public class GameStateManager : MonoBehaviour
         {
             // Checks both fields, so nothing happens while a change to the room is already queued
             // or once it is reached.
-            if (nextState != gameStates.ControlRoom && gameState != gameStates.ControlRoom)
+            if (nextState != RoomView.ControlRoom && gameState != RoomView.ControlRoom)
             {
-                changeState(gameStates.ControlRoom);
+                changeState(RoomView.ControlRoom);
                 // A fresh MissionState and a cleared server state are only set when a change is
                 // actually requested.
                 droneMissionState = new MissionState();
                 SmartfoxManager.instance.gameState = null;
             }
         }
-        else if (nextState != gameStates.MissionRoom && gameState != gameStates.MissionRoom)
+        else if (nextState != RoomView.MissionRoom && gameState != RoomView.MissionRoom)
         {
-            changeState(gameStates.MissionRoom);
+            changeState(RoomView.MissionRoom);
             droneMissionState = new MissionState();
             SmartfoxManager.instance.gameState = null;
         }
@@ -427,7 +427,7 @@ public class GameStateManager : MonoBehaviour
 
     public void toCockpit()
     {
-        changeState(gameStates.Cockpit);
+        changeState(RoomView.Cockpit);
         if (CockpitModeManager.onlineFlag)
         {
             SmartfoxManager.instance.Server_To_Client(true);
@@ -461,7 +461,7 @@ public class GameStateManager : MonoBehaviour
         }
         messageString = null;
         Debug.Log("change to code entry");
-        changeState(gameStates.CodeEntry);
+        changeState(RoomView.CodeEntry);
     }
 
     public void restartCockpit()
@@ -469,14 +469,14 @@ public class GameStateManager : MonoBehaviour
         CockpitModeManager.retryCount = 0;
         // If a change to Cockpit is already queued, changeState does nothing, but the server
         // notification below is still sent.
-        changeState(gameStates.Cockpit);
+        changeState(RoomView.Cockpit);
         if (!CockpitModeManager.isMissionRoomHost || CockpitModeManager.onlineFlag)
         {
             SmartfoxManager.instance.Server_To_Client(true);
         }
     }
 
-    void changeState(gameStates tg)
+    void changeState(RoomView tg)
     {
         Debug.Log("Change State" + tg.ToString());
 
@@ -488,11 +488,11 @@ public class GameStateManager : MonoBehaviour
 
         nextState = tg;
 
-        if(nextState == gameStates.CodeEntry)
+        if(nextState == RoomView.CodeEntry)
         {
             SoundManager.instance.setMPVolume(0.1f);
         }
-        else if (nextState == gameStates.MissionRoom)
+        else if (nextState == RoomView.MissionRoom)
         {
             if (!IsMission)
             {
@@ -503,7 +503,7 @@ public class GameStateManager : MonoBehaviour
                 SoundManager.instance.setMMPSEVolume(0.1f);
             }
         }
-        else if (nextState == gameStates.Cockpit)
+        else if (nextState == RoomView.Cockpit)
         {
             if (!IsMission)
             {
@@ -544,7 +544,7 @@ public class GameStateManager : MonoBehaviour
 
         // The virtual objects and drone sound are switched off when leaving for the mission room
         // or code entry. Entering the cockpit turns the sound back on after the fade.
-        if (nextState == gameStates.MissionRoom || nextState == gameStates.CodeEntry)
+        if (nextState == RoomView.MissionRoom || nextState == RoomView.CodeEntry)
         {
             virtualObject.SetActive(false);
             droneSound.SetActive(false);
@@ -553,7 +553,7 @@ public class GameStateManager : MonoBehaviour
 
     public bool IsScene3D()
     {
-        if (gameState != gameStates.CodeEntry)
+        if (gameState != RoomView.CodeEntry)
         {
             return true;
         }
@@ -565,12 +565,12 @@ public class GameStateManager : MonoBehaviour
 
     public bool IsCockpit()
     {
-        return gameState == gameStates.Cockpit;
+        return gameState == RoomView.Cockpit;
     }
 
     public bool IsChangingToCockpit()
     {
-        return (nextState == gameStates.Cockpit || gameState == gameStates.Cockpit);
+        return (nextState == RoomView.Cockpit || gameState == RoomView.Cockpit);
     }
 
     public bool Loading()
@@ -592,7 +592,7 @@ public class GameStateManager : MonoBehaviour
 
         switch (gameState)
         {
-            case gameStates.CodeEntry:
+            case RoomView.CodeEntry:
                 HapticsManager.isInsideCockpit = false;
                 Debug.Log("loading code entry ");
                 cockpitLoader.FlushResources();
@@ -620,7 +620,7 @@ public class GameStateManager : MonoBehaviour
                 }
 
                 return true;
-            case gameStates.Cockpit:
+            case RoomView.Cockpit:
 
                 // The cockpit waits for both the map download and the config. Until both are ready
                 // this returns false, and the loading screen stays up.
@@ -690,7 +690,7 @@ public class GameStateManager : MonoBehaviour
                 }
 
                 break;
-            case gameStates.MissionRoom:
+            case RoomView.MissionRoom:
                 HapticsManager.isInsideCockpit = false;
 
                 if (!isMapLoaded || !ConfigLoader.IsLoaded)
@@ -740,7 +740,7 @@ public class GameStateManager : MonoBehaviour
 
 
                 return true;
-            case gameStates.ControlRoom:
+            case RoomView.ControlRoom:
                 HapticsManager.isInsideCockpit = false;
 
                 // Cockpit resources are released before every non-cockpit scene.

@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using UnityStandardAssets.Utility;
 using Random = UnityEngine.Random;
 using Sfs2X.Entities.Data;
 

@@ -26,10 +26,10 @@ public class PilotCockpitUI : MonoBehaviour
     [SerializeField]
     private float ammoValue;
 
-    public gw weaponSelected;
+    public WeaponType weaponSelected;
 
-    public gw weaponSelectedLeft;
-    public gw weaponSelectedRight;
+    public WeaponType weaponSelectedLeft;
+    public WeaponType weaponSelectedRight;
 
     [Header("Flat screen")]
     [SerializeField]
@@ -667,7 +667,7 @@ public class PilotCockpitUI : MonoBehaviour
         {
             return;
         }
-        weaponSelected = gw.Lazer;
+        weaponSelected = WeaponType.Lazer;
 
         laserSelect.isOn = true;
 
@@ -683,7 +683,7 @@ public class PilotCockpitUI : MonoBehaviour
         {
             return;
         }
-        weaponSelected = gw.Missile;
+        weaponSelected = WeaponType.Missile;
 
         missileSelect.isOn = true;
 
@@ -697,7 +697,7 @@ public class PilotCockpitUI : MonoBehaviour
         {
             return;
         }
-        weaponSelected = gw.Flare;
+        weaponSelected = WeaponType.Flare;
 
         flareSelect.isOn = true;
         syncSelectedWeapon();
@@ -736,12 +736,12 @@ public class PilotCockpitUI : MonoBehaviour
     {
         if (isfsobject.GetBool("isLeft"))
         {
-            weaponSelectedLeft = (gw)isfsobject.GetInt("Selected");
+            weaponSelectedLeft = (WeaponType)isfsobject.GetInt("Selected");
 
         }
         else
         {
-            weaponSelectedRight = (gw)isfsobject.GetInt("Selected");
+            weaponSelectedRight = (WeaponType)isfsobject.GetInt("Selected");
         }
 
         OnSelectionChanged();
@@ -766,11 +766,11 @@ public class PilotCockpitUI : MonoBehaviour
     /// Dot positions line up with the three weapon rows, with x mirrored between the left (-37) and
     /// right (37) sides.
     /// </summary>
-    void WeaponChange(gw weapon,bool left)
+    void WeaponChange(WeaponType weapon,bool left)
     {
         switch (weapon)
         {
-            case gw.Lazer:
+            case WeaponType.Lazer:
                 laserSelect.isOn = true;
                 if (left)
                 {
@@ -782,7 +782,7 @@ public class PilotCockpitUI : MonoBehaviour
                 }
 
                 break;
-            case gw.Missile:
+            case WeaponType.Missile:
                 missileSelect.isOn = true;
                 if (left)
                 {
@@ -794,7 +794,7 @@ public class PilotCockpitUI : MonoBehaviour
                 }
 
                     break;
-            case gw.Flare:
+            case WeaponType.Flare:
                 flareSelect.isOn = true;
                 if (left)
                 {
@@ -1474,7 +1474,7 @@ public class PilotCockpitUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Cycles through the weapons assuming the gw values are 0, 1 and 2, wrapping Flare to Lazer
+    /// Cycles through the weapons assuming the WeaponType values are 0, 1 and 2, wrapping Flare to Lazer
     /// and back.
     /// </summary>
     public void ChangeWeaponSelection(int dir)
@@ -1482,30 +1482,30 @@ public class PilotCockpitUI : MonoBehaviour
         Debug.Log("Weapon Sel "+ dir.ToString() + " "+ weaponSelected.ToString());
         if (dir > 0)
         {
-            weaponSelected = (gw)(int)(weaponSelected + 1);
+            weaponSelected = (WeaponType)(int)(weaponSelected + 1);
             if ((int)weaponSelected > 2)
             {
-                weaponSelected =gw.Lazer;
+                weaponSelected =WeaponType.Lazer;
             }
         }
         else if (dir < 0)
         {
-            weaponSelected = (gw)(int)(weaponSelected - 1);
+            weaponSelected = (WeaponType)(int)(weaponSelected - 1);
             if ((int)weaponSelected < 0)
             {
-                weaponSelected =gw.Flare;
+                weaponSelected =WeaponType.Flare;
             }
         }
 
         switch (weaponSelected)
         {
-            case gw.Lazer:
+            case WeaponType.Lazer:
                 laserSelect.isOn = true;
                 break;
-            case gw.Missile:
+            case WeaponType.Missile:
                 missileSelect.isOn = true;
                 break;
-            case gw.Flare:
+            case WeaponType.Flare:
                 flareSelect.isOn = true;
                 break;
         }

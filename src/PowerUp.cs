@@ -28,7 +28,7 @@ public class PowerUp : MonoBehaviour
         clock += Time.deltaTime;
         // clock / 3 maps three seconds onto the curve's full length. The object is destroyed just
         // after 2.9 s, at a ratio of about 0.97.
-        transform.position = math.Math.CalcByDistanceRatio(BGCurveBaseMath.Field.Position, clock / 3, false);
+        transform.position = math.CalcByDistanceRatio(CurveEvaluator.SplineProperty.Position, clock / 3, false);
 
         if(clock > 2.9f)
         {

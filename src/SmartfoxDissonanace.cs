@@ -191,7 +191,7 @@ public class SmartfoxDissonanace : MonoBehaviour
         userData.PutInt("sid", sfs.MySelf.Id);
         userData.PutBool("ob", GlobalInfo.isObserver);
         userData.PutBool("isLeft", GlobalInfo.isLeft);
-        CodecSettings codecSettings = voipNetwork.CodecSettings;
+        CodecSettings codecSettings = voipNetwork.Codec;
         userData.PutByte("Codec", (byte)codecSettings.Codec);
         userData.PutInt("FrameSize", (int)codecSettings.FrameSize);
         userData.PutInt("SampleRate", codecSettings.SampleRate);
@@ -616,7 +616,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             {
                 return;
             }
-            voipNetwork.PlayP2PVoice(code, recvBytes.Bytes, userId);
+            voipNetwork.ReceiveVoiceData(code, recvBytes.Bytes, userId);
         }
         else if(cmd == "$Udp.av")
         {
@@ -738,7 +738,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             SFSObject data = (SFSObject)evt.Params["data"];
             ByteArray recvBytes = data.GetByteArray("da");
             int code = data.GetInt("code");
-            voipNetwork.PlayP2PVoice(code, recvBytes.Bytes, sender.Id);
+            voipNetwork.ReceiveVoiceData(code, recvBytes.Bytes, sender.Id);
             return;
         }
 
@@ -955,7 +955,7 @@ public class SmartfoxDissonanace : MonoBehaviour
                 int frameSize = dataObj.GetInt("FrameSize");
                 int SampleRate = dataObj.GetInt("SampleRate");
                 CodecSettings codecSettings = new CodecSettings((Codec)codec, (UInt32)frameSize, SampleRate);
-                voipNetwork.AddP2PClient(user.Id.ToString(), codecSettings, sourcePostion);
+                voipNetwork.RaiseSpeechStarted(user.Id.ToString(), codecSettings, sourcePostion);
             }
         }
 
@@ -1033,7 +1033,7 @@ public class SmartfoxDissonanace : MonoBehaviour
                     int frameSize = dataObj.GetInt("FrameSize");
                     int SampleRate = dataObj.GetInt("SampleRate");
                     CodecSettings codecSettings = new CodecSettings((Codec)codec, (UInt32)frameSize, SampleRate);
-                    voipNetwork.AddP2PClient(user.Id.ToString(), codecSettings, sourcePostion);
+                    voipNetwork.RaiseSpeechStarted(user.Id.ToString(), codecSettings, sourcePostion);
                 }
 
 

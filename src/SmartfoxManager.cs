@@ -234,7 +234,7 @@ public class SmartfoxManager : MonoBehaviour
         sfso.PutInt("pfType", GameConfigurations.isVRPlayer);
         if( voipNetwork != null)
         {
-            var settings = voipNetwork.Settings;
+            var settings = voipNetwork.Codec;
             sfso.PutByte("Codec", (byte)settings.Codec);
             sfso.PutInt("FrameSize", (int)settings.FrameSize);
             sfso.PutInt("SampleRate", settings.SampleRate);
@@ -1527,7 +1527,7 @@ public class SmartfoxManager : MonoBehaviour
             ByteArray bytedata = data.GetByteArray("da");
             int frameNumber = data.GetInt("code");
             int id2 = data.GetInt("sfsUserId");
-            voipNetwork.HandleAudio_Data(frameNumber, bytedata.Bytes, id2);
+            voipNetwork.ReceiveVoiceData(frameNumber, bytedata.Bytes, id2);
         }
         if (sender.Id == sfs.MySelf.Id)
         {
@@ -1727,11 +1727,11 @@ public class SmartfoxManager : MonoBehaviour
                 {
                     code = data.GetByte("c");
                 }
-                CodecSettings s = new CodecSettings((Dissonance.Audio.Codecs.Codec)code, voipNetwork.Settings.FrameSize, voipNetwork.Settings.SampleRate);
-                voipNetwork.Handle_PeerPlayer(id2.ToString(), s ,pos);
+                CodecSettings s = new CodecSettings((Dissonance.Audio.Codecs.Codec)code, voipNetwork.Codec.FrameSize, voipNetwork.Codec.SampleRate);
+                voipNetwork.RaiseSpeechStarted(id2.ToString(), s ,pos);
                 voiceUsers.Add(id2);
             }
-            voipNetwork.HandleAudio_Data(frameNumber, data.GetByteArray("da").Bytes, id2);
+            voipNetwork.ReceiveVoiceData(frameNumber, data.GetByteArray("da").Bytes, id2);
             return;
         }
         else if(cmd == "$Udp.av")
@@ -2213,7 +2213,7 @@ public class SmartfoxManager : MonoBehaviour
         }
         foreach (var item in voiceUsers)
         {
-            voipNetwork.Handle_PeerLeft(item.ToString());
+            voipNetwork.RaiseSpeechStopped(item.ToString());
         }
         voiceUsers.Clear();
         ConfigLoader.Reset();
@@ -2656,7 +2656,7 @@ public class SmartfoxManager : MonoBehaviour
             var data = (SFSObject)evt.Params["data"];
             ByteArray bytedata = data.GetByteArray("da");
             int frameNumber = data.GetInt("code");
-            voipNetwork.HandleAudio_Data(frameNumber, bytedata.Bytes, sender.Id);
+            voipNetwork.ReceiveVoiceData(frameNumber, bytedata.Bytes, sender.Id);
             return;
         }
         if (message == "rssi")
@@ -2774,11 +2774,11 @@ public class SmartfoxManager : MonoBehaviour
             {
                 code = data.GetByte("c");
             }
-            CodecSettings settings = new CodecSettings((Dissonance.Audio.Codecs.Codec)code, voipNetwork.Settings.FrameSize, voipNetwork.Settings.SampleRate);
-            voipNetwork.Handle_PeerPlayer(userId.ToString(), settings, pos);
+            CodecSettings settings = new CodecSettings((Dissonance.Audio.Codecs.Codec)code, voipNetwork.Codec.FrameSize, voipNetwork.Codec.SampleRate);
+            voipNetwork.RaiseSpeechStarted(userId.ToString(), settings, pos);
             voiceUsers.Add(userId);
         }
-        voipNetwork.HandleAudio_Data(frameNumber, bytedata.Bytes, userId);
+        voipNetwork.ReceiveVoiceData(frameNumber, bytedata.Bytes, userId);
     }
 
     void OnUserEnterRoom(BaseEvent evt)
@@ -2896,7 +2896,7 @@ public class SmartfoxManager : MonoBehaviour
         }
         if (voiceUsers.Contains(user.Id))
         {
-            voipNetwork.Handle_PeerLeft(user.Id.ToString());
+            voipNetwork.RaiseSpeechStopped(user.Id.ToString());
             voiceUsers.Remove(user.Id);
         }
     }
@@ -2932,7 +2932,7 @@ public class SmartfoxManager : MonoBehaviour
         d.PutInt("uId", sfs.MySelf.Id);
         d.PutInt("ut", 1);//audio
 
-        d.PutByte("c", (byte)voipNetwork.Settings.Codec);
+        d.PutByte("c", (byte)voipNetwork.Codec.Codec);
 
         sendCommand("au", d);
     }

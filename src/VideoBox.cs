@@ -53,7 +53,7 @@ public class VideoBox : MonoBehaviour
     }
 
     // Handle error in video loading
-    void OnLoadingError(MediaPlayerCtrl.MEDIAPLAYER_ERROR errorCode, MediaPlayerCtrl.MEDIAPLAYER_ERROR errorCodeExtension)
+    void OnLoadingError(MediaPlayerCtrl.MEDIA_ERROR errorCode, MediaPlayerCtrl.MEDIA_ERROR errorCodeExtension)
     {
         isError = true;
         isLoading = false;

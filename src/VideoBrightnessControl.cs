@@ -21,7 +21,7 @@ public class VideoBrightnessControl : MonoBehaviour
         img = GetComponent<Image>();
         Network.RoomVariablesManager.instance.Subscribe("torchlevel", OnTorchLevelChanged);
         // Observer and public observer roles see the level but cannot change it.
-        if (GlobalConfig.observerRole != Defines.ObserverRole.OBSERVER && GlobalConfig.observerRole != Defines.ObserverRole.PUBLIC_OBSERVER)
+        if (GlobalConfig.observerRole != CrewRole.OBSERVER && GlobalConfig.observerRole != CrewRole.PUBLIC_OBSERVER)
         {
             GetComponent<Button>().onClick.AddListener(OnButtonClicked);
         }

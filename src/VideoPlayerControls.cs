@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RenderHeads.Media.AVProVideo.Demos;
 
 public class VideoPlayerControls : MonoBehaviour
 {

@@ -10,9 +10,9 @@ using Sfs2X.Requests;
 /// </summary>
 public class WeaponSelection : MonoBehaviour
 {
-    public Defines.WeaponType weaponSelected;
-    public Defines.WeaponType weaponSelectedLeft;
-    public Defines.WeaponType weaponSelectedRight;
+    public WeaponType weaponSelected;
+    public WeaponType weaponSelectedLeft;
+    public WeaponType weaponSelectedRight;
 
     [SerializeField]
     private Toggle laserSelect;
@@ -93,7 +93,7 @@ public class WeaponSelection : MonoBehaviour
         {
             return;
         }
-        weaponSelected = Defines.WeaponType.Lazer;
+        weaponSelected = WeaponType.Lazer;
         laserSelect.isOn = true;
         NotifyWeaponSelection();
         SoundManager.instance.PlayButtonClickedSound();   
@@ -105,7 +105,7 @@ public class WeaponSelection : MonoBehaviour
         {
             return;
         }
-        weaponSelected = Defines.WeaponType.Missile;
+        weaponSelected = WeaponType.Missile;
         missileSelect.isOn = true;
         NotifyWeaponSelection();
         SoundManager.instance.PlayButtonClickedSound();     
@@ -117,7 +117,7 @@ public class WeaponSelection : MonoBehaviour
         {
             return;
         }
-        weaponSelected = Defines.WeaponType.Flare;
+        weaponSelected = WeaponType.Flare;
         flareSelect.isOn = true;
         NotifyWeaponSelection();
         SoundManager.instance.PlayButtonClickedSound();
@@ -153,11 +153,11 @@ public class WeaponSelection : MonoBehaviour
     {
         if (packet.GetBool("isLeft"))
         {
-            weaponSelectedLeft = (Defines.WeaponType)packet.GetInt("Selected");
+            weaponSelectedLeft = (WeaponType)packet.GetInt("Selected");
         }
         else
         {
-            weaponSelectedRight = (Defines.WeaponType)packet.GetInt("Selected");
+            weaponSelectedRight = (WeaponType)packet.GetInt("Selected");
         }
 
         UpdateWeaponSelectDisplay();
@@ -181,11 +181,11 @@ public class WeaponSelection : MonoBehaviour
     /// <summary>
     /// Dots sit at x = -37 for left and 37 for right; y is 105 laser, 19 missile, -67 flare.
     /// </summary>
-    void SetWeaponSelectDisplay(Defines.WeaponType weapon, bool isleft)
+    void SetWeaponSelectDisplay(WeaponType weapon, bool isleft)
     {
         switch (weapon)
         {
-            case Defines.WeaponType.Lazer:
+            case WeaponType.Lazer:
                                 
                 {
                     laserSelect.isOn = true;
@@ -199,7 +199,7 @@ public class WeaponSelection : MonoBehaviour
                     }
                     break;
                 }
-            case Defines.WeaponType.Missile:
+            case WeaponType.Missile:
                 missileSelect.isOn = true;
                 {
                     if (isleft)
@@ -212,7 +212,7 @@ public class WeaponSelection : MonoBehaviour
                     }
                 }
                 break;
-            case Defines.WeaponType.Flare:
+            case WeaponType.Flare:
                 flareSelect.isOn = true;
                 {
                     if (isleft)
@@ -290,9 +290,9 @@ public class WeaponSelection : MonoBehaviour
         {
             weaponSelected+=1;
 
-            if (weaponSelected > Defines.WeaponType.Flare)
+            if (weaponSelected > WeaponType.Flare)
             {
-                weaponSelected = Defines.WeaponType.Lazer;
+                weaponSelected = WeaponType.Lazer;
             }
         }
         else if(val < 0)
@@ -301,18 +301,18 @@ public class WeaponSelection : MonoBehaviour
             // Comparing with 0 assumes Lazer is the lowest enum value.
             if (weaponSelected < 0)
             {
-                weaponSelected = Defines.WeaponType.Flare;
+                weaponSelected = WeaponType.Flare;
             }
         }
         switch (weaponSelected)
         {
-            case Defines.WeaponType.Lazer:
+            case WeaponType.Lazer:
                 laserSelect.isOn = true;
                 break;
-            case Defines.WeaponType.Missile:
+            case WeaponType.Missile:
                 missileSelect.isOn = true;
                 break;
-            case Defines.WeaponType.Flare:
+            case WeaponType.Flare:
                 flareSelect.isOn = true;
                 break;
             default:

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using SGCore.Video;
 namespace Enterprise
 {
     /// <summary>

@@ -131,13 +131,15 @@ namespace UnityEngine
         public static RenderTexture active;
         public int depth;
         public RenderTextureFormat format;
-        public bool enableRandomWrite;
+        public bool enableRandomWrite, useMipMap, autoGenerateMips;
+        public int antiAliasing = 1;
         public RenderTexture(int w, int h, int depth) { width = w; height = h; this.depth = depth; }
         public RenderTexture(int w, int h, int depth, RenderTextureFormat f) : this(w, h, depth) { format = f; }
         public bool Create() => true;
         public void Release() { }
         public bool IsCreated() => true;
         public static RenderTexture GetTemporary(int w, int h, int d = 0) => new RenderTexture(w, h, d);
+        public static RenderTexture GetTemporary(int w, int h, int d, RenderTextureFormat f) => new RenderTexture(w, h, d, f);
         public static void ReleaseTemporary(RenderTexture t) { }
     }
 
@@ -358,7 +360,7 @@ namespace UnityEngine
         public static void Blit(Texture s, RenderTexture d, Material m) { }
         public static void CopyTexture(Texture s, Texture d) { }
     }
-    public static class GL { public static void IssuePluginEvent(IntPtr f, int e) { } public static void Clear(bool d, bool c, Color col) { } }
+    public static class GL { public static void InvalidateState() { } public static void IssuePluginEvent(IntPtr f, int e) { } public static void Clear(bool d, bool c, Color col) { } }
     public static class Gizmos { public static Color color; public static void DrawLine(Vector3 a, Vector3 b) { } public static void DrawSphere(Vector3 c, float r) { } public static void DrawWireSphere(Vector3 c, float r) { } public static void DrawWireCube(Vector3 c, Vector3 s) { } public static void DrawCube(Vector3 c, Vector3 s) { } public static void DrawRay(Vector3 a, Vector3 d) { } }
 
     // Audio

@@ -26,9 +26,27 @@ namespace UnityEngine
         /// <summary>Runs at the start of each frame: finished web requests and asset loads complete here.</summary>
         internal static event Action BeforeFrame;
 
+        /// <summary>Runs continuations of async methods on the frame loop, as Unity's main-thread context does.</summary>
+        sealed class FrameContext : System.Threading.SynchronizationContext
+        {
+            internal readonly List<(System.Threading.SendOrPostCallback, object)> posted = new List<(System.Threading.SendOrPostCallback, object)>();
+            public override void Post(System.Threading.SendOrPostCallback d, object state) { lock (posted) posted.Add((d, state)); }
+            public override void Send(System.Threading.SendOrPostCallback d, object state) => d(state);
+            internal void Run()
+            {
+                (System.Threading.SendOrPostCallback, object)[] work;
+                lock (posted) { work = posted.ToArray(); posted.Clear(); }
+                foreach (var (d, state) in work)
+                    try { d(state); } catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+        static readonly FrameContext context = new FrameContext();
+
         /// <summary>Runs one frame.</summary>
         public static void Frame()
         {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            context.Run();
             Time.Advance(FrameTime);
             BeforeFrame?.Invoke();
             foreach (var t in timers.Where(t => t.time <= Time.time).ToList()) { timers.Remove(t); t.action(); }
@@ -66,6 +84,7 @@ namespace UnityEngine
         {
             foreach (var go in GameObject.Roots.ToArray()) go.DestroyNow();
             behaviours.Clear(); coroutines.Clear(); invokes.Clear(); endOfFrame.Clear(); timers.Clear();
+            lock (context.posted) context.posted.Clear();
             Time.Reset();
             QuitRequested = false;
             SceneManagement.SceneManager.Reset();

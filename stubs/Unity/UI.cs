@@ -60,8 +60,14 @@ namespace UnityEngine.EventSystems
     }
     public class AxisEventData : BaseEventData { public Vector2 moveVector; public MoveDirection moveDir; public AxisEventData(EventSystem es) : base(es) { } }
     public enum MoveDirection { Left, Up, Right, Down, None }
-    public struct RaycastResult { public GameObject gameObject; public float distance; public Vector3 worldPosition, worldNormal; public Vector2 screenPosition; public BaseRaycaster module; public bool isValid => gameObject != null; }
-    public class BaseRaycaster : UIBehaviour { }
+    public struct RaycastResult { public GameObject gameObject; public float distance; public int index; public Vector3 worldPosition, worldNormal; public Vector2 screenPosition; public BaseRaycaster module; public bool isValid => gameObject != null; }
+    public class BaseRaycaster : UIBehaviour
+    {
+        public virtual void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
+        public virtual Camera eventCamera => null;
+        public virtual int sortOrderPriority => int.MinValue;
+        public virtual int renderOrderPriority => int.MinValue;
+    }
     public class PhysicsRaycaster : BaseRaycaster { }
     public class PointerEventData : BaseEventData
     {

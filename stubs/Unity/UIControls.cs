@@ -341,7 +341,8 @@ namespace TMPro
     public enum VertexSortingOrder { Normal, Reverse }
     public class TMP_FontAsset : ScriptableObject { }
     public class TMP_SpriteAsset : ScriptableObject { }
-    public class TMP_TextInfo { public int characterCount, lineCount, wordCount, pageCount; }
+    public class TMP_TextInfo { public int characterCount, lineCount, wordCount, pageCount; public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0]; }
+    public struct TMP_CharacterInfo { public char character; public int index, lineNumber; public bool isVisible; public Vector3 bottomLeft, topLeft, topRight, bottomRight; }
 
     public abstract class TMP_Text : MaskableGraphic
     {
@@ -358,7 +359,25 @@ namespace TMPro
         public float outlineWidth;
         public int maxVisibleCharacters = 99999, maxVisibleLines = 99999, pageToDisplay = 1;
         public Vector4 margin;
-        public TMP_TextInfo textInfo => new TMP_TextInfo { characterCount = text.Length };
+        /// <summary>A plain layout: each character half the font size wide, one line per newline.</summary>
+        public TMP_TextInfo textInfo
+        {
+            get
+            {
+                var info = new TMP_TextInfo { characterCount = text.Length, characterInfo = new TMP_CharacterInfo[text.Length] };
+                float w = fontSize * 0.5f, h = fontSize * 1.2f, x = 0f;
+                int line = 0;
+                for (int i = 0; i < text.Length; i++)
+                {
+                    var bl = new Vector3(x, -h * (line + 1), 0f);
+                    info.characterInfo[i] = new TMP_CharacterInfo { character = text[i], index = i, lineNumber = line, isVisible = !char.IsWhiteSpace(text[i]),
+                        bottomLeft = bl, topLeft = bl + new Vector3(0, h, 0), topRight = bl + new Vector3(w, h, 0), bottomRight = bl + new Vector3(w, 0, 0) };
+                    if (text[i] == '\n') { line++; x = 0f; } else x += w;
+                }
+                info.lineCount = line + 1;
+                return info;
+            }
+        }
         public float preferredWidth => text.Length * fontSize * 0.5f;
         public float preferredHeight => fontSize * 1.2f;
         public Bounds textBounds => new Bounds(Vector3.zero, new Vector3(preferredWidth, preferredHeight, 0));

@@ -58,7 +58,7 @@ namespace BansheeGz.BGSpline.Components {
 		/// <returns>number of such sections</returns>
 		public static int MarkAbsentSections(CurveEvaluator evaluator, bool[] bools){
 			var curve = evaluator.Curve;
-			IPropertyStore[] curvePoints = curve.Points;
+			BGCurvePoint[] curvePoints = curve.Points;
 			if (curvePoints.Length==0){
 				return 0;
 			}

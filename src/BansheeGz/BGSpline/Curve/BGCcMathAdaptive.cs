@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace BansheeGz.BGSpline.Curve
 {
-    public class BGCcMathAdaptive : BGCcMathAbstractHolder {
+    public class BGCcMathAdaptive : CurveEvaluator {
 
         public const float MIN = 0.1f;
         public const float MAX = 0.999975f;
@@ -18,7 +18,7 @@ namespace BansheeGz.BGSpline.Curve
         public BGCcMathAdaptive(BGCurve curve, Config config) : base(curve, config) {
             
         }
-        public override void Init(BGCcMathAbstractHolder.Config config) {
+        public override void Init(CurveEvaluator.Config config) {
             Config castConfig = (Config) config;
             //recursion
             squaredRecursion = Mathf.Clamp(castConfig.adaptiveRecursion, MIN, MAX);
@@ -34,7 +34,7 @@ namespace BansheeGz.BGSpline.Curve
             base.Init(config);
         }
 
-        protected override bool IsSplit(BGCcMathAbstractCalcThread chordCalcThread, BGCurvePointI p2, BGCurvePointI p3, int depth) {
+        protected override bool IsSplit(SplineSection chordCalcThread, BGCurvePoint p2, BGCurvePoint p3, int depth) {
             // Cached results are recomputed when indices changed or the recursion constant
             // changed.
             return chordCalcThread.NeedToSplit(p2, p3, chordCalcThread.CalcLength, indicesChanged || newRecursionConst);
@@ -42,18 +42,18 @@ namespace BansheeGz.BGSpline.Curve
         /// <summary>
         /// The adaptive algorithm always splits a section into its own segments.
         /// </summary>
-        protected override bool CheckSplitSegment(BGCcMathAbstractCalcThread chordCalcThread, BGCcMathAbstractCalcThread lengthCalcThread) {
+        protected override bool CheckSplitSegment(SplineSection chordCalcThread, SplineSection lengthCalcThread) {
             return true;
         }
 
-        protected override void AddSegmentsForSection(BGCcMathAbstractCalcThread chordCalcThread, BGCurvePointI p1, BGCurvePointI p4) {
+        protected override void AddSegmentsForSection(SplineSection chordCalcThread, BGCurvePoint p1, BGCurvePoint p4) {
             // Per-point directions are only computed during subdivision for non-uniform
             // reparametrization. The uniform case gets them from the chord directions in the
             // length pass.
             bool needNormalizeLength = reparam && !calcedConfig.uniform;
             //fill in section data
 
-            List<CcCcMathSegment> currentSegmentsList = chordCalcThread.segments;
+            List<SplinePoint> currentSegmentsList = chordCalcThread.segments;
             //clean up old data
             for (int i = 0; i < currentSegmentsList.Count; i++) {
                 poolSegments.Add(currentSegmentsList[i]);
@@ -65,16 +65,16 @@ namespace BansheeGz.BGSpline.Curve
             var c3 = chordCalcThread.c3;
             var c4 = chordCalcThread.c4;
             //adaptive algo
-            int nParts = ((chordCalcThread.fromControlType == ControlTypeEnum.Absent ? 0 : 2) + (chordCalcThread.toControlType == ControlTypeEnum.Absent ? 0 : 1));
+            int nParts = ((chordCalcThread.fromControlType == BGCurvePoint.PointState.Absent ? 0 : 2) + (chordCalcThread.toControlType == BGCurvePoint.PointState.Absent ? 0 : 1));
 
             //initial state =============
             int index = poolSegments.Count - 1;
-            CcCcMathSegment startedSegment;
+            SplinePoint startedSegment;
             if (index >= 0) {
                 startedSegment = poolSegments[index];
                 poolSegments.RemoveAt(index);
             } else {
-                startedSegment = new CcCcMathSegment();
+                startedSegment = new SplinePoint();
             }
             // The first segment always sits at the section start with length 0. The accumulated
             // lengths build on it.
@@ -96,12 +96,12 @@ namespace BansheeGz.BGSpline.Curve
 
             //put the last segment
             index = poolSegments.Count - 1;
-            CcCcMathSegment endedSegment;
+            SplinePoint endedSegment;
             if (index >= 0) {
                 endedSegment = poolSegments[index];
                 poolSegments.RemoveAt(index);
             } else {
-                endedSegment = new CcCcMathSegment();
+                endedSegment = new SplinePoint();
             }
             // The section end point is always appended last, after all subdivision midpoints.
             endedSegment.point = c4;
@@ -111,12 +111,12 @@ namespace BansheeGz.BGSpline.Curve
             needNormalizeLength = reparam && calcedConfig.uniform;
 
             //begin calc - context
-            CcCcMathSegment prevSegment = currentSegmentsList[0];
+            SplinePoint prevSegment = currentSegmentsList[0];
 
             // Each length is cumulative, equal to the previous length plus the chord. The
             // subtraction is done in double before the cast back to float.
             for (int j = 1; j < currentSegmentsList.Count; j++) {
-                CcCcMathSegment currentSegment = currentSegmentsList[j];
+                SplinePoint currentSegment = currentSegmentsList[j];
                 Vector3 currentPoint = currentSegment.point;
                 Vector3 previousPoint = prevSegment.point;
                 var dx = (double) currentPoint.x - previousPoint.x;
@@ -135,8 +135,8 @@ namespace BansheeGz.BGSpline.Curve
             if (reparam) {
                 if (calcedConfig.uniform) {
                     //normalize first and last segment
-                    CcCcMathSegment first = startedSegment;
-                    CcCcMathSegment last = endedSegment;
+                    SplinePoint first = startedSegment;
+                    SplinePoint last = endedSegment;
                     // The first segment has no incoming chord, so it uses its outgoing one. The
                     // last one copies the second-to-last chord direction.
                     Vector3 normalized = (currentSegmentsList[1].point - startedSegment.point).normalized;
@@ -145,8 +145,8 @@ namespace BansheeGz.BGSpline.Curve
                 } else {
                     switch (nParts) {
                         case 0: {
-                            CcCcMathSegment first = startedSegment;
-                            CcCcMathSegment last = endedSegment;
+                            SplinePoint first = startedSegment;
+                            SplinePoint last = endedSegment;
                             // With no handles the section is a straight line, so both ends share
                             // the line's direction.
                             last.normalizedSegment = first.normalizedSegment = (last.point - first.point).normalized;
@@ -170,7 +170,7 @@ namespace BansheeGz.BGSpline.Curve
                 }
             }
         }
-        private void ComputeBezier(BGCcMathAbstractCalcThread self, double bA_X1, double bA_Y1,double bA_Z1, double bA_X2, double bA_Y2,double bA_Z2, double bA_X3, double bA_Y3,double bA_Z3,  int level, bool side, bool addPoint, double t1, double t2) {
+        private void ComputeBezier(SplineSection self, double bA_X1, double bA_Y1,double bA_Z1, double bA_X2, double bA_Y2,double bA_Z2, double bA_X3, double bA_Y3,double bA_Z3,  int level, bool side, bool addPoint, double t1, double t2) {
 
             //max recursion check
             if (level > MAX_DEPTH) {
@@ -230,7 +230,7 @@ namespace BansheeGz.BGSpline.Curve
             Vector3 v3 = new Vector3((float)a3, (float)b3, (float)c3);
             // Only in Curve calculation mode is the new midpoint transformed by the config before
             // it is stored.
-            if (config.type == BGCurve.CalculationTypeEnum.Curve) {
+            if (config.type == BGCurve.FollowUp.Curve) {
                 config.TransformPoint(ref v3);
             }
 
@@ -238,13 +238,13 @@ namespace BansheeGz.BGSpline.Curve
             // and points stay ordered by t.
             ComputeBezier(self, bA_X1, bA_Y1,bA_Z1, a1, b1, c1,  a3, b3, c3,  level + 1, side, addPoint, t1, middleT);
 
-            CcCcMathSegment endedSegment;
+            SplinePoint endedSegment;
             int index = poolSegments.Count - 1;
             if (index >= 0) {
                 endedSegment = poolSegments[index];
                 poolSegments.RemoveAt(index);
             } else {
-                endedSegment = new CcCcMathSegment();
+                endedSegment = new SplinePoint();
             }
             endedSegment.point = v3;
 
@@ -266,7 +266,7 @@ namespace BansheeGz.BGSpline.Curve
         }
 
         //bezier3
-        void ComputeBezier(BGCcMathAbstractCalcThread self, double x1, double y1,double z1, double x2, double y2, double z2, double x3, double y3, double z3, double x4, double y4, double z4, int level, bool addPoint, double t1, double t2 ) {
+        void ComputeBezier(SplineSection self, double x1, double y1,double z1, double x2, double y2, double z2, double x3, double y3, double z3, double x4, double y4, double z4, int level, bool addPoint, double t1, double t2 ) {
 
             //max limit check
             if (level > MAX_DEPTH) {
@@ -344,7 +344,7 @@ namespace BansheeGz.BGSpline.Curve
 
             //save subsegments
             Vector3 v6 = new Vector3((float)a6, (float)b6, (float)c6);
-            if (config.type == BGCurve.CalculationTypeEnum.Curve) {
+            if (config.type == BGCurve.FollowUp.Curve) {
                 config.TransformPoint(ref v6);
             }
             
@@ -353,13 +353,13 @@ namespace BansheeGz.BGSpline.Curve
             // pass relies on.
             ComputeBezier(self, x1, y1,z1, a1, b1, c1, a4, b4, c4, a6, b6, c6, level + 1, addPoint, t1, middleT );
 
-            CcCcMathSegment endedSegment;
+            SplinePoint endedSegment;
             int index = poolSegments.Count - 1;
             if (index >= 0) {
                 endedSegment = poolSegments[index];
                 poolSegments.RemoveAt(index);
             } else {
-                endedSegment = new CcCcMathSegment();
+                endedSegment = new SplinePoint();
             }
             endedSegment.point = v6;
                 
@@ -384,7 +384,7 @@ namespace BansheeGz.BGSpline.Curve
             return "Adaptive Math for curve (" + curve?.ToString() + "), sections=" + sectionsCount;
         }
 
-        public new class Config : BGCcMathAbstractHolder.Config {
+        public new class Config : CurveEvaluator.Config {
 
             public float adaptiveRecursion = 0.2f;
 

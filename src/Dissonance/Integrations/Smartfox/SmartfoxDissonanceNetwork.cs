@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dissonance.Audio.Codecs;
 using Dissonance.Networking;
 using Dissonance.Audio.Playback;
-using Dissonance.Datastructures;
 using Dissonance.Extensions;
 using JetBrains.Annotations;
 using UnityEngine;
