@@ -17,16 +17,16 @@ public class ARDrone : DroneTransform
     // Start is called before the first frame update
     void Start()
     {
-        SmartfoxManager.PositionUpdated += UpdatePosition;
-        SmartfoxManager.instance.DroneMapPositionUpdated += UpdateMapPosition;
-        SmartfoxManager.instance.TakeOffAction += OnTakeOff;
+        SmartfoxManager.onBasestationRotation += UpdatePosition;
+        SmartfoxManager.instance.onBasestationLocal += UpdateMapPosition;
+        SmartfoxManager.instance.onTakeOff += OnTakeOff;
         ControlRoomManager.SelectComponent += OnCameraChanged;
         ControlRoomManager.DeselectComponent += OnCameraDeselected;
     }
     private void OnDestroy() {
-        SmartfoxManager.PositionUpdated -= UpdatePosition;
-        SmartfoxManager.instance.DroneMapPositionUpdated -= UpdateMapPosition;
-        SmartfoxManager.instance.TakeOffAction -= OnTakeOff;
+        SmartfoxManager.onBasestationRotation -= UpdatePosition;
+        SmartfoxManager.instance.onBasestationLocal -= UpdateMapPosition;
+        SmartfoxManager.instance.onTakeOff -= OnTakeOff;
         ControlRoomManager.SelectComponent -= OnCameraChanged;
         ControlRoomManager.DeselectComponent -= OnCameraDeselected;
     }

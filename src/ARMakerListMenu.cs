@@ -65,10 +65,10 @@ public class ARMakerListMenu : MonoBehaviour
 			{
 				autoFlyButton = flyButton.gameObject.AddComponent<ToggleButton>();
 			}
-			autoFlyButton.SetSpriteNames("autofly_start_button", "autofly_stop_button", "autofly_start_gp", "autofly_stop_gp");
+			autoFlyButton.LoadSprites("autofly_start_button", "autofly_stop_button", "autofly_start_gp", "autofly_stop_gp");
 			// The button starts in its disabled look and hidden until a marker is added with
 			// autoflight enabled.
-			autoFlyButton.updateAssetSprite("autofly_start_disabled.png", false);
+			autoFlyButton.LoadDisabledSprite("autofly_start_disabled.png", false);
 			autoFlyButtonContainer.SetActive(false);
 		}
 		// Hand items are created before the regular list, which sets their sibling order and
@@ -135,7 +135,7 @@ public class ARMakerListMenu : MonoBehaviour
 			SmartfoxManager.instance.sfsPublicMessages.RequestCancelAutomaticFlight();
 			isFlying = false;
 		}
-		autoFlyButton.toggleButtonOn = isFlying;
+		autoFlyButton.IsOn = isFlying;
 		SoundManager.instance.PlayButtonClick();
 	}
 
@@ -150,7 +150,7 @@ public class ARMakerListMenu : MonoBehaviour
 		{
 			isFlying = false;
 		}
-		autoFlyButton.toggleButtonOn = isFlying;
+		autoFlyButton.IsOn = isFlying;
 	}
 
 	public void NextPage()
@@ -282,7 +282,7 @@ public class ARMakerListMenu : MonoBehaviour
 			pageSelected = numberofPages;
 		}
 		displayPage();
-		autoFlyButton.toggleButtonFront(toggle: false);
+		autoFlyButton.SetInteractable(_isOn: false);
 	}
 
 	private void SelectMarker(int id, bool isHandMarker)
@@ -308,7 +308,7 @@ public class ARMakerListMenu : MonoBehaviour
 			items[id].SetSelected(selected: true);
 		}
 		currentARMarker = id;
-		autoFlyButton.toggleButtonFront(toggle: true);
+		autoFlyButton.SetInteractable(_isOn: true);
 		// The page comes from the sibling position: index 13 with 6 per page gives page 3.
 		int siblingIndex = ((!isHandMarker) ? items[id].transform.GetSiblingIndex() : handMarkerItems[id].transform.GetSiblingIndex());
 		int page = 1 + siblingIndex / itemsPerPage;

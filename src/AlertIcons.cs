@@ -167,9 +167,9 @@ public class AlertIcons : MonoBehaviour
 			}
 		}
 		// These handlers are removed again in OnDestroy; keep both lists in step.
-		SmartfoxManager.OnAlertIconsReceived += UpdateAlertIcons;
-		SmartfoxManager.OnAdminUserSet += SetupAdminIcon;
-		SmartfoxManager.PhoneBattery += OnBatteryLevelChanged;
+		SmartfoxManager.onAlertMessage += UpdateAlertIcons;
+		SmartfoxManager.onAdminChange += SetupAdminIcon;
+		SmartfoxManager.droneBattery += OnBatteryLevelChanged;
 		// Testing mode runs after the config pass, so it hides these six icons even when the
 		// config lists them.
 		if (AppSettings.TestingMode)
@@ -194,9 +194,9 @@ public class AlertIcons : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		SmartfoxManager.OnAlertIconsReceived -= UpdateAlertIcons;
-		SmartfoxManager.OnAdminUserSet -= SetupAdminIcon;
-		SmartfoxManager.PhoneBattery -= OnBatteryLevelChanged;
+		SmartfoxManager.onAlertMessage -= UpdateAlertIcons;
+		SmartfoxManager.onAdminChange -= SetupAdminIcon;
+		SmartfoxManager.droneBattery -= OnBatteryLevelChanged;
 	}
 
 	private void SetupAdminIcon(bool isAdmin)

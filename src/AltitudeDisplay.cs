@@ -10,14 +10,14 @@ public class AltitudeDisplay : MonoBehaviour
     void Start()
     {
         SmartfoxManager.instance.onDroneAltitude += OnDroneAltitude;
-        SmartfoxManager.unitsUpdated += OnUnitsUpdated;
+        SmartfoxManager.unitChangeCompleteEvent += OnUnitsUpdated;
         OnUnitsUpdated();
     }
 
     void OnDestroy()
     {
         SmartfoxManager.instance.onDroneAltitude -= OnDroneAltitude;
-        SmartfoxManager.unitsUpdated -= OnUnitsUpdated;
+        SmartfoxManager.unitChangeCompleteEvent -= OnUnitsUpdated;
     }
 
     public void OnDroneAltitude(float altitude)

@@ -26,16 +26,16 @@ public class AudienceResponce : MonoBehaviour
     void Start()
     {
         // SmartfoxManager.instance must already exist in Start and must still exist in OnDestroy.
-        SmartfoxManager.instance.onStartAudience += OnCountdownTick;
-        SmartfoxManager.instance.onUpdateResponnce += OnAnswerPercents;
-        SmartfoxManager.instance.onUpdateAudiencetime += ShowCountdown;
+        SmartfoxManager.instance.ontourcocktimer += OnCountdownTick;
+        SmartfoxManager.instance.onfilterEvent += OnAnswerPercents;
+        SmartfoxManager.instance.onAudienceStart += ShowCountdown;
     }
 
     private void OnDestroy()
     {
-        SmartfoxManager.instance.onStartAudience -= OnCountdownTick;
-        SmartfoxManager.instance.onUpdateResponnce -= OnAnswerPercents;
-        SmartfoxManager.instance.onUpdateAudiencetime -= ShowCountdown;
+        SmartfoxManager.instance.ontourcocktimer -= OnCountdownTick;
+        SmartfoxManager.instance.onfilterEvent -= OnAnswerPercents;
+        SmartfoxManager.instance.onAudienceStart -= ShowCountdown;
     }
 
     public void OnStartAudience()
@@ -44,7 +44,7 @@ public class AudienceResponce : MonoBehaviour
         if (GameStateManager.instace.isMissionCompleted || AppSettings.isFlightScene)
             return;
 
-        SmartfoxManager.instance.StartAudienceResponse(AppSettings.flightId, -1);
+        SmartfoxManager.instance.SendAudience_feedback(AppSettings.flightId, -1);
         // The countdown shows at once, without waiting for the first server tick.
         ShowCountdown();
     }

@@ -63,7 +63,7 @@ public class AutoFlight : MonoBehaviour
         Network.Instance.crtRoom.AddEventListener("GroupList", ResponseScanList);
         Network.Instance.crtRoom.AddRoomVariableListener("missionsteps", MissionSteps);
 
-        SmartfoxManager.OnStart += OnSFS_Start;
+        SmartfoxManager.OnRelogin += OnSFS_Start;
         // Reads the room variable right away as well as on each start event, so state that was set
         // before this object existed is still applied.
         OnSFS_Start();
@@ -89,7 +89,7 @@ public class AutoFlight : MonoBehaviour
         AutoFlightButtons.OnFlyButtonClicked -= OnFlyClicked;
         AutoFlightButtons.OnGroupListButtonClicked -= OnGroupListClicked;
 
-        SmartfoxManager.OnStart -= OnSFS_Start;
+        SmartfoxManager.OnRelogin -= OnSFS_Start;
     }   
 
 
@@ -144,7 +144,7 @@ public class AutoFlight : MonoBehaviour
         if (AutoFlightButtons.flyButtonToggle == null) return;
 
         // update flybutton state fly, fly disable, stop
-        AutoFlightButtons.flyButtonToggle.State = isOn == 1;
+        AutoFlightButtons.flyButtonToggle.IsOn = isOn == 1;
 
 
         // close UI if scanner is closed
@@ -429,7 +429,7 @@ public class AutoFlight : MonoBehaviour
         }
 
         // Updates the toggle at once instead of waiting for the server echo.
-        AutoFlightButtons.flyButtonToggle.State = isOn == 1;
+        AutoFlightButtons.flyButtonToggle.IsOn = isOn == 1;
 
         ISFSObject sObj = new SFSObject();
         sObj.PutInt("is", isOn);

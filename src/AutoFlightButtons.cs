@@ -40,8 +40,8 @@ public class AutoFlightButtons : MonoBehaviour
             flyButtonToggle = startButtonObject.AddComponent<ToggleButton>();
         }
 
-        flyButtonToggle.SetNormalImage("autofly_start_button", "autofly_stop_button", "autofly_start_gp", "autofly_stop_gp");
-        flyButtonToggle.SetDisabledImage("autofly_start_disabled.png",true);
+        flyButtonToggle.LoadSprites("autofly_start_button", "autofly_stop_button", "autofly_start_gp", "autofly_stop_gp");
+        flyButtonToggle.LoadDisabledSprite("autofly_start_disabled.png",true);
 
         // this part belongs to the controller
         if (!SampleController.IsVR && SampleController.surveyMissionMode != SurveyMissionMode.CAMERA_OBSERVER)

@@ -60,12 +60,12 @@ public class AvatarManager : MonoBehaviour
             if (GameState.leftHandPilot == uId)
             {
                 GameState.pilotName = "";
-                SmartfoxManager.instance.SetLeftUserData(uId, "", avatarId, GameState.XrType);
+                SmartfoxManager.instance.OnAddPilot(uId, "", avatarId, GameState.XrType);
             }
             else if (GameState.rightHandPilot == uId)
             {
                 GameState.swo = "";
-                SmartfoxManager.instance.SetRightUserData(uId, "", avatarId, GameState.XrType);
+                SmartfoxManager.instance.OnAddPlane(uId, "", avatarId, GameState.XrType);
             }
         }
         else
@@ -74,14 +74,14 @@ public class AvatarManager : MonoBehaviour
             {
                 GameState.pilotName = userName;
                 GameState.leftHandPilot = uId;
-                SmartfoxManager.instance.SetLeftUserData(uId, userName, avatarId, GameState.XrType);
+                SmartfoxManager.instance.OnAddPilot(uId, userName, avatarId, GameState.XrType);
                 InIt(uId, avatarId, true, GameState.XrType);
             }
             else if (seat == "RIGHT")
             {
                 GameState.swo = userName;
                 GameState.rightHandPilot = uId;
-                SmartfoxManager.instance.SetRightUserData(uId, userName, avatarId, GameState.XrType);
+                SmartfoxManager.instance.OnAddPlane(uId, userName, avatarId, GameState.XrType);
                 InIt(uId, avatarId, false, GameState.XrType);
             }
         }

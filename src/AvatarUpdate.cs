@@ -12,8 +12,8 @@ public class AvatarUpdate
 {
   public AvatarUpdate()
   {
-        SmartfoxManager.onIntAvatarLeft += LeftAvatar;
-        SmartfoxManager.onIntAvatarRight += RightAvatar;
+        SmartfoxManager.onAddPilot += LeftAvatar;
+        SmartfoxManager.onAddPlane += RightAvatar;
         SmartfoxManager.onPilotLeaveLeft += LeftPilotLeave;
   }
 
@@ -160,7 +160,7 @@ public class AvatarUpdate
         bytes.PutByteArray("da", SendBA);
 
         // The data goes out under key "da", which OnUserUdpUpdateAvatar reads back.
-        SmartfoxManager.instance.SendUdpPacket("$Udp.av", bytes, SmartfoxManager.instance.udpIntialized);
+        SmartfoxManager.instance.sendExtensionCommand("$Udp.av", bytes, SmartfoxManager.instance.udpIntialized);
 
         // cache those
         _myAvatarData.headPosition = headPosition;

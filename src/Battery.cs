@@ -12,12 +12,12 @@ public class Battery : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        SmartfoxManager.onBatteryComplete += SetBatteryLevel;
+        SmartfoxManager.droneBattery += SetBatteryLevel;
     }
 
     private void OnDestroy()
     {
-        SmartfoxManager.onBatteryComplete -= SetBatteryLevel;
+        SmartfoxManager.droneBattery -= SetBatteryLevel;
     }
 
     public void SetBatteryLevel(int batteryPercent, int socketId)

@@ -8,11 +8,11 @@ public class BatteryDisplay : MonoBehaviour
     [SerializeField] TMP_Text batteryText;
     void Start()
     {
-        SmartfoxManager.batteryUpdated += OnBatteryUpdated;
+        SmartfoxManager.droneBattery += OnBatteryUpdated;
     }
     void OnDestroy()
     {
-        SmartfoxManager.batteryUpdated -= OnBatteryUpdated;
+        SmartfoxManager.droneBattery -= OnBatteryUpdated;
     }
     public void OnBatteryUpdated(int bat, int power)
     {

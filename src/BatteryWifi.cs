@@ -25,14 +25,14 @@ public class BatteryWifi : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        SmartfoxManager.batteryAction += UpdateBattery;
-        SmartfoxManager.wifiAction += UpdateWifi;
+        SmartfoxManager.droneBattery += UpdateBattery;
+        SmartfoxManager.rssiBattery += UpdateWifi;
     }
 
     private void OnDestroy()
     {
-        SmartfoxManager.batteryAction -= UpdateBattery;
-        SmartfoxManager.wifiAction -= UpdateWifi;
+        SmartfoxManager.droneBattery -= UpdateBattery;
+        SmartfoxManager.rssiBattery -= UpdateWifi;
     }
 
     public void UpdateBattery(int batteryPercent, int statusCode)

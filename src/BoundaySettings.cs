@@ -62,7 +62,7 @@ public class BoundaySettings : MonoBehaviour
 
         // Room-variable updates reload from the saved values, while sync messages carry only
         // indices from other members.
-        SmartfoxManager.onBoundaryRoomVarUpdate += InitBoundarySettings;
+        SmartfoxManager.onBoundarySettings += InitBoundarySettings;
         Message.onBoundarySyncReceived += UpdateBoundaryData;
 
         // Applies any values already saved on the server when the panel opens.
@@ -74,7 +74,7 @@ public class BoundaySettings : MonoBehaviour
     }
     void OnDestroy()
     {
-        SmartfoxManager.onBoundaryRoomVarUpdate -= InitBoundarySettings;
+        SmartfoxManager.onBoundarySettings -= InitBoundarySettings;
         Message.onBoundarySyncReceived -= UpdateBoundaryData;
     }
 
@@ -123,7 +123,7 @@ public class BoundaySettings : MonoBehaviour
     void OnValueChanged()
     {
         saveButton.interactable = true;
-        SmartfoxManager.instance.SendExtensionRequest("boundarysettingsSync", MakeBoundaryRoomObject());
+        Network.MessageDispatcher.Instance.SendExtensionRequest("boundarysettingsSync", MakeBoundaryRoomObject());
     }
 
 
@@ -133,7 +133,7 @@ public class BoundaySettings : MonoBehaviour
     public void OnSave()
     {
         Debug.Log("On save");
-        SmartfoxManager.instance.SendExtensionRequest("boundarysettings", MakeBoundarySettingsObject());
+        Network.MessageDispatcher.Instance.SendExtensionRequest("boundarysettings", MakeBoundarySettingsObject());
     }
 
     /// <summary>

@@ -10,6 +10,24 @@ public class ButtonManager : MonoBehaviour
 {
     public static ButtonManager instance;
 
+    /// <summary>
+    /// Ids of buttons registered from code rather than set on the object.
+    /// </summary>
+    public enum ButtonId
+    {
+        OnToggleMap
+    }
+
+    /// <summary>
+    /// Option values sent with the map toggle's press: 1 when the toggle is on and 0 when off,
+    /// like the other toggles.
+    /// </summary>
+    public enum ButtonParamter
+    {
+        MapOnSatelite = 0,
+        MapOnTerrain = 1
+    }
+
     Dictionary<int, IRemoteButton> buttons;
 
     void Awake()
@@ -45,7 +63,7 @@ public class ButtonManager : MonoBehaviour
 
     public void SendButtonClicked(int buttonID, int value)
     {
-        SmartfoxManager.instance.SendButtonClickedRequest(buttonID, value);
+        SmartfoxManager.instance.triggerButton(buttonID, value);
     }
 
     public void OnButtonNotify(int buttonID, int value)

@@ -79,14 +79,14 @@ public class CameraTiltControl : MonoBehaviour
 
             tiltReset.GetComponent<Button>().onClick.AddListener(ResetTilt);
 
-            RalveLixInputManager.camTiltStickMove += UpdateStickSprite;
+            RalveLixInputManager.StickModeToggled += UpdateStickSprite;
             RalveLixInputManager.camDirStickMove += onCameraDirStickMove;
             RalveLixInputManager.camStickRelease += ClickReleased;
-            RalveLixInputManager.camDirStickMoveRaw += RightStickMove;
+            RalveLixInputManager.RightStickFallback += RightStickMove;
         }
 
         // Subscribed for every user type so the elevation readout updates even when input is off.
-        SmartfoxManager.cameraAngleEvent += UpdateCameraAngleData;
+        SmartfoxManager.onBasestationRotation += UpdateCameraAngleData;
     }
 
     public void UpdateCameraAngleData(float _elevation, float _azmuth, float _tilt, int _selectedCamera)
@@ -115,11 +115,11 @@ public class CameraTiltControl : MonoBehaviour
         {
             RalveLixInputManager.camDirStickMove -= onCameraDirStickMove;
             RalveLixInputManager.camStickRelease -= ClickReleased;
-            RalveLixInputManager.camDirStickMoveRaw -= RightStickMove;
-            RalveLixInputManager.camTiltStickMove -= UpdateStickSprite;
+            RalveLixInputManager.RightStickFallback -= RightStickMove;
+            RalveLixInputManager.StickModeToggled -= UpdateStickSprite;
         }
 
-        SmartfoxManager.cameraAngleEvent -= UpdateCameraAngleData;
+        SmartfoxManager.onBasestationRotation -= UpdateCameraAngleData;
     }
 
     private void UpdateStickSprite()
@@ -142,7 +142,7 @@ public class CameraTiltControl : MonoBehaviour
 
     private void ResetTilt()
     {
-        SmartfoxManager.instance.ResetCameraAngle();
+        SmartfoxManager.instance.resetpanTilt();
     }
 
     private void RightStickMove(Vector2 dir)
@@ -196,7 +196,7 @@ public class CameraTiltControl : MonoBehaviour
     {
         w_touched = false;
         // Sends an explicit zero right away so the gimbal stops without waiting for the next poll.
-        SmartfoxManager.instance.MoveCameraAngle(0);
+        SmartfoxManager.instance.UpdtePT(0);
     }
 
     private void IncreaseTiltUp()
@@ -220,7 +220,7 @@ public class CameraTiltControl : MonoBehaviour
     public void TiltDownDisable()
     {
         s_touched = false;
-        SmartfoxManager.instance.MoveCameraAngle(0);
+        SmartfoxManager.instance.UpdtePT(0);
     }
 
     private void IncreaseTiltDown()
@@ -276,35 +276,35 @@ public class CameraTiltControl : MonoBehaviour
             // Up wins over down when both are held; in the same way right wins over left for pan.
             if (w_touched)
             {
-                SmartfoxManager.instance.MoveCameraAngle(10);
+                SmartfoxManager.instance.UpdtePT(10);
                 timeRun = 0;
             }
             else if (s_touched)
             {
-                SmartfoxManager.instance.MoveCameraAngle(-10);
+                SmartfoxManager.instance.UpdtePT(-10);
                 timeRun = 0;
             }
             else if (timeRun < 1)
             {
                 timeRun += Time.deltaTime;
-                SmartfoxManager.instance.MoveCameraAngle(0);
+                SmartfoxManager.instance.UpdtePT(0);
             }
 
 
             if (k_touched)
             {
-                SmartfoxManager.instance.RotateCameraAngle(10);
+                SmartfoxManager.instance.UpdtePan(10);
                 azimuthRun = 0;
             }
             else if (j_touched)
             {
-                SmartfoxManager.instance.RotateCameraAngle(-10);
+                SmartfoxManager.instance.UpdtePan(-10);
                 azimuthRun = 0;
             }
             else if (azimuthRun < 1)
             {
                 azimuthRun += Time.deltaTime;
-                SmartfoxManager.instance.RotateCameraAngle(0);
+                SmartfoxManager.instance.UpdtePan(0);
             }
         }
     }

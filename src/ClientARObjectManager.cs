@@ -38,19 +38,19 @@ public class ClientARObjectManager : MonoBehaviour
     }
     void Start()
     {
-        SmartfoxManager.instance.OnWeaponFired += OnFireResponse;
-        SmartfoxManager.instance.OnObjectHealthUpdate += OnObjectHealthResponse;
-        SmartfoxManager.instance.OnEnegyBallFired += OnEnegyBallFireResponse;
+        SmartfoxManager.instance.onShoot += OnFireResponse;
+        SmartfoxManager.instance.onARHealth += OnObjectHealthResponse;
+        SmartfoxManager.instance.onEnergyBall += OnEnegyBallFireResponse;
         ARObject.OnArObjectDestroy += OnDefenceObjectDestroy;
-        SmartfoxManager.OnRingCollected += OnRingCollected;
+        SmartfoxManager.onPassedRings += OnRingCollected;
     }
    
     private void OnDestroy()
     {
-        SmartfoxManager.instance.OnWeaponFired -= OnFireResponse;
-        SmartfoxManager.instance.OnObjectHealthUpdate -= OnObjectHealthResponse;
-        SmartfoxManager.instance.OnEnegyBallFired -= OnEnegyBallFireResponse;
-        SmartfoxManager.OnRingCollected -= OnRingCollected;
+        SmartfoxManager.instance.onShoot -= OnFireResponse;
+        SmartfoxManager.instance.onARHealth -= OnObjectHealthResponse;
+        SmartfoxManager.instance.onEnergyBall -= OnEnegyBallFireResponse;
+        SmartfoxManager.onPassedRings -= OnRingCollected;
     }
 
     private void Update()
@@ -371,7 +371,7 @@ public class ClientARObjectManager : MonoBehaviour
                 InitializeObject(sFS[i], instance, id, rate, (float)distance);
                 // Racing starts expecting the ring after those already reached. Set per local
                 // object; remote objects do not set it.
-                GameStateManager.previousGeoFenceState = GameStateManager.instace.droneMissionState.geoFenceReachCount + 1;
+                GameStateManager.previousGeoFenceState = GameStateManager.instace.droneMissionState.ringsCollected + 1;
             }
          
         }
@@ -427,9 +427,9 @@ public class ClientARObjectManager : MonoBehaviour
             if (collectable.ringSequenceText != null)
                 collectable.ringSequenceText.text = (seqcd).ToString() ?? "";
             // Re-applies mission progress on every insert, because a ring loaded late may land
-            // among the first geoFenceReachCount positions. With 2 reached and rings 1..3 loaded,
+            // among the first ringsCollected positions. With 2 reached and rings 1..3 loaded,
             // rings 1 and 2 end up hidden.
-            for (int i = 0; i < droneMissionState.geoFenceReachCount && i < ringCollection.Count; i++)
+            for (int i = 0; i < droneMissionState.ringsCollected && i < ringCollection.Count; i++)
             {
                 ringCollection[i].gameObject.SetActive(false);
             }
@@ -534,15 +534,15 @@ public class ClientARObjectManager : MonoBehaviour
         if (weaponType == WeaponType.Missile)
         {
             weaponPrefab = missilePrefab;
-            SoundManager.instance.PlaySfx(missileClip);
+            SoundManager.instance.PlayShot(missileClip);
         }
         else if (weaponType == WeaponType.Flare)
         {
             weaponPrefab = flarePrefab;
-            SoundManager.instance.PlaySfx(flareClip);
+            SoundManager.instance.PlayShot(flareClip);
         }
         else
-            SoundManager.instance.PlaySfx(laserClip);
+            SoundManager.instance.PlayShot(laserClip);
 
         // Remote shots use this client's downloaded settings, so both clients must have loaded the
         // same configuration.

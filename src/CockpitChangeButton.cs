@@ -35,7 +35,7 @@ public class CockpitChangeButton : MonoBehaviour
         // On mobile devices the click does nothing: no sound, no toggle and no event.
         if (Portrait.mobileDevice) return;
 
-        SoundManager.instance.OnButtonPressed();
+        SoundManager.instance.PlayButtonClick();
         isOn = !isOn;
         UpdateDisplay();
         CockpitModeChange(isOn);

@@ -9,7 +9,7 @@ public class CockpitController : MonoBehaviour
 {
     public RectTransform videoScreen;
 
-    private GameStateManager.DroneMissionState droneState;
+    private DroneMissionState droneState;
 
     public bool isVideoScreenHit;
 

@@ -97,7 +97,7 @@ public class CodeEntryInputManager : MonoBehaviour
         isPassCode = true;
         SwitchInput();
         if (SoundManager.instance != null)
-            SoundManager.instance.PlayButtonClickSound();
+            SoundManager.instance.PlayButtonClick();
     }
 
     public void OnPasswordClicked()
@@ -105,7 +105,7 @@ public class CodeEntryInputManager : MonoBehaviour
         isPassCode = false;
         SwitchInput();
         if (SoundManager.instance != null)
-            SoundManager.instance.PlayButtonClickSound();
+            SoundManager.instance.PlayButtonClick();
     }
 
     public void OnCapslockPressed()
@@ -119,7 +119,7 @@ public class CodeEntryInputManager : MonoBehaviour
             keyValue.ToggleUpperCase(isCapsLocked);
         }
         if (SoundManager.instance != null)
-            SoundManager.instance.PlayButtonClickSound();
+            SoundManager.instance.PlayButtonClick();
     }
 
     public void OnBackSpacePressed()
@@ -140,6 +140,6 @@ public class CodeEntryInputManager : MonoBehaviour
             }
         }
         if (SoundManager.instance != null)
-            SoundManager.instance.PlayButtonClickSound();
+            SoundManager.instance.PlayButtonClick();
     }
 }

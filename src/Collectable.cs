@@ -51,7 +51,7 @@ public class Collectable : MonoBehaviour
     public void Collect()
     {
         Done();
-        SoundManager.instance.PlaySfxOnPoint(collectClip,transform.position);
+        SoundManager.instance.PlayEfxAt(collectClip,transform.position);
     }
     void Done()
     {
@@ -78,7 +78,7 @@ public class Collectable : MonoBehaviour
             if (!Collected)
             {
                 Done();
-                SoundManager.instance.PlaySfxOnPoint(collectClip, transform.position);
+                SoundManager.instance.PlayEfxAt(collectClip, transform.position);
             }
         }
     }
@@ -93,12 +93,12 @@ public class Collectable : MonoBehaviour
             if (!Collected)
             {
                 Done();
-                SoundManager.instance.PlaySfxOnPointOneShot(ringHitClip, transform.position);
+                SoundManager.instance.PlayEfxAt(ringHitClip, transform.position);
                 RacingController.instance.ApplyVibration("front", 0.5f);
                 RacingController.instance.ApplyVibration("back", 0.5f);
                 RacingController.instance.ApplyVibration("left", 0.5f);
                 RacingController.instance.ApplyVibration("right", 0.5f);
-                WarningMessages.Instance.ShowGeneralMessage(WarningIds.RingHit);
+                WarningMessages.Instance.showWarningMessage(DroneEvent.RingHit);
             }
         }
     }

@@ -8,12 +8,12 @@ public class CompassDisplay : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        SmartfoxManager.onDroneHeading += OnDroneHeading;
+        SmartfoxManager.onBasestationRotation += OnDroneHeading;
     }
 
     void OnDestroy()
     {
-        SmartfoxManager.onDroneHeading -= OnDroneHeading;
+        SmartfoxManager.onBasestationRotation -= OnDroneHeading;
     }
 
     // Update is called once per frame

@@ -27,7 +27,7 @@ public class CompassVideoCalibration : MonoBehaviour {
         UpdateText();
         // Keeps the labels current when the server pushes new calibration; unsubscribed in
         // OnDestroy so the static event holds no dead panel.
-        SmartfoxManager.SoUpdateCalibration += UpdateText;
+        SmartfoxManager.observerServerCount += UpdateText;
         if (shareLocationObject != null) {
             shareLocationObject.SetActive(false);
         }
@@ -39,7 +39,7 @@ public class CompassVideoCalibration : MonoBehaviour {
     }
 
     private void OnDestroy() {
-        SmartfoxManager.SoUpdateCalibration -= UpdateText;
+        SmartfoxManager.observerServerCount -= UpdateText;
     }
 
     public void OnShareLocation() {
@@ -66,7 +66,7 @@ public class CompassVideoCalibration : MonoBehaviour {
         }
         hq.fcUnitsMetric = !hq.fcUnitsMetric;
         UpdateUnitsText();
-        SmartfoxManager.instance.SoToGround(hq.fcCompassCorrection, hq.fcVideoLag, hq.fcAltitude);
+        SmartfoxManager.instance.ReportObserverServers(hq.fcCompassCorrection, hq.fcVideoLag, hq.fcAltitude);
         if (altitudeText != null) {
             // fcAltitude is kept in feet; metric shows feet × 0.3048, e.g. 100 ft → 30.48m.
             altitudeText.text = (hq.fcUnitsMetric ? ((hq.fcAltitude * 0.3048f) + "m") : (hq.fcAltitude + " ft")).ToString();
@@ -152,7 +152,7 @@ public class CompassVideoCalibration : MonoBehaviour {
         altitudeText.text = (hq.fcUnitsMetric ? ((hq.fcAltitude * 0.3048f) + "m") : (hq.fcAltitude + " ft")).ToString();
         needToSend        = true;
         // Every step is sent at once, so a held button sends about five messages per second.
-        SmartfoxManager.instance.SoToGround(hq.fcCompassCorrection, hq.fcVideoLag, hq.fcAltitude);
+        SmartfoxManager.instance.ReportObserverServers(hq.fcCompassCorrection, hq.fcVideoLag, hq.fcAltitude);
     }
     public void VideoLagIncresePressed() {
         if (hq.fcSoEnabled) {
@@ -207,7 +207,7 @@ public class CompassVideoCalibration : MonoBehaviour {
             hq.fcVideoLag = 0.2f;
         }
         videoLagText.text          = hq.fcVideoLag.ToString() ?? "";
-        SmartfoxManager.instance.SoToGround(hq.fcCompassCorrection, hq.fcVideoLag, hq.fcAltitude);
+        SmartfoxManager.instance.ReportObserverServers(hq.fcCompassCorrection, hq.fcVideoLag, hq.fcAltitude);
     }
 
     void Update() {

@@ -17,8 +17,8 @@ public class ConnectionMessages : MonoBehaviour
     {
         // These are static events, so they must be removed in OnDestroy or a destroyed instance
         // would keep receiving calls.
-        SmartfoxManager.OnSmartfoxDisconnect += ShowReconnecting;
-        SmartfoxManager.OnSmartfoxConnect += HideMessages;
+        SmartfoxManager.onSenseOff += ShowReconnecting;
+        SmartfoxManager.onLoginSuccess += HideMessages;
         if (GameStateManager.instace.videoPlayer != null)
         {
             GameStateManager.instace.videoPlayer.onVideoDisconnect += ShowReconnectingVideo;
@@ -33,8 +33,8 @@ public class ConnectionMessages : MonoBehaviour
 
     private void OnDestroy()
     {
-        SmartfoxManager.OnSmartfoxDisconnect -= ShowReconnecting;
-        SmartfoxManager.OnSmartfoxConnect -= HideMessages;
+        SmartfoxManager.onSenseOff -= ShowReconnecting;
+        SmartfoxManager.onLoginSuccess -= HideMessages;
         // The same null checks as in Start decide which handlers get removed; a player assigned
         // after Start is never unsubscribed.
         if (GameStateManager.instace.videoPlayer != null)

@@ -134,14 +134,14 @@ public class ControlRoomManager : MonoBehaviour
         // Every handler added here has a matching removal in OnDestroy so static events do not
         // keep calling into a destroyed manager.
         jt.vig += DroneRoomUpdate;
-        SmartfoxManager.instance.VehiclePostionUpdate += VehiclePositionUpdate;
+        SmartfoxManager.instance.onBasestationLocal += VehiclePositionUpdate;
         jt.vih += VehicleStatusUpdateOK;
         jt.vii += VehicleStatusUpdateMission;
         jt.vij += VehicleStatusUpdateAutoMode;
-        SmartfoxManager.BatteryUpdate += VehicleBatteryUpdate;
+        SmartfoxManager.droneBattery += VehicleBatteryUpdate;
         SmartfoxManager.speedUpdateEvent += VehicleStatusTelemetry;
         SmartfoxManager.altitudeUpdateEvent += VehicleAltitudeUpdate;
-        SmartfoxManager.headingUpdateEvent += cup;
+        SmartfoxManager.onBasestationRotation += cup;
         jt.vie += cuq;
         LoadCameras();
         sectorNameText.text = sectorName;
@@ -151,14 +151,14 @@ public class ControlRoomManager : MonoBehaviour
     void OnDestroy()
     {
         jt.vig -= DroneRoomUpdate;
-        SmartfoxManager.instance.VehiclePostionUpdate -= VehiclePositionUpdate;
+        SmartfoxManager.instance.onBasestationLocal -= VehiclePositionUpdate;
         jt.vih -= VehicleStatusUpdateOK;
         jt.vii -= VehicleStatusUpdateMission;
         jt.vij -= VehicleStatusUpdateAutoMode;
-        SmartfoxManager.BatteryUpdate -= VehicleBatteryUpdate;
+        SmartfoxManager.droneBattery -= VehicleBatteryUpdate;
         SmartfoxManager.speedUpdateEvent -= VehicleStatusTelemetry;
         SmartfoxManager.altitudeUpdateEvent -= VehicleAltitudeUpdate;
-        SmartfoxManager.headingUpdateEvent -= cup;
+        SmartfoxManager.onBasestationRotation -= cup;
         jt.vie -= cuq;
 
     }

@@ -154,7 +154,7 @@ public class CrewCockpitController : MonoBehaviour
         pilotCockpit.GetComponent<CockpitObjectLoader>().Load();
         pilotCockpit.SetActive(true);
         CrewCokpit.SetActive(false);
-        UIMic.EnableMicNoColor();
+        UIMic.SendUpdateMicStateEvent();
     }
 
     /// <summary>
@@ -173,7 +173,7 @@ public class CrewCockpitController : MonoBehaviour
         HandRaiseController.UpdateHands();
         StateUpdater.Instance._canCrewSeeThirdPerson = true;
         StateUpdater.Instance._CanCrewMove = false;
-        UIMic.EnableMicNoColor();
+        UIMic.SendUpdateMicStateEvent();
     }
     /// <summary>
     /// Tells the session the seat just taken, with this user's id and name; "seat" carries the

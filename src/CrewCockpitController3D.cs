@@ -161,7 +161,7 @@ public class CrewCockpitController3D : MonoBehaviour
         StateUpdater.Instance._CanCrewMove = true;
         StateUpdater.Instance._IsInPlane = true;
 
-        UIMic.EnableMicNoColor();
+        UIMic.SendUpdateMicStateEvent();
     }
 
     /// <summary>
@@ -179,7 +179,7 @@ public class CrewCockpitController3D : MonoBehaviour
         HandRaiseController.UpdateHands();
         StateUpdater.Instance._canCrewSeeThirdPerson = true;
         StateUpdater.Instance._CanCrewMove = false;
-        UIMic.EnableMicNoColor();
+        UIMic.SendUpdateMicStateEvent();
     }
     /// <summary>
     /// Tells the session the seat just taken, with this user's id and name.

@@ -60,7 +60,7 @@ public class CrewVoiceButton : MonoBehaviour
         if (_usercode == "" || _usercode == AppState.usercode)
         {
             AppState.isSupportMuted = _micon;
-            UIMic.MuteMyMicMic();
+            UIMic.SendUpdateMicStateEvent();
         }
      }
     public void OnCrewVoiceClick()

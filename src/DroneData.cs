@@ -43,7 +43,7 @@ public class PlayData : MonoBehaviour
          if (playTime  > data.dronePositions[positionDataPoint].time)
          {
             Vector3 pos = data.dronePositions[positionDataPoint].pos;
-            SmartfoxManager.instance.SendUtfCommand(pos, GameModeConfig.SFSVars.POSITION);
+            SmartfoxManager.instance.SetBasestationPosition(pos, GameModeConfig.SFSVars.POSITION);
             positionDataPoint++;
          }
         
@@ -54,7 +54,7 @@ public class PlayData : MonoBehaviour
          if (playTime  > data.droneRotations[rotDataPoint].time)
          {
             Vector3 rot =  data.droneRotations[rotDataPoint].pos;
-            SmartfoxManager.instance.SendRotUtfCommand(rot);
+            SmartfoxManager.instance.SetBasestationRotation(rot);
             rotDataPoint++;
          }
          
@@ -67,7 +67,7 @@ public class PlayData : MonoBehaviour
          if (playTime  > data.dronePositionsfr[positionDataPointfr].time)
          {
             Vector3 pos = data.dronePositionsfr[positionDataPointfr].pos;
-            SmartfoxManager.instance.SendUtfCommandfr(pos, GameModeConfig.SFSVars.POSITION);
+            SmartfoxManager.instance.SetDronePosition(pos, GameModeConfig.SFSVars.POSITION);
             positionDataPointfr++;
          }
         
@@ -78,7 +78,7 @@ public class PlayData : MonoBehaviour
          if (playTime  > data.droneRotationsfr[rotDataPointfr].time)
          {
             Vector3 rot =  data.droneRotationsfr[rotDataPointfr].pos;
-            SmartfoxManager.instance.SendRotUtfCommandfr(rot);
+            SmartfoxManager.instance.SetDroneRotation(rot);
             rotDataPointfr++;
          }
          

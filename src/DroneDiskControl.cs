@@ -8,12 +8,12 @@ public class DroneDiskControl : MonoBehaviour
 
     void Start()
     {
-        SmartfoxManager.OnControlChange += OnControlChange;
+        SmartfoxManager.onControlPilotChange += OnControlChange;
     }
 
     void OnDestroy()
     {
-        SmartfoxManager.OnControlChange -= OnControlChange;
+        SmartfoxManager.onControlPilotChange -= OnControlChange;
     }
 
     private void OnEnable()

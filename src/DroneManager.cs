@@ -40,13 +40,13 @@ public class DroneManager : MonoBehaviour
         DeviceCameraSwitchButton.enableDeviceCameraEvent += SetDeviceCam;
         GroundCameraSwitchButton.GroundCamAngleChangedEvent += SetDeviceCam;
         
-        SmartfoxManager.instance.ConnectSuccessEvent += OnConnectSuccessEnable;
+        SmartfoxManager.onLoginSuccess += OnConnectSuccessEnable;
         GameStateManager.GameStartedEvent += OnGameStarted;
     }
     void OnDestroy()
     {
         DeviceCameraSwitchButton.enableDeviceCameraEvent -= SetDeviceCam;
-        SmartfoxManager.instance.ConnectSuccessEvent -= OnConnectSuccessEnable;
+        SmartfoxManager.onLoginSuccess -= OnConnectSuccessEnable;
         GameStateManager.GameStartedEvent -= OnGameStarted;
      
         GroundCameraSwitchButton.GroundCamAngleChangedEvent -= SetDeviceCam;
@@ -185,7 +185,7 @@ public class DroneManager : MonoBehaviour
 
             if (dronePos < dronesList.Count)
             {
-                WarningMessages.Instance.ShowMessage(" You Passed " + dronesList[dronePos].name, MessageColor.GREEN);
+                WarningMessages.Instance.showPassingWarningMessage(" You Passed " + dronesList[dronePos].name, SignalColor.GREEN);
             }
 
         }
@@ -194,7 +194,7 @@ public class DroneManager : MonoBehaviour
             PlayOvertakenVoice();
             if (dronePos - 2 >= 0)
             {
-                WarningMessages.Instance.ShowMessage( dronesList[dronePos-2].name +" Passed You", MessageColor.RED);
+                WarningMessages.Instance.showPassingWarningMessage( dronesList[dronePos-2].name +" Passed You", SignalColor.RED);
             }
         }
     }
@@ -207,19 +207,19 @@ public class DroneManager : MonoBehaviour
         switch (dronePos)
         {
             case 1:
-                SoundManager.instance.PlayAudio(Clip1stPlace, true);
+                SoundManager.instance.PlayEffect(Clip1stPlace, true);
                 break;
             case 2:
-                SoundManager.instance.PlayAudio(Clip2ndPlace, true);
+                SoundManager.instance.PlayEffect(Clip2ndPlace, true);
                 break;
             case 3:
-                SoundManager.instance.PlayAudio(Clip3rdPlace, true);
+                SoundManager.instance.PlayEffect(Clip3rdPlace, true);
                 break;
             case 4:
-                SoundManager.instance.PlayAudio(Clip4thPlace, true);
+                SoundManager.instance.PlayEffect(Clip4thPlace, true);
                 break;
             case 5:
-                SoundManager.instance.PlayAudio(Clip5thPlace, true);
+                SoundManager.instance.PlayEffect(Clip5thPlace, true);
                 break;
         }
     }
@@ -243,7 +243,7 @@ public class DroneManager : MonoBehaviour
         drones.Clear();
         dronesList.Clear();
         playerDrone = new RemoteDroneData(PlayerData.str_nickname, 0, 0, 0, 0);
-        playerDrone.sequence = GameStateManager.instace.droneMissionState.nextRingSeq;
+        playerDrone.sequence = GameStateManager.instace.droneMissionState.ringsCollected;
         dronesList.Add(playerDrone);
 
         isMissionStateCompleted = false;
@@ -269,14 +269,14 @@ public class DroneManager : MonoBehaviour
             // state allow.
             go.SetActive(false);
             SwitchLabels();
-            SmartfoxManager.RemoteAvatarEvent += OnRemotePositionAvatar;
+            SmartfoxManager.onAddPilot += OnRemotePositionAvatar;
         }
 
         
         
         totalDrones = dronesList.Count;
         
-        SmartfoxManager.RemotePositionUpdateEvent += OnPositionUpdate;
+        SmartfoxManager.onDroneLocation += OnPositionUpdate;
         Collectable.PlayerPassingEvent += OnPlayerPassRing;
     }
     void OnDisable()
@@ -285,9 +285,9 @@ public class DroneManager : MonoBehaviour
         // attached.
         if(droneLabelEnabled)
         {
-            SmartfoxManager.RemoteAvatarEvent -= OnRemotePositionAvatar;
+            SmartfoxManager.onAddPilot -= OnRemotePositionAvatar;
         }
-        SmartfoxManager.RemotePositionUpdateEvent -= OnPositionUpdate;
+        SmartfoxManager.onDroneLocation -= OnPositionUpdate;
         Collectable.PlayerPassingEvent -= OnPlayerPassRing;
     }
     public void OnRemotePositionAvatar(int id, string name, int pos, int elo)

@@ -23,7 +23,7 @@ public class DroneMap : MonoBehaviour
     {
         if (SmartfoxManager.instance != null)
         {
-            SmartfoxManager.telemetryAction += OnTelemetryUpdated;
+            SmartfoxManager.onBasestationRotation += OnTelemetryUpdated;
         }
     }
 

@@ -9,7 +9,7 @@ using Sfs2X.Entities.Data;
 /// Minimap that plots the pilot drone, up to two other drones, mission object icons and a dot trail
 /// on a textured mesh, and swaps between satellite and terrain images.
 /// </summary>
-public class DroneMapGoogle : MonoBehaviour, IButtonHandler
+public class DroneMapGoogle : MonoBehaviour, IRemoteButton
 {
     [SerializeField]
     private Transform droneArrow;
@@ -122,9 +122,9 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
 
         if (SmartfoxManager.instance != null)
         {
-            SmartfoxManager.OnHeadsetTrackingEvent += TrackHeadset;
-            SmartfoxManager.instance.OnMapPositionUpdate += MoveObject;
-            SmartfoxManager.instance.OnTakeoffTriggered += OnTakeOff;
+            SmartfoxManager.onBasestationRotation += TrackHeadset;
+            SmartfoxManager.instance.onBasestationLocal += MoveObject;
+            SmartfoxManager.instance.onTakeOff += OnTakeOff;
         }
 
         // Degrees-to-map-units factors, negated for X so that longitudes east of the reference
@@ -139,16 +139,16 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
         // the map request having finished.
         UpdateFromFlightObjects();
 
-        ButtonManager.instance.RegisterButtonHandler((int)ButtonManager.ButtonId.OnToggleMap, this);
+        ButtonManager.instance.RegisterButton((int)ButtonManager.ButtonId.OnToggleMap, this);
     }
 
     private void OnDisable()
     {
-        SmartfoxManager.OnHeadsetTrackingEvent -= TrackHeadset;
+        SmartfoxManager.onBasestationRotation -= TrackHeadset;
         // OnDisable reads SmartfoxManager.instance without the null check Start makes, so it needs
         // the instance to exist.
-        SmartfoxManager.instance.OnMapPositionUpdate -= MoveObject;
-        SmartfoxManager.instance.OnTakeoffTriggered -= OnTakeOff;
+        SmartfoxManager.instance.onBasestationLocal -= MoveObject;
+        SmartfoxManager.instance.onTakeOff -= OnTakeOff;
     }
 
     IEnumerator GetNotCollectedObjects()
@@ -527,7 +527,7 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
         
 
         // Broadcasts the choice so other views switch maps to match.
-        ButtonManager.instance.ButtonPressed((int)ButtonManager.ButtonId.OnToggleMap,
+        ButtonManager.instance.SendButtonClicked((int)ButtonManager.ButtonId.OnToggleMap,
             mapToggle.isOn ? (int)ButtonManager.ButtonParamter.MapOnTerrain : (int)ButtonManager.ButtonParamter.MapOnSatelite);
     }
 
@@ -549,7 +549,7 @@ public class DroneMapGoogle : MonoBehaviour, IButtonHandler
         }
     }
 
-    public void OnButtonPressed(int paramter)
+    public void OnRemoteClick(int paramter)
     {
         ChangeMap(paramter == (int)ButtonManager.ButtonParamter.MapOnTerrain);
         // Setting isOn here does not call OnToggleMapClicked, so the choice is not broadcast

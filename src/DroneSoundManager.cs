@@ -135,7 +135,7 @@ public class DroneSoundManager : MonoBehaviour
         // Tells SoundManager whether the cue differs from the last one played.
         var isChanging = (id != lastSoundId);
         lastSoundId = id;
-        SoundManager.instance.PlayInputSound(sound, isChanging);
+        SoundManager.instance.PlayEffect(sound, isChanging);
     }
 
     public void PlayLog(ISFSObject data)
@@ -271,7 +271,7 @@ public class DroneSoundManager : MonoBehaviour
 
     public void PlayFlyUpSound()
     {
-        SoundManager.instance.PlayInputSound(InputCotrol.instance.takeoffClip, true);
+        SoundManager.instance.PlayEffect(InputCotrol.instance.takeoffClip, true);
     }
 
     public void PlayLifeLog(string log)
@@ -283,7 +283,7 @@ public class DroneSoundManager : MonoBehaviour
             liveCmd = log;
             finishTime = 0;
             if (!hq.euf())
-                SoundManager.instance.PlayInputSound(InputCotrol.instance.takeoffClip, true);
+                SoundManager.instance.PlayEffect(InputCotrol.instance.takeoffClip, true);
         }
         else
         {
@@ -318,12 +318,12 @@ public class DroneSoundManager : MonoBehaviour
                 if (cmds[currentC] == "es1")
                 {
                        
-                    SoundManager.instance.PlayInputSound(InputCotrol.instance.move_leftClip, false);
+                    SoundManager.instance.PlayEffect(InputCotrol.instance.move_leftClip, false);
                     pitch = - currentC_value;
                 }
                 else
                 {
-                    SoundManager.instance.PlayInputSound(InputCotrol.instance.move_righClip, false);
+                    SoundManager.instance.PlayEffect(InputCotrol.instance.move_righClip, false);
                         
                     pitch = currentC_value;
                 }
@@ -332,12 +332,12 @@ public class DroneSoundManager : MonoBehaviour
             {
                 if (cmds[currentC] == "ea1")
                 {
-                    SoundManager.instance.PlayInputSound(InputCotrol.instance.move_upClip, false);
+                    SoundManager.instance.PlayEffect(InputCotrol.instance.move_upClip, false);
                     gas = currentC_value;
                 }
                 else
                 {
-                    SoundManager.instance.PlayInputSound(InputCotrol.instance.move_downClip, false);
+                    SoundManager.instance.PlayEffect(InputCotrol.instance.move_downClip, false);
                     gas = 0;
                 }
             }
@@ -346,12 +346,12 @@ public class DroneSoundManager : MonoBehaviour
                 if (cmds[currentC] == "em1")
                 {
                     right = -currentC_value;
-                    SoundManager.instance.PlayInputSound(InputCotrol.instance.motion_forwardClip, false);
+                    SoundManager.instance.PlayEffect(InputCotrol.instance.motion_forwardClip, false);
                         
                 }
                 else
                 {
-                    SoundManager.instance.PlayInputSound(InputCotrol.instance.motion_backwardClip, false);
+                    SoundManager.instance.PlayEffect(InputCotrol.instance.motion_backwardClip, false);
 
                     right = currentC_value;
                 }
@@ -360,12 +360,12 @@ public class DroneSoundManager : MonoBehaviour
             {
                 if (cmds[currentC] == "er1")
                 {
-                    SoundManager.instance.PlayInputSound(InputCotrol.instance.rotate_leftClip, false);
+                    SoundManager.instance.PlayEffect(InputCotrol.instance.rotate_leftClip, false);
                     pitch = -currentC_value;
                 }
                 else
                 {
-                    SoundManager.instance.PlayInputSound(InputCotrol.instance.rotate_rightClip, false);
+                    SoundManager.instance.PlayEffect(InputCotrol.instance.rotate_rightClip, false);
                     pitch = currentC_value;
                 }
             }

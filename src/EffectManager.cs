@@ -40,7 +40,7 @@ public class EffectManager : MonoBehaviour
         if (!GameStateManager.instace.isTour)
         {
 
-            SmartfoxManager.instance.OnPowerUp += OnPowerUp;
+            SmartfoxManager.instance.onTwitchPowerUp += OnPowerUp;
         }
         
     }
@@ -49,7 +49,7 @@ public class EffectManager : MonoBehaviour
     {
         if (!GameStateManager.instace.isTour)
         {
-            SmartfoxManager.instance.OnPowerUp -= OnPowerUp;
+            SmartfoxManager.instance.onTwitchPowerUp -= OnPowerUp;
         }
     }
 

@@ -49,7 +49,7 @@ public class ExtraSettings : MonoBehaviour
             returnHomeTimeDropdown.onValueChanged += OnValueChanged;
             returnHomeAltitudeDropdown.onValueChanged += OnValueChanged;
 
-            SmartfoxManager.onExtraSettingsRoomVarUpdate += InitExtraSettings;
+            SmartfoxManager.onExtraSettings += InitExtraSettings;
 
             Message.onExtraSettingsSyncReceived += UpdateExtraSettingsObject;
             if (categoryData != null)
@@ -72,7 +72,7 @@ public class ExtraSettings : MonoBehaviour
     {
         if (GameStateManager.droneConfig)
         {
-            SmartfoxManager.onExtraSettingsRoomVarUpdate -= InitExtraSettings;
+            SmartfoxManager.onExtraSettings -= InitExtraSettings;
 
             Message.onExtraSettingsSyncReceived -= UpdateExtraSettingsObject;
         }
@@ -189,7 +189,7 @@ public class ExtraSettings : MonoBehaviour
     void OnValueChanged()
     {
         saveButton.interactable = true;
-        SmartfoxManager.instance.SendExtensionRequest("extrasettingsSync", MakeExtraSettingsRoomObject());
+        Network.MessageDispatcher.Instance.SendExtensionRequest("extrasettingsSync", MakeExtraSettingsRoomObject());
 
     }
 
@@ -208,7 +208,7 @@ public class ExtraSettings : MonoBehaviour
     {
         Debug.Log("On save");
 
-        SmartfoxManager.instance.SendExtensionRequest("extrasettings", MakeExtraSettingsObject());
+        Network.MessageDispatcher.Instance.SendExtensionRequest("extrasettings", MakeExtraSettingsObject());
 
         if (imgCat_changed)
         {

@@ -53,8 +53,8 @@ public class FirstPersonCockpitController : MonoBehaviour
 
         StereoZoomControl.OnZoomChange += OnZoomChanged;
         ScreenModeChange.OnScreenChange += ChangeScreenParallelHead;
-        SmartfoxManager.OnServerSideFixedModeVariableChangeFull += addToQue;
-        SmartfoxManager.OnCurrentAngleChange += OnHorizonCurrentAngleChange;
+        SmartfoxManager.onHeadTranslation += addToQue;
+        SmartfoxManager.onBasestationCommand += OnHorizonCurrentAngleChange;
 
         if (VRManager.section == JsonUI.Roles.PILOT)
         {
@@ -93,8 +93,8 @@ public class FirstPersonCockpitController : MonoBehaviour
     {
         StereoZoomControl.OnZoomChange -= OnZoomChanged;
         ScreenModeChange.OnScreenChange -= ChangeScreenParallelHead;
-        SmartfoxManager.OnServerSideFixedModeVariableChangeFull -= addToQue;
-        SmartfoxManager.OnCurrentAngleChange -= OnHorizonCurrentAngleChange;
+        SmartfoxManager.onHeadTranslation -= addToQue;
+        SmartfoxManager.onBasestationCommand -= OnHorizonCurrentAngleChange;
 
         homingActionReference.action.performed -= HomingPosition;
     }

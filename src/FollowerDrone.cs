@@ -9,8 +9,8 @@ public class FollowerDrone : DroneTransform
         // does not exist yet at Start.
         if (SmartfoxManager.instance != null)
         {
-            SmartfoxManager.OnFollowerRotationChangeEvent += SetTargetRotation;
-            SmartfoxManager.instance.OnFollowerChangedPosition += SetTargetPosition;
+            SmartfoxManager.onDroneRotationLocal += SetTargetRotation;
+            SmartfoxManager.instance.onDroneLocal += SetTargetPosition;
             SmartfoxManager.instance.onTakeOff += OnTakeOff;
 
         }

@@ -36,23 +36,23 @@ public partial class GameManager : MonoBehaviour
             // A single ping-pong loop fades the glow in over 0.3 s and back out.
             LeanTween.alpha(recGlowRight.gameObject, 1, 0.3f).setLoopPingPong(1);
             // Each pickup adds 0.05 to the total, so starting from 0, the fourth pickup passes the
-            // value 0.2 to AddCount.
+            // value 0.2 to UpdateFill.
             powerValue += 0.05f;
-            powerCollect.AddCount(powerValue);
+            powerCollect.UpdateFill(powerValue);
 		}
 		else if (powerUpType == HudIndicator.Health)
 		{
 			recGlowRight.color = colorHealth;
 			LeanTween.alpha(recGlowRight.gameObject, 1, 0.3f).setLoopPingPong(1);
 			healthValue += 0.05f;
-			healthCollect.AddCount(healthValue);
+			healthCollect.UpdateFill(healthValue);
 		}
 		else if (powerUpType == HudIndicator.Ammo)
 		{
 			recGlowRight.color = colorAmmo;
 			LeanTween.alpha(recGlowRight.gameObject, 1, 0.3f).setLoopPingPong(1);
 			ammoValue += 0.05f;
-			ammoCollect.AddCount(ammoValue);
+			ammoCollect.UpdateFill(ammoValue);
 		}
         else // social power up
 		{

@@ -134,7 +134,7 @@ public class GameStateManager : MonoBehaviour
     public bool ARObjectsLoaded;
 
     public Dictionary<string, string> messagesTypes = new Dictionary<string, string>();
-    public MissionState droneMissionState = new MissionState();
+    public DroneMissionState droneMissionState = new DroneMissionState();
 
 
 
@@ -198,7 +198,7 @@ public class GameStateManager : MonoBehaviour
         isMissionCompleted = true;
         if (CockpitModeManager.isControlRoomHost || CockpitModeManager.onlineFlag)
         {
-            SmartfoxManager.instance.Server_To_Client(false);
+            SmartfoxManager.instance.SendIsCockpit(false);
         }
         missionCompleteReload();
     }
@@ -212,14 +212,14 @@ public class GameStateManager : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.LeftControl))
             {
                 CockpitModeManager.pushToTalkFlag = true;
-                UIMic.checkMic();
-                SmartfoxManager.instance.disableReceiveAudio();
+                UIMic.SendUpdateMicStateEvent();
+                SmartfoxManager.instance.SendPushToTalk();
                 Debug.Log("push to talk checking mic enabled");
             }
             if (Input.GetKeyUp(KeyCode.LeftControl))
             {
                 CockpitModeManager.pushToTalkFlag = false;
-                UIMic.checkMic();
+                UIMic.SendUpdateMicStateEvent();
             }
         }
 
@@ -328,13 +328,13 @@ public class GameStateManager : MonoBehaviour
 
                 switch (CockpitModeManager.seatSide)
                 {
-                    case CockpitSeatSide.LEFT:
+                    case Side.LEFT:
                         CameraController.Instance.foceCameraLeftSeat();
                         break;
-                    case CockpitSeatSide.RIGHT:
+                    case Side.RIGHT:
                         CameraController.Instance.foceCameraRightSeat();
                         break;
-                    case CockpitSeatSide.BACK:
+                    case Side.BACK:
                         CameraController.Instance.foceCameraBackSeat();
                         break;
                 }
@@ -379,7 +379,7 @@ public class GameStateManager : MonoBehaviour
                         // than LEFT is treated as RIGHT.
                         if(!CockpitModeManager.isMissionRoomHost)
                         {
-                        if (CockpitModeManager.seatSide == CockpitSeatSide.LEFT)
+                        if (CockpitModeManager.seatSide == Side.LEFT)
                         {
                             AvatarManager.Instance.avatarSeat = "LEFT";
                         }
@@ -407,21 +407,21 @@ public class GameStateManager : MonoBehaviour
                 changeState(RoomView.ControlRoom);
                 // A fresh MissionState and a cleared server state are only set when a change is
                 // actually requested.
-                droneMissionState = new MissionState();
+                droneMissionState = new DroneMissionState();
                 SmartfoxManager.instance.gameState = null;
             }
         }
         else if (nextState != RoomView.MissionRoom && gameState != RoomView.MissionRoom)
         {
             changeState(RoomView.MissionRoom);
-            droneMissionState = new MissionState();
+            droneMissionState = new DroneMissionState();
             SmartfoxManager.instance.gameState = null;
         }
 
         // This runs even when no change was requested above.
         if (CockpitModeManager.isControlRoomHost && IsRobot)
         {
-            SmartfoxManager.instance.Server_To_Client(false);
+            SmartfoxManager.instance.SendIsCockpit(false);
         }
     }
 
@@ -430,7 +430,7 @@ public class GameStateManager : MonoBehaviour
         changeState(RoomView.Cockpit);
         if (CockpitModeManager.onlineFlag)
         {
-            SmartfoxManager.instance.Server_To_Client(true);
+            SmartfoxManager.instance.SendIsCockpit(true);
         }
     }
 
@@ -472,7 +472,7 @@ public class GameStateManager : MonoBehaviour
         changeState(RoomView.Cockpit);
         if (!CockpitModeManager.isMissionRoomHost || CockpitModeManager.onlineFlag)
         {
-            SmartfoxManager.instance.Server_To_Client(true);
+            SmartfoxManager.instance.SendIsCockpit(true);
         }
     }
 
@@ -490,29 +490,29 @@ public class GameStateManager : MonoBehaviour
 
         if(nextState == RoomView.CodeEntry)
         {
-            SoundManager.instance.setMPVolume(0.1f);
+            SoundManager.instance.FadeBgMusic(0.1f);
         }
         else if (nextState == RoomView.MissionRoom)
         {
             if (!IsMission)
             {
-                SoundManager.instance.setMPVolume(0f);
+                SoundManager.instance.FadeBgMusic(0f);
             }
             else
             {
-                SoundManager.instance.setMMPSEVolume(0.1f);
+                SoundManager.instance.PlayMissionMusic(0.1f);
             }
         }
         else if (nextState == RoomView.Cockpit)
         {
             if (!IsMission)
             {
-                SoundManager.instance.setMPVolume(0f);
-                SoundManager.instance.setMcOldVolume(0f);
+                SoundManager.instance.FadeBgMusic(0f);
+                SoundManager.instance.FadeBgMusic(0f);
             }
             else
             {
-                SoundManager.instance.setMSEVolume(0.1f);
+                SoundManager.instance.PlayCockpitMusic(0.1f);
             }
         }
 
@@ -792,13 +792,13 @@ public class GameStateManager : MonoBehaviour
                 // sound
                 if (!IsMission)
                 {
-                    SoundManager.instance.setMPVolume(0f);
+                    SoundManager.instance.FadeBgMusic(0f);
                 }
                 if(gameMode == FreeFlightMode)
                 {
                     CockpitModeManager.isFreeFlight = true;
-                    SoundManager.instance.setMPVolume(0f);
-                    SoundManager.instance.setMcOldVolume(0f);
+                    SoundManager.instance.FadeBgMusic(0f);
+                    SoundManager.instance.FadeBgMusic(0f);
                 }
 
                 double tl, bl, tr, br;
@@ -893,7 +893,7 @@ public class GameStateManager : MonoBehaviour
                 isMapLoaded = true;
 
                 // Future map-update notices from the server trigger _Reload_MapInfo.
-                SmartfoxManager.mapUpdated += ReloadMapInfo;
+                SmartfoxManager.onMapReloadSetting += ReloadMapInfo;
 
                 if (CockpitModeManager.onlineFlag)
                 {
@@ -903,11 +903,11 @@ public class GameStateManager : MonoBehaviour
                     sfso.PutInt("lId", 1);
                     sfso.PutInt("rId", CockpitModeManager.missionRoomId);
 
-                    SmartfoxManager.instance.SendCommand("$Unity.mset", sfso, false);
+                    SmartfoxManager.instance.sendExtensionCommand("$Unity.mset", sfso, false);
                 }
 
                 // For both being hosts.
-                if (MainMenu.directCockpitflag && CockpitModeManager.seatSide == CockpitSeatSide.LEFT)
+                if (MainMenu.directCockpitflag && CockpitModeManager.seatSide == Side.LEFT)
                 {
                     ISFSObject sfso = new SFSObject();
 
@@ -915,8 +915,8 @@ public class GameStateManager : MonoBehaviour
                     sfso.PutInt("lId", 1);
                     sfso.PutInt("rId", CockpitModeManager.missionRoomId);
 
-                    SmartfoxManager.instance.SendCommand("$Unity.mset", sfso, false);
-                    SmartfoxManager.instance.SendLCommand("CrewReady");
+                    SmartfoxManager.instance.sendExtensionCommand("$Unity.mset", sfso, false);
+                    SmartfoxManager.instance.sendPublicCommand("CrewReady");
                 }
             }
 

@@ -13,14 +13,14 @@ public class GamepadDroneControls : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        RalveLixInputManager.onLeftStickVector += LeftStick;
-        RalveLixInputManager.onRightStickVector += RightStick;
+        RalveLixInputManager.LeftStickMovement += LeftStick;
+        RalveLixInputManager.RightStickMovement += RightStick;
     }
 
     void OnDestroy(){
         // Static events would otherwise keep calling into a destroyed component.
-        RalveLixInputManager.onLeftStickVector -= LeftStick;
-        RalveLixInputManager.onRightStickVector -= RightStick;
+        RalveLixInputManager.LeftStickMovement -= LeftStick;
+        RalveLixInputManager.RightStickMovement -= RightStick;
     }
 
     void LeftStick(Vector2 dir){
@@ -64,7 +64,7 @@ public class GamepadDroneControls : MonoBehaviour
 
             // With no room there is no link to send on, so input is dropped.
             if(SmartfoxManager.instance.myRoom != null){
-                SmartfoxManager.instance.SendDroneMovement(move_y, rot, move_x, move_z);
+                SmartfoxManager.instance.SendMouseInputs(move_y, rot, move_x, move_z);
             }    
         }
         

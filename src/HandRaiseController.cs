@@ -196,7 +196,7 @@ public class HandRaiseController : MonoBehaviour
             {
                 OnCockpitSeatListUpdated(data);
                 DroneSettings.isCockpitVoiceEnabled = data.GetBool("crewVoice");
-                UIMic.UpdateMicState();
+                UIMic.SendUpdateMicStateEvent();
                 int handraise_seq = data.GetInt("handraise_seq");
                 // A non-zero handraise_seq means the hand is up.
                 OnMyHandRaiseUpdated(handraise_seq != 0);
@@ -341,7 +341,7 @@ public class HandRaiseController : MonoBehaviour
         if (code == "" || code == DroneSettings.passcode)
         {
             DroneSettings.isCockpitVoiceEnabled = enabled;
-            UIMic.UpdateMicState();
+            UIMic.SendUpdateMicStateEvent();
         }
     }
 

@@ -154,7 +154,7 @@ public class HapticsTest : MonoBehaviour
                 ISFSObject dataObj = new SFSObject();
                 dataObj.PutSFSArray("left", leftData);
                 dataObj.PutSFSArray("right", rightData);
-                SmartfoxManager.instance?.gap("haptics", dataObj);
+                SmartfoxManager.instance?.sendCommand("haptics", dataObj);
                 leftData = new SFSArray();
                 rightData = new SFSArray();
             }
@@ -247,7 +247,7 @@ public class HapticsTest : MonoBehaviour
                 ISFSObject dataObj = new SFSObject();
                 dataObj.PutSFSArray("left", leftData);
                 dataObj.PutSFSArray("right", rightData);
-                SmartfoxManager.instance?.gap("haptics", dataObj);
+                SmartfoxManager.instance?.sendCommand("haptics", dataObj);
                 leftData = new SFSArray();
                 rightData = new SFSArray();
             }

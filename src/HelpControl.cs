@@ -60,12 +60,12 @@ public class HelpControl : MonoBehaviour
         }
         
         // The server can open or close the panel; only a value of 1 shows it.
-        SmartfoxManager.onHelpStatus += UpdateHelpSettings;
+        SmartfoxManager.onHelpActive += UpdateHelpSettings;
     }
 
     void OnDestroy()
     {
-        SmartfoxManager.onHelpStatus -= UpdateHelpSettings;
+        SmartfoxManager.onHelpActive -= UpdateHelpSettings;
     }
 
     /// <summary>
@@ -93,7 +93,7 @@ public class HelpControl : MonoBehaviour
     /// Sends the panel state after the change, as 1 for shown and 0 for hidden.
     /// </summary>
     void SendHelpStatus(){
-        SmartfoxManager.instance.SendHelpSettings(helpPanel.activeSelf ? 1 : 0);
+        SmartfoxManager.instance.OnHelpGame(helpPanel.activeSelf ? 1 : 0);
     }
 
 

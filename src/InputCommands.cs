@@ -34,14 +34,14 @@ public class InputCommands : MonoBehaviour
     }
     void Start()
     {
-        SmartfoxManager.instance.onPositionDisk += OnPositionDisk;
+        SmartfoxManager.instance.onInputDisk += OnPositionDisk;
         SmartfoxManager.instance.onTakeOff += OnTakeOff;
-        SmartfoxManager.instance.onTimeSync += OnTimeSync;
+        SmartfoxManager.instance.commandChange += OnTimeSync;
         Blackboard.instance.Promise<IsRemoteControl>(OuOpRemoteUpdated);
         // Applies the current control state at startup, before any event fires.
         OuOpRemoteUpdated(SmartfoxManager.instance.isControlsEnabled);
-        RalveLixInputManager.LeftStickEvent += LeftStick;
-        RalveLixInputManager.RightStickEvent += RightStick;
+        RalveLixInputManager.LeftStickMovement += LeftStick;
+        RalveLixInputManager.RightStickMovement += RightStick;
         SmartfoxManager.remoteModeChanged += OnRemoteMode;
         if (ConfigLoader.standardMode)
         {
@@ -51,11 +51,11 @@ public class InputCommands : MonoBehaviour
     }
     void OnDestroy()
     {
-        SmartfoxManager.instance.onPositionDisk -= OnPositionDisk;
+        SmartfoxManager.instance.onInputDisk -= OnPositionDisk;
         SmartfoxManager.instance.onTakeOff -= OnTakeOff;
-        SmartfoxManager.instance.onTimeSync -= OnTimeSync;
-        RalveLixInputManager.LeftStickEvent -= LeftStick;
-        RalveLixInputManager.RightStickEvent -= RightStick;
+        SmartfoxManager.instance.commandChange -= OnTimeSync;
+        RalveLixInputManager.LeftStickMovement -= LeftStick;
+        RalveLixInputManager.RightStickMovement -= RightStick;
         Blackboard.instance.Lose<IsRemoteControl>(OuOpRemoteUpdated);
         SmartfoxManager.remoteModeChanged -= OnRemoteMode;
         SmartfoxManager.remoteModeUpdated -= OnRemoteModeUpdated;
@@ -307,7 +307,7 @@ public class InputCommands : MonoBehaviour
             }
 
             // original send mode
-            SmartfoxManager.instance.SendMovement(tarX, alt, hea, tarY);
+            SmartfoxManager.instance.SendMouseInputs(tarX, alt, hea, tarY);
             
             // Send out new message
             ISFSObject positionMsg = new SFSObject();

@@ -292,7 +292,7 @@ public class InputCotrol : MonoBehaviour
         {
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(rotate_left);
+                SmartfoxManager.instance.sendGameCommand(rotate_left);
             }
 
             rotationActive = true;
@@ -301,7 +301,7 @@ public class InputCotrol : MonoBehaviour
         {
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(rotate_right);
+                SmartfoxManager.instance.sendGameCommand(rotate_right);
             }
             rotationActive = true;
         }
@@ -310,7 +310,7 @@ public class InputCotrol : MonoBehaviour
             rotationActive = false;
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(rotate_centered);
+                SmartfoxManager.instance.sendGameCommand(rotate_centered);
             }
             x = 0;
         }
@@ -321,7 +321,7 @@ public class InputCotrol : MonoBehaviour
             moveyActive = true;
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(move_up);
+                SmartfoxManager.instance.sendGameCommand(move_up);
             }
         }
 
@@ -330,7 +330,7 @@ public class InputCotrol : MonoBehaviour
             moveyActive = true;
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(move_down);
+                SmartfoxManager.instance.sendGameCommand(move_down);
             }
         }
         else if (moveyActive)
@@ -338,7 +338,7 @@ public class InputCotrol : MonoBehaviour
             moveyActive = false;
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(move_centered);
+                SmartfoxManager.instance.sendGameCommand(move_centered);
             }
         }
 
@@ -393,7 +393,7 @@ public class InputCotrol : MonoBehaviour
             moveSideActive = true;
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(move_left);
+                SmartfoxManager.instance.sendGameCommand(move_left);
             }
 
         }
@@ -402,7 +402,7 @@ public class InputCotrol : MonoBehaviour
             moveSideActive = true;
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(move_right);
+                SmartfoxManager.instance.sendGameCommand(move_right);
 
             }
 
@@ -412,7 +412,7 @@ public class InputCotrol : MonoBehaviour
             moveSideActive = false;
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(sideways_centered);
+                SmartfoxManager.instance.sendGameCommand(sideways_centered);
             }
         }
 
@@ -420,7 +420,7 @@ public class InputCotrol : MonoBehaviour
         {
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(motion_forward);
+                SmartfoxManager.instance.sendGameCommand(motion_forward);
             }
 
             motionActive = true;
@@ -429,7 +429,7 @@ public class InputCotrol : MonoBehaviour
         {
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(motion_backward);
+                SmartfoxManager.instance.sendGameCommand(motion_backward);
             }
 
             motionActive = true;
@@ -438,7 +438,7 @@ public class InputCotrol : MonoBehaviour
         {
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(motion_centered);
+                SmartfoxManager.instance.sendGameCommand(motion_centered);
             }
 
             motionActive = false;
@@ -552,12 +552,12 @@ public class InputCotrol : MonoBehaviour
         {
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneLand();
+                SmartfoxManager.instance.ResetLanding();
             }
             isInputActive = false;
 
             StartCoroutine(ReActivateInput());
-            SoundManager.instance.PlayOneShot2D(landClip, true);
+            SoundManager.instance.PlayEffect(landClip, true);
         }
         Debug.Log(" on toggle land" + (value));
     }
@@ -575,7 +575,7 @@ public class InputCotrol : MonoBehaviour
         {
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(takeoff);
+                SmartfoxManager.instance.sendGameCommand(takeoff);
             }
         }
         else if (!takeOff)
@@ -584,10 +584,10 @@ public class InputCotrol : MonoBehaviour
 
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneCommand(takeoff);
+                SmartfoxManager.instance.sendGameCommand(takeoff);
             }
 
-            SoundManager.instance.PlayOneShot2D(takeoffClip, true);
+            SoundManager.instance.PlayEffect(takeoffClip, true);
             // After take-off input stays off here; nothing in this method turns it back on.
             isInputActive = false;
         }
@@ -595,7 +595,7 @@ public class InputCotrol : MonoBehaviour
         {
             if (isSendCommands)
             {
-                SmartfoxManager.instance.SendDroneLand();
+                SmartfoxManager.instance.ResetLanding();
             }
 
             isInputActive = false;
@@ -603,7 +603,7 @@ public class InputCotrol : MonoBehaviour
             // Landing re-enables input after two seconds; takeOff stays true here.
             StartCoroutine(ReActivateInput());
 
-            SoundManager.instance.PlayOneShot2D(landClip, true);
+            SoundManager.instance.PlayEffect(landClip, true);
         }
         tempcount = 0;
     }

@@ -34,6 +34,6 @@ public class KeyValue : MonoBehaviour
         // Sends the displayed text, so the case entered follows the caps lock state.
         CodeEntryInputManager.Instance.AddInput(text.text);
         if (SoundManager.instance != null)
-            SoundManager.instance.PlayButtonClickSound();
+            SoundManager.instance.PlayButtonClick();
     }
 }

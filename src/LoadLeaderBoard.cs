@@ -71,9 +71,9 @@ public class LoadLeaderBoard : MonoBehaviour
         }
         lastRaceToggle.isOn = true;
         // Scores arriving from the server trigger a full refetch so the boards show the new run.
-        SmartfoxManager.scoreUpdateEvent += ScoreUpdate;
+        SmartfoxManager.onAddPilot += ScoreUpdate;
          StartCoroutine(_FetchLeaderboardDetails());
-        SmartfoxManager.instance.SFSOnSessionUpdate += leaderboardState;
+        SmartfoxManager.instance.onLeaderState += leaderboardState;
     }
 
     /// <summary>
@@ -111,8 +111,8 @@ public class LoadLeaderBoard : MonoBehaviour
     /// </summary>
     private void OnDestroy()
     {
-        SmartfoxManager.instance.SFSOnSessionUpdate -= leaderboardState;
-        SmartfoxManager.scoreUpdateEvent -= ScoreUpdate;
+        SmartfoxManager.instance.onLeaderState -= leaderboardState;
+        SmartfoxManager.onAddPilot -= ScoreUpdate;
     }
     
     /// <summary>

@@ -18,10 +18,10 @@ public class MainDrone : DroneTransform
     {
         // The rotation event is static and always subscribed; the position and take-off events
         // need the instance.
-        SmartfoxManager.OnRotationChangeEvent += SetTargetRotation;
+        SmartfoxManager.onBasestationRotation += SetTargetRotation;
         if(SmartfoxManager.instance != null)
         {
-            SmartfoxManager.instance.OnChangedPosition += SetTargetPosition;
+            SmartfoxManager.instance.onBasestationLocal += SetTargetPosition;
             SmartfoxManager.instance.onTakeOff += OnTakeOff;
         }
 
@@ -34,10 +34,10 @@ public class MainDrone : DroneTransform
     /// </summary>
     private void OnDestroy()
     {
-        SmartfoxManager.OnRotationChangeEvent -= SetTargetRotation;
+        SmartfoxManager.onBasestationRotation -= SetTargetRotation;
         if (SmartfoxManager.instance != null)
         {
-            SmartfoxManager.instance.OnChangedPosition -= SetTargetPosition;
+            SmartfoxManager.instance.onBasestationLocal -= SetTargetPosition;
             SmartfoxManager.instance.onTakeOff -= OnTakeOff;
         }
         DeviceCameraSwitchButton.OnDeviceCamSwitch -= SetDeviceCam;
@@ -118,14 +118,14 @@ public class MainDrone : DroneTransform
         {
             // Calls are expected to alternate true and false; two false calls in a row add the
             // handlers twice.
-            SmartfoxManager.OnRotationChangeEvent -= SetTargetRotation;
-            SmartfoxManager.instance.OnChangedPosition -= SetTargetPosition;
+            SmartfoxManager.onBasestationRotation -= SetTargetRotation;
+            SmartfoxManager.instance.onBasestationLocal -= SetTargetPosition;
             OnMissionCameraData();
         }
         else
         {
-            SmartfoxManager.OnRotationChangeEvent += SetTargetRotation;
-            SmartfoxManager.instance.OnChangedPosition += SetTargetPosition;
+            SmartfoxManager.onBasestationRotation += SetTargetRotation;
+            SmartfoxManager.instance.onBasestationLocal += SetTargetPosition;
         }
     }
 
@@ -135,16 +135,16 @@ public class MainDrone : DroneTransform
         isDeviceCam = enable;
         if (isDeviceCam)
         {
-            SmartfoxManager.OnRotationChangeEvent -= SetTargetRotation;
-            SmartfoxManager.instance.OnChangedPosition -= SetTargetPosition;
+            SmartfoxManager.onBasestationRotation -= SetTargetRotation;
+            SmartfoxManager.instance.onBasestationLocal -= SetTargetPosition;
             // In device mode, the position comes from mobile ground unit events instead of the
             // server.
             MobileGroundUnits.OnAMobileGround += UpdateDevicePosition;
         }
         else
         {
-            SmartfoxManager.OnRotationChangeEvent += SetTargetRotation;
-            SmartfoxManager.instance.OnChangedPosition += SetTargetPosition;
+            SmartfoxManager.onBasestationRotation += SetTargetRotation;
+            SmartfoxManager.instance.onBasestationLocal += SetTargetPosition;
             MobileGroundUnits.OnAMobileGround -= UpdateDevicePosition;
         }
     }

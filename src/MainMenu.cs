@@ -10,7 +10,7 @@ using Random = UnityEngine.Random;
 
 /// <summary>
 /// Main menu controller: runs the update check, signs in by session code and password, fills
-/// ApplicationConfig from the server reply and hands off to the control room or cockpit.
+/// GameManager from the server reply and hands off to the control room or cockpit.
 /// </summary>
 public class MainMenu : MonoBehaviour
 {
@@ -63,7 +63,7 @@ public class MainMenu : MonoBehaviour
 	}
     void Start()
 	{
-        ApplicationConfig.baseUrl = 0;
+        GameManager.baseUrl = 0;
         StartCoroutine(VersionCheck());
         // Arguments are read as "--passcode <code> [<password>]"; a missing password is sent as an
         // empty string, and "--passcode" as the last argument is ignored.
@@ -89,8 +89,8 @@ public class MainMenu : MonoBehaviour
                 {
                     Debug.Log("mute");
                     SoundVolumeUpdater.masterVolume = 0;
-                    SoundManager.instance.SetBGMVolume(0);
-                    SoundManager.instance.StopAllSFX();
+                    SoundManager.instance.FadeBgMusic(0);
+                    SoundManager.instance.MuteAll();
                 }
             }
         }
@@ -141,7 +141,7 @@ public class MainMenu : MonoBehaviour
             if(cheatBtnClick > 5)
             {
                 cheatDot.SetActive(true);
-                ApplicationConfig.CHEAT = true;
+                GameManager.CHEAT = true;
                 check_Ignore_Simulator();
             }
         }
@@ -159,7 +159,7 @@ public class MainMenu : MonoBehaviour
     /// </summary>
     void check_Ignore_Simulator()
     {
-        if (ApplicationConfig.CHEAT)
+        if (GameManager.CHEAT)
         {
             if (SimulatorButton != null)
             {
@@ -176,9 +176,9 @@ public class MainMenu : MonoBehaviour
         Debug.Log("goto cockpit");
         // Only a stored "location" value of exactly 1 sets isKashmir; a missing key reads as 0 and
         // leaves it false.
-        ApplicationConfig.isKashmir = PlayerPrefs.GetInt("location", 0) == 1;
-        ApplicationConfig.mainmenut = true;
-        if (ApplicationConfig.isReplayMode)
+        GameManager.fcLocationShared = PlayerPrefs.GetInt("location", 0) == 1;
+        GameManager.mainmenut = true;
+        if (GameManager.isReplay)
         {
             GameStateManager.instace.gotoCockpit();
             return;
@@ -207,7 +207,7 @@ public class MainMenu : MonoBehaviour
         // The time stamp makes each request URL different; for example "2024-01-31_09-05-07"
         // follows "&t=".
         string build = "&buildNo=" + settings.buildId + "&" + Application.version + "&t=" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
-        string url = ApplicationConfig.GetFormattedUrl(apique, "pcpilot" + build);
+        string url = GameManager.GetApiUrl(apique, "pcpilot" + build);
         Debug.Log("versioncheck " + url);
         UnityWebRequest uwr = UnityWebRequest.Get(url);
         yield return uwr.SendWebRequest();
@@ -258,7 +258,7 @@ public class MainMenu : MonoBehaviour
             connectingStatus.text = "CONNECTING..";
             string passcode = passcodeInput.text;
             string password = passwordInput.text;
-            ApplicationConfig.passcode = passcode;
+            GameManager.currentPasscode = passcode;
             StartCoroutine(PasscodeContactServer(passcode, password));
         }
 	}
@@ -269,15 +269,15 @@ public class MainMenu : MonoBehaviour
     }
     void goToControlRoom()
     {
-        ApplicationConfig.mainmenus = true;
+        GameManager.mainmenus = true;
         Debug.Log("starting session");
         SmartfoxManager.instance.OnLoginButtonClick();
     }
     IEnumerator PasscodeContactServer(string passcode,string password)
     {
-        ApplicationConfig.passcode = passcode;
+        GameManager.currentPasscode = passcode;
         string apique = "Passcode"; //rest api string
-        string url = ApplicationConfig.GetFormattedUrl(apique, passcode + "&pwd="+password);
+        string url = GameManager.GetApiUrl(apique, passcode + "&pwd="+password);
         Debug.Log("passcodeapi " + passcode);
         UnityWebRequest uwr = UnityWebRequest.Get(url);
         yield return uwr.SendWebRequest();
@@ -308,7 +308,7 @@ public class MainMenu : MonoBehaviour
                 // the code is in use.
                 if(issecror == 1)
                 {
-                    ApplicationConfig.isControlRoom = true;
+                    GameManager.isControlRoomMode = true;
                     SecPasscodeSuccess(data);
                     goToControlRoom();
                 }
@@ -319,9 +319,9 @@ public class MainMenu : MonoBehaviour
                     // read.
                     if (data["info"]["simulator_mode"].str == "1")
                     {
-                        ApplicationConfig.droneType = 3;
+                        GameManager.userType = 3;
                     }
-                    if (ApplicationConfig.isEnterpriseBasicMode)
+                    if (GameManager.isEnterpriseBasicMode)
                     {
                         // The basic welcome panel shows only on the first sign-in on this machine;
                         // that time goToControlRoom waits for OnBasicNextClicked.
@@ -364,21 +364,21 @@ public class MainMenu : MonoBehaviour
     /// </summary>
     void SecPasscodeSuccess(JSONObject data)
     {
-        ApplicationConfig.passcode = data["info"]["passcode"].str;
+        GameManager.currentPasscode = data["info"]["passcode"].str;
         int res;
         int.TryParse(data["info"]["passcode"].str, out res);
-        ApplicationConfig.actualPasscode = res;
+        GameManager.actualPasscode = res;
         // This reset has no effect, because res is not read again.
         res = 0;
-        int.TryParse(data["info"]["roomId"].str, out ApplicationConfig.roomId);
-        Debug.Log(data["info"]["roomId"].str + " room id " + ApplicationConfig.roomId);
+        int.TryParse(data["info"]["roomId"].str, out GameManager.GS_room_Id);
+        Debug.Log(data["info"]["roomId"].str + " room id " + GameManager.GS_room_Id);
         if (data["info"]["pilotInfo"].HasField("pilotId"))
         {
-            ApplicationConfig.pilotId = (int)data["info"]["pilotInfo"]["pilotId"].n;
+            GameManager.player_id = (int)data["info"]["pilotInfo"]["pilotId"].n;
         }
         if (data["info"]["pilotInfo"].HasField("nickName"))
         {
-            ApplicationConfig.pilotName = data["info"]["pilotInfo"]["nickName"].str;
+            GameManager.pilotName = data["info"]["pilotInfo"]["nickName"].str;
         }
         ControlRoomManager.sectorName = data["info"]["sectorInfo"]["sector_name"].str;
         double.TryParse(data["info"]["sectorInfo"]["center_lng"].str, out ControlRoomManager.centerLon);
@@ -390,9 +390,9 @@ public class MainMenu : MonoBehaviour
         int.TryParse(data["info"]["sectorInfo"]["zoom_level"].str, out ControlRoomManager.zoomLevel);
 
         ControlRoomManager.CameraListInfo = data["info"]["cameraInfo"];
-        ApplicationConfig.userType = UserType.PILOT;
-        ApplicationConfig.isPilotActiveType = true;
-        ApplicationConfig.isObserverType = false;
+        GameManager.playerType = CrewRole.PILOT;
+        GameManager.isPilotActiveType = true;
+        GameManager.isObserver = false;
     }
 	/// <summary>
 	/// Copies the sign-in reply into global state; it is shared by code sign-in, crew join and the
@@ -402,38 +402,38 @@ public class MainMenu : MonoBehaviour
 	{
         // Clearing isMapLoaded makes the next session load its map again.
         GameStateManager.isMapLoaded = false;
-        ApplicationConfig.datamain = data;
+        GameManager.loginData = data;
         Debug.Log("info time " + data["info"]["rtmp_link"].str);
-        int.TryParse(data["info"]["droneType"].str, out ApplicationConfig.droneType);
-        Debug.Log(ApplicationConfig.droneType.ToString() + "   type    " + data["info"]["droneType"].str);
-        ApplicationConfig.streamId = data["info"]["rtmp_stream_webrtc_stream_id"].str;
-        ApplicationConfig.allStreams = data["info"]["streams"];
+        int.TryParse(data["info"]["droneType"].str, out GameManager.userType);
+        Debug.Log(GameManager.userType.ToString() + "   type    " + data["info"]["droneType"].str);
+        GameManager.currentUserMail = data["info"]["rtmp_stream_webrtc_stream_id"].str;
+        GameManager.allStreams = data["info"]["streams"];
         if (data["info"].HasField("stereo_stream_url"))
         {
-            ApplicationConfig.stream1Url = data["info"]["stereo_stream_url"].str;
-            ApplicationConfig.stream2Url = data["info"]["stereo_stream_small_url"].str;
+            GameManager.stream1Url = data["info"]["stereo_stream_url"].str;
+            GameManager.stream2Url = data["info"]["stereo_stream_small_url"].str;
         }
         if (data["info"].HasField("is_gimbal_rvr_mode"))
         {
-            ApplicationConfig.isRVR = data["info"]["is_gimbal_rvr_mode"].str == "1";
+            GameManager.isGimbal = data["info"]["is_gimbal_rvr_mode"].str == "1";
         }
-        ApplicationConfig.teamName = data["info"]["team_name"].str;
+        GameManager.teamName = data["info"]["team_name"].str;
         
         // A missing or unreadable is_single_player sets isSingle to 0 through TryParse, so the 1
         // set here does not survive and the session counts as multiplayer.
         int isSingle = 1;
 		int.TryParse (data ["info"]["is_single_player"].str, out isSingle);
-        ApplicationConfig.isMultiplayer = isSingle != 1;
+        GameManager.isMultiplayer = isSingle != 1;
         if (data["info"].HasField("is_replay_room"))
         {
-            ApplicationConfig.isReplayMode = data["info"]["is_replay_room"].str == "1";
-            Debug.Log("is replay room " + ApplicationConfig.isReplayMode.ToString());
+            GameManager.isReplay = data["info"]["is_replay_room"].str == "1";
+            Debug.Log("is replay room " + GameManager.isReplay.ToString());
         }
         
         // These defaults come before the role switch, which may change them for each pilot type.
-        ApplicationConfig.showGetHelp = true;
-        ApplicationConfig.currentPanel = SelectPanelPosition.BACK;
-        // Both "Gimbal" and "GroundVehicle" use mode "6", but Gimbal sets ApplicationConfig.isRVR
+        GameManager.showGetHelp = true;
+        GameManager.seatSide = Side.BACK;
+        // Both "Gimbal" and "GroundVehicle" use mode "6", but Gimbal sets GameManager.isGimbal
         // while GroundVehicle sets GameStateManager.IsRvr.
         if (data["info"].HasField("Mode"))
         {
@@ -449,7 +449,7 @@ public class MainMenu : MonoBehaviour
                     GameStateManager.gameMode = "1";
                     if (data["info"].HasField("enterprise_mode"))
                     {
-                        ApplicationConfig.isEnterpriseBasicMode = data["info"]["enterprise_mode"].str == "BASIC";
+                        GameManager.isEnterpriseBasicMode = data["info"]["enterprise_mode"].str == "BASIC";
                     }
                     break;
                 case "Robot":
@@ -457,10 +457,10 @@ public class MainMenu : MonoBehaviour
                     break;
                 case "Gimbal":
                     GameStateManager.gameMode = "6"; //"ChangingOrientation";
-                    ApplicationConfig.isRVR = true;
+                    GameManager.isGimbal = true;
                     if (data["info"].HasField("enterprise_mode"))
                     {
-                        ApplicationConfig.isEnterpriseBasicMode = data["info"]["enterprise_mode"].str == "BASIC";
+                        GameManager.isEnterpriseBasicMode = data["info"]["enterprise_mode"].str == "BASIC";
                     }
                     break;
                 case "GroundVehicle":
@@ -470,62 +470,62 @@ public class MainMenu : MonoBehaviour
             }
         }
 
-        ApplicationConfig.roomJoinAccessKey = data["info"]["roomJoinAccessKey"].str;
+        GameManager.roomJoinAccessKey = data["info"]["roomJoinAccessKey"].str;
         // An unknown pilotType changes nothing here and keeps the userType from earlier code.
         switch (data ["info"]["pilotType"].str) {
             //pilot,copilot,observer,pilot_observer
         case "pilot":
-            ApplicationConfig.userType = UserType.PILOT;
-            ApplicationConfig.isPilotActiveType = true;
-            ApplicationConfig.isObserverType = false;
-            ApplicationConfig.isVoiceOn = true;
-            ApplicationConfig.currentPanel = SelectPanelPosition.LEFT;
+            GameManager.playerType = CrewRole.PILOT;
+            GameManager.isPilotActiveType = true;
+            GameManager.isObserver = false;
+            GameManager.isVoiceOn = true;
+            GameManager.seatSide = Side.LEFT;
                 break;
             case "copilot":
-			ApplicationConfig.userType = UserType.COPILOT;
-			ApplicationConfig.isPilotActiveType = true;
-			ApplicationConfig.isObserverType = false;
-                ApplicationConfig.currentPanel = SelectPanelPosition.RIGHT;
+			GameManager.playerType = CrewRole.COPILOT;
+			GameManager.isPilotActiveType = true;
+			GameManager.isObserver = false;
+                GameManager.seatSide = Side.RIGHT;
                 break;
             case "observer":
-			ApplicationConfig.userType = UserType.OBSERVER;
-			ApplicationConfig.isObserverType = true;
-			ApplicationConfig.isPilotActiveType = false;
-                ApplicationConfig.currentPanel = SelectPanelPosition.BACK;
+			GameManager.playerType = CrewRole.OBSERVER;
+			GameManager.isObserver = true;
+			GameManager.isPilotActiveType = false;
+                GameManager.seatSide = Side.BACK;
                 break;
             case "pilot_observer":
-			ApplicationConfig.userType = UserType.PUBLIC_OBSERVER;
-			ApplicationConfig.isObserverType = true;
-			ApplicationConfig.isObserverAudioConferenceOn = true;
-			ApplicationConfig.isControlClientOn = true;
-			ApplicationConfig.isChatEnabled = true;
-			ApplicationConfig.showGetHelp = false;
-			ApplicationConfig.isPilotActiveType = false;
-                ApplicationConfig.currentPanel = SelectPanelPosition.BACK;
+			GameManager.playerType = CrewRole.PUBLIC_OBSERVER;
+			GameManager.isObserver = true;
+			GameManager.isObserverAudioConferenceOn = true;
+			GameManager.isControlClientOn = true;
+			GameManager.isChatEnabled = true;
+			GameManager.showGetHelp = false;
+			GameManager.isPilotActiveType = false;
+                GameManager.seatSide = Side.BACK;
                 break;
             case "camera":
-			ApplicationConfig.userType = UserType.CAMERA_OBSERVER;
-			ApplicationConfig.isPilotActiveType = false;
+			GameManager.playerType = CrewRole.CAMERA_OBSERVER;
+			GameManager.isPilotActiveType = false;
                 // A camera user gets a pilot seat only in enterprise basic mode with seat_role
                 // "LEFT" or "RIGHT"; other values keep the BACK panel.
-                if (ApplicationConfig.isEnterpriseBasicMode)
+                if (GameManager.isEnterpriseBasicMode)
                 {
                     if(data["info"]["seat_role"].str == "LEFT")
                     {
-                        ApplicationConfig.currentPanel = SelectPanelPosition.LEFT;
-                        ApplicationConfig.isPilotActiveType = true;
+                        GameManager.seatSide = Side.LEFT;
+                        GameManager.isPilotActiveType = true;
                     } else if (data["info"]["seat_role"].str == "RIGHT")
                     {
-                        ApplicationConfig.currentPanel = SelectPanelPosition.RIGHT;
-                        ApplicationConfig.isPilotActiveType = true;
+                        GameManager.seatSide = Side.RIGHT;
+                        GameManager.isPilotActiveType = true;
                     }
                 }
                 break;
             case "web_observer":
-                ApplicationConfig.userType = UserType.WEB_PILOT;
-                ApplicationConfig.isPilotActiveType = true;
-                ApplicationConfig.isObserverType = false;
-                ApplicationConfig.isVoiceOn = true;
+                GameManager.playerType = CrewRole.WEB_PILOT;
+                GameManager.isPilotActiveType = true;
+                GameManager.isObserver = false;
+                GameManager.isVoiceOn = true;
                 GameStateManager.gameMode = "6"; //"ChangingOrientation";
                 SmartfoxManager.instance.isTakeOff = true;
                 SmartfoxManager.instance.isControlsEnabled = true;
@@ -534,52 +534,52 @@ public class MainMenu : MonoBehaviour
 
 
         }
-        Debug.Log("pilot Type " + ApplicationConfig.userType.ToString());
+        Debug.Log("pilot Type " + GameManager.playerType.ToString());
         // Replay rooms turn on conference and chat and hide help, whatever the role.
-        if (ApplicationConfig.isReplayMode)
+        if (GameManager.isReplay)
         {
-            ApplicationConfig.isObserverAudioConferenceOn = true;
-            ApplicationConfig.isChatEnabled = true;
-            ApplicationConfig.showGetHelp = false;
+            GameManager.isObserverAudioConferenceOn = true;
+            GameManager.isChatEnabled = true;
+            GameManager.showGetHelp = false;
         }
-        Debug.Log("userType read " + ApplicationConfig.userType.ToString());
-        ApplicationConfig.domainCCTV= "&sessionkey=" + data["info"]["session_api_key"].str;
-        int.TryParse(data["info"]["roomId"].str, out ApplicationConfig.roomId);
-        Debug.Log(data["info"]["roomId"].str+ " room id "+ ApplicationConfig.roomId);
+        Debug.Log("userType read " + GameManager.playerType.ToString());
+        GameManager.currentDataServer= "&sessionkey=" + data["info"]["session_api_key"].str;
+        int.TryParse(data["info"]["roomId"].str, out GameManager.GS_room_Id);
+        Debug.Log(data["info"]["roomId"].str+ " room id "+ GameManager.GS_room_Id);
         isSingle = 0;
         int.TryParse(data["info"]["is_gunner"].str, out isSingle);
-        ApplicationConfig.isGunner = isSingle != 0;
-        ApplicationConfig.passcode = data["info"]["passcode"].str;
-        int.TryParse(data["info"]["passcode"].str, out ApplicationConfig.actualPasscode);
+        GameManager.rightHandsGaming = isSingle != 0;
+        GameManager.currentPasscode = data["info"]["passcode"].str;
+        int.TryParse(data["info"]["passcode"].str, out GameManager.actualPasscode);
         isSingle = 0;
-        ApplicationConfig.version = data["info"]["apk_version"].str;
+        GameManager.requredAppVersion = data["info"]["apk_version"].str;
         // An observer with a "can_speak" field has its own voice turned off and can speak only
         // through the conference; isVoiceOn is read just below for voiceType.
-        if (ApplicationConfig.isObserverType && data["info"].HasField("can_speak"))
+        if (GameManager.isObserver && data["info"].HasField("can_speak"))
         {
-            ApplicationConfig.isVoiceOn = false;
+            GameManager.isVoiceOn = false;
             int.TryParse(data["info"]["can_speak"].str, out isSingle);
-            ApplicationConfig.canSpeak = isSingle != 0;
-            ApplicationConfig.isObserverAudioConferenceOn = true;
-            Debug.Log("can speak" + ApplicationConfig.canSpeak.ToString());
+            GameManager.canSpeak = isSingle != 0;
+            GameManager.isObserverAudioConferenceOn = true;
+            Debug.Log("can speak" + GameManager.canSpeak.ToString());
         }
-        ApplicationConfig.groupChatChannel = data["info"]["room"].str;
-        if (ApplicationConfig.isVoiceOn)
-            ApplicationConfig.voiceType = true;
+        GameManager.groupChatChannel = data["info"]["room"].str;
+        if (GameManager.isVoiceOn)
+            GameManager.voiceType = true;
         else
-            ApplicationConfig.voiceType = false;
+            GameManager.voiceType = false;
         // threshold_joystick is stored in tenths: 7 becomes 0.7, and the raw 7 is kept as well; a
         // missing value gives 0.
         int.TryParse(data["info"]["threshold_joystick"].str, out isSingle);
-        ApplicationConfig.thresoldValue = isSingle / 10f;
-        ApplicationConfig.thresoldValueNumeric = isSingle;
-        Debug.Log("thresold " + ApplicationConfig.thresoldValue.ToString());
+        GameManager.thresoldValue = isSingle / 10f;
+        GameManager.thresoldValueNumeric = isSingle;
+        Debug.Log("thresold " + GameManager.thresoldValue.ToString());
         if (data["info"].HasField("is_recorded_room") && data["info"]["is_recorded_room"].str == "1")
         {
-            ApplicationConfig.isRecordedRoom = true;
-            ApplicationConfig.stereoFileName = data["info"]["stereo_stream_video_source"].str;
+            GameManager.isRecordedRoom = true;
+            GameManager.stereoFileName = data["info"]["stereo_stream_video_source"].str;
         } else
-            ApplicationConfig.isRecordedRoom = false;
+            GameManager.isRecordedRoom = false;
         string tempChannel = data["info"]["channel_name"].str;
 
         Debug.Log("chanelName " + tempChannel);
@@ -587,40 +587,40 @@ public class MainMenu : MonoBehaviour
         // dissonanceRoomName keeps its old value.
         if (tempChannel != null && tempChannel != "")
         {
-            ApplicationConfig.dissonanceRoomName = tempChannel;
+            GameManager.dissonanceRoomName = tempChannel;
             GameStateManager.instace.Createchannel(tempChannel);
         }
         isSingle = 0;
         int.TryParse(data["info"]["debug_mode"].str,out isSingle);
-        ApplicationConfig.debugMode = isSingle != 0;
+        GameManager.debugMode = isSingle != 0;
         if (data["info"]["pilotInfo"].HasField("pilotId"))
         {
-            ApplicationConfig.pilotId = (int)data["info"]["pilotInfo"]["pilotId"].n;
+            GameManager.player_id = (int)data["info"]["pilotInfo"]["pilotId"].n;
         }
         if (data["info"]["pilotInfo"].HasField("nickName"))
         {
-            ApplicationConfig.pilotName = data["info"]["pilotInfo"]["nickName"].str;
+            GameManager.pilotName = data["info"]["pilotInfo"]["nickName"].str;
         }
         int avatarId = 0;
         int.TryParse(data["info"]["pilotInfo"]["avatar"].str, out avatarId);
         // Avatar ids above 2 fall back to 0; negative values are not changed.
         if (avatarId > 2)
             avatarId = 0;
-        ApplicationConfig.avatarPath = avatarId;
+        GameManager.tiltVideo = avatarId;
 
         // The seat decides which side's name and avatar the pilot fills; only the left seat also
         // stores pilotId.
-        if(ApplicationConfig.currentPanel == SelectPanelPosition.LEFT)
+        if(GameManager.seatSide == Side.LEFT)
         {
-            ApplicationConfig.pilotName_Left = ApplicationConfig.pilotName;
-            ApplicationConfig.avatarId_Left = avatarId;
-            ApplicationConfig.pilotId_Left = ApplicationConfig.pilotId;
-        } else if(ApplicationConfig.currentPanel == SelectPanelPosition.RIGHT)
+            GameManager.currentPilotNick = GameManager.pilotName;
+            GameManager.avatarLeft = avatarId;
+            GameManager.currentPilotId = GameManager.player_id;
+        } else if(GameManager.seatSide == Side.RIGHT)
         {
-            ApplicationConfig.pilotName_Right = ApplicationConfig.pilotName;
-            ApplicationConfig.avatarId_Right = avatarId;
+            GameManager.currentPco_pilotNick = GameManager.pilotName;
+            GameManager.avatarRight = avatarId;
         }
-        Debug.Log(ApplicationConfig.isEnterpriseBasicMode.ToString() + " place" + ApplicationConfig.currentPanel.ToString() + " " + ApplicationConfig.pilotName + " name " + ApplicationConfig.pilotName_Right);
+        Debug.Log(GameManager.isEnterpriseBasicMode.ToString() + " place" + GameManager.seatSide.ToString() + " " + GameManager.pilotName + " name " + GameManager.currentPco_pilotNick);
         if (data["info"].HasField("logo_url1"))
         {
             string temp = data["info"]["logo_url1"].str;
@@ -642,29 +642,29 @@ public class MainMenu : MonoBehaviour
         // side.
         if (data["info"].HasField("main_stream") && data["info"]["main_stream"].str == "STEREO")
         {
-            ApplicationConfig.STREAM_WIDTH = 3840;
-            ApplicationConfig.STREAM_HEIGHT = 1080;
-            ApplicationConfig.ISSTEREO = true;
+            GameManager.videoWidth = 3840;
+            GameManager.videoHeight = 1080;
+            GameManager.airConditioner = true;
         }
         if (data["info"].HasField("accountType"))
         {
-            ApplicationConfig.accountType = (int)data["info"]["accountType"].n;
+            GameManager.accountType = (int)data["info"]["accountType"].n;
         }
         // The data server reply replaces the current IP and the TCP, UDP and WebSocket ports
         // together.
         if (data["info"].HasField("data_server"))
         {
-            ApplicationConfig.dataServerDetails = data["info"]["data_server"];
-            ApplicationConfig.currentServerIP = data["info"]["data_server"]["domain"].str;
-            ApplicationConfig.currenttcpPort = (int)data["info"]["data_server"]["tcp_port"].n;
-            ApplicationConfig.currentudpPort =(int)data["info"]["data_server"]["udp_port"].n;
-            ApplicationConfig.currentwsPort = (int)data["info"]["data_server"]["ws_port"].n;
+            GameManager.currentDataServerData = data["info"]["data_server"];
+            GameManager.serverLoc = data["info"]["data_server"]["domain"].str;
+            GameManager.gameServer = (int)data["info"]["data_server"]["tcp_port"].n;
+            GameManager.udpPort =(int)data["info"]["data_server"]["udp_port"].n;
+            GameManager.wsPort = (int)data["info"]["data_server"]["ws_port"].n;
         }
         if (data["info"].HasField("ip"))
         {
-            ApplicationConfig.pilotIp = data["info"]["ip"].str;
-            ApplicationConfig.pilotLongitude = data["info"]["longitude"].n;
-            ApplicationConfig.pilotLatitude = data["info"]["latitude"].n;
+            GameManager.client_ip = data["info"]["ip"].str;
+            GameManager.client_longitude = data["info"]["longitude"].n;
+            GameManager.client_latitude = data["info"]["latitude"].n;
         }
 
         // The config URLs are set before Load so that the first load uses them; once the config is
@@ -691,7 +691,7 @@ public class MainMenu : MonoBehaviour
     IEnumerator ReplayserverRequestMethod()
     {
         connectingStatus.text = "Connecting..";
-        string url = ApplicationConfig.GetFormattedUrl("Replaycode", "");
+        string url = GameManager.GetApiUrl("Replaycode", "");
         Debug.Log("replay " + url);
         UnityWebRequest uwr = UnityWebRequest.Get(url);
         yield return uwr.SendWebRequest();
@@ -734,7 +734,7 @@ public class MainMenu : MonoBehaviour
 	IEnumerator ReplayserverResponseMethod(string flightId, string passcode)
 	{
         connectingStatus.text = "Connecting..";
-        int.TryParse(flightId, out ApplicationConfig.replayFlightId);
+        int.TryParse(flightId, out GameManager.flightId);
         StartCoroutine(PasscodeContactServer(passcode, "<REPLAY_PASSWORD>"));
 		yield return new WaitForEndOfFrame();
     }
@@ -742,7 +742,7 @@ public class MainMenu : MonoBehaviour
     IEnumerator JoinCrewServerResponseMethod()
 	{
         connectingStatus.text = "Connecting..";
-        string url = ApplicationConfig.GetFormattedUrl("Joincrew", "");
+        string url = GameManager.GetApiUrl("Joincrew", "");
         UnityWebRequest uwr = UnityWebRequest.Get(url);
         yield return uwr.SendWebRequest();
         // A failed request leaves "Connecting.." on screen and does not bring back the menu.
@@ -782,7 +782,7 @@ public class MainMenu : MonoBehaviour
             {
                 // This is set before PasscodeSuccess, which may turn it on again but never turns
                 // it off.
-                ApplicationConfig.isObserverAudioConferenceOn = true;
+                GameManager.isObserverAudioConferenceOn = true;
                 PasscodeSuccess(data);
                 goToControlRoom();
             }
@@ -792,7 +792,7 @@ public class MainMenu : MonoBehaviour
 
 	public void ReplayStartClicked()
 	{
-        ApplicationConfig.isTourMode = false;
+        GameManager.tourMode = false;
         mainmenuObject.SetActive(false);
         
 		StartCoroutine (ReplayserverRequestMethod ());
@@ -855,9 +855,9 @@ public class MainMenu : MonoBehaviour
     }
     public void OnExitClicked()
     {
-        SoundManager.instance.PlayClickSound();
+        SoundManager.instance.PlayButtonClick();
         // On Mac the process is killed at once instead of calling Application.Quit.
-        if (ApplicationConfig.isMac)
+        if (GameManager.isMac)
         {
             System.Diagnostics.Process.GetCurrentProcess().Kill();
             return;
@@ -872,7 +872,7 @@ public class MainMenu : MonoBehaviour
     public void StartSimulator(JSONObject data)
     {
         PasscodeSuccess(data);
-        ApplicationConfig.droneType = 3;
+        GameManager.userType = 3;
         goToControlRoom();
     }    
     

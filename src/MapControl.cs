@@ -79,12 +79,12 @@ public class MapControl : MonoBehaviour
         // it the map only shows what Load builds.
         if (SmartfoxManager.instance != null)
         {
-            SmartfoxManager.TmapPositionUpdateEvent += onTmapPositionChange;
-            SmartfoxManager.instance.UpdateMapPositionEvent += OnMapPositionUpdate;
+            SmartfoxManager.onBasestationRotation += onTmapPositionChange;
+            SmartfoxManager.instance.onBasestationLocal += OnMapPositionUpdate;
 
-            SmartfoxManager.instance.DroneTouristLocationChangeEvent += onDronePlayerChange;
-            SmartfoxManager.instance.onLoadedMeetingEvent += MapChanged ;
-            SmartfoxManager.instance.onDronePlayerChangeEvent += DecriptionDataClosed;
+            SmartfoxManager.instance.onTimeMap += onDronePlayerChange;
+            SmartfoxManager.instance.onChangeMap += MapChanged ;
+            SmartfoxManager.instance.onPlaceClose += DecriptionDataClosed;
             Collectable.OnCollect += onCollect;
             ARObject.OnDestroyEvent += OnDestroyEvent;
             GameStateManager.restartEvent += Restart;
@@ -99,12 +99,12 @@ public class MapControl : MonoBehaviour
     /// </summary>
     private void OnDestroy()
     {
-        SmartfoxManager.TmapPositionUpdateEvent -= onTmapPositionChange;
-        SmartfoxManager.instance.UpdateMapPositionEvent -= OnMapPositionUpdate;
+        SmartfoxManager.onBasestationRotation -= onTmapPositionChange;
+        SmartfoxManager.instance.onBasestationLocal -= OnMapPositionUpdate;
 
-        SmartfoxManager.instance.DroneTouristLocationChangeEvent -= onDronePlayerChange;
-        SmartfoxManager.instance.onLoadedMeetingEvent -= MapChanged;
-        SmartfoxManager.instance.onDronePlayerChangeEvent -= DecriptionDataClosed;
+        SmartfoxManager.instance.onTimeMap -= onDronePlayerChange;
+        SmartfoxManager.instance.onChangeMap -= MapChanged;
+        SmartfoxManager.instance.onPlaceClose -= DecriptionDataClosed;
         Collectable.OnCollect -= onCollect;
         ARObject.OnDestroyEvent -= OnDestroyEvent;
         GameStateManager.restartEvent -= Restart;
@@ -264,7 +264,7 @@ public class MapControl : MonoBehaviour
         {
             displayObject.SetActive(false);
         }
-        SmartfoxManager.instance.CloseIcon();
+        SmartfoxManager.instance.sendPlaceClose();
     }
 
     /// <summary>
@@ -280,7 +280,7 @@ public class MapControl : MonoBehaviour
         }
         onDronePlayerChangeEvent.Invoke(droneId);
         DecriptionDataChanged(droneId);
-        SmartfoxManager.instance.FindObject(droneId);
+        SmartfoxManager.instance.SendTimeMapCommand(droneId);
     }
 
     /// <summary>
@@ -388,7 +388,7 @@ public class MapControl : MonoBehaviour
                     gameObject = Instantiate(defenseIconPrefab, objectsRoot, false);
                     // Restores mission progress, so objects already destroyed or collected show
                     // their done sprite after a reload.
-                    if(ms.destroyedObjects.Contains((int)jSONArray[i]["objectID"].n))
+                    if(ms.destroyedARObjectIds.Contains((int)jSONArray[i]["objectID"].n))
                     {
                         gameObject.GetComponent<Image>().sprite = defenseDestroyedSprite;
                     }
@@ -403,10 +403,10 @@ public class MapControl : MonoBehaviour
                 {
                     gameObject = Instantiate(ringIconPrefab, objectsRoot, false);
                     // If the sequence fails to parse it becomes 0, so the ring shows as collected
-                    // whenever completedRings is 0 or more.
+                    // whenever ringsCollected is 0 or more.
                     int sequence = -1;
                     int.TryParse(jSONArray[i]["sequence"].str, out sequence);
-                    if (sequence <= ms.completedRings)
+                    if (sequence <= ms.ringsCollected)
                     {
                         gameObject.GetComponent<Image>().sprite = ringCollectedSprite;
                     }    
@@ -562,7 +562,7 @@ public class MapControl : MonoBehaviour
         {
             return;
         }
-        SoundManager.instance.PlayUIClick();
+        SoundManager.instance.PlayButtonClick();
         isOnTourismMap = !isOnTourismMap;
         var sendObj = new Sfs2X.Entities.Data.SFSObject();
         sendObj.PutInt("mapid", isOnTourismMap ? 1 : 0);

@@ -27,7 +27,7 @@ public class MapSizeController : MonoBehaviour, ISelectHandler, IDeselectHandler
     // Start is called before the first frame update
     void Start()
     {
-        SmartfoxManager.OnMapSizeChange += onGetMapSize;
+        SmartfoxManager.onChangeMapSize += onGetMapSize;
         // When the site is ignited, neither the button nor the input toggle is wired up, but
         // remote size changes still apply.
         if ( !GameStateManager.iSSiteIgnited )
@@ -39,7 +39,7 @@ public class MapSizeController : MonoBehaviour, ISelectHandler, IDeselectHandler
 
     private void OnDestroy()
     {
-        SmartfoxManager.OnMapSizeChange -= onGetMapSize;
+        SmartfoxManager.onChangeMapSize -= onGetMapSize;
         if (!GameStateManager.iSSiteIgnited)
         {
             RalveLixInputManager.OnMapSizeToggle -= OnMapMaximize;

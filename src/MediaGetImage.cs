@@ -31,7 +31,7 @@ public class MediaGetImage : MonoBehaviour
     void Start()
     {
         JsonManager.OnPreviewTextureDownloaded += TextutreDownloaded;
-        SmartfoxManager.OnJoined += SetpreviewData;
+        SmartfoxManager.onPreview += SetpreviewData;
         JsonManager.OnMediaReceived += MediaReceived;
         JsonManager.OnMediaArchiveReceived += MediaArchiveReceived;
         // Reads state once at start, in case the join has already happened before this subscribes.
@@ -42,7 +42,7 @@ public class MediaGetImage : MonoBehaviour
     private void OnDestroy()
     {
         JsonManager.OnPreviewTextureDownloaded -= TextutreDownloaded;
-        SmartfoxManager.OnJoined -= SetpreviewData;
+        SmartfoxManager.onPreview -= SetpreviewData;
         JsonManager.OnMediaReceived -= MediaReceived;
         JsonManager.OnMediaArchiveReceived -= MediaArchiveReceived;
     }
@@ -88,7 +88,7 @@ public class MediaGetImage : MonoBehaviour
             return;
         isOn = !isOn;
         // The new state is sent to the server before the local UI changes.
-        SmartfoxManager.instance.sfsPublicMessages.SetMediaStreamActive(isOn);
+        SmartfoxManager.instance.sfsPublicMessages.mediaRequestStatus(isOn);
         if (this.isOn)
         {
             iconRectTrans.localRotation = Quaternion.Euler(0, 0, 180f);
@@ -113,7 +113,7 @@ public class MediaGetImage : MonoBehaviour
     IEnumerator GetMediaIndex()
     {
         yield return new WaitForSeconds(0.5f);
-        SmartfoxManager.instance.sfsPublicMessages.getSlides(totalPreviewImages - 1, 1);
+        SmartfoxManager.instance.sfsPublicMessages.mediaRequest(totalPreviewImages - 1, 1);
     }
     void GetImage(int index, Texture imageTexture)
     {

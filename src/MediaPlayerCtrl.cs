@@ -1498,6 +1498,94 @@ public partial class MediaPlayerCtrl : MonoBehaviour
         return true;
     }
 
+    /// <summary>
+    /// FFmpeg holds only a native pointer to the interrupt callback, so the delegate behind it is
+    /// kept here for the life of the process.
+    /// </summary>
+    private static readonly AVIOInterruptCBDelegate s_interruptCallback = IOContextInterruptCB;
+
+    /// <summary>
+    /// Runs on the open thread started by SetFileName. It opens the source, picks its video and
+    /// audio streams, opens their decoders and prepares the frames, the conversion buffer and the
+    /// queues that the decode threads fill. A source that can't be opened, or has no video that
+    /// can be decoded, ends in the error state and is reported through OnError.
+    /// </summary>
+    unsafe void OpenMovie(string strFile)
+    {
+        // The interrupt callback aborts I/O 10 s after the last frame read, so opening gets 10 s
+        // from now.
+        lastFrameReadTime = currentTimeVideoCheck;
+        _interruptCallback = Marshal.GetFunctionPointerForDelegate(s_interruptCallback);
+        video_fctx->interrupt_callback.callback = _interruptCallback;
+
+        // On failure avformat_open_input frees the context and clears the pointer passed in.
+        AVFormatContext* pFormatContext = video_fctx;
+        int ret = ffmpeg.avformat_open_input(&pFormatContext, strFile, null, null);
+        video_fctx = pFormatContext;
+        if (ret >= 0)
+            ret = ffmpeg.avformat_find_stream_info(video_fctx, null);
+
+        AVCodec* codec = null;
+        if (ret >= 0)
+            ret = stream_video_index = ffmpeg.av_find_best_stream(video_fctx, AVMediaType.AVMEDIA_TYPE_VIDEO, -1, -1, &codec, 0);
+        if (ret >= 0)
+        {
+            video_stream = video_fctx->streams[stream_video_index];
+            video_dec_ctx = video_stream->codec;
+            ret = ffmpeg.avcodec_open2(video_dec_ctx, codec, null);
+        }
+        if (ret < 0)
+        {
+            sbyte* strError = stackalloc sbyte[256];
+            ffmpeg.av_strerror(ret, strError, 256);
+            LogIt("Open " + strFile + " : " + new string(strError));
+            // _playThread is cleared before the error is reported, so a handler may load again.
+            m_State = State.ERROR;
+            _playThread = null;
+            OnError((MEDIA_ERROR)GetErrorCode(), (MEDIA_ERROR)GetErrorCodeExtra());
+            return;
+        }
+
+        // Audio is optional. Without an audio stream or decoder video_audio_stream stays null, and
+        // audio_thread drops every packet.
+        video_audio_stream = null;
+        stream_audio_index = ffmpeg.av_find_best_stream(video_fctx, AVMediaType.AVMEDIA_TYPE_AUDIO, -1, stream_video_index, &codec, 0);
+        if (stream_audio_index >= 0 && ffmpeg.avcodec_open2(video_fctx->streams[stream_audio_index]->codec, codec, null) >= 0)
+        {
+            video_audio_stream = video_fctx->streams[stream_audio_index];
+            audio_dec_ctx = video_audio_stream->codec;
+        }
+        video_dec_frame = ffmpeg.av_frame_alloc();
+        audio_dec_frame = ffmpeg.av_frame_alloc();
+
+        // Pictures are converted to the layout of the textures that Update creates: packed RGBA,
+        // or in fast mode the Y, U and V planes one after another. pOri_Frame keeps the size and
+        // format of the converted picture for DecodeAudio.
+        int width = video_dec_ctx->width;
+        int height = video_dec_ctx->height;
+        AVPixelFormat format = m_bPC_FastMode ? AVPixelFormat.AV_PIX_FMT_YUV420P : AVPixelFormat.AV_PIX_FMT_RGBA;
+        pOri_Frame = ffmpeg.av_frame_alloc();
+        pOri_Frame->width = width;
+        pOri_Frame->height = height;
+        pOri_Frame->format = (int)format;
+        video_out_buffer = (sbyte*)ffmpeg.av_malloc((ulong)ffmpeg.av_image_get_buffer_size(format, width, height, 1));
+        ffmpeg.av_image_fill_arrays(&pOri_Frame->data0, pOri_Frame->linesize, video_out_buffer, format, width, height, 1);
+        video_Sws_context = ffmpeg.sws_getContext(width, height, video_dec_ctx->pix_fmt, width, height, format, ffmpeg.SWS_BILINEAR, null, null, null);
+
+        queueData = new Queue<byte[]>();
+        queuePTS = new Queue<float>();
+        listData = new List<float[]>();
+        listLength = new List<double>();
+        listLengeth2 = new List<double>();
+
+        // The first uploaded frame raises OnVideoFirstFrameReady. From READY, Play starts
+        // playback, and clearing _playThread lets the update loop start the decode threads.
+        m_bFirstFrame = true;
+        m_bReady = true;
+        m_State = State.READY;
+        _playThread = null;
+    }
+
     unsafe void ReleaseDecoder()
     {
         if (listData != null)
@@ -1728,6 +1816,50 @@ public partial class MediaPlayerCtrl : MonoBehaviour
             }
         }
         #endregion
+    }
+
+    /// <summary>
+    /// Runs on the decode thread after each read. In spite of its name it decodes the video, since
+    /// audio_thread decodes the audio: it takes the next packet of the video queue and, once a
+    /// picture is complete, converts it to the layout set up in OpenMovie and queues the bytes and
+    /// their time in seconds for UpdateVideoToTexture.
+    /// </summary>
+    unsafe void DecodeAudio()
+    {
+        AVPacket* pkt = null;
+        lock (m_vpktDecode)
+        {
+            if (m_vpktDecode.Count > 0)
+                pkt = (AVPacket*)m_vpktDecode.Dequeue();
+        }
+        if (pkt == null)
+            return;
+
+        int got_picture = 0;
+        if (ffmpeg.avcodec_decode_video2(video_dec_ctx, video_dec_frame, &got_picture, pkt) >= 0 && got_picture == 1)
+        {
+            ffmpeg.sws_scale(video_Sws_context, &video_dec_frame->data0, video_dec_frame->linesize, 0, pOri_Frame->height, &pOri_Frame->data0, pOri_Frame->linesize);
+            byte[] frame = new byte[ffmpeg.av_image_get_buffer_size((AVPixelFormat)pOri_Frame->format, pOri_Frame->width, pOri_Frame->height, 1)];
+            Marshal.Copy((IntPtr)video_out_buffer, frame, 0, frame.Length);
+
+            // As for audio, a dts of long.MinValue means no timestamp, and the time falls back to 0.
+            double framePTS = 0;
+            if (pkt->dts != long.MinValue)
+                framePTS = ffmpeg.av_frame_get_best_effort_timestamp(video_dec_frame) * av_q2d(video_stream->time_base);
+
+            lock (queueData)
+            {
+                queueData.Enqueue(frame);
+                queuePTS.Enqueue((float)framePTS);
+            }
+            // Time.time can't be read off the main thread, so the time of the last Update stands in.
+            // This keeps the I/O interrupt and the disconnect check in Update from firing.
+            lastFrameReadTime = currentTimeVideoCheck;
+            lastFrameAddedTime = currentTimeVideoCheck;
+        }
+        // The packet is freed here whether or not it gave a picture.
+        ffmpeg.av_free_packet(pkt);
+        Marshal.FreeCoTaskMem((IntPtr)pkt);
     }
 
     unsafe void audio_thread()

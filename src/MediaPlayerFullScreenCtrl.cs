@@ -33,6 +33,6 @@ public class MediaPlayerFullScreenCtrl : MonoBehaviour
 		// Scale is 20 times the width/height ratio on both axes, so 1920x1080 gives about 35.6 and
 		// a taller screen shrinks the video.
 		m_objVideo.transform.localScale = new Vector3(20f / num, 20f / num, 1f);
-		m_objVideo.transform.GetComponent<MediaPlayerCtrl>().UpdateVideoScale();
+		m_objVideo.transform.GetComponent<MediaPlayerCtrl>().ResizeScreen();
 	}
 }

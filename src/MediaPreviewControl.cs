@@ -53,9 +53,9 @@ public class MediaPreviewControl : MonoBehaviour
             return;
         }
         MediaPlayerManager.DownloadTextureCompleted += DownloadTextureCompleted;
-        SmartfoxManager.PreviewSFSOChanged += OnPreviewSFSOChanged;
+        SmartfoxManager.onPreview += OnPreviewSFSOChanged;
         MediaPlayerManager.DownloadTextureFailed += DownloadTextureFailed;
-        SmartfoxManager.storageSFSOChanged += OnstorageSFSOChanged;
+        SmartfoxManager.onStorageUpdate += OnstorageSFSOChanged;
         ClearCurrentImage();
     }
     /// <summary>
@@ -71,9 +71,9 @@ public class MediaPreviewControl : MonoBehaviour
     private void OnDestroy()
     {
         MediaPlayerManager.DownloadTextureCompleted -= DownloadTextureCompleted;
-        SmartfoxManager.PreviewSFSOChanged -= OnPreviewSFSOChanged;
+        SmartfoxManager.onPreview -= OnPreviewSFSOChanged;
         MediaPlayerManager.DownloadTextureFailed -= DownloadTextureFailed;
-        SmartfoxManager.storageSFSOChanged -= OnstorageSFSOChanged;
+        SmartfoxManager.onStorageUpdate -= OnstorageSFSOChanged;
     }
     private void OnPreviewSFSOChanged()
     {
@@ -193,7 +193,7 @@ public class MediaPreviewControl : MonoBehaviour
         // The loading indicator stays on until a download completes or fails.
         if (totalImages > 0)
         {
-            SmartfoxManager.instance.sfsPublicMessages.ReqsetPreview(currentImageIndex,0);
+            SmartfoxManager.instance.sfsPublicMessages.mediaRequest(currentImageIndex,0);
             loadingObject.SetActive(true);
         }
     }
@@ -206,7 +206,7 @@ public class MediaPreviewControl : MonoBehaviour
         }
         // The selection is applied locally at once instead of waiting for the server's reply.
         selectedStorageId = 0;
-        SmartfoxManager.instance.sfsPublicMessages.ReqsetStorageOption(selectedStorageId);
+        SmartfoxManager.instance.sfsPublicMessages.mediaSet(selectedStorageId);
         UpdateMemoryStorageText();
 
     }
@@ -220,7 +220,7 @@ public class MediaPreviewControl : MonoBehaviour
         if (storageSpaceTotal != 0)
         {
             selectedStorageId = 1;
-            SmartfoxManager.instance.sfsPublicMessages.ReqsetStorageOption(selectedStorageId);
+            SmartfoxManager.instance.sfsPublicMessages.mediaSet(selectedStorageId);
             UpdateMemoryStorageText();
         }
     }
@@ -319,11 +319,11 @@ public class MediaPreviewControl : MonoBehaviour
         }
         if (selectedStorageId == 0)
         {
-            SmartfoxManager.instance.SendPublicMessage("formatintern");
+            SmartfoxManager.instance.sendPublicCommand("formatintern");
         }
         else if (selectedStorageId == 1)
         {
-            SmartfoxManager.instance.SendPublicMessage("formatsd");
+            SmartfoxManager.instance.sendPublicCommand("formatsd");
         }
     }
     private void OnFormatCanceled()

@@ -41,7 +41,7 @@ public class MediaPreviewImage
     }
     public void LoadImage(int index)
     {
-        SmartfoxManager.instance.sfsPublicMessages.ReqsetPreview(index,0);
+        SmartfoxManager.instance.sfsPublicMessages.mediaRequest(index,0);
     }
     public void DownloadTextureCompleted(int index, string data)
     {

@@ -17,15 +17,15 @@ public class MessageDisplay : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        WarningMessages.onWarningUpdate += OnWarningUpdated;
+        WarningMessages.UpdateMessageUI += OnWarningUpdated;
     }
 
     private void OnDestroy()
     {
-        WarningMessages.onWarningUpdate -= OnWarningUpdated;
+        WarningMessages.UpdateMessageUI -= OnWarningUpdated;
     }
 
-    public void OnWarningUpdated(WarningMessages.Warning warning)
+    public void OnWarningUpdated(WarningMessage warning)
     {
         if(warning == null)
         {
@@ -33,20 +33,20 @@ public class MessageDisplay : MonoBehaviour
             return;
         }
         // A colour other than these three keeps the previous sprite.
-        if (warning.colour == WarningMessages.Colour.GREEN)
+        if (warning.MessageType == SignalColor.GREEN)
         {
             bg.sprite = green;
         }
-        else if (warning.colour == WarningMessages.Colour.YELLOW)
+        else if (warning.MessageType == SignalColor.YELLOW)
         {
             bg.sprite = yellow;
         }
-        else if (warning.colour == WarningMessages.Colour.RED)
+        else if (warning.MessageType == SignalColor.RED)
         {
             bg.sprite = red;
         }
 
-        boxText.text = warning.text;
+        boxText.text = warning.Text;
         box.SetActive(true);
     }
 }

@@ -47,10 +47,10 @@ public class MissionMenu : MonoBehaviour
     private void Start()
     {
         Load();
-        SmartfoxManager.instance.OnNextRaceEvent += OnNextClick;
-        SmartfoxManager.scoreUpdateEvent += OnPlayerDetailsUpdateLeftEvent;
-        SmartfoxManager.scoreUpdateOtherEvent +=OnPlayerDetailsUpdateRightEvent;
-        SmartfoxManager.readyStateUpdateEvent += ReadyMsetUpdateEvent;
+        SmartfoxManager.instance.onSendNext += OnNextClick;
+        SmartfoxManager.onAddPilot += OnPlayerDetailsUpdateLeftEvent;
+        SmartfoxManager.onAddPlane +=OnPlayerDetailsUpdateRightEvent;
+        SmartfoxManager.onReactivateMission += ReadyMsetUpdateEvent;
         BriefingEvents.hideReadyButtonEvent += HideReadyButton;
         RalveLixInputManager.missionReadyButtonEvent+= OnReadyClick;
         SetPilotData();
@@ -111,10 +111,10 @@ public class MissionMenu : MonoBehaviour
 
     private void OnDestroy()
     {
-        SmartfoxManager.instance.OnNextRaceEvent -= OnNextClick;
-        SmartfoxManager.scoreUpdateEvent -= OnPlayerDetailsUpdateLeftEvent;
-        SmartfoxManager.scoreUpdateOtherEvent -= OnPlayerDetailsUpdateRightEvent;
-        SmartfoxManager.readyStateUpdateEvent -= ReadyMsetUpdateEvent;
+        SmartfoxManager.instance.onSendNext -= OnNextClick;
+        SmartfoxManager.onAddPilot -= OnPlayerDetailsUpdateLeftEvent;
+        SmartfoxManager.onAddPlane -= OnPlayerDetailsUpdateRightEvent;
+        SmartfoxManager.onReactivateMission -= ReadyMsetUpdateEvent;
         // hideReadyButtonEvent is not removed here; HideReadyButton null-checks the button for
         // that reason to survive a destroyed screen.
         RalveLixInputManager.missionReadyButtonEvent-= OnReadyClick;
@@ -197,7 +197,7 @@ public class MissionMenu : MonoBehaviour
     {
         if (!isReadyOn)
         {
-            SoundManager.instance.PlayMenuSound();
+            SoundManager.instance.PlayButtonClick();
             isReadyOn = true;
             readyButton.SetActive(false);
             // Only the left pilot sends the mission set request and the CrewReady message, so the
@@ -208,8 +208,8 @@ public class MissionMenu : MonoBehaviour
                 data.PutInt("mId", MissionState.Current.Id);
                 data.PutInt("lId", 1);
                 data.PutInt("rId", MissionState.RightPlayerId);
-                SmartfoxManager.instance.sftSendObject("$Unity.mset", data);
-                SmartfoxManager.instance.sendPublicMessage("CrewReady");
+                Network.MessageDispatcher.Instance.SendExtensionRequest("$Unity.mset", data);
+                SmartfoxManager.instance.sendPublicCommand("CrewReady");
 				Debug.Log("mset sent " + MissionState.Current.Id);
             }
             Debug.Log("mset ready");
@@ -258,7 +258,7 @@ public class MissionMenu : MonoBehaviour
     }
     public void OnExitClicked()
     {
-        SoundManager.instance.PlayMenuSound();
+        SoundManager.instance.PlayButtonClick();
         Application.Quit();
     }
 }

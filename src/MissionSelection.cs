@@ -73,7 +73,7 @@ public class MissionSelection : MonoBehaviour
         StartCoroutine(LoadMissions());
 
         selectButton.interactable = false;
-        tabControlScanMode.onTabChanged += OnTabChanged;
+        tabControlScanMode.tabChanged += OnTabChanged;
 
 
         // These are static events, so OnDestroy must remove the handlers or a destroyed instance
@@ -85,7 +85,7 @@ public class MissionSelection : MonoBehaviour
 
     private void OnDestroy()
     {
-        tabControlScanMode.onTabChanged -= OnTabChanged;
+        tabControlScanMode.tabChanged -= OnTabChanged;
 
 
         ClientEvents.onSelectMission -= OnSelectMission;
@@ -108,7 +108,7 @@ public class MissionSelection : MonoBehaviour
     private void OnSelectMissionWithParams(int scanMode, int selected)
     {
         Debug.Log("scan mission " + scanMode + " " + selected);
-        tabControlScanMode.ForceActiveTab(scanMode);
+        tabControlScanMode.NormalSwitchTo(scanMode);
         Selectable selectable = missionItemDictionary[scanModes[scanMode]][selected].gameObject.GetComponent<Button>();
         selectable.Select();
         // The old highlight is cleared before the new one is set. If selected equals the old
@@ -379,7 +379,7 @@ public class MissionSelection : MonoBehaviour
         selectButton.interactable = true;
         selectedIndex[scanMode] = mId;
         // Publishes the active tab index, which is the tab whose item was just clicked.
-        SmartfoxManager.instance.sfsPublicMessages.PublishDrone_selectMission(tabControlScanMode.tab_index, selectedIndex[scanMode]);
+        SmartfoxManager.instance.sfsPublicMessages.PublishDrone_selectMission(tabControlScanMode.selectedTab, selectedIndex[scanMode]);
     }
 
     /// <summary>
@@ -390,17 +390,17 @@ public class MissionSelection : MonoBehaviour
     public void SelectMission()
     {
         int missionId = 0;
-        string currentScanMode = scanModes[tabControlScanMode.tab_index];
+        string currentScanMode = scanModes[tabControlScanMode.selectedTab];
         if (missionESObj["info"][currentScanMode].Count > 0)
         {
-            int.TryParse(missionESObj["info"][currentScanMode][selectedIndex[tabControlScanMode.tab_index]]["missionId"].str, out missionId);
-            SmartfoxManager.instance.sfsPublicMessages.OnClickMission(scanModes[tabControlScanMode.tab_index], missionId);
-            missionData = missionESObj["info"][currentScanMode][selectedIndex[tabControlScanMode.tab_index]];
-            MissionIndexChanged.Invoke(tabControlScanMode.tab_index, selectedIndex[tabControlScanMode.tab_index]);
+            int.TryParse(missionESObj["info"][currentScanMode][selectedIndex[tabControlScanMode.selectedTab]]["missionId"].str, out missionId);
+            SmartfoxManager.instance.sfsPublicMessages.OnClickMission(scanModes[tabControlScanMode.selectedTab], missionId);
+            missionData = missionESObj["info"][currentScanMode][selectedIndex[tabControlScanMode.selectedTab]];
+            MissionIndexChanged.Invoke(tabControlScanMode.selectedTab, selectedIndex[tabControlScanMode.selectedTab]);
             EventBus.Instance.Publish(new MissionSelectedEvent { missionName = missionData["mission_name"].str });
             if (AppSettings.showMissionMarkers)
             {
-                int myIndex = selectedIndex[tabControlScanMode.tab_index];
+                int myIndex = selectedIndex[tabControlScanMode.selectedTab];
                 ShowMarkers(currentScanMode, myIndex);
                 LoadCameras(currentScanMode, myIndex);
             }

@@ -22,10 +22,10 @@ public class MobileJoysticInput : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        RalveLixInputManager.leftStickMove += LeftStick;
-        RalveLixInputManager.rightStickMove += RightStick;
+        RalveLixInputManager.LeftStickMovement += LeftStick;
+        RalveLixInputManager.RightStickMovement += RightStick;
 
-        SmartfoxManager.stickMovementEvent += ChangeStickMovementColor;
+        SmartfoxManager.onControlPilotChange += ChangeStickMovementColor;
         ChangeStickMovementColor(AppState.joysticMovementResult);
     }
 
@@ -45,9 +45,9 @@ public class MobileJoysticInput : MonoBehaviour
 
     private void OnDestroy()
     {
-        RalveLixInputManager.leftStickMove -= LeftStick;
-        RalveLixInputManager.rightStickMove -= RightStick;
-        SmartfoxManager.stickMovementEvent -= ChangeStickMovementColor;
+        RalveLixInputManager.LeftStickMovement -= LeftStick;
+        RalveLixInputManager.RightStickMovement -= RightStick;
+        SmartfoxManager.onControlPilotChange -= ChangeStickMovementColor;
     }
 
     void ChangeStickMovementColor(int _requestToken)
@@ -160,7 +160,7 @@ public class MobileJoysticInput : MonoBehaviour
 
             if(SmartfoxManager.instance.myRoom != null)
             {
-                SmartfoxManager.instance.SendMobileInput(roll, yaw, t, pitch);
+                SmartfoxManager.instance.SendMouseInputs(roll, yaw, t, pitch);
             }
         }
     }

@@ -29,7 +29,7 @@ public class MouseIcons : MonoBehaviour
 
     void Start()
     {
-        SmartfoxManager.instance.OnMouse += SpawnUIMouseIcon;
+        SmartfoxManager.instance.onMouse += SpawnUIMouseIcon;
         UnityEngine.Cursor.visible = false;
         VRDraggable.OnDrag += ActivatePointerPanel;
     }
@@ -97,7 +97,7 @@ public class MouseIcons : MonoBehaviour
             msg.PutFloat("x",Input.mousePosition.x / Screen.width);
             msg.PutFloat("y",Input.mousePosition.y / Screen.height);
             msg.PutInt("isLeft", (GameStateManager.instace.isNetProDroneController)?1:0);
-            SmartfoxManager.instance.UpdateSFSVariable("mouse", msg);
+            SmartfoxManager.instance.sendCommand("mouse", msg);
         }
     }
 

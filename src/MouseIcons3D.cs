@@ -20,14 +20,14 @@ public class MouseIcons3D : MonoBehaviour
 
     void Start()
     {
-        SmartfoxManager.instance.OnCrosshair += SpawnUIMouseIcon;
-        SmartfoxManager.instance.OnCrosshair3d += SpawnUIMouseIcon;
+        SmartfoxManager.instance.onCrosshair += SpawnUIMouseIcon;
+        SmartfoxManager.instance.onCrosshair2d += SpawnUIMouseIcon;
     }
 
     private void OnDestroy()
     {
-        SmartfoxManager.instance.OnCrosshair -= SpawnUIMouseIcon;
-        SmartfoxManager.instance.OnCrosshair3d -= SpawnUIMouseIcon;
+        SmartfoxManager.instance.onCrosshair -= SpawnUIMouseIcon;
+        SmartfoxManager.instance.onCrosshair2d -= SpawnUIMouseIcon;
     }
 
     void Update()

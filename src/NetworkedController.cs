@@ -207,7 +207,7 @@ public static class NetworkedController
 
         obj.PutBool("jsonMenu", JsonUI.Menu.menuEnabled);
 
-        SmartfoxManager.instance.SendMsg("controllers", obj);
+        SmartfoxManager.instance.sendCommand("controllers", obj);
     }
     static readonly Quaternion rightOffsetRot = Quaternion.Euler(348.1277f, 270.3351f, 211.4325f);
     static readonly Vector3 rightOffsetPos = new Vector3(0.02606425f, 0.04113152f, 0.09796114f);

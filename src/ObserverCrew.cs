@@ -98,7 +98,7 @@ public class ObserverCrew : MonoBehaviour
     private void OnEnable()
     {
         SmartfoxManager.instance.newAvatarAddToCrew += UpdateButtonOnPilotSelection;
-        SmartfoxManager.instance.activatePilotAvatar += ActivateSelectionButtons;    
+        SmartfoxManager.instance.onPilotPositionRefresh += ActivateSelectionButtons;    
         
         DeactivateSelectionButtons();
         selectedTransform.gameObject.SetActive(false);
@@ -108,7 +108,7 @@ public class ObserverCrew : MonoBehaviour
     private void OnDisable()
     {
         SmartfoxManager.instance.newAvatarAddToCrew -= UpdateButtonOnPilotSelection;
-        SmartfoxManager.instance.activatePilotAvatar -= ActivateSelectionButtons;
+        SmartfoxManager.instance.onPilotPositionRefresh -= ActivateSelectionButtons;
     }
 
     public void ActivateSelectionButtons()
@@ -212,7 +212,7 @@ public class ObserverCrew : MonoBehaviour
     private void SendTourRequest(int tourNo, Button button)
     {
         Debug.Log("sending  " + tourNo);
-        SoundManager.instance.TapSound();
+        SoundManager.instance.PlayButtonClick();
         ISFSObject sfso = new SFSObject();
         ISFSObject data = new SFSObject();
         data.PutUtfString("twN", DroneSettings.myNickName);
@@ -223,7 +223,7 @@ public class ObserverCrew : MonoBehaviour
         // The vote is sent only when in a room, yet the buttons lock either way.
         if (SmartfoxManager.instance.myRoom != null)
         {
-            SmartfoxManager.instance.SendAdminMessage("$Admin.TwitchFeedBack", sfso, false);
+            SmartfoxManager.instance.sendExtensionCommand("$Admin.TwitchFeedBack", sfso, false);
         }
 
         DeactivateSelectionButtons();
@@ -267,7 +267,7 @@ public class ObserverCrew : MonoBehaviour
     /// </summary>
     private void SendEmoRequest(string emo)
     {
-        SoundManager.instance.TapSound();
+        SoundManager.instance.PlayButtonClick();
         Debug.Log("sending  " + emo);
         ISFSObject sfso = new SFSObject();
         ISFSObject data = new SFSObject();

@@ -94,7 +94,7 @@ public class ObserverUI : MonoBehaviour
     {
         // Unsubscribes from a handler that this class never subscribes to itself, and it needs the
         // SmartfoxManager instance to exist.
-        SmartfoxManager.instance.OnUpdateTime -= UpdateMissionTime;
+        SmartfoxManager.instance.onTimerUpdation -= UpdateMissionTime;
     }
 
     public void OnStopTimeCallback(ISFSObject data)

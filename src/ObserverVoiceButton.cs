@@ -18,7 +18,7 @@ public class ObserverVoiceButton : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        SmartfoxManager.OnObserverVoiceChange += UpdateImage;
+        SmartfoxManager.observerVoiceChange += UpdateImage;
         // Calling it once here sets the right icon before any change event arrives.
         UpdateImage();
 
@@ -31,7 +31,7 @@ public class ObserverVoiceButton : MonoBehaviour
 
     private void OnDestroy()
     {
-        SmartfoxManager.OnObserverVoiceChange -= UpdateImage;
+        SmartfoxManager.observerVoiceChange -= UpdateImage;
     }
 
     private void UpdateImage()
@@ -44,6 +44,6 @@ public class ObserverVoiceButton : MonoBehaviour
         // The icon changes through the OnObserverVoiceChange event, not here.
         SmartfoxManager.observerVoice = !SmartfoxManager.observerVoice;
 
-        SmartfoxManager.instance.ChangeObservingPlayers();
+        SmartfoxManager.instance.SetPilotSettings();
     }
 }

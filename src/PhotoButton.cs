@@ -20,7 +20,7 @@ public class PhotoButton : MonoBehaviour
         if (btn != null)
         {
             takePhotoButton = btn.AddComponent<ToggleButton>();
-            takePhotoButton.Init("take_picture_button.png", "taking_picture_button.png", "take_picture_button_gp.png", "taking_picture_button_gp.png");
+            takePhotoButton.LoadSprites("take_picture_button.png", "taking_picture_button.png", "take_picture_button_gp.png", "taking_picture_button_gp.png");
             // Observers get the images but no click handler, so the button only mirrors server
             // events.
             if (!GlobalConfig.isObserverVS)
@@ -34,7 +34,7 @@ public class PhotoButton : MonoBehaviour
         {
             takePhotoMultiButton = btn.AddComponent<ToggleButton>();
             // The fourth image repeats the first file name rather than a separate active image.
-            takePhotoMultiButton.Init("take_single_picture_multi_button.png", "take_single_picture_multi_active_button.png", "take_picture_multi_button_gp.png", "take_single_picture_multi_button.png");
+            takePhotoMultiButton.LoadSprites("take_single_picture_multi_button.png", "take_single_picture_multi_active_button.png", "take_picture_multi_button_gp.png", "take_single_picture_multi_button.png");
             if (!GlobalConfig.isObserverVS)
             {
                 btn.GetComponent<Button>().onClick.AddListener(OnPhotoMultiClicked);
@@ -71,8 +71,8 @@ public class PhotoButton : MonoBehaviour
     }
     public void OnPhotoClicked()
     {
-        SoundManager.instance.PlayButtonClickedSound();
-        takePhotoButton.SetActivePointerUp();
+        SoundManager.instance.PlayButtonClick();
+        takePhotoButton.PressButton();
 
 
         // Tells the other participants first, then asks the native side to capture with no
@@ -84,17 +84,17 @@ public class PhotoButton : MonoBehaviour
 
     void OnResetPhotoCounter()
     {
-        takePhotoButton.SetActivePointerUp();
+        takePhotoButton.PressButton();
     }
 
     public void OnPhotoMultiClicked()
     {
         // Local flip for feedback; the server echo through OnTakePhoto sets the final state.
-        takePhotoMultiButton.isOn = !takePhotoMultiButton.isOn;
+        takePhotoMultiButton.IsOn = !takePhotoMultiButton.IsOn;
 
-        SoundManager.instance.PlayButtonClickedSound();
+        SoundManager.instance.PlayButtonClick();
 
-        SmartfoxManager.instance.sfsPublicMessages.SendTakeMultiplePhotoEvent(takePhotoMultiButton.isOn);
+        SmartfoxManager.instance.sfsPublicMessages.SendTakeMultiplePhotoEvent(takePhotoMultiButton.IsOn);
         Debug.Log("take photo");
     }
 
@@ -104,7 +104,7 @@ public class PhotoButton : MonoBehaviour
     private void OnTakePhoto(bool state)
     {
        
-        takePhotoMultiButton.isOn = state;
+        takePhotoMultiButton.IsOn = state;
         GlobalConfig.isTakeMultiplePhoto = state;
     }
 

@@ -185,26 +185,26 @@ public class PilotCockpitUI : MonoBehaviour
             teamText.text = HomeScript.singleMissionConfig.missionName;
         }
         
-        SmartfoxManager.instance.onTimerUpdate += timeUpdate;
-        SmartfoxManager.instance.DroneStatesCallback += DroneStatesCallback;
+        SmartfoxManager.instance.onTimerUpdation += timeUpdate;
+        SmartfoxManager.instance.onDroneState += DroneStatesCallback;
 
         PerformenceTest.buttonsLeft = buttonsPanelLeft;
 
-        SmartfoxManager.instance.SyncSelectedWeaponShip += syncSelectedWeapon;
+        SmartfoxManager.instance.onSelectedWeapon += syncSelectedWeapon;
 
-        SmartfoxManager.instance.PresetChange += PresetChange;
-        SmartfoxManager.instance.DiskEnableCallback += DiskEnable;
-        SmartfoxManager.instance.MoveSliderChanged += MoveSliderCallback;
+        SmartfoxManager.instance.onPresetChange += PresetChange;
+        SmartfoxManager.instance.onInputDisk += DiskEnable;
+        SmartfoxManager.instance.onMove += MoveSliderCallback;
 
-        SmartfoxManager.instance.DroneTakeoff += OnTakeOff;
+        SmartfoxManager.instance.onTakeOff += OnTakeOff;
 
-        SmartfoxManager.instance.DroneTakeoffError += TakeOffError;
+        SmartfoxManager.instance.onTakeOffFailed += TakeOffError;
 
-        SmartfoxManager.instance.ControlsEnableCallback += SetControlsEnableCallback;
+        SmartfoxManager.instance.commandChange += SetControlsEnableCallback;
 
         SmartfoxManager.instance.ToggleScreen += ToggleScreen;
 
-        SmartfoxManager.MissionUpdated += OnMissionUpdated;
+        SmartfoxManager.onPassedRings += OnMissionUpdated;
 
         missionTime = 0;
 
@@ -214,10 +214,10 @@ public class PilotCockpitUI : MonoBehaviour
         }
 
         droneState = GameStateManager.instace.droneMissionState;
-        sheildFrontCollect.SetPowerValue(droneState.frontSheild);
-        sheildBackCollect.SetPowerValue(droneState.backSheild);
-        sheildLeftCollect.SetPowerValue(droneState.leftSheild);
-        sheildRightCollect.SetPowerValue(droneState.rightSheild);
+        sheildFrontCollect.UpdateFill(droneState.frontSheild);
+        sheildBackCollect.UpdateFill(droneState.backSheild);
+        sheildLeftCollect.UpdateFill(droneState.leftSheild);
+        sheildRightCollect.UpdateFill(droneState.rightSheild);
 
         if (mapCameraObj != null)
         {
@@ -242,8 +242,8 @@ public class PilotCockpitUI : MonoBehaviour
         enableControls(SmartfoxManager.instance.isControlsEnabled);
 
         RalveLixInputManager.ButtonY += OnButtonY;
-        RalveLixInputManager.LeftStickDir += LeftStick;
-        RalveLixInputManager.RightStickDir += RightStick;
+        RalveLixInputManager.LeftStickMovement += LeftStick;
+        RalveLixInputManager.RightStickMovement += RightStick;
     }
 
     /// <summary>
@@ -252,27 +252,27 @@ public class PilotCockpitUI : MonoBehaviour
     void OnDestroy()
     {
         instance = null;
-        SmartfoxManager.instance.onTimerUpdate -= timeUpdate;
-        SmartfoxManager.instance.DroneStatesCallback -= DroneStatesCallback;
+        SmartfoxManager.instance.onTimerUpdation -= timeUpdate;
+        SmartfoxManager.instance.onDroneState -= DroneStatesCallback;
 
-        SmartfoxManager.instance.SyncSelectedWeaponShip -= syncSelectedWeapon;
+        SmartfoxManager.instance.onSelectedWeapon -= syncSelectedWeapon;
 
-        SmartfoxManager.instance.PresetChange -= PresetChange;
-        SmartfoxManager.instance.DiskEnableCallback -= DiskEnable;
-        SmartfoxManager.instance.MoveSliderChanged -= MoveSliderCallback;
+        SmartfoxManager.instance.onPresetChange -= PresetChange;
+        SmartfoxManager.instance.onInputDisk -= DiskEnable;
+        SmartfoxManager.instance.onMove -= MoveSliderCallback;
 
-        SmartfoxManager.instance.DroneTakeoff -= OnTakeOff;
+        SmartfoxManager.instance.onTakeOff -= OnTakeOff;
 
-        SmartfoxManager.instance.DroneTakeoffError -= TakeOffError;
+        SmartfoxManager.instance.onTakeOffFailed -= TakeOffError;
 
-        SmartfoxManager.instance.ControlsEnableCallback -= SetControlsEnableCallback;
+        SmartfoxManager.instance.commandChange -= SetControlsEnableCallback;
 
         SmartfoxManager.instance.ToggleScreen -= ToggleScreen;
 
-        SmartfoxManager.MissionUpdated -= OnMissionUpdated;
+        SmartfoxManager.onPassedRings -= OnMissionUpdated;
         RalveLixInputManager.ButtonY -= OnButtonY;
-        RalveLixInputManager.LeftStickDir -= LeftStick;
-        RalveLixInputManager.RightStickDir -= RightStick;
+        RalveLixInputManager.LeftStickMovement -= LeftStick;
+        RalveLixInputManager.RightStickMovement -= RightStick;
     }
 
     public void UpdateTitleMission(string missionName)
@@ -334,7 +334,7 @@ public class PilotCockpitUI : MonoBehaviour
         missionTime = 0;
         if (!GameStateManager.isFromWebService)
         {
-            warnigMessages.DisplayWarning(WarningMessages.WarningMessageEnum.Takeoff);
+            warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.Takeoff);
         }
       
     }
@@ -349,10 +349,10 @@ public class PilotCockpitUI : MonoBehaviour
         droneState.leftSheild = 1;
         droneState.rightSheild = 1;
 
-        sheildFrontCollect.SetPowerValue(droneState.frontSheild);
-        sheildBackCollect.SetPowerValue(droneState.backSheild);
-        sheildLeftCollect.SetPowerValue(droneState.leftSheild);
-        sheildRightCollect.SetPowerValue(droneState.rightSheild);
+        sheildFrontCollect.UpdateFill(droneState.frontSheild);
+        sheildBackCollect.UpdateFill(droneState.backSheild);
+        sheildLeftCollect.UpdateFill(droneState.leftSheild);
+        sheildRightCollect.UpdateFill(droneState.rightSheild);
 
         OnSheildUpdated();
 
@@ -371,7 +371,7 @@ public class PilotCockpitUI : MonoBehaviour
             {
                 droneState.frontSheild = 0;
             }
-            sheildFrontCollect.SetPowerValue(droneState.frontSheild);
+            sheildFrontCollect.UpdateFill(droneState.frontSheild);
         }
         else if (pos == "back")
         {
@@ -380,7 +380,7 @@ public class PilotCockpitUI : MonoBehaviour
             {
                 droneState.backSheild = 0;
             }
-            sheildBackCollect.SetPowerValue(droneState.backSheild);
+            sheildBackCollect.UpdateFill(droneState.backSheild);
         }
         else if (pos == "left")
         {
@@ -389,7 +389,7 @@ public class PilotCockpitUI : MonoBehaviour
             {
                 droneState.leftSheild = 0;
             }
-            sheildLeftCollect.SetPowerValue(droneState.leftSheild);
+            sheildLeftCollect.UpdateFill(droneState.leftSheild);
         }
         else if (pos == "right")
         {
@@ -398,7 +398,7 @@ public class PilotCockpitUI : MonoBehaviour
             {
                 droneState.rightSheild = 0;
             }
-            sheildRightCollect.SetPowerValue(droneState.rightSheild);
+            sheildRightCollect.UpdateFill(droneState.rightSheild);
         }
 
         OnSheildUpdated();
@@ -429,10 +429,10 @@ public class PilotCockpitUI : MonoBehaviour
         droneState.leftSheild = (float)obj.GetDouble("ls");
         droneState.rightSheild = (float)obj.GetDouble("rs");
 
-        sheildFrontCollect.SetPowerValue(droneState.frontSheild);
-        sheildBackCollect.SetPowerValue(droneState.backSheild);
-        sheildLeftCollect.SetPowerValue(droneState.leftSheild);
-        sheildRightCollect.SetPowerValue(droneState.rightSheild);
+        sheildFrontCollect.UpdateFill(droneState.frontSheild);
+        sheildBackCollect.UpdateFill(droneState.backSheild);
+        sheildLeftCollect.UpdateFill(droneState.leftSheild);
+        sheildRightCollect.UpdateFill(droneState.rightSheild);
 
         OnSheildUpdated();
     }
@@ -457,8 +457,8 @@ public class PilotCockpitUI : MonoBehaviour
         {
             if (Time.time - lastWarningTime > 5f)
             {
-                SoundManager.instance.PlayUISFXClip(alarmClip);
-                warnigMessages.DisplayWarning(WarningMessages.WarningMessageEnum.CheckShields);
+                SoundManager.instance.PlayLoopingEffect(alarmClip);
+                warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.CheckShields);
                 lastWarningTime = Time.time;
             }
 
@@ -467,7 +467,7 @@ public class PilotCockpitUI : MonoBehaviour
         }
         else
         {
-            SoundManager.instance.StopUISfxSound();
+            SoundManager.instance.StopLoopingEffect();
             isSheildDamaged = false;
             enableControls(SmartfoxManager.instance.isControlsEnabled);
         }
@@ -488,7 +488,7 @@ public class PilotCockpitUI : MonoBehaviour
             {
                 droneState.frontSheild = 1;
             }
-            sheildFrontCollect.SetPowerValue(droneState.frontSheild);
+            sheildFrontCollect.UpdateFill(droneState.frontSheild);
 
             OnSheildUpdated();
         }
@@ -501,7 +501,7 @@ public class PilotCockpitUI : MonoBehaviour
             {
                 droneState.backSheild = 1;
             }
-            sheildBackCollect.SetPowerValue(droneState.backSheild);
+            sheildBackCollect.UpdateFill(droneState.backSheild);
             OnSheildUpdated();
         }
         else if (state == DroneStates.SheildLeft)
@@ -513,7 +513,7 @@ public class PilotCockpitUI : MonoBehaviour
             {
                 droneState.leftSheild = 1;
             }
-            sheildLeftCollect.SetPowerValue(droneState.leftSheild);
+            sheildLeftCollect.UpdateFill(droneState.leftSheild);
             OnSheildUpdated();
         }
         else if (state == DroneStates.SheildRight)
@@ -525,7 +525,7 @@ public class PilotCockpitUI : MonoBehaviour
             {
                 droneState.rightSheild = 1;
             }
-            sheildRightCollect.SetPowerValue(droneState.rightSheild);
+            sheildRightCollect.UpdateFill(droneState.rightSheild);
             OnSheildUpdated();
         }
 
@@ -537,7 +537,7 @@ public class PilotCockpitUI : MonoBehaviour
 
             LeanTween.alpha(recGlowRight.gameObject, 1f, 0.3f).setLoopPingPong(1);
             powerValue += 0.05f;
-            powerCollect.SetPowerValue(powerValue);
+            powerCollect.UpdateFill(powerValue);
         }
         else if (state == DroneStates.Health)
         {
@@ -545,7 +545,7 @@ public class PilotCockpitUI : MonoBehaviour
 
             LeanTween.alpha(recGlowRight.gameObject, 1f, 0.3f).setLoopPingPong(1);
             healthValue += 0.05f;
-            healthCollect.SetPowerValue(healthValue);
+            healthCollect.UpdateFill(healthValue);
         }
         else if (state == DroneStates.Ammo)
         {
@@ -553,7 +553,7 @@ public class PilotCockpitUI : MonoBehaviour
 
             LeanTween.alpha(recGlowRight.gameObject, 1f, 0.3f).setLoopPingPong(1);
             ammoValue += 0.05f;
-            ammoCollect.SetPowerValue(ammoValue);
+            ammoCollect.UpdateFill(ammoValue);
         }
         else
         {
@@ -577,8 +577,8 @@ public class PilotCockpitUI : MonoBehaviour
 
         if (!HomeScript.isRaceOffline && time <= 0)
         {
-            warnigMessages.DisplayWarning(WarningMessages.WarningMessageEnum.RaceFailed);
-            warnigMessages.DisplayWarning(WarningMessages.WarningMessageEnum.ReturningToBase);
+            warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.RaceFailed);
+            warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.ReturningToBase);
             SendMissionCompleted(2);
         }
     }
@@ -617,7 +617,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void TakeOffError()
     {
-        warnigMessages.DisplayWarning(WarningMessages.WarningMessageEnum.TakeoffError);
+        warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.TakeoffError);
     }
 
    
@@ -630,7 +630,7 @@ public class PilotCockpitUI : MonoBehaviour
     {
         if (HomeScript.isCameraObserver && !HomeScript.isIntroMission)
         {
-            SoundManager.instance.PlayUIClickClip();
+            SoundManager.instance.PlayButtonClick();
             InputCotrol.instance.TriggerOnTakeOff(true);
         }
     }
@@ -639,7 +639,7 @@ public class PilotCockpitUI : MonoBehaviour
     {
         if (HomeScript.isCameraObserver)
         {
-            SoundManager.instance.PlayUIClickClip();
+            SoundManager.instance.PlayButtonClick();
             HomeScript.isCameraObserverLeft = !HomeScript.isCameraObserverLeft;
 
             SmartfoxManager.instance.sendSwitchToggle(HomeScript.isCameraObserverLeft);
@@ -649,7 +649,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void OnControlModeChange()
     {
-        SoundManager.instance.PlayUIClickClip();
+        SoundManager.instance.PlayButtonClick();
         InputCotrol.instance.GetComponent<OVRInputDrone>().OnControlChangeClick();
     }
 
@@ -673,7 +673,7 @@ public class PilotCockpitUI : MonoBehaviour
 
         syncSelectedWeapon();
 
-        SoundManager.instance.PlayUIClickClip();
+        SoundManager.instance.PlayButtonClick();
 
     }
 
@@ -688,7 +688,7 @@ public class PilotCockpitUI : MonoBehaviour
         missileSelect.isOn = true;
 
         syncSelectedWeapon();
-        SoundManager.instance.PlayUIClickClip();
+        SoundManager.instance.PlayButtonClick();
     }
 
     public void OnFlareSelected()
@@ -701,7 +701,7 @@ public class PilotCockpitUI : MonoBehaviour
 
         flareSelect.isOn = true;
         syncSelectedWeapon();
-        SoundManager.instance.PlayUIClickClip();
+        SoundManager.instance.PlayButtonClick();
     }
 
     /// <summary>
@@ -877,7 +877,7 @@ public class PilotCockpitUI : MonoBehaviour
         }
 
 
-        SoundManager.instance.StopUISfxSound();
+        SoundManager.instance.StopLoopingEffect();
         GameStateManager.instace.OnMissionCompleted();
         // Only the camera observer reports the result to the server, and isEndMission makes sure
         // that report is sent once even though both the timeout path and the completion path call
@@ -897,7 +897,7 @@ public class PilotCockpitUI : MonoBehaviour
         dataObj.PutInt("shieldScore", resultScore);
         dataObj.PutInt("defenceDes", ClientARObjectManager.instance.defenceObjectsDestroyed);
         dataObj.PutInt("defenceCount", ClientARObjectManager.instance.totalDefenceCount);
-        SmartfoxManager.instance.SendEvent("emission", dataObj);
+        SmartfoxManager.instance.sendCommand("emission", dataObj);
         ISFSObject sFSObject = new SFSObject();
         sFSObject.PutInt("mID", HomeScript.singleMissionConfig.missionIDint);
         sFSObject.PutInt("lID", 1);
@@ -910,7 +910,7 @@ public class PilotCockpitUI : MonoBehaviour
         if (GameStateManager.gameMode == "2")
         {
             sFSObject.PutInt("ict", (ClientARObjectManager.instance.totalRingCount + ClientARObjectManager.instance.totalDiskCount));
-            sFSObject.PutInt("ic", (droneState.collectedIndex + missionIdCounter));
+            sFSObject.PutInt("ic", (droneState.ringsCollected + missionIdCounter));
         }
         if (GameStateManager.gameMode == "0")
         {
@@ -968,7 +968,7 @@ public class PilotCockpitUI : MonoBehaviour
         iSFSObject5.PutInt("aOD", -1);
         iSFSArray4.AddSFSObject(iSFSObject5);
         sFSObject.PutSFSArray("PFD", iSFSArray4);
-        SmartfoxManager.instance.MissionEnd("$Unity.endofmission", sFSObject, false);
+        SmartfoxManager.instance.sendExtensionCommand("$Unity.endofmission", sFSObject, false);
         Debug.Log("end of the mission");
     }
 
@@ -990,7 +990,7 @@ public class PilotCockpitUI : MonoBehaviour
         if (SmartfoxManager.instance.isTakeOff){
             if (GameStateManager.gameMode == "0" || GameStateManager.gameMode == "2")
             {
-                if (droneState.collectedIndex + missionIdCounter < ClientARObjectManager.instance.totalRingCount + ClientARObjectManager.instance.totalDiskCount)
+                if (droneState.ringsCollected + missionIdCounter < ClientARObjectManager.instance.totalRingCount + ClientARObjectManager.instance.totalDiskCount)
                 {
                     missionTime = HomeScript.singleMissionConfig.missionTimeint - missionTimeint;
                     int min = (int)missionTime / 60;
@@ -999,8 +999,8 @@ public class PilotCockpitUI : MonoBehaviour
                 }
                 else if (!HomeScript.isDroneCameraObserver && !GameStateManager.instace.isMissionCompleted)
                 {
-                    warnigMessages.DisplayWarning(WarningMessages.WarningMessageEnum.RaceCompleted);
-                    warnigMessages.DisplayWarning(WarningMessages.WarningMessageEnum.ReturningToBase);
+                    warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.RaceCompleted);
+                    warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.ReturningToBase);
                     SendMissionCompleted(1);
                 }
             }
@@ -1057,7 +1057,7 @@ public class PilotCockpitUI : MonoBehaviour
                     {
                         droneState.frontSheild = 1;
                     }
-                    sheildFrontCollect.SetPowerValue(droneState.frontSheild);
+                    sheildFrontCollect.UpdateFill(droneState.frontSheild);
                 }
 
                 if (droneState.backSheild < 1)
@@ -1068,7 +1068,7 @@ public class PilotCockpitUI : MonoBehaviour
                     {
                         droneState.backSheild = 1;
                     }
-                    sheildBackCollect.SetPowerValue(droneState.backSheild);
+                    sheildBackCollect.UpdateFill(droneState.backSheild);
                 }
 
                 if (droneState.leftSheild < 1)
@@ -1079,7 +1079,7 @@ public class PilotCockpitUI : MonoBehaviour
                     {
                         droneState.leftSheild = 1;
                     }
-                    sheildLeftCollect.SetPowerValue(droneState.leftSheild);
+                    sheildLeftCollect.UpdateFill(droneState.leftSheild);
                 }
 
                 if (droneState.rightSheild < 1)
@@ -1090,7 +1090,7 @@ public class PilotCockpitUI : MonoBehaviour
                     {
                         droneState.rightSheild = 1;
                     }
-                    sheildRightCollect.SetPowerValue(droneState.rightSheild);
+                    sheildRightCollect.UpdateFill(droneState.rightSheild);
                 }
 
 
@@ -1346,7 +1346,7 @@ public class PilotCockpitUI : MonoBehaviour
         // and thumb positions are mirrored to other clients.
         if (HomeScript.isCameraObserverLeft && SmartfoxManager.instance.myRoom!=null)
         {
-            SmartfoxManager.instance.inputDisk(leftMove, rightMove, forwardRight, upRight);
+            SmartfoxManager.instance.SendMouseInputs(leftMove, rightMove, forwardRight, upRight);
             ISFSObject sFSObject = new SFSObject();
             sFSObject.PutFloat("x", joystick.localPosition.x);
             sFSObject.PutFloat("y", joystick.localPosition.y);
@@ -1556,7 +1556,7 @@ public class PilotCockpitUI : MonoBehaviour
         {
             return;
         }
-        SoundManager.instance.PlayUIClickClip();
+        SoundManager.instance.PlayButtonClick();
         PresetChangeCall(0);
     }
 
@@ -1566,7 +1566,7 @@ public class PilotCockpitUI : MonoBehaviour
         {
             return;
         }
-        SoundManager.instance.PlayUIClickClip();
+        SoundManager.instance.PlayButtonClick();
         PresetChangeCall(1);
     }
 
@@ -1576,7 +1576,7 @@ public class PilotCockpitUI : MonoBehaviour
         {
             return;
         }
-        SoundManager.instance.PlayUIClickClip();
+        SoundManager.instance.PlayButtonClick();
         PresetChangeCall(2);
     }
 
@@ -1622,7 +1622,7 @@ public class PilotCockpitUI : MonoBehaviour
             f.PutInt("drone_max_speeds", (int)preset["info"][index]["drone_max_speeds"].n);
             f.PutInt("dead_zones", (int)preset["info"][index]["dead_zones"].n);
             f.PutInt("index", index);
-            SmartfoxManager.instance.SendEvent("preset_change", f);
+            SmartfoxManager.instance.sendCommand("preset_change", f);
             Debug.Log("preset_change");
         }
     }
@@ -1665,7 +1665,7 @@ public class PilotCockpitUI : MonoBehaviour
     /// </summary>
     public void OnMissionUpdated(int order)
     {
-        if (droneState.collectedIndex < order)
+        if (droneState.ringsCollected < order)
         {
             Collectable collectable = ClientARObjectManager.instance.GetItemById(order - 1);
             if (collectable != null)
@@ -1673,7 +1673,7 @@ public class PilotCockpitUI : MonoBehaviour
                 collectable.DestroyObject();
             }
 
-            droneState.collectedIndex = order;
+            droneState.ringsCollected = order;
         }
     }
 
@@ -1683,10 +1683,10 @@ public class PilotCockpitUI : MonoBehaviour
     /// </summary>
     public void OnCollectionUpdated(int missionId, int collectionIndex)
     {
-        droneState.collectedIndex = collectionIndex;
+        droneState.ringsCollected = collectionIndex;
         if (HomeScript.isCameraObserver)
         {
-            SmartfoxManager.instance.OnMissionCollected(missionTimeint, collectionIndex);
+            SmartfoxManager.instance.SendRingPass(missionTimeint, collectionIndex);
         }
     }
 }

@@ -26,13 +26,13 @@ public class PilotControlUserChange : MonoBehaviour, ISelectHandler, IDeselectHa
 		if (GameData.hasPilotControl && SmartfoxManager.instance.isTakeOff)
 			GetComponent<Button>().interactable = true;
 		SmartfoxManager.instance.onTakeOff += OnTakeOff;
-		SmartfoxManager.onUserChange += OnUserChange;
+		SmartfoxManager.onControlPilotChange += OnUserChange;
 	}
 
 	private void OnDestroy()
 	{
 		SmartfoxManager.instance.onTakeOff -= OnTakeOff;
-		SmartfoxManager.onUserChange -= OnUserChange;
+		SmartfoxManager.onControlPilotChange -= OnUserChange;
 	}
 
 	void OnTakeOff()
@@ -45,12 +45,12 @@ public class PilotControlUserChange : MonoBehaviour, ISelectHandler, IDeselectHa
 	{
 		if (GameData.hasPilotControl && SmartfoxManager.instance.isTakeOff)
 		{
-			SoundManager.instance.ClickSound();
+			SoundManager.instance.PlayButtonClick();
 			// The shared GameData flag and the local isOn are flipped separately, so a server user
 			// change can make them disagree until the next OnUserChange.
 			GameData.pilotControl = !GameData.pilotControl;
 			isOn = !isOn;
-			SmartfoxManager.instance.PlayerControl(GameData.pilotControl);
+			SmartfoxManager.instance.SetPilotStatus(GameData.pilotControl);
 			ChangeSprite();
 		}
 	}

@@ -25,8 +25,8 @@ public class PilotNames : MonoBehaviour
 
 	void Start ()
 	{
-        SmartfoxManager.RacerSpawned += OnRacerSpawned;
-		SmartfoxManager.RacerLeft += OnRacerLeft;
+        SmartfoxManager.onAddPilot += OnRacerSpawned;
+		SmartfoxManager.onAddPlane += OnRacerLeft;
 		// Runs once at start so names already set before this object existed are shown without
 		// waiting for an event.
 		UpdatePilotNames();
@@ -35,8 +35,8 @@ public class PilotNames : MonoBehaviour
 
 	void OnDestroy ()
 	{
-		SmartfoxManager.RacerSpawned -= OnRacerSpawned;
-		SmartfoxManager.RacerLeft -= OnRacerLeft;
+		SmartfoxManager.onAddPilot -= OnRacerSpawned;
+		SmartfoxManager.onAddPlane -= OnRacerLeft;
 	}
 
 	public void UpdatePilotNames ()

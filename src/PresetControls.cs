@@ -39,7 +39,7 @@ public class PresetControls : MonoBehaviour
     {
         // Every subscription here is removed in OnDestroy; keep the two lists in step to avoid
         // callbacks into a destroyed object.
-        SmartfoxManager.instance.OnPresetChangeResponse += OnPresetChanged;
+        SmartfoxManager.instance.onPresetChange += OnPresetChanged;
         RalveLixInputManager.onChangePreset += onLeftControllerTriggerButtonPressed;
         
         // The mission id is appended to the shared API parameters, so GameManager.selectedMission
@@ -52,7 +52,7 @@ public class PresetControls : MonoBehaviour
 
     private void OnDestroy()
     {
-        SmartfoxManager.instance.OnPresetChangeResponse -= OnPresetChanged;
+        SmartfoxManager.instance.onPresetChange -= OnPresetChanged;
         RalveLixInputManager.onChangePreset -= onLeftControllerTriggerButtonPressed;
     }
 
@@ -119,7 +119,7 @@ public class PresetControls : MonoBehaviour
         {
             return;
         }
-        SoundManager.instance.PlayLastSound();
+        SoundManager.instance.PlayButtonClick();
         OnPresetSelected(0);
     }
     public void OnPreset2Clicked()
@@ -128,7 +128,7 @@ public class PresetControls : MonoBehaviour
         {
             return;
         }
-        SoundManager.instance.PlayLastSound();
+        SoundManager.instance.PlayButtonClick();
         OnPresetSelected(1);
     }
     public void OnPreset3Clicked()
@@ -137,7 +137,7 @@ public class PresetControls : MonoBehaviour
         {
             return;
         }
-        SoundManager.instance.PlayLastSound();
+        SoundManager.instance.PlayButtonClick();
         OnPresetSelected(2);
     }
     /// <summary>
@@ -177,7 +177,7 @@ public class PresetControls : MonoBehaviour
             req.PutInt("drone_max_speeds", (int)preset["info"][index]["drone_max_speeds"].n);
             req.PutInt("dead_zones", (int)preset["info"][index]["dead_zones"].n);
             req.PutInt("index", index);
-            SmartfoxManager.instance.SendRoomVariables("preset_change", req);
+            SmartfoxManager.instance.sendCommand("preset_change", req);
             Debug.Log("preset_change");
         }
     }

@@ -139,8 +139,8 @@ public class PresetSettings : MonoBehaviour
 
         if (!AppGlobals.IsStudent)
         {
-            tabControl.TabValueChanged += DilogIsOpen;
-            SmartfoxManager.OnPresetStateChange += ReceiveState;
+            tabControl.tabChanged += DilogIsOpen;
+            SmartfoxManager.onWindowUpdate += ReceiveState;
 
         }
         
@@ -167,7 +167,7 @@ public class PresetSettings : MonoBehaviour
         }   
         if (!AppGlobals.IsStudent)
         {
-            SmartfoxManager.OnPresetStateChange -= ReceiveState;
+            SmartfoxManager.onWindowUpdate -= ReceiveState;
         }
         StopAllCoroutines();
     }
@@ -193,7 +193,7 @@ public class PresetSettings : MonoBehaviour
         Debug.Log("ReceiveState");
         presetsObject.SetActive(presetTab.GetBool("state"));
         tab = presetTab.GetInt("tab");
-        tabControl.UpdateTab(tab);
+        tabControl.NormalSwitchTo(tab);
         // Goes through presetNext so OnPresetChange both moves the highlight and refreshes the
         // text.
         presetNext = presetTab.GetInt("presetSelected");
@@ -238,7 +238,7 @@ public class PresetSettings : MonoBehaviour
                 presetTab.PutByte("pfb" + i.ToString(), (byte)currentPreset[i].forwardBackwardSpeed.value);
                 presetTab.PutByte("pud" + i.ToString(), (byte)currentPreset[i].upDownSpeed.value);
             }
-            SmartfoxManager.instance.SendExtensionRequest("presetTab", presetTab);
+            Network.MessageDispatcher.Instance.SendExtensionRequest("presetTab", presetTab);
         }
     }
 

@@ -16,14 +16,14 @@ public class PublicObserverCount : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        SmartfoxManager.ObserverLeftRight += OnObserverLeftRight;
+        SmartfoxManager.observerCountChanged += OnObserverLeftRight;
         // Applies the current count at once so the display is right before any event arrives.
         OnObserverLeftRight(GameStateManager.instace.numberObservers);
     }
 
     void OnDestroy()
     {
-        SmartfoxManager.ObserverLeftRight -= OnObserverLeftRight;
+        SmartfoxManager.observerCountChanged -= OnObserverLeftRight;
     }
 
     void OnObserverLeftRight(int observerCount)

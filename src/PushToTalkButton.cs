@@ -25,7 +25,7 @@ public class PushToTalkButton : MonoBehaviour
         }
 
         // Subscribed before UpdateMicState runs, since that reads buttonImage set above.
-        UIMic.onMicUpdated += UpdateMicState;
+        UIMic.OnClickUpdateMicState += UpdateMicState;
 
         trigger.triggers.Add(EventTriggerHelper.CreateTrigger(EventTriggerType.PointerDown, OnPushToTalkButtonDown));
         trigger.triggers.Add(EventTriggerHelper.CreateTrigger(EventTriggerType.PointerUp, OnPushToTalkButtonUp));
@@ -35,7 +35,7 @@ public class PushToTalkButton : MonoBehaviour
 
     private void OnDestroy()
     {
-        UIMic.onMicUpdated -= UpdateMicState;
+        UIMic.OnClickUpdateMicState -= UpdateMicState;
     }
 
     private void UpdateMicState()

@@ -55,7 +55,7 @@ public class RaceInteractiveEvents : MonoBehaviour
         // Without a joined room nothing is sent, though the click sound has already played.
         if (SmartfoxManager.instance.myRoom != null)
         {
-            SmartfoxManager.instance.SFEmit("$Admin.TwitchEmo", objOut);
+            Network.MessageDispatcher.Instance.SendExtensionRequest("$Admin.TwitchEmo", objOut);
         }
     }
 

@@ -2,8 +2,6 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using UnityEngine;
 using UnityEngine.Networking;
-using FENRONIA.Events;
-using FENRONIA.Events.Signals;
 
 /// <summary>
 /// Owns the four shield values, ring progress and the end-of-mission report for the local drone.
@@ -45,19 +43,19 @@ public class RacingController : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        SmartfoxManager.instance.OnDroneStateChange += OnSheildChange;
-        SmartfoxManager.onTargetChanged += OnTargetChanged;
+        SmartfoxManager.instance.onDroneState += OnSheildChange;
+        SmartfoxManager.onPassedRings += OnTargetChanged;
         DroneMission = GameStateManager.instace.droneMissionState;
-        sheildFrontCollect.Change(DroneMission.fronSheild);
-        sheildBackCollect.Change(DroneMission.backSheild);
-        sheildLeftCollect.Change(DroneMission.leftSheild);
-        sheildRightCollect.Change(DroneMission.rightSheild);
-        Signals.Instance.AddListener<GameRestart>(OnRestart);
+        sheildFrontCollect.UpdateFill(DroneMission.frontSheild);
+        sheildBackCollect.UpdateFill(DroneMission.backSheild);
+        sheildLeftCollect.UpdateFill(DroneMission.leftSheild);
+        sheildRightCollect.UpdateFill(DroneMission.rightSheild);
+        EventBus.Instance.Subscribe<EmptyEvent>(OnRestart);
     }
     private void OnDestroy()
     {
-        SmartfoxManager.instance.OnDroneStateChange -= OnSheildChange;
-        SmartfoxManager.onTargetChanged -= OnTargetChanged;
+        SmartfoxManager.instance.onDroneState -= OnSheildChange;
+        SmartfoxManager.onPassedRings -= OnTargetChanged;
     }
 
     // Update is called once per frame
@@ -74,8 +72,8 @@ public class RacingController : MonoBehaviour
                     // repeating every frame.
                     if (!GameManager.isSpectator && !GameStateManager.instace.isMissionCompleted)
                     {
-                        WarningMessages.Instance.OnMessage(Warningmessage.RaceCompleted);
-                        WarningMessages.Instance.OnMessage(Warningmessage.ReturningToBase);
+                        WarningMessages.Instance.showWarningMessage(DroneEvent.RaceCompleted);
+                        WarningMessages.Instance.showWarningMessage(DroneEvent.ReturningToBase);
                         SendMissionComplete(1);
                     }
                 }
@@ -93,17 +91,17 @@ public class RacingController : MonoBehaviour
             if (GameManager.isMaster)
             {
                 bool isChanged = false;
-                if (DroneMission.fronSheild < 1)
+                if (DroneMission.frontSheild < 1)
                 {
                     isChanged = true;
                     // Each tick adds 0.01, clamped at 1. Example: 0.995 becomes 1.005, then is
                     // clamped to 1.
-                    DroneMission.fronSheild += 0.01f;
-                    if (DroneMission.fronSheild > 1)
+                    DroneMission.frontSheild += 0.01f;
+                    if (DroneMission.frontSheild > 1)
                     {
-                        DroneMission.fronSheild = 1;
+                        DroneMission.frontSheild = 1;
                     }
-                    sheildFrontCollect.Change(DroneMission.fronSheild);
+                    sheildFrontCollect.UpdateFill(DroneMission.frontSheild);
                 }
                 if (DroneMission.backSheild < 1)
                 {
@@ -113,7 +111,7 @@ public class RacingController : MonoBehaviour
                     {
                         DroneMission.backSheild = 1;
                     }
-                    sheildBackCollect.Change(DroneMission.backSheild);
+                    sheildBackCollect.UpdateFill(DroneMission.backSheild);
                 }
                 if (DroneMission.leftSheild < 1)
                 {
@@ -123,7 +121,7 @@ public class RacingController : MonoBehaviour
                     {
                         DroneMission.leftSheild = 1;
                     }
-                    sheildLeftCollect.Change(DroneMission.leftSheild);
+                    sheildLeftCollect.UpdateFill(DroneMission.leftSheild);
                 }
                 if (DroneMission.rightSheild < 1)
                 {
@@ -133,7 +131,7 @@ public class RacingController : MonoBehaviour
                     {
                         DroneMission.rightSheild = 1;
                     }
-                    sheildRightCollect.Change(DroneMission.rightSheild);
+                    sheildRightCollect.UpdateFill(DroneMission.rightSheild);
                 }
                 // A message is sent only when at least one shield was below full, so a fully
                 // charged drone sends nothing.
@@ -141,7 +139,7 @@ public class RacingController : MonoBehaviour
                 {
                     OnDroneStateChange();
                     ISFSObject req = new SFSObject();
-                    req.PutDouble("fs", DroneMission.fronSheild);
+                    req.PutDouble("fs", DroneMission.frontSheild);
                     req.PutDouble("bs", DroneMission.backSheild);
                     req.PutDouble("ls", DroneMission.leftSheild);
                     req.PutDouble("rs", DroneMission.rightSheild);
@@ -154,7 +152,7 @@ public class RacingController : MonoBehaviour
     /// <summary>
     /// A restart while airborne ends the mission with status 2.
     /// </summary>
-    private void OnRestart(GameSignal signal)
+    private void OnRestart(IEvent signal)
     {
         if (!GameManager.isObserver &&  SmartfoxManager.instance.isTakeOff)
         {
@@ -164,14 +162,14 @@ public class RacingController : MonoBehaviour
 
     public void ResetSheilds()
     {
-        DroneMission.fronSheild = 1;
+        DroneMission.frontSheild = 1;
         DroneMission.backSheild = 1;
         DroneMission.leftSheild = 1;
         DroneMission.rightSheild = 1;
-        sheildFrontCollect.Change(DroneMission.fronSheild);
-        sheildBackCollect.Change(DroneMission.backSheild);
-        sheildLeftCollect.Change(DroneMission.leftSheild);
-        sheildRightCollect.Change(DroneMission.rightSheild);
+        sheildFrontCollect.UpdateFill(DroneMission.frontSheild);
+        sheildBackCollect.UpdateFill(DroneMission.backSheild);
+        sheildLeftCollect.UpdateFill(DroneMission.leftSheild);
+        sheildRightCollect.UpdateFill(DroneMission.rightSheild);
     }
 
     /// <summary>
@@ -182,12 +180,12 @@ public class RacingController : MonoBehaviour
     {
         if (area == "front")
         {
-            DroneMission.fronSheild -= damage;
-            if (DroneMission.fronSheild < 0)
+            DroneMission.frontSheild -= damage;
+            if (DroneMission.frontSheild < 0)
             {
-                DroneMission.fronSheild = 0;
+                DroneMission.frontSheild = 0;
             }
-            sheildFrontCollect.Change(DroneMission.fronSheild);
+            sheildFrontCollect.UpdateFill(DroneMission.frontSheild);
         }
         else if (area == "back")
         {
@@ -196,7 +194,7 @@ public class RacingController : MonoBehaviour
             {
                 DroneMission.backSheild = 0;
             }
-            sheildBackCollect.Change(DroneMission.backSheild);
+            sheildBackCollect.UpdateFill(DroneMission.backSheild);
         }
         else if (area == "left")
         {
@@ -205,7 +203,7 @@ public class RacingController : MonoBehaviour
             {
                 DroneMission.leftSheild = 0;
             }
-            sheildLeftCollect.Change(DroneMission.leftSheild);
+            sheildLeftCollect.UpdateFill(DroneMission.leftSheild);
         }
         else if (area == "right")
         {
@@ -214,7 +212,7 @@ public class RacingController : MonoBehaviour
             {
                 DroneMission.rightSheild = 0;
             }
-            sheildRightCollect.Change(DroneMission.rightSheild);
+            sheildRightCollect.UpdateFill(DroneMission.rightSheild);
         }
 
         OnDroneStateChange();
@@ -224,7 +222,7 @@ public class RacingController : MonoBehaviour
         if (GameManager.isMaster)
         {
             ISFSObject req = new SFSObject();
-            req.PutDouble("fs", DroneMission.fronSheild);
+            req.PutDouble("fs", DroneMission.frontSheild);
             req.PutDouble("bs", DroneMission.backSheild);
             req.PutDouble("ls", DroneMission.leftSheild);
             req.PutDouble("rs", DroneMission.rightSheild);
@@ -237,14 +235,14 @@ public class RacingController : MonoBehaviour
     /// </summary>
     public void OnSheildChange(ISFSObject data)
     {
-        DroneMission.fronSheild = (float)data.GetDouble("fs");
+        DroneMission.frontSheild = (float)data.GetDouble("fs");
         DroneMission.backSheild = (float)data.GetDouble("bs");
         DroneMission.leftSheild = (float)data.GetDouble("ls");
         DroneMission.rightSheild = (float)data.GetDouble("rs");
-        sheildFrontCollect.Change(DroneMission.fronSheild);
-        sheildBackCollect.Change(DroneMission.backSheild);
-        sheildLeftCollect.Change(DroneMission.leftSheild);
-        sheildRightCollect.Change(DroneMission.rightSheild);
+        sheildFrontCollect.UpdateFill(DroneMission.frontSheild);
+        sheildBackCollect.UpdateFill(DroneMission.backSheild);
+        sheildLeftCollect.UpdateFill(DroneMission.leftSheild);
+        sheildRightCollect.UpdateFill(DroneMission.rightSheild);
 
         OnDroneStateChange();
     }
@@ -265,30 +263,30 @@ public class RacingController : MonoBehaviour
         }
 
         // Any single shield under 0.1 locks controls, even if the other three are full.
-        if (DroneMission.fronSheild < 0.1f || DroneMission.backSheild < 0.1f || DroneMission.leftSheild < 0.1f || DroneMission.rightSheild < 0.1f)
+        if (DroneMission.frontSheild < 0.1f || DroneMission.backSheild < 0.1f || DroneMission.leftSheild < 0.1f || DroneMission.rightSheild < 0.1f)
         {
             // The alarm repeats at most once every 5 seconds, but controls are disabled on every
             // call.
             if (Time.time - lastWarningTimer > 5)
             {
-                SoundManager.instance.PlayDamagedSound(alarmClip);
-                WarningMessages.Instance.OnMessage(Warningmessage.CheckShields);
+                SoundManager.instance.PlayLoopingEffect(alarmClip);
+                WarningMessages.Instance.showWarningMessage(DroneEvent.CheckShields);
                 lastWarningTimer = Time.time;
             }
             isSheildDamaged = true;
-            Signals.Instance.Dispatch<ControlsStatusChanges>(new ControlsStatusChanges
+            EventBus.Instance.Publish<BoolEvent>(new BoolEvent
             {
-                isAbilityToControl = false
+                flag = false
             });
         }
         else
         {
             // On recovery, control returns only if the server side has controls enabled.
-            SoundManager.instance.StopDamagedSound();
+            SoundManager.instance.StopLoopingEffect();
             isSheildDamaged = false;
-            Signals.Instance.Dispatch<ControlsStatusChanges>(new ControlsStatusChanges
+            EventBus.Instance.Publish<BoolEvent>(new BoolEvent
             {
-                isAbilityToControl = SmartfoxManager.instance.isControlsEnabled
+                flag = SmartfoxManager.instance.isControlsEnabled
             });
         }
     }
@@ -296,46 +294,46 @@ public class RacingController : MonoBehaviour
     /// <summary>
     /// Each shield power-up restores 0.05, clamped at 1; unlike damage, it is not broadcast.
     /// </summary>
-    public void AddPowerUps(TargetType type)
+    public void AddPowerUps(HudIndicator type)
     {
-        if (type == TargetType.SheildFront)
+        if (type == HudIndicator.SheildFront)
         {
-            DroneMission.fronSheild += 0.05f;
-            if (DroneMission.fronSheild > 1)
+            DroneMission.frontSheild += 0.05f;
+            if (DroneMission.frontSheild > 1)
             {
-                DroneMission.fronSheild = 1;
+                DroneMission.frontSheild = 1;
             }
-            sheildFrontCollect.Change(DroneMission.fronSheild);
+            sheildFrontCollect.UpdateFill(DroneMission.frontSheild);
             OnDroneStateChange();
         }
-        else if (type == TargetType.SheildBack)
+        else if (type == HudIndicator.SheildBack)
         {
             DroneMission.backSheild += 0.05f;
             if (DroneMission.backSheild > 1)
             {
                 DroneMission.backSheild = 1;
             }
-            sheildBackCollect.Change(DroneMission.backSheild);
+            sheildBackCollect.UpdateFill(DroneMission.backSheild);
             OnDroneStateChange();
         }
-        else if (type == TargetType.SheildLeft)
+        else if (type == HudIndicator.SheildLeft)
         {
             DroneMission.leftSheild += 0.05f;
             if (DroneMission.leftSheild > 1)
             {
                 DroneMission.leftSheild = 1;
             }
-            sheildLeftCollect.Change(DroneMission.leftSheild);
+            sheildLeftCollect.UpdateFill(DroneMission.leftSheild);
             OnDroneStateChange();
         }
-        else if (type == TargetType.SheildRight)
+        else if (type == HudIndicator.SheildRight)
         {
             DroneMission.rightSheild += 0.05f;
             if (DroneMission.rightSheild > 1)
             {
                 DroneMission.rightSheild = 1;
             }
-            sheildRightCollect.Change(DroneMission.rightSheild);
+            sheildRightCollect.UpdateFill(DroneMission.rightSheild);
             OnDroneStateChange();
         }
     }
@@ -365,7 +363,7 @@ public class RacingController : MonoBehaviour
         DroneMission.ringsCollected = total;
         if (GameManager.isMaster)
         {
-            SmartfoxManager.instance.SendUnityCommands(TimeDisplay.serverTimer, total);
+            SmartfoxManager.instance.SendRingPass(TimeDisplay.serverTimer, total);
         }
     }
 
@@ -395,7 +393,7 @@ public class RacingController : MonoBehaviour
             results.positionText.text = DroneManager.dronePos.ToString() + "/" + DroneManager.totalDrones.ToString();
             results.gameObject.SetActive(true);
         }
-        SoundManager.instance.StopDamagedSound();
+        SoundManager.instance.StopLoopingEffect();
         GameStateManager.instace.MissionCompleted();
     }
 
@@ -418,7 +416,7 @@ public class RacingController : MonoBehaviour
 
         // Score is the sum of the four shields times 100, so it ranges 0 to 400; e.g. 1, 1, 0.5,
         // 0.25 gives 275.
-        int score = (int)((DroneMission.fronSheild + DroneMission.backSheild + DroneMission.leftSheild + DroneMission.rightSheild) * 100);
+        int score = (int)((DroneMission.frontSheild + DroneMission.backSheild + DroneMission.leftSheild + DroneMission.rightSheild) * 100);
         // Elapsed time is duration minus the remaining server timer, capped at the duration.
         int time = GameManager.selectedMission.duration - TimeDisplay.serverTimer;
         if (GameManager.selectedMission != null && time > GameManager.selectedMission.duration)
@@ -439,7 +437,7 @@ public class RacingController : MonoBehaviour
                 results.positionText.text = DroneManager.dronePos.ToString() + "/" + DroneManager.totalDrones.ToString();
                 results.gameObject.SetActive(true);
             }
-        SoundManager.instance.StopDamagedSound();
+        SoundManager.instance.StopLoopingEffect();
         GameStateManager.instace.MissionCompleted();
 
         ISFSObject stats = new SFSObject();
@@ -449,7 +447,7 @@ public class RacingController : MonoBehaviour
         stats.PutInt("defenceDes", ClientARObjectManager.instance.defenceObjectsDestroyed);
         stats.PutInt("defenceCount", ClientARObjectManager.instance.totalDefenceCount);
         // Room variable picked up by other clients to show the same results.
-        SmartfoxManager.instance.SendRoomVariables("emission", stats);
+        SmartfoxManager.instance.sendCommand("emission", stats);
 
         ISFSObject mission = new SFSObject();
         mission.PutInt("mID", GameManager.selectedMission.id);
@@ -517,7 +515,7 @@ public class RacingController : MonoBehaviour
         var DrS = new SFSObject();
 
         // Shield values as whole percentages, truncated: 0.999 becomes 99.
-        DrS.PutInt("sFD", (int)(DroneMission.fronSheild * 100));
+        DrS.PutInt("sFD", (int)(DroneMission.frontSheild * 100));
         DrS.PutInt("sBD", (int)(DroneMission.backSheild * 100));
         DrS.PutInt("sLD", (int)(DroneMission.leftSheild * 100));
         DrS.PutInt("sRD", (int)(DroneMission.rightSheild * 100));
@@ -536,7 +534,7 @@ public class RacingController : MonoBehaviour
         flightDataArray.AddSFSObject(fD);
         mission.PutSFSArray("PFD", flightDataArray);
 
-        SmartfoxManager.instance.SendPublicMessage1("$Unity.endofmission", mission, false);
+        SmartfoxManager.instance.sendExtensionCommand("$Unity.endofmission", mission, false);
 
         Debug.Log("end of the mission");
     }

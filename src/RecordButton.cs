@@ -35,11 +35,11 @@ public class RecordButton : Button3D
 
         if(isOn)
         {
-            SmartfoxManager.instance.SendStartRecordingRequest();
+            SmartfoxManager.instance.recordBtn();
         }
         else
         {
-            SmartfoxManager.instance.SendStopRecordingRequest();
+            SmartfoxManager.instance.stopRecordBtn();
         }
     }
 

@@ -8,10 +8,10 @@ public class RecordData : MonoBehaviour
     {
         if(SmartfoxManager.instance != null)
         {
-            SmartfoxManager.SendRotEvent += OnRot;
-            SmartfoxManager.instance.PositionSyncEvent += UpdateMapPosition;
-            SmartfoxManager.SendRotEventfr += OnRotfr;
-            SmartfoxManager.instance.PositionSyncEventfr += UpdateMapPositionfr;
+            SmartfoxManager.onBasestationRotation += OnRot;
+            SmartfoxManager.instance.onBasestationLocal += UpdateMapPosition;
+            SmartfoxManager.onDroneRotationLocal += OnRotfr;
+            SmartfoxManager.instance.onDroneLocal += UpdateMapPositionfr;
         }
         
         // Built before the handlers can run, since Start finishes before any later frame's events.

@@ -13,7 +13,7 @@ public class RecordVideoButton : MonoBehaviour
     void Awake()
     {
         recordButton = gameObject.AddComponent<ToggleButton>();
-        recordButton.Init("start_recording_button.png", "stop_recording_button.png", "start_recording_button_gp.png", "stop_recording_button_gp.png");
+        recordButton.LoadSprites("start_recording_button.png", "stop_recording_button.png", "start_recording_button_gp.png", "stop_recording_button_gp.png");
         if (!GlobalConfig.isObserverVS)
         {
             gameObject.GetComponent<Button>().onClick.AddListener(OnRecordVideoClicked);
@@ -31,17 +31,17 @@ public class RecordVideoButton : MonoBehaviour
 
         // Flipped locally at once for feedback; the later recording event with state 1 or 0
         // overwrites it.
-        recordButton.isOn = !recordButton.isOn;
+        recordButton.IsOn = !recordButton.IsOn;
 
         SmartfoxManager.instance.sfsPublicMessages.SendRecordingEvent();
 
-        SoundManager.instance.PlayButtonClickedSound();
+        SoundManager.instance.PlayButtonClick();
     }
 
     void OnRecordingEvent(int state)
     {
         // Only 1 means recording; any other value shows the stopped image.
         bool isOn = state == 1;
-        recordButton.isOn = isOn;
+        recordButton.IsOn = isOn;
     }
 }

@@ -17,14 +17,14 @@ public class ReferencePointSet : MonoBehaviour
         GameObject btn = gameObject;
 
         referenceButton = btn.AddComponent<ToggleButton>();
-        referenceButton.Init("reference_set_button.png", "reference_set__done_button.png", "reference_set_button_gp.png", "reference_set__done_button_gp.png");
+        referenceButton.LoadSprites("reference_set_button.png", "reference_set__done_button.png", "reference_set_button_gp.png", "reference_set__done_button_gp.png");
         if (!GlobalConfig.isObserverVS)
         {
             btn.GetComponent<Button>().onClick.AddListener(OnReferenceSetClicked);
         }
 
         // Starts from the server's known state so a rebuilt screen matches the session.
-        referenceButton.isOn = SmartfoxManager.instance.isRefPointSet;
+        referenceButton.IsOn = SmartfoxManager.instance.isRefPointSet;
 
         Debug.Log("basic mode " + GlobalConfig.basicSession.ToString());
 
@@ -54,9 +54,9 @@ public class ReferencePointSet : MonoBehaviour
 
         Debug.Log("OnReferenceSetClicked");
 
-        referenceButton.isOn = !referenceButton.isOn;
+        referenceButton.IsOn = !referenceButton.IsOn;
 
-        if (referenceButton.isOn)
+        if (referenceButton.IsOn)
         {
             // Longitude goes before latitude, the order SendReferenceSet takes here.
             SmartfoxManager.instance.sfsPublicMessages.SendReferenceSet(SmartfoxManager.instance.current_longitude, SmartfoxManager.instance.current_latitude);
@@ -66,7 +66,7 @@ public class ReferencePointSet : MonoBehaviour
             SmartfoxManager.instance.sfsPublicMessages.SendReferenceDelete();
         }
 
-        SoundManager.instance.PlayButtonClickedSound();
+        SoundManager.instance.PlayButtonClick();
     }
 
     /// <summary>
@@ -76,7 +76,7 @@ public class ReferencePointSet : MonoBehaviour
     {
         if (ConfigLoader.IsDemoScene)
         {
-            referenceButton.isOn = isRefPointSet;
+            referenceButton.IsOn = isRefPointSet;
         }
     }
 

@@ -25,6 +25,6 @@ public class RingCountText : MonoBehaviour
     }
     private void OnRingDestroy()
     {
-        ringText.text = GameStateManager.instace.droneMissionState.ringCount.ToString();
+        ringText.text = GameStateManager.instace.droneMissionState.ringsCollected.ToString();
     }
 }

@@ -44,7 +44,7 @@ public class ScanButton : MonoBehaviour
 
         // The prompt is based on the current state, and only Yes changes it.
         PopupWindowManager.Instance.ShowPopup(scanButton.isActive ? "Stop Scan ?" : "Start Scan ?", OnYesAction, OnNoAction);
-        SoundManager.instance.PlayButtonClickedSound();
+        SoundManager.instance.PlayButtonClick();
     }
 
     /// <summary>

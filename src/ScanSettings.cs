@@ -86,7 +86,7 @@ public class ScanSettings : MonoBehaviour
 
         // UpdateSettings runs once here and again on every SettingChanged, so the controls follow
         // server values.
-        SmartfoxManager.SettingChanged += UpdateSettings;
+        SmartfoxManager.onMapReloadSetting += UpdateSettings;
 
         imageCapturefrequency.OnValueChanged += ValuesChanged;
         angularRate.OnValueChanged += ValuesChanged;
@@ -96,7 +96,7 @@ public class ScanSettings : MonoBehaviour
         saveButton.interactable = false;
 
         RacingManager.OnObserverSettingsChanged += OnObserverSettingsChanged;
-        settingTabControl.OnTabChangeClicked += onSettingTabChangeClicked;
+        settingTabControl.tabChanged += onSettingTabChangeClicked;
         RacingManager.OnSetSettingTab += SetSettingTab;
     }
     void SettingsChanged()
@@ -106,14 +106,14 @@ public class ScanSettings : MonoBehaviour
 
     void OnDestroy()
     {
-        SmartfoxManager.SettingChanged -= UpdateSettings;
+        SmartfoxManager.onMapReloadSetting -= UpdateSettings;
 
         imageCapturefrequency.OnValueChanged -= ValuesChanged;
         angularRate.OnValueChanged -= ValuesChanged;
         speed.OnValueChanged -= ValuesChanged;
         waypointPhotoDistance.OnValueChanged -= ValuesChanged;
         RacingManager.OnObserverSettingsChanged -= OnObserverSettingsChanged;
-        settingTabControl.OnTabChangeClicked -= onSettingTabChangeClicked;
+        settingTabControl.tabChanged -= onSettingTabChangeClicked;
         RacingManager.OnSetSettingTab -= SetSettingTab;
     }
 
@@ -124,13 +124,13 @@ public class ScanSettings : MonoBehaviour
     {
         if (GameStateManager.isRacingMode == false)
         {
-            SmartfoxManager.instance.sfsPublicMessages.SendChangeScanTabRequest(index);
+            SmartfoxManager.instance.sfsPublicMessages.setTimeSub(index);
         }
     }
 
     void SetSettingTab(int index)
     {
-        settingTabControl.SelectTab(index);
+        settingTabControl.NormalSwitchTo(index);
     }
 
     /// <summary>
@@ -155,7 +155,7 @@ public class ScanSettings : MonoBehaviour
         int wypointDistance = SmartfoxManager.instance.isMetric ? (int)(waypointPhotoDistance.value * 3.28084f) : waypointPhotoDistance.value;
 
 
-        SmartfoxManager.instance.sfsPublicMessages.SendScanSettingsRequest(imageCapturefrequency.value,
+        SmartfoxManager.instance.sfsPublicMessages.scanSettings(imageCapturefrequency.value,
             angularRate.value, angularspeedValue, autoImageStart, wypointDistance, panoramaMode, ev, cameraHeading);
     }
 
@@ -330,7 +330,7 @@ public class ScanSettings : MonoBehaviour
         int angularspeedValue = SmartfoxManager.instance.isMetric ? (int)(speed.value * 3.28084f) : speed.value;
         int wypointDistance = SmartfoxManager.instance.isMetric ? (int)(waypointPhotoDistance.value * 3.28084f) : waypointPhotoDistance.value;
 
-        SmartfoxManager.instance.sfsPublicMessages.SendSettingsSaveRequest(imageCapturefrequency.value,
+        SmartfoxManager.instance.sfsPublicMessages.scanSetSync(imageCapturefrequency.value,
             angularRate.value, angularspeedValue, autoImageStart, wypointDistance, panoramaMode, ev, cameraHeading);
         saveButton.interactable = false;
     }

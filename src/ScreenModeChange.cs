@@ -48,7 +48,7 @@ public class ScreenModeChange : MonoBehaviour
     {
         if (Portrait.mobileDevice) return;
 
-        SoundManager.instance.OnButtonPressed();
+        SoundManager.instance.PlayButtonClick();
         isOn = !isOn;
         UpdateDisplay();
         ScreenModeChanger(isOn);

@@ -60,8 +60,8 @@ public class ScreenPointers : MonoBehaviour
         User user = (User)evt.Params["sender"];
         SFSObject data = (SFSObject)evt.Params["data"];
 
-        var x = SmartfoxManager.FixDecimal(data, "x") * (VideoScreenRect.Instance.panel.rect.width * 0.5f);
-        var y = SmartfoxManager.FixDecimal(data, "y") * (VideoScreenRect.Instance.panel.rect.height * 0.5f);
+        var x = SmartfoxManager.GetFloat(data, "x") * (VideoScreenRect.Instance.panel.rect.width * 0.5f);
+        var y = SmartfoxManager.GetFloat(data, "y") * (VideoScreenRect.Instance.panel.rect.height * 0.5f);
 
         // Any value other than 1 is treated as the right pointer.
         var isLeft = data.GetInt("isLeft");

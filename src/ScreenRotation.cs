@@ -24,13 +24,13 @@ public class ScreenRotation : MonoBehaviour
 	void Start()
 	{
 		instance = this;
-		SmartfoxManager.onDroneRotation += OnDroneRotation;
+		SmartfoxManager.onBasestationRotation += OnDroneRotation;
 		UserPanelManager.onLockRotationChanged += OnLockRotationChanged;
 	}
 
 	private void OnDestroy()
 	{
-		SmartfoxManager.onDroneRotation -= OnDroneRotation;
+		SmartfoxManager.onBasestationRotation -= OnDroneRotation;
 		UserPanelManager.onLockRotationChanged -= OnLockRotationChanged;
 	}
 
@@ -42,7 +42,7 @@ public class ScreenRotation : MonoBehaviour
 	public void ScreenLockClicked()
 	{
 		lockRotation = !lockRotation;
-		SmartfoxManager.instance.sfsPublicMessages.SendScreenLock(lockRotation);
+		SmartfoxManager.instance.sfsPublicMessages.fixDroneTransform(lockRotation);
 	}
 
 	public void OnDroneRotation(float a, float b, float c, int d)

@@ -166,7 +166,7 @@ public class SenseGloveHandLink : MonoBehaviour {
         data.PutIntArray("buzz", buzz_intensity);
 
 
-        SmartfoxManager.instance.SendExtensionData("sghaptics", data);
+        SmartfoxManager.instance.sendCommand("sghaptics", data);
     }
 
     /// <summary>

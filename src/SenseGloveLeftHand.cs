@@ -13,13 +13,13 @@ public class SenseGloveLeftHand : SenseGloveHandLink {
         isLoaded = true;
         Init(false);
 
-        SmartfoxManager.onReceivedHapticsLeft += onReceivedHaptics;
-        SmartfoxManager.onReceivedHapticsBuzzLeft += onReceivedHapticsBuzz;
+        SmartfoxManager.ffbLeftEvent += onReceivedHaptics;
+        SmartfoxManager.buzzLeftEvent += onReceivedHapticsBuzz;
     }
 
     private void OnDestroy() {
-        SmartfoxManager.onReceivedHapticsLeft -= onReceivedHaptics;
-        SmartfoxManager.onReceivedHapticsBuzzLeft -= onReceivedHapticsBuzz;
+        SmartfoxManager.ffbLeftEvent -= onReceivedHaptics;
+        SmartfoxManager.buzzLeftEvent -= onReceivedHapticsBuzz;
     }
     private void Update() {
         UpdateGlove();

@@ -15,13 +15,13 @@ public class SenseGloveRightHand : SenseGloveHandLink {
         Instance = this;
         Init(true);
         isLoaded = true;
-        SmartfoxManager.onReceivedHapticsRight += onReceivedHaptics;
-        SmartfoxManager.onReceivedHapticsBuzzRight += onReceivedHapticsBuzz;
+        SmartfoxManager.ffbRightEvent += onReceivedHaptics;
+        SmartfoxManager.buzzRightEvent += onReceivedHapticsBuzz;
     }
 
     private void OnDestroy() {
-        SmartfoxManager.onReceivedHapticsRight -= onReceivedHaptics;
-        SmartfoxManager.onReceivedHapticsBuzzRight -= onReceivedHapticsBuzz;
+        SmartfoxManager.ffbRightEvent -= onReceivedHaptics;
+        SmartfoxManager.buzzRightEvent -= onReceivedHapticsBuzz;
     }
     private void Update() {
         UpdateGlove();

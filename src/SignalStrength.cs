@@ -11,11 +11,11 @@ public class SignalStrength : MonoBehaviour
 
     void Start()
     {
-        SmartfoxManager.wifiUpdated += OnWifiUpdated;
+        SmartfoxManager.rssiBattery += OnWifiUpdated;
     }
     void OnDestroy()
     {
-        SmartfoxManager.wifiUpdated -= OnWifiUpdated;
+        SmartfoxManager.rssiBattery -= OnWifiUpdated;
     }
     public void OnWifiUpdated(int rssi, int power)
     {

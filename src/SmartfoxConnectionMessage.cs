@@ -14,8 +14,8 @@ public class SmartfoxConnectionMessage : MonoBehaviour
     {
         // Subscribe before reading the current state, so a disconnect or reconnect raised after
         // this point still updates the badge.
-        SmartfoxManager.onDisconnectTCP += HandleonDisconnectTCP;
-        SmartfoxManager.onReconnectTCP += HandleonReconnectTCP;
+        SmartfoxManager.onSenseOff += HandleonDisconnectTCP;
+        SmartfoxManager.OnRelogin += HandleonReconnectTCP;
         // A non-null room is taken as a live link; with no room the badge starts in the
         // reconnecting state.
         if(SmartfoxManager.instance.myRoom != null)
@@ -34,8 +34,8 @@ public class SmartfoxConnectionMessage : MonoBehaviour
 
         // The handlers are static events, so they must be removed here or they would keep firing
         // on a destroyed component.
-        SmartfoxManager.onDisconnectTCP -= HandleonDisconnectTCP;
-        SmartfoxManager.onReconnectTCP -= HandleonReconnectTCP;
+        SmartfoxManager.onSenseOff -= HandleonDisconnectTCP;
+        SmartfoxManager.OnRelogin -= HandleonReconnectTCP;
     }
 
     public void HandleonDisconnectTCP(){

@@ -580,18 +580,18 @@ public class SmartfoxDissonanace : MonoBehaviour
 
             if (!GlobalInfo.isObserver)
             {
-                DroneModelManager.instance.HandleVideo(time);
+                DroneModelManager.instance.SetScreen2Part(time);
             }
             else
             {
                 if (((UserVariable)(u.GetVariable("us"))).GetSFSObjectValue().GetBool("isLeft") == true)
                 {
-                    DroneModelManager.instance.HandleVideoLeft(time);
+                    DroneModelManager.instance.SetScreen1Part(time);
 
                 }
                 else
                 {
-                    DroneModelManager.instance.HandleVideo(time);
+                    DroneModelManager.instance.SetScreen2Part(time);
                 }
 
             }
@@ -647,7 +647,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             ISFSObject data = (SFSObject)evt.Params["params"];
             if (LiveCommentsManager.instance != null)
             {
-                LiveCommentsManager.instance.AddComment(data.GetUtfString("from"), data.GetUtfString("message"));
+                LiveCommentsManager.instance.ShowComment(data.GetUtfString("from"), data.GetUtfString("message"));
             }
 
 
@@ -660,7 +660,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             ISFSObject data = (SFSObject)evt.Params["params"];
             if (LiveCommentsManager.instance != null)
             {
-                LiveCommentsManager.instance.AddReaction(data);
+                LiveCommentsManager.instance.ShowReaction(data);
             }
 
             Debug.Log(" angry  " + data.GetInt("reactions_angry"));
@@ -672,9 +672,9 @@ public class SmartfoxDissonanace : MonoBehaviour
             SFSObject sessionData = (SFSObject)evt.Params["params"];
             float x = (float)sessionData.GetDouble("x");
             float y = (float)sessionData.GetDouble("y");
-            DroneUIManager.instance.UpdateMapDot(x, y);
+            DroneUIManager.instance.UpdateDronePosition(x, y);
             float a = (float)sessionData.GetDouble("a");
-            DroneUIManager.instance.UpdateAltitude(a);
+            DroneUIManager.instance.UpdateCurrentAltitude(a);
             return;
         }
 
@@ -683,7 +683,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             SFSObject sessionData = (SFSObject)evt.Params["params"];
          
             float _speed = (float)(sessionData.GetDouble("speed"));
-            DroneUIManager.instance.UpdateSpeed(_speed);
+            DroneUIManager.instance.UpdateCurrentSpeed(_speed);
             return;
         }
 
@@ -794,7 +794,7 @@ public class SmartfoxDissonanace : MonoBehaviour
         {
             SFSObject data2 = (SFSObject)evt.Params["data"];
             int rssi = data2.GetInt("v");
-            DroneUIManager.instance.updateRSSI(rssi);
+            DroneUIManager.instance.UpdateWifiSignal(rssi);
             return;
         }
         if (msg == "button")
@@ -807,7 +807,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             SFSObject data2 = (SFSObject)evt.Params["data"];
             int index = data2.GetInt("id");
             int op = data2.GetInt("op");
-            ButtonManager.instance.DoButtonCmd(index, op);
+            ButtonManager.instance.OnButtonNotify(index, op);
             return;
 
         }
@@ -841,7 +841,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             Debug.Log("rotation " + _pitch + "   " + _roll + "  " + _yaw);
             if (DroneUIManager.instance != null)
             {
-                DroneUIManager.instance.UpdateCompass(_pitch * Mathf.Rad2Deg,_roll * Mathf.Rad2Deg,_yaw * Mathf.Rad2Deg);
+                DroneUIManager.instance.UpdateRollPitch(_pitch * Mathf.Rad2Deg,_roll * Mathf.Rad2Deg,_yaw * Mathf.Rad2Deg);
             }
             return;
         }
@@ -850,7 +850,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             SFSObject data = (SFSObject)evt.Params["data"];
             if (LiveCommentsManager.instance != null)
             {
-                LiveCommentsManager.instance.AddComment(data.GetUtfString("from"), data.GetUtfString("message"));
+                LiveCommentsManager.instance.ShowComment(data.GetUtfString("from"), data.GetUtfString("message"));
             }
             return;
         }
@@ -860,7 +860,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             SFSObject data = (SFSObject)evt.Params["data"];
             if (LiveCommentsManager.instance != null)
             {
-                LiveCommentsManager.instance.AddReaction(data);
+                LiveCommentsManager.instance.ShowReaction(data);
             }
             Debug.Log(" angry  " + data.GetInt("reactions_angry"));
             return;
@@ -868,7 +868,7 @@ public class SmartfoxDissonanace : MonoBehaviour
 
         if (msg == "t0")
         {
-            InputCotrol.instance.LandingOperation();
+            InputCotrol.instance.OntakeOffToggle();
 
             timeText.text = string.Format("{0:0}:{1:00}", 0, 0);
         }
@@ -909,7 +909,7 @@ public class SmartfoxDissonanace : MonoBehaviour
 
         if (DroneSoundManager.instace != null)
         {
-            DroneSoundManager.instace.HandleGameCommand(msg);
+            DroneSoundManager.instace.PlayLifeLog(msg);
         }
         OnRecvChatMessage(sender, msg);
     }
@@ -1138,7 +1138,7 @@ public class SmartfoxDissonanace : MonoBehaviour
         {
             ind = 2;
         }
-        buttonSpeedSetting.SetIndex(ind);
+        buttonSpeedSetting.SetOption(ind);
 
     }
 

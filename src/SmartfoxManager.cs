@@ -161,9 +161,9 @@ public class SmartfoxManager : MonoBehaviour
         sfs.AddEventListener(SFSEvent.USER_VARIABLES_UPDATE, OnUserVariablesUpdate);
         sfs.AddEventListener(SFSEvent.ROOM_VARIABLES_UPDATE, OnRoomVariablesUpdate);
         var cfg = new ConfigData();
-        cfg.Host = GameConfigurations.socketHost;
-        cfg.Port = GameConfigurations.socketPort;
-        if (GameConfigurations.isSimulation())
+        cfg.Host = GameManager.serverLoc;
+        cfg.Port = GameManager.gameServer;
+        if (GameManager.IsProductionUser())
         {
             cfg.Zone = "Simulator";
         }
@@ -196,21 +196,21 @@ public class SmartfoxManager : MonoBehaviour
     private void Login()
     {
         var sfsObject = new SFSObject();
-        sfsObject.PutUtfString("passcode", GameConfigurations.passcode);
-        sfsObject.PutInt("is_single_player", GameConfigurations.isSinglePlayer ? 0 : 1);
-        sfsObject.PutInt("is_right_seat", GameConfigurations.isRightSeat ? 0 : 1);
-        sfsObject.PutInt("is_observer", GameConfigurations.isObserver ? 1 : 0);
+        sfsObject.PutUtfString("passcode", GameManager.currentPasscode);
+        sfsObject.PutInt("is_single_player", GameManager.isMultiplayer ? 0 : 1);
+        sfsObject.PutInt("is_right_seat", GameManager.iAmLeft ? 0 : 1);
+        sfsObject.PutInt("is_observer", GameManager.isObserver ? 1 : 0);
         sfsObject.PutInt("audio", 1);
         sfsObject.PutInt("avatar", 1); 
         sfsObject.PutInt("controls", 1);
         sfsObject.PutInt("telemetry", 1);
-        sfsObject.PutUtfString("client_ip", GameConfigurations.client_ip);
-        sfsObject.PutUtfString("region_ip", GameConfigurations.regionIP);
-        sfsObject.PutDouble("lat", (GameConfigurations.client_latitude));
-        sfsObject.PutDouble("lng", (GameConfigurations.client_longitude));
-        sfsObject.PutUtfString("rjak", GameConfigurations.replayKey);
+        sfsObject.PutUtfString("client_ip", GameManager.client_ip);
+        sfsObject.PutUtfString("region_ip", GameManager.serverName);
+        sfsObject.PutDouble("lat", (GameManager.client_latitude));
+        sfsObject.PutDouble("lng", (GameManager.client_longitude));
+        sfsObject.PutUtfString("rjak", GameManager.roomJoinAccessKey);
 
-        if(GameConfigurations.gameLoadType == 3)
+        if(GameManager.userType == 3)
         {
             sfs.Send(new LoginRequest("", "", "Simulator",sfsObject));
         }
@@ -225,13 +225,13 @@ public class SmartfoxManager : MonoBehaviour
         yield return new WaitForEndOfFrame();
         SFSObject sfso = new SFSObject();
         sfso.PutInt("sid", sfs.MySelf.Id);
-        sfso.PutBool("ob", GameConfigurations.isObserver);
-        sfso.PutBool("isLeft", GameConfigurations.playerMode == PlayRole.LEFT);
-        sfso.PutInt("avatarId", GameConfigurations.avatarId);
+        sfso.PutBool("ob", GameManager.isObserver);
+        sfso.PutBool("isLeft", GameManager.seatSide == PlayRole.LEFT);
+        sfso.PutInt("avatarId", GameManager.tiltVideo);
 
-        sfso.PutInt("pilotId", GameConfigurations.pilotId);
-        sfso.PutUtfString("name", GameConfigurations.playerName);
-        sfso.PutInt("pfType", GameConfigurations.isVRPlayer);
+        sfso.PutInt("pilotId", GameManager.player_id);
+        sfso.PutUtfString("name", GameManager.pilotName);
+        sfso.PutInt("pfType", GameManager.isVRPlayer);
         if( voipNetwork != null)
         {
             var settings = voipNetwork.Codec;
@@ -248,25 +248,25 @@ public class SmartfoxManager : MonoBehaviour
         UserVariable newUserVariable = new SFSUserVariable("us", sfso);
         sfs.MySelf.SetVariable(newUserVariable);
 
-        if(!GameConfigurations.isObserver)
+        if(!GameManager.isObserver)
         {
-            UserVariable viewpointvar = new SFSUserVariable("vp", GameConfigurations.viewpointOrientation);
+            UserVariable viewpointvar = new SFSUserVariable("vp", GameManager.viewpointOrientation);
             sfs.MySelf.SetVariable(viewpointvar);
         }
 
         sfs.Send(new SetUserVariablesRequest(sfs.MySelf.GetVariables()));
-        sfs.Send(new JoinRoomRequest(GameConfigurations.gameLevel));
+        sfs.Send(new JoinRoomRequest(GameManager.GS_room_Id));
         Debug.Log("Room join request");
     }
     void OnLogin(BaseEvent evt)
     {
         Debug.Log("property count  " + sfs.MySelf.Properties.Count);
-        PlayerSession.id = sfs.MySelf.Id;
+        GameManager.staticMyUserId = sfs.MySelf.Id;
         myID= sfs.MySelf.Id;
         Debug.Log("OnLogin ");
         StartCoroutine(loadstream());
-        Debug.Log(GameConfigurations.socketHost + "udp port " + GameConfigurations.udpPort);
-        sfs.InitUDP(GameConfigurations.socketHost, GameConfigurations.udpPort);
+        Debug.Log(GameManager.serverLoc + "udp port " + GameManager.udpPort);
+        sfs.InitUDP(GameManager.serverLoc, GameManager.udpPort);
         onLoginSuccess();
     }
 
@@ -371,10 +371,10 @@ public class SmartfoxManager : MonoBehaviour
         if (roomVar != null)
         {
             int active =roomVar.GetIntValue();
-            Debug.Log(active+ " mission markers " + GameConfigurations.activeMarkerMissionId);
-            if (active != GameConfigurations.activeMarkerMissionId)
+            Debug.Log(active+ " mission markers " + GameManager.activeMarkerMissionId);
+            if (active != GameManager.activeMarkerMissionId)
             {
-                GameConfigurations.activeMarkerMissionId = active;
+                GameManager.activeMarkerMissionId = active;
                 ARMarkerManager.instance.Load();
             }
         }
@@ -386,8 +386,8 @@ public class SmartfoxManager : MonoBehaviour
         {
             return;
         }
-        GameConfigurations.isGimbal = roomVar.GetIntValue()==1;
-        Debug.Log("isGimbal "+ GameConfigurations.isGimbal);
+        GameManager.isGimbal = roomVar.GetIntValue()==1;
+        Debug.Log("isGimbal "+ GameManager.isGimbal);
     }
     public static bool adminUser;
 
@@ -407,10 +407,10 @@ public class SmartfoxManager : MonoBehaviour
         if(observerVoice != oVoice)
         {
             observerVoice = oVoice;
-            if(GameConfigurations.playerType == PlayerType.PUBLIC_OBSERVER)
+            if(GameManager.playerType == CrewRole.PUBLIC_OBSERVER)
             {
-                GameConfigurations.observerMicOn = observerVoice;
-                UIMic.UpdateMicText();
+                GameManager.observerMicOn = observerVoice;
+                UIMic.SendUpdateMicStateEvent();
             }
             observerVoiceChange();
         }
@@ -450,7 +450,7 @@ public class SmartfoxManager : MonoBehaviour
     public static int LeftPilotDummy;
     private void leftpilotavatar()
     {
-        if(!GameConfigurations.isObserver)
+        if(!GameManager.isObserver)
         {
             return;
         }
@@ -466,8 +466,8 @@ public class SmartfoxManager : MonoBehaviour
     {
         if (LeftPilotDummy == 1)
         {
-            GameConfigurations.currentPilotNick = "pilot";
-            onAddPilot(-1, GameConfigurations.currentPilotNick,0,GameConfigurations.isVRPlayer);
+            GameManager.currentPilotNick = "pilot";
+            onAddPilot(-1, GameManager.currentPilotNick,0,GameManager.isVRPlayer);
             return;
         }
         AvatarManager.Instance.RemoveLeftPilot(-1);
@@ -548,15 +548,15 @@ public class SmartfoxManager : MonoBehaviour
         {
             return;
         }
-        GameConfigurations.ActiveStreamNormal = roomVar.GetIntValue() == 1;
-        Debug.Log("ActiveStreamNormal " + GameConfigurations.ActiveStreamNormal);
+        GameManager.ActiveStreamNormal = roomVar.GetIntValue() == 1;
+        Debug.Log("ActiveStreamNormal " + GameManager.ActiveStreamNormal);
         CheckAutoTakeOff();
     }
 
     private void CheckAutoTakeOff()
     {
-        Debug.Log(readyStatus + "  CheckAutoTakeOff  "+GameConfigurations.ActiveStreamNormal.ToString());
-        if(GameConfigurations.isReplay && GameConfigurations.ActiveStreamNormal)
+        Debug.Log(readyStatus + "  CheckAutoTakeOff  "+GameManager.ActiveStreamNormal.ToString());
+        if(GameManager.isReplay && GameManager.ActiveStreamNormal)
         {
             sendGameCommand("t1");
 
@@ -572,7 +572,7 @@ public class SmartfoxManager : MonoBehaviour
     {
         SFSRoomVariable roomVar = (SFSRoomVariable)myRoom.GetVariable("activestream360");
         if (roomVar != null)
-            GameConfigurations.ActiveStream360 = roomVar.GetIntValue() == 1;
+            GameManager.ActiveStream360 = roomVar.GetIntValue() == 1;
     }
     private void scan_settings()
     {
@@ -647,11 +647,11 @@ public class SmartfoxManager : MonoBehaviour
         {
             return;
         }
-        GameConfigurations.hFOV = (float)sfso.GetDouble("fovh");
-        GameConfigurations.vFOV = (float)sfso.GetDouble("fovv");
-        GameConfigurations.hFOVZoom = (float)sfso.GetDouble("fovhzoom");
-        GameConfigurations.vFOVZoom = (float)sfso.GetDouble("fovvzoom");
-        Debug.Log("FOV "+ GameConfigurations.hFOV+ "  "+ GameConfigurations.vFOV + " zoom "+ GameConfigurations.hFOVZoom + " "+ GameConfigurations.vFOVZoom);
+        GameManager.fieldOfViewX = (float)sfso.GetDouble("fovh");
+        GameManager.fieldOfViewY = (float)sfso.GetDouble("fovv");
+        GameManager.zoomFieldOfViewX = (float)sfso.GetDouble("fovhzoom");
+        GameManager.zoomFieldOfViewY = (float)sfso.GetDouble("fovvzoom");
+        Debug.Log("FOV "+ GameManager.fieldOfViewX+ "  "+ GameManager.fieldOfViewY + " zoom "+ GameManager.zoomFieldOfViewX + " "+ GameManager.zoomFieldOfViewY);
     }
     public ISFSObject gameState;
     public static bool videoPublished = true;
@@ -713,7 +713,7 @@ public class SmartfoxManager : MonoBehaviour
         if(levelId >0 &&missionvar >0)
         {
             SFSObject sendObject = new SFSObject();
-            sendObject.PutInt("rId", GameConfigurations.gameLevel);
+            sendObject.PutInt("rId", GameManager.GS_room_Id);
             sendExtensionCommand(c_unityMsetready, sendObject, false);
             Debug.Log("msetready sending");
         }
@@ -759,7 +759,7 @@ public class SmartfoxManager : MonoBehaviour
     }
     private void pilotLeftType()
     {
-        if(GameConfigurations.playerMode == PlayRole.LEFT)
+        if(GameManager.seatSide == PlayRole.LEFT)
         {
             var type = SmartfoxDDAResponce.instance.GetVariable("left_seat_pilot_type");
             if(type != null)
@@ -772,7 +772,7 @@ public class SmartfoxManager : MonoBehaviour
     }
     private void pilotRightType()
     {
-        if (GameConfigurations.playerMode == PlayRole.RIGHT)
+        if (GameManager.seatSide == PlayRole.RIGHT)
         {
             var type = SmartfoxDDAResponce.instance.GetVariable("right_seat_pilot_type");
             if (type != null)
@@ -794,29 +794,29 @@ public class SmartfoxManager : MonoBehaviour
         {
             case "pilot":
                 
-                GameConfigurations.playerType = PlayerType.PILOT;
-                GameConfigurations.isRightSeat = true;
-                GameConfigurations.shareAllCommands = true;
-                GameConfigurations.isObserver = false;
-                GameConfigurations.playerMode = PlayRole.LEFT;
+                GameManager.playerType = CrewRole.PILOT;
+                GameManager.iAmLeft = true;
+                GameManager.shareAllCommands = true;
+                GameManager.isObserver = false;
+                GameManager.seatSide = PlayRole.LEFT;
                 break;
             case "copilot":
                 
-                GameConfigurations.playerType = PlayerType.COPILOT;
-                GameConfigurations.isObserver = false;
-                GameConfigurations.playerMode = PlayRole.RIGHT;
+                GameManager.playerType = CrewRole.COPILOT;
+                GameManager.isObserver = false;
+                GameManager.seatSide = PlayRole.RIGHT;
                 break;
 
             case "camera":
 
-                GameConfigurations.playerType = PlayerType.CAMERA_OBSERVER;
-                GameConfigurations.isObserver = false;
+                GameManager.playerType = CrewRole.CAMERA_OBSERVER;
+                GameManager.isObserver = false;
                 break;
 
             case "observer":
 
-                GameConfigurations.playerType = PlayerType.OBSERVER;
-                GameConfigurations.isObserver = true;
+                GameManager.playerType = CrewRole.OBSERVER;
+                GameManager.isObserver = true;
                 break;
 
             default:
@@ -829,9 +829,9 @@ public class SmartfoxManager : MonoBehaviour
 
         if (streamresObj != null)
         {
-            GameConfigurations.ctrWidth = streamresObj.GetInt("w");
-            GameConfigurations.ctrHeight = streamresObj.GetInt("h");
-            Debug.Log("ReadStreamRes " + GameConfigurations.ctrWidth+"  "+GameConfigurations.ctrHeight);
+            GameManager.ctrWidth = streamresObj.GetInt("w");
+            GameManager.ctrHeight = streamresObj.GetInt("h");
+            Debug.Log("ReadStreamRes " + GameManager.ctrWidth+"  "+GameManager.ctrHeight);
         }
     }
 
@@ -842,7 +842,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             var observerCount = roomVar.GetIntValue();
             observerCountChanged(observerCount);
-            GameConfigurations.observerCount = observerCount;
+            GameManager.observerCount = observerCount;
         }
     }
     void UpdateCenterVideo()
@@ -866,10 +866,10 @@ public class SmartfoxManager : MonoBehaviour
     }
     public void SetPilotStatus(bool pilotReady)
     {
-        if (GameConfigurations.isRightSeat)
+        if (GameManager.iAmLeft)
         {
-            GameConfigurations.control = pilotReady ? 0 : 1;
-            var roomVar = new SFSRoomVariable("control", GameConfigurations.control);
+            GameManager.crewIndex = pilotReady ? 0 : 1;
+            var roomVar = new SFSRoomVariable("control", GameManager.crewIndex);
 
             sfs.Send(new SetRoomVariablesRequest(new[] { roomVar }));
         }
@@ -889,21 +889,21 @@ public class SmartfoxManager : MonoBehaviour
         SFSRoomVariable roomVar = (SFSRoomVariable)myRoom.GetVariable("control");
         if (roomVar != null)
         {
-            GameConfigurations.control = roomVar.GetIntValue();
+            GameManager.crewIndex = roomVar.GetIntValue();
 
         }
-        GameConfigurations.shareAllCommands = false;
-        if (GameConfigurations.control == 0 && GameConfigurations.playerMode == PlayRole.LEFT)
+        GameManager.shareAllCommands = false;
+        if (GameManager.crewIndex == 0 && GameManager.seatSide == PlayRole.LEFT)
         {
-            GameConfigurations.shareAllCommands = true;
+            GameManager.shareAllCommands = true;
         }
-        if (GameConfigurations.control == 1 && GameConfigurations.playerMode == PlayRole.RIGHT)
+        if (GameManager.crewIndex == 1 && GameManager.seatSide == PlayRole.RIGHT)
         {
-            GameConfigurations.shareAllCommands = true;
+            GameManager.shareAllCommands = true;
         }
         
-        onControlPilotChange(GameConfigurations.control);
-        if (GameConfigurations.shareAllCommands)
+        onControlPilotChange(GameManager.crewIndex);
+        if (GameManager.shareAllCommands)
         {
             var roomvar = new SFSRoomVariable("headSet", OVRTemp.isHmdPresent);
             SmartfoxDDAResponce.instance.PrivateRequest(roomvar);
@@ -1014,7 +1014,7 @@ public class SmartfoxManager : MonoBehaviour
             sfso.PutDouble("video_lag", play);
             sfso.PutInt("compass", (int)lag);
             sfso.PutInt("arAlt", arAlt);
-            sfso.PutBool("units", GameConfigurations.isMetric);
+            sfso.PutBool("units", GameManager.isMetric);
             sfs.Send(new PublicMessageRequest("compass_lag", sfso));
         }
     }
@@ -1102,7 +1102,7 @@ public class SmartfoxManager : MonoBehaviour
     }
     public void SendMouseInputs(int x, int y, int z, int gaz)
     {
-        if(GameConfigurations.playerType == PlayerType.CAMERA_OBSERVER)
+        if(GameManager.playerType == CrewRole.CAMERA_OBSERVER)
         {
             z = 0;
             gaz = 0;
@@ -1114,7 +1114,7 @@ public class SmartfoxManager : MonoBehaviour
             sfo.PutInt("pitch", cropInputLevels(z));
             sfo.PutInt("roll", cropInputLevels(-y));
             sfo.PutInt("gaz", cropInputLevels(gaz));
-            sfo.PutInt("ut", (int)GameConfigurations.playerType);
+            sfo.PutInt("ut", (int)GameManager.playerType);
             sendCommand("multi", sfo);
         }
     }
@@ -1214,13 +1214,13 @@ public class SmartfoxManager : MonoBehaviour
         {
             if (sfs != null)
             {
-                if (!GameConfigurations.isObserver) //only for player not observer.
+                if (!GameManager.isObserver) //only for player not observer.
                 {
-                    if (GameConfigurations.playerMode == PlayRole.LEFT)
+                    if (GameManager.seatSide == PlayRole.LEFT)
                     {
                         UpdateLeftPilotStatus(0);
                     }
-                    else if (GameConfigurations.playerMode == PlayRole.RIGHT)
+                    else if (GameManager.seatSide == PlayRole.RIGHT)
                     {
                         UpdateRightPilotStatus(0);
                     }
@@ -1292,7 +1292,7 @@ public class SmartfoxManager : MonoBehaviour
     IEnumerator replayStater()
     {
         Debug.Log("Replay video Start:" + Time.time);
-        using (UnityWebRequest www = UnityWebRequest.Get(GameConfigurations.GetStatsURL("ReplayStart", GameConfigurations.flydataID.ToString())))
+        using (UnityWebRequest www = UnityWebRequest.Get(GameManager.GetApiUrl("ReplayStart", GameManager.flightId.ToString())))
         {
             yield return www.SendWebRequest();
         }
@@ -1325,10 +1325,10 @@ public class SmartfoxManager : MonoBehaviour
             Debug.Log("Room IsCockpit" + IsCockpit);
         }
 
-        if (IsCockpit || GameConfigurations.isReplay)
+        if (IsCockpit || GameManager.isReplay)
         {
             ISFSObject sendObject = new SFSObject();
-            sendObject.PutInt("rId", GameConfigurations.gameLevel);
+            sendObject.PutInt("rId", GameManager.GS_room_Id);
             sendExtensionCommand(c_unityGamestate, sendObject, false);
             Debug.Log("gamestate req sent");
         }
@@ -1342,21 +1342,21 @@ public class SmartfoxManager : MonoBehaviour
         message.PutUtfString("state", "");
         SendEventData(message);
 
-        SetPilotStatus(GameConfigurations.shareAllCommands);
+        SetPilotStatus(GameManager.shareAllCommands);
         
-         if(GameConfigurations.isState)
+         if(GameManager.isControlRoomMode)
         {
             ISFSObject sendObject = new SFSObject();
-            sendObject.PutInt("rId", GameConfigurations.gameLevel);
+            sendObject.PutInt("rId", GameManager.GS_room_Id);
             sendExtensionCommand(c_unity_sectorpanellist, sendObject, false);
         }
 
-        if (!GameConfigurations.isObserver)
+        if (!GameManager.isObserver)
         {
-            if (GameConfigurations.playerMode == PlayRole.LEFT)
+            if (GameManager.seatSide == PlayRole.LEFT)
             {
                 UpdateLeftPilotStatus(1);
-            }else if (GameConfigurations.playerMode == PlayRole.RIGHT)
+            }else if (GameManager.seatSide == PlayRole.RIGHT)
             {
                 UpdateRightPilotStatus(1);
             }
@@ -1386,10 +1386,10 @@ public class SmartfoxManager : MonoBehaviour
             }
             Debug.Log(" Room full commadnds  " + roomVar.GetIntValue());
         }
-        if(GameConfigurations.isReplay)
+        if(GameManager.isReplay)
         {
             ISFSObject replay = new SFSObject();
-            replay.PutInt("flightID", GameConfigurations.flydataID);
+            replay.PutInt("flightID", GameManager.flightId);
             sfs.Send(new PublicMessageRequest("replayFlight", replay));
             Debug.Log("replayFlight");
             pilotsLeftAv();
@@ -1430,21 +1430,21 @@ public class SmartfoxManager : MonoBehaviour
                     }
                     if (iSFSobjUser.GetBool("isLeft"))
                     {
-                        GameConfigurations.currentPilotNick = iSFSobjUser.GetUtfString("name");
-                        GameConfigurations.avatarLeft = av;
-                        GameConfigurations.currentPilotId = iSFSobjUser.GetInt("pilotId");
+                        GameManager.currentPilotNick = iSFSobjUser.GetUtfString("name");
+                        GameManager.avatarLeft = av;
+                        GameManager.currentPilotId = iSFSobjUser.GetInt("pilotId");
                         if (onAddPilot != null)
                         {
-                            onAddPilot(userI.Id, GameConfigurations.currentPilotNick, av,avtype);
+                            onAddPilot(userI.Id, GameManager.currentPilotNick, av,avtype);
                         }
                     }
                     else
                     {
-                        GameConfigurations.currentPco_pilotNick = iSFSobjUser.GetUtfString("name");
-                        GameConfigurations.avatarRight = av;
+                        GameManager.currentPco_pilotNick = iSFSobjUser.GetUtfString("name");
+                        GameManager.avatarRight = av;
                         if (onAddPlane != null)
                         {
-                            onAddPlane(userI.Id, GameConfigurations.currentPco_pilotNick, av,avtype);
+                            onAddPlane(userI.Id, GameManager.currentPco_pilotNick, av,avtype);
                         }
                     }
                     if (onPilotPositionRefresh != null)
@@ -1458,7 +1458,7 @@ public class SmartfoxManager : MonoBehaviour
         sfs.Send(new PublicMessageRequest("settings_request"));
         SmartfoxDDARequests.instance.SendInfo();
 
-        if (GameConfigurations.isRightSeat)
+        if (GameManager.iAmLeft)
         {
             sfsPublicMessages.sendNext();
         }
@@ -1470,7 +1470,7 @@ public class SmartfoxManager : MonoBehaviour
     }
     IEnumerator getObserverCount(int st)
     {
-        using (UnityWebRequest www = UnityWebRequest.Get(GameConfigurations.GetStatsURL("ConnectionCount", GameConfigurations.regionIP + "&type=1" + "&status=" + st)))
+        using (UnityWebRequest www = UnityWebRequest.Get(GameManager.GetApiUrl("ConnectionCount", GameManager.serverName + "&type=1" + "&status=" + st)))
         {
             yield return www.SendWebRequest();
             if (www.isNetworkError || www.isHttpError)
@@ -1494,20 +1494,20 @@ public class SmartfoxManager : MonoBehaviour
         }
         if (data.GetBool("isLeft"))
         {
-            GameConfigurations.currentPilotNick = data.GetUtfString("name");
-            GameConfigurations.avatarLeft = av;
+            GameManager.currentPilotNick = data.GetUtfString("name");
+            GameManager.avatarLeft = av;
             if (onAddPilot != null)
             {
-                onAddPilot(data.GetInt("sid"), GameConfigurations.currentPilotNick, av,avtype);
+                onAddPilot(data.GetInt("sid"), GameManager.currentPilotNick, av,avtype);
             }
         }
         else
         {
-            GameConfigurations.currentPco_pilotNick = data.GetUtfString("name");
-            GameConfigurations.avatarRight = av;
+            GameManager.currentPco_pilotNick = data.GetUtfString("name");
+            GameManager.avatarRight = av;
             if (onAddPlane != null)
             {
-                onAddPlane(data.GetInt("sid"), GameConfigurations.currentPco_pilotNick, av,avtype);
+                onAddPlane(data.GetInt("sid"), GameManager.currentPco_pilotNick, av,avtype);
             }
         }
 
@@ -1566,7 +1566,7 @@ public class SmartfoxManager : MonoBehaviour
             MissionSelection.selectedObject = gameState.GetSFSObject("sm");
         }
         missionState.roundCount = gameState.GetInt("rc");
-        GameConfigurations.currentRound = missionState.roundCount + 1;
+        GameManager.currentRound = missionState.roundCount + 1;
         missionState.forwardSpeed = gameState.GetFloat("fs");
         missionState.backwardSpeed = gameState.GetFloat("bs");
         missionState.leftSpeed = gameState.GetFloat("ls");
@@ -1599,7 +1599,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             return;
         }
-        if (GameConfigurations.gameLoadType == 3)
+        if (GameManager.userType == 3)
         {
             sfs.Send(new PublicMessageRequest(command, null, myRoom));
             return;
@@ -1610,7 +1610,7 @@ public class SmartfoxManager : MonoBehaviour
     {
         if (myRoom != null && myRoom.IsJoined)
         {
-            if (GameConfigurations.gameLoadType == 3)
+            if (GameManager.userType == 3)
             {
                 sfs.Send(new PublicMessageRequest(command, data, myRoom));
                 return;
@@ -1624,7 +1624,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             return;
         }
-        if (GameConfigurations.gameLoadType == 3)
+        if (GameManager.userType == 3)
         {
             instance.sfs.Send(new ExtensionRequest(command, data, myRoom, useUDP));
             return;
@@ -1672,7 +1672,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             var data = (SFSObject)evt.Params["params"];
             var v = data.GetInt("p");
-            var roomId = GameConfigurations.gameLevel;
+            var roomId = GameManager.GS_room_Id;
             if(data.ContainsKey("roomId"))
             {
                 roomId = data.GetInt("roomId");
@@ -1758,7 +1758,7 @@ public class SmartfoxManager : MonoBehaviour
             if (LiveCommentsManager.instance != null)
             {
 
-                LiveCommentsManager.instance.AddComment(data.GetUtfString("from"), data.GetUtfString("message"));
+                LiveCommentsManager.instance.ShowComment(data.GetUtfString("from"), data.GetUtfString("message"));
             }
         }
         else if (cmd == "TRET")
@@ -1783,7 +1783,7 @@ public class SmartfoxManager : MonoBehaviour
             SFSObject data = (SFSObject)evt.Params["params"];
             if (LiveCommentsManager.instance != null)
             {
-                LiveCommentsManager.instance.AddEmoji(data);
+                LiveCommentsManager.instance.ShowReaction(data);
             }
             Debug.Log(" angry  "+ data.GetInt("reactions_angry"));
         }
@@ -1827,7 +1827,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             var data = (SFSObject)evt.Params["params"];
             var distaWithBasestation = (float)data.GetDouble("sD");
-            var roomId = GameConfigurations.gameLevel;
+            var roomId = GameManager.GS_room_Id;
             if (data.ContainsKey("roomId"))
             {
                 roomId = data.GetInt("roomId");
@@ -1864,38 +1864,38 @@ public class SmartfoxManager : MonoBehaviour
             Debug.Log("AR Light: " + roomSettings.GetDouble("brightness_level") + "    " + roomSettings.GetDouble("angle_above_horizon") + "   " + roomSettings.GetDouble("angle_from_north"));
             if (data.ContainsKey("vlt"))
             {
-                GameConfigurations.video_lag = (float)data.GetDouble("vlt");
-                if (GameConfigurations.video_lag < 0.1f)
+                GameManager.video_lag = (float)data.GetDouble("vlt");
+                if (GameManager.video_lag < 0.1f)
                 {
-                    GameConfigurations.video_lag = 0.1f;
+                    GameManager.video_lag = 0.1f;
                 }
             }
             if (data.ContainsKey("video_lag_time"))
             {
-                GameConfigurations.video_lag = (float)data.GetDouble("video_lag_time");
-                if (GameConfigurations.video_lag < 0.1f)
+                GameManager.video_lag = (float)data.GetDouble("video_lag_time");
+                if (GameManager.video_lag < 0.1f)
                 {
-                    GameConfigurations.video_lag = 0.1f;
+                    GameManager.video_lag = 0.1f;
                 }
             }
             if (data.ContainsKey("stream_delay"))
             {
-                GameConfigurations.stream_delay =  data.GetInt("stream_delay");
+                GameManager.stream_delay =  data.GetInt("stream_delay");
             }
             if (data.ContainsKey("auto_repair_shields_seconds"))
             {
-                GameConfigurations.berryTimer = (float)data.GetDouble("auto_repair_shields_seconds");
-                Debug.Log("auto_repair_shields_seconds "+ GameConfigurations.berryTimer);
+                GameManager.berryTimer = (float)data.GetDouble("auto_repair_shields_seconds");
+                Debug.Log("auto_repair_shields_seconds "+ GameManager.berryTimer);
             }
             if(data.ContainsKey("attack_cooldown_time"))
             {
-                GameConfigurations.attack_cooldown = (float)data.GetDouble("attack_cooldown_time");
-                Debug.Log("attack_cooldown_time " + GameConfigurations.attack_cooldown);
+                GameManager.attack_cooldown = (float)data.GetDouble("attack_cooldown_time");
+                Debug.Log("attack_cooldown_time " + GameManager.attack_cooldown);
             }
             if(data.ContainsKey("FPZoomLevel"))
             {
-                GameConfigurations.FPZoomLevel = (float)data.GetDouble("FPZoomLevel");
-                Debug.Log("FPZoomLevel " + GameConfigurations.FPZoomLevel);
+                GameManager.FPZoomLevel = (float)data.GetDouble("FPZoomLevel");
+                Debug.Log("FPZoomLevel " + GameManager.FPZoomLevel);
             }
         }
         else if (cmd == "NOTREADY")
@@ -1938,43 +1938,43 @@ public class SmartfoxManager : MonoBehaviour
         publicMessageDict["pt_cur_hh"] = pt_cur;
         publicMessageDict["bc"] = battery;
         publicMessageDict["bc_hh"] = battery;
-        publicMessageDict["AddMarker"] = sfsPublicMessages.AddMarker;
+        publicMessageDict["AddMarker"] = sfsPublicMessages.addMarker;
         publicMessageDict["RemoveMarker"] = sfsPublicMessages.RemoveMarker;
-        publicMessageDict["AddMarkerRequest"] = sfsPublicMessages.AddMarkerRequest;
-        publicMessageDict["RemoveMarkerRequest"] = sfsPublicMessages.RemoveMarkerRequest;
-        publicMessageDict["MarkerSelect"] = sfsPublicMessages.MarkerSelect;
-        publicMessageDict["dest_reached"] = sfsPublicMessages.destReached;
-        publicMessageDict["dest_start"] = sfsPublicMessages.destStart;
-        publicMessageDict["AllMarkers"] = sfsPublicMessages.AllMarkers;
-        publicMessageDict["recording_status"] = sfsPublicMessages.RecordingStatus;
+        publicMessageDict["AddMarkerRequest"] = sfsPublicMessages.addDest;
+        publicMessageDict["RemoveMarkerRequest"] = sfsPublicMessages.RemoveDest;
+        publicMessageDict["MarkerSelect"] = sfsPublicMessages.newSelect;
+        publicMessageDict["dest_reached"] = sfsPublicMessages.AutoFlyDestReached;
+        publicMessageDict["dest_start"] = sfsPublicMessages.AutoFlyStart;
+        publicMessageDict["AllMarkers"] = sfsPublicMessages.OnGetAllMarkers;
+        publicMessageDict["recording_status"] = sfsPublicMessages.record_Video;
         publicMessageDict["camera_interval"] = sfsPublicMessages.cameraInterval;
         publicMessageDict["media_card"] =sfsPublicMessages.media_card;
-        publicMessageDict["missionload"] = sfsPublicMessages.missionload;
-        publicMessageDict["circle_radius"] = sfsPublicMessages.circleRadius;
-        publicMessageDict["locAdres"] = sfsPublicMessages.locAdres;
+        publicMessageDict["missionload"] = sfsPublicMessages.MissionLoaded;
+        publicMessageDict["circle_radius"] = sfsPublicMessages.RadiusData;
+        publicMessageDict["locAdres"] = sfsPublicMessages.LocAdres;
         publicMessageDict["ScreenLock"] = sfsPublicMessages.ScreenLock;
-        publicMessageDict["scansetsync"] = sfsPublicMessages.scanSettingsUpdate;
-        publicMessageDict["settsubsyc"] = sfsPublicMessages.settingssubscribe;
-        publicMessageDict["capture_count"] = sfsPublicMessages.capture_count;
-        publicMessageDict["scanmission"] = sfsPublicMessages.scanmission;
-        publicMessageDict["scanmissionsync"] = sfsPublicMessages.scanmissionsync;
-        publicMessageDict["droneconnect"] = sfsPublicMessages.droneconnect;
-        publicMessageDict["multi_dronestatus"] = sfsPublicMessages.multi_dronestatus;
-        publicMessageDict["multi_missionstatus"] = sfsPublicMessages.multi_missionstatus;
+        publicMessageDict["scansetsync"] = sfsPublicMessages.scanSetReceive;
+        publicMessageDict["settsubsyc"] = sfsPublicMessages.setTimeSub;
+        publicMessageDict["capture_count"] = sfsPublicMessages.CountUpdate;
+        publicMessageDict["scanmission"] = sfsPublicMessages.scanMission;
+        publicMessageDict["scanmissionsync"] = sfsPublicMessages.scanMissionSynk;
+        publicMessageDict["droneconnect"] = sfsPublicMessages.registerStream;
+        publicMessageDict["multi_dronestatus"] = sfsPublicMessages.streamStartStatus;
+        publicMessageDict["multi_missionstatus"] = sfsPublicMessages.MissionStatus;
         publicMessageDict["multi_autopilot"] = sfsPublicMessages.multi_auoipilot;
-        publicMessageDict["media_preview"] = sfsPublicMessages.media_preview;
+        publicMessageDict["media_preview"] = sfsPublicMessages.MDRespond;
         publicMessageDict["windwarning"] = sfsPublicMessages.windwarning;
-        publicMessageDict["media_stop"] = sfsPublicMessages.media_stop;
-        publicMessageDict["media_request_sync"] = sfsPublicMessages.media_request_sync;
+        publicMessageDict["media_stop"] = sfsPublicMessages.streamStopStatus;
+        publicMessageDict["media_request_sync"] = sfsPublicMessages.MediaRequestStatus;
         publicMessageDict["TCHAT"] = sfsPublicMessages.TCHAT;
         publicMessageDict["WeatherReport"] = sfsPublicMessages.WeatherReport;
-        publicMessageDict["confirm_landing"] = sfsPublicMessages.confirm_landing;
-        publicMessageDict["returnhome"] = sfsPublicMessages.returnhome;
+        publicMessageDict["confirm_landing"] = sfsPublicMessages.ConfirmLanding;
+        publicMessageDict["returnhome"] = sfsPublicMessages.HomeReturnStatus;
         publicMessageDict["boundarysettingsSync"] = sfsPublicMessages.boundarysettingsSync;
         publicMessageDict["CrewReady"] = sfsPublicMessages.CrewReady;
     }
 
-    public SmartfoxPublicMesagge sfsPublicMessages = new SmartfoxPublicMesagge();
+    public TSfsManager sfsPublicMessages = new TSfsManager();
 
     public void OnExit()
     {
@@ -1984,7 +1984,7 @@ public class SmartfoxManager : MonoBehaviour
     {
         var data = (SFSObject)evt.Params["data"];
         var v = data.GetInt("p");
-        var roomId = GameConfigurations.gameLevel;
+        var roomId = GameManager.GS_room_Id;
         if (data.ContainsKey("roomId"))
         {
             roomId = data.GetInt("roomId");
@@ -2017,12 +2017,12 @@ public class SmartfoxManager : MonoBehaviour
         float pitch = (float)data.GetDouble("p");
         float tilt = (float)data.GetDouble("t");
         float roll = (float)data.GetDouble("r");
-        var roomId = GameConfigurations.gameLevel;
+        var roomId = GameManager.GS_room_Id;
         if (data.ContainsKey("roomId"))
         {
             roomId = data.GetInt("roomId");
         }
-        onBasestationRotation(tilt, pitch + GameConfigurations.rotation_lag, roll, roomId);
+        onBasestationRotation(tilt, pitch + GameManager.compass_correction, roll, roomId);
         if (data.ContainsKey("y"))
         {
             yaw = (float)data.GetDouble("y");
@@ -2056,7 +2056,7 @@ public class SmartfoxManager : MonoBehaviour
 
     void simulationNext(BaseEvent evt)
     {
-        if (GameConfigurations.isRightSeat && CockpitLoader.simulationManager != null)
+        if (GameManager.iAmLeft && CockpitLoader.simulationManager != null)
         {
             CockpitLoader.simulationManager.NextStep();
         }
@@ -2072,13 +2072,13 @@ public class SmartfoxManager : MonoBehaviour
         float pitch = data.GetFloat("tilt");
         if (onBasestationLocal != null)
         {
-            onBasestationLocal(lng,lat,alt, GameConfigurations.gameLevel);
+            onBasestationLocal(lng,lat,alt, GameManager.GS_room_Id);
         }
         if (onDroneAltitude != null)
         {
             onDroneAltitude((float)alt * 3.28084f);
         }
-        onBasestationRotation(pitch, yaw, 0, GameConfigurations.gameLevel);
+        onBasestationRotation(pitch, yaw, 0, GameManager.GS_room_Id);
     }
 
     public static event Action<ISFSObject> onWindowUpdate = delegate { };
@@ -2092,7 +2092,7 @@ public class SmartfoxManager : MonoBehaviour
     void follower_compass(BaseEvent evt)
     {
         var data = (SFSObject)evt.Params["data"];
-        GameConfigurations.followHeading = data.GetInt("follower_compass");
+        GameManager.followHeading = data.GetInt("follower_compass");
     }
 
     void compass_lag(BaseEvent evt)
@@ -2102,13 +2102,13 @@ public class SmartfoxManager : MonoBehaviour
             return;
         }
         var fData = (SFSObject)evt.Params["data"];
-        GameConfigurations.video_lag = (float)fData.GetDouble("video_lag");
-        GameConfigurations.rotation_lag = fData.GetInt("compass");
-        GameConfigurations.arAltitude = fData.GetInt("arAlt");
+        GameManager.video_lag = (float)fData.GetDouble("video_lag");
+        GameManager.compass_correction = fData.GetInt("compass");
+        GameManager.arAltitude = fData.GetInt("arAlt");
         var isMetric = fData.GetBool("units");
-        if (GameConfigurations.isMetric != isMetric)
+        if (GameManager.isMetric != isMetric)
         {
-            GameConfigurations.isMetric = isMetric;
+            GameManager.isMetric = isMetric;
             unitChangeCompleteEvent();
         }
         observerServerCount();
@@ -2140,7 +2140,7 @@ public class SmartfoxManager : MonoBehaviour
     {
         if( ((User)evt.Params["sender"]).Id == sfs.MySelf.Id)
         {
-            if( !GameConfigurations.isReplay )
+            if( !GameManager.isReplay )
             {
                 return;
             }
@@ -2157,7 +2157,7 @@ public class SmartfoxManager : MonoBehaviour
     void emission(BaseEvent evt)
     {
         Debug.Log("emission");
-        if ( ((User)evt.Params["sender"]).Id == sfs.MySelf.Id && GameConfigurations.gameLoadType == 3)
+        if ( ((User)evt.Params["sender"]).Id == sfs.MySelf.Id && GameManager.userType == 3)
         {
             CockpitLoader.simulationManager.EndMission();
             return;
@@ -2165,7 +2165,7 @@ public class SmartfoxManager : MonoBehaviour
         var data = (SFSObject)evt.Params["data"];
         var status = data.GetInt("status");
         RacingController.instance?.gameEnd(data);
-        if(GameConfigurations.isReplay)
+        if(GameManager.isReplay)
         {
             ResetAll();
         }
@@ -2179,8 +2179,8 @@ public class SmartfoxManager : MonoBehaviour
     private void ResetAll()
     {
         Debug.Log("Reset All");
-        GameConfigurations.isReplay = false;
-        GameConfigurations.videoRecording = false;
+        GameManager.isReplay = false;
+        GameManager.videoRecording = false;
         myRoom = null;
         ARMarkerManager.instance.resetArRectBound();
         doNotCleanDestroy = true;
@@ -2194,19 +2194,19 @@ public class SmartfoxManager : MonoBehaviour
         GameStateManager.instace.resetLevelLoadStatus();
         isTakeOff = false;
         isControlsEnabled = false;
-        GameConfigurations.playerType = PlayerType.NONE;
-        GameConfigurations.showUseActiveSessionWindows = false;
-        GameConfigurations.isObserver = false;
-        GameConfigurations.sfsloginOnce = false;
+        GameManager.playerType = CrewRole.NONE;
+        GameManager.showUseActiveSessionWindows = false;
+        GameManager.isObserver = false;
+        GameManager.sfsloginOnce = false;
         serverPingTest = false;
-        GameConfigurations.ActiveStreamNormal = false;
+        GameManager.ActiveStreamNormal = false;
         AvatarManager.Instance.RemoveAllUsers();
 
         if(GameStateManager.isSynced)
         {
             GameStateManager.instace.droneMissionState = new DroneMissionState();
         }
-        GameConfigurations.currentPco_pilotNick = "";
+        GameManager.currentPco_pilotNick = "";
         if(CockpitLoader.instance != null)
         {
             CockpitLoader.instance.isVideoLoaded = false;
@@ -2298,7 +2298,7 @@ public class SmartfoxManager : MonoBehaviour
         }
         else if (message == "shoot_photo")
         {
-            sfsPublicMessages.ShootPhoto(evt);
+            sfsPublicMessages.shoot_Photo(evt);
         }
         else if (message == "refPoint")
         {
@@ -2310,7 +2310,7 @@ public class SmartfoxManager : MonoBehaviour
         }
         else if (message == "dest_cancel")
         {
-            sfsPublicMessages.destCancel(evt);
+            sfsPublicMessages.AutoFlyStop(evt);
         }
         else if (message == "gps_lla" || message == "gps_lla_hh")
         {
@@ -2457,23 +2457,23 @@ public class SmartfoxManager : MonoBehaviour
         }
         else if (message == "warningzone")
         {
-            if (GameStateManager.instace.gameState == AppState.Cockpit)
+            if (GameStateManager.instace.gameState == RoomView.Cockpit)
             {
-                WarningMessages.Instance?.ShowWarning(WarningType.BoundaryWarning);
+                WarningMessages.Instance?.showWarningMessage(DroneEvent.BoundaryWarning);
             }
         }
         else if (message == "outofbox")
         {
-            if (GameStateManager.instace.gameState == AppState.Cockpit)
+            if (GameStateManager.instace.gameState == RoomView.Cockpit)
             {
-                WarningMessages.Instance?.ShowWarning(WarningType.BoundaryCrossed);
+                WarningMessages.Instance?.showWarningMessage(DroneEvent.BoundaryCrossed);
             }
         }
         else if (message == "moveintobox")
         {
-            if (GameStateManager.instace.gameState == AppState.Cockpit)
+            if (GameStateManager.instace.gameState == RoomView.Cockpit)
             {
-                WarningMessages.Instance?.ShowWarning(WarningType.MoveintoBox);
+                WarningMessages.Instance?.showWarningMessage(DroneEvent.MoveintoBox);
             }
         }
         else if (message == "cmdstatus")
@@ -2510,7 +2510,7 @@ public class SmartfoxManager : MonoBehaviour
                 }
                 if (!GameConfigurations.sfsloginOnce && GameConfigurations.isPilotReady)
                 {
-                    WarningMessages.Instance?.ShowWarning(WarningType.Takeoff);
+                    WarningMessages.Instance?.showWarningMessage(DroneEvent.Takeoff);
                 }
             }
             else
@@ -2675,7 +2675,7 @@ public class SmartfoxManager : MonoBehaviour
         if (message == "button")
         {
             var data = (SFSObject)evt.Params["data"];
-            ButtonManager.instance.TriggerButton(data.GetInt("id"), data.GetInt("op"));
+            ButtonManager.instance.OnButtonNotify(data.GetInt("id"), data.GetInt("op"));
             return;
         }
         if (message == "fc")
@@ -2691,7 +2691,7 @@ public class SmartfoxManager : MonoBehaviour
             ISFSObject data = (SFSObject)evt.Params["data"];
             if (LiveCommentsManager.instance != null)
             {
-                LiveCommentsManager.instance.AddComment(data.GetUtfString("from"), data.GetUtfString("message"));
+                LiveCommentsManager.instance.ShowComment(data.GetUtfString("from"), data.GetUtfString("message"));
             }
             return;
         }
@@ -2700,7 +2700,7 @@ public class SmartfoxManager : MonoBehaviour
             ISFSObject data = (SFSObject)evt.Params["data"];
             if (LiveCommentsManager.instance != null)
             {
-                LiveCommentsManager.instance.AddEmoji(data);
+                LiveCommentsManager.instance.ShowReaction(data);
             }
             return;
         }

@@ -99,6 +99,24 @@ public class SoundManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Stops every source that MuteAll mutes, and the looping effect, without muting them, so
+    /// later sounds still play (called when the drone lands or the mission ends).
+    /// </summary>
+    public void StopAll()
+    {
+        efxSource.Stop();
+        musicSource.Stop();
+        bgmusicSource.Stop();
+        efxShootSource.Stop();
+        efx2Source.Stop();
+        foreach(AudioSource source in efxExplosionSource)
+        {
+            source.Stop();
+        }
+        StopLoopingEffect();
+    }
+
     //button click sound
     public void PlayButtonClick()
     {
@@ -346,7 +364,7 @@ public class SoundManager : MonoBehaviour
         efxSource.Play();
     }
 
-    public void PlayLoopingEffect(AudioClip effectAudio, float pitch, float volume)
+    public void PlayLoopingEffect(AudioClip effectAudio, float pitch = 1f, float volume = 1f)
     {
         _effectsSource.pitch = pitch;
         _effectsSource.volume = volume;

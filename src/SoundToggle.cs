@@ -26,7 +26,7 @@ public class SoundToggle : Button3D
         // Flips state, refreshes the look and stores the choice as 1 or 0 under this button's id.
         isOn = !isOn;
         UpdateLook();
-        ButtonManager.instance.SetOption(buttonID, (isOn ? 1 : 0) );
+        ButtonManager.instance.SendButtonClicked(buttonID, (isOn ? 1 : 0) );
     }
 
     void UpdateLook()

@@ -16,7 +16,7 @@ public class SoundVolumeUpdater : MonoBehaviour
         volumeSlider.value = masterVolume;
         // Subscribes before a possible deactivation, so a hidden updater still follows server
         // changes until it is destroyed.
-        SmartfoxManager.onServerVolumeChange += OnServerVolumeChanged;
+        SmartfoxManager.onSoundLevel += OnServerVolumeChanged;
 
         if (GameStateManager.disableMIC)
         {
@@ -26,7 +26,7 @@ public class SoundVolumeUpdater : MonoBehaviour
 
     private void OnDestroy()
     {
-        SmartfoxManager.onServerVolumeChange -= OnServerVolumeChanged;
+        SmartfoxManager.onSoundLevel -= OnServerVolumeChanged;
     }
 
     private void OnServerVolumeChanged(int volume)
@@ -51,6 +51,6 @@ public class SoundVolumeUpdater : MonoBehaviour
         SoundManager.instance.SetMasterVolume(masterVolume);
 
         // The server receives the level truncated to an int, for example 57.9 is sent as 57.
-        SmartfoxManager.instance.SetVolume((int)masterVolume);
+        SmartfoxManager.instance.OnSoundGame((int)masterVolume);
     }
 }

@@ -9,14 +9,14 @@ public class SpeedDisplay : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        SmartfoxManager.onDroneSpeed += OnDroneSpeed;
-        SmartfoxManager.unitsUpdated += OnUnitsUpdated;
+        SmartfoxManager.onDroneCommandLocal += OnDroneSpeed;
+        SmartfoxManager.unitChangeCompleteEvent += OnUnitsUpdated;
         OnUnitsUpdated();
     }
     void OnDestroy()
     {
-        SmartfoxManager.onDroneSpeed -= OnDroneSpeed;
-        SmartfoxManager.unitsUpdated -= OnUnitsUpdated;
+        SmartfoxManager.onDroneCommandLocal -= OnDroneSpeed;
+        SmartfoxManager.unitChangeCompleteEvent -= OnUnitsUpdated;
     }
 
     public void OnDroneSpeed(float velocity, int direction)

@@ -26,10 +26,10 @@ public class TSfsManager
     /// <summary>
     /// State codes sent to OnAutoFlyState: 0 stop, 1 start, 2 destination reached.
     /// </summary>
-    public void AutoFlyDestReached(BaseEvent evt) { OnAutoFlyState?.Invoke(2); WarningMessages.Instance?.TakeWarningMessage(WarningType.AutoFlyDestReached); }//destination Reached
-    public void AutoFlyStart(BaseEvent evt) { OnAutoFlyState?.Invoke(1); WarningMessages.Instance?.TakeWarningMessage(WarningType.AutoFlyStart); }//flying start
+    public void AutoFlyDestReached(BaseEvent evt) { OnAutoFlyState?.Invoke(2); WarningMessages.Instance?.showWarningMessage(DroneEvent.AutoFlyDestReached); }//destination Reached
+    public void AutoFlyStart(BaseEvent evt) { OnAutoFlyState?.Invoke(1); WarningMessages.Instance?.showWarningMessage(DroneEvent.AutoFlyStart); }//flying start
 
-    public void AutoFlyStop(BaseEvent evt) { OnAutoFlyState?.Invoke(0); WarningMessages.Instance?.TakeWarningMessage(WarningType.AutoFlyStop); }//flying stop
+    public void AutoFlyStop(BaseEvent evt) { OnAutoFlyState?.Invoke(0); WarningMessages.Instance?.showWarningMessage(DroneEvent.AutoFlyStop); }//flying stop
 
 
     /// <summary>
@@ -77,21 +77,21 @@ public class TSfsManager
         // -1 shows the error warning; 1 and 0 show start and stop; any other value raises only
         // OnMoveAnother.
         if (param == -1)
-            WarningMessages.Instance?.TakeWarningMessage(WarningType.CapturePhotoError);
+            WarningMessages.Instance?.showWarningMessage(DroneEvent.CapturePhotoError);
 
 
 
         if (param == 1)
-            WarningMessages.Instance?.TakeWarningMessage(WarningType.CaputurePhotoMulti);
+            WarningMessages.Instance?.showWarningMessage(DroneEvent.CaputurePhotoMulti);
         else if(param == 0)
-            WarningMessages.Instance?.TakeWarningMessage(WarningType.CaputurePhotoMultiStop);
+            WarningMessages.Instance?.showWarningMessage(DroneEvent.CaputurePhotoMultiStop);
     }
 
     public void media_card(BaseEvent evt)
     {
         var paret = (evt.Params["data"] as SFSObject).GetInt("s");
         if (paret == -1)
-            WarningMessages.Instance?.TakeWarningMessage(WarningType.NoMediaCard);
+            WarningMessages.Instance?.showWarningMessage(DroneEvent.NoMediaCard);
     }
 
 
@@ -105,7 +105,7 @@ public class TSfsManager
     public void shoot_Photo(BaseEvent evt)
     {
         OnCaputurePhoto?.Invoke();
-        WarningMessages.Instance?.TakeWarningMessage(WarningType.CaputurePhoto);
+        WarningMessages.Instance?.showWarningMessage(DroneEvent.CaputurePhoto);
        
     }
 
@@ -135,16 +135,16 @@ public class TSfsManager
         switch (val)
         {
             case 0:
-                WarningMessages.Instance?.TakeWarningMessage(WarningType.RecardingVideoStopped);
+                WarningMessages.Instance?.showWarningMessage(DroneEvent.RecardingVideoStopped);
                 break;
             case 1:
-                WarningMessages.Instance?.TakeWarningMessage(WarningType.RecardingVideoStared);
+                WarningMessages.Instance?.showWarningMessage(DroneEvent.RecardingVideoStared);
                 break;
             case -1:
-                WarningMessages.Instance?.TakeWarningMessage(WarningType.RecardingVideoStartError);
+                WarningMessages.Instance?.showWarningMessage(DroneEvent.RecardingVideoStartError);
                 break;
             case -2:
-                WarningMessages.Instance?.TakeWarningMessage(WarningType.RecardingVideoStopError);
+                WarningMessages.Instance?.showWarningMessage(DroneEvent.RecardingVideoStopError);
                 break;
         }
 
@@ -166,13 +166,13 @@ public class TSfsManager
     public void StartScan(BaseEvent evt)
     {
         OnScanStartStop?.Invoke(true);
-        WarningMessages.Instance?.TakeWarningMessage(WarningType.ScanStarted);
+        WarningMessages.Instance?.showWarningMessage(DroneEvent.ScanStarted);
        
     }
     public void StopScan(BaseEvent evt)
     {
         OnScanStartStop?.Invoke(false); 
-        WarningMessages.Instance?.TakeWarningMessage(WarningType.ScanStopped);
+        WarningMessages.Instance?.showWarningMessage(DroneEvent.ScanStopped);
     }
 
     /// <summary>
@@ -198,7 +198,7 @@ public class TSfsManager
     public void RefPointRemoved(BaseEvent evt)
     {
       
-        WarningMessages.Instance?.TakeWarningMessage(WarningType.ReferencePointRemoved);
+        WarningMessages.Instance?.showWarningMessage(DroneEvent.ReferencePointRemoved);
       
         // Removal passes zero coordinates, which listeners must not treat as a real location.
         OnRefPointChange?.Invoke(false,0,0);
@@ -208,7 +208,7 @@ public class TSfsManager
       
         // The warning is shown before the coordinates are read, so it appears even if reading them
         // throws.
-        WarningMessages.Instance?.TakeWarningMessage(WarningType.ReferencePointSet);
+        WarningMessages.Instance?.showWarningMessage(DroneEvent.ReferencePointSet);
         ISFSObject param = (SFSObject)evt.Params["data"];
         double lng = param.GetDouble("lng");
         double lat = param.GetDouble("lat");
@@ -224,15 +224,15 @@ public class TSfsManager
         switch (val)
         {
             case 0:
-                WarningMessages.Instance?.TakeWarningMessage(WarningType.MissionLoading);
+                WarningMessages.Instance?.showWarningMessage(DroneEvent.MissionLoading);
                 OnLoadMission?.Invoke(false);
                 break;
             case 1:
-                WarningMessages.Instance?.TakeWarningMessage(WarningType.MissionLoaded);
+                WarningMessages.Instance?.showWarningMessage(DroneEvent.MissionLoaded);
                 OnLoadMission?.Invoke(true);
                 break;
             case -1:
-                WarningMessages.Instance?.TakeWarningMessage(WarningType.MissionLoadError);
+                WarningMessages.Instance?.showWarningMessage(DroneEvent.MissionLoadError);
                 OnLoadMission?.Invoke(false);
                 break;
         }
@@ -638,7 +638,7 @@ public class TSfsManager
             // Status 1 disables local controls; no other status value re-enables them here, so
             // that must happen elsewhere or through OnHomeReturnStatus listeners.
             SmartfoxManager.instance.isControlsEnabled = false;
-            SoundManager.instance.NoControls();
+            SoundManager.instance.PlayButtonDeactivate();
         }
     }
     public void cancelReturnHome()

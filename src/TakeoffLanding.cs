@@ -67,11 +67,11 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
         }
 
         takeOffLandState = TakeOffLandState.TakeOff;
-        SmartfoxManager.instance.OnTakeOff += OnTakeOff;
-        SmartfoxManager.instance.OnTakeOffFailed += OnTakeOffFailed;
+        SmartfoxManager.instance.onTakeOff += OnTakeOff;
+        SmartfoxManager.instance.onTakeOffFailed += OnTakeOffFailed;
 
-        RacingManager.ReturnHome += OnReturnHome;
-        RacingManager.ReturnHomeStarted += OnReturnHomeStarted;
+        TSfsManager.OnLandingConfirm += OnReturnHome;
+        TSfsManager.OnHomeReturnStatus += OnReturnHomeStarted;
 
 
         // Joining after takeoff starts the button in the Home state.
@@ -108,11 +108,11 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
 
     void OnDestroy()
     {
-        SmartfoxManager.instance.OnTakeOff -= OnTakeOff;
-        SmartfoxManager.instance.OnTakeOffFailed -= OnTakeOffFailed;
+        SmartfoxManager.instance.onTakeOff -= OnTakeOff;
+        SmartfoxManager.instance.onTakeOffFailed -= OnTakeOffFailed;
 
-        RacingManager.ReturnHome -= OnReturnHome;
-        RacingManager.ReturnHomeStarted -= OnReturnHomeStarted;
+        TSfsManager.OnLandingConfirm -= OnReturnHome;
+        TSfsManager.OnHomeReturnStatus -= OnReturnHomeStarted;
     }
 
     public void OnDeselect(BaseEventData eventData)
@@ -154,16 +154,16 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
         // enables it again.
         if(SmartfoxManager.instance.userType == SmartfoxManager.UserType.PILOT_PREVIEW)
         {
-            SoundManager.instance.PlayClickSound();
+            SoundManager.instance.PlayButtonClick();
             DisableTakeoff();
             switch (takeOffLandState)
             {
                 case TakeOffLandState.TakeOff:
-                    SmartfoxManager.instance.SendObjectMessage("t1");
+                    SmartfoxManager.instance.sendGameCommand("t1");
                     // The takeoff voice cue plays only when the loaded config's start message is
                     // "takeoff".
                     if (ConfigLoader.isLoaded && ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
-                        SoundManager.instance.StartSpeakNormal(takeoffClip, true);
+                        SoundManager.instance.PlayEffect(takeoffClip, true);
                     break;
                 case TakeOffLandState.Home:
                     // When a RacingController exists it handles return home; otherwise status 2 is
@@ -176,14 +176,14 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
 					{
                         ISFSObject messageObject = new SFSObject();
                         messageObject.PutInt("status", 2);
-                        SmartfoxManager.instance.SendEmission("emission", messageObject);
+                        SmartfoxManager.instance.sendCommand("emission", messageObject);
                     }
                         break;
                 case TakeOffLandState.CancelLand:
-                    SmartfoxManager.instance.sfsPublicMessages.SendCancelLand();
+                    SmartfoxManager.instance.sfsPublicMessages.cancelReturnHome();
                     break;
                 case TakeOffLandState.ConfirmLand:
-                    SmartfoxManager.instance.sfsPublicMessages.SendConfirmLand();
+                    SmartfoxManager.instance.sfsPublicMessages.ConfirmSend();
                     break;
             }
             
@@ -208,7 +208,7 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
 
         if (!GameStateManager.isResource && !GameStateManager.isVlog)
         {
-            WarningMessages.Instance.ShowMessage(WarningMessagesType.TakeoffError);
+            WarningMessages.Instance.showWarningMessage(DroneEvent.TakeoffError);
         }
     }
 

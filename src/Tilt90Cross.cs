@@ -8,12 +8,12 @@ public class Tilt90Cross : MonoBehaviour
     public GameObject crossObject;
     void Start()
     {
-        SmartfoxManager.DronePosition += UpdateTime;
+        SmartfoxManager.onBasestationRotation += UpdateTime;
     }
 
     private void OnDestroy()
     {
-        SmartfoxManager.DronePosition -= UpdateTime;
+        SmartfoxManager.onBasestationRotation -= UpdateTime;
     }
 
     private void UpdateTime(float yaw, float pitch, float roll, int ID)

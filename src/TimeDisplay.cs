@@ -13,12 +13,12 @@ public class TimeDisplay : MonoBehaviour
 
     private void Start()
     {
-        SmartfoxManager.instance.onUpdateTime += OnTimeUpdated;
+        SmartfoxManager.instance.onTimerUpdation += OnTimeUpdated;
     }
 
     private void OnDestroy()
     {
-        SmartfoxManager.instance.onUpdateTime -= OnTimeUpdated;
+        SmartfoxManager.instance.onTimerUpdation -= OnTimeUpdated;
     }
 
     public void OnTimeUpdated(int seconds)

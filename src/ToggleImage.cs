@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Two-state image button whose state is sent to and confirmed by ButtonManager.
 /// </summary>
-public class ToggleImage : MonoBehaviour, IButtonClickable
+public class ToggleImage : MonoBehaviour, IRemoteButton
 {
     [SerializeField]
     private Sprite imageOn;
@@ -22,12 +22,12 @@ public class ToggleImage : MonoBehaviour, IButtonClickable
         // buttonID must be unique per button, since registration is keyed by it.
         image = GetComponent<Image>();
         //note, the ID is set in the game object as each field is unique
-        ButtonManager.instance.RegisterClickableButton(buttonID, this);
+        ButtonManager.instance.RegisterButton(buttonID, this);
     }
 
     private void OnDestroy()
     {
-        ButtonManager.instance.UnRegisterClickableButton(buttonID);
+        ButtonManager.instance.RemoveButton(buttonID);
     }
 
     public void OnClicked()
@@ -42,10 +42,10 @@ public class ToggleImage : MonoBehaviour, IButtonClickable
             image.sprite = imageOff;
         }
         // Sends 1 for on and 0 for off.
-        ButtonManager.instance.SendButtonState(buttonID, (isOn == true) ? 1 : 0);
+        ButtonManager.instance.SendButtonClicked(buttonID, (isOn == true) ? 1 : 0);
     }
 
-    public void OnButtonStateResponse(int newState)
+    public void OnRemoteClick(int newState)
     {
         // Any value other than 1 counts as off.
         isOn = (newState == 1) ? true : false;

@@ -63,7 +63,7 @@ public class TourInteractiveEvents : MonoBehaviour
         // Subscriptions on the singleton are removed in OnDisable so that a disabled panel gets no
         // callbacks.
         SmartfoxManager.instance.onVoteEnded += HandleSfsEvent;
-        SmartfoxManager.instance.onDroneDocked += EnableTourButtons;
+        SmartfoxManager.instance.onPilotPositionRefresh += EnableTourButtons;
         // Voting starts locked and opens only when the onDroneDocked event fires.
         HideVotingButtons();
         selectedTransform.gameObject.SetActive(false);
@@ -73,7 +73,7 @@ public class TourInteractiveEvents : MonoBehaviour
     void OnDisable()
     {
         SmartfoxManager.instance.onVoteEnded -= HandleSfsEvent;
-        SmartfoxManager.instance.onDroneDocked -= EnableTourButtons;
+        SmartfoxManager.instance.onPilotPositionRefresh -= EnableTourButtons;
     }
 
     /// <summary>
@@ -223,7 +223,7 @@ public class TourInteractiveEvents : MonoBehaviour
         // The buttons below lock even when no room is joined and nothing was sent.
         if (SmartfoxManager.instance.myRoom != null)
         {
-            SmartfoxManager.instance.SFEmit("$Admin.TwitchFeedBack", objOut);
+            Network.MessageDispatcher.Instance.SendExtensionRequest("$Admin.TwitchFeedBack", objOut);
         }
 
         HideVotingButtons();
@@ -252,7 +252,7 @@ public class TourInteractiveEvents : MonoBehaviour
 
         if (SmartfoxManager.instance.myRoom != null)
         {
-            SmartfoxManager.instance.SFEmit("$Admin.TwitchEmo", objOut);
+            Network.MessageDispatcher.Instance.SendExtensionRequest("$Admin.TwitchEmo", objOut);
         }
     }
 

@@ -33,23 +33,23 @@ public class UIGunner : MonoBehaviour
         // ones.
         if (SmartfoxManager.instance != null)
         {
-            SmartfoxManager.DronePosition += UpdatePosition;
-            SmartfoxManager.DroneSpeed += UpdateSpeed;
-            SmartfoxManager.instance.DroneAltitudeChanged += UpdateAltitude;
-            SmartfoxManager.DroneBattery += UpdateBattery;
-            SmartfoxManager.WifiSignal += UpdateWifi;
+            SmartfoxManager.onBasestationRotation += UpdatePosition;
+            SmartfoxManager.onDroneCommandLocal += UpdateSpeed;
+            SmartfoxManager.instance.onDroneAltitude += UpdateAltitude;
+            SmartfoxManager.droneBattery += UpdateBattery;
+            SmartfoxManager.rssiBattery += UpdateWifi;
         }
     }
 
     void OnDestroy()
     {
-        SmartfoxManager.DronePosition -= UpdatePosition;
-        SmartfoxManager.DroneSpeed -= UpdateSpeed;
+        SmartfoxManager.onBasestationRotation -= UpdatePosition;
+        SmartfoxManager.onDroneCommandLocal -= UpdateSpeed;
         // Only the altitude event is on the instance, so only it needs the null check.
         if (SmartfoxManager.instance != null)
-            SmartfoxManager.instance.DroneAltitudeChanged -= UpdateAltitude;
-        SmartfoxManager.DroneBattery -= UpdateBattery;
-        SmartfoxManager.WifiSignal -= UpdateWifi;
+            SmartfoxManager.instance.onDroneAltitude -= UpdateAltitude;
+        SmartfoxManager.droneBattery -= UpdateBattery;
+        SmartfoxManager.rssiBattery -= UpdateWifi;
     }
 
     private void OnEnable()

@@ -21,12 +21,12 @@ public class UILeftPanel : MonoBehaviour
     {
         if (SmartfoxManager.instance != null)
         {
-            SmartfoxManager.telemetryAction += OnTelemetryUpdated;
-            SmartfoxManager.speedAction += OnSpeedUpdated;
-            SmartfoxManager.instance.droneAltitude += OnDroneAltitude;
+            SmartfoxManager.onBasestationRotation += OnTelemetryUpdated;
+            SmartfoxManager.onDroneCommandLocal += OnSpeedUpdated;
+            SmartfoxManager.instance.onDroneAltitude += OnDroneAltitude;
         }
         // Subscribed even without a SmartfoxManager instance and never removed in OnDestroy.
-        SmartfoxManager.unitAction += OnUnitAction;
+        SmartfoxManager.unitChangeCompleteEvent += OnUnitAction;
         PerformenceTest.leftPanel = gameObject;
     }
 
@@ -34,9 +34,9 @@ public class UILeftPanel : MonoBehaviour
     {
         if (SmartfoxManager.instance != null)
         {
-            SmartfoxManager.telemetryAction -= OnTelemetryUpdated;
-            SmartfoxManager.speedAction -= OnSpeedUpdated;
-            SmartfoxManager.instance.droneAltitude -= OnDroneAltitude;
+            SmartfoxManager.onBasestationRotation -= OnTelemetryUpdated;
+            SmartfoxManager.onDroneCommandLocal -= OnSpeedUpdated;
+            SmartfoxManager.instance.onDroneAltitude -= OnDroneAltitude;
         }
     }
 

@@ -18,12 +18,12 @@ public class UserList : MonoBehaviour
         foreach(Sfs2X.Entities.User item in SmartfoxManager.instance.myRoom.UserList){
             AddUser(item.Id, item.GetVariable("us"));
         }
-        SmartfoxManager.UserAdded += OnUserAdded;
-        SmartfoxManager.UserRemoved += OnUserRemoved;
+        SmartfoxManager.onUserEnterRoom += OnUserAdded;
+        SmartfoxManager.onUserExitRoom += OnUserRemoved;
     }
     private void OnDestroy() {
-        SmartfoxManager.UserAdded -= OnUserAdded;
-        SmartfoxManager.UserRemoved -= OnUserRemoved;
+        SmartfoxManager.onUserEnterRoom -= OnUserAdded;
+        SmartfoxManager.onUserExitRoom -= OnUserRemoved;
     }
     private void AddUser(int id, Sfs2X.Entities.Variables.UserVariable value){
         // Users without the "us" variable are not listed, so a later removal finds no entry and

@@ -9,7 +9,7 @@ public class Video360Rotation : MonoBehaviour
     
 	void Start()
 	{
-        SmartfoxManager.instance.onDroneRotationFull += OnDroneRotationFull;
+        SmartfoxManager.instance.onDroneRotation += OnDroneRotationFull;
     }
 
 	public void OnDroneRotationFull(float drone_x, float drone_y, float drone_z)

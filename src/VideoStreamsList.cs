@@ -13,12 +13,12 @@ public class VideoStreamsList : MonoBehaviour
 
     void Start()
 	{
-        SmartfoxManager.onStreamsDownloaded += OnStreamsDownloaded;
+        SmartfoxManager.onVideoPublish += OnStreamsDownloaded;
     }
 
 	private void OnDestroy()
 	{
-        SmartfoxManager.onStreamsDownloaded -= OnStreamsDownloaded;
+        SmartfoxManager.onVideoPublish -= OnStreamsDownloaded;
     }
 
     void OnStreamsDownloaded()

@@ -18,7 +18,7 @@ public class VirtualCamera2 : MonoBehaviour
         {
             // Only rotation is subscribed here; ApplyRemotePosition has to be called by other
             // code.
-            SmartfoxManager.OnRotationChangeEvent += ApplyRemoteRotation;
+            SmartfoxManager.onBasestationRotation += ApplyRemoteRotation;
         }
     }
 

@@ -60,9 +60,9 @@ public class VirtualCameraControl : MonoBehaviour
     {
         if (SmartfoxManager.instance != null)
         {
-            SmartfoxManager.OrientationUpdate += OnOrientationUpdate;
-            SmartfoxManager.instance.PosUpdate += OnPositionUpdate;
-            SmartfoxManager.instance.AfterTakeOff += OnTakeOff;
+            SmartfoxManager.onBasestationRotation += OnOrientationUpdate;
+            SmartfoxManager.instance.onBasestationLocal += OnPositionUpdate;
+            SmartfoxManager.instance.onTakeOff += OnTakeOff;
         }
     }
     // Haversine distance 

@@ -24,22 +24,22 @@ public class VoiceCommandsManager : MonoBehaviour
         int pan = gimbalValues.GetInt("pan");
         if (tilt > 0)
         {
-            SoundManager.instance.StartSpeakNormal(tiltUpClip, false);
+            SoundManager.instance.PlayEffect(tiltUpClip, false);
             return;
         }
         if (tilt < 0)
         {
-            SoundManager.instance.StartSpeakNormal(tiltDownClip, false);
+            SoundManager.instance.PlayEffect(tiltDownClip, false);
             return;
         }
         if (pan > 0)
         {
-            SoundManager.instance.StartSpeakNormal(rotateRightClip, false);
+            SoundManager.instance.PlayEffect(rotateRightClip, false);
             return;
         }
         if (pan < 0)
         {
-            SoundManager.instance.StartSpeakNormal(rotateLeftClip, false);
+            SoundManager.instance.PlayEffect(rotateLeftClip, false);
             return;
         }
     }
@@ -52,12 +52,12 @@ public class VoiceCommandsManager : MonoBehaviour
         int pan = gimbalValues.GetInt("pan");
         if (pan > 0)
         {
-            SoundManager.instance.StartSpeakNormal(rotateRightClip, false);
+            SoundManager.instance.PlayEffect(rotateRightClip, false);
             return;
         }
         if (pan < 0)
         {
-            SoundManager.instance.StartSpeakNormal(rotateLeftClip, false);
+            SoundManager.instance.PlayEffect(rotateLeftClip, false);
             return;
         }
     }

@@ -138,7 +138,7 @@ public class WarningMessages : MonoBehaviour
     /// Queues a warning by tag; text, colour and duration depend on the tag and sometimes on config
     /// or game mode.
     /// </summary>
-    public void showWarningMessage(Warnings warnings)
+    public void showWarningMessage(DroneEvent warnings)
     {
         //Don't add the message if it's already been added
         if (warningMessagesList.Find(e => e.Tag == warnings) != null)
@@ -152,7 +152,7 @@ public class WarningMessages : MonoBehaviour
         _warningMessage.Tag = warnings;
         switch (warnings)
         {
-            case Warnings.Takeoff:
+            case DroneEvent.Takeoff:
                 // The "startmessage" config entry switches between takeoff and session wording;
                 // the audio in Update makes the same check so sound and text agree.
                 if (ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
@@ -164,15 +164,15 @@ public class WarningMessages : MonoBehaviour
                     _warningMessage.Text = "Start Session";
                 }
 
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 break;
 
-            case Warnings.TakeoffError:
+            case DroneEvent.TakeoffError:
                 _warningMessage.Text = "Takeoff Error";
-                _warningMessage.MessageType = MessageType.RED;
+                _warningMessage.MessageType = SignalColor.RED;
                 break;
 
-            case Warnings.StartRacing:
+            case DroneEvent.StartRacing:
 
                 // Game modes "1" and "3" use flight wording instead of racing wording.
                 if (GameStateManager.gameMode == "3" || GameStateManager.gameMode == "1")
@@ -184,48 +184,48 @@ public class WarningMessages : MonoBehaviour
                     _warningMessage.Text = "Start Racing";
                 }
 
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 break;
-            case Warnings.CheckShields:
+            case DroneEvent.CheckShields:
                 _warningMessage.Text = "Check Shields";
-                _warningMessage.MessageType = MessageType.RED;
+                _warningMessage.MessageType = SignalColor.RED;
                 break;
-            case Warnings.BoundaryWarning:
+            case DroneEvent.BoundaryWarning:
                 _warningMessage.Text = "Approaching Boundary";
-                _warningMessage.MessageType = MessageType.YELLOW;
+                _warningMessage.MessageType = SignalColor.YELLOW;
                 break;
-            case Warnings.BoundaryCrossed:
+            case DroneEvent.BoundaryCrossed:
                 // Crossing the boundary discards every pending message so this one shows next; the
                 // message already on screen still runs out its time.
                 warningMessagesList.Clear();
                 _warningMessage.Text = "Boundary Crossed";
-                _warningMessage.MessageType = MessageType.RED;
+                _warningMessage.MessageType = SignalColor.RED;
                 break;
-            case Warnings.RingHit:
+            case DroneEvent.RingHit:
                 _warningMessage.Text = "Ring Hit";
-                _warningMessage.MessageType = MessageType.RED;
+                _warningMessage.MessageType = SignalColor.RED;
                 break;
-            case Warnings.RaceCompleted:
+            case DroneEvent.RaceCompleted:
                 _warningMessage.Text = "Race Completed";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 break;
 
             // In flight modes this is a normal end shown in green; in race modes it is a red
             // timeout failure.
-            case Warnings.RaceFailed:
+            case DroneEvent.RaceFailed:
                 if (GameStateManager.gameMode == "3" || GameStateManager.gameMode == "1")
                 {
                     _warningMessage.Text = "Flight Ended";
-                    _warningMessage.MessageType = MessageType.GREEN;
+                    _warningMessage.MessageType = SignalColor.GREEN;
                 }
                 else
                 {
                     _warningMessage.Text = "Race Failed-Timeout";
-                    _warningMessage.MessageType = MessageType.RED;
+                    _warningMessage.MessageType = SignalColor.RED;
                 }
 
                 break;
-            case Warnings.ReturningToBase:
+            case DroneEvent.ReturningToBase:
                 if (ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
                 {
                     _warningMessage.Text = "Returning To Base";
@@ -235,107 +235,107 @@ public class WarningMessages : MonoBehaviour
                     _warningMessage.Text = "Session End";
                 }
 
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 10f;
                 break;
-            case Warnings.MoveintoBox:
+            case DroneEvent.MoveintoBox:
                 _warningMessage.Text = "Returning To Map";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.ScanStarted:
+            case DroneEvent.ScanStarted:
                 _warningMessage.Text = "Scan Started";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.ScanStopped:
+            case DroneEvent.ScanStopped:
                 _warningMessage.Text = "Scan Stopped";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.RecardingVideoStared:
+            case DroneEvent.RecardingVideoStared:
                 _warningMessage.Text = "Video Recording Started";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.RecardingVideoStartError:
+            case DroneEvent.RecardingVideoStartError:
                 _warningMessage.Text = "Start Video Recording Error";
-                _warningMessage.MessageType = MessageType.RED;
+                _warningMessage.MessageType = SignalColor.RED;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.RecardingVideoStopped:
+            case DroneEvent.RecardingVideoStopped:
                 _warningMessage.Text = "Video Recording Stopped";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.RecardingVideoStopError:
+            case DroneEvent.RecardingVideoStopError:
                 _warningMessage.Text = "Stop Video Recording Error";
-                _warningMessage.MessageType = MessageType.RED;
+                _warningMessage.MessageType = SignalColor.RED;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.CaputurePhoto:
+            case DroneEvent.CaputurePhoto:
                 _warningMessage.Text = "Capturing Image";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.CaputurePhotoMulti:
+            case DroneEvent.CaputurePhotoMulti:
                 _warningMessage.Text = "Capturing Multiple Images";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.CaputurePhotoMultiStop:
+            case DroneEvent.CaputurePhotoMultiStop:
                 _warningMessage.Text = "Stopping Multiple Images";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.CapturePhotoError:
+            case DroneEvent.CapturePhotoError:
                 _warningMessage.Text = "Capture Image Error";
-                _warningMessage.MessageType = MessageType.RED;
+                _warningMessage.MessageType = SignalColor.RED;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.ReferencePointSet:
+            case DroneEvent.ReferencePointSet:
                 _warningMessage.Text = "Reference Point Set";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.ReferencePointRemoved:
+            case DroneEvent.ReferencePointRemoved:
                 _warningMessage.Text = "Reference Point Removed";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.AutoFlyStart:
+            case DroneEvent.AutoFlyStart:
                 _warningMessage.Text = "Auto Fly Start";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.AutoFlyStop:
+            case DroneEvent.AutoFlyStop:
                 _warningMessage.Text = "Auto Fly Stop";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.AutoFlyDestReached:
+            case DroneEvent.AutoFlyDestReached:
                 _warningMessage.Text = "Destination Reached";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.NoMediaCard:
+            case DroneEvent.NoMediaCard:
                 _warningMessage.Text = "Media Storage Option Failed";
-                _warningMessage.MessageType = MessageType.RED;
+                _warningMessage.MessageType = SignalColor.RED;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.MissionLoading:
+            case DroneEvent.MissionLoading:
                 _warningMessage.Text = "Mission Loading";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.MissionLoaded:
+            case DroneEvent.MissionLoaded:
                 _warningMessage.Text = "Mission Loaded";
-                _warningMessage.MessageType = MessageType.GREEN;
+                _warningMessage.MessageType = SignalColor.GREEN;
                 _warningMessage.Duration = 3f;
                 break;
-            case Warnings.MissionLoadError:
+            case DroneEvent.MissionLoadError:
                 _warningMessage.Text = "Mission Load Error";
-                _warningMessage.MessageType = MessageType.RED;
+                _warningMessage.MessageType = SignalColor.RED;
                 _warningMessage.Duration = 3f;
                 break;
         }
@@ -349,12 +349,12 @@ public class WarningMessages : MonoBehaviour
     /// Queues free-text messages under the PASSING tag; any older pending PASSING message is
     /// replaced so only the newest waits.
     /// </summary>
-    public void showPassingWarningMessage(string message, MessageType type)
+    public void showPassingWarningMessage(string message, SignalColor type)
     {
-        warningMessagesList.RemoveAll(e => e.Tag == Warnings.PASSING);
+        warningMessagesList.RemoveAll(e => e.Tag == DroneEvent.PASSING);
         WarningMessage _warningMessage = new WarningMessage();
         _warningMessage.Duration = 3f;
-        _warningMessage.Tag = Warnings.PASSING;
+        _warningMessage.Tag = DroneEvent.PASSING;
         _warningMessage.Text = message;
         _warningMessage.MessageType = type;
         warningMessagesList.Add(_warningMessage);
@@ -381,135 +381,135 @@ public class WarningMessages : MonoBehaviour
 
                 switch (_currentWarningMessage.Tag)
                 {
-                    case Warnings.Takeoff:
+                    case DroneEvent.Takeoff:
                         // Mirrors the text choice in showWarningMessage so the clip matches the
                         // displayed wording.
                         if (ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
                         {
-                            SoundManager.instance.PlayAudio(takeOffClip, true);
+                            SoundManager.instance.PlayEffect(takeOffClip, true);
                         }
                         else
                         {
-                            SoundManager.instance.PlayAudio(StartSessionClip, true);
+                            SoundManager.instance.PlayEffect(StartSessionClip, true);
                         }
 
                         break;
 
-                    case Warnings.TakeoffError:
-                        SoundManager.instance.PlayAudio(TakeoffErrorClip, true);
+                    case DroneEvent.TakeoffError:
+                        SoundManager.instance.PlayEffect(TakeoffErrorClip, true);
                         break;
 
-                    case Warnings.StartRacing:
+                    case DroneEvent.StartRacing:
 
                         // Same game-mode rule as the text: modes "1" and "3" get the flight clip.
                         if (GameStateManager.gameMode == "3" || GameStateManager.gameMode == "1")
                         {
-                            SoundManager.instance.PlayAudio(startFlightClip, true);
+                            SoundManager.instance.PlayEffect(startFlightClip, true);
                         }
                         else
                         {
-                            SoundManager.instance.PlayAudio(StartRacingClip, true);
+                            SoundManager.instance.PlayEffect(StartRacingClip, true);
                         }
 
                         break;
-                    case Warnings.CheckShields:
-                        SoundManager.instance.PlayAudio(CheckShieldsClip, true);
+                    case DroneEvent.CheckShields:
+                        SoundManager.instance.PlayEffect(CheckShieldsClip, true);
                         break;
-                    case Warnings.BoundaryWarning:
-                        SoundManager.instance.PlayAudio(BoundaryWarningClip, true);
+                    case DroneEvent.BoundaryWarning:
+                        SoundManager.instance.PlayEffect(BoundaryWarningClip, true);
                         break;
-                    case Warnings.BoundaryCrossed:
-                        SoundManager.instance.PlayAudio(BoundaryCrossedClip, true);
+                    case DroneEvent.BoundaryCrossed:
+                        SoundManager.instance.PlayEffect(BoundaryCrossedClip, true);
                         break;
-                    case Warnings.RingHit:
-                        SoundManager.instance.PlayAudio(RingHitClip, true);
+                    case DroneEvent.RingHit:
+                        SoundManager.instance.PlayEffect(RingHitClip, true);
                         break;
-                    case Warnings.RaceCompleted:
-                        SoundManager.instance.PlayAudio(RaceCompletedClip, true);
+                    case DroneEvent.RaceCompleted:
+                        SoundManager.instance.PlayEffect(RaceCompletedClip, true);
                         break;
 
-                    case Warnings.RaceFailed:
+                    case DroneEvent.RaceFailed:
                         if (GameStateManager.gameMode == "3" || GameStateManager.gameMode == "1")
                         {
-                            SoundManager.instance.PlayAudio(FlightEndedClip, true);
+                            SoundManager.instance.PlayEffect(FlightEndedClip, true);
                         }
                         else
                         {
-                            SoundManager.instance.PlayAudio(RaceFailedClip, true);
+                            SoundManager.instance.PlayEffect(RaceFailedClip, true);
                         }
 
                         break;
-                    case Warnings.ReturningToBase:
+                    case DroneEvent.ReturningToBase:
                         if (ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
                         {
-                            SoundManager.instance.PlayAudio(ReturningToBaseClip, true);
+                            SoundManager.instance.PlayEffect(ReturningToBaseClip, true);
                         }
                         else
                         {
-                            SoundManager.instance.PlayAudio(EndSessionClip, true);
+                            SoundManager.instance.PlayEffect(EndSessionClip, true);
                         }
 
                         break;
-                    case Warnings.MoveintoBox:
-                        SoundManager.instance.PlayAudio(MoveIntoBoxClip, true);
+                    case DroneEvent.MoveintoBox:
+                        SoundManager.instance.PlayEffect(MoveIntoBoxClip, true);
                         break;
-                    case Warnings.ScanStarted:
-                        SoundManager.instance.PlayAudio(ScanStartedClip, true);
+                    case DroneEvent.ScanStarted:
+                        SoundManager.instance.PlayEffect(ScanStartedClip, true);
                         break;
-                    case Warnings.ScanStopped:
-                        SoundManager.instance.PlayAudio(ScanStoppedClip, true);
+                    case DroneEvent.ScanStopped:
+                        SoundManager.instance.PlayEffect(ScanStoppedClip, true);
                         break;
-                    case Warnings.CaputurePhoto:
-                        SoundManager.instance.PlayAudio(CapturingImageClip, true);
+                    case DroneEvent.CaputurePhoto:
+                        SoundManager.instance.PlayEffect(CapturingImageClip, true);
                         break;
-                    case Warnings.CaputurePhotoMulti:
-                        SoundManager.instance.PlayAudio(CapturingMultipleImagesClip, true);
+                    case DroneEvent.CaputurePhotoMulti:
+                        SoundManager.instance.PlayEffect(CapturingMultipleImagesClip, true);
                         break;
-                    case Warnings.CaputurePhotoMultiStop:
-                        SoundManager.instance.PlayAudio(StoppingMultipleImagesClip, true);
+                    case DroneEvent.CaputurePhotoMultiStop:
+                        SoundManager.instance.PlayEffect(StoppingMultipleImagesClip, true);
                         break;
-                    case Warnings.RecardingVideoStared:
-                        SoundManager.instance.PlayAudio(VideoRecordingStartedClip, true);
+                    case DroneEvent.RecardingVideoStared:
+                        SoundManager.instance.PlayEffect(VideoRecordingStartedClip, true);
                         break;
-                    case Warnings.RecardingVideoStopped:
-                        SoundManager.instance.PlayAudio(VideoRecordingStoppedClip, true);
+                    case DroneEvent.RecardingVideoStopped:
+                        SoundManager.instance.PlayEffect(VideoRecordingStoppedClip, true);
                         break;
-                    case Warnings.ReferencePointSet:
-                        SoundManager.instance.PlayAudio(ReferencePointSetClip, true);
+                    case DroneEvent.ReferencePointSet:
+                        SoundManager.instance.PlayEffect(ReferencePointSetClip, true);
                         break;
-                    case Warnings.ReferencePointRemoved:
-                        SoundManager.instance.PlayAudio(ReferencePointRemovedClip, true);
+                    case DroneEvent.ReferencePointRemoved:
+                        SoundManager.instance.PlayEffect(ReferencePointRemovedClip, true);
                         break;
-                    case Warnings.AutoFlyStart:
-                        SoundManager.instance.PlayAudio(AutoFlyStartClip, true);
+                    case DroneEvent.AutoFlyStart:
+                        SoundManager.instance.PlayEffect(AutoFlyStartClip, true);
                         break;
-                    case Warnings.AutoFlyStop:
-                        SoundManager.instance.PlayAudio(AutoFlyStopClip, true);
+                    case DroneEvent.AutoFlyStop:
+                        SoundManager.instance.PlayEffect(AutoFlyStopClip, true);
                         break;
-                    case Warnings.AutoFlyDestReached:
-                        SoundManager.instance.PlayAudio(DestinationReachedClip, true);
+                    case DroneEvent.AutoFlyDestReached:
+                        SoundManager.instance.PlayEffect(DestinationReachedClip, true);
                         break;
-                    case Warnings.CapturePhotoError:
-                        SoundManager.instance.PlayAudio(CaptureImageErrorClip, true);
+                    case DroneEvent.CapturePhotoError:
+                        SoundManager.instance.PlayEffect(CaptureImageErrorClip, true);
                         break;
-                    case Warnings.NoMediaCard:
-                        SoundManager.instance.PlayAudio(MediaStorageOptionFailedClip, true);
+                    case DroneEvent.NoMediaCard:
+                        SoundManager.instance.PlayEffect(MediaStorageOptionFailedClip, true);
                         break;
-                    case Warnings.RecardingVideoStartError:
-                        SoundManager.instance.PlayAudio(StartVideoRecordingErrorClip, true);
+                    case DroneEvent.RecardingVideoStartError:
+                        SoundManager.instance.PlayEffect(StartVideoRecordingErrorClip, true);
                         break;
-                    case Warnings.RecardingVideoStopError:
-                        SoundManager.instance.PlayAudio(StopVideoRecordingErrorClip, true);
+                    case DroneEvent.RecardingVideoStopError:
+                        SoundManager.instance.PlayEffect(StopVideoRecordingErrorClip, true);
                         break;
 
-                    case Warnings.MissionLoading:
-                        SoundManager.instance.PlayAudio(missionLoadingClip, true);
+                    case DroneEvent.MissionLoading:
+                        SoundManager.instance.PlayEffect(missionLoadingClip, true);
                         break;
-                    case Warnings.MissionLoaded:
-                        SoundManager.instance.PlayAudio(missionLoadedClip, true);
+                    case DroneEvent.MissionLoaded:
+                        SoundManager.instance.PlayEffect(missionLoadedClip, true);
                         break;
-                    case Warnings.MissionLoadError:
-                        SoundManager.instance.PlayAudio(missionLoadErrorClip, true);
+                    case DroneEvent.MissionLoadError:
+                        SoundManager.instance.PlayEffect(missionLoadErrorClip, true);
                         // Tags with no case here, PASSING among them, are shown without audio.
                         break;
                 }
@@ -541,10 +541,10 @@ public class WarningMessages : MonoBehaviour
 public class WarningMessage
 {
     public string Text;
-    public MessageType MessageType;
+    public SignalColor MessageType;
     public float Duration;
     /// <summary>
     /// Used for duplicate checks, for replacing PASSING messages and for choosing the audio clip.
     /// </summary>
-    public Warnings Tag;
+    public DroneEvent Tag;
 }

@@ -49,11 +49,11 @@ public class WeaponSelection : MonoBehaviour
         laserSelect.gameObject.AddComponent<EventTrigger>().triggers.Add(NetworkUtils.CreateTriggerEntry(EventTriggerType.PointerDown, OnLaserSelected));
         missileSelect.gameObject.AddComponent<EventTrigger>().triggers.Add(NetworkUtils.CreateTriggerEntry(EventTriggerType.PointerDown, OnMissileSelected));
         flareSelect.gameObject.AddComponent<EventTrigger>().triggers.Add(NetworkUtils.CreateTriggerEntry(EventTriggerType.PointerDown, OnFlareSelected));
-        SmartfoxManager.instance.onWeaponSelectionEvent += OnWeaponSelectedEvent;
+        SmartfoxManager.instance.onSelectedWeapon += OnWeaponSelectedEvent;
     }
     void OnDestroy()
     {
-        SmartfoxManager.instance.onWeaponSelectionEvent -= OnWeaponSelectedEvent;
+        SmartfoxManager.instance.onSelectedWeapon -= OnWeaponSelectedEvent;
     }
 
     void Update()
@@ -96,7 +96,7 @@ public class WeaponSelection : MonoBehaviour
         weaponSelected = WeaponType.Lazer;
         laserSelect.isOn = true;
         NotifyWeaponSelection();
-        SoundManager.instance.PlayButtonClickedSound();   
+        SoundManager.instance.PlayButtonClick();   
     }
 
     public void OnMissileSelected()
@@ -108,7 +108,7 @@ public class WeaponSelection : MonoBehaviour
         weaponSelected = WeaponType.Missile;
         missileSelect.isOn = true;
         NotifyWeaponSelection();
-        SoundManager.instance.PlayButtonClickedSound();     
+        SoundManager.instance.PlayButtonClick();     
     }
 
     public void OnFlareSelected()
@@ -120,7 +120,7 @@ public class WeaponSelection : MonoBehaviour
         weaponSelected = WeaponType.Flare;
         flareSelect.isOn = true;
         NotifyWeaponSelection();
-        SoundManager.instance.PlayButtonClickedSound();
+        SoundManager.instance.PlayButtonClick();
     }
 
     /// <summary>

@@ -70,7 +70,7 @@ public class WeatherReport : MonoBehaviour
     {
         Debug.Log("GetWeatherReport");
 
-        string url = SmartfoxManager.instance.GetApiURL("WeatherReport", "" + SmartfoxManager.instance.myDroneLocation.FlightId);
+        string url = SmartfoxManager.instance.GetApiURL("WeatherReport", "" + SmartfoxManager.instance.myRoom.Id);
         Debug.Log("GetWeatherReport  " + url);
         using (UnityWebRequest webRequest = UnityWebRequest.Get(url))
         {
@@ -92,7 +92,7 @@ public class WeatherReport : MonoBehaviour
                 if (GameStateManager.isRacingMode)
                 {
                     // Send Weather report to Pilot
-                    SmartfoxManager.instance.sfsPublicMessages.SendRaceWeatherInfoRequest(txt);
+                    SmartfoxManager.instance.sfsPublicMessages.SendWeatherReport(txt);
                 }
 
                 weatherReport = new JSONObject(txt);

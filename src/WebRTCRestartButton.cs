@@ -13,7 +13,7 @@ public class WebRTCRestartButton : MonoBehaviour
         {
             if (CockpitLoader.webRTCPlayer != null)
             {
-                SoundManager.instance.PlayClickSound();
+                SoundManager.instance.PlayButtonClick();
                 CockpitLoader.webRTCPlayer.ResetWatch();
             }
         });

@@ -71,8 +71,8 @@ public class ZoomControl : MonoBehaviour
 
 				resetObject.GetComponent<Button> ().onClick.AddListener (OnZoomReset);
 			
-				RalveLixInputManager.onToggleMovementEvent += OnToggleMovementEvent;
-				RalveLixInputManager.onAction1 += OnAction1;
+				RalveLixInputManager.StickModeToggled += OnToggleMovementEvent;
+				RalveLixInputManager.ButtonOnePressed += OnAction1;
 				var missionStepsProp = Network.client.mySelf.GetVariable ("missionsteps");
 				if (missionStepsProp != null)
 				{
@@ -102,8 +102,8 @@ public class ZoomControl : MonoBehaviour
         {
 			if(!GameData.isARMode)
 			{
-                RalveLixInputManager.onToggleMovementEvent -= OnToggleMovementEvent;
-                RalveLixInputManager.onAction1 -= OnAction1;
+                RalveLixInputManager.StickModeToggled -= OnToggleMovementEvent;
+                RalveLixInputManager.ButtonOnePressed -= OnAction1;
                 Network.client.mySelf.RemoveVariableSetEvent("feautures", OnFeautureHintsProps);
             }
         }

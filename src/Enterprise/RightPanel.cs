@@ -37,7 +37,7 @@ namespace Enterprise
             if (main != null)
             {
                 referenceSetButton= main.AddComponent<ToggleButton>();
-                referenceSetButton.SetImage("reference_set_button.png", "reference_set__done_button.png", "reference_set_button_gp.png", "reference_set__done_button_gp.png");
+                referenceSetButton.LoadSprites("reference_set_button.png", "reference_set__done_button.png", "reference_set_button_gp.png", "reference_set__done_button_gp.png");
                
                 // Observers get the button image but no click handler, so they see the state
                 // without being able to change it.
@@ -48,7 +48,7 @@ namespace Enterprise
 
                 // The initial state comes from the manager's cached flag, because later changes
                 // only arrive as events.
-                referenceSetButton.isOn = SmartfoxManager.instance.isRefPointSet;
+                referenceSetButton.IsOn = SmartfoxManager.instance.isRefPointSet;
                 Debug.Log("basic mode " + StToClient.basicMode.ToString());
                 // In basic mode the reference button is hidden. Its handlers below return early
                 // for the same reason.
@@ -81,7 +81,7 @@ namespace Enterprise
             if (main != null)
             {
                 photoButton = main.AddComponent<ToggleButton>();
-                photoButton.SetImage("take_picture_button.png", "taking_picture_button.png", "take_picture_button_gp.png", "taking_picture_button_gp.png");
+                photoButton.LoadSprites("take_picture_button.png", "taking_picture_button.png", "take_picture_button_gp.png", "taking_picture_button_gp.png");
                 if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnPhotoClicked);
@@ -91,7 +91,7 @@ namespace Enterprise
             if (main != null)
             {
                 photoMultiButton = main.AddComponent<ToggleButton>();
-                photoMultiButton.SetImage("take_single_picture_multi_button.png", "take_single_picture_multi_active_button.png", "take_picture_multi_button_gp.png", "take_single_picture_multi_button.png");
+                photoMultiButton.LoadSprites("take_single_picture_multi_button.png", "take_single_picture_multi_active_button.png", "take_picture_multi_button_gp.png", "take_single_picture_multi_button.png");
                 if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnPhotoMultiClicked);
@@ -107,7 +107,7 @@ namespace Enterprise
             if (main != null)
             {
                 recordButton = main.AddComponent<ToggleButton>();
-                recordButton.SetImage("start_recording_button.png", "stop_recording_button.png","start_recording_button_gp.png", "stop_recording_button_gp.png");
+                recordButton.LoadSprites("start_recording_button.png", "stop_recording_button.png","start_recording_button_gp.png", "stop_recording_button_gp.png");
                 if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnRecordVideoClicked);
@@ -118,10 +118,10 @@ namespace Enterprise
             if (main != null)
             {
                 panoramaButton = main.AddComponent<ToggleButton>();
-                panoramaButton.SetImage("panorama_button.png", "panorama_button_stop.png", "panorama_button_gp.png", "panorama_button_gp_stop.png");
+                panoramaButton.LoadSprites("panorama_button.png", "panorama_button_stop.png", "panorama_button_gp.png", "panorama_button_gp_stop.png");
                 // Panorama gets no click listener here, so OnPanoramaClicked must be hooked up
                 // elsewhere to run.
-                panoramaButton.SetDisabledImage("panorama_button_disabled.png", false);
+                panoramaButton.LoadDisabledSprite("panorama_button_disabled.png", false);
             }
 
             main = transform.Find("ReferenceSet/RadiusfText")?.gameObject;
@@ -214,7 +214,7 @@ namespace Enterprise
                 return;
             // The button reflects the server state and does not send anything, unlike the click
             // handler.
-            referenceSetButton.isOn = isSet;
+            referenceSetButton.IsOn = isSet;
             scanButton.SetStatus(isSet);
         }
 
@@ -229,7 +229,7 @@ namespace Enterprise
         {
             // Only status 1 counts as recording. Any other value shows the record button as off.
             bool newStatus = status == 1;
-            recordButton.isOn = newStatus;
+            recordButton.IsOn = newStatus;
             StToClient.isMediaSharingEnabled = newStatus;
         }
 
@@ -249,8 +249,8 @@ namespace Enterprise
             Debug.Log("OnReferenceSetClicked"); 
             // Flip first, then send a set or clear to match the new state. The position sent is
             // the manager's last known longitude and latitude.
-            referenceSetButton.isOn = !referenceSetButton.isOn;
-            if (referenceSetButton.isOn)
+            referenceSetButton.IsOn = !referenceSetButton.IsOn;
+            if (referenceSetButton.IsOn)
             {
                 SmartfoxManager.instance.sfsPublicMessages.RefPointSend(SmartfoxManager.instance.current_longitude, SmartfoxManager.instance.current_latitude);
             }
@@ -258,7 +258,7 @@ namespace Enterprise
             {
                 SmartfoxManager.instance.sfsPublicMessages.RefPointClear();
             }
-            SoundManager.instance.PlayOnClickGenericButtonSfx();
+            SoundManager.instance.PlayButtonClick();
         }
 
         public void OnScanClicked()
@@ -271,13 +271,13 @@ namespace Enterprise
                                                                                                 SmartfoxManager.instance.sfsPublicMessages.ScanButtonClick();
                                                                                     },
                                                                                     () => {});
-            SoundManager.instance.PlayOnClickGenericButtonSfx();
+            SoundManager.instance.PlayButtonClick();
         }
 
         public void OnPhotoClicked()
         {
-            SoundManager.instance.PlayOnClickGenericButtonSfx();
-            photoButton.VibrateOnce();
+            SoundManager.instance.PlayButtonClick();
+            photoButton.PressButton();
             SmartfoxManager.instance.sfsPublicMessages.TakePhoto();
             Debug.Log("take photo");
         }
@@ -285,14 +285,14 @@ namespace Enterprise
         {
             // The new on/off state is sent, so the server gets the desired state rather than a
             // plain toggle request.
-            photoMultiButton.isOn = !photoMultiButton.isOn;
-            SoundManager.instance.PlayOnClickGenericButtonSfx();
-            SmartfoxManager.instance.sfsPublicMessages.TakePhotoMulti(photoMultiButton.isOn);
+            photoMultiButton.IsOn = !photoMultiButton.IsOn;
+            SoundManager.instance.PlayButtonClick();
+            SmartfoxManager.instance.sfsPublicMessages.TakePhotoMulti(photoMultiButton.IsOn);
             Debug.Log("take photo");
         }
         void OnPhotoMultiChange(bool status)
         {
-            photoMultiButton.isOn = status;
+            photoMultiButton.IsOn = status;
             StToClient.isMediaSharingEnabled = status;
         }
       
@@ -301,17 +301,17 @@ namespace Enterprise
             Debug.Log("OnRecordVideoClicked");
             // The visual is flipped locally. VideoRecord sends no state, and OnMediaStatusChange
             // later overwrites the visual with the server's state.
-            recordButton.isOn = !recordButton.isOn;
+            recordButton.IsOn = !recordButton.IsOn;
             SmartfoxManager.instance.sfsPublicMessages.VideoRecord();
-            SoundManager.instance.PlayOnClickGenericButtonSfx();
+            SoundManager.instance.PlayButtonClick();
         }
 
         public void OnPanoramaClicked()
         {
             Debug.Log("OnPanoramaClicked");
-            panoramaButton.isOn = !panoramaButton.isOn;
+            panoramaButton.IsOn = !panoramaButton.IsOn;
             SmartfoxManager.instance.sfsPublicMessages.Panorama();
-            SoundManager.instance.PlayOnClickGenericButtonSfx();
+            SoundManager.instance.PlayButtonClick();
         }
     }
 }

@@ -115,7 +115,7 @@ namespace Network
             dataObj.PutUtfString("mode", mode);
             // Reports whether the menu is enabled on this client at send time.
             dataObj.PutBool("jsonMenu", JsonUI.Menu.menuEnabled);
-            SmartfoxManager.instance.SendPublicMessage("controllers", dataObj);
+            SmartfoxManager.instance.sendCommand("controllers", dataObj);
 
         }
 

@@ -73,7 +73,7 @@ namespace Network
             }
 
             UnityEngine.Debug.Log("Haptics  " + sfsObj.ToJson());
-            SmartfoxManager.instance.SendMessageToTargetRoomNormally("haptics", sfsObj);
+            SmartfoxManager.instance.sendCommand("haptics", sfsObj);
         }
 
         public static void SendLeftHaptics()
@@ -93,7 +93,7 @@ namespace Network
             }
 
             UnityEngine.Debug.Log("Haptics  " + sfsObj.ToJson());
-            SmartfoxManager.instance.SendMessageToTargetRoomNormally("haptics", sfsObj);
+            SmartfoxManager.instance.sendCommand("haptics", sfsObj);
         }
 
         struct Haptic

@@ -26,7 +26,7 @@ namespace Network
         public override void SendTest()
         {
             Debug.Log("test message sent");
-            SmartfoxManager.instance.SendPublicMessage(handlerName);
+            SmartfoxManager.instance.sendPublicCommand(handlerName);
         }
     }
 }

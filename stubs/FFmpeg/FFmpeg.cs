@@ -11,7 +11,9 @@ namespace FFmpeg.AutoGen
 {
     public enum AVSampleFormat { AV_SAMPLE_FMT_FLT = 3 }
 
-    public enum AVPixelFormat { }
+    public enum AVPixelFormat { AV_PIX_FMT_YUV420P = 0, AV_PIX_FMT_RGBA = 26 }
+
+    public enum AVMediaType { AVMEDIA_TYPE_VIDEO = 0, AVMEDIA_TYPE_AUDIO = 1 }
 
     public enum AVCodecID { }
 
@@ -25,8 +27,13 @@ namespace FFmpeg.AutoGen
 
     public unsafe struct AVFrame
     {
+        public sbyte* data0, data1, data2, data3, data4, data5, data6, data7;
+        public fixed int linesize[8];
         public sbyte** extended_data;
+        public int width;
+        public int height;
         public int nb_samples;
+        public int format;
         public int sample_rate;
         public int channels;
     }
@@ -37,22 +44,34 @@ namespace FFmpeg.AutoGen
         public int stream_index;
     }
 
-    public struct AVStream
+    public unsafe struct AVStream
     {
+        public AVCodecContext* codec;
         public AVRational time_base;
         public AVRational avg_frame_rate;
     }
 
-    public struct AVFormatContext
+    /// <summary>FFmpeg calls callback(opaque) during blocking I/O; a nonzero result aborts it.</summary>
+    public unsafe struct AVIOInterruptCB
     {
+        public IntPtr callback;
+        public void* opaque;
+    }
+
+    public unsafe struct AVFormatContext
+    {
+        public AVStream** streams;
         /// <summary>In microseconds.</summary>
         public long duration;
+        public AVIOInterruptCB interrupt_callback;
     }
 
     public struct AVCodecContext
     {
+        public AVCodecID codec_id;
         public int width;
         public int height;
+        public AVPixelFormat pix_fmt;
         public int sample_rate;
         public int channels;
         public AVSampleFormat sample_fmt;
@@ -67,6 +86,7 @@ namespace FFmpeg.AutoGen
 
     // Opaque native types: only pointers to them are passed around.
     public struct AVInputFormat { }
+    public struct AVCodec { }
     public struct AVDictionary { }
     public struct AVOption { }
     public struct AVBuffer { }
@@ -80,11 +100,14 @@ namespace FFmpeg.AutoGen
     {
         const int ENOENT = 2, EINVAL = 22;
         const int AVERROR_EOF = -('E' | 'O' << 8 | 'F' << 16 | ' ' << 24);
+        const int AVERROR_STREAM_NOT_FOUND = -(0xF8 | 'S' << 8 | 'T' << 16 | 'R' << 24);
+        public const int SWS_BILINEAR = 2;
         static readonly Dictionary<int, string> Messages = new Dictionary<int, string>
         {
             [-ENOENT] = "No such file or directory",
             [-EINVAL] = "Invalid argument",
             [AVERROR_EOF] = "End of file",
+            [AVERROR_STREAM_NOT_FOUND] = "Stream not found",
         };
         static readonly HashSet<IntPtr> allocated = new HashSet<IntPtr>();
 
@@ -119,6 +142,12 @@ namespace FFmpeg.AutoGen
             *s = null;
         }
 
+        public static int avformat_find_stream_info(AVFormatContext* ic, AVDictionary** options) => -EINVAL;
+
+        /// <summary>No stream is ever found: *decoder_ret is left as it is.</summary>
+        public static int av_find_best_stream(AVFormatContext* ic, AVMediaType type, int wanted_stream_nb, int related_stream, AVCodec** decoder_ret, int flags)
+            => AVERROR_STREAM_NOT_FOUND;
+
         /// <summary>Writes the message of an error code into errbuf; returns a negative value for an unknown code
         /// (with a generic message written).</summary>
         public static int av_strerror(int errnum, sbyte* errbuf, ulong errbuf_size)
@@ -146,6 +175,10 @@ namespace FFmpeg.AutoGen
                 Marshal.FreeHGlobal((IntPtr)ptr);
         }
 
+        public static void* av_malloc(ulong size) => Alloc((int)size);
+
+        public static AVFrame* av_frame_alloc() => (AVFrame*)Alloc(sizeof(AVFrame));
+
         public static void av_init_packet(AVPacket* pkt)
         {
             *pkt = default;
@@ -169,9 +202,22 @@ namespace FFmpeg.AutoGen
             return -EINVAL;
         }
 
+        public static int avcodec_decode_video2(AVCodecContext* avctx, AVFrame* picture, int* got_picture_ptr, AVPacket* avpkt)
+        {
+            if (got_picture_ptr != null)
+                *got_picture_ptr = 0;
+            return -EINVAL;
+        }
+
+        public static int avcodec_open2(AVCodecContext* avctx, AVCodec* codec, AVDictionary** options) => -EINVAL;
         public static void avcodec_flush_buffers(AVCodecContext* avctx) { }
         public static int avcodec_close(AVCodecContext* avctx) => 0;
         public static AVHWAccel* av_hwaccel_next(AVHWAccel* hwaccel) => null;
+
+        public static SwsContext* sws_getContext(int srcW, int srcH, AVPixelFormat srcFormat, int dstW, int dstH, AVPixelFormat dstFormat,
+            int flags, void* srcFilter, void* dstFilter, double* param) => null;
+
+        public static int sws_scale(SwsContext* c, sbyte** srcSlice, int* srcStride, int srcSliceY, int srcSliceH, sbyte** dst, int* dstStride) => -EINVAL;
         public static void sws_freeContext(SwsContext* swsContext) { }
 
         public static long av_frame_get_best_effort_timestamp(AVFrame* frame) => long.MinValue;
@@ -188,6 +234,54 @@ namespace FFmpeg.AutoGen
                 size = (size + align - 1) / align * align;
             if (linesize != null)
                 *linesize = size;
+            return size;
+        }
+
+        /// <summary>Line sizes and line counts of the planes of an image, rows padded to align bytes; only packed
+        /// RGBA and planar YUV 4:2:0 are known. Returns the number of planes, 0 for another format or size.</summary>
+        static int ImagePlanes(AVPixelFormat pix_fmt, int width, int height, int align, int* linesize, int* lines)
+        {
+            if (width <= 0 || height <= 0)
+                return 0;
+            align = Math.Max(align, 1);
+            if (pix_fmt == AVPixelFormat.AV_PIX_FMT_RGBA)
+            {
+                linesize[0] = (width * 4 + align - 1) / align * align;
+                lines[0] = height;
+                return 1;
+            }
+            if (pix_fmt != AVPixelFormat.AV_PIX_FMT_YUV420P)
+                return 0;
+            linesize[0] = (width + align - 1) / align * align;
+            linesize[1] = linesize[2] = ((width + 1) / 2 + align - 1) / align * align;
+            lines[0] = height;
+            lines[1] = lines[2] = (height + 1) / 2;
+            return 3;
+        }
+
+        public static int av_image_get_buffer_size(AVPixelFormat pix_fmt, int width, int height, int align)
+        {
+            int* linesize = stackalloc int[3], lines = stackalloc int[3];
+            int planes = ImagePlanes(pix_fmt, width, height, align, linesize, lines), size = 0;
+            if (planes == 0)
+                return -EINVAL;
+            for (var i = 0; i < planes; i++)
+                size += linesize[i] * lines[i];
+            return size;
+        }
+
+        /// <summary>Points dst_data at the planes of an image laid out one after another in src; returns its size.</summary>
+        public static int av_image_fill_arrays(sbyte** dst_data, int* dst_linesize, sbyte* src, AVPixelFormat pix_fmt, int width, int height, int align)
+        {
+            int* lines = stackalloc int[3];
+            int planes = ImagePlanes(pix_fmt, width, height, align, dst_linesize, lines), size = 0;
+            if (planes == 0)
+                return -EINVAL;
+            for (var i = 0; i < planes; i++)
+            {
+                dst_data[i] = src + size;
+                size += dst_linesize[i] * lines[i];
+            }
             return size;
         }
 

@@ -296,6 +296,8 @@ namespace UnityEngine
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera") && c.isActiveAndEnabled);
         public static Camera current => main;
         public static Camera[] allCameras => FindObjectsOfType<Camera>();
+        public float stereoSeparation = 0.022f;
+        public static float HorizontalToVerticalFieldOfView(float h, float aspect) => 2f * Mathf.Atan(Mathf.Tan(h * Mathf.Deg2Rad / 2f) / aspect) * Mathf.Rad2Deg;
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth, aspect = 16f / 9f;
         public bool orthographic;
         public Color backgroundColor = Color.black;
@@ -359,6 +361,7 @@ namespace UnityEngine
         public static void Blit(Texture s, RenderTexture d) { }
         public static void Blit(Texture s, RenderTexture d, Material m) { }
         public static void CopyTexture(Texture s, Texture d) { }
+        public static void ExecuteCommandBuffer(Rendering.CommandBuffer b) { }
     }
     public static class GL { public static void InvalidateState() { } public static void IssuePluginEvent(IntPtr f, int e) { } public static void Clear(bool d, bool c, Color col) { } }
     public static class Gizmos { public static Color color; public static void DrawLine(Vector3 a, Vector3 b) { } public static void DrawSphere(Vector3 c, float r) { } public static void DrawWireSphere(Vector3 c, float r) { } public static void DrawWireCube(Vector3 c, Vector3 s) { } public static void DrawCube(Vector3 c, Vector3 s) { } public static void DrawRay(Vector3 a, Vector3 d) { } }
@@ -592,7 +595,7 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public bool isStopped => !isPlaying;
         public bool isEmitting => isPlaying;
-        public int particleCount => 0;
+        public int particleCount => particles.Length;
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule();
         public ShapeModule shape => new ShapeModule();
@@ -600,6 +603,11 @@ namespace UnityEngine
         public Color startColor = Color.white;
         public bool loop = true;
         internal MinMaxCurve simulationSpeed = 1f;
+        Particle[] particles = new Particle[0];
+        public struct Particle { public Vector3 position, velocity, rotation3D; public float startSize, remainingLifetime, startLifetime, rotation; public Color32 startColor; }
+        public void SetParticles(Particle[] p, int size) { particles = new Particle[size]; Array.Copy(p, particles, size); }
+        public void SetParticles(Particle[] p) => SetParticles(p, p.Length);
+        public int GetParticles(Particle[] p) { int n = Math.Min(p.Length, particles.Length); Array.Copy(particles, p, n); return n; }
         public void Play() { isPlaying = true; }
         public void Play(bool withChildren) { isPlaying = true; }
         public void Stop() { isPlaying = false; }
@@ -703,7 +711,20 @@ namespace UnityEngine.Rendering
     public enum IndexFormat { UInt16, UInt32 }
     public enum CameraEvent { BeforeDepthTexture, AfterDepthTexture, BeforeForwardOpaque, AfterForwardOpaque, BeforeImageEffects, AfterImageEffects, AfterEverything }
     public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
-    public class CommandBuffer { public string name; public void Clear() { } public void Blit(Texture s, RenderTargetIdentifier d) { } public void IssuePluginEvent(IntPtr f, int e) { } public void Release() { } }
+    public class CommandBuffer
+    {
+        public string name;
+        public void Clear() { }
+        public void Blit(Texture s, RenderTargetIdentifier d) { }
+        public void IssuePluginEvent(IntPtr f, int e) { }
+        public void Release() { }
+        public void SetViewMatrix(Matrix4x4 m) { }
+        public void SetProjectionMatrix(Matrix4x4 m) { }
+        public void SetRenderTarget(RenderTargetIdentifier t) { }
+        public void ClearRenderTarget(bool depth, bool color, Color c) { }
+        public void DrawMesh(Mesh mesh, Matrix4x4 m, Material mat) { }
+        public void DrawRenderer(Renderer r, Material mat) { }
+    }
     public struct RenderTargetIdentifier { public static implicit operator RenderTargetIdentifier(Texture t) => new RenderTargetIdentifier(); public RenderTargetIdentifier(BuiltinRenderTextureType t) { } }
     public enum BuiltinRenderTextureType { CameraTarget = -2, CurrentActive = 1 }
     public class Volume : Behaviour { public float weight = 1f; public VolumeProfile profile, sharedProfile; }
@@ -735,4 +756,39 @@ namespace UnityEngine.Audio
     }
     public class AudioMixerGroup : Object { public AudioMixer audioMixer; }
     public class AudioMixerSnapshot : Object { public void TransitionTo(float t) { } }
+}
+
+namespace UnityEngine.Rendering.Universal
+{
+    public enum CameraRenderType { Base, Overlay }
+    public class UniversalAdditionalCameraData : Component
+    {
+        public List<Camera> cameraStack = new List<Camera>();
+        public CameraRenderType renderType;
+        public bool renderPostProcessing, renderShadows = true;
+    }
+    public static class CameraExtensions
+    {
+        public static UniversalAdditionalCameraData GetUniversalAdditionalCameraData(this Camera camera) =>
+            camera.GetComponent<UniversalAdditionalCameraData>() ?? camera.gameObject.AddComponent<UniversalAdditionalCameraData>();
+    }
+}
+
+namespace UnityEngine
+{
+    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorMode { Auto, ForceSoftware }
+    public static class Cursor
+    {
+        public static bool visible = true;
+        public static CursorLockMode lockState;
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode mode) { }
+    }
+    public static class ScreenCapture
+    {
+        /// <summary>Nothing is drawn: the file holds a blank picture of the screen's size.</summary>
+        public static void CaptureScreenshot(string path) => System.IO.File.WriteAllBytes(path, new Texture2D(Screen.width, Screen.height).EncodeToPNG());
+        public static void CaptureScreenshot(string path, int superSize) => CaptureScreenshot(path);
+        public static Texture2D CaptureScreenshotAsTexture() => new Texture2D(Screen.width, Screen.height);
+    }
 }

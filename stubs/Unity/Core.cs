@@ -226,3 +226,17 @@ namespace UnityEngine
     }
     public class ResourceRequest : AsyncOperation { public Object asset; }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Stand-in for Unity's JsonUtility: public fields to and from JSON (System.Text.Json).</summary>
+    public static class JsonUtility
+    {
+        static readonly System.Text.Json.JsonSerializerOptions options = new System.Text.Json.JsonSerializerOptions { IncludeFields = true };
+        public static string ToJson(object obj) => obj == null ? "" : System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), options);
+        public static string ToJson(object obj, bool prettyPrint) =>
+            obj == null ? "" : System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), new System.Text.Json.JsonSerializerOptions(options) { WriteIndented = prettyPrint });
+        public static T FromJson<T>(string json) => System.Text.Json.JsonSerializer.Deserialize<T>(json, options);
+        public static object FromJson(string json, Type type) => System.Text.Json.JsonSerializer.Deserialize(json, type, options);
+    }
+}

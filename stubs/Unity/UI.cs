@@ -46,6 +46,12 @@ namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
     {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void OnRectTransformDimensionsChange() { }
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 

@@ -17,8 +17,12 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>();
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
+        /// <summary>The vertices of the last rebuild: what OnPopulateMesh made of the graphic.</summary>
+        public readonly VertexHelper vertices = new VertexHelper();
+        protected override void OnEnable() => SetAllDirty();
+        protected virtual void OnPopulateMesh(VertexHelper vh) => vh.Clear();
+        public virtual void SetAllDirty() => SetVerticesDirty();
+        public virtual void SetVerticesDirty() { if (isActiveAndEnabled) OnPopulateMesh(vertices); }
         public virtual void SetMaterialDirty() { }
         public virtual void SetLayoutDirty() { }
         public virtual void SetNativeSize() { }
@@ -26,6 +30,29 @@ namespace UnityEngine.UI
         public void CrossFadeColor(Color target, float duration, bool ignoreTimeScale, bool useAlpha) { color = target; }
     }
     public abstract class MaskableGraphic : Graphic { }
+
+    public class VertexHelper
+    {
+        readonly List<UIVertex> verts = new List<UIVertex>();
+        readonly List<int> indices = new List<int>();
+        public int currentVertCount => verts.Count;
+        public int currentIndexCount => indices.Count;
+        public void Clear() { verts.Clear(); indices.Clear(); }
+        public void AddVert(UIVertex v) => verts.Add(v);
+        public void AddVert(Vector3 position, Color32 color, Vector2 uv0) => verts.Add(new UIVertex { position = position, color = color, uv0 = uv0 });
+        public void AddTriangle(int a, int b, int c) { indices.Add(a); indices.Add(b); indices.Add(c); }
+        public void PopulateUIVertex(ref UIVertex v, int i) => v = verts[i];
+        public void SetUIVertex(UIVertex v, int i) => verts[i] = v;
+        public void FillMesh(Mesh mesh)
+        {
+            mesh.Clear();
+            mesh.vertices = verts.Select(v => v.position).ToArray();
+            mesh.colors32 = verts.Select(v => v.color).ToArray();
+            mesh.uv = verts.Select(v => (Vector2)(Vector3)v.uv0).ToArray();
+            mesh.triangles = indices.ToArray();
+        }
+    }
+
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum HorizontalWrapMode { Wrap, Overflow }
@@ -326,6 +353,13 @@ namespace UnityEngine.UI
 
 namespace UnityEngine
 {
+    public struct UIVertex
+    {
+        public Vector3 position, normal;
+        public Vector4 tangent, uv0, uv1;
+        public Color32 color;
+        public static UIVertex simpleVert => new UIVertex { color = new Color32(255, 255, 255, 255), normal = Vector3.back };
+    }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     [Serializable] public class RectOffset { public int left, right, top, bottom; public RectOffset() { } public RectOffset(int l, int r, int t, int b) { left = l; right = r; top = t; bottom = b; } public int horizontal => left + right; public int vertical => top + bottom; }
 }

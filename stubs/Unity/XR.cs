@@ -79,6 +79,13 @@ namespace UnityEngine.XR
             return true;
         }
 
+        public bool SendHapticBuffer(uint channel, byte[] buffer)
+        {
+            if (!isValid) return false;
+            state.lastImpulse = (channel, buffer.Length > 0 ? buffer[0] / 255f : 0f, 0f);
+            return true;
+        }
+
         /// <summary>The last haptic impulse sent to the device, for a run to read back.</summary>
         public (uint channel, float amplitude, float duration)? lastHapticImpulse => state?.lastImpulse;
     }

@@ -228,7 +228,7 @@ namespace Dissonance.Integrations.Smartfox
 
             // The id is sent before the increment, so the first packet after a room opens carries
             // 0.
-            SmartfoxManager.instance.SendDissonaceData((int)_packetId, sendData,false);
+            SmartfoxManager.instance.SendAudioCommand((int)_packetId, sendData,false);
             
             _packetId++;
         }
