@@ -20,15 +20,15 @@ public class ARDrone : DroneTransform
         SmartfoxManager.onBasestationRotation += UpdatePosition;
         SmartfoxManager.instance.onBasestationLocal += UpdateMapPosition;
         SmartfoxManager.instance.onTakeOff += OnTakeOff;
-        ControlRoomManager.SelectComponent += OnCameraChanged;
-        ControlRoomManager.DeselectComponent += OnCameraDeselected;
+        ControlRoomManager.selectMissionEvent += OnCameraChanged;
+        ControlRoomManager.selectDroneEvent += OnCameraDeselected;
     }
     private void OnDestroy() {
         SmartfoxManager.onBasestationRotation -= UpdatePosition;
         SmartfoxManager.instance.onBasestationLocal -= UpdateMapPosition;
         SmartfoxManager.instance.onTakeOff -= OnTakeOff;
-        ControlRoomManager.SelectComponent -= OnCameraChanged;
-        ControlRoomManager.DeselectComponent -= OnCameraDeselected;
+        ControlRoomManager.selectMissionEvent -= OnCameraChanged;
+        ControlRoomManager.selectDroneEvent -= OnCameraDeselected;
     }
 
     // Update is called once per frame
@@ -62,45 +62,45 @@ public class ARDrone : DroneTransform
             base.UpdatePosition(x,y,z, seatNo);
         }
     }
-    public void OnCameraChanged(ControlComponent control)
+    public void OnCameraChanged(MissionInfo control)
     {
         
         cameraSelected = true;
         double lon = 0;
         double lat = 0;
         // Values that fail to parse become 0 through TryParse.
-        double.TryParse(control.customComponent["camera_lat"].str, out lat);
-        double.TryParse(control.customComponent["camera_lng"].str, out lon);
+        double.TryParse(control.info["camera_lat"].str, out lat);
+        double.TryParse(control.info["camera_lng"].str, out lon);
         
         
         // Longitude degrees shrink by cos(latitude); at 60 degrees one degree east counts for half
         // as much.
-        var longitudeShift = Mathf.Cos ((float)Global.CenterLatitude * Mathf.Deg2Rad) ;
+        var longitudeShift = Mathf.Cos ((float)GameManager.CenterLatitude * Mathf.Deg2Rad) ;
         
         // 364173 is applied to both axes as the world units per degree.
-        float x = (float)( ( lon - Global.CenterLongitude) * longitudeShift) * 364173f;
-        float z = (float)( lat - Global.CenterLatitude) * 364173f;
+        float x = (float)( ( lon - GameManager.CenterLongitude) * longitudeShift) * 364173f;
+        float z = (float)( lat - GameManager.CenterLatitude) * 364173f;
 
         transform.localPosition = new Vector3(x,0,z);
 
         int tilt = 0;
         int camera_degrees= 0;
         
-        int.TryParse(control.customComponent["tilt"].str, out tilt);
-        int.TryParse(control.customComponent["camera_degrees"].str, out camera_degrees);
+        int.TryParse(control.info["tilt"].str, out tilt);
+        int.TryParse(control.info["camera_degrees"].str, out camera_degrees);
 
         // Tilt is pitch about X and camera_degrees is yaw about Y.
         transform.localRotation = Quaternion.Euler(tilt,camera_degrees,0f);
         
     }
-    public void OnCameraDeselected(ComponentSelection control)
+    public void OnCameraDeselected(ControlRoomMarker control)
     {
         cameraSelected = false;
 
         // Gimbal or turret
         if(control != null){
             // A null control only clears cameraSelected and keeps the previous slerp mode.
-            if(control.componentType == ControlComponentType.GIMBAL){
+            if(control.type == ESType.GIMBAL){
                 isGimbal = true;
                 rotationSimpleSlerp = true;
             }else{

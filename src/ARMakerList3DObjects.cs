@@ -30,20 +30,20 @@ public class ARMakerList3DObjects : MonoBehaviour
 		// Fixed markers are placed before the regular list; both go through AddMarkerObject.
 		RemoveHandMarkerObjects();
 		CreateARMarkerObjects();
-		ARMarkerManager.OnAddARMarker += AddMarkerObject;
-		ARMarkerManager.OnRemoveARMarker += RemoveMarker;
-		ARMarkerManager.OnSelectARMarker += SelectMarker;
-		ARMarkerManager.OnUpdateARMarker += UpdateARMarker;
-		ARMarkerManager.OnARPlaceListChange += RemoveHandMarkerObjects;
+		ARMarkerManager.markerEvent += AddMarkerObject;
+		ARMarkerManager.removeMarkerEvent += RemoveMarker;
+		ARMarkerManager.selectEvent += SelectMarker;
+		ARMarkerManager.markerMovedEvent += UpdateARMarker;
+		ARMarkerManager.markerListLoaded += RemoveHandMarkerObjects;
 	}
 
 	private void OnDestroy()
 	{
-		ARMarkerManager.OnAddARMarker -= AddMarkerObject;
-		ARMarkerManager.OnRemoveARMarker -= RemoveMarker;
-		ARMarkerManager.OnSelectARMarker -= SelectMarker;
-		ARMarkerManager.OnUpdateARMarker -= UpdateARMarker;
-		ARMarkerManager.OnARPlaceListChange -= RemoveHandMarkerObjects;
+		ARMarkerManager.markerEvent -= AddMarkerObject;
+		ARMarkerManager.removeMarkerEvent -= RemoveMarker;
+		ARMarkerManager.selectEvent -= SelectMarker;
+		ARMarkerManager.markerMovedEvent -= UpdateARMarker;
+		ARMarkerManager.markerListLoaded -= RemoveHandMarkerObjects;
 		foreach (ARMarker3DItem item in markers3D.Values)
 		{
 			if (!(item == null) && !(item.gameObject == null))
@@ -55,7 +55,7 @@ public class ARMakerList3DObjects : MonoBehaviour
 
 	private void CreateARMarkerObjects()
 	{
-		foreach (MarkerData marker in ARMarkerManager.instance.arMarkerList.Values)
+		foreach (MarkerInfo marker in ARMarkerManager.Instance.GetGPSMarkers.Values)
 		{
 			AddMarkerObject(marker);
 		}
@@ -69,50 +69,50 @@ public class ARMakerList3DObjects : MonoBehaviour
 			Object.Destroy(item.gameObject);
 		}
 		handMarkers3D.Clear();
-		foreach (MarkerData marker in ARMarkerManager.instance.fixedMarkers.Values)
+		foreach (MarkerInfo marker in ARMarkerManager.Instance.fixedMarkers.Values)
 		{
 			AddMarkerObject(marker);
 		}
 	}
 
-	private void UpdateARMarker(MarkerData marker)
+	private void UpdateARMarker(MarkerInfo marker)
 	{
 		// Only markers3D entries are repositioned; updates for hand markers or unknown ids are
 		// ignored.
-		if (markers3D.ContainsKey(marker.id))
+		if (markers3D.ContainsKey(marker.ID))
 		{
 			// Longitude offsets shrink by cos(latitude): at latitude 60, 0.001 degrees east gives
 			// about 182 units, while 0.001 degrees north gives about 364.
-			float longitudeScale = Mathf.Cos((float)AppSettings.scene.PlayerLatitude * Mathf.Deg2Rad);
-			Vector3 localPosition = new Vector3((float)((marker.longitude - AppSettings.scene.PlayerLongitude) * (double)longitudeScale) * 364173f, (float)AppSettings.markerHeight, (float)(marker.latitude - AppSettings.scene.PlayerLatitude) * 364173f);
-			markers3D[marker.id].UpdatePosition(localPosition);
+			float longitudeScale = Mathf.Cos((float)GameManager.CenterLatitude * Mathf.Deg2Rad);
+			Vector3 localPosition = new Vector3((float)((marker.long_italuge - GameManager.CenterLongitude) * (double)longitudeScale) * 364173f, (float)GameManager.markerHeight, (float)(marker.lat_itatuge - GameManager.CenterLatitude) * 364173f);
+			markers3D[marker.ID].TargetChangePosition(localPosition);
 		}
 	}
 
-	private void AddMarkerObject(MarkerData marker)
+	private void AddMarkerObject(MarkerInfo marker)
 	{
 		// A missing prefab is only logged; the Instantiate below still runs.
 		if (arMakerPrefab == null)
 		{
 			Debug.Log(" AddMakerObject 3D " + base.name);
 		}
-		bool isHandMarker = marker.shareType == 3 || marker.shareType == 4;
+		bool isHandMarker = marker.type == 3 || marker.type == 4;
 		GameObject markerObject;
 		// Types 3 and any unlisted type share arMakerPrefab; 4 uses the image prefab, 0 admin, 1
 		// ground.
-		if (marker.shareType == 3)
+		if (marker.type == 3)
 		{
 			markerObject = Object.Instantiate(arMakerPrefab, ClientARObjectManager.instance.arParent);
 		}
-		else if (marker.shareType == 4)
+		else if (marker.type == 4)
 		{
 			markerObject = Object.Instantiate(arMakerImage, ClientARObjectManager.instance.arParent);
 		}
-		else if (marker.shareType == 0)
+		else if (marker.type == 0)
 		{
 			markerObject = Object.Instantiate(arMakerAdmin, ClientARObjectManager.instance.arParent);
 		}
-		else if (marker.shareType == 1)
+		else if (marker.type == 1)
 		{
 			markerObject = Object.Instantiate(arMakerGround, ClientARObjectManager.instance.arParent);
 		}
@@ -120,30 +120,30 @@ public class ARMakerList3DObjects : MonoBehaviour
 		{
 			markerObject = Object.Instantiate(arMakerPrefab, ClientARObjectManager.instance.arParent);
 		}
-		float longitudeScale = Mathf.Cos((float)AppSettings.scene.PlayerLatitude * Mathf.Deg2Rad);
-		Vector3 localPosition = new Vector3((float)((marker.longitude - AppSettings.scene.PlayerLongitude) * (double)longitudeScale) * 364173f, (float)AppSettings.markerHeight, (float)(marker.latitude - AppSettings.scene.PlayerLatitude) * 364173f);
+		float longitudeScale = Mathf.Cos((float)GameManager.CenterLatitude * Mathf.Deg2Rad);
+		Vector3 localPosition = new Vector3((float)((marker.long_italuge - GameManager.CenterLongitude) * (double)longitudeScale) * 364173f, (float)GameManager.markerHeight, (float)(marker.lat_itatuge - GameManager.CenterLatitude) * 364173f);
 		markerObject.transform.localPosition = localPosition;
 		ARMarker3DItem item = markerObject.GetComponent<ARMarker3DItem>();
 		// Image markers show the bare comment and keep the image URL; others show the id in large
 		// rich text above the comment.
-		if (marker.shareType == 4)
+		if (marker.type == 4)
 		{
-			item.InitializeData(marker.comment);
-			item.imageUrl = marker.imageComment;
+			item.ChangeDescription(marker.placeName);
+			item.imageUrl = marker.image;
 		}
 		else
 		{
-			item.InitializeData("<size=200>" + marker.id.ToString() + "</size>\n" + marker.comment);
+			item.ChangeDescription("<size=200>" + marker.ID.ToString() + "</size>\n" + marker.placeName);
 		}
 		// Dictionary.Add throws when the id is already stored, so each marker may be added only
 		// once per dictionary.
 		if (isHandMarker)
 		{
-			handMarkers3D.Add(marker.id, item);
+			handMarkers3D.Add(marker.ID, item);
 		}
 		else
 		{
-			markers3D.Add(marker.id, item);
+			markers3D.Add(marker.ID, item);
 		}
 	}
 
@@ -160,11 +160,11 @@ public class ARMakerList3DObjects : MonoBehaviour
 		// The previous marker may be in either dictionary, so both are cleared.
 		if (markers3D.ContainsKey(currentARMarker))
 		{
-			markers3D[currentARMarker].SetupSelected(isSelected: false);
+			markers3D[currentARMarker].SelectMarker(isSelect: false);
 		}
 		if (handMarkers3D.ContainsKey(currentARMarker))
 		{
-			handMarkers3D[currentARMarker].SetupSelected(isSelected: false);
+			handMarkers3D[currentARMarker].SelectMarker(isSelect: false);
 		}
 		// An id of -1 only deselects and leaves currentARMarker unchanged.
 		if (id == -1)
@@ -174,11 +174,11 @@ public class ARMakerList3DObjects : MonoBehaviour
 		// The id must exist in the dictionary picked by isHandMarker, or the indexer throws.
 		if (isHandMarker)
 		{
-			handMarkers3D[id].SetupSelected(isSelected: true);
+			handMarkers3D[id].SelectMarker(isSelect: true);
 		}
 		else
 		{
-			markers3D[id].SetupSelected(isSelected: true);
+			markers3D[id].SelectMarker(isSelect: true);
 		}
 		currentARMarker = id;
 	}

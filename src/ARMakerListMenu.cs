@@ -74,7 +74,7 @@ public class ARMakerListMenu : MonoBehaviour
 		// Hand items are created before the regular list, which sets their sibling order and
 		// therefore their page.
 		RemoveHandMarkerOjbects();
-		foreach (MarkerData marker in ARMarkerManager.instance.arMarkerList.Values)
+		foreach (MarkerInfo marker in ARMarkerManager.Instance.GetGPSMarkers.Values)
 		{
 			AddMarker(marker);
 		}
@@ -83,24 +83,24 @@ public class ARMakerListMenu : MonoBehaviour
 		{
 			enabledAutoFly = ConfigLoader.configData["autoflight"].b;
 		}
-		ARMarkerManager.OnAddARMarker += AddMarker;
-		ARMarkerManager.OnRemoveARMarker += RemoveMarker;
-		ARMarkerManager.OnSelectARMarker += SelectMarker;
+		ARMarkerManager.markerEvent += AddMarker;
+		ARMarkerManager.removeMarkerEvent += RemoveMarker;
+		ARMarkerManager.selectEvent += SelectMarker;
 		NextButton.GetComponent<Button>().onClick.AddListener(NextPage);
 		PrevButton.GetComponent<Button>().onClick.AddListener(PreviousPage);
-		ClientEvents.OnAutoFlightModeSet += UpdateAutoFlyButton;
+		TSfsManager.OnAutoFlyState += UpdateAutoFlyButton;
 		GameStateManager.OnGoToARViewState += GoToARView;
-		ARMarkerManager.OnARPlaceListChange += RemoveHandMarkerOjbects;
+		ARMarkerManager.markerListLoaded += RemoveHandMarkerOjbects;
 	}
 
 	private void OnDestroy()
 	{
-		ARMarkerManager.OnAddARMarker -= AddMarker;
-		ARMarkerManager.OnRemoveARMarker -= RemoveMarker;
-		ARMarkerManager.OnSelectARMarker -= SelectMarker;
-		ClientEvents.OnAutoFlightModeSet -= UpdateAutoFlyButton;
+		ARMarkerManager.markerEvent -= AddMarker;
+		ARMarkerManager.removeMarkerEvent -= RemoveMarker;
+		ARMarkerManager.selectEvent -= SelectMarker;
+		TSfsManager.OnAutoFlyState -= UpdateAutoFlyButton;
 		GameStateManager.OnGoToARViewState -= GoToARView;
-		ARMarkerManager.OnARPlaceListChange -= RemoveHandMarkerOjbects;
+		ARMarkerManager.markerListLoaded -= RemoveHandMarkerOjbects;
 	}
 
 	private void RemoveHandMarkerOjbects()
@@ -110,7 +110,7 @@ public class ARMakerListMenu : MonoBehaviour
 			Object.Destroy(item.gameObject);
 		}
 		handMarkerItems.Clear();
-		foreach (MarkerData marker in ARMarkerManager.instance.fixedMarkers.Values)
+		foreach (MarkerInfo marker in ARMarkerManager.Instance.fixedMarkers.Values)
 		{
 			AddMarker(marker);
 		}
@@ -126,13 +126,13 @@ public class ARMakerListMenu : MonoBehaviour
 			{
 				isFlying = true;
 				// The marker must still be in arMarkerList here, or the indexer throws.
-				MarkerData marker = ARMarkerManager.instance.arMarkerList[currentARMarker];
-				SmartfoxManager.instance.sfsPublicMessages.RequestAutomaticFlight(marker);
+				MarkerInfo marker = ARMarkerManager.Instance.GetGPSMarkers[currentARMarker];
+				SmartfoxManager.instance.sfsPublicMessages.sendAutoFlyPoint(marker);
 			}
 		}
 		else
 		{
-			SmartfoxManager.instance.sfsPublicMessages.RequestCancelAutomaticFlight();
+			SmartfoxManager.instance.sfsPublicMessages.cancelDest();
 			isFlying = false;
 		}
 		autoFlyButton.IsOn = isFlying;
@@ -207,20 +207,20 @@ public class ARMakerListMenu : MonoBehaviour
 		pageText.text = pageSelected + "/" + numberofPages;
 	}
 
-	private void AddMarker(MarkerData marker)
+	private void AddMarker(MarkerInfo marker)
 	{
 		GameObject itemObject;
 		// Types 3, 4 and unlisted types use the ground prefab; 2 uses the L prefab and 0 the admin
 		// prefab.
-		if (marker.shareType == 3 || marker.shareType == 4)
+		if (marker.type == 3 || marker.type == 4)
 		{
 			itemObject = Object.Instantiate(ARMakerMenuItemGroundPrefab, placeListParent, worldPositionStays: false);
 		}
-		else if (marker.shareType == 2)
+		else if (marker.type == 2)
 		{
 			itemObject = Object.Instantiate(ARMakerMenuItemLPrefab, placeListParent, worldPositionStays: false);
 		}
-		else if (marker.shareType == 0)
+		else if (marker.type == 0)
 		{
 			itemObject = Object.Instantiate(AdminItemPrefab, placeListParent, worldPositionStays: false);
 		}
@@ -229,26 +229,26 @@ public class ARMakerListMenu : MonoBehaviour
 			itemObject = Object.Instantiate(ARMakerMenuItemGroundPrefab, placeListParent, worldPositionStays: false);
 		}
 		ARMarkerMenuItem menuItem = itemObject.GetComponent<ARMarkerMenuItem>();
-		int markerId = marker.id;
+		int markerId = marker.ID;
 		// The listener captures these locals, so a click uses the id and kind from creation time.
-		bool isGroundMarker = marker.shareType == 3 || marker.shareType == 4;
-		menuItem.Setup(markerId.ToString() ?? "", marker.comment);
+		bool isGroundMarker = marker.type == 3 || marker.type == 4;
+		menuItem.SetMarkerInfo(markerId.ToString() ?? "", marker.placeName);
 		// In view-only mode items are listed but not clickable.
-		if (!AppSettings.ViewOnlyMode)
+		if (!GameManager.isObserver)
 		{
 			itemObject.GetComponent<Button>().onClick.AddListener(delegate
 			{
-				ARMarkerManager.instance.JumpToARMarker(markerId, isGroundMarker);
+				ARMarkerManager.Instance.SelectMarker(markerId, isGroundMarker);
 			});
 		}
 		// Add throws on a duplicate id in either dictionary.
-		if (marker.shareType == 3 || marker.shareType == 4)
+		if (marker.type == 3 || marker.type == 4)
 		{
 			handMarkerItems.Add(markerId, menuItem);
 		}
 		else
 		{
-			items.Add(marker.id, menuItem);
+			items.Add(marker.ID, menuItem);
 		}
 		UpdateNumberofPages();
 		if (enabledAutoFly)
@@ -289,11 +289,11 @@ public class ARMakerListMenu : MonoBehaviour
 	{
 		if (items.ContainsKey(currentARMarker))
 		{
-			items[currentARMarker].SetSelected(selected: false);
+			items[currentARMarker].SetSelect(isSelect: false);
 		}
 		if (handMarkerItems.ContainsKey(currentARMarker))
 		{
-			handMarkerItems[currentARMarker].SetSelected(selected: false);
+			handMarkerItems[currentARMarker].SetSelect(isSelect: false);
 		}
 		if (id == -1)
 		{
@@ -301,11 +301,11 @@ public class ARMakerListMenu : MonoBehaviour
 		}
 		if (isHandMarker)
 		{
-			handMarkerItems[id].SetSelected(selected: true);
+			handMarkerItems[id].SetSelect(isSelect: true);
 		}
 		else
 		{
-			items[id].SetSelected(selected: true);
+			items[id].SetSelect(isSelect: true);
 		}
 		currentARMarker = id;
 		autoFlyButton.SetInteractable(_isOn: true);

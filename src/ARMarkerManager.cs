@@ -64,14 +64,14 @@ public class ARMarkerManager : MonoBehaviour
     private void Start()
     {
         // Both GPS message kinds go to the same handler, since they carry the same fields.
-        Network.instance.sfs.AddEventListener("gps_lla", AddPlayerMarker);
-        Network.instance.sfs.AddEventListener("gps_lla_hh", AddPlayerMarker);
+        Network.MessageDispatcher.Instance.AddMessageListener("gps_lla", AddPlayerMarker);
+        Network.MessageDispatcher.Instance.AddMessageListener("gps_lla_hh", AddPlayerMarker);
     }
 
     private void OnDestroy()
     {
-        Network.instance.sfs.RemoveEventListener("gps_lla", AddPlayerMarker);
-        Network.instance.sfs.RemoveEventListener("gps_lla_hh", AddPlayerMarker);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("gps_lla", AddPlayerMarker);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("gps_lla_hh", AddPlayerMarker);
     }
 
     private void Update()
@@ -109,7 +109,7 @@ public class ARMarkerManager : MonoBehaviour
             removeMarkerEvent(removeId);
             uIdToMarker.Remove(sfsId);
             markerList.Remove(removeId);
-            SmartfoxManager.instance.sfsPublicMessages.SendRemoveMarker(removeId);
+            SmartfoxManager.instance.sfsPublicMessages.removeMarker(removeId);
         }
     }
     #endregion
@@ -179,7 +179,7 @@ public class ARMarkerManager : MonoBehaviour
     private System.Collections.IEnumerator LoadMarkersFromAPI()
     {
         // These markers come from the web service keyed by course id.
-        using (UnityWebRequest req = UnityWebRequest.Get(UrlHelper.GetUrl("MissionMarkers", MapLocationOptions.Instance.courseId.ToString() ?? "")))
+        using (UnityWebRequest req = UnityWebRequest.Get(GameManager.GetApiUrl("MissionMarkers", MapLocationOptions.Instance.courseId.ToString() ?? "")))
         {
             yield return req.SendWebRequest();
             if (req.result == UnityWebRequest.Result.Success)
@@ -258,7 +258,7 @@ public class ARMarkerManager : MonoBehaviour
 
     IEnumerator LoadMarkers()
     {
-        using (UnityWebRequest req = UnityWebRequest.Get(UrlHelper.GetUrl("MarkersLoad", MapLocationOptions.Instance.courseId + "&sfsRoomId=" + MapLocationOptions.Instance.sfsRoomId)))
+        using (UnityWebRequest req = UnityWebRequest.Get(GameManager.GetApiUrl("MarkersLoad", MapLocationOptions.Instance.courseId + "&sfsRoomId=" + MapLocationOptions.Instance.sfsRoomId)))
         {
             yield return req.SendWebRequest();
             if (req.result == UnityWebRequest.Result.Success)
@@ -476,7 +476,7 @@ public class ARMarkerManager : MonoBehaviour
             marker.refreshTime = Time.time;
             uIdToMarker.Add(sfsId, marker);
             markerEvent(marker);
-            SmartfoxManager.instance.sfsPublicMessages.SendAddMarker(marker);
+            SmartfoxManager.instance.sfsPublicMessages.addMarker(marker);
         }
         else
         {
@@ -502,12 +502,12 @@ public class ARMarkerManager : MonoBehaviour
             markerList.Add(markerId, marker);
             if (type != TYPE_NORMAL)
             {
-                marker.placeName = SmartfoxManager.instance.GetUserName(sfsId);
+                marker.placeName = SmartfoxManager.instance.getUserName(sfsId);
                 marker.refreshTime = Time.time;
                 uIdToMarker.Add(sfsId, marker);
             }
             markerEvent(marker);
-            SmartfoxManager.instance.sfsPublicMessages.SendAddMarker(marker);
+            SmartfoxManager.instance.sfsPublicMessages.addMarker(marker);
         }
         else
         {
@@ -545,7 +545,7 @@ public class ARMarkerManager : MonoBehaviour
             markerInfo.ID = markerId;
             markerList.Add(markerId, markerInfo);
             markerEvent(markerInfo);
-            SmartfoxManager.instance.sfsPublicMessages.SendAddMarker(markerInfo);
+            SmartfoxManager.instance.sfsPublicMessages.addMarker(markerInfo);
         }
     }
 
@@ -578,7 +578,7 @@ public class ARMarkerManager : MonoBehaviour
                     uIdToMarker.Remove(markerList[removeId].sfsId);
                 }
                 markerList.Remove(removeId);
-                SmartfoxManager.instance.sfsPublicMessages.SendRemoveMarker(removeId);
+                SmartfoxManager.instance.sfsPublicMessages.removeMarker(removeId);
             }
             else
                 SmartfoxManager.instance.sfsPublicMessages.LocalPendRemoveMarker(removeId);
@@ -600,7 +600,7 @@ public class ARMarkerManager : MonoBehaviour
         {
             selectId = id;
             selectEvent(id, isSelected);
-            SmartfoxManager.instance.sfsPublicMessages.SendMarkerSelect(selectId, isSelected);
+            SmartfoxManager.instance.sfsPublicMessages.destSelect(selectId, isSelected);
         }
     }
 

@@ -50,18 +50,18 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
         // Fixed markers are drawn first, then the live markers; both go through AddMarker, which
         // throws on a key already present in its dictionary.
         OnMissionListUpdated();
-        foreach(ARMarker marker in ARMarkerManager.instance.markers.Values)
+        foreach(MarkerInfo marker in ARMarkerManager.Instance.GetGPSMarkers.Values)
         {
             AddMarker(marker);
         }
-        ARMarkerManager.Update += OnMissionListUpdated;  
-        ARMarkerManager.AddMarkerAction += AddMarker; 
-        ARMarkerManager.RemoveMarkerAction += RemoveMarker; 
-        ARMarkerManager.SelectedChanged += OnMarkerSelected;
-        SmartfoxManager.onRefPointSet += SetReferencePoint;
+        ARMarkerManager.markerListLoaded += OnMissionListUpdated;  
+        ARMarkerManager.markerEvent += AddMarker; 
+        ARMarkerManager.removeMarkerEvent += RemoveMarker; 
+        ARMarkerManager.selectEvent += OnMarkerSelected;
+        TSfsManager.OnRefPointChange += SetReferencePoint;
         MapSizeController.OnScaleChanged += OnScaleChanged;
         GameStateManager.GeoCoordinateUpdated += GeoCoordinateUpdated;
-        ARMarkerManager.MarkerSelectedAction += OnMarkerSelected;
+        ARMarkerManager.markerMovedEvent += OnMarkerSelected;
 
         // Applies the reference point already known before this panel subscribed, since
         // onRefPointSet only reports later changes.
@@ -70,13 +70,13 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
     }
 
     private void OnDestroy() {
-        ARMarkerManager.AddMarkerAction -= AddMarker;
-        ARMarkerManager.RemoveMarkerAction -= RemoveMarker;
-        ARMarkerManager.SelectedChanged -= OnMarkerSelected;
-        SmartfoxManager.onRefPointSet -= SetReferencePoint;
-        ARMarkerManager.MarkerSelectedAction -= OnMarkerSelected;
+        ARMarkerManager.markerEvent -= AddMarker;
+        ARMarkerManager.removeMarkerEvent -= RemoveMarker;
+        ARMarkerManager.selectEvent -= OnMarkerSelected;
+        TSfsManager.OnRefPointChange -= SetReferencePoint;
+        ARMarkerManager.markerMovedEvent -= OnMarkerSelected;
         MapSizeController.OnScaleChanged -= OnScaleChanged;
-        ARMarkerManager.Update -= OnMissionListUpdated;
+        ARMarkerManager.markerListLoaded -= OnMissionListUpdated;
         GameStateManager.GeoCoordinateUpdated -= GeoCoordinateUpdated;
     }
     /// <summary>
@@ -90,23 +90,23 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
             Destroy(item.gameObject);
         }
         ARWaypointsDict.Clear();
-        foreach(ARMarker marker in ARMarkerManager.instance.fixedMarkers.Values)
+        foreach(MarkerInfo marker in ARMarkerManager.Instance.fixedMarkers.Values)
         {
             AddMarker(marker);
         }
     }
     
-    private void OnMarkerSelected(ARMarker target)
+    private void OnMarkerSelected(MarkerInfo target)
     {
         // Only non-waypoint markers are repositioned; a waypoint key is ignored here.
-        if(ARMarkersDict.ContainsKey(target.key)){
-            int key = target.key;
+        if(ARMarkersDict.ContainsKey(target.ID)){
+            int key = target.ID;
             
                 // Scale the waypoint according to the zoom level
-                float x = (float)((Global.CenterLongitude - target.lon) * Global.CenterScaleX);
+                float x = (float)((GameManager.CenterLongitude - target.long_italuge) * GameManager.CenterScaleX);
                 // Offset is centre minus target, scaled per axis; with CenterScaleX 1000, a marker
                 // 0.001 degrees east of centre gets x = -1.
-                float y = (float)((Global.CenterLatitude - target.lat) * Global.CenterScaleY);
+                float y = (float)((GameManager.CenterLatitude - target.lat_itatuge) * GameManager.CenterScaleY);
                 ARMarkersDict[key].GetComponent<RectTransform>().anchoredPosition = new Vector2(x, y);
         }
     }
@@ -117,40 +117,40 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
     private void GeoCoordinateUpdated()
     {
         foreach(ARMarkerMapItem item in ARMarkersDict.Values){
-            float x = (float)((Global.CenterLongitude - item.marker.lon) * Global.CenterScaleX);
-            float y = (float)((Global.CenterLatitude - item.marker.lat) * Global.CenterScaleY);
+            float x = (float)((GameManager.CenterLongitude - item.marker.long_italuge) * GameManager.CenterScaleX);
+            float y = (float)((GameManager.CenterLatitude - item.marker.lat_itatuge) * GameManager.CenterScaleY);
             item.GetComponent<RectTransform>().anchoredPosition = new Vector2(x, y);
         }
         foreach(ARMarkerMapItem wayItme in ARWaypointsDict.Values){
-            float x = (float)((Global.CenterLongitude - wayItme.marker.lon) * Global.CenterScaleX);
-            float y = (float)((Global.CenterLatitude - wayItme.marker.lat) * Global.CenterScaleY);
+            float x = (float)((GameManager.CenterLongitude - wayItme.marker.long_italuge) * GameManager.CenterScaleX);
+            float y = (float)((GameManager.CenterLatitude - wayItme.marker.lat_itatuge) * GameManager.CenterScaleY);
             wayItme.GetComponent<RectTransform>().anchoredPosition = new Vector2(x, y);
         }
     }
-    private void AddMarker(ARMarker marker) {
+    private void AddMarker(MarkerInfo marker) {
         // Types 3 and 4 count as waypoints for storage and selection; the click handler passes
         // this flag back on selection.
         bool isWaypoint = marker.type == 3 || marker.type == 4;
 
         GameObject markerObject = Instantiate(ARMakerMapItemLPrefab, objectsParent, false);
         // Scale the waypoint according to the zoom level
-        float x = (float)((Global.CenterLongitude - marker.lon) * Global.CenterScaleX);
-        float y = (float)((Global.CenterLatitude - marker.lat) * Global.CenterScaleY);
+        float x = (float)((GameManager.CenterLongitude - marker.long_italuge) * GameManager.CenterScaleX);
+        float y = (float)((GameManager.CenterLatitude - marker.lat_itatuge) * GameManager.CenterScaleY);
         markerObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(x, y);
 
         ARMarkerMapItem item = markerObject.GetComponent<ARMarkerMapItem>();
-        item.Load( marker.key.ToString(), marker.type);
+        item.Load( marker.ID.ToString(), marker.type);
 
-        if(!Global.isPilotView)
+        if(!GameManager.isPilotView)
         {
             // Pilot view gets no click listener, so its items cannot select markers.
-            markerObject.GetComponent<Button>().onClick.AddListener(() => ARMarkerManager.instance.SelectMarker(marker.key,isWaypoint));
+            markerObject.GetComponent<Button>().onClick.AddListener(() => ARMarkerManager.Instance.SelectMarker(marker.ID,isWaypoint));
         }
 
         if(isWaypoint){
-            ARWaypointsDict.Add(marker.key, item);
+            ARWaypointsDict.Add(marker.ID, item);
         }else{
-            ARMarkersDict.Add(marker.key, item);
+            ARMarkersDict.Add(marker.ID, item);
         }
 
         item.marker = marker;
@@ -158,8 +158,8 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
         // its Start.
         if(marker.type == 4)
         {
-            item.imageUrl = marker.realImageUrl;
-            item.description = marker.markerDescription;
+            item.imageUrl = marker.image;
+            item.description = marker.placeName;
         }
 
     }
@@ -229,10 +229,10 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
     {
         Debug.Log("pointer click 0");
         // Clicks only add markers during flight preview or mission mode.
-        if(!GameStateManager.isFlightPreview && !GameStateManager.isMissionMode) return;
+        if(!GameStateManager.isFlightPreview && !GameStateManager.IsMission) return;
 
         Debug.Log("pointer click ");
-        if(MouseFuntionSelection.isPlaceMarkerFunction() && !Global.isPilotView)
+        if(MouseFuntionSelection.isPlaceMarkerFunction() && !GameManager.isPilotView)
         {
             Debug.Log("pointer click 1");
             
@@ -244,10 +244,10 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
 
             // Inverse of the placement formula: divides the local offset by the scale and
             // subtracts it from the centre to get longitude and latitude.
-            var lon = (Global.CenterLongitude - localCursor.x / Global.CenterScaleX);
-            var lat = (Global.CenterLatitude - localCursor.y / Global.CenterScaleY);
+            var lon = (GameManager.CenterLongitude - localCursor.x / GameManager.CenterScaleX);
+            var lat = (GameManager.CenterLatitude - localCursor.y / GameManager.CenterScaleY);
 
-            ARMarkerManager.AddMarker(lon, lat);
+            ARMarkerManager.AddMarkerLocalPostion(lon, lat);
         }
 
     }  
@@ -258,8 +258,8 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
         if(isSet)
         {
             referencePoint.gameObject.SetActive(true);
-            float x = (float)((Global.CenterLongitude - longitude) * Global.CenterScaleX);
-            float y = (float)((Global.CenterLatitude - latitude) * Global.CenterScaleY);
+            float x = (float)((GameManager.CenterLongitude - longitude) * GameManager.CenterScaleX);
+            float y = (float)((GameManager.CenterLatitude - latitude) * GameManager.CenterScaleY);
             referencePoint.anchoredPosition = new Vector2(x, y);
         }
         else 

@@ -34,7 +34,7 @@ public class ARMarkerMapItem : MonoBehaviour, ISelectHandler, IDeselectHandler
 	public string imageUrl;
 	public Texture imageTexture;
 
-    public ARMarker marker;
+    public MarkerInfo marker;
 
   
     private void Awake()

@@ -22,13 +22,13 @@ public class ARObjectSilo : MonoBehaviour
     void Update()
     {
         // The silo is idle until onboarding is done and while the mission is completed.
-        if (Constants.IS_ONBOARDING_COMPLETED && !GameStateManager.instace.isMissionCompleted)
+        if (GameManager.IS_ONBOARDING_COMPLETED && !GameStateManager.instace.isMissionCompleted)
         {
             currentTime -= Time.deltaTime;
             // The silo fires when the player is within detection_distance, or for
             // HIT_RESPONSE_TIME after the silo takes damage.
             if ((Vector3.Distance(transform.position, CockpitLoader.instance.virtualCamera.transform.position) < arObject.detection_distance)
-                || (arObject.health < 100 && Time.time - arObject.hitTimeStamp < Constants.HIT_RESPONSE_TIME))
+                || (arObject.health < 100 && Time.time - arObject.hitTimeStamp < GameManager.HIT_RESPONSE_TIME))
             {
                 if (SmartfoxManager.instance.isTakeOff && currentTime < 0)
                 {

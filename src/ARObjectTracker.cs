@@ -34,8 +34,8 @@ public class ARObjectTracker
 
     public ARObjectTracker()
     {
-        ARObject.ucp += OnObjectId;
-        ARObject.ucq += OnObjectHealthChanged;
+        ARObject.OnARObjectDestroyed += OnObjectId;
+        ARObject.OnARObjectCreated += OnObjectHealthChanged;
     }
 
     /// <summary>
@@ -44,8 +44,8 @@ public class ARObjectTracker
     /// </summary>
     ~ARObjectTracker()
     {
-        ARObject.ucp -= OnObjectId;
-        ARObject.ucq -= OnObjectHealthChanged;
+        ARObject.OnARObjectDestroyed -= OnObjectId;
+        ARObject.OnARObjectCreated -= OnObjectHealthChanged;
     }
 
     void OnObjectId(int id)

@@ -8,7 +8,7 @@ public class ARObjects3DList : MonoBehaviour
     private GameObject arMakerPrefab;
 
     
-    public void Set(FlightPlan list){
+    public void Set(JSONObject list){
 
         // Reads the "markers" array of the plan; an empty list creates nothing.
         if(list["markers"].Count <= 0){
@@ -30,26 +30,26 @@ public class ARObjects3DList : MonoBehaviour
             Vector3 markerPostion;
             // Mock mode uses centre-minus-point with separate scales, which is the opposite sign
             // to the real path below.
-            if(Global.isMock){
-                x = (float)((Global.CenterLongitude - lng) * Global.mockLon);
-                z = (float)((Global.CenterLatitude - lat) * Global.mockLat);
+            if(GameManager.isMock){
+                x = (float)((GameManager.CenterLongitude - lng) * GameManager.mockLon);
+                z = (float)((GameManager.CenterLatitude - lat) * GameManager.mockLat);
             }else{
                 
-                var longitudeShift = Mathf.Cos ((float)Global.CenterLatitude * Mathf.Deg2Rad) ;
+                var longitudeShift = Mathf.Cos ((float)GameManager.CenterLatitude * Mathf.Deg2Rad) ;
         
-                x = (float)( ( lng - Global.CenterLongitude) * longitudeShift) * 364173f;
-                z = (float)( lat - Global.CenterLatitude) * 364173f;
+                x = (float)( ( lng - GameManager.CenterLongitude) * longitudeShift) * 364173f;
+                z = (float)( lat - GameManager.CenterLatitude) * 364173f;
             }
             
 
-            // Every marker is placed at the same height, Global.cameraObjHeight.
-            markerPostion = new Vector3((float)x,(float)Global.cameraObjHeight, (float)z);
+            // Every marker is placed at the same height, GameManager.markerHeight.
+            markerPostion = new Vector3((float)x,(float)GameManager.markerHeight, (float)z);
 
 
             GameObject go3d = Instantiate(arMakerPrefab,transform);
             go3d.transform.localPosition = markerPostion;
             // The sequence number is drawn large on the first line with the short name below.
-            go3d.GetComponent<ARMarker3DItem>().Set("<size=200>" + seq_no + "</size>\n" + markerName);
+            go3d.GetComponent<ARMarker3DItem>().ChangeDescription("<size=200>" + seq_no + "</size>\n" + markerName);
 
             
         }

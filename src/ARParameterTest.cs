@@ -20,13 +20,13 @@ public class ARParameterTest : MonoBehaviour
 
     public void OnVerticalChanged(float verticle)
     {
-        // These write shared Constants, so a slider changes the values for every reader.
-        Constants.VERTICLE = verticle;
+        // These write shared GameManager settings, so a slider changes the values for every reader.
+        GameManager.VERTICLE = verticle;
         verticleText.text = verticle + "";
     }
     public void OnHorizontalChanged(float horizontal)
     {
-        Constants.HORIZONTAL = horizontal;
+        GameManager.HORIZONTAL = horizontal;
         horizontalText.text = horizontal + "";
     }
     public void OnDistanceChanged(float distance)

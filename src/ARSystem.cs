@@ -20,11 +20,11 @@ public class ARSystem : MonoBehaviour
     }
     void Start()
     {
-        ControlRoomManager.ParseVideoDataComplete += OnParseVideoDataComplete;
+        ControlRoomManager.missionUpdatedEvent += OnParseVideoDataComplete;
     }
     void OnDestroy()
     {
-        ControlRoomManager.ParseVideoDataComplete -= OnParseVideoDataComplete;;
+        ControlRoomManager.missionUpdatedEvent -= OnParseVideoDataComplete;;
     }
 
     private void OnParseVideoDataComplete()
@@ -36,7 +36,7 @@ public class ARSystem : MonoBehaviour
 
         // -1 means no drone is selected, so no markers are created.
         if(ControlRoomManager.selectedDrone != -1){
-            FlightPlan fp = ControlRoomManager.instance.droneList[ControlRoomManager.selectedDrone].flightPlan;
+            JSONObject fp = ControlRoomManager.instance.roomMarkers[ControlRoomManager.selectedDrone].missionInfo;
             if( fp != null){ 
                 GameObject newMainObjs = Instantiate(ARObjects3DListPrefab,transform);
                 mainOjbs = newMainObjs.GetComponent<ARObjects3DList>();

@@ -172,7 +172,7 @@ public class AlertIcons : MonoBehaviour
 		SmartfoxManager.droneBattery += OnBatteryLevelChanged;
 		// Testing mode runs after the config pass, so it hides these six icons even when the
 		// config lists them.
-		if (AppSettings.TestingMode)
+		if (GameManager.TestingMode)
 		{
 			compassImage.gameObject.SetActive(false);
 			collisionImage.gameObject.SetActive(false);
@@ -186,7 +186,7 @@ public class AlertIcons : MonoBehaviour
 		UpdateAlertIcons();
 		// In observer mode the admin icon keeps its scene sprite until an OnAdminUserSet event
 		// arrives.
-		if (!AppSettings.ObserverMode)
+		if (!GameManager.isObserver)
 		{
 			SetupAdminIcon(SmartfoxManager.adminUser);
 		}

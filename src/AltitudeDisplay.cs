@@ -22,8 +22,8 @@ public class AltitudeDisplay : MonoBehaviour
 
     public void OnDroneAltitude(float altitude)
     {
-        if (Portrait.imperial_units) {
-            // With imperial_units set the value is multiplied by 0.3048, so 100 becomes 30.
+        if (GameManager.isMetric) {
+            // With isMetric set the value is multiplied by 0.3048, so 100 becomes 30.
             // Otherwise it is shown unchanged.
             altitude = altitude * .3048f;
         }
@@ -33,7 +33,7 @@ public class AltitudeDisplay : MonoBehaviour
 
     void OnUnitsUpdated()
     {
-        if (Portrait.imperial_units)
+        if (GameManager.isMetric)
         {
             // The label follows the same flag as the conversion in OnDroneAltitude.
             AltitudeUnits.text = "M";

@@ -41,10 +41,10 @@ public class AudienceResponce : MonoBehaviour
     public void OnStartAudience()
     {
         // No request is made once the mission is complete or while in the flight scene.
-        if (GameStateManager.instace.isMissionCompleted || AppSettings.isFlightScene)
+        if (GameStateManager.instace.isMissionCompleted || GameManager.isFlightScene)
             return;
 
-        SmartfoxManager.instance.SendAudience_feedback(AppSettings.flightId, -1);
+        SmartfoxManager.instance.SendAudience_feedback(GameManager.GS_room_Id, -1);
         // The countdown shows at once, without waiting for the first server tick.
         ShowCountdown();
     }
@@ -53,7 +53,7 @@ public class AudienceResponce : MonoBehaviour
     {
         timerObject.SetActive(true);
         // This starts from the configured response time; server ticks then overwrite the value.
-        countDown = AppSettings.AssessmentResonceTime;
+        countDown = GameManager.AssessmentResonceTime;
         timerText.text = ((int)countDown).ToString();
         playButton.SetActive(false);
         audiencePercent.SetActive(false);
@@ -84,7 +84,7 @@ public class AudienceResponce : MonoBehaviour
         if (countDown <= 1)
         {
             startWait = true;
-            waitTime = AppSettings.miniDelayTime;
+            waitTime = GameManager.miniDelayTime;
             timerObject.SetActive(false);
             playButton.SetActive(true);
         }

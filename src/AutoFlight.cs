@@ -60,8 +60,8 @@ public class AutoFlight : MonoBehaviour
 
         // room var
 
-        Network.Instance.crtRoom.AddEventListener("GroupList", ResponseScanList);
-        Network.Instance.crtRoom.AddRoomVariableListener("missionsteps", MissionSteps);
+        Network.MessageDispatcher.Instance.AddMessageListener("GroupList", ResponseScanList);
+        Network.MessageDispatcher.Instance.AddRoomVarListener("missionsteps", MissionSteps);
 
         SmartfoxManager.OnRelogin += OnSFS_Start;
         // Reads the room variable right away as well as on each start event, so state that was set
@@ -75,7 +75,7 @@ public class AutoFlight : MonoBehaviour
     private void OnSFS_Start()
     {
         // Only the "missionsteps" key is read.
-        var roomVariable = Network.Instance.crtRoom.GetVariable("missionsteps");
+        var roomVariable = Network.MessageDispatcher.Instance.GetRoomVariable("missionsteps");
         MissionSteps(roomVariable);
     }
 
@@ -83,8 +83,8 @@ public class AutoFlight : MonoBehaviour
     {
         MissionSelection.OnTrainingMissionSelected -= MissionSelected;
 
-        Network.Instance.crtRoom.RemoveEventListener("GroupList", ResponseScanList);
-        Network.Instance.crtRoom.RemoveRoomVariableListener("missionsteps", MissionSteps);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("GroupList", ResponseScanList);
+        Network.MessageDispatcher.Instance.RemoveRoomVarListener("missionsteps", MissionSteps);
 
         AutoFlightButtons.OnFlyButtonClicked -= OnFlyClicked;
         AutoFlightButtons.OnGroupListButtonClicked -= OnGroupListClicked;
@@ -238,7 +238,7 @@ public class AutoFlight : MonoBehaviour
         // id "7" on Quest gives "7&device_type=1".
         string url = id+ "&device_type="+ deviceType;
 
-        string fullUrl = SampleController.CreateURL("AutoFlight", url);
+        string fullUrl = GameManager.GetApiUrl("AutoFlight", url);
         UnityWebRequest uww = UnityWebRequest.Get(fullUrl);
 
         yield return uww.SendWebRequest();
@@ -342,7 +342,7 @@ public class AutoFlight : MonoBehaviour
     /// </summary>
     private void OnGroupCloseClick()
     {
-        if(SampleController.IsVR) return;
+        if(GameManager.isVRMode) return;
         //close steps
         currentGroupState = 3;
 
@@ -355,7 +355,7 @@ public class AutoFlight : MonoBehaviour
 
     private void OnGroupConfirmClick()
     {
-        if(SampleController.IsVR) return;
+        if(GameManager.isVRMode) return;
 
         Debug.Log("Group Dialog Confirm ");
 
@@ -380,7 +380,7 @@ public class AutoFlight : MonoBehaviour
 
     private void OnStepCloseClick(int id)
     {
-        if(SampleController.IsVR) return;
+        if(GameManager.isVRMode) return;
         // close
         //close steps
         isStepsActive = 0;
@@ -396,7 +396,7 @@ public class AutoFlight : MonoBehaviour
 
     private void OnStepConfirmClick(int id)
     {
-        if(SampleController.IsVR) return;
+        if(GameManager.isVRMode) return;
         // submit
         //close steps
         isStepsActive = 0;
@@ -413,7 +413,7 @@ public class AutoFlight : MonoBehaviour
     private void OnFlyClicked()
     {
          // VR clients never change flight state themselves and only follow the room variable.
-         if(SampleController.IsVR) return;
+         if(GameManager.isVRMode) return;
 
         // toggle
 
@@ -442,18 +442,18 @@ public class AutoFlight : MonoBehaviour
     //in game  steps button
     private void OnGroupListClicked()
     {
-        if(SampleController.IsVR) return;
+        if(GameManager.isVRMode) return;
         scanGroups.gameObject.SetActive(true);
         ISFSObject sObj = new SFSObject();
         sObj.PutBool("open",true);
         // "GroupList" opens the group list for every user in the room through ResponseScanList.
-        Network.Instance.crtRoom.SendRoomList("GroupList", sObj);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("GroupList", sObj);
     }
 
     public void SendMissionSteps(ISFSObject sObj)
     {
         // send to server
-        Network.Instance.crtRoom.SendRoomList("mission_steps", sObj);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("mission_steps", sObj);
 
         Debug.Log("mission_steps " + sObj.ToJson());
     }

@@ -29,7 +29,7 @@ public class AutoFlightButtons : MonoBehaviour
     void Awake()
     {
         // this part belongs to the controller
-        if (!SampleController.IsVR && SampleController.surveyMissionMode != SurveyMissionMode.CAMERA_OBSERVER)
+        if (!GameManager.isVRMode && GameManager.playerType != CrewRole.CAMERA_OBSERVER)
             startButtonObject.GetComponent<Button>().onClick.AddListener(FlyClicked);
 
         flyButtonToggle = startButtonObject.GetComponent<ToggleButton>();
@@ -44,7 +44,7 @@ public class AutoFlightButtons : MonoBehaviour
         flyButtonToggle.LoadDisabledSprite("autofly_start_disabled.png",true);
 
         // this part belongs to the controller
-        if (!SampleController.IsVR && SampleController.surveyMissionMode != SurveyMissionMode.CAMERA_OBSERVER)
+        if (!GameManager.isVRMode && GameManager.playerType != CrewRole.CAMERA_OBSERVER)
             listButtonObject.GetComponent<Button>().onClick.AddListener(OnGroupListClicked);
 
         AutoFlight.OnStepUpdate += UpdateStep;

@@ -37,7 +37,7 @@ public class AvatarBox : MonoBehaviour
     }
     private void OnDestroy()
     {
-        LocalAvatarSender.AvatarPacketUpdated -= OnLocalCustomAvatarCreated;
+        AvatarUpdate.onAvatarUpdate -= OnLocalCustomAvatarCreated;
     }
     // If the Right seat pilot leaves, the Avatar is destroyed. 
     void RemoveRightPilotAvatar()
@@ -68,33 +68,33 @@ public class AvatarBox : MonoBehaviour
                 // the scene.
                 Object.Destroy(remoteLeftAvatar);
             }
-            PlayerData leftPilot = AvatarManager.Instance.leftUser;
-            remoteLeftAvatar = Object.Instantiate(setCustomAvatarPrefab(leftPilot.avatarIndex));
+            UserData leftPilot = AvatarManager.Instance.leftUser;
+            remoteLeftAvatar = Object.Instantiate(setCustomAvatarPrefab(leftPilot.avatarType));
             remoteLeftAvatar.transform.SetParent(this.transform, false);
             remoteLeftAvatar.transform.localPosition = new Vector3(0, 0.43f, -0.302f);
             // Handlers are added on every join and never removed, so repeated joins by the same
             // pilot add duplicate subscriptions.
-            leftPilot.Disconnected += RemoveLeftPilotAvatar;
-            leftPilot.remoteCustomAvatarCreated += OnRemoteCustonAvatarCreated;
+            leftPilot.onUserCleared += RemoveLeftPilotAvatar;
+            leftPilot.onDataChanged += OnRemoteCustonAvatarCreated;
         }
     }
     // left pilot's avatar data received
-    public void OnRemoteCustonAvatarCreated(PlayerData player)
+    public void OnRemoteCustonAvatarCreated(UserData player)
     {
         if (remoteLeftAvatar != null)
-            remoteLeftAvatar.SetPlayerParameters(player.remotePlayer, false);
+            remoteLeftAvatar.SetPlayerParameters(player.avatarUpdate, false);
     }
     // right pilot's avatar data received
-    public void OnLocalCustomAvatarCreated(PlayerData player)
+    public void OnLocalCustomAvatarCreated(UserData player)
     {
         if (remoteRightAvatar != null)
-            remoteRightAvatar.SetPlayerParameters(player.remotePlayer, false);
+            remoteRightAvatar.SetPlayerParameters(player.avatarUpdate, false);
     }
     // local custom avatar sent to server
     public void OnLocalCustomAvatarCreated()
     {
         if (localAvatar != null)
-            localAvatar.SetPlayerParameters(LocalAvatarSender.avatarPacket, false);
+            localAvatar.SetPlayerParameters(AvatarUpdate._myAvatarData, false);
     }
     // right seat pilot joins, setup  the avatar
     public void OnRightCustomAvatarJoined()
@@ -105,12 +105,12 @@ public class AvatarBox : MonoBehaviour
             {
                 Object.Destroy(remoteRightAvatar);
             }
-            PlayerData rightPilot = AvatarManager.Instance.rightUser;
-            remoteRightAvatar = Object.Instantiate(setCustomAvatarPrefab(rightPilot.avatarIndex));
+            UserData rightPilot = AvatarManager.Instance.rightUser;
+            remoteRightAvatar = Object.Instantiate(setCustomAvatarPrefab(rightPilot.avatarType));
             remoteRightAvatar.transform.SetParent(this.transform, false);
             remoteRightAvatar.transform.localPosition = new Vector3(0.72f, 0.43f, -0.302f);
-            rightPilot.Disconnected += RemoveRightPilotAvatar;
-            rightPilot.remoteCustomAvatarCreated += OnLocalCustomAvatarCreated;
+            rightPilot.onUserCleared += RemoveRightPilotAvatar;
+            rightPilot.onDataChanged += OnLocalCustomAvatarCreated;
         }
     }
     // Local custom apprea in the place, he can fly the aircraft
@@ -137,7 +137,7 @@ public class AvatarBox : MonoBehaviour
             localAvatar.transform.localPosition = new Vector3(0.72f, 0.43f, -0.302f);
             remoteRightAvatar = localAvatar;
         }
-        LocalAvatarSender.AvatarPacketUpdated += OnLocalCustomAvatarCreated;
+        AvatarUpdate.onAvatarUpdate += OnLocalCustomAvatarCreated;
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ public class AvatarDataSender : MonoBehaviour
 
     public static float voiceAplitude;
     
-    public P2PAvatarSync p2pManager;
+    public AvatarUpdate p2pManager;
 
     [SerializeField]
     LineRenderer rightLine;
@@ -29,7 +29,7 @@ public class AvatarDataSender : MonoBehaviour
     public virtual void Awake()
     {
         Instance = this;
-        p2pManager = new P2PAvatarSync();
+        p2pManager = new AvatarUpdate();
     }
 
     public virtual void Update() {
@@ -59,7 +59,7 @@ public class AvatarDataSender : MonoBehaviour
             return;
         }
 
-        ControllerType currentController = ControllerType.None;
+        HeadsetModel currentController = HeadsetModel.None;
         
         Vector3 headPosRelative = Vector3.zero;
         Vector3 headRotRelative = Vector3.zero;
@@ -72,7 +72,7 @@ public class AvatarDataSender : MonoBehaviour
         
         // Uses the head's local position against the XR origin's world position; the offset,
         // head-relative values and controller type are always zero or None here.
-        p2pManager.UpdatePosition(
+        p2pManager.SendUpdateAvatarPackets(
             SmartfoxManager.instance.myID,
             xrOriginPos,    
             localPlayerHead.transform.localPosition, 

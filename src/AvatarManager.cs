@@ -35,7 +35,7 @@ public class AvatarManager : MonoBehaviour
     {
         Instance = this;
 
-        Network.Instance.Client.AddEventListener("crewseatupdate", OnSeatChanged);
+        Network.MessageDispatcher.Instance.AddMessageListener("crewseatupdate", OnSeatChanged);
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ public class AvatarUpdate
         // When the dummy flag is 1, a placeholder avatar with id -1 is added in the right pilot's
         // seat. Otherwise that placeholder is removed.
         if(SmartfoxManager.LeftPilotDummy == 1) { // I am left pilot
-            AvatarManager.Instance.AddCustomAvatar(-1, 0, true, SmartfoxManager.RightPilotSeat);
+            AvatarManager.Instance.AddCustomAvatar(-1, 0, true, GameManager.isVRPlayer);
         } else
         {
             AvatarManager.Instance.RemoveCustomAvatar(-1);
@@ -54,7 +54,7 @@ public class AvatarUpdate
     /// </summary>
     private const int BYTE_ARRAY_SIZE = 134;
 
-    public void SendUpdateAvatarPackets(int userId, Vector3 bodyPosition, Vector3 _cameraPosition, Vector3 headPosition, Transform leftHand, Transform rightHand, Vector3 screenUVPos, float fps, AvatarModes avatarMode, Vector3 rotation, bool isFlying)
+    public void SendUpdateAvatarPackets(int userId, Vector3 bodyPosition, Vector3 _cameraPosition, Vector3 headPosition, Transform leftHand, Transform rightHand, Vector3 screenUVPos, float fps, HeadsetModel avatarMode, Vector3 rotation, bool isFlying)
     {
 
         // Nothing is sent until a room has been joined.
@@ -137,7 +137,7 @@ public class AvatarUpdate
 
         // The version and flying flag are single bytes. The parser skips exactly these two bytes,
         // so they must stay one byte each.
-        byteArray[index++] = (byte)NetworkManager.client.Version;
+        byteArray[index++] = (byte)SmartfoxManager.instance.sfs.Version;
         byteArray[index++] = (byte)((isFlying) ? 1 : 0);
 
         // For this XR type the camera offset is forced to zero before packing.
@@ -297,7 +297,7 @@ public class AvatarUpdate
                 int settings = BitConverter.ToInt32(d, index);
                 index += 4;
 
-                AvatarModes avatarMode = (AvatarModes)BitConverter.ToInt32(d, index);
+                HeadsetModel avatarMode = (HeadsetModel)BitConverter.ToInt32(d, index);
                 index += 4;
 
                 avatar.avatarUpdate.headLocalPosition = headLocalPos;

@@ -67,7 +67,7 @@ public class BeepAlerts : MonoBehaviour
     {
         // Must be removed in OnDestroy, otherwise the static event keeps calling into a destroyed
         // object.
-        Network.OnUltrasonicSensorValues += RenderCloudPointsUltraSensors;
+        Network.RobotTelemetryHandler.DataReceived += RenderCloudPointsUltraSensors;
         // Order matters: index i here must match sensor index i and the direction checks below (0
         // front, 1 right, 2 left, 3 back).
         sources = new List<AudioSource>();
@@ -79,7 +79,7 @@ public class BeepAlerts : MonoBehaviour
 
     void OnDestroy()
     {
-        Network.OnUltrasonicSensorValues -= RenderCloudPointsUltraSensors;
+        Network.RobotTelemetryHandler.DataReceived -= RenderCloudPointsUltraSensors;
     }
 
     // Update is called once per frame
@@ -238,22 +238,22 @@ public class BeepAlerts : MonoBehaviour
             if (i == 0)
             {
                 //'0' is forward; base velocity 0 is +ve in forward direction
-                moving = GeneralFunctions.SFSGetFloat(baseVel, 0) > baseVelMovingThresh;
+                moving = SfsHelpers.GetFloat(baseVel, 0) > baseVelMovingThresh;
             }
             else if (i == 1)
             {
                 //'1' is right
-                moving = GeneralFunctions.SFSGetFloat(baseVel, 1) < -baseVelMovingThresh;
+                moving = SfsHelpers.GetFloat(baseVel, 1) < -baseVelMovingThresh;
             }
             else if (i == 2)
             {
                 //'2' is left
-                moving = GeneralFunctions.SFSGetFloat(baseVel, 0) < -baseVelMovingThresh;
+                moving = SfsHelpers.GetFloat(baseVel, 0) < -baseVelMovingThresh;
             }
             else
             {
                 //'3' is back
-                moving = GeneralFunctions.SFSGetFloat(baseVel, 1) > baseVelMovingThresh;
+                moving = SfsHelpers.GetFloat(baseVel, 1) > baseVelMovingThresh;
             }
             if (!moving)
             {
@@ -267,7 +267,7 @@ public class BeepAlerts : MonoBehaviour
                 {
                     // Any failure reading a sensor value is swallowed, leaving that source's
                     // previous volume and pitch unchanged.
-                    float val = GeneralFunctions.SFSGetFloat(data, i);
+                    float val = SfsHelpers.GetFloat(data, i);
 
                     //add a clip wrt the min and max values
                     float val_clip = Math.Max(minProximityClip, Math.Min(val, maxProximityClip));
@@ -291,7 +291,7 @@ public class BeepAlerts : MonoBehaviour
     {
         ISFSObject data = (SFSObject)e.Params["data"];
         int msgType = data.GetInt("d");
-        float pitch = GeneralFunctions.SFSGetDouble(data, "p");
+        float pitch = SfsHelpers.GetObjectFloat(data, "p");
 
         // Each t_ultraNLast field records when that direction last received a beep.
         switch (msgType)

@@ -43,8 +43,8 @@ public class BoundaryDropDown : MonoBehaviour
 
         // Pointer-down and Submit mark the next value change as user-made.
         EventTrigger trigger = gameObject.AddComponent<EventTrigger>();
-        trigger.triggers.Add(UtilsScript.GenerateEventEntry(EventTriggerType.PointerDown, OnClicked));
-        trigger.triggers.Add(UtilsScript.GenerateEventEntry(EventTriggerType.Submit, OnClicked));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerDown, OnClicked));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.Submit, OnClicked));
     }
 
     public void OnClicked()

@@ -63,7 +63,7 @@ public class BoundaySettings : MonoBehaviour
         // Room-variable updates reload from the saved values, while sync messages carry only
         // indices from other members.
         SmartfoxManager.onBoundarySettings += InitBoundarySettings;
-        Message.onBoundarySyncReceived += UpdateBoundaryData;
+        TSfsManager.onBoundarySyncReceived += UpdateBoundaryData;
 
         // Applies any values already saved on the server when the panel opens.
         InitBoundarySettings();
@@ -75,7 +75,7 @@ public class BoundaySettings : MonoBehaviour
     void OnDestroy()
     {
         SmartfoxManager.onBoundarySettings -= InitBoundarySettings;
-        Message.onBoundarySyncReceived -= UpdateBoundaryData;
+        TSfsManager.onBoundarySyncReceived -= UpdateBoundaryData;
     }
 
     void OnEnable()

@@ -27,15 +27,15 @@ public class CameraProjection : MonoBehaviour
     private void Awake()
     {
         cam = GetComponent<Camera>();
-        // Subscribed in Awake, so Network.Instance must already exist.
-        Network.Instance.Connection.AddEventListener("zoom", receiveZoomValues);
+        // Subscribed in Awake, so Network.MessageDispatcher.Instance must already exist.
+        Network.MessageDispatcher.Instance.AddMessageListener("zoom", receiveZoomValues);
         
         ZoomControl.zoomUpdate += OnZoomValue;
     }
 
     private void OnDestroy()
     {
-        Network.Instance.Connection.RemoveEventListener("zoom", receiveZoomValues);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("zoom", receiveZoomValues);
         ZoomControl.zoomUpdate -= OnZoomValue;
     }
 
@@ -84,14 +84,14 @@ public class CameraProjection : MonoBehaviour
         }
         else if (GroundCameraSwitchButton.isEnable)
         {
-            fovH = GameStateManager.instace.groundCameraHFOV;
-            fovV = GameStateManager.instace.groundCameraVFOV;
+            fovH = GameManager.groundCameraHFOV;
+            fovV = GameManager.groundCameraVFOV;
         }
         else
         {
             // A zoom level of 0 gives the zoomed-out FOV and 1 gives the zoomed-in FOV.
-            fovH = Mathf.Lerp(GameStateManager.instace.zoomOutH, GameStateManager.instace.zoomInH, zoomLevelCurrent);
-            fovV = Mathf.Lerp(GameStateManager.instace.zoomOutV, GameStateManager.instace.zoomInV, zoomLevelCurrent);
+            fovH = Mathf.Lerp(GameManager.fieldOfViewX, GameManager.zoomFieldOfViewX, zoomLevelCurrent);
+            fovV = Mathf.Lerp(GameManager.fieldOfViewY, GameManager.zoomFieldOfViewY, zoomLevelCurrent);
         }
             // The vertical FOV is always recomputed from the horizontal one at 16:9, so the vFOV
             // set above is overwritten.

@@ -55,7 +55,7 @@ public class CameraTiltControl : MonoBehaviour
     {
         // Only camera observers and non-observers get input hooks; every other observer only sees
         // the angle readout.
-        if (AppState.userType == UserType.CAMERA_OBSERVER || !AppState.isObserver)
+        if (GameManager.playerType == CrewRole.CAMERA_OBSERVER || !GameManager.isObserver)
         {
             #region Tilt Up Button PointerEvents
             EventTrigger tiltButtonUpTrigger = tiltUp.AddComponent<EventTrigger>();
@@ -111,7 +111,7 @@ public class CameraTiltControl : MonoBehaviour
     private void OnDestroy()
     {
         // Must use the same condition as Start so only handlers that were added get removed.
-        if (AppState.userType == UserType.CAMERA_OBSERVER || !AppState.isObserver)
+        if (GameManager.playerType == CrewRole.CAMERA_OBSERVER || !GameManager.isObserver)
         {
             RalveLixInputManager.camDirStickMove -= onCameraDirStickMove;
             RalveLixInputManager.camStickRelease -= ClickReleased;
@@ -242,9 +242,9 @@ public class CameraTiltControl : MonoBehaviour
 
     void Update()
     {
-        if (AppState.userType == UserType.CAMERA_OBSERVER || !AppState.isObserver)
+        if (GameManager.playerType == CrewRole.CAMERA_OBSERVER || !GameManager.isObserver)
         {
-            if (AppState.isCocPitbuttonsEnabled)
+            if (GameManager.isCocPitbuttonsEnabled)
             {
                 // Arrow keys work only while cockpit buttons are enabled; touch and gamepad flags
                 // are not gated.

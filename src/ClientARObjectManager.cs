@@ -41,7 +41,7 @@ public class ClientARObjectManager : MonoBehaviour
         SmartfoxManager.instance.onShoot += OnFireResponse;
         SmartfoxManager.instance.onARHealth += OnObjectHealthResponse;
         SmartfoxManager.instance.onEnergyBall += OnEnegyBallFireResponse;
-        ARObject.OnArObjectDestroy += OnDefenceObjectDestroy;
+        ARObject.OnARObjectDestroyed += OnDefenceObjectDestroy;
         SmartfoxManager.onPassedRings += OnRingCollected;
     }
    
@@ -87,7 +87,7 @@ public class ClientARObjectManager : MonoBehaviour
             // appends to this list.
             ringCollection.Clear();
             LoadRacingObjects();
-            StartCoroutine(DownloadWeaponSettings(AppSettings.getAppSettings("WeaponSettings", "")));
+            StartCoroutine(DownloadWeaponSettings(GameManager.GetApiUrl("WeaponSettings", "")));
         }
     }
     IEnumerator DownloadWeaponSettings(string URL)
@@ -174,8 +174,8 @@ public class ClientARObjectManager : MonoBehaviour
     }
     public void LoadTourismObjects()
     {
-        Debug.Log(" LoadTourismObjects " + GameStateManager.missionData?.ToString());
-        JSONObject sFS = GameStateManager.missionData["objects"];
+        Debug.Log(" LoadTourismObjects " + GameManager.realMissionData?.ToString());
+        JSONObject sFS = GameManager.realMissionData["objects"];
         if (sFS == null)
             return;
 
@@ -208,23 +208,23 @@ public class ClientARObjectManager : MonoBehaviour
             Debug.Log("lat " + lat.ToString() + " lon" + lon.ToString() + " alt" + alt);
 
             float x, z;
-            if (GameStateManager.currentCalculateChoice)
+            if (MapLocationOptions.Instance.isUsingRatio)
             {
                 // Two projections. This one uses precomputed metres-per-degree factors with origin
                 // minus target, so the sign runs opposite to the other branch.
-                x = (float)((GameStateManager.mapOriginLon - lon) * GameStateManager.distancePerLong);
-                z = (float)((GameStateManager.mapOriginLat - lat) * GameStateManager.distancePerLat);
+                x = (float)((MapLocationOptions.Instance.longitude - lon) * MapLocationOptions.Instance.longitudeRatio);
+                z = (float)((MapLocationOptions.Instance.latitude - lat) * MapLocationOptions.Instance.latitudeRatio);
             }
             else
             {
                 // Only the origin's latitude is used, so accuracy drops for objects far north or
                 // south of the origin.
-                float cosLat = Mathf.Cos((float)(GameStateManager.mapOriginLat * Mathf.PI / 180));
+                float cosLat = Mathf.Cos((float)(MapLocationOptions.Instance.latitude * Mathf.PI / 180));
                 // Equirectangular approximation: 364173 is treated as units per degree of
                 // latitude, and longitude degrees shrink by cos(origin latitude). Example: 0.001
                 // degrees of latitude north of the origin gives z = 364.173.
-                x = (float)((lon - GameStateManager.mapOriginLon) * cosLat * 364173);
-                z = (float)((lat - GameStateManager.mapOriginLat) * 364173);
+                x = (float)((lon - MapLocationOptions.Instance.longitude) * cosLat * 364173);
+                z = (float)((lat - MapLocationOptions.Instance.latitude) * 364173);
             }
 
             GameObject going = null;
@@ -282,7 +282,7 @@ public class ClientARObjectManager : MonoBehaviour
    
     public void LoadRacingObjects()
     {
-        JSONObject sFS = GameStateManager.racingMissionData.mapData;
+        JSONObject sFS = GameManager.curMission.mapData;
         if (sFS == null)
             return;
 
@@ -319,16 +319,16 @@ public class ClientARObjectManager : MonoBehaviour
             int id = (int)sFS[i]["id"].i;
 
             float x, z;
-            if (GameStateManager.currentCalculateChoice)
+            if (MapLocationOptions.Instance.isUsingRatio)
             {
-                x = (float)((GameStateManager.mapOriginLon - lon) * GameStateManager.distancePerLong);
-                z = (float)((GameStateManager.mapOriginLat - lat) * GameStateManager.distancePerLat);
+                x = (float)((MapLocationOptions.Instance.longitude - lon) * MapLocationOptions.Instance.longitudeRatio);
+                z = (float)((MapLocationOptions.Instance.latitude - lat) * MapLocationOptions.Instance.latitudeRatio);
             }
             else
             {
-                float cosLat = Mathf.Cos((float)(GameStateManager.mapOriginLat * Mathf.PI / 180));
-                x = (float)((lon - GameStateManager.mapOriginLon) * cosLat * 364173);
-                z = (float)((lat - GameStateManager.mapOriginLat) * 364173);
+                float cosLat = Mathf.Cos((float)(MapLocationOptions.Instance.latitude * Mathf.PI / 180));
+                x = (float)((lon - MapLocationOptions.Instance.longitude) * cosLat * 364173);
+                z = (float)((lat - MapLocationOptions.Instance.latitude) * 364173);
             }
             if (sFS[i].HasField("source"))
             {
@@ -509,7 +509,7 @@ public class ClientARObjectManager : MonoBehaviour
         // Indexing throws for an id not loaded on this client, so the null check covers only
         // destroyed Unity objects.
         if (arObjectDictionary[objectID] != null)
-            arObjectDictionary[objectID].UpdateHealth(health);
+            arObjectDictionary[objectID].SetHealth(health);
     }
     
     #endregion

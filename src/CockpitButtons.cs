@@ -45,7 +45,7 @@ public class CockpitButtons : MonoBehaviour
         if (DroneManager.isRem)
             Application.Quit();
         else
-            GameStateManager.instace.ExitGame();
+            GameStateManager.instace.toTwitchChat();
     }
 
 }

@@ -33,7 +33,7 @@ public class CockpitChangeButton : MonoBehaviour
     public void OnClicked()
     {
         // On mobile devices the click does nothing: no sound, no toggle and no event.
-        if (Portrait.mobileDevice) return;
+        if (GameManager.mobileDevice) return;
 
         SoundManager.instance.PlayButtonClick();
         isOn = !isOn;

@@ -14,7 +14,7 @@ public class CockpitData : MonoBehaviour
     {
         // The seat cameras switch on only inside the cockpit; otherwise their scene state is left
         // unchanged.
-        if (AppState.isInsidecockpit)
+        if (HapticsManager.isInsideCockpit)
         {
             leftCamera.SetActive(true);
             rightCamera.SetActive(true);

@@ -110,7 +110,7 @@ public class CockpitLoader : MonoBehaviour
         // the switched player's.
         if (GroundCameraSwitchButton.isEnable)
         {
-            hq.usp.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
+            GameManager.videoMediaPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
         } else
             groundCameraPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
     }
@@ -119,14 +119,14 @@ public class CockpitLoader : MonoBehaviour
     {
         if (groundCameraPlayer != null)
             groundCameraPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(true);
-        hq.usp.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
+        GameManager.videoMediaPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
     }
 
     public void ShowSwitchedPlayer()
     {
         if (groundCameraPlayer != null)
             groundCameraPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
-        hq.usp.GetComponent<LiveVideoScreens>().cameraObject.SetActive(true);
+        GameManager.videoMediaPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(true);
     }
 
     /// <summary>
@@ -144,20 +144,20 @@ public class CockpitLoader : MonoBehaviour
         if (cockpitObject != null)
             GameObject.Destroy(cockpitObject);
 
-        cockpitSeleted = hq.uss;
+        cockpitSeleted = GameManager.panVideo;
         // Mode 3 uses the simulator instead of a live stream, so the video counts as loaded at
         // once.
-        if (hq.uqk == 3)
+        if (GameManager.userType == 3)
         {
             simulationManager = Instantiate(simulatorPrefab, this.transform.parent).GetComponent<SimulationManager>();
             isVideoLoaded = true;
             virtualCamera.GetComponent<Camera>().clearFlags = CameraClearFlags.SolidColor;
-        }else if(hq.urg)
+        }else if(GameManager.rightHandsGaming)
         {
             // This branch forces cockpit 1 and the 360 layout, and reveals layers 8 and 9 on the
             // main camera.
-            cockpitSeleted = hq.uss = 1;
-            hq.utb = 1;
+            cockpitSeleted = GameManager.panVideo = 1;
+            GameManager.simulatorFrom = 1;
             Camera.main.cullingMask |= 1 << 8;
             Camera.main.cullingMask |= 1 << 9;
             virtualCamera.SetActive(false);
@@ -170,7 +170,7 @@ public class CockpitLoader : MonoBehaviour
 
         // utb picks the cockpit layout: 0 builds the flat pilot cockpit, anything else builds the
         // 360 screen.
-        if (hq.utb == 0)
+        if (GameManager.simulatorFrom == 0)
         {
             InstanceCockpitFlat();
         }
@@ -178,7 +178,7 @@ public class CockpitLoader : MonoBehaviour
         {
             Instance360Cockpit();
         }
-        // This must come after Instance360Cockpit, because the hq.urg branch parents to
+        // This must come after Instance360Cockpit, because the rightHandsGaming branch parents to
         // screen360Object and gunnerData.
         InstanceCockpit();
 
@@ -195,7 +195,7 @@ public class CockpitLoader : MonoBehaviour
 
         // In stereo each eye camera stacks its own virtual camera, so the cockpit overlay renders
         // for both eyes.
-        if (hq.ush)
+        if (GameManager.airConditioner)
         {
             player = Instantiate(webRTCPlayerStereoPrefab);
             UniversalAdditionalCameraData ll = player.GetComponent<LiveVideoScreens>().leftCamera.GetUniversalAdditionalCameraData();
@@ -211,7 +211,7 @@ public class CockpitLoader : MonoBehaviour
             l.cameraStack.Add(virtualCamera.GetComponent<Camera>());
         }
         WebRTCPlayer net_player = player.GetComponent<WebRTCPlayer>();
-        net_player.streamingId = hq.uqd;
+        net_player.streamingId = GameManager.currentUserMail;
         net_player.InitializedStreaming();
         webRTCPlayer = net_player;
         isVideoLoaded = true;
@@ -236,7 +236,7 @@ public class CockpitLoader : MonoBehaviour
             currentCockpitData = cockpitObject.GetComponent<CockpitData>();
         }
 
-        if (hq.urg)
+        if (GameManager.rightHandsGaming)
         {
             cockpitObject.transform.SetParent(screen360Object.transform, false);
             Transform t = CameraController.Instance.transform;
@@ -256,7 +256,7 @@ public class CockpitLoader : MonoBehaviour
 
     void InstanceCockpitFlat()
     {
-        if (hq.uts)
+        if (GameManager.otherDroneController)
         {
             // Both flat variants share the same position and a 180° turn around Y.
             pilotcockPit = Instantiate(cockpit2dCrewPrefab, new Vector3(0.354f, 0.165f, -0.197f), Quaternion.Euler(0, -180, 0));

@@ -98,7 +98,7 @@ public class CockpitObjectLoader : MonoBehaviour
 
     private bool loaded = false;
 
-    private Network.MenuRequestManager _smartfoxManager;
+    private Network.MenuRoomVariableHandler _smartfoxManager;
     bool _isMultiOn;
     PhotoButton _photoButton;
 
@@ -108,7 +108,7 @@ public class CockpitObjectLoader : MonoBehaviour
     private void Awake()
     {
         // The public observer seat is skipped in asset-cache mode.
-        if (publicObserverSeat != null && !AppState.isAssetCache && AppState.isObserver)
+        if (publicObserverSeat != null && !GameManager.isAssetCache && GameManager.isObserver)
         {
             Instantiate(publicObserverSeat, transform, true);
         }
@@ -119,20 +119,20 @@ public class CockpitObjectLoader : MonoBehaviour
             Instantiate(audienceResponce, root);
         }
 
-        if (!AppState.isOpenUserListRequire && GameStateManager.gameMode == "1")
+        if (!GameManager.isOpenUserListRequire && GameStateManager.gameMode == "1")
         {
             Instantiate(userListPrefab, root);
         }
 
         if (ObserverCrewPrefab != null)
         {
-            if ((AppState.isObserverCrewMember && AppState.userType == UserType.PUBLIC_OBSERVER) || AppState.isObserverCrewHost)
+            if ((GameManager.isCrewMember && GameManager.playerType == CrewRole.PUBLIC_OBSERVER) || GameManager.isObserverCrewHost)
             {
                 Instantiate(ObserverCrewPrefab, root, true);
             }
         }
 
-        if (GameStateManager.isRaceStarted)
+        if (GameStateManager.IsMission)
         {
             Instantiate(racingPrefab, root);
             Instantiate(weaponSelectionPrefab, root);
@@ -140,7 +140,7 @@ public class CockpitObjectLoader : MonoBehaviour
             Instantiate(RaceEndResultPrefab, root);
         }
 
-        _smartfoxManager = Network.ConnectionManager.Instance.GetManager<Network.MenuRequestManager>();
+        _smartfoxManager = (Network.MenuRoomVariableHandler)Network.RoomVariableRouter.Instance.GetHandler<Network.MenuRoomVariableHandler>();
 
         var payload = new Dictionary<string, object>();
         // Requests the cockpit's cached assets with an empty payload.
@@ -173,8 +173,8 @@ public class CockpitObjectLoader : MonoBehaviour
                     // without "visibleheight" is not guarded.
                     if (ConfigLoader.configData["cockpit"][j].HasField("height"))
                     {
-                        AppState.maxMarkerCount = (int)ConfigLoader.configData["cockpit"][j]["height"].n;
-                        AppState.menuListViewCount = (int)ConfigLoader.configData["cockpit"][j]["visibleheight"].n;
+                        GameManager.maxMarkerCount = (int)ConfigLoader.configData["cockpit"][j]["height"].n;
+                        GameManager.menuListViewCount = (int)ConfigLoader.configData["cockpit"][j]["visibleheight"].n;
                     }
                     Instantiate(autoFlightPrefab, rootGlobal);
                     Instantiate(EnterprizeMiniPanelPrefab, root);
@@ -200,7 +200,7 @@ public class CockpitObjectLoader : MonoBehaviour
                 case "mobilecamerafovsetting":
                     continue;
                 case "settings":
-                    if (AppState.isObserver)
+                    if (GameManager.isObserver)
                         continue;
                     settingsButton.SetActive(true);
                     break;
@@ -219,7 +219,7 @@ public class CockpitObjectLoader : MonoBehaviour
                 case "fpvcockpit":
                     // The fpv cockpit button is skipped in asset-cache mode or when it is not
                     // assigned.
-                    if (AppState.isAssetCache || fpvcockpitButton == null)
+                    if (GameManager.isAssetCache || fpvcockpitButton == null)
                         continue;
                     fpvcockpitButton.SetActive(true);
                     break;
@@ -320,7 +320,7 @@ public class CockpitObjectLoader : MonoBehaviour
 
         sfsItem.PutUtfString("state", state);
         // Sends the whole menu SFS object after the state change, not just this one item.
-        _smartfoxManager.SendMenuExtensionRequest();
+        _smartfoxManager.SendRoomVariable();
     }
 
     private ISFSObject getSFSItem(string id)

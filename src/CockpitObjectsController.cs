@@ -21,7 +21,7 @@ public class CockpitObjectsController : MonoBehaviour
     public Color leftWristColor = Color.green;
     public Color rightWristColor = Color.red;
 
-    Network.Missions missions;
+    Network.ArObjectsHandler missions;
     Transform thisCam;
 
     // map of objs in scene by object id
@@ -30,11 +30,11 @@ public class CockpitObjectsController : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        missions = (Network.Missions)Network.Connections.Instance.Get<Network.Missions>();
-        missions.onArObjects += ReceiveArObjects;
+        missions = (Network.ArObjectsHandler)Network.RoomVariableRouter.Instance.GetHandler<Network.ArObjectsHandler>();
+        missions.ArObjectsChanged += ReceiveArObjects;
         // Data may have arrived before this Start. Replaying the cached payload covers that case,
         // and later updates come through the event subscribed above.
-        if(missions.onArObjectsData!=null) {
+        if(missions.arObjects!=null) {
             ReceiveArObjects();
         }
 
@@ -68,7 +68,7 @@ public class CockpitObjectsController : MonoBehaviour
     {
         // Known ids are updated in place. Unknown ids are created asynchronously and only enter
         // objectMap once their load finishes.
-        ISFSArray objects = (missions.onArObjectsData as ISFSObject).GetSFSArray("objects");
+        ISFSArray objects = (missions.arObjects as ISFSObject).GetSFSArray("objects");
         for (int n = 0; n < objects.Count; ++n)
         {
             ISFSObject arObject = objects.GetSFSObject(n);
@@ -238,16 +238,16 @@ public class CockpitObjectsController : MonoBehaviour
     void UpdateObject(GameObject obj, ISFSObject arObject)
     {
         // A single float gives a uniform scale on all three axes.
-        float scale = SFSUtils.GetFloatVariable(arObject, "scale");
+        float scale = SfsHelpers.GetObjectFloat(arObject, "scale");
         bool enabled = arObject.GetBool("enabled");
         obj.SetActive(enabled);
 
         ISFSArray position = arObject.GetSFSArray("position");
         // Position and rotation are local to the chosen parent. Rotation is in degrees.
-        obj.transform.localPosition = new Vector3(SFSUtils.GetFloatValue(position, 0), SFSUtils.GetFloatValue(position, 1), SFSUtils.GetFloatValue(position, 2));
+        obj.transform.localPosition = new Vector3(SfsHelpers.GetFloat(position, 0), SfsHelpers.GetFloat(position, 1), SfsHelpers.GetFloat(position, 2));
 
         ISFSArray rotation = arObject.GetSFSArray("rotation");
-        obj.transform.localEulerAngles = new Vector3(SFSUtils.GetFloatValue(rotation, 0), SFSUtils.GetFloatValue(rotation, 1), SFSUtils.GetFloatValue(rotation, 2));
+        obj.transform.localEulerAngles = new Vector3(SfsHelpers.GetFloat(rotation, 0), SfsHelpers.GetFloat(rotation, 1), SfsHelpers.GetFloat(rotation, 2));
 
         obj.transform.localScale = Vector3.one * scale;
 

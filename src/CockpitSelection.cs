@@ -8,24 +8,24 @@ public class CockpitSelection : MonoBehaviour
     {
         // Cycles between 0 and 1. Cockpit 0 goes with the flat layout and cockpit 1 with the 360
         // layout.
-        hq.uss++;
-        if (hq.uss > 1)
-            hq.uss = 0;
+        GameManager.panVideo++;
+        if (GameManager.panVideo > 1)
+            GameManager.panVideo = 0;
 
-        if (hq.uss == 0)
-            hq.utb = 0;
+        if (GameManager.panVideo == 0)
+            GameManager.simulatorFrom = 0;
         else
-            hq.utb = 1;
+            GameManager.simulatorFrom = 1;
         // The label is 1-based: index 0 shows "cockpit 1".
-        buttonText.text = "cockpit " + (hq.uss + 1);
+        buttonText.text = "cockpit " + (GameManager.panVideo + 1);
     }
     public void OnAvatarChangeClick()
     {
         // Cycles through 0 to 2, matching the three labels below.
-        hq.ust++;
-        if (hq.ust > 2)
-            hq.ust = 0;
-        switch(hq.ust)
+        GameManager.tiltVideo++;
+        if (GameManager.tiltVideo > 2)
+            GameManager.tiltVideo = 0;
+        switch(GameManager.tiltVideo)
         {
             case 0:
                 avtarText.text = "Avatar: Male 1";

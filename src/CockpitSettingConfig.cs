@@ -83,7 +83,7 @@ public class CockpitSettingConfig : MonoBehaviour
     {
 
         // Top-level keys are matched exactly; unknown keys are ignored.
-        JSONObject config = ConfigLoader.GetDefaultConfig();
+        JSONObject config = ConfigLoader.getConfig();
         for (int i = 0; i < config.Count; i++)
         {
             if (config[i]["key"].str == "settings")

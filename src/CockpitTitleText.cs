@@ -10,28 +10,28 @@ public class CockpitTitleText : MonoBehaviour
     {
         // Replaces the serialized reference with the TMP_Text on this same object.
         titleText = GetComponent<TMP_Text>();
-        Debug.Log("mission  " + Portrait.userTokenData.mission);
-        titleText.text = Portrait.userTokenData.mission;
-        // The subscription is conditional, and OnDestroy uses the same test so Lose always pairs
-        // with Promise.
-        if (Portrait.fromDashboard)
+        Debug.Log("mission  " + GameManager.selectedMission.missionName);
+        titleText.text = GameManager.selectedMission.missionName;
+        // The subscription is conditional, and OnDestroy uses the same test so Unsubscribe always
+        // pairs with Subscribe.
+        if (GameManager.fromDashboard)
         {
-            Blackboard.instance.Promise<UserCockpitData>(OnUserDataUpdate);
+            EventBus.Instance.Subscribe<MissionSelectedEvent>(OnUserDataUpdate);
         }
     }
     void OnDestroy()
     {
-        if (Portrait.fromDashboard)
+        if (GameManager.fromDashboard)
         {
-            Blackboard.instance.Lose<UserCockpitData>(OnUserDataUpdate);
+            EventBus.Instance.Unsubscribe<MissionSelectedEvent>(OnUserDataUpdate);
         }
     }
-    public void OnUserDataUpdate(BlackboardData data)
+    public void OnUserDataUpdate(IEvent data)
     {
         // Updates arriving outside the cockpit are ignored, and the title keeps its last value.
-        if (GameStateManager.inCockpit)
+        if (HapticsManager.isInsideCockpit)
         {
-            titleText.text = ((UserCockpitData)data).mission;
+            titleText.text = ((MissionSelectedEvent)data).missionName;
         }
     }
 }

@@ -58,7 +58,7 @@ public class Collectable : MonoBehaviour
         Collected = true;
         // Type 0 collectables are never reported for performance tracking.
         if (GameStateManager.IsPerformanceTracking && type != 0)
-            RacingController.instance.SendObjectCollected(objectId, sequence);
+            RacingController.instance.SetTargetCount(objectId, sequence);
         gameObject.SetActive(false);
         // Advancing the expected sequence makes the next ring collectable; the static event lets
         // other listeners react.
@@ -94,10 +94,10 @@ public class Collectable : MonoBehaviour
             {
                 Done();
                 SoundManager.instance.PlayEfxAt(ringHitClip, transform.position);
-                RacingController.instance.ApplyVibration("front", 0.5f);
-                RacingController.instance.ApplyVibration("back", 0.5f);
-                RacingController.instance.ApplyVibration("left", 0.5f);
-                RacingController.instance.ApplyVibration("right", 0.5f);
+                RacingController.instance.SheildDamaged("front", 0.5f);
+                RacingController.instance.SheildDamaged("back", 0.5f);
+                RacingController.instance.SheildDamaged("left", 0.5f);
+                RacingController.instance.SheildDamaged("right", 0.5f);
                 WarningMessages.Instance.showWarningMessage(DroneEvent.RingHit);
             }
         }

@@ -33,8 +33,8 @@ public class CompassVideoCalibration : MonoBehaviour {
         }
         if (pushToTalkText != null) {
             pushToTalkObject.SetActive(true);
-            pushToTalkText.text = hq.fcPushToTalk ? "ON" : "OFF";
-            Debug.Log("push to talk " + hq.fcPushToTalk);
+            pushToTalkText.text = GameManager.fcPushToTalk ? "ON" : "OFF";
+            Debug.Log("push to talk " + GameManager.fcPushToTalk);
         }
     }
 
@@ -43,15 +43,15 @@ public class CompassVideoCalibration : MonoBehaviour {
     }
 
     public void OnShareLocation() {
-        hq.fcLocationShared = !hq.fcLocationShared;
-        shareLocationText.text = hq.fcLocationShared ? "ON" : "OFF";
+        GameManager.fcLocationShared = !GameManager.fcLocationShared;
+        shareLocationText.text = GameManager.fcLocationShared ? "ON" : "OFF";
         // Stored as 1 or 0 under "location"; Save writes it at once rather than at quit.
-        PlayerPrefs.SetInt("location", hq.fcLocationShared ? 1 : 0);
+        PlayerPrefs.SetInt("location", GameManager.fcLocationShared ? 1 : 0);
         PlayerPrefs.Save();
     }
 
     private void UpdateUnitsText() {
-        if (hq.fcUnitsMetric) {
+        if (GameManager.isMetric) {
             unitsText.text = "metric";
         }
         else {
@@ -61,29 +61,29 @@ public class CompassVideoCalibration : MonoBehaviour {
 
     public void OnUnitsChange() {
         // While fcSoEnabled is set, units, altitude and held video-lag buttons are locked.
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
-        hq.fcUnitsMetric = !hq.fcUnitsMetric;
+        GameManager.isMetric = !GameManager.isMetric;
         UpdateUnitsText();
-        SmartfoxManager.instance.ReportObserverServers(hq.fcCompassCorrection, hq.fcVideoLag, hq.fcAltitude);
+        SmartfoxManager.instance.ReportObserverServers(GameManager.compass_correction, GameManager.video_lag, GameManager.arAltitude);
         if (altitudeText != null) {
-            // fcAltitude is kept in feet; metric shows feet × 0.3048, e.g. 100 ft → 30.48m.
-            altitudeText.text = (hq.fcUnitsMetric ? ((hq.fcAltitude * 0.3048f) + "m") : (hq.fcAltitude + " ft")).ToString();
+            // arAltitude is kept in feet; metric shows feet × 0.3048, e.g. 100 ft → 30.48m.
+            altitudeText.text = (GameManager.isMetric ? ((GameManager.arAltitude * 0.3048f) + "m") : (GameManager.arAltitude + " ft")).ToString();
         }
     }
 
     public void OnPushToTalk() {
-        hq.fcPushToTalk = !hq.fcPushToTalk;
-        pushToTalkText.text = hq.fcPushToTalk ? "ON" : "OFF";
-        PlayerPrefs.SetInt("pushtotalk", hq.fcPushToTalk ? 1 : 0);
+        GameManager.fcPushToTalk = !GameManager.fcPushToTalk;
+        pushToTalkText.text = GameManager.fcPushToTalk ? "ON" : "OFF";
+        PlayerPrefs.SetInt("pushtotalk", GameManager.fcPushToTalk ? 1 : 0);
         PlayerPrefs.Save();
     }
 
     public void UpdateText() {
-        videoLagText.text = hq.fcVideoLag.ToString() ?? "";
+        videoLagText.text = GameManager.video_lag.ToString() ?? "";
         if (altitudeText != null) {
-            altitudeText.text = (hq.fcUnitsMetric ? ((hq.fcAltitude * 0.3048f) + "m") : (hq.fcAltitude + " ft")).ToString();
+            altitudeText.text = (GameManager.isMetric ? ((GameManager.arAltitude * 0.3048f) + "m") : (GameManager.arAltitude + " ft")).ToString();
         }
         if (unitsText != null) {
             UpdateUnitsText();
@@ -95,7 +95,7 @@ public class CompassVideoCalibration : MonoBehaviour {
     /// and AltitudeDecrease.
     /// </summary>
     public void AltitudeIncresePressed() {
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
         altitudeButtonPressed = true;
@@ -103,7 +103,7 @@ public class CompassVideoCalibration : MonoBehaviour {
     }
 
     public void AltitudeIncreseRelease() {
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
         altitudeButtonPressed  = false;
@@ -111,7 +111,7 @@ public class CompassVideoCalibration : MonoBehaviour {
     }
 
     public void AltitudeDecreasePressed() {
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
         altitudeButtonPressed  = true;
@@ -119,7 +119,7 @@ public class CompassVideoCalibration : MonoBehaviour {
     }
 
     public void AltitudeDecreaseRelease() {
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
         altitudeButtonPressed = false;
@@ -127,7 +127,7 @@ public class CompassVideoCalibration : MonoBehaviour {
     }
 
     public void AltitudeIncrease() {
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
         altitudeAdjustConst    = 1;
@@ -137,7 +137,7 @@ public class CompassVideoCalibration : MonoBehaviour {
     }
 
     public void AltitudeDecrease() {
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
         altitudeAdjustConst  = -1;
@@ -148,14 +148,14 @@ public class CompassVideoCalibration : MonoBehaviour {
     private void AltitudeButton() {
         // The time stamp paces auto-repeat: while held, one more step about every 0.2 seconds.
         lasttimeAltitude  = Time.time;
-        hq.fcAltitude += altitudeAdjustConst;
-        altitudeText.text = (hq.fcUnitsMetric ? ((hq.fcAltitude * 0.3048f) + "m") : (hq.fcAltitude + " ft")).ToString();
+        GameManager.arAltitude += altitudeAdjustConst;
+        altitudeText.text = (GameManager.isMetric ? ((GameManager.arAltitude * 0.3048f) + "m") : (GameManager.arAltitude + " ft")).ToString();
         needToSend        = true;
         // Every step is sent at once, so a held button sends about five messages per second.
-        SmartfoxManager.instance.ReportObserverServers(hq.fcCompassCorrection, hq.fcVideoLag, hq.fcAltitude);
+        SmartfoxManager.instance.ReportObserverServers(GameManager.compass_correction, GameManager.video_lag, GameManager.arAltitude);
     }
     public void VideoLagIncresePressed() {
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
         videoLagButtonPressed    = true;
@@ -163,7 +163,7 @@ public class CompassVideoCalibration : MonoBehaviour {
     }
 
     public void VideoLagIncreseRelease() {
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
         videoLagButtonPressed = false;
@@ -171,7 +171,7 @@ public class CompassVideoCalibration : MonoBehaviour {
     }
 
     public void VideoLagnDecreasePressed() {
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
         videoLagButtonPressed     = true;
@@ -179,7 +179,7 @@ public class CompassVideoCalibration : MonoBehaviour {
     }
 
     public void VideoLagnDecreaseRelease() {
-        if (hq.fcSoEnabled) {
+        if (GameManager.fcSoEnabled) {
             return;
         }
         videoLagButtonPressed = false;
@@ -201,13 +201,13 @@ public class CompassVideoCalibration : MonoBehaviour {
     private void VideoLagButton() {
         needToSend        = true;
         lasttimeVideoLag  = Time.time;
-        hq.fcVideoLag += videoLagAdjust;
+        GameManager.video_lag += videoLagAdjust;
         // Video lag never drops below 0.2; repeated decreases stop there.
-        if (hq.fcVideoLag < 0.2f) {
-            hq.fcVideoLag = 0.2f;
+        if (GameManager.video_lag < 0.2f) {
+            GameManager.video_lag = 0.2f;
         }
-        videoLagText.text          = hq.fcVideoLag.ToString() ?? "";
-        SmartfoxManager.instance.ReportObserverServers(hq.fcCompassCorrection, hq.fcVideoLag, hq.fcAltitude);
+        videoLagText.text          = GameManager.video_lag.ToString() ?? "";
+        SmartfoxManager.instance.ReportObserverServers(GameManager.compass_correction, GameManager.video_lag, GameManager.arAltitude);
     }
 
     void Update() {

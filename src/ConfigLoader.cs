@@ -64,14 +64,14 @@ public class ConfigLoader : MonoBehaviour
     {
         get
         {
-            return currentConfig == CONFIG_PRO || hq.uso == 0;
+            return currentConfig == CONFIG_PRO || GameManager.lastSceneIndex == 0;
         }
     }
     public static bool bcya
     {
         get
         {
-            return hq.uso == 0;
+            return GameManager.lastSceneIndex == 0;
         }
     }
     public static void Reset()
@@ -215,7 +215,7 @@ public class ConfigLoader : MonoBehaviour
         // the video sizes and fields of view unchanged.
         if (configData.HasField("videodetails"))
         {
-            switch (hb.ult.ulu)
+            switch (VideoQuality.instance.value)
             {
                 case 0:
                     applyConfig("high");
@@ -239,12 +239,12 @@ public class ConfigLoader : MonoBehaviour
     /// </summary>
     private static void applyConfig(string key)
     {
-        hq.uqb = (int)configData["videodetails"][key]["width"].n;
-        hq.uqc = (int)configData["videodetails"][key]["height"].n;
-        hq.urz = (float)configData["videodetails"][key]["fovh"].n;
-        hq.usa = (float)configData["videodetails"][key]["fovv"].n;
-        hq.usb = (float)configData["videodetails"][key]["fovhzoom"].n;
-        hq.usc = (float)configData["videodetails"][key]["fovvzoom"].n;
+        GameManager.videoWidth = (int)configData["videodetails"][key]["width"].n;
+        GameManager.videoHeight = (int)configData["videodetails"][key]["height"].n;
+        GameManager.fieldOfViewX = (float)configData["videodetails"][key]["fovh"].n;
+        GameManager.fieldOfViewY = (float)configData["videodetails"][key]["fovv"].n;
+        GameManager.zoomFieldOfViewX = (float)configData["videodetails"][key]["fovhzoom"].n;
+        GameManager.zoomFieldOfViewY = (float)configData["videodetails"][key]["fovvzoom"].n;
     }
 
 
@@ -295,4 +295,36 @@ public class ConfigLoader : MonoBehaviour
         return null;
 
     }
+
+    /// <summary>
+    /// The applied tier's cockpit entries (each with "key" and "elements").
+    /// </summary>
+    public static JSONObject getConfig()
+    {
+        return configData["cockpit"];
+    }
+
+    /// <summary>
+    /// True while the basic tier is the current one.
+    /// </summary>
+    public static bool uiBasic
+    {
+        get
+        {
+            return currentConfig == CONFIG_BASIC;
+        }
+    }
+
+    /// <summary>
+    /// True while the enterprise tier is the current one.
+    /// </summary>
+    public static bool bIsEnterpriseMode
+    {
+        get
+        {
+            return currentConfig == CONFIG_ENTERPRISE;
+        }
+    }
+
+    public static bool is_mgi = false;
 }

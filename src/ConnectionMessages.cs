@@ -19,10 +19,10 @@ public class ConnectionMessages : MonoBehaviour
         // would keep receiving calls.
         SmartfoxManager.onSenseOff += ShowReconnecting;
         SmartfoxManager.onLoginSuccess += HideMessages;
-        if (GameStateManager.instace.videoPlayer != null)
+        if (GameManager.videoMediaPlayer != null)
         {
-            GameStateManager.instace.videoPlayer.onVideoDisconnect += ShowReconnectingVideo;
-            GameStateManager.instace.videoPlayer.onVideoConnect += HideVideoMessages;
+            GameManager.videoMediaPlayer.onVideoDisconnect += ShowReconnectingVideo;
+            GameManager.videoMediaPlayer.onVideoConnect += HideVideoMessages;
         }
         if (CockpitLoader.webRTCPlayer != null)
         {
@@ -37,10 +37,10 @@ public class ConnectionMessages : MonoBehaviour
         SmartfoxManager.onLoginSuccess -= HideMessages;
         // The same null checks as in Start decide which handlers get removed; a player assigned
         // after Start is never unsubscribed.
-        if (GameStateManager.instace.videoPlayer != null)
+        if (GameManager.videoMediaPlayer != null)
         {
-            GameStateManager.instace.videoPlayer.onVideoDisconnect -= ShowReconnectingVideo;
-            GameStateManager.instace.videoPlayer.onVideoConnect -= HideVideoMessages;
+            GameManager.videoMediaPlayer.onVideoDisconnect -= ShowReconnectingVideo;
+            GameManager.videoMediaPlayer.onVideoConnect -= HideVideoMessages;
         }
         if (CockpitLoader.webRTCPlayer != null)
         {

@@ -29,6 +29,11 @@ public class ControlRoomMarker
     public int userId;
     public float positionHeading;
     public ESType type;
+    /// <summary>
+    /// The kind of device the room's stream comes from (drone, gimbal or camera). The
+    /// "droneconnect" message does not carry it, so rooms stay DRONE unless set elsewhere.
+    /// </summary>
+    public DeviceChannel componentType;
     public int state;
     public bool isVisualNavigator = false;
     public int missionNumber;
@@ -38,7 +43,7 @@ public class ControlRoomMarker
     public float heading;
     public ControlListItem listItem;
     public DroneMarker mapMarker;
-    public MissionMarker missionMarker;
+    public MapLine missionMarker;
     public JSONObject missionInfo;
     public DroneMarker3D vps;
 }
@@ -124,8 +129,8 @@ public class ControlRoomManager : MonoBehaviour
     /// </summary>
     void Start()
     {
-        MapInfo mapInfo = new MapInfo();
-        hq.upo = mapInfo;
+        RoomInfo mapInfo = new RoomInfo();
+        GameManager.masterPilotRoom = mapInfo;
         mapInfo.SnapToLongLatDegree = centerLon;
         mapInfo.SnapToLatDegree = centerLat;
         Vector2d location = new Vector2d(centerLat, centerLon);
@@ -133,16 +138,16 @@ public class ControlRoomManager : MonoBehaviour
        
         // Every handler added here has a matching removal in OnDestroy so static events do not
         // keep calling into a destroyed manager.
-        jt.vig += DroneRoomUpdate;
+        TSfsManager.OnStreamAdd += DroneRoomUpdate;
         SmartfoxManager.instance.onBasestationLocal += VehiclePositionUpdate;
-        jt.vih += VehicleStatusUpdateOK;
-        jt.vii += VehicleStatusUpdateMission;
-        jt.vij += VehicleStatusUpdateAutoMode;
+        TSfsManager.OnStreamStartStatus += VehicleStatusUpdateOK;
+        TSfsManager.OnMultiMissionStatus += VehicleStatusUpdateMission;
+        TSfsManager.OnMultiAutopilotStatus += VehicleStatusUpdateAutoMode;
         SmartfoxManager.droneBattery += VehicleBatteryUpdate;
         SmartfoxManager.speedUpdateEvent += VehicleStatusTelemetry;
         SmartfoxManager.altitudeUpdateEvent += VehicleAltitudeUpdate;
         SmartfoxManager.onBasestationRotation += cup;
-        jt.vie += cuq;
+        TSfsManager.OnStartScanMission += cuq;
         LoadCameras();
         sectorNameText.text = sectorName;
 
@@ -150,16 +155,16 @@ public class ControlRoomManager : MonoBehaviour
 
     void OnDestroy()
     {
-        jt.vig -= DroneRoomUpdate;
+        TSfsManager.OnStreamAdd -= DroneRoomUpdate;
         SmartfoxManager.instance.onBasestationLocal -= VehiclePositionUpdate;
-        jt.vih -= VehicleStatusUpdateOK;
-        jt.vii -= VehicleStatusUpdateMission;
-        jt.vij -= VehicleStatusUpdateAutoMode;
+        TSfsManager.OnStreamStartStatus -= VehicleStatusUpdateOK;
+        TSfsManager.OnMultiMissionStatus -= VehicleStatusUpdateMission;
+        TSfsManager.OnMultiAutopilotStatus -= VehicleStatusUpdateAutoMode;
         SmartfoxManager.droneBattery -= VehicleBatteryUpdate;
         SmartfoxManager.speedUpdateEvent -= VehicleStatusTelemetry;
         SmartfoxManager.altitudeUpdateEvent -= VehicleAltitudeUpdate;
         SmartfoxManager.onBasestationRotation -= cup;
-        jt.vie -= cuq;
+        TSfsManager.OnStartScanMission -= cuq;
 
     }
 
@@ -176,7 +181,7 @@ public class ControlRoomManager : MonoBehaviour
     private IEnumerator getMission(string url, int missionNum, int roomId)
     {
         string base_url = "ScanMissions";
-        string urlWithSid = hq.euh(base_url, roomId.ToString());
+        string urlWithSid = GameManager.GetApiUrl(base_url, roomId.ToString());
 
         using (UnityWebRequest webRequest = UnityWebRequest.Get(urlWithSid))
         {

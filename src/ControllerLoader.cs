@@ -18,7 +18,7 @@ public class ControllerLoader : MonoBehaviour
 
     GameObject controller;
 
-    public void Load(ControllerType controllerType)
+    public void Load(HeadsetModel controllerType)
     {
         // Only the first Load takes effect until Clear is called.
         if(controller != null) {
@@ -28,17 +28,17 @@ public class ControllerLoader : MonoBehaviour
         switch(controllerType)
         {
             // Only Vive and ViveIndex spawn a model; for other types only the line is enabled.
-            case ControllerType.ViveIndex:
+            case HeadsetModel.ViveIndex:
                 controller = Instantiate(viveIndex, transform);
                 break;
-            case ControllerType.Vive:
+            case HeadsetModel.Vive:
                 controller = Instantiate(vive, transform);
                 break;
-            case ControllerType.Rift:
+            case HeadsetModel.Rift:
                 break;
-            case ControllerType.QuestRiftS:
+            case HeadsetModel.QuestRiftS:
                 break;
-            case ControllerType.Quest2:
+            case HeadsetModel.Quest2:
                 break;
             default:
                 break;

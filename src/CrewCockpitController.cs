@@ -15,11 +15,11 @@ public class CrewCockpitController : MonoBehaviour
     {
         // Subscribed in Start and removed in OnDestroy, so a destroyed controller never receives
         // seat updates.
-        HandRaiseController.OnSeatUpdate += varu;
+        HandRaiseController.OnCockpitSeatListUpdated += varu;
     }
     private void OnDestroy()
     {
-        HandRaiseController.OnSeatUpdate -= varu;
+        HandRaiseController.OnCockpitSeatListUpdated -= varu;
     }
     private void Update()
     {
@@ -43,7 +43,7 @@ public class CrewCockpitController : MonoBehaviour
             // first.
             if (!HandRaiseController.isPilotCockpit)
             {
-                RoomVariable lefthandraised = Network.instance.lobby.GetRoomVariable("left_seat_pilot_type");
+                RoomVariable lefthandraised = Network.MessageDispatcher.Instance.GetRoomVariable("left_seat_pilot_type");
                 // With no room variable, or an unknown type string, the crew role flags stay as
                 // they were and the user is still seated.
                 if (lefthandraised != null)
@@ -88,7 +88,7 @@ public class CrewCockpitController : MonoBehaviour
         {
             if (!HandRaiseController.isPilotCockpit)
             {
-                RoomVariable righthandraised = Network.instance.lobby.GetRoomVariable("right_seat_pilot_type");
+                RoomVariable righthandraised = Network.MessageDispatcher.Instance.GetRoomVariable("right_seat_pilot_type");
                 if (righthandraised != null)
                 {
                     string type = righthandraised.GetStringValue();
@@ -137,14 +137,14 @@ public class CrewCockpitController : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets isPilotCockpit first so that UpdateHands and the shadow update below see the cockpit
+    /// Sets isPilotCockpit first so that SeatChangeComplete and the shadow update below see the cockpit
     /// state.
     /// </summary>
     void CompleteChange()
     {
         HandRaiseController.isPilotCockpit = true;
         SmartfoxManager.instance.hideplayer();
-        HandRaiseController.UpdateHands();
+        HandRaiseController.SeatChangeComplete();
         StateUpdater.Instance._canCrewSeeThirdPerson = false;
         StateUpdater.Instance._CanCrewMove = true;
         StateUpdater.Instance._IsInPlane = true;
@@ -170,7 +170,7 @@ public class CrewCockpitController : MonoBehaviour
         StateUpdater.Instance._IsPublicObserver = true;
         StateUpdater.Instance._canGrabTablet = false;
         AvatarManager.Instance.UpdateShadows();
-        HandRaiseController.UpdateHands();
+        HandRaiseController.SeatChangeComplete();
         StateUpdater.Instance._canCrewSeeThirdPerson = true;
         StateUpdater.Instance._CanCrewMove = false;
         UIMic.SendUpdateMicStateEvent();
@@ -185,7 +185,7 @@ public class CrewCockpitController : MonoBehaviour
         sfsobject.PutUtfString("seat", seat);
         sfsobject.PutInt("sId", SmartfoxManager.instance.myID);
         sfsobject.PutUtfString("name", StateUpdater.Instance.PlayerName);
-        Network.instance.lobby.Send("crewseatupdate", sfsobject);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("crewseatupdate", sfsobject);
     }
 
 }

@@ -13,11 +13,11 @@ public class CrewCockpitController3D : MonoBehaviour
     {
         // Subscribed in Start and removed in OnDestroy, so a destroyed controller never receives
         // seat updates.
-        HandRaiseController.OnSeatUpdate += varu;
+        HandRaiseController.OnCockpitSeatListUpdated += varu;
     }
     private void OnDestroy()
     {
-        HandRaiseController.OnSeatUpdate -= varu;
+        HandRaiseController.OnCockpitSeatListUpdated -= varu;
     }
     private void Update()
     {
@@ -53,7 +53,7 @@ public class CrewCockpitController3D : MonoBehaviour
             // seated is ignored.
             if (!HandRaiseController.isPilotCockpit)
             {
-                RoomVariable lefthandraised = Network.instance.lobby.GetRoomVariable("left_seat_pilot_type");
+                RoomVariable lefthandraised = Network.MessageDispatcher.Instance.GetRoomVariable("left_seat_pilot_type");
                 // With no room variable, or an unknown type string, the crew role flags stay as
                 // they were and the user is still seated.
                 if (lefthandraised != null)
@@ -98,7 +98,7 @@ public class CrewCockpitController3D : MonoBehaviour
         {
             if (!HandRaiseController.isPilotCockpit)
             {
-                RoomVariable righthandraised = Network.instance.lobby.GetRoomVariable("right_seat_pilot_type");
+                RoomVariable righthandraised = Network.MessageDispatcher.Instance.GetRoomVariable("right_seat_pilot_type");
                 if (righthandraised != null)
                 {
                     string type = righthandraised.GetStringValue();
@@ -176,7 +176,7 @@ public class CrewCockpitController3D : MonoBehaviour
         StateUpdater.Instance._IsPublicObserver = true;
         StateUpdater.Instance._canGrabTablet = false;
         AvatarManager.Instance.UpdateShadows();
-        HandRaiseController.UpdateHands();
+        HandRaiseController.SeatChangeComplete();
         StateUpdater.Instance._canCrewSeeThirdPerson = true;
         StateUpdater.Instance._CanCrewMove = false;
         UIMic.SendUpdateMicStateEvent();
@@ -190,7 +190,7 @@ public class CrewCockpitController3D : MonoBehaviour
         sfsobject.PutUtfString("seat", seat);
         sfsobject.PutInt("sId", SmartfoxManager.instance.myID);
         sfsobject.PutUtfString("name", StateUpdater.Instance.PlayerName);
-        Network.instance.lobby.Send("crewseatupdate", sfsobject);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("crewseatupdate", sfsobject);
     }
 
 }

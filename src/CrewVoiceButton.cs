@@ -22,7 +22,7 @@ public class CrewVoiceButton : MonoBehaviour
     void Start()
     {
         crewVoiceButton = GetComponent<Image>();
-        if(AppState.isInDemoMode)
+        if(GameManager.isInDemoMode)
         {
             GetComponent<Button>().interactable = false;
         }
@@ -32,23 +32,23 @@ public class CrewVoiceButton : MonoBehaviour
         }
         // Initial state comes from the room variable, where 1 means muted; if it is absent the
         // button starts unmuted.
-        RoomVariable muted = Network.Instance.smartFox.GetRoomVariable("cockpit_seat_crew_voice");
+        RoomVariable muted = Network.MessageDispatcher.Instance.GetRoomVariable("cockpit_seat_crew_voice");
         if (muted != null)
         {
             isMuted = muted.GetIntValue() == 1 ? true : false;
         }
         UpdateButtonUI();
-        Network.Instance.smartFox.AddEventListener("CrewVoice", CrewVoiceResponse);
+        Network.MessageDispatcher.Instance.AddMessageListener("CrewVoice", CrewVoiceResponse);
         // Hidden only after the listener is added, so the listener stays registered and OnDestroy
         // still removes it.
-        if(!GameStateManager.isTeacher && !GameStateManager.isObserver)
+        if(!GameManager.iAmLeft && !GameManager.isObserver)
         {
             gameObject.SetActive(false);
         }
     }
     private void OnDestroy()
     {
-        Network.Instance.smartFox.RemoveEventListener("CrewVoice", CrewVoiceResponse);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("CrewVoice", CrewVoiceResponse);
     }
     private void CrewVoiceResponse(BaseEvent e)
     {
@@ -57,9 +57,9 @@ public class CrewVoiceButton : MonoBehaviour
         bool _micon = data.GetBool("enabled");
         string _usercode = data.GetUtfString("code");
         // An empty code targets everyone; otherwise only the matching user applies the change.
-        if (_usercode == "" || _usercode == AppState.usercode)
+        if (_usercode == "" || _usercode == GameManager.currentPasscode)
         {
-            AppState.isSupportMuted = _micon;
+            GameManager.isCockpitVoiceEnabled = _micon;
             UIMic.SendUpdateMicStateEvent();
         }
      }
@@ -72,7 +72,7 @@ public class CrewVoiceButton : MonoBehaviour
         ISFSObject sfs = new SFSObject();
         sfs.PutUtfString("code", "");
         sfs.PutBool("enabled", isMuted);
-        Network.Instance.smartFox.Send("CrewVoice", sfs);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("CrewVoice", sfs);
     }
     private void UpdateButtonUI()
     {

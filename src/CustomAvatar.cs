@@ -125,7 +125,7 @@ public class CustomAvatar : MonoBehaviour
     }
     // show custom hand controller , decoding the bits , 1 for right 2 for left and 3 for both
     // coniguration of hands are set accoding to the current type of the hands
-	public void HandsConfiguration(int trackedConfigurations, ExternalDevice deviceType, int activeLine, 
+	public void HandsConfiguration(int trackedConfigurations, HeadsetModel deviceType, int activeLine, 
         Vector3 trigPos, Quaternion trigRot, Vector3 primePos, Quaternion primeRot)
 	{
 		if (diableControllers)
@@ -143,24 +143,24 @@ public class CustomAvatar : MonoBehaviour
 				{
 					switch(deviceType)
 					{
-					    case ExternalDevice.Rift:
+					    case HeadsetModel.Rift:
 						    rightDevice = Instantiate(rightRiftPrefab, this.rightHand, false);
 						    break;
-					    case ExternalDevice.QuestRiftS:
+					    case HeadsetModel.QuestRiftS:
                             rightDevice = Instantiate(rightQuestRiftSPrefab, this.rightHand, false);
                             rightDevice.transform.localPosition = new Vector3(0, 0, -0.034f);
                             break;
-					    case ExternalDevice.Quest2:
-                        case ExternalDevice.Quest3:
-                        case ExternalDevice.TouchPro:
-                        case ExternalDevice.TouchPlus:
+					    case HeadsetModel.Quest2:
+                        case HeadsetModel.Quest3:
+                        case HeadsetModel.TouchPro:
+                        case HeadsetModel.TouchPlus:
                             rightDevice = Instantiate(rightQuest2Prefab, this.rightHand, false);
 						    rightDevice.transform.localPosition = new Vector3 (0, 0, -0.034f);
 					    	break;
-						case ExternalDevice.Vive:
+						case HeadsetModel.Vive:
 						    rightDevice = Instantiate(rightVivePrefab, this.rightHand, false);
 						    break;
-					    case ExternalDevice.ViveIndex:
+					    case HeadsetModel.ViveIndex:
 						    rightDevice = Instantiate(rightViveIndexPrefab, this.rightHand, false);
 						    break;
 					}
@@ -178,24 +178,24 @@ public class CustomAvatar : MonoBehaviour
 				{
 					switch(deviceType)
 					{
-					    case ExternalDevice.Rift:
+					    case HeadsetModel.Rift:
 						    leftDevice = Instantiate(leftRiftPrefab, this.leftHand, false);
 						    break;
-					    case ExternalDevice.QuestRiftS:
+					    case HeadsetModel.QuestRiftS:
 						    leftDevice = Instantiate(leftQuestRiftSPrefab, this.leftHand, false);
 						    leftDevice.transform.localPosition = new Vector3 (0, 0, -0.034f);
 						    break;
-					    case ExternalDevice.Quest2:
-                        case ExternalDevice.Quest3:
-                        case ExternalDevice.TouchPro:
-                        case ExternalDevice.TouchPlus:
+					    case HeadsetModel.Quest2:
+                        case HeadsetModel.Quest3:
+                        case HeadsetModel.TouchPro:
+                        case HeadsetModel.TouchPlus:
                             leftDevice = Instantiate(leftQuest2Prefab, this.leftHand, false);
 						    leftDevice.transform.localPosition = new Vector3 (0, 0, -0.034f);
 						    break;
-					    case ExternalDevice.Vive:
+					    case HeadsetModel.Vive:
 						    leftDevice = Instantiate(leftVivePrefab, this.leftHand, false);
 						    break;
-					    case ExternalDevice.ViveIndex:
+					    case HeadsetModel.ViveIndex:
 						    leftDevice = Instantiate(leftViveIndexPrefab, this.leftHand, false);
 						    break;
 					}
@@ -247,19 +247,19 @@ public class CustomAvatar : MonoBehaviour
 		}
 	}
     // update the custom avatar according to the received data
-	public void SetPlayerParameters(PlayerPacket avatarMotionParam, bool setPosition)
+	public void SetPlayerParameters(AvatarUpdateData avatarMotionParam, bool setPosition)
 	{
-		UpdatePosRot(avatarMotionParam.bodyRotation);
+		UpdatePosRot(avatarMotionParam.fbRotation);
 
-		HandsConfiguration (avatarMotionParam.trackedBits, avatarMotionParam.deviceType,
+		HandsConfiguration (avatarMotionParam.settings, avatarMotionParam.avatarMode,
 			avatarMotionParam.primeLine, 
-            avatarMotionParam.triggerPos, avatarMotionParam.triggerRot,
-			avatarMotionParam.primePos, avatarMotionParam.primeRot);
+            avatarMotionParam.headLocalPosition, avatarMotionParam.headRotation,
+			avatarMotionParam.leftLocalPosition, avatarMotionParam.leftRotation);
 		UpdateEmissiveColor (avatarMotionParam.alpha);
-        AddRemotePos (avatarMotionParam.spaceDeviceStateX , avatarMotionParam.spaceDeviceStateY);
+        AddRemotePos (avatarMotionParam.bodyAngleX , avatarMotionParam.bodyAngleY);
 		UpdateActionLine (avatarMotionParam.primeLine, avatarMotionParam.avatarLinePos);
         if(setPosition)
-            ChangePosition(avatarMotionParam.pilotPos, avatarMotionParam.pilotBodyPos);
+            ChangePosition(avatarMotionParam.fbPosition, avatarMotionParam.fbCamPos);
     }
 
     public void ChangePosition(Vector3 pilotPos, Vector3 pilotBodyPos)

@@ -23,7 +23,7 @@ public class DeviceCameraSwitchButton : MonoBehaviour, ISelectHandler, IDeselect
     private void Awake()
     {
         image = GetComponent<Image>();
-        if (AppConstant.isFreelyFloats == true)
+        if (GameManager.isFreelyFloats == true)
         {
             gameObject.SetActive(false); // disable this for observer view
         }

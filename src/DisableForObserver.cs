@@ -7,12 +7,12 @@ public class DisableForObserver : MonoBehaviour
 {
     void Update()
     {
-        if (GameStateManager.instace.isObserver)
+        if (GameManager.isObserver)
         {
             gameObject.SetActive(false);
         }
 
-        if (GameStateManager.instace.isObserverOne)
+        if (GameManager.isSingleObserver)
         {
             this.enabled = false;
         }

@@ -9,8 +9,8 @@ public class DisableInteractionObserver : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        Debug.Log("isObserver " + GameStateManager.instace.isObserver.ToString());
-        if (GameStateManager.instace.isObserver)
+        Debug.Log("isObserver " + GameManager.isObserver.ToString());
+        if (GameManager.isObserver)
         {
             GetComponent<CanvasGroup>().interactable = false;
         }
@@ -27,7 +27,7 @@ public class DisableInteractionObserver : MonoBehaviour
 
     private void OnObserverComunicatorChange()
     {
-        if (GameStateManager.instace.isObserver)
+        if (GameManager.isObserver)
         {
             GetComponent<CanvasGroup>().interactable = false;
         }

@@ -17,7 +17,7 @@ public class DisableOnGameMode : MonoBehaviour
 
     void Awake()
     {
-        if(freeFlight && GameStateManager.instace.isTour)
+        if(freeFlight && GameStateManager.IsTourism)
         {
             gameObject.SetActive(false);
         }

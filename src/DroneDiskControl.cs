@@ -20,7 +20,7 @@ public class DroneDiskControl : MonoBehaviour
     {
         // Refreshes the icon from the stored control value, because changes made while disabled
         // were missed.
-        OnControlChange(hq.uqz);
+        OnControlChange(GameManager.crewIndex);
     }
 
     void OnControlChange(int control)
@@ -35,7 +35,7 @@ public class DroneDiskControl : MonoBehaviour
             joyStickImage.color = Color.red;
         else
             joyStickImage.color = Color.white;
-        if (hq.uqy)
+        if (GameManager.autoPilotSelected)
             joyStickControlImage.raycastTarget = true;
         else
             joyStickControlImage.raycastTarget = false;

@@ -24,7 +24,7 @@ public class DroneEngineSound : MonoBehaviour
     // Update is called once per frame
     public void Update()
     {
-        if (!hq.uqp)
+        if (!GameManager.log_enabled)
         {
             m_AudioSource.volume = 0;
             return;

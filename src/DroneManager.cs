@@ -38,7 +38,7 @@ public class DroneManager : MonoBehaviour
     void Start ()
     {
         DeviceCameraSwitchButton.enableDeviceCameraEvent += SetDeviceCam;
-        GroundCameraSwitchButton.GroundCamAngleChangedEvent += SetDeviceCam;
+        GroundCameraSwitchButton.OnGroundCameraSwitch += SetDeviceCam;
         
         SmartfoxManager.onLoginSuccess += OnConnectSuccessEnable;
         GameStateManager.GameStartedEvent += OnGameStarted;
@@ -49,7 +49,7 @@ public class DroneManager : MonoBehaviour
         SmartfoxManager.onLoginSuccess -= OnConnectSuccessEnable;
         GameStateManager.GameStartedEvent -= OnGameStarted;
      
-        GroundCameraSwitchButton.GroundCamAngleChangedEvent -= SetDeviceCam;
+        GroundCameraSwitchButton.OnGroundCameraSwitch -= SetDeviceCam;
 
     }
 
@@ -242,7 +242,7 @@ public class DroneManager : MonoBehaviour
 
         drones.Clear();
         dronesList.Clear();
-        playerDrone = new RemoteDroneData(PlayerData.str_nickname, 0, 0, 0, 0);
+        playerDrone = new RemoteDroneData(GameManager.pilotName, 0, 0, 0, 0);
         playerDrone.sequence = GameStateManager.instace.droneMissionState.ringsCollected;
         dronesList.Add(playerDrone);
 
@@ -263,7 +263,7 @@ public class DroneManager : MonoBehaviour
             }
             VirtualDroneControl vDrone = go.GetComponent<VirtualDroneControl>();
             playerDrone.virtualDrone = vDrone;
-            vDrone.droneNameText.text = PlayerData.str_nickname;
+            vDrone.droneNameText.text = GameManager.pilotName;
             vDrone.droneData = playerDrone;
             // The label starts hidden. SwitchLabels then shows it only if take-off and camera
             // state allow.
@@ -338,7 +338,7 @@ public class DroneManager : MonoBehaviour
         
         // The server's drone list is read only once per mission, at the first frame after the
         // mission starts.
-        if(isMissionStateCompleted == false && GameStateManager.isMissionStarted)
+        if(isMissionStateCompleted == false && GameManager.isMissionOn)
         {
             isMissionStateCompleted = true;
             if(SmartfoxManager.instance.gameState != null )
@@ -363,7 +363,7 @@ public class DroneManager : MonoBehaviour
 
     public void OnPositionUpdate(ISFSObject data)
     {
-        if(GameStateManager.isMissionStarted)
+        if(GameManager.isMissionOn)
         {
             string nn = data.GetUtfString("nn");
             int id = data.GetInt("id");

@@ -129,8 +129,8 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
 
         // Degrees-to-map-units factors, negated for X so that longitudes east of the reference
         // fall on the side the map expects; a zero-width geo range divides by zero.
-        xScale = (-longOrigin / (hq.geoLocation.maxLongitude - hq.geoLocation.minLongitude)) * scale;
-        yScale = (latOrigin / (hq.geoLocation.maxLatitude - hq.geoLocation.minLatitude)) * scale;
+        xScale = (-longOrigin / (GameManager.maxLongitude - GameManager.minLongitude)) * scale;
+        yScale = (latOrigin / (GameManager.maxLatitude - GameManager.minLatitude)) * scale;
 
         // The map request waits for an arena id, so the centre point is only known after this
         // coroutine and the flight path it starts.
@@ -155,13 +155,13 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
     {
         // Polls once a second until the arena id is set; an arena that never gets one leaves this
         // coroutine waiting forever.
-        while (hq.arenaId == 0)
+        while (GameManager.GS_room_Id == 0)
         {
             yield return new WaitForSeconds(1f);
         }
 
         // The timestamp parameter makes each URL unique so a cached response is not reused.
-        string url = hq.RequestURL("Map", hq.arenaId + "&t=" + System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"));
+        string url = GameManager.GetApiUrl("Map", GameManager.GS_room_Id + "&t=" + System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"));
         WWW www = new WWW(url);
         yield return www;
         if (String.IsNullOrEmpty(www.error))
@@ -200,7 +200,7 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
 
     private void UpdateFromFlightObjects()
     {
-        JSONObject objectsJson = hq.flightManager.mapData;
+        JSONObject objectsJson = GameManager.selectedMission.missionObjects;
         if(objectsJson == null)
         {
             return;
@@ -226,27 +226,27 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
 
             Debug.Log("lat " + lat.ToString() + " lon" + lon.ToString() + " alt" + alt.ToString());
 
-            float posX = (float)((hq.geoLocation.originLongitude - lon) * xScale);
-            float posY = (float)((hq.geoLocation.originLatitude - lat) * yScale);
+            float posX = (float)((GameManager.CenterLongitude - lon) * xScale);
+            float posY = (float)((GameManager.CenterLatitude - lat) * yScale);
 
             GameObject icon = null;
-            if(objectID == (int)ObjectID.OilTank)
+            if(objectID == (int)GameStateManager.ObjectTypes.OilTank)
             {
                 icon = Instantiate(oilTankIconPrefab, iconParent, false);
             }
-            if (objectID == (int)ObjectID.Portal)
+            if (objectID == (int)GameStateManager.ObjectTypes.Portal)
             {
                 icon = Instantiate(portalIconPrefab, iconParent, false);
             }
-            else if(objectID == (int)ObjectID.Defense || objectID == (int)ObjectID.Defense2)
+            else if(objectID == (int)GameStateManager.ObjectTypes.FlameThrower || objectID == (int)GameStateManager.ObjectTypes.MissileLauncher)
             {
                 icon = Instantiate(defenseIconPrefab, iconParent, false);
             }
-            else if(objectID == (int)ObjectID.Disk)
+            else if(objectID == (int)GameStateManager.ObjectTypes.chakram)
             {
                 icon = Instantiate(diskIconPrefab, iconParent, false);
             }
-            else if(objectID == (int)ObjectID.Ring)
+            else if(objectID == (int)GameStateManager.ObjectTypes.Ring)
             {
                 icon = Instantiate(ringIconPrefab, iconParent, false);
             }
@@ -369,7 +369,7 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
 
     private IEnumerator GetFlightPath()
     {
-        string requestURL = hq.RequestURL("FlightPath", "" + hq.arenaId);
+        string requestURL = GameManager.GetApiUrl("FlightPath", "" + GameManager.GS_room_Id);
         WWW www = new WWW(requestURL);
         yield return www;
         if (String.IsNullOrEmpty(www.error))
@@ -392,7 +392,7 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
 
                     // Each recorded point is replayed as the pilot's own position, which lays the
                     // past trail down as dots.
-                    MoveObject(longitude, latitude, 0, hq.arenaId);
+                    MoveObject(longitude, latitude, 0, GameManager.GS_room_Id);
                 }
             }
         }
@@ -473,7 +473,7 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
     public void MoveObject(double longitude, double latitude, double altitude, int userID)
     {
         // The pilot's own updates arrive under the arena id rather than a user id.
-        if (userID == hq.arenaId)
+        if (userID == GameManager.GS_room_Id)
         {
             DronePosition.x = (float)((centerLongitude - longitude) * xScale);
             DronePosition.z = (float)((centerLatitude - latitude) * yScale);

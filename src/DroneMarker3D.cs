@@ -48,7 +48,7 @@ public class DroneMarker3D : MonoBehaviour
         float x;
         float z;
 
-        // Uses the ControlRoomManager centre, not Global's, so it lines up with markers only while
+        // Uses the ControlRoomManager centre, not GameManager's, so it lines up with markers only while
         // both centres agree.
         var longitudeShift = Mathf.Cos ((float)ControlRoomManager.centerLat * Mathf.Deg2Rad) ;
       

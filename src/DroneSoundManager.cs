@@ -38,7 +38,7 @@ public class DroneSoundManager : MonoBehaviour
     {
         // In this mode the front and back rotors share the same positions, so they collapse onto
         // left and right.
-        if (hq.euf())
+        if (GameManager.IsPreProductionUser())
         {
             frontLeft.transform.position = new Vector3(-distance, 0, 0);
             frontRight.transform.position = new Vector3(distance, 0, 0);
@@ -96,7 +96,7 @@ public class DroneSoundManager : MonoBehaviour
             backRight.AccelInput = gas;
             
         }
-        else if (hq.eue() && gas < 0)
+        else if (GameManager.IsDevelopmentUser() && gas < 0)
         {
             DroneEngineSound.minVolume = 0.25f;
             
@@ -145,7 +145,7 @@ public class DroneSoundManager : MonoBehaviour
         var nick_r = data.GetInt("pitch");
         // Gaz is negated, so a positive gas_r means up.
         var gas_r = -data.GetInt("gaz");
-        ControlType type = (ControlType)data.GetInt("ut");
+        CrewRole type = (CrewRole)data.GetInt("ut");
         Debug.Log( "  " + type);
         int max = 0;
         int axis = 0;
@@ -229,7 +229,7 @@ public class DroneSoundManager : MonoBehaviour
                 right = -1;
                 // In tilt mode, or for a camera observer, vertical input plays tilt cues instead
                 // of forward and back.
-                if ((ConfigLoader.configData["messages"]["inputvertical"].str == "tilt" || type == ControlType.CAMERA_OBSERVER))
+                if ((ConfigLoader.configData["messages"]["inputvertical"].str == "tilt" || type == CrewRole.CAMERA_OBSERVER))
                 {
                     PlaySound(VoiceCommandsManager.instance.tiltUpClip, 2);
                 }
@@ -240,7 +240,7 @@ public class DroneSoundManager : MonoBehaviour
             }
             else
             {
-                if ((ConfigLoader.configData["messages"]["inputvertical"].str == "tilt" || type == ControlType.CAMERA_OBSERVER))
+                if ((ConfigLoader.configData["messages"]["inputvertical"].str == "tilt" || type == CrewRole.CAMERA_OBSERVER))
                 {
                     PlaySound(VoiceCommandsManager.instance.tiltDownClip, 3);
                 }
@@ -282,7 +282,7 @@ public class DroneSoundManager : MonoBehaviour
             StartCoroutine(StartUpSound());
             liveCmd = log;
             finishTime = 0;
-            if (!hq.euf())
+            if (!GameManager.IsPreProductionUser())
                 SoundManager.instance.PlayEffect(InputCotrol.instance.takeoffClip, true);
         }
         else

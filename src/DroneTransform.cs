@@ -194,14 +194,14 @@ public class DroneTransform : MonoBehaviour
                 // targetTrans holds the start of the segment and initialTrans the end. Lerp clamps
                 // t at 1, so the drone stops at the end point after gpsTime. For example, with a
                 // gpsTime of 0.5 s and 0.25 s elapsed, it is halfway.
-                transform.localPosition = Vector3.Lerp(targetTrans, initialTrans, timerPosition / AppSettings.gpsTime);
+                transform.localPosition = Vector3.Lerp(targetTrans, initialTrans, timerPosition / GameManager.gpsTime);
             }
 
 
             // Moves on only when the held fix is older than gpsTime and another fix is queued. The
             // held fix's position becomes the new end point, and the current position becomes the
             // start. A backlog of several stale fixes is drained in a single frame.
-            while (targetData != null && !circularBuffer.IsEmpty() && Time.time - targetData.Time > AppSettings.gpsTime)
+            while (targetData != null && !circularBuffer.IsEmpty() && Time.time - targetData.Time > GameManager.gpsTime)
             {
                 initialTrans = targetData.Position;
                 targetTrans = transform.localPosition;
@@ -210,7 +210,7 @@ public class DroneTransform : MonoBehaviour
             }
 
             //Rotation Calculation
-            if (!AppSettings.slerpEnabled)
+            if (!GameManager.slerpEnabled)
             {
                 if (rotationSimpleSlerp)
                 {
@@ -220,7 +220,7 @@ public class DroneTransform : MonoBehaviour
                 }
                 else
                 {
-                    transform.rotation = Quaternion.Slerp(initialQ_, targetQ_, timer / AppSettings.gpsTime);
+                    transform.rotation = Quaternion.Slerp(initialQ_, targetQ_, timer / GameManager.gpsTime);
                 }
 
                 return;
@@ -232,16 +232,16 @@ public class DroneTransform : MonoBehaviour
             // once gpsTime has passed.
             timerPosition += Time.deltaTime;
             //Position Calculation
-            if (timerPosition < AppSettings.gpsTime)
+            if (timerPosition < GameManager.gpsTime)
             {
-                transform.localPosition = Vector3.Lerp(targetTrans, initialTrans, timerPosition / AppSettings.gpsTime);
+                transform.localPosition = Vector3.Lerp(targetTrans, initialTrans, timerPosition / GameManager.gpsTime);
             }
-            if (!AppSettings.slerpEnabled)
+            if (!GameManager.slerpEnabled)
             {
                 timer += Time.deltaTime;
-                if (timer < AppSettings.gpsTime)
+                if (timer < GameManager.gpsTime)
                 {
-                    transform.rotation = Quaternion.Slerp(initialQ_, targetQ_, timer / AppSettings.gpsTime);
+                    transform.rotation = Quaternion.Slerp(initialQ_, targetQ_, timer / GameManager.gpsTime);
                 }
             }
         }
@@ -255,7 +255,7 @@ public class DroneTransform : MonoBehaviour
             pitch = angleY;
             roll = angleX;
             yaw = angleZ;
-            if (!AppSettings.slerpEnabled)
+            if (!GameManager.slerpEnabled)
             {
                 timer = 0f;
                 initialQ_ = transform.rotation;
@@ -274,7 +274,7 @@ public class DroneTransform : MonoBehaviour
             lastLatitude = latitude;
             lastAltitude = altitude;
             // Altitude is published even when the conversion below returns early because of NaN.
-            AppSettings.droneCurrentHeight = (float)altitude;
+            GameManager.droneCurrentHeight = (float)altitude;
             if (!m_takeOff)
                 m_takeOff = true;
 
@@ -294,12 +294,12 @@ public class DroneTransform : MonoBehaviour
             }
             else //Equirectangular method
             {
-                if (AppSettings.mapWithLandMarks)
+                if (GameManager.mapWithLandMarks)
                 {
                     // The landmark branch subtracts the fix from the landmark and scales by
                     // per-degree distances, so its signs are the reverse of the branch below.
-                    float kklong = (float)((AppSettings.markGpsData.landmarkLongitude - longitude) * AppSettings.markGpsData.landmarkingLongitudeDistance);
-                    float kklat = (float)((AppSettings.markGpsData.landmarkLatitude - latitude) * AppSettings.markGpsData.landmarkingLatitudeDistance);
+                    float kklong = (float)((GameManager.CenterLongitude - longitude) * GameManager.CenterScaleX);
+                    float kklat = (float)((GameManager.CenterLatitude - latitude) * GameManager.CenterScaleY);
                     Vector3 pos = new Vector3(kklong, (float)altitude, kklat);
                     targetPosition = pos;
                 }
@@ -307,9 +307,9 @@ public class DroneTransform : MonoBehaviour
                 {
                     // The longitude offset is scaled by the cosine of the landmark latitude; at 45
                     // degrees that factor is about 0.707.
-                    float kklat = Mathf.Cos((float)AppSettings.markGpsData.landmarkLatitude * Mathf.PI / 180);
-                    float kklong = (float)((longitude - AppSettings.markGpsData.landmarkLongitude) * kklat) * 364173f;
-                    float kkdist = (float)(latitude - AppSettings.markGpsData.landmarkLatitude) * 364173f;
+                    float kklat = Mathf.Cos((float)GameManager.CenterLatitude * Mathf.PI / 180);
+                    float kklong = (float)((longitude - GameManager.CenterLongitude) * kklat) * 364173f;
+                    float kkdist = (float)(latitude - GameManager.CenterLatitude) * 364173f;
                     // The last values are already stored, so an identical fix that yields NaN is
                     // not tried again.
                     if (float.IsNaN(kklong) || float.IsNaN(kkdist))

@@ -60,7 +60,7 @@ public class DroneUIManager : MonoBehaviour
     {
         altitudeLader.SetTarget(altitude);
 
-        if (GlobalData.isObserverMode)
+        if (GameManager.isObserver)
         {
             altitudeLader2.SetTarget(altitude);
         }
@@ -80,7 +80,7 @@ public class DroneUIManager : MonoBehaviour
             altMode = 100;
         }
         altitudeLader.SetScale(altMode);
-        if (GlobalData.isObserverMode)
+        if (GameManager.isObserver)
         {
             altitudeLader2.SetScale(altMode);
         }
@@ -89,7 +89,7 @@ public class DroneUIManager : MonoBehaviour
     public void UpdateCurrentSpeed(float speed)
     {
         speedLader.SetTarget(speed);
-        if (GlobalData.isObserverMode)
+        if (GameManager.isObserver)
         {
             speedLader2.SetTarget(speed);
         }
@@ -115,7 +115,7 @@ public class DroneUIManager : MonoBehaviour
         radarDroneTrans.localPosition = Vector3.Lerp(radarDroneTrans.localPosition, new Vector3(x, y, 0), 0.2f); ;
 
 
-        if (GlobalData.isObserverMode)
+        if (GameManager.isObserver)
         {
             pitchTrans2.localPosition = pitchTrans.localPosition;
             yawTrans2.localRotation = yawTrans.localRotation;
@@ -141,7 +141,7 @@ public class DroneUIManager : MonoBehaviour
             distMode = 1;
         }
         radarDiplay.SetScale(distMode);
-        if (GlobalData.isObserverMode)
+        if (GameManager.isObserver)
         {
             radarDiplay2.SetScale(distMode);
         }
@@ -161,7 +161,7 @@ public class DroneUIManager : MonoBehaviour
         {
             distMode = distMode * 5;
             radarDiplay.SetScale(distMode);
-            if (GlobalData.isObserverMode)
+            if (GameManager.isObserver)
             {
                 radarDiplay2.SetScale(distMode);
             }
@@ -170,7 +170,7 @@ public class DroneUIManager : MonoBehaviour
         {
             distMode = distMode / 5;
             radarDiplay.SetScale(distMode);
-            if (GlobalData.isObserverMode)
+            if (GameManager.isObserver)
             {
                 radarDiplay2.SetScale(distMode);
             }
@@ -186,12 +186,12 @@ public class DroneUIManager : MonoBehaviour
 
     public void UpdateBattery(int percent)
     {
-        battery.UpdateBatteryPercentage(percent, GlobalData.isActivePlayerMode);
+        battery.UpdateBatteryPercentage(percent, GameManager.isPilotActiveType);
     }
 
     public void UpdateWifiSignal(int strength)
     {
-        wifiDisplay.UpdateWifiSingleStrength(strength, GlobalData.isActivePlayerMode);
+        wifiDisplay.UpdateWifiSingleStrength(strength, GameManager.isPilotActiveType);
     }
 
 }

@@ -63,7 +63,7 @@ public class DualCockpitController : MonoBehaviour
         cockpitFirstPerson.SetActive(!state);
 
         // The avatar follows the 3D view only when not controlling the drone.
-        if (!GameStateManager.instace.isControlDrone())
+        if (!GameManager.isPilotActiveType)
         {
             AvatarBase.Instance.gameObject.SetActive(state);
         }
@@ -83,7 +83,7 @@ public class DualCockpitController : MonoBehaviour
         if (mode != "1")
         {
 
-            XRManager.Instance.gorillaLocomotion(JsonUI.Menu.menuEnabled);
+            XRManager.Instance.HideHand(JsonUI.Menu.menuEnabled);
         }
 
     }
@@ -96,7 +96,7 @@ public class DualCockpitController : MonoBehaviour
         if (VRManager.Instance.vrMode)
         {
             Sfs2X.Entities.Variables.RoomVariable rVar = new Sfs2X.Entities.Variables.SFSRoomVariable("headSet", true);
-            Network.SFS.RoomVariablesUtil.SetRoomVariable(rVar);
+            Network.MessageDispatcher.Instance.SendRoomVariable(rVar);
         }
     }
     void OnHeadSetAttached()
@@ -104,7 +104,7 @@ public class DualCockpitController : MonoBehaviour
         if (VRManager.Instance.vrMode)
         {
             Sfs2X.Entities.Variables.RoomVariable rVar = new Sfs2X.Entities.Variables.SFSRoomVariable("headSet", false);
-            Network.SFS.RoomVariablesUtil.SetRoomVariable(rVar);
+            Network.MessageDispatcher.Instance.SendRoomVariable(rVar);
         }
     }
 }

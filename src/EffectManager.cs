@@ -37,7 +37,7 @@ public class EffectManager : MonoBehaviour
     {
         // Tour mode never subscribes, so OnDestroy must use the same check to keep the unsubscribe
         // paired with the subscribe.
-        if (!GameStateManager.instace.isTour)
+        if (!GameStateManager.IsTourism)
         {
 
             SmartfoxManager.instance.onTwitchPowerUp += OnPowerUp;
@@ -47,7 +47,7 @@ public class EffectManager : MonoBehaviour
 
     void OnDestroy()
     {
-        if (!GameStateManager.instace.isTour)
+        if (!GameStateManager.IsTourism)
         {
             SmartfoxManager.instance.onTwitchPowerUp -= OnPowerUp;
         }
@@ -204,7 +204,7 @@ public class EffectManager : MonoBehaviour
 
         // The cockpit view gets a narrower random spread, ±150 by ±10, compared with ±500 by ±40
         // elsewhere.
-        if (GameStateManager.instace.PlayerInCockpit())
+        if (GameStateManager.instace.IsCockpit())
             gameObject.transform.localPosition = new Vector3(Random.Range(-150, 150), Random.Range(-10, 10), 0);
         else
             gameObject.transform.localPosition = new Vector3(Random.Range(-500, 500), Random.Range(-40, 40), 0);
@@ -232,7 +232,7 @@ public class EffectManager : MonoBehaviour
     {
         if (RacingController.instance != null)
         {
-            RacingController.instance.OnAcheved(powerUpType);
+            RacingController.instance.AddPowerUps(powerUpType);
         }
     }
 

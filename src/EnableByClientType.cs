@@ -12,8 +12,8 @@ public class EnableByClientType : MonoBehaviour
     void Awake()
     {
         // Turns the object on only for remote-control 3D observers that are not public observers.
-        if (GameStateManager.instace.isRemoteControlMode && observer3d && 
-            GameStateManager.instace.observerMode != ObserverMode.PUBLIC_OBSERVER) {
+        if (GameManager.remoteMode && observer3d && 
+            GameManager.playerType != CrewRole.PUBLIC_OBSERVER) {
             objectToLoad.SetActive(true);
         }
     }

@@ -51,7 +51,7 @@ public class ExtraSettings : MonoBehaviour
 
             SmartfoxManager.onExtraSettings += InitExtraSettings;
 
-            Message.onExtraSettingsSyncReceived += UpdateExtraSettingsObject;
+            TSfsManager.onExtraSettingsSyncReceived += UpdateExtraSettingsObject;
             if (categoryData != null)
             {
                 ParseImageCategoryJSON();
@@ -74,7 +74,7 @@ public class ExtraSettings : MonoBehaviour
         {
             SmartfoxManager.onExtraSettings -= InitExtraSettings;
 
-            Message.onExtraSettingsSyncReceived -= UpdateExtraSettingsObject;
+            TSfsManager.onExtraSettingsSyncReceived -= UpdateExtraSettingsObject;
         }
         categoryData = null;
     }
@@ -98,7 +98,7 @@ public class ExtraSettings : MonoBehaviour
     /// </summary>
     IEnumerator LoadImageCategoryList()
     {
-        string url = AppSession.PATH("ImageCategory", AppSession.ZoneName.ToString());
+        string url = GameManager.GetApiUrl("ImageCategory", GameManager.player_id.ToString());
 
         using (UnityWebRequest webRequest = UnityWebRequest.Get(url))
         {
@@ -176,7 +176,7 @@ public class ExtraSettings : MonoBehaviour
             // The category id is read by dropdown index and sent as the pilotCatId query value.
             string catId = categoryData["info"][imageCategoryDropdown.value]["id"].str;
 
-            using (UnityWebRequest webRequest = UnityWebRequest.Get(AppSession.PATH("ImageCatUpload", AppSession.UserId.ToString() + ("&pilotCatId=" + catId))))
+            using (UnityWebRequest webRequest = UnityWebRequest.Get(GameManager.GetApiUrl("ImageCatUpload", GameManager.player_id.ToString() + ("&pilotCatId=" + catId))))
             {
                 yield return webRequest.SendWebRequest();
 

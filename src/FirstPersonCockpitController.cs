@@ -56,12 +56,12 @@ public class FirstPersonCockpitController : MonoBehaviour
         SmartfoxManager.onHeadTranslation += addToQue;
         SmartfoxManager.onBasestationCommand += OnHorizonCurrentAngleChange;
 
-        if (VRManager.section == JsonUI.Roles.PILOT)
+        if (VRManager.section == CrewRole.PILOT)
         {
             // Seat position depends on role. Pilot, copilot, and others each get a different x
             // offset.
             transform.position = new Vector3(0f, 0.165f, -0.197f);
-        }else if (VRManager.section == JsonUI.Roles.COPILOT)
+        }else if (VRManager.section == CrewRole.COPILOT)
         {
             transform.position = new Vector3(0.72f, 0.165f, -0.197f);
         }else
@@ -70,7 +70,7 @@ public class FirstPersonCockpitController : MonoBehaviour
         }
 
         // Only a pilot in VR starts with the screen following the server angle.
-        if(VRManager.section == JsonUI.Roles.PILOT && VRManager.Instance.vrMode)
+        if(VRManager.section == CrewRole.PILOT && VRManager.Instance.vrMode)
         {
             ScreenModeChange.isOn = true;
             ChangeScreenParallelHead(true);
@@ -239,6 +239,6 @@ public class FirstPersonCockpitController : MonoBehaviour
         paramObj.PutInt("tilt", -camTilt);
         paramObj.PutInt("pan", camPan);
         paramObj.PutInt("roll", camRoll);
-        Network.SFS.setAbsCommand("pt_vset_abs", paramObj);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("pt_vset_abs", paramObj);
     }
 }

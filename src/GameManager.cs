@@ -315,8 +315,6 @@ public partial class GameManager
     public static double maxLongitude;
     public static double minLatitude;
     public static double maxLatitude;
-    public static double originLongitude;
-    public static double originLatitude;
     public static double southWestLongitude;
     public static double southWestLatitude;
     public static double longitudeToPixel;
@@ -329,10 +327,6 @@ public partial class GameManager
     public static double mockLon;
     public static double mockLat;
     public static bool isMock;
-    public static double landmarkLongitude;
-    public static double landmarkLatitude;
-    public static double landmarkingLongitudeDistance;
-    public static double landmarkingLatitudeDistance;
     public static bool mapWithLandMarks;
     public static float gpsTime = 1f;
     public static bool slerpEnabled;
@@ -382,7 +376,6 @@ public partial class GameManager
     public static float HORIZONTAL;
     public static bool IS_ONBOARDING_COMPLETED;
     public static float HIT_RESPONSE_TIME;
-    public static int sfsApiVersion;
     public static bool mainPanelHasFocus;
     public static bool enableUnility;
     public static float drawMultiplier = 1f;
@@ -399,6 +392,23 @@ public partial class GameManager
     public static bool isFlightScene;
     public static bool enableGamePlay;
     public static bool TestingMode;
+    public static float groundCameraHFOV = 75f;
+    public static float groundCameraVFOV = 42f;
+    public static bool IsTutorial;
+
+    /// <summary>
+    /// True when this client's role is a public observer.
+    /// </summary>
+    public static bool IsPublicObserver {
+        get { return playerType == CrewRole.PUBLIC_OBSERVER; }
+    }
+
+    /// <summary>
+    /// True once the current mission's details (selectedMission) have been loaded.
+    /// </summary>
+    public static bool HasCurrentDetail {
+        get { return selectedMission != null; }
+    }
 
     public static bool IsDevelopmentUser() {
         return userType == 1;

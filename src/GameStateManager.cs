@@ -136,6 +136,92 @@ public class GameStateManager : MonoBehaviour
     public Dictionary<string, string> messagesTypes = new Dictionary<string, string>();
     public DroneMissionState droneMissionState = new DroneMissionState();
 
+    /// <summary>
+    /// Ids of the mission objects in the map's "objectID" field, as ClientARObjectManager builds
+    /// them: 3 portal, 4 bunker (oil tank), 5 defence (flame thrower), 6 disk (chakram), 7 ring,
+    /// 8 sky defence (missile launcher).
+    /// </summary>
+    public enum ObjectTypes
+    {
+        Portal = 3,
+        OilTank = 4,
+        FlameThrower = 5,
+        chakram = 6,
+        Ring = 7,
+        MissileLauncher = 8
+    }
+
+    /// <summary>
+    /// Raised once the cockpit has been reached and its loading screen has faded out.
+    /// </summary>
+    public static event Action GameStartedEvent = delegate { };
+    // Listeners redraw when the map centre or scale changes, and leave the AR view state; no code
+    // of this edition changes either yet, so nothing raises them.
+    public static event Action GeoCoordinateUpdated = delegate { };
+    public static event Action OnGoToARViewState = delegate { };
+
+    /// <summary>
+    /// Voice levels (about 0 to 0.05) of the local microphone and of the left and right pilots,
+    /// for the voice indicators.
+    /// </summary>
+    public event VoiceUpdate LocalPlayerVoiceFloatUpdate;
+    public event VoiceUpdate LeftVoiceFloatUpdate;
+    public event VoiceUpdate RightVoiceFloatUpdate;
+
+    /// <summary>
+    /// True when the sign-in reply marked the session as single player (is_single_player).
+    /// </summary>
+    public static bool isSinglePlayerMode
+    {
+        get
+        {
+            return !GameManager.isMultiplayer;
+        }
+    }
+
+    // Session flags that callers test; the sign-in and configuration of this edition set none of
+    // them, so they keep these values.
+    public static bool IsQuest;
+    public static bool IsBeThere;
+    public static bool IsPerformanceTracking;
+    public static bool isFlightPreview;
+    public static bool isFreeMode;
+    public static bool isFreemodeTour;
+    public static bool isPhotoSphere;
+    public static bool isConnectedToDrone;
+    public static bool iSSiteIgnited;
+    public static bool enabbleStaticObjects;
+    public static bool disableMIC;
+    public static bool droneConfig;
+    /// <summary>
+    /// When true, warning messages are shown without their voice clip.
+    /// </summary>
+    public static bool bdfg;
+    public static bool isFromWebService;
+    public static bool isResource;
+    public static bool isVlog;
+    public static bool isRestrictedMovement;
+    public static bool isSupportObserver;
+    public static bool isSupportTeacher;
+    /// <summary>
+    /// When true, a reset of the connection also starts a fresh DroneMissionState.
+    /// </summary>
+    public static bool isSynced;
+    public static bool isARMarkerDetected;
+
+    /// <summary>
+    /// Geofence progress: the AR objects show once currentGeoFenceState passes
+    /// arActivationGeoFenceState; previousGeoFenceState is the sequence of the next ring to collect.
+    /// </summary>
+    public static int currentGeoFenceState;
+    public static int arActivationGeoFenceState;
+    public static int previousGeoFenceState;
+
+    /// <summary>
+    /// Scale given to fired energy balls and missiles under the AR parent.
+    /// </summary>
+    public static float defenceObjectsScaleFactor = 1f;
+
 
 
     void Awake()
@@ -146,7 +232,7 @@ public class GameStateManager : MonoBehaviour
         // The manager persists across all the scene loads it performs.
         DontDestroyOnLoad(this);
 
-        CockpitModeManager.isTouch2DMode = true; 
+        GameManager.isTouch2DMode = true; 
 
         loadingGroup = LoadingFade.Instance.loadingGroup2d;
         LoadingFade.Instance.loadingGroup2d.gameObject.SetActive(true);
@@ -196,7 +282,7 @@ public class GameStateManager : MonoBehaviour
     public void missionComplete()
     {
         isMissionCompleted = true;
-        if (CockpitModeManager.isControlRoomHost || CockpitModeManager.onlineFlag)
+        if (GameManager.isControlRoomHost || GameManager.onlineFlag)
         {
             SmartfoxManager.instance.SendIsCockpit(false);
         }
@@ -207,18 +293,18 @@ public class GameStateManager : MonoBehaviour
     {
         // Holding LeftControl turns push-to-talk on and stops incoming audio, and releasing it
         // turns push-to-talk off. Incoming audio is not turned back on here.
-        if (CockpitModeManager.isSequentialPushToTalk)
+        if (GameManager.fcPushToTalk)
         {
             if (Input.GetKeyDown(KeyCode.LeftControl))
             {
-                CockpitModeManager.pushToTalkFlag = true;
+                GameManager.pushToTalkFlag = true;
                 UIMic.SendUpdateMicStateEvent();
                 SmartfoxManager.instance.SendPushToTalk();
                 Debug.Log("push to talk checking mic enabled");
             }
             if (Input.GetKeyUp(KeyCode.LeftControl))
             {
-                CockpitModeManager.pushToTalkFlag = false;
+                GameManager.pushToTalkFlag = false;
                 UIMic.SendUpdateMicStateEvent();
             }
         }
@@ -321,12 +407,12 @@ public class GameStateManager : MonoBehaviour
                 }
 
                 // In AR the rig is centred before the seat camera is applied.
-                if (CockpitModeManager.isAR)
+                if (GameManager.isARMode)
                 {
                     camT.localPosition = Vector3.zero;
                 }
 
-                switch (CockpitModeManager.seatSide)
+                switch (GameManager.seatSide)
                 {
                     case Side.LEFT:
                         CameraController.Instance.foceCameraLeftSeat();
@@ -377,9 +463,9 @@ public class GameStateManager : MonoBehaviour
 
                         // The mission room host's avatar seat is left unchanged. Any seat other
                         // than LEFT is treated as RIGHT.
-                        if(!CockpitModeManager.isMissionRoomHost)
+                        if(!GameManager.isMissionRoomHost)
                         {
-                        if (CockpitModeManager.seatSide == Side.LEFT)
+                        if (GameManager.seatSide == Side.LEFT)
                         {
                             AvatarManager.Instance.avatarSeat = "LEFT";
                         }
@@ -390,6 +476,8 @@ public class GameStateManager : MonoBehaviour
 
                         AvatarManager.Instance.SetAvatarSeat();
                         }
+
+                        GameStartedEvent();
                     }
                 }
                 break;
@@ -398,7 +486,7 @@ public class GameStateManager : MonoBehaviour
 
     public void toControlRoom()
     {
-        if(CockpitModeManager.isControlRoomMode)
+        if(GameManager.isControlRoomMode)
         {
             // Checks both fields, so nothing happens while a change to the room is already queued
             // or once it is reached.
@@ -419,7 +507,7 @@ public class GameStateManager : MonoBehaviour
         }
 
         // This runs even when no change was requested above.
-        if (CockpitModeManager.isControlRoomHost && IsRobot)
+        if (GameManager.isControlRoomHost && IsRobot)
         {
             SmartfoxManager.instance.SendIsCockpit(false);
         }
@@ -428,7 +516,7 @@ public class GameStateManager : MonoBehaviour
     public void toCockpit()
     {
         changeState(RoomView.Cockpit);
-        if (CockpitModeManager.onlineFlag)
+        if (GameManager.onlineFlag)
         {
             SmartfoxManager.instance.SendIsCockpit(true);
         }
@@ -439,7 +527,7 @@ public class GameStateManager : MonoBehaviour
         // A pending message is posted to the chat before the chat is hidden and cleared.
         if (messageString != null)
         {
-            if (CockpitModeManager.isTouch2DMode)
+            if (GameManager.isTouch2DMode)
             {
                 twitchChatClient2d.SendMessageToChat(messageString);
             }
@@ -451,7 +539,7 @@ public class GameStateManager : MonoBehaviour
             
         }
 
-        if (CockpitModeManager.isTouch2DMode)
+        if (GameManager.isTouch2DMode)
         {
             twitchChatClient2d.gameObject.SetActive(false);
         }
@@ -466,11 +554,11 @@ public class GameStateManager : MonoBehaviour
 
     public void restartCockpit()
     {
-        CockpitModeManager.retryCount = 0;
+        GameManager.retryCount = 0;
         // If a change to Cockpit is already queued, changeState does nothing, but the server
         // notification below is still sent.
         changeState(RoomView.Cockpit);
-        if (!CockpitModeManager.isMissionRoomHost || CockpitModeManager.onlineFlag)
+        if (!GameManager.isMissionRoomHost || GameManager.onlineFlag)
         {
             SmartfoxManager.instance.SendIsCockpit(true);
         }
@@ -484,7 +572,7 @@ public class GameStateManager : MonoBehaviour
         // under way is ignored, including its sound, camera and loading-screen changes.
         if (tg == nextState) return; // avoid change to same state
 
-        debug.SetActive(CockpitModeManager.debugTextFlag);
+        debug.SetActive(GameManager.debugMode);
 
         nextState = tg;
 
@@ -610,7 +698,7 @@ public class GameStateManager : MonoBehaviour
 
                 
 
-                if (CockpitModeManager.isTouch2DMode)
+                if (GameManager.isTouch2DMode)
                 {
                     twitchChatClient2d.gameObject.SetActive(false);
                 }
@@ -624,7 +712,7 @@ public class GameStateManager : MonoBehaviour
 
                 // The cockpit waits for both the map download and the config. Until both are ready
                 // this returns false, and the loading screen stays up.
-                if (!isMapLoaded || !ConfigLoader.IsLoaded)
+                if (!isMapLoaded || !ConfigLoader.bcxy)
                     return false;
 
                 // ARObjectsLoaded makes the object and cockpit loads run only once across the many
@@ -634,13 +722,13 @@ public class GameStateManager : MonoBehaviour
                 {
                     virtualObject.SetActive(true);
                     arObjectManager.Load();
-                    if (!CockpitModeManager.onlineFlag)
+                    if (!GameManager.onlineFlag)
                     {
                         cockpitLoader.Load();
                     }
                     else
                     {
-                        if (CockpitModeManager.isMissionOn)
+                        if (GameManager.isMissionOn)
                         {
                             cockpitLoader.Load();
                         }
@@ -653,7 +741,7 @@ public class GameStateManager : MonoBehaviour
                 // the switch breaks and returns false, and the next frame tries again.
                 if (CockpitLoader.instance.isVideoLoaded)
                 {
-                    if (CockpitModeManager.isTouch2DMode)
+                    if (GameManager.isTouch2DMode)
                     {
                         twitchTrans2d.anchoredPosition = new Vector2(-767f, -430f);
                         twitchTrans2d.localScale = new Vector3(0.6f, 0.6f, 0.6f);
@@ -671,7 +759,7 @@ public class GameStateManager : MonoBehaviour
 
                     SceneManager.LoadScene("cockpit");
 
-                    CockpitModeManager.cockpitViewFlag = true;
+                    GameManager.cockpitViewFlag = true;
 
                     HapticsManager.isInsideCockpit = true;
 
@@ -693,16 +781,16 @@ public class GameStateManager : MonoBehaviour
             case RoomView.MissionRoom:
                 HapticsManager.isInsideCockpit = false;
 
-                if (!isMapLoaded || !ConfigLoader.IsLoaded)
+                if (!isMapLoaded || !ConfigLoader.bcxy)
                     return false;
 
                 cockpitLoader.FlushResources();
 
-                CockpitModeManager.cockpitViewFlag = false;
+                GameManager.cockpitViewFlag = false;
 
                 // In 2D touch mode, bossMode switches to the 3D mission scene and the 3D chat
                 // placement.
-                if (CockpitModeManager.isTouch2DMode)
+                if (GameManager.isTouch2DMode)
                 {
                     twitchTrans2d.anchoredPosition = new Vector2(654f, -339f);
                     twitchTrans2d.localScale = new Vector3(1.0f, 1.0f, 1.0f);
@@ -710,7 +798,7 @@ public class GameStateManager : MonoBehaviour
                     twitchTrans2d.GetComponent<Image>().enabled = true;
                     twitchChatTitle.SetActive(true);
                     twitchTrans2d.sizeDelta = new Vector2(594f, 403f);
-                    if (CockpitModeManager.bossMode)
+                    if (GameManager.bossMode)
                     {
                         twitchTrans.position = new Vector3(2.79f, 0.363f, 1.77f);
                         twitchTrans.localScale = new Vector3(0.9f, 0.9f, 0.9f);
@@ -764,7 +852,7 @@ public class GameStateManager : MonoBehaviour
         UnityEngine.Debug.Log("loading Map data");
         // The timestamp makes the URL differ each second, so a cached earlier response is not
         // reused.
-        string requestUrl = CockpitModeManager.GetRequestString("Map", CockpitModeManager.missionRoomId.ToString() + "&t=" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"));
+        string requestUrl = GameManager.GetApiUrl("Map", GameManager.GS_room_Id.ToString() + "&t=" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"));
         UnityEngine.Debug.Log("loading Map data " + requestUrl);
         WWW www = new WWW(requestUrl);
 
@@ -786,7 +874,7 @@ public class GameStateManager : MonoBehaviour
             if ((int)newMap["success"].n == 1)
             {
                 MissionData missionData = new MissionData();
-                CockpitModeManager.curMission = missionData;
+                GameManager.curMission = missionData;
                 missionData.mapData = newMap;
 
                 // sound
@@ -796,7 +884,7 @@ public class GameStateManager : MonoBehaviour
                 }
                 if(gameMode == FreeFlightMode)
                 {
-                    CockpitModeManager.isFreeFlight = true;
+                    GameManager.isFreeFlight = true;
                     SoundManager.instance.FadeBgMusic(0f);
                     SoundManager.instance.FadeBgMusic(0f);
                 }
@@ -855,14 +943,14 @@ public class GameStateManager : MonoBehaviour
                 UnityEngine.Debug.Log("magnetic_declination " + f_magneticDeclination.ToString());
                 float.TryParse(newMap["info"][0]["magnetic_declination_follower"].str, out f_magneticDeclination_follower);
 
-                CockpitModeManager.magneticDeclination = f_magneticDeclination;
+                GameManager.magneticDeclination = f_magneticDeclination;
 
                 float f_groundLevel = 0f;
                 float.TryParse(newMap["info"][0]["ground_level"].str, out f_groundLevel);
 
-                CockpitModeManager.groundLevel = (int)f_groundLevel;
+                GameManager.groundLevel = (int)f_groundLevel;
 
-                CockpitModeManager.followerMagneticDeclination = f_magneticDeclination_follower;
+                GameManager.followerMagneticDeclination = f_magneticDeclination_follower;
 
 
                 // The mission info and objects are only filled when at least one mission is
@@ -872,7 +960,7 @@ public class GameStateManager : MonoBehaviour
                 {
                     MissionDisplayInfo info = new MissionDisplayInfo();
 
-                    CockpitModeManager.missionInfo = info;
+                    GameManager.selectedMission = info;
 
                     info.missionName = newMap["info"][0]["missions"][0]["mission_name"].str;
                     info.missionDescription = newMap["info"][0]["missions"][0]["mission_description"].str;
@@ -895,25 +983,25 @@ public class GameStateManager : MonoBehaviour
                 // Future map-update notices from the server trigger _Reload_MapInfo.
                 SmartfoxManager.onMapReloadSetting += ReloadMapInfo;
 
-                if (CockpitModeManager.onlineFlag)
+                if (GameManager.onlineFlag)
                 {
                     ISFSObject sfso = new SFSObject();
 
-                    sfso.PutInt("mId", CockpitModeManager.missionInfo.missionId);
+                    sfso.PutInt("mId", GameManager.selectedMission.missionId);
                     sfso.PutInt("lId", 1);
-                    sfso.PutInt("rId", CockpitModeManager.missionRoomId);
+                    sfso.PutInt("rId", GameManager.GS_room_Id);
 
                     SmartfoxManager.instance.sendExtensionCommand("$Unity.mset", sfso, false);
                 }
 
                 // For both being hosts.
-                if (MainMenu.directCockpitflag && CockpitModeManager.seatSide == Side.LEFT)
+                if (MainMenu.directCockpitflag && GameManager.seatSide == Side.LEFT)
                 {
                     ISFSObject sfso = new SFSObject();
 
-                    sfso.PutInt("mId", CockpitModeManager.missionInfo.missionId);
+                    sfso.PutInt("mId", GameManager.selectedMission.missionId);
                     sfso.PutInt("lId", 1);
-                    sfso.PutInt("rId", CockpitModeManager.missionRoomId);
+                    sfso.PutInt("rId", GameManager.GS_room_Id);
 
                     SmartfoxManager.instance.sendExtensionCommand("$Unity.mset", sfso, false);
                     SmartfoxManager.instance.sendPublicCommand("CrewReady");
@@ -936,7 +1024,7 @@ public class GameStateManager : MonoBehaviour
     IEnumerator _Reload_MapInfo()
     {
         UnityEngine.Debug.Log("Reloading map data");
-        WWW www = new WWW(CockpitModeManager.GetRequestString("Map", CockpitModeManager.missionRoomId.ToString() + "&t=" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss")));
+        WWW www = new WWW(GameManager.GetApiUrl("Map", GameManager.GS_room_Id.ToString() + "&t=" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss")));
         yield return www;
         if (string.IsNullOrEmpty(www.error))
         {
@@ -953,7 +1041,7 @@ public class GameStateManager : MonoBehaviour
                 StartCoroutine(LoadGroundNode(newMap["info"][0]["map_download_link"].str));
 
                 MissionData missionData = new MissionData();
-                CockpitModeManager.curMission = missionData;
+                GameManager.curMission = missionData;
                 missionData.mapData = newMap;
 
                 double tl, bl, tr, br;
@@ -1024,15 +1112,15 @@ public class GameStateManager : MonoBehaviour
 
             JSONObject missionObjectData = new JSONObject(jsonString);
 
-            CockpitModeManager.realMissionData =  missionObjectData;
+            GameManager.realMissionData =  missionObjectData;
 
             if( missionObjectData.HasField("missionTimeLimit"))
             {
                 // The time limit is only overwritten when the field is present, so otherwise the
                 // existing value is kept.
-                CockpitModeManager.missionInfo.missionTimeLimit = (int)missionObjectData["missionTimeLimit"].i;
+                GameManager.selectedMission.missionTimeLimit = (int)missionObjectData["missionTimeLimit"].i;
             }
-            CockpitModeManager.missionInfo.missionObjects = missionObjectData["objects"];
+            GameManager.selectedMission.missionObjects = missionObjectData["objects"];
 
             if(DebugText.instance!=null)
                 DebugText.instance.DebugTextShow(jsonString);
@@ -1049,7 +1137,7 @@ public class GameStateManager : MonoBehaviour
         if (string.IsNullOrEmpty(www.error))
         {
             // getLogo fires only when the sky image downloaded without error.
-            CockpitModeManager.curMission.img_sky = www.texture;
+            GameManager.curMission.img_sky = www.texture;
 
             getLogo();
         }
@@ -1060,7 +1148,7 @@ public class GameStateManager : MonoBehaviour
         WWW www = new WWW(url);
         yield return www;
         if (string.IsNullOrEmpty(www.error))
-            CockpitModeManager.curMission.img_ground = www.texture;
+            GameManager.curMission.img_ground = www.texture;
     }
 
     public void DownloadLogo(string url)
@@ -1079,9 +1167,9 @@ public class GameStateManager : MonoBehaviour
 
     public void showMessageText()
     {
-        if (CockpitModeManager.isAR) return;
+        if (GameManager.isARMode) return;
 
-        if (CockpitModeManager.isTouch2DMode)
+        if (GameManager.isTouch2DMode)
         {
             twitchChatClient2d.gameObject.SetActive(true);
             // The chat panel is shown while its separate text object is hidden.
@@ -1095,7 +1183,7 @@ public class GameStateManager : MonoBehaviour
     }
     public void refuseMessage()
     {
-        if (CockpitModeManager.isTouch2DMode)
+        if (GameManager.isTouch2DMode)
         {
             twitchChatClient2d.gameObject.SetActive(true);
         }
@@ -1107,13 +1195,13 @@ public class GameStateManager : MonoBehaviour
 
     public void showMessageResponse(string message )
     {
-        if (CockpitModeManager.isAR) return;
+        if (GameManager.isARMode) return;
 
         // A message still on screen is posted to the chat before it is replaced, so earlier
         // responses are not lost.
         if (messageString != null)
         {
-            if (CockpitModeManager.isTouch2DMode)
+            if (GameManager.isTouch2DMode)
             {
                 twitchChatClient2d.SendMessageToChat(messageString);
             }
@@ -1124,7 +1212,7 @@ public class GameStateManager : MonoBehaviour
             
         }
 
-        if (CockpitModeManager.isTouch2DMode)
+        if (GameManager.isTouch2DMode)
         {
             twitchChatClient2d.gameObject.SetActive(true);
             twitchChatClient2d.SetMessageText(message);
@@ -1137,6 +1225,87 @@ public class GameStateManager : MonoBehaviour
         // The message is kept so that it can be posted when it is replaced or when the game
         // returns to code entry.
         messageString = message;
+    }
+
+    /// <summary>
+    /// Clears the level load status, so the next transition fetches the map again (as MainMenu
+    /// does for a new session).
+    /// </summary>
+    public void resetLevelLoadStatus()
+    {
+        isMapLoaded = false;
+    }
+
+    /// <summary>
+    /// Hand controllers count as on while either XR controller is connected; the avatar packet
+    /// reports the pilot as flying otherwise.
+    /// </summary>
+    public bool IsHandControllerOn()
+    {
+        if (XRManager.Instance == null)
+        {
+            return false;
+        }
+        return XRManager.Instance.leftControllerLoaded || XRManager.Instance.rightControllerLoaded;
+    }
+
+    /// <summary>
+    /// The local microphone level, sent with every avatar packet.
+    /// </summary>
+    public void SetMicAmplitude(float amplitude)
+    {
+        if (LocalPlayerVoiceFloatUpdate != null)
+        {
+            LocalPlayerVoiceFloatUpdate(amplitude);
+        }
+    }
+
+    /// <summary>
+    /// The left or right pilot's microphone level, as received in that pilot's avatar packet.
+    /// </summary>
+    public void UpdateLeftSnlRpm(float level)
+    {
+        if (LeftVoiceFloatUpdate != null)
+        {
+            LeftVoiceFloatUpdate(level);
+        }
+    }
+
+    public void UpdateRightSnlRpm(float level)
+    {
+        if (RightVoiceFloatUpdate != null)
+        {
+            RightVoiceFloatUpdate(level);
+        }
+    }
+
+    /// <summary>
+    /// The chat of the channel the server names is read by the chat client in use, 2D or 3D, as in
+    /// toTwitchChat.
+    /// </summary>
+    public void setTwitchChannel(string channel)
+    {
+        if (GameManager.isTouch2DMode)
+        {
+            twitchChatClient2d.JoinChannel(channel);
+        }
+        else
+        {
+            twitchChatClient.JoinChannel(channel);
+        }
+    }
+
+    /// <summary>
+    /// Opens the session's voice room (the sign-in reply's channel_name) on the voice comms, when
+    /// they are in the scene.
+    /// </summary>
+    public void Createchannel(string channel)
+    {
+        Dissonance.DissonanceComms comms = FindObjectOfType<Dissonance.DissonanceComms>();
+        if (comms != null)
+        {
+            comms.RoomChannels.Open(channel);
+        }
     }
 
     public void selectButton(GameObject btnObj)

@@ -18,7 +18,7 @@ public class GroundCameraSwitchButton : MonoBehaviour, ISelectHandler, IDeselect
 
     private void Awake()
     {
-        if (!GameStateManager.isInFreeRoam)
+        if (!GameStateManager.IsFreeFlight)
         {
             gameObject.SetActive(false);
         }

@@ -51,7 +51,7 @@ public class HandRaiseController : MonoBehaviour
     static HandRaiseController()
     {
         Debug.Log("static block ");
-        Network.Singleton.SFSConnection.AddEventListener("cockpitSeats", OnCockpitSeatsReceived);
+        Network.MessageDispatcher.Instance.AddMessageListener("cockpitSeats", OnCockpitSeatsReceived);
     }
 
     /// <summary>
@@ -72,12 +72,12 @@ public class HandRaiseController : MonoBehaviour
 
     private void Start()
     {
-        Network.Singleton.SFSConnection.AddEventListener("seatpromote", OnSeatPromoted);
-        Network.Singleton.SFSConnection.AddEventListener("CrewVoice", OnCrewVoice);
+        Network.MessageDispatcher.Instance.AddMessageListener("seatpromote", OnSeatPromoted);
+        Network.MessageDispatcher.Instance.AddMessageListener("CrewVoice", OnCrewVoice);
         // The room variable keeps every client's panel open state in step with the lead's toggle.
-        Network.Singleton.SFSConnection.AddRoomVariableUpdateHandler("cockpitSeatListOpened", cockpitSeatListOpened);
+        Network.MessageDispatcher.Instance.AddRoomVarListener("cockpitSeatListOpened", cockpitSeatListOpened);
         // Applies the current value now, because the handler only fires on later changes.
-        RoomVariable cockpitSeatVar = Network.Singleton.SFSConnection.GetRoomVariable("cockpitSeatListOpened");
+        RoomVariable cockpitSeatVar = Network.MessageDispatcher.Instance.GetRoomVariable("cockpitSeatListOpened");
         if (cockpitSeatVar != null)
         {
             cockpitSeatListOpened(cockpitSeatVar);
@@ -107,37 +107,37 @@ public class HandRaiseController : MonoBehaviour
         Debug.Log("Hand Raise Destroy");
         OnCockpitSeatsUpdated -= CockpitSeatsUpdated;
         UserPanelButton.OnButtonClicked -= OnButtonClicked;
-        Network.Singleton.SFSConnection.RemoveEventListener("CrewVoice", OnCrewVoice);
-        Network.Singleton.SFSConnection.RemoveEventListener("seatpromote", OnSeatPromoted);
-        Network.Singleton.SFSConnection.RemoveRoomVariableUpdateHandler("cockpitSeatListOpened", cockpitSeatListOpened);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("CrewVoice", OnCrewVoice);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("seatpromote", OnSeatPromoted);
+        Network.MessageDispatcher.Instance.RemoveRoomVarListener("cockpitSeatListOpened", cockpitSeatListOpened);
 
         // Leaving while seated frees the seat on the server, drops this user back to a public
         // observer and tells the crew list the seat is now "0".
         if (isPilotCockpit)
         {
             ISFSObject sfso3 = new SFSObject();
-            sfso3.PutInt("rId", DroneSettings.myRoomID);
-            sfso3.PutInt("sessionId", Network.Singleton.SFSConnection.MySessionID);
+            sfso3.PutInt("rId", GameManager.GS_room_Id);
+            sfso3.PutInt("sessionId", Network.MessageDispatcher.Instance.GetControllerSessionId());
             sfso3.PutUtfString("code", selectedPasscode);
-            sfso3.PutUtfString("seat", DroneSettings.activeSeatPosition == ActiveSeat.LEFT ? "LEFT" : "RIGHT");
-            Network.Singleton.SFSConnection.ExtensionSend("$Unity.removefromcockpitseat", sfso3);
+            sfso3.PutUtfString("seat", GameManager.seatSide == Side.LEFT ? "LEFT" : "RIGHT");
+            Network.MessageDispatcher.Instance.SendExtensionRequest("$Unity.removefromcockpitseat", sfso3);
 
-            DroneSettings.activeSeatPosition = ActiveSeat.BACK;
+            GameManager.seatSide = Side.BACK;
             isPilotCockpit = false;
-            DroneSettings.isCockpitPilot = false;
-            DroneSettings.playerRole = Role.PUBLIC_OBSERVER;
-            DroneSettings.isObserverSeat = true;
-            DroneSettings.seatManagable = false;
+            GameManager.isPilotActiveType = false;
+            GameManager.playerType = CrewRole.PUBLIC_OBSERVER;
+            GameManager.isObserver = true;
+            GameManager.seatManagable = false;
             AvatarManager.Instance.SetCockpitSeat();
             OnSeatChanged();
 
-            DroneSettings.canMove = true;
-            DroneSettings.micEnable = false;
+            GameManager.canMove = true;
+            GameManager.pushToTalkFlag = false;
             ISFSObject sfso2 = new SFSObject();
             sfso2.PutUtfString("seat", "0");
             sfso2.PutInt("sId", SmartfoxManager.instance.myID);
-            sfso2.PutUtfString("name", DroneSettings.myNickName);
-            Network.Singleton.SFSConnection.SendExtension("crewseatupdate", sfso2);
+            sfso2.PutUtfString("name", GameManager.pilotName);
+            Network.MessageDispatcher.Instance.SendPublicMessageWithData("crewseatupdate", sfso2);
         }
     }
 
@@ -165,10 +165,10 @@ public class HandRaiseController : MonoBehaviour
         SFSObject sfso = new SFSObject();
         sfso.PutBool("enabled", panel.activeSelf);
         RoomVariable my_roomVar = new SFSRoomVariable("cockpitSeatListOpened", panel.activeSelf ? 1 : 0);
-        Network.Singleton.SFSConnection.SetRoomVariables(my_roomVar);
+        Network.MessageDispatcher.Instance.SendRoomVariable(my_roomVar);
         ISFSObject sfso2 = new SFSObject();
         sfso2.PutInt("s", panel.activeSelf ? 1 : 0);
-        Network.Singleton.SFSConnection.SendExtension("cockpitSeatListOpenedStatus", sfso2);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("cockpitSeatListOpenedStatus", sfso2);
     }
 
     /// <summary>
@@ -181,7 +181,7 @@ public class HandRaiseController : MonoBehaviour
         Debug.Log("cockpitSeats " + cockpitSeats.ToJson());
         OnCockpitSeatsUpdated(cockpitSeats);
 
-        if (!DroneSettings.isCrewMember)
+        if (!GameManager.isCrewMember)
         {
             return;
         }
@@ -192,10 +192,10 @@ public class HandRaiseController : MonoBehaviour
             ISFSObject data = seatList.GetSFSObject(i);
             // Only the entry whose passcode matches this user's drives the mic and hand-raise
             // state.
-            if (data.GetUtfString("passcode") == DroneSettings.passcode)
+            if (data.GetUtfString("passcode") == GameManager.currentPasscode)
             {
                 OnCockpitSeatListUpdated(data);
-                DroneSettings.isCockpitVoiceEnabled = data.GetBool("crewVoice");
+                GameManager.isCockpitVoiceEnabled = data.GetBool("crewVoice");
                 UIMic.SendUpdateMicStateEvent();
                 int handraise_seq = data.GetInt("handraise_seq");
                 // A non-zero handraise_seq means the hand is up.
@@ -271,10 +271,10 @@ public class HandRaiseController : MonoBehaviour
         // Locals captured by the click delegates so each row keeps its own passcode and name.
         string newPasscode = passcode;
         string nickName = element.GetUtfString("nickName");
-        item.gameObject.AddComponent<EventTrigger>().triggers.Add(EventTriggerHelper.CreateTrigger(EventTriggerType.PointerClick, delegate
+        item.gameObject.AddComponent<EventTrigger>().triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerClick, delegate
         {
             // Observers can see the list but cannot select crew.
-            if (DroneSettings.isObserverSeat)
+            if (GameManager.isObserver)
             {
                 return;
             }
@@ -328,7 +328,7 @@ public class HandRaiseController : MonoBehaviour
 
     private void OnCrewVoice(BaseEvent e)
     {
-        if (!DroneSettings.isCrewMember)
+        if (!GameManager.isCrewMember)
         {
             return;
         }
@@ -338,9 +338,9 @@ public class HandRaiseController : MonoBehaviour
         bool enabled = sfso.GetBool("enabled");
         string code = sfso.GetUtfString("code");
         // An empty code targets all crew; otherwise only the crew member with that passcode.
-        if (code == "" || code == DroneSettings.passcode)
+        if (code == "" || code == GameManager.currentPasscode)
         {
-            DroneSettings.isCockpitVoiceEnabled = enabled;
+            GameManager.isCockpitVoiceEnabled = enabled;
             UIMic.SendUpdateMicStateEvent();
         }
     }
@@ -351,13 +351,13 @@ public class HandRaiseController : MonoBehaviour
     /// </summary>
     private void OnLeftButtonClicked()
     {
-        if (DroneSettings.isObserverSeat)
+        if (GameManager.isObserver)
         {
             return;
         }
 
         // The lead cannot assign themselves.
-        if (selectedPasscode == DroneSettings.passcode)
+        if (selectedPasscode == GameManager.currentPasscode)
         {
             return;
         }
@@ -369,22 +369,22 @@ public class HandRaiseController : MonoBehaviour
         }
 
         ISFSObject sfso = new SFSObject();
-        sfso.PutInt("rId", DroneSettings.myRoomID);
-        sfso.PutInt("sessionId", Network.Singleton.SFSConnection.MySessionID);
+        sfso.PutInt("rId", GameManager.GS_room_Id);
+        sfso.PutInt("sessionId", Network.MessageDispatcher.Instance.GetControllerSessionId());
         sfso.PutUtfString("code", selectedPasscode);
         sfso.PutUtfString("seat", "LEFT");
         if (leftCrewAvailable)
         {
-            Network.Singleton.SFSConnection.ExtensionSend("$Unity.removefromcockpitseat", sfso);
+            Network.MessageDispatcher.Instance.SendExtensionRequest("$Unity.removefromcockpitseat", sfso);
         }
         else
         {
-            Network.Singleton.SFSConnection.ExtensionSend("$Unity.cockpitseatpromote", sfso);
+            Network.MessageDispatcher.Instance.SendExtensionRequest("$Unity.cockpitseatpromote", sfso);
         }
 
         // The name is added after the server call so only the "seatpromote" broadcast carries it.
         sfso.PutUtfString("name", selectedNameText.text);
-        Network.Singleton.SFSConnection.SendExtension("seatpromote", sfso);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("seatpromote", sfso);
         // Flips the flag locally for instant feedback; the next seat list overwrites it.
         leftCrewAvailable = !leftCrewAvailable;
         leftIcon.color = leftPilotAssigned || leftCrewAvailable ? new Color(0.3294118f, 1f, 1f, 1f) : Color.black;
@@ -395,32 +395,32 @@ public class HandRaiseController : MonoBehaviour
     /// </summary>
     private void OnRightButtonClicked()
     {
-        if (DroneSettings.isObserverSeat)
+        if (GameManager.isObserver)
         {
             return;
         }
 
-        if (selectedPasscode == DroneSettings.passcode)
+        if (selectedPasscode == GameManager.currentPasscode)
         {
             return;
         }
 
         ISFSObject sfso = new SFSObject();
-        sfso.PutInt("rId", DroneSettings.myRoomID);
-        sfso.PutInt("sessionId", Network.Singleton.SFSConnection.MySessionID);
+        sfso.PutInt("rId", GameManager.GS_room_Id);
+        sfso.PutInt("sessionId", Network.MessageDispatcher.Instance.GetControllerSessionId());
         sfso.PutUtfString("code", selectedPasscode);
         sfso.PutUtfString("seat", "RIGHT");
         if (rightCrewAvailable)
         {
-            Network.Singleton.SFSConnection.ExtensionSend("$Unity.removefromcockpitseat", sfso);
+            Network.MessageDispatcher.Instance.SendExtensionRequest("$Unity.removefromcockpitseat", sfso);
         }
         else
         {
-            Network.Singleton.SFSConnection.ExtensionSend("$Unity.cockpitseatpromote", sfso);
+            Network.MessageDispatcher.Instance.SendExtensionRequest("$Unity.cockpitseatpromote", sfso);
         }
 
         sfso.PutUtfString("name", selectedNameText.text);
-        Network.Singleton.SFSConnection.SendExtension("seatpromote", sfso);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("seatpromote", sfso);
         rightCrewAvailable = !rightCrewAvailable;
         rightIcon.color = rightPilotAssigned || rightCrewAvailable ? new Color(0.3294118f, 1f, 1f, 1f) : Color.black;
     }
@@ -448,13 +448,13 @@ public class HandRaiseController : MonoBehaviour
         ISFSObject sfso = new SFSObject();
         sfso.PutUtfString("code", "");
         sfso.PutBool("enabled", enable);
-        Network.Singleton.SFSConnection.SendExtension("CrewVoice", sfso);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("CrewVoice", sfso);
         Debug.Log(" all crew voice " + enable);
     }
 
     private void OnCrewToggled(string passcode, HandRaiseItem item)
     {
-        if (DroneSettings.isObserverSeat)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -467,16 +467,16 @@ public class HandRaiseController : MonoBehaviour
         ISFSObject sfso = new SFSObject();
         sfso.PutUtfString("code", passcode);
         sfso.PutBool("enabled", item.isMicEnabled);
-        Network.Singleton.SFSConnection.SendExtension("CrewVoice", sfso);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("CrewVoice", sfso);
     }
 
     private void SendHandDownCommand()
     {
         ISFSObject sfso = new SFSObject();
-        sfso.PutInt("rId", DroneSettings.myRoomID);
-        sfso.PutInt("sessionId", Network.Singleton.SFSConnection.MySessionID);
+        sfso.PutInt("rId", GameManager.GS_room_Id);
+        sfso.PutInt("sessionId", Network.MessageDispatcher.Instance.GetControllerSessionId());
         // An empty code lowers every raised hand.
         sfso.PutUtfString("code", "");
-        Network.Singleton.SFSConnection.ExtensionSend("$Unity.handraising_clear", sfso);
+        Network.MessageDispatcher.Instance.SendExtensionRequest("$Unity.handraising_clear", sfso);
     }
 }

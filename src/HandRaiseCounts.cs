@@ -20,11 +20,11 @@ public class HandRaiseCounts : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        Network.Instance.smartFox.AddEventListener("cockpitSeatsCount", OnCockpitUpdate);
+        Network.MessageDispatcher.Instance.AddMessageListener("cockpitSeatsCount", OnCockpitUpdate);
     }
     private void OnDestroy()
     {
-        Network.Instance.smartFox.RemoveEventListener("cockpitSeatsCount", OnCockpitUpdate);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("cockpitSeatsCount", OnCockpitUpdate);
     }
     private void OnCockpitUpdate(BaseEvent e)
     {

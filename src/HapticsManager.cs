@@ -47,7 +47,7 @@ public class HapticsManager : MonoBehaviour
     void Awake()
     {
         Instance = this;
-        Network.client.AddEventListener("haptics", OnClientEvent);
+        Network.MessageDispatcher.Instance.AddMessageListener("haptics", OnClientEvent);
         StartCoroutine(PlayLeftHaptics());
         StartCoroutine(PlayRightHaptics());
     }
@@ -74,7 +74,7 @@ public class HapticsManager : MonoBehaviour
                     // Peek before Dequeue so a pulse younger than the timeout stays queued and is
                     // retried on a later call.
                     HapticData data = leftData.Peek();
-                    if (Time.time - data.timeStamp < Constants.hapticManagerTimeOut)
+                    if (Time.time - data.timeStamp < GameManager.hapticManagerTimeOut)
                     {
                         // Returning here also skips the right side for this call, so a fresh left
                         // pulse delays right playback too.
@@ -114,7 +114,7 @@ public class HapticsManager : MonoBehaviour
                 if (rightData.Count > 0)
                 {
                     HapticData data = rightData.Peek();
-                    if (Time.time - data.timeStamp < Constants.hapticManagerTimeOut)
+                    if (Time.time - data.timeStamp < GameManager.hapticManagerTimeOut)
                     {
                         return;
                     }
@@ -169,7 +169,7 @@ public class HapticsManager : MonoBehaviour
                 if (leftData.Count > 0)
                 {
                     HapticData data = leftData.Peek();
-                    if (Time.time - data.timeStamp < Constants.hapticManagerTimeOut)
+                    if (Time.time - data.timeStamp < GameManager.hapticManagerTimeOut)
                     {
                         // Holds a pulse until it is older than the timeout, checking again every
                         // 10 ms.
@@ -211,7 +211,7 @@ public class HapticsManager : MonoBehaviour
                 {
                     HapticData data = rightData.Peek();
             
-                    if (Time.time - data.timeStamp < Constants.hapticManagerTimeOut)
+                    if (Time.time - data.timeStamp < GameManager.hapticManagerTimeOut)
                     {
                         yield return new WaitForSeconds(0.01f);
                         continue;

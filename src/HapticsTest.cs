@@ -280,11 +280,11 @@ public class HapticsTest : MonoBehaviour
             right++;
             if (rightEnable)
             {
-                XRManager.Instance.gop(f, durationSpeed);
+                XRManager.Instance.VibrateRight(f, durationSpeed);
             }
             if (leftEnable)
             {
-                XRManager.Instance.goo(f, durationSpeed);
+                XRManager.Instance.VibrateLeft(f, durationSpeed);
             }
             debugText.text += "\n" + right.ToString() + " A " + f.ToString();
             yield return new WaitForSeconds(durationSpeed);

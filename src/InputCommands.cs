@@ -37,7 +37,7 @@ public class InputCommands : MonoBehaviour
         SmartfoxManager.instance.onInputDisk += OnPositionDisk;
         SmartfoxManager.instance.onTakeOff += OnTakeOff;
         SmartfoxManager.instance.commandChange += OnTimeSync;
-        Blackboard.instance.Promise<IsRemoteControl>(OuOpRemoteUpdated);
+        EventBus.Instance.Subscribe<BoolEvent>(OuOpRemoteUpdated);
         // Applies the current control state at startup, before any event fires.
         OuOpRemoteUpdated(SmartfoxManager.instance.isControlsEnabled);
         RalveLixInputManager.LeftStickMovement += LeftStick;
@@ -56,7 +56,7 @@ public class InputCommands : MonoBehaviour
         SmartfoxManager.instance.commandChange -= OnTimeSync;
         RalveLixInputManager.LeftStickMovement -= LeftStick;
         RalveLixInputManager.RightStickMovement -= RightStick;
-        Blackboard.instance.Lose<IsRemoteControl>(OuOpRemoteUpdated);
+        EventBus.Instance.Unsubscribe<BoolEvent>(OuOpRemoteUpdated);
         SmartfoxManager.remoteModeChanged -= OnRemoteMode;
         SmartfoxManager.remoteModeUpdated -= OnRemoteModeUpdated;
     }
@@ -65,7 +65,7 @@ public class InputCommands : MonoBehaviour
         // Any remote-mode change recentres the joystick. Entering remote mode also restarts the
         // idle count so zero commands are sent again.
         joystick.GetComponent<VRDraggable>().ResetPosition();
-        if (Portrait.remoteMode)
+        if (GameManager.remoteMode)
         {
             inactiveCount = 0;
         }
@@ -92,16 +92,16 @@ public class InputCommands : MonoBehaviour
         int state = dataObj.GetInt("s");
         OuOpRemoteUpdated(state == 1);
     }
-    private void OuOpRemoteUpdated(BlackboardData obj)
+    private void OuOpRemoteUpdated(IEvent obj)
     {
-        bool isOn = ((IsRemoteControl)obj).on;
+        bool isOn = ((BoolEvent)obj).flag;
         OuOpRemoteUpdated(isOn);
     }
     public void OuOpRemoteUpdated(bool isOn)
     {
         Debug.Log("Controls " + isOn.ToString());
         // canReportTakeOff is only ever set to true, never cleared here.
-        if (GameStateManager.gameMode != "6" && !canReportTakeOff && SmartfoxManager.instance.isTakeOff && !Portrait.inRigAR)
+        if (GameStateManager.gameMode != "6" && !canReportTakeOff && SmartfoxManager.instance.isTakeOff && !GameManager.inRigAR)
         {
             canReportTakeOff = true;
         }
@@ -126,7 +126,7 @@ public class InputCommands : MonoBehaviour
     }
     void Update()
     {
-        if (!Portrait.remoteMode)
+        if (!GameManager.remoteMode)
         {
             // When not controlling, the joystick eases 20% per frame toward the position broadcast
             // by the controlling client.
@@ -218,7 +218,7 @@ public class InputCommands : MonoBehaviour
         float yVal = _manualThumbPosition.y;
         float xVal = _manualThumbPosition.x;
 
-        if (Portrait.remoteMode)
+        if (GameManager.remoteMode)
         {
             thumbPos.localPosition = _manualUIThumbPosition * 31;
         }
@@ -284,7 +284,7 @@ public class InputCommands : MonoBehaviour
         {
             tarY = rightY;
         }
-        if (Portrait.remoteMode && SmartfoxManager.instance.myRoom != null)
+        if (GameManager.remoteMode && SmartfoxManager.instance.myRoom != null)
         {
             // Once all axes are idle, the first two zero commands are still sent so the vehicle
             // stops. From the third idle tick on, sending halts.
@@ -300,7 +300,7 @@ public class InputCommands : MonoBehaviour
             {
                 inactiveCount = 0;
             }
-            if (Portrait.forceRemote) {
+            if (GameManager.forceRemote) {
                 // forceRemote blocks heading and forward input but keeps strafe and altitude.
                 hea = 0;
                 tarY = 0;
@@ -326,7 +326,7 @@ public class InputCommands : MonoBehaviour
     }
     public void OnDiskDisable() {
         isInputDiskEnable = false;
-        if (Portrait.remoteMode) {
+        if (GameManager.remoteMode) {
             ISFSObject positionMsg = new SFSObject();
             // Releasing the disk broadcasts a centred joystick. No tx or ty values are included.
             positionMsg.PutFloat("x", 0);

@@ -21,7 +21,7 @@ public class LastRaceDisplay : MonoBehaviour
 
     void SmartfoxManager_SoMissionFinish(int id, string pilotName, int duration, int rank) {
         // No reload while a network error is flagged, so the old list stays.
-        if (!hq.fcNetworkError) {
+        if (!GameManager.fcNetworkError) {
             StartCoroutine(UpdateRaceTime());
         }
     }
@@ -33,7 +33,7 @@ public class LastRaceDisplay : MonoBehaviour
             Destroy(child.gameObject);
         }
         string raceListUrl = "LastRace";
-        var    www         = new WWW(hq.FormatUrl(raceListUrl, hq.fcPilotID + "&missionId=" + hq.fcMissionTemplate.id));
+        var    www         = new WWW(GameManager.GetApiUrl(raceListUrl, GameManager.player_id + "&missionId=" + GameManager.selectedMission.missionId));
         yield return www;
         if (string.IsNullOrEmpty(www.error)) {
             JSONObject dataNode = new JSONObject(www.text);

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Sfs2X.Entities.Data;
 
 /// <summary>
-/// Sends comments and reactions to the left seat, and also to the right seat when hq.uqq is set.
+/// Sends comments and reactions to the left seat, and also to the right seat when GameManager.activeSct is set.
 /// </summary>
 public class LiveCommentsManager : MonoBehaviour
 {
@@ -40,8 +40,8 @@ public class LiveCommentsManager : MonoBehaviour
     public void ShowComment(string username, string message)
     {
         leftSeat.ShowComment(username, message);
-        // The right seat gets a copy only when hq.uqq is set.
-        if (hq.uqq)
+        // The right seat gets a copy only when GameManager.activeSct is set.
+        if (GameManager.activeSct)
         {
             rightSeat.ShowComment(username, message);
 
@@ -51,7 +51,7 @@ public class LiveCommentsManager : MonoBehaviour
     public void ShowReaction(ISFSObject data)
     {
         leftSeat.ShowReaction(data);
-        if (hq.uqq)
+        if (GameManager.activeSct)
         {
             rightSeat.ShowReaction(data);
 

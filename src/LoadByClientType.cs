@@ -12,7 +12,7 @@ public class LoadByClientType : MonoBehaviour
     private void Awake()
     {
         // Creates a child copy for remote-control 3D observers, on Awake, once per instance.
-        if (GameStateManager.instace.isRemoteControlMode && observer3d)
+        if (GameManager.remoteMode && observer3d)
         {
             Instantiate(objectToLoad, transform);
         }

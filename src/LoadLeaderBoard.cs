@@ -64,7 +64,7 @@ public class LoadLeaderBoard : MonoBehaviour
     {
         // Outside race mode the panel is hidden and nothing subscribes, so OnDestroy must not
         // assume the handlers were added.
-        if (!GameStateManager.IsRace)
+        if (!GameStateManager.IsMission)
         {
             gameObject.SetActive(false);
             return;
@@ -82,7 +82,7 @@ public class LoadLeaderBoard : MonoBehaviour
     /// </summary>
     private void ScoreUpdate(int f1, string f2, int f3, int f4)
     {
-        if (!MissionState.flyTogether)
+        if (!GameManager.isMultiplayer)
         { 
                 StartCoroutine(_FetchLeaderboardDetails());
          
@@ -100,8 +100,8 @@ public class LoadLeaderBoard : MonoBehaviour
             StartCoroutine(LoadLast());
             // The pilot board is fetched twice: all results into one parent, recent results (the
             // "&recent" suffix) into the other.
-            StartCoroutine(_FetchLeaderboardPilot(MissionState.GetServicePath("LeaderboardPilot", MissionState.GameId), leaderBoardPilotParent));
-            StartCoroutine(_FetchLeaderboardPilot(MissionState.GetServicePath("LeaderboardPilot",MissionState.GameId+"&recent"), leaderBoardPilotRecentParent));
+            StartCoroutine(_FetchLeaderboardPilot(GameManager.GetApiUrl("LeaderboardPilot", GameManager.player_id.ToString()), leaderBoardPilotParent));
+            StartCoroutine(_FetchLeaderboardPilot(GameManager.GetApiUrl("LeaderboardPilot",GameManager.player_id+"&recent"), leaderBoardPilotRecentParent));
         }
     }
    
@@ -121,7 +121,7 @@ public class LoadLeaderBoard : MonoBehaviour
     /// </summary>
     IEnumerator LoadLast()
     {
-        yield return new WaitUntil(() => ConfigLoader.configData["briefing"] != null &&MissionState.Current!=null);
+        yield return new WaitUntil(() => ConfigLoader.configData["briefing"] != null &&GameManager.selectedMission!=null);
 
         // After the wait the briefing entry is non-null, so this flag is set only when the
         // briefing list is empty.
@@ -129,8 +129,8 @@ public class LoadLeaderBoard : MonoBehaviour
         {
             Syncband = true;
         }
-        StartCoroutine(_FetchLeaderboardDetails(MissionState.GetServicePath("Leaderboard", MissionState.Current.Id.ToString()), leaderBoardParent));
-        StartCoroutine(_FetchLeaderboardDetails(MissionState.GetServicePath("Leaderboard", MissionState.Current.Id.ToString()+"&recent"), leaderBoardRecentParent));
+        StartCoroutine(_FetchLeaderboardDetails(GameManager.GetApiUrl("Leaderboard", GameManager.selectedMission.missionId.ToString()), leaderBoardParent));
+        StartCoroutine(_FetchLeaderboardDetails(GameManager.GetApiUrl("Leaderboard", GameManager.selectedMission.missionId.ToString()+"&recent"), leaderBoardRecentParent));
     }
 
     /// <summary>
@@ -233,7 +233,7 @@ public class LoadLeaderBoard : MonoBehaviour
     /// </summary>
     public void OnBoardChange()
     {
-        if (MissionState.IsPublicObserver)
+        if (GameManager.IsPublicObserver)
         {
             return;
         }
@@ -260,7 +260,7 @@ public class LoadLeaderBoard : MonoBehaviour
     }
     public void OnLeaderBoardChange()
     {
-        if (MissionState.IsPublicObserver)
+        if (GameManager.IsPublicObserver)
         {
             return;
         }
@@ -279,7 +279,7 @@ public class LoadLeaderBoard : MonoBehaviour
 
     public void OnLeaderBoardPilotChange()
     {
-        if (MissionState.IsPublicObserver)
+        if (GameManager.IsPublicObserver)
         {
             return;
         }

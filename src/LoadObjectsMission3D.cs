@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
-using TelriZa.RalveLix;
 
 /// <summary>
 /// Spawns the observer seat and crew objects for the mission scene and shows the crew help once.
@@ -27,15 +26,15 @@ public class LoadObjectsMission3D : MonoBehaviour
     private void Start()
     {
         // The public observer seat is only created outside tutorials.
-        if ( ! MissionState.IsTutorial && MissionState.IsPublicObserver)
+        if ( ! GameManager.IsTutorial && GameManager.IsPublicObserver)
         {
             Instantiate(publicObserverSeat);
         }
 
-        if (MissionState.HasCurrentDetail)
+        if (GameManager.HasCurrentDetail)
         {
 			
-            if (MissionState.seatType == SeatType.PUBLIC_OBSERVER || MissionState.IsCrewOrObserver)
+            if (GameManager.playerType == CrewRole.PUBLIC_OBSERVER || GameManager.isObserverCrewHost)
             {
                 Instantiate(observerCrewPrefab);
             }
@@ -44,7 +43,7 @@ public class LoadObjectsMission3D : MonoBehaviour
         {
             // The help is shown once per device: the PlayerPrefs flag is set and saved at once so
             // later sessions skip it.
-            if (MissionState.IsCrewSeat && PlayerPrefs.GetInt("crewHelpB", 0) == 0)
+            if (GameManager.isCrewMember && PlayerPrefs.GetInt("crewHelpB", 0) == 0)
             {
                 crewHelp.SetActive(true);
                 PlayerPrefs.SetInt("crewHelpB", 1);

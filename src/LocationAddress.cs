@@ -44,7 +44,7 @@ public class LocationAddress : MonoBehaviour
         if (GameStateManager.isConnectedToDrone && ConfigLoader.is_mgi)
         {
             PlaceARObject.PlaceSelectEvent += OnMapSelect;
-            JsonManager.OnGetLocationAddress += OnAddressLoad;
+            TSfsManager.OnLocAdress += OnAddressLoad;
 
         }
 
@@ -55,7 +55,7 @@ public class LocationAddress : MonoBehaviour
         if (GameStateManager.isConnectedToDrone && ConfigLoader.is_mgi)
         {
             PlaceARObject.PlaceSelectEvent -= OnMapSelect;
-            JsonManager.OnGetLocationAddress -= OnAddressLoad;
+            TSfsManager.OnLocAdress -= OnAddressLoad;
         }
     }
 
@@ -91,8 +91,8 @@ public class LocationAddress : MonoBehaviour
     {
         // lat/lng use ToString with the current culture, so a comma decimal separator can appear
         // in the query.
-        Debug.Log("location  " + Constants.getApiPath("LocationAddress", "lat=" + lat.ToString() + "&lng=" + longi.ToString()));
-        using (UnityWebRequest uwr = UnityWebRequest.Get(Constants.getApiPath("LocationAddress", "lat=" + lat.ToString() + "&lng=" + longi.ToString())))
+        Debug.Log("location  " + GameManager.GetApiUrl("LocationAddress", "lat=" + lat.ToString() + "&lng=" + longi.ToString()));
+        using (UnityWebRequest uwr = UnityWebRequest.Get(GameManager.GetApiUrl("LocationAddress", "lat=" + lat.ToString() + "&lng=" + longi.ToString())))
         {
             yield return uwr.SendWebRequest();
             if (uwr.isNetworkError || uwr.isHttpError)
@@ -107,11 +107,11 @@ public class LocationAddress : MonoBehaviour
             if (res["success"].n == 1)
             {
                 addressLabel.SetAddress(position_in_esuit, res["formatted_address"].str);
-                SmartfoxManager.instance.sfsPublicMessages.showMessage(position_in_esuit, res["formatted_address"].str);
+                SmartfoxManager.instance.sfsPublicMessages.msgLocAdres(position_in_esuit, res["formatted_address"].str);
 
                 Debug.Log("Address Debug\n angles:" + GameStateManager.instace.mainDrone.localEulerAngles
                     + "\n compass:" + SmartfoxManager.instance.current_yaw
-                    + "\n compass correction:" + Constants.compass_correction
+                    + "\n compass correction:" + GameManager.compass_correction
                     + "\n tilt :" + SmartfoxManager.instance.current_tilt
                     + "\n drone point:" + GameStateManager.instace.mainDrone.localPosition
                     + "\n clickpoint:" + position_in_esuit

@@ -26,7 +26,7 @@ public class MainDrone : DroneTransform
         }
 
         DeviceCameraSwitchButton.OnDeviceCamSwitch += SetDeviceCam;
-        GroundCameraSwitchButton.OnCameraSwitch+= OnGroundCamSwitch;
+        GroundCameraSwitchButton.OnGroundCameraSwitch+= OnGroundCamSwitch;
         MissionSelection.GroundCameraChanged += OnMissionCameraData;
     }
     /// <summary>
@@ -41,7 +41,7 @@ public class MainDrone : DroneTransform
             SmartfoxManager.instance.onTakeOff -= OnTakeOff;
         }
         DeviceCameraSwitchButton.OnDeviceCamSwitch -= SetDeviceCam;
-        GroundCameraSwitchButton.OnCameraSwitch -= OnGroundCamSwitch;
+        GroundCameraSwitchButton.OnGroundCameraSwitch -= OnGroundCamSwitch;
         MissionSelection.GroundCameraChanged -= OnMissionCameraData;
     }
 
@@ -96,9 +96,9 @@ public class MainDrone : DroneTransform
 
         // This is the same equirectangular conversion as the drone's non-landmark branch, but at
         // height 0.
-        float kklat = Mathf.Cos((float)AppSettings.markGpsData.landmarkLatitude * Mathf.PI / 180);
-        float kklong = (float)((longitude - AppSettings.markGpsData.landmarkLongitude) * kklat) * 364173f;
-        float kkdist = (float)(latitude - AppSettings.markGpsData.landmarkLatitude) * 364173f;
+        float kklat = Mathf.Cos((float)GameManager.CenterLatitude * Mathf.PI / 180);
+        float kklong = (float)((longitude - GameManager.CenterLongitude) * kklat) * 364173f;
+        float kkdist = (float)(latitude - GameManager.CenterLatitude) * 364173f;
         transform.localPosition = new Vector3(kklong, 0f, kkdist);
 
         int tilt = 0;
@@ -156,18 +156,18 @@ public class MainDrone : DroneTransform
         // The heading argument is overwritten, and the value 5 is used as the height.
         heading = 5f;
         Vector3 pos;
-        if (AppSettings.mapWithLandMarks)
+        if (GameManager.mapWithLandMarks)
         {
             // Uses the same landmark-minus-fix sign convention as DroneTransform.
-            float kkdist2 = (float)((AppSettings.markGpsData.landmarkLongitude - longitude) * AppSettings.markGpsData.landmarkingLongitudeDistance);
-            float kklat2 = (float)((AppSettings.markGpsData.landmarkLatitude - latitude) * AppSettings.markGpsData.landmarkingLatitudeDistance);
+            float kkdist2 = (float)((GameManager.CenterLongitude - longitude) * GameManager.CenterScaleX);
+            float kklat2 = (float)((GameManager.CenterLatitude - latitude) * GameManager.CenterScaleY);
             pos = new Vector3(kkdist2, (float)heading, kklat2);
         }
         else
         {
-            float kklat = Mathf.Cos((float)AppSettings.markGpsData.landmarkLatitude * Mathf.PI / 180);
-            float kkdist = (float)((longitude - AppSettings.markGpsData.landmarkLongitude) * kklat) * 364173f;
-            float kklong = (float)(latitude - AppSettings.markGpsData.landmarkLatitude) * 364173f;
+            float kklat = Mathf.Cos((float)GameManager.CenterLatitude * Mathf.PI / 180);
+            float kkdist = (float)((longitude - GameManager.CenterLongitude) * kklat) * 364173f;
+            float kklong = (float)(latitude - GameManager.CenterLatitude) * 364173f;
 
             pos = new Vector3(kkdist, (float)heading, kklong);
         }

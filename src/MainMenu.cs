@@ -112,7 +112,7 @@ public class MainMenu : MonoBehaviour
                     // because gotoCockpit reads ConfigLoader.configData["startmode"].
                     if (GameStateManager.isSinglePlayerMode)
                     {
-                        if (ConfigLoader.isConfigLoaded)
+                        if (ConfigLoader.bcxy)
                         {
                             passcodereqFlag = true;
                             gotoCockpit();
@@ -180,12 +180,12 @@ public class MainMenu : MonoBehaviour
         GameManager.mainmenut = true;
         if (GameManager.isReplay)
         {
-            GameStateManager.instace.gotoCockpit();
+            GameStateManager.instace.toCockpit();
             return;
         }
         if (SmartfoxManager.instance.IsCockpit)
         {
-            GameStateManager.instace.gotoCockpit();
+            GameStateManager.instace.toCockpit();
             return;
         }
         // Reached only when not in replay mode and not a cockpit client; "fpv" and "cockpit" both
@@ -194,10 +194,10 @@ public class MainMenu : MonoBehaviour
         if(ConfigLoader.configData["startmode"].str == "fpv" || ConfigLoader.configData["startmode"].str == "cockpit")
         {
             directCockpitflag = true;
-            GameStateManager.instace.gotoCockpit();
+            GameStateManager.instace.toCockpit();
             return;
         }
-        GameStateManager.instace.gotoControlRoom();
+        GameStateManager.instace.toControlRoom();
     }
     IEnumerator VersionCheck()
     {
@@ -626,7 +626,7 @@ public class MainMenu : MonoBehaviour
             string temp = data["info"]["logo_url1"].str;
             if (!string.IsNullOrEmpty(temp))
             {
-                GameStateManager.instace.OnLogoLoad(temp);
+                GameStateManager.instace.DownloadLogo(temp);
             }
             if (data["info"].HasField("logo_txt1"))
             {
@@ -683,7 +683,7 @@ public class MainMenu : MonoBehaviour
             ConfigLoader.configurlEnterprise = data["info"]["enterprise_uiconf"].str;
         }
 
-        if (!ConfigLoader.isConfigLoaded)
+        if (!ConfigLoader.bcxy)
         {
             ConfigLoader.Load();
         }

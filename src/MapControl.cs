@@ -86,9 +86,9 @@ public class MapControl : MonoBehaviour
             SmartfoxManager.instance.onChangeMap += MapChanged ;
             SmartfoxManager.instance.onPlaceClose += DecriptionDataClosed;
             Collectable.OnCollect += onCollect;
-            ARObject.OnDestroyEvent += OnDestroyEvent;
-            GameStateManager.restartEvent += Restart;
-            GameStateManager.OnGameFinishedEvent += OnGameFinishedEvent;
+            ARObject.OnARObjectDestroyed += OnDestroyEvent;
+            GameStateManager.loadMap += Restart;
+            GameStateManager.missionCompleteReload += OnGameFinishedEvent;
             MapSizeController.OnMapSizeChange += OnMapSizeChange;
         }
     }
@@ -106,15 +106,15 @@ public class MapControl : MonoBehaviour
         SmartfoxManager.instance.onChangeMap -= MapChanged;
         SmartfoxManager.instance.onPlaceClose -= DecriptionDataClosed;
         Collectable.OnCollect -= onCollect;
-        ARObject.OnDestroyEvent -= OnDestroyEvent;
-        GameStateManager.restartEvent -= Restart;
-        GameStateManager.OnGameFinishedEvent -= OnGameFinishedEvent;
+        ARObject.OnARObjectDestroyed -= OnDestroyEvent;
+        GameStateManager.loadMap -= Restart;
+        GameStateManager.missionCompleteReload -= OnGameFinishedEvent;
         MapSizeController.OnMapSizeChange -= OnMapSizeChange;
     }
 
     private void OnGameFinishedEvent()
     {
-        mapImage.texture = GameData.instance.mapImage;
+        mapImage.texture = GameManager.curMission.img_ground;
     }
 
     void Restart()
@@ -139,12 +139,12 @@ public class MapControl : MonoBehaviour
 
     public void OnMapPositionUpdate(double _lon, double _lat, double _z ,int pid)
     {
-        if (pid == GameStateManager.playerId)
+        if (pid == GameManager.GS_room_Id)
         {
-            // Longitude and latitude are measured from the map's max corner and scaled to map
-            // units; both axes run from that corner, so larger coordinates land closer to zero.
-            tmapPosX = (float)((GameData.instance.maxLon - _lon) * GameData.instance.mapWidthRatio);
-            tmapPosY = (float)((GameData.instance.maxLat - _lat) * GameData.instance.mapHeightRatio);
+            // Longitude and latitude are measured from the map's top-left corner and scaled to map
+            // units by the mission's top-left exchange rates.
+            tmapPosX = (float)((GameManager.curMission.topLeftLon - _lon) * GameManager.curMission.exchangeRate_X_TL);
+            tmapPosY = (float)((GameManager.curMission.topLeftLat - _lat) * GameManager.curMission.exchangeRate_Y_TL);
             // Squared distance, so the threshold of 100 means a new trail dot only after moving
             // more than 10 map units.
             var dist = (tmapPosX - mapDotLastTmapPosX) * (tmapPosX - mapDotLastTmapPosX)
@@ -165,10 +165,10 @@ public class MapControl : MonoBehaviour
     /// </summary>
     public void OnMapPositionLoad(double _lon, double _lat, double _z, int pid)
     {
-        if (pid == GameStateManager.playerId)
+        if (pid == GameManager.GS_room_Id)
         {
-            tmapPosX = (float)((GameData.instance.maxLon - _lon) * GameData.instance.mapWidthRatio);
-            tmapPosY = (float)((GameData.instance.maxLat - _lat) * GameData.instance.mapHeightRatio);
+            tmapPosX = (float)((GameManager.curMission.topLeftLon - _lon) * GameManager.curMission.exchangeRate_X_TL);
+            tmapPosY = (float)((GameManager.curMission.topLeftLat - _lat) * GameManager.curMission.exchangeRate_Y_TL);
 
             // The first call only sets the starting point, so no dots are drawn from the origin.
             if (mapDotStarted==false)
@@ -289,9 +289,9 @@ public class MapControl : MonoBehaviour
     /// </summary>
     public void Load()
     {
-        if (GameData.instance.mapImage != null)
+        if (GameManager.curMission.img_ground != null)
         {
-            mapImage.texture = GameData.instance.mapImage;
+            mapImage.texture = GameManager.curMission.img_ground;
         }
         
         if (objectsRoot != null)
@@ -338,10 +338,10 @@ public class MapControl : MonoBehaviour
         if (takeoffIcon != null)
         {
             var g = Instantiate(takeoffIcon, objectsRoot, false);
-            var startLat = GameData.instance.startLat;
-            var startLon = GameData.instance.startLon;
-            float tmapPosXs = (float)((GameData.instance.maxLon - startLon) * GameData.instance.mapWidthRatio);
-            float tmapPosYs = (float)((GameData.instance.maxLat - startLat) * GameData.instance.mapHeightRatio);
+            var startLat = GameManager.curMission.takeoff_lat;
+            var startLon = GameManager.curMission.takeoff_lon;
+            float tmapPosXs = (float)((GameManager.curMission.topLeftLon - startLon) * GameManager.curMission.exchangeRate_X_TL);
+            float tmapPosYs = (float)((GameManager.curMission.topLeftLat - startLat) * GameManager.curMission.exchangeRate_Y_TL);
             g.GetComponent<RectTransform>().anchoredPosition = new Vector2(tmapPosXs, tmapPosYs);
         }
     }
@@ -349,7 +349,7 @@ public class MapControl : MonoBehaviour
     public void LoadMissionObjects()
     {
         // Objects with type code 0 are skipped; unknown codes get no icon and are not tracked.
-        JSONObject jSONArray = GameData.instance.jsonData["objects"];
+        JSONObject jSONArray = GameManager.realMissionData["objects"];
 
         var ms = GameStateManager.instace.droneMissionState;
 
@@ -414,8 +414,8 @@ public class MapControl : MonoBehaviour
 
                 if (gameObject != null)
                 {
-                    float tmapPosX = (float)((GameData.instance.maxLon - longitude) * GameData.instance.mapWidthRatio);
-                    float tmapPosY = (float)((GameData.instance.maxLat - lattitude) * GameData.instance.mapHeightRatio);
+                    float tmapPosX = (float)((GameManager.curMission.topLeftLon - longitude) * GameManager.curMission.exchangeRate_X_TL);
+                    float tmapPosY = (float)((GameManager.curMission.topLeftLat - lattitude) * GameManager.curMission.exchangeRate_Y_TL);
                     gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(tmapPosX, tmapPosY);
                     // Add throws on a duplicate "id" in the data, stopping the rest of the load.
                     mapMissionObjects.Add((int)jSONArray[i]["id"].n, gameObject.GetComponent<Image>()) ;
@@ -432,9 +432,9 @@ public class MapControl : MonoBehaviour
     public void LoadTourismMap()
     {
         // The audience countdown is read here, so it is only set when the tourism map loads.
-        GameData.instance.audienceTimeCountDown = GameData.instance.jsonData["audienceCountDown"].n;
-        Debug.Log("audienceCountDown " + GameData.instance.audienceTimeCountDown.ToString());
-        JSONObject jSONArray = GameData.instance.jsonData["objects"];
+        GameManager.audienceTimeCountDown = GameManager.realMissionData["audienceCountDown"].n;
+        Debug.Log("audienceCountDown " + GameManager.audienceTimeCountDown.ToString());
+        JSONObject jSONArray = GameManager.realMissionData["objects"];
         AddTakeOffLocation();
         if (jSONArray == null)
         {
@@ -474,8 +474,8 @@ public class MapControl : MonoBehaviour
                 mapTourishItems.Add(placeId, t);
                 // Captures the loop's own placeId copy, so each button selects its own place.
                 t.mapButton.onClick.AddListener(delegate { FindObject(placeId); });
-                float tmapPosX = (float)((GameData.instance.maxLon - lon) * GameData.instance.mapWidthRatio);
-                float tmapPosY = (float)((GameData.instance.maxLat - lat) * GameData.instance.mapHeightRatio);
+                float tmapPosX = (float)((GameManager.curMission.topLeftLon - lon) * GameManager.curMission.exchangeRate_X_TL);
+                float tmapPosY = (float)((GameManager.curMission.topLeftLat - lat) * GameManager.curMission.exchangeRate_Y_TL);
                 dotButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(tmapPosX, tmapPosY);
             }
         }
@@ -574,9 +574,9 @@ public class MapControl : MonoBehaviour
     {
         if (isOnTourismMap)
         {
-            if (GameData.instance.mapImage != null)
+            if (GameManager.curMission.img_ground != null)
             {
-                mapImage.texture = GameData.instance.mapImage;
+                mapImage.texture = GameManager.curMission.img_ground;
             }
             // Icons are hidden on the island map because they are placed for the tourism map's
             // coordinates.
@@ -584,9 +584,9 @@ public class MapControl : MonoBehaviour
         }
         else
         {
-            if (GameData.instance.islandImage != null)
+            if (GameManager.curMission.img_sky != null)
             {
-                mapImage.texture = GameData.instance.islandImage;
+                mapImage.texture = GameManager.curMission.img_sky;
             }
             objectsRoot.gameObject.SetActive(false);
         }
@@ -599,9 +599,9 @@ public class MapControl : MonoBehaviour
     /// </summary>
     IEnumerator GetPreviousFlightLogs()
     {
-        var url = GameData.url("FlightPath", GameStateManager.playerId.ToString() 
-            + "&code=" + GameStateManager.roomcode.ToString() 
-            + "&missionId=" + GameData.instance.missionInfo.missionByID.ToString() + "&levelId=1");
+        var url = GameManager.GetApiUrl("FlightPath", GameManager.GS_room_Id.ToString() 
+            + "&code=" + GameManager.currentPasscode.ToString() 
+            + "&missionId=" + GameManager.selectedMission.missionId.ToString() + "&levelId=1");
 
         var www = new WWW(url);
         yield return www;
@@ -621,7 +621,7 @@ public class MapControl : MonoBehaviour
 
                     double.TryParse(receivedData["data"][i]["longitude"].str, out lon);
                     double.TryParse(receivedData["data"][i]["latitude"].str, out lat);
-                    OnMapPositionUpdate(lon, lat, 0, GameStateManager.playerId);
+                    OnMapPositionUpdate(lon, lat, 0, GameManager.GS_room_Id);
                 }
             }
         }

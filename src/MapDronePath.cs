@@ -32,8 +32,8 @@ public class MapDronePath : MonoBehaviour
         rectTransform = GetComponent<RectTransform>();
 
         // X scale is negative, matching the flipped longitude axis of the main map.
-        xScale = (float)(-(GameData.RealWorldPosRange / (GameData.instance.realWorldPosMaxX - GameData.instance.realWorldPosMinX)));
-        zScale = (float)(GameData.RealWorldPosRangeZ / (GameData.instance.realWorldPosMaxZ - GameData.instance.realWorldPosMinZ));
+        xScale = (float)(-(MissionData.mapWidth / (GameManager.curMission.bottomRightLon - GameManager.curMission.topLeftLon)));
+        zScale = (float)(MissionData.mapHeight / (GameManager.curMission.bottomRightLat - GameManager.curMission.topLeftLat));
     }
 
     public void SetColor(Color color)

@@ -60,8 +60,8 @@ public class MapWaypoints : MonoBehaviour
                 GameObject wayPoint = Instantiate(wayPointPrefab, _root);
                 // Pixel offset from the south-west corner scaled by the config's per-degree
                 // factor.
-                float x = (float)((AppConstant.mapConfig.southWestLongitude - lon) * AppConstant.mapConfig.longitudeToPixel);
-                float y = (float)((AppConstant.mapConfig.southWestLatitude - lat) * AppConstant.mapConfig.latitudeToPixel);
+                float x = (float)((GameManager.southWestLongitude - lon) * GameManager.longitudeToPixel);
+                float y = (float)((GameManager.southWestLatitude - lat) * GameManager.latitudeToPixel);
                 wayPoint.GetComponent<RectTransform>().anchoredPosition = new Vector2(x, y);
                 Vector3 _position = wayPoint.GetComponent<RectTransform>().localPosition;
                 

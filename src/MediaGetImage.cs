@@ -30,10 +30,10 @@ public class MediaGetImage : MonoBehaviour
 
     void Start()
     {
-        JsonManager.OnPreviewTextureDownloaded += TextutreDownloaded;
+        TSfsManager.OnPreviewTextureDownloaded += TextutreDownloaded;
         SmartfoxManager.onPreview += SetpreviewData;
-        JsonManager.OnMediaReceived += MediaReceived;
-        JsonManager.OnMediaArchiveReceived += MediaArchiveReceived;
+        TSfsManager.OnPreviewVideoSlide += MediaReceived;
+        TSfsManager.OnMediaRequestStatus += MediaArchiveReceived;
         // Reads state once at start, in case the join has already happened before this subscribes.
         SetpreviewData();
         InitObjects();
@@ -41,10 +41,10 @@ public class MediaGetImage : MonoBehaviour
 
     private void OnDestroy()
     {
-        JsonManager.OnPreviewTextureDownloaded -= TextutreDownloaded;
+        TSfsManager.OnPreviewTextureDownloaded -= TextutreDownloaded;
         SmartfoxManager.onPreview -= SetpreviewData;
-        JsonManager.OnMediaReceived -= MediaReceived;
-        JsonManager.OnMediaArchiveReceived -= MediaArchiveReceived;
+        TSfsManager.OnPreviewVideoSlide -= MediaReceived;
+        TSfsManager.OnMediaRequestStatus -= MediaArchiveReceived;
     }
     
     void SetpreviewData()
@@ -83,8 +83,8 @@ public class MediaGetImage : MonoBehaviour
     }
     public void PreviewButtonClicked()
     {
-        // Ignored while Constants.isForeground is set.
-        if (Constants.isForeground)
+        // Ignored while GameManager.isForeground is set.
+        if (GameManager.isForeground)
             return;
         isOn = !isOn;
         // The new state is sent to the server before the local UI changes.

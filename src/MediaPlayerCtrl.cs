@@ -811,12 +811,12 @@ public partial class MediaPlayerCtrl : MonoBehaviour
 
             int videoWidth = GetVideoWidth();
             int videoHeight = GetVideoHeight();
-            if (hq.ush)
+            if (GameManager.airConditioner)
             {
                 videoWidth /= 2;
             }
 
-            // fRatio is height over width, so 1920x1080 gives 0.5625. When hq.ush is set, the
+            // fRatio is height over width, so 1920x1080 gives 0.5625. When airConditioner is set, the
             // width is halved first, so the same frame gives 1.125.
             fRatio = (float)videoHeight / (float)videoWidth;
 
@@ -1717,7 +1717,7 @@ public partial class MediaPlayerCtrl : MonoBehaviour
         // The unload coroutine polls decoded before it releases resources, so this must be set
         // only after the loop has left.
         decoded = true;
-        hq.upl = false;
+        GameManager.practice_Sim = false;
         UnityEngine.Debug.Log("thread 2 end ");
     }
 

@@ -52,7 +52,7 @@ public class MediaPreviewControl : MonoBehaviour
             gameObject.SetActive(false);
             return;
         }
-        MediaPlayerManager.DownloadTextureCompleted += DownloadTextureCompleted;
+        TSfsManager.OnPreviewVideoSlide += DownloadTextureCompleted;
         SmartfoxManager.onPreview += OnPreviewSFSOChanged;
         MediaPlayerManager.DownloadTextureFailed += DownloadTextureFailed;
         SmartfoxManager.onStorageUpdate += OnstorageSFSOChanged;
@@ -70,7 +70,7 @@ public class MediaPreviewControl : MonoBehaviour
     }
     private void OnDestroy()
     {
-        MediaPlayerManager.DownloadTextureCompleted -= DownloadTextureCompleted;
+        TSfsManager.OnPreviewVideoSlide -= DownloadTextureCompleted;
         SmartfoxManager.onPreview -= OnPreviewSFSOChanged;
         MediaPlayerManager.DownloadTextureFailed -= DownloadTextureFailed;
         SmartfoxManager.onStorageUpdate -= OnstorageSFSOChanged;
@@ -186,7 +186,7 @@ public class MediaPreviewControl : MonoBehaviour
 
     public void PreviewButtonClicked()
     {
-        if (AppState.isInDemoMode)
+        if (GameManager.isInDemoMode)
         {
             return;
         }
@@ -200,7 +200,7 @@ public class MediaPreviewControl : MonoBehaviour
 
     public void OnInternalStorageClicked()
     {
-        if (AppState.isInDemoMode)
+        if (GameManager.isInDemoMode)
         {
             return;
         }
@@ -212,7 +212,7 @@ public class MediaPreviewControl : MonoBehaviour
     }
     public void OnSdStorageClicked()
     {
-        if (AppState.isInDemoMode)
+        if (GameManager.isInDemoMode)
         {
             return;
         }
@@ -293,7 +293,7 @@ public class MediaPreviewControl : MonoBehaviour
     }
     public void OnFormatClicked()
     {
-        if (AppState.isInDemoMode)
+        if (GameManager.isInDemoMode)
         {
             return;
         }
@@ -313,7 +313,7 @@ public class MediaPreviewControl : MonoBehaviour
     /// </summary>
     private void FormatDConfirmed()
     {
-        if (AppState.isInDemoMode)
+        if (GameManager.isInDemoMode)
         {
             return;
         }

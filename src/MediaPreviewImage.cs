@@ -7,7 +7,7 @@ using UnityEngine.Networking;
 public class MediaPreviewImage
 {
     /// <summary>
-    /// Created at type initialisation, which subscribes it to MediaPlayerManager for the whole app
+    /// Created at type initialisation, which subscribes it to TSfsManager for the whole app
     /// lifetime; it never unsubscribes.
     /// </summary>
     public static readonly MediaPreviewImage Instance = new MediaPreviewImage();
@@ -19,7 +19,7 @@ public class MediaPreviewImage
 
     private MediaPreviewImage()
     {
-        MediaPlayerManager.DownloadTextureCompleted += DownloadTextureCompleted;
+        TSfsManager.OnPreviewVideoSlide += DownloadTextureCompleted;
     }
 
     public static MediaPreviewImage Current

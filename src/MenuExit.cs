@@ -42,7 +42,7 @@ public class MenuExit : MonoBehaviour
     void Update()
     {
         // Escape is ignored in single-screen mode.
-        if(GlobalData.isSingleScreen)
+        if(GameManager.isSingleScreen)
         {
             return;
         }
@@ -89,12 +89,12 @@ public class MenuExit : MonoBehaviour
     {
         if (enableForObserverOnly)
         {
-            if (!GlobalData.isObserverApp)
+            if (!GameManager.isObserverApp)
                 return;
         }
 
         // For the right seat, the menu shifts to x = 0.293 so it sits in front of that seat.
-        if (!GlobalData.isLeftSeat)
+        if (!GameManager.iAmLeft)
         {
             Vector3 pos = exitObject.transform.localPosition;
             pos.x = 0.293f;
@@ -118,28 +118,28 @@ public class MenuExit : MonoBehaviour
     {
         ShowExit(false);
         // The observer app quits outright instead of going back to the menu.
-        if (GlobalData.isObserverApp)
+        if (GameManager.isObserverApp)
         {
             Application.Quit();
             return;
         }
-        GameStateManager.instace.OnBackToMainMenu();
+        GameStateManager.instace.toTwitchChat();
     }
 
     public void OnToggleVoiceCommands(bool value)
     {
-        GlobalData.isEnableVoice = value;
+        GameManager.isEnableVoice = value;
         Debug.Log("voice commands" + value);
     }
 
     public void OnToggleObserverMode(bool value)
     {
-        GlobalData.isObserverMode = value;
+        GameManager.isObserver = value;
     }
 
     public void OnLeftSeatToggle(bool value)
     {
-        GlobalData.isLeftSeat = value;
+        GameManager.iAmLeft = value;
         Debug.Log("left seat "+ value);
     }
 
@@ -148,7 +148,7 @@ public class MenuExit : MonoBehaviour
     /// </summary>
     public void OnRightSeatToggle(bool value)
     {
-        GlobalData.isLeftSeat = !value;
+        GameManager.iAmLeft = !value;
         Debug.Log("right seat " + value);
     }
 }

@@ -77,12 +77,12 @@ public class MissionMenu : MonoBehaviour
         {
             headerText.text = "BE THERE";
         }
-        else if (GameStateManager.IsTalkToRobot)
+        else if (GameStateManager.IsRobot)
         {
             headerText.text = "ROBOT";
         }
         // Outside fly-together the button can still show but cannot be pressed.
-        if (!MissionState.flyTogether)
+        if (!GameManager.isMultiplayer)
         {
             readyButton.GetComponent<Button>().interactable = false;
         }
@@ -104,7 +104,7 @@ public class MissionMenu : MonoBehaviour
             }
         }
         // Player state 3 always hides the ready button, even if the briefing asks for it.
-        if(MissionState.playerState==3)
+        if(GameManager.userType==3)
             readyButton.SetActive(false);
         GA.Event("briefingRoom", null);
     }
@@ -120,16 +120,16 @@ public class MissionMenu : MonoBehaviour
         RalveLixInputManager.missionReadyButtonEvent-= OnReadyClick;
     }
     /// <summary>
-    /// Name and visibility come from MissionState; only the avatar index is taken from the event
+    /// Name and visibility come from GameManager; only the avatar index is taken from the event
     /// and must fit avatarSprites.
     /// </summary>
     public void OnPlayerDetailsUpdateLeftEvent(int milage, string player, int avatarid, int pos)
     {
         if (leftPilotName != null)
         {
-                leftPilotName.text = MissionState.LeftPilot;
+                leftPilotName.text = GameManager.currentPilotNick;
         }
-        if (MissionState.LeftPilot!="")
+        if (GameManager.currentPilotNick!="")
         {
             LeftPilotImage.gameObject.SetActive((true));
             LeftPilotImage.sprite=avatarSprites[avatarid];
@@ -145,9 +145,9 @@ public class MissionMenu : MonoBehaviour
         // be set together.
         if (leftPilotName != null)
         {
-            rightPilotName.text =MissionState.RightPilot;
+            rightPilotName.text =GameManager.currentPco_pilotNick;
         }
-        if (MissionState.RightPilot!="")
+        if (GameManager.currentPco_pilotNick!="")
         {
             rightPilotImage.gameObject.SetActive((true));
             rightPilotImage.sprite=avatarSprites[avatarid];
@@ -159,23 +159,23 @@ public class MissionMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Avatar indices from MissionState must be within avatarSprites; images are only turned on
+    /// Avatar indices from GameManager must be within avatarSprites; images are only turned on
     /// here, never off.
     /// </summary>
     public void SetPilotData()
     {
         if (leftPilotName != null)
         {
-            leftPilotName.text = MissionState.LeftPilot;
-            rightPilotName.text =MissionState.RightPilot;
-            LeftPilotImage.sprite = avatarSprites[MissionState.LeftAvatar];
-            rightPilotImage.sprite = avatarSprites[MissionState.RightAvatar];
+            leftPilotName.text = GameManager.currentPilotNick;
+            rightPilotName.text =GameManager.currentPco_pilotNick;
+            LeftPilotImage.sprite = avatarSprites[GameManager.avatarLeft];
+            rightPilotImage.sprite = avatarSprites[GameManager.avatarRight];
         }
-        if (MissionState.LeftPilot!="")
+        if (GameManager.currentPilotNick!="")
         {
             LeftPilotImage.gameObject.SetActive((true));
         }
-        if (MissionState.RightPilot!="")
+        if (GameManager.currentPco_pilotNick!="")
         {
             rightPilotImage.gameObject.SetActive((true));
         }
@@ -202,15 +202,15 @@ public class MissionMenu : MonoBehaviour
             readyButton.SetActive(false);
             // Only the left pilot sends the mission set request and the CrewReady message, so the
             // room gets one request per crew.
-            if (MissionState.playerPosition == PlayerPositionType.LEFT)
+            if (GameManager.seatSide == Side.LEFT)
             {
                 ISFSObject data = new SFSObject();
-                data.PutInt("mId", MissionState.Current.Id);
+                data.PutInt("mId", GameManager.selectedMission.missionId);
                 data.PutInt("lId", 1);
-                data.PutInt("rId", MissionState.RightPlayerId);
+                data.PutInt("rId", GameManager.GS_room_Id);
                 Network.MessageDispatcher.Instance.SendExtensionRequest("$Unity.mset", data);
                 SmartfoxManager.instance.sendPublicCommand("CrewReady");
-				Debug.Log("mset sent " + MissionState.Current.Id);
+				Debug.Log("mset sent " + GameManager.selectedMission.missionId);
             }
             Debug.Log("mset ready");
         }
@@ -230,25 +230,25 @@ public class MissionMenu : MonoBehaviour
 
 	public void StartSimulator()
 	{
-		MissionState.flyState = 3;
-        GameStateManager.instace.ResetScenes();
+		GameManager.userType = 3;
+        GameStateManager.instace.restartCockpit();
 	}
 	
     public void OnNextClick()
     {
-		GameStateManager.instace.ResetScenes();
+		GameStateManager.instace.restartCockpit();
 	}
 
     private void Load()
     {
-        missionName.text = MissionState.Current.Name;
-        missionDes.text = MissionState.Current.Description;
+        missionName.text = GameManager.selectedMission.missionName;
+        missionDes.text = GameManager.selectedMission.missionDescription;
 		// Tour mode (game mode "3") adds the place list under root; outside the tutorial it is
 		// moved to a fixed position, rotation and scale.
 		if (GameStateManager.gameMode == "3")
         {
             var go=Instantiate(placeListObject,root,false);
-            if (!MissionState.IsTutorial)
+            if (!GameManager.IsTutorial)
             {
                 go.transform.localPosition = new Vector3(2.32f, 0.218f, -1.13f);
                 go.transform.localRotation = Quaternion.Euler(0,125,0);

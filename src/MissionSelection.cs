@@ -78,8 +78,8 @@ public class MissionSelection : MonoBehaviour
 
         // These are static events, so OnDestroy must remove the handlers or a destroyed instance
         // stays referenced.
-        ClientEvents.onSelectMission += OnSelectMission;
-        ClientEvents.onSelectMissionWithParams += OnSelectMissionWithParams;
+        TSfsManager.OnStartScanMission += OnSelectMission;
+        TSfsManager.OnStartScanSynk += OnSelectMissionWithParams;
 
     }
 
@@ -88,16 +88,16 @@ public class MissionSelection : MonoBehaviour
         tabControlScanMode.tabChanged -= OnTabChanged;
 
 
-        ClientEvents.onSelectMission -= OnSelectMission;
-        ClientEvents.onSelectMissionWithParams -= OnSelectMissionWithParams;
+        TSfsManager.OnStartScanMission -= OnSelectMission;
+        TSfsManager.OnStartScanSynk -= OnSelectMissionWithParams;
     }
 
     public void OnTabChanged(int tabIndex)
     {
         Debug.Log("Tab changed " + tabIndex);
-        if (!AppSettings.useJalneliaVideo)
+        if (!GameManager.useJalneliaVideo)
         {
-            SmartfoxManager.instance.sfsPublicMessages.PublishDrone_selectMission(tabIndex, selectedIndex[tabIndex]);
+            SmartfoxManager.instance.sfsPublicMessages.scanSyn(tabIndex, selectedIndex[tabIndex]);
         }
     }
 
@@ -171,7 +171,7 @@ public class MissionSelection : MonoBehaviour
     /// </summary>
     IEnumerator LoadMissions()
     {
-        string url = AppSettings.GetWebUrl("ScanMissions", AppSettings.missionOrGround.ToString());
+        string url = GameManager.GetApiUrl("ScanMissions", GameManager.GS_room_Id.ToString());
         Debug.Log("selected mission id " +
         MissionSelection.selectedMissionId);
         using (UnityWebRequest missionRequest = UnityWebRequest.Get(url))
@@ -304,7 +304,7 @@ public class MissionSelection : MonoBehaviour
     private void ShowMarkers(string scanMode, int scanModeIndex)
     {
 
-        if (!AppSettings.showMissionMarkers) { return; }
+        if (!GameManager.showMissionMarkers) { return; }
         // Redraws only when the index differs from the last one shown. The scan mode is not part
         // of this check.
         if (scanModeIndex == selectedOldScanModeDataIndex) { return; }
@@ -312,7 +312,7 @@ public class MissionSelection : MonoBehaviour
         // Markers of the previous mission are removed before the new ones are requested.
         foreach (int id in loadedMarkers)
         {
-            ARMarkerManager.instance.RemoveMarker(id);
+            ARMarkerManager.Instance.RemoveMarker(id);
         }
         loadedMarkers.Clear();
         if (missionESObj["info"][scanMode][scanModeIndex]["markers"].Count > 0)
@@ -337,7 +337,7 @@ public class MissionSelection : MonoBehaviour
 
             string markerLabel = missionESObj["info"][scanMode][scanModeIndex]["markers"][i]["short_name"].str;
             // Longitude is passed first, latitude second.
-            int id = ARMarkerManager.AddARMarkerWithCoordinate(longitude, latitude, markerLabel);
+            int id = ARMarkerManager.AddMarkerWorldPosition(longitude, latitude, markerLabel);
 
             loadedMarkers.Add(id);
             yield return new WaitForSeconds(0.5f);
@@ -356,8 +356,8 @@ public class MissionSelection : MonoBehaviour
         var verticalFOV = 42;
         int.TryParse(groundCameraData["hfov"].str, out horizontalFOV);
         int.TryParse(groundCameraData["vfov"].str, out verticalFOV);
-        AppSettings.horizontalFOV = horizontalFOV;
-        AppSettings.verticalFOV = verticalFOV;
+        GameManager.groundCameraHFOV = horizontalFOV;
+        GameManager.groundCameraVFOV = verticalFOV;
         // The highlight moves before GroundCameraChanged fires. currentCameraIndex is updated
         // last, so it still points at the old button here.
         groundCameraMissions[currentCameraIndex].SetSelected(false);
@@ -379,7 +379,7 @@ public class MissionSelection : MonoBehaviour
         selectButton.interactable = true;
         selectedIndex[scanMode] = mId;
         // Publishes the active tab index, which is the tab whose item was just clicked.
-        SmartfoxManager.instance.sfsPublicMessages.PublishDrone_selectMission(tabControlScanMode.selectedTab, selectedIndex[scanMode]);
+        SmartfoxManager.instance.sfsPublicMessages.scanSyn(tabControlScanMode.selectedTab, selectedIndex[scanMode]);
     }
 
     /// <summary>
@@ -394,11 +394,11 @@ public class MissionSelection : MonoBehaviour
         if (missionESObj["info"][currentScanMode].Count > 0)
         {
             int.TryParse(missionESObj["info"][currentScanMode][selectedIndex[tabControlScanMode.selectedTab]]["missionId"].str, out missionId);
-            SmartfoxManager.instance.sfsPublicMessages.OnClickMission(scanModes[tabControlScanMode.selectedTab], missionId);
+            SmartfoxManager.instance.sfsPublicMessages.scanRequest(scanModes[tabControlScanMode.selectedTab], missionId);
             missionData = missionESObj["info"][currentScanMode][selectedIndex[tabControlScanMode.selectedTab]];
             MissionIndexChanged.Invoke(tabControlScanMode.selectedTab, selectedIndex[tabControlScanMode.selectedTab]);
             EventBus.Instance.Publish(new MissionSelectedEvent { missionName = missionData["mission_name"].str });
-            if (AppSettings.showMissionMarkers)
+            if (GameManager.showMissionMarkers)
             {
                 int myIndex = selectedIndex[tabControlScanMode.selectedTab];
                 ShowMarkers(currentScanMode, myIndex);

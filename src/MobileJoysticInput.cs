@@ -26,15 +26,15 @@ public class MobileJoysticInput : MonoBehaviour
         RalveLixInputManager.RightStickMovement += RightStick;
 
         SmartfoxManager.onControlPilotChange += ChangeStickMovementColor;
-        ChangeStickMovementColor(AppState.joysticMovementResult);
+        ChangeStickMovementColor(GameManager.joysticMovementResult);
     }
 
     private void OnEnable()
     {
-        Debug.Log("userType " + AppState.userType);
+        Debug.Log("userType " + GameManager.playerType);
         // The right stick is hidden when config turns it off or for camera observers, and is
         // checked again on each enable.
-        if (!ConfigLoader.rightStick || AppState.userType == UserType.CAMERA_OBSERVER)
+        if (!ConfigLoader.rightStick || GameManager.playerType == CrewRole.CAMERA_OBSERVER)
         {
             rightJoystick.gameObject.SetActive(false);
             return;
@@ -79,7 +79,7 @@ public class MobileJoysticInput : MonoBehaviour
             }
 
             // Disabling raycasts makes the joysticks ignore touch while cockpit buttons are off.
-            if(AppState.isCocPitbuttonsEnabled)
+            if(GameManager.isCocPitbuttonsEnabled)
             {
                 leftJoystickImage.raycastTarget = true;
                 rightJoystickImage.raycastTarget = true;
@@ -134,7 +134,7 @@ public class MobileJoysticInput : MonoBehaviour
         Vector2 leftDir = GetMax(left, leftJoystick.Direction);
         Vector2 rightDir = GetMax(right, rightJoystick.Direction);
 
-        if (AppState.isCocPitbuttonsEnabled)
+        if (GameManager.isCocPitbuttonsEnabled)
         {
             // Axes map to -100..100 by truncation, so 0.999 gives 99. Pitch is inverted so that
             // pushing up gives a negative value.

@@ -68,7 +68,7 @@ public class MouseFuntionSelection : MonoBehaviour
     /// </summary>
     void Start()
     {
-        if (GameManager.userType == UserType.OBSERVER || GameManager.userType == UserType.PUBLIC_OBSERVER)
+        if (GameManager.playerType == CrewRole.OBSERVER || GameManager.playerType == CrewRole.PUBLIC_OBSERVER)
         {
             gameObject.SetActive(false);
             return;
@@ -90,7 +90,7 @@ public class MouseFuntionSelection : MonoBehaviour
 
         // Without a loaded config, the location, marker and remove-part tools stay hidden, though
         // their listeners are still attached.
-        if (!ConfigLoader.isLoaded)
+        if (!ConfigLoader.bcxy)
         {
             locationButton.gameObject.SetActive(false);
             addmarkerButton.gameObject.SetActive(false);
@@ -106,7 +106,7 @@ public class MouseFuntionSelection : MonoBehaviour
 
         // Walks config -> "settings" -> "general" looking for a "videofocus" key; any missing
         // level simply leaves the button hidden.
-        if (ConfigLoader.init && ConfigLoader.isLoaded)
+        if (ConfigLoader.init && ConfigLoader.bcxy)
         {
             JSONObject fields = ConfigLoader.getConfig();
             for (int i = 0; i < fields.Count; i++)

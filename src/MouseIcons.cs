@@ -42,7 +42,7 @@ public class MouseIcons : MonoBehaviour
     {
         if (value == true)
         {
-            if(GameStateManager.instace.isNetProDroneController) {
+            if(GameManager.iAmLeft) {
                 leftPointer.GetComponent<Image>().color = new UnityEngine.Color(1, 1, 1, 0);
             } else {
                 rightPointer.GetComponent<Image>().color = new UnityEngine.Color(0.2980184f,0.9433962f,0.2269491f, 1);
@@ -50,7 +50,7 @@ public class MouseIcons : MonoBehaviour
         }
         else
         {
-            if(GameStateManager.instace.isNetProDroneController) {
+            if(GameManager.iAmLeft) {
                 if(leftPointer != null)
                     leftPointer.GetComponent<Image>().color = new UnityEngine.Color(1, 1, 1, 1);
             } else {
@@ -69,14 +69,14 @@ public class MouseIcons : MonoBehaviour
         localMousePointer.anchoredPosition = new Vector2(Input.mousePosition.x,Input.mousePosition.y);
         
         // Observers only display pointers and never send their own.
-        if (GameStateManager.instace.isObserverMode)
+        if (GameManager.isObserver)
         {
             return;
         }
 
         if (SmartfoxManager.instance.myRoom != null)
         {
-            if (!GameStateManager.instace.isNetProDroneController && !mouseCursorActivated)
+            if (!GameManager.iAmLeft && !mouseCursorActivated)
             {
                 mouseCursorActivated = true;
                 localMousePointer.GetComponent<Image>().color = new Color(0.2980184f,0.9433962f,0.2269491f,1);
@@ -96,7 +96,7 @@ public class MouseIcons : MonoBehaviour
             // back.
             msg.PutFloat("x",Input.mousePosition.x / Screen.width);
             msg.PutFloat("y",Input.mousePosition.y / Screen.height);
-            msg.PutInt("isLeft", (GameStateManager.instace.isNetProDroneController)?1:0);
+            msg.PutInt("isLeft", (GameManager.iAmLeft)?1:0);
             SmartfoxManager.instance.sendCommand("mouse", msg);
         }
     }
@@ -109,7 +109,7 @@ public class MouseIcons : MonoBehaviour
 
             msg.PutFloat("x", xPos);
             msg.PutFloat("y", yPos);
-            msg.PutInt("isLeft", (GameStateManager.instace.isNetProDroneController) ? 1 : 0);
+            msg.PutInt("isLeft", (GameManager.iAmLeft) ? 1 : 0);
             SmartfoxManager.instance.sfs.Send(new Sfs2X.Requests.PublicMessageRequest("crosshair2d", msg));
         }
     }
@@ -171,7 +171,7 @@ public class MouseIcons : MonoBehaviour
     {
 
         // In remote control mode both 2D pointers stay hidden and incoming positions are ignored.
-        if (GameStateManager.instace.isRemoteControlMode)
+        if (GameManager.remoteMode)
         {
             leftPointer.gameObject.SetActive(false);
             rightPointer.gameObject.SetActive(false);

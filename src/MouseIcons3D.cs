@@ -35,7 +35,7 @@ public class MouseIcons3D : MonoBehaviour
         leftPointer.anchoredPosition = Vector2.Lerp(leftPointer.anchoredPosition, UImousePosLeft,0.2f);
         rightPointer.anchoredPosition = Vector2.Lerp(rightPointer.anchoredPosition, UImousePosRight,0.2f);
         
-        if (GameStateManager.instace.isObserverMode)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -50,13 +50,13 @@ public class MouseIcons3D : MonoBehaviour
 
             _timeToSend = 0;
             
-            if (!GameStateManager.instace.isObserverMode && SmartfoxManager.instance.myRoom != null)
+            if (!GameManager.isObserver && SmartfoxManager.instance.myRoom != null)
             {
                 // The local pointer position here is always zero, so this branch always hides the
                 // local role's pointer.
                 Vector2 data = Vector2.zero;
 
-                if (GameStateManager.instace.isNetProDroneController)
+                if (GameManager.iAmLeft)
                 {
                     UImousePosLeft = data;
                     if (data.y == 0)
@@ -97,7 +97,7 @@ public class MouseIcons3D : MonoBehaviour
 
         msg.PutFloat("x", xPos);
         msg.PutFloat("y", yPos);
-        msg.PutInt("isLeft", (GameStateManager.instace.isNetProDroneController) ? 1 : 0);
+        msg.PutInt("isLeft", (GameManager.iAmLeft) ? 1 : 0);
         SmartfoxManager.instance.sfs.Send(new Sfs2X.Requests.PublicMessageRequest("crosshair", msg));
     }
 

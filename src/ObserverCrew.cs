@@ -38,9 +38,9 @@ public class ObserverCrew : MonoBehaviour
 
     private void Awake()
     {
-        if (!DroneSettings.isReplay)
+        if (!GameManager.isReplay)
         {
-            Debug.Log("DroneSettings.isInCockpit " + DroneSettings.isInCockpit);
+            Debug.Log("HapticsManager.isInsideCockpit " + HapticsManager.isInsideCockpit);
             if (GameStateManager.gameMode == "0")
             {
                 raceObject.SetActive(true);
@@ -52,7 +52,7 @@ public class ObserverCrew : MonoBehaviour
 
             // The cockpit and briefing help each show only the first time, tracked by separate
             // PlayerPrefs flags.
-            if (DroneSettings.isInCockpit)
+            if (HapticsManager.isInsideCockpit)
             {
                 if (PlayerPrefs.GetInt("crewHelpC", 0) == 0)
                 {
@@ -97,17 +97,17 @@ public class ObserverCrew : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        SmartfoxManager.instance.newAvatarAddToCrew += UpdateButtonOnPilotSelection;
+        SmartfoxManager.instance.onVoteEnded += UpdateButtonOnPilotSelection;
         SmartfoxManager.instance.onPilotPositionRefresh += ActivateSelectionButtons;    
         
         DeactivateSelectionButtons();
         selectedTransform.gameObject.SetActive(false);
-        userNameText.text = DroneSettings.myNickName;
+        userNameText.text = GameManager.pilotName;
     }
 
     private void OnDisable()
     {
-        SmartfoxManager.instance.newAvatarAddToCrew -= UpdateButtonOnPilotSelection;
+        SmartfoxManager.instance.onVoteEnded -= UpdateButtonOnPilotSelection;
         SmartfoxManager.instance.onPilotPositionRefresh -= ActivateSelectionButtons;
     }
 
@@ -163,20 +163,20 @@ public class ObserverCrew : MonoBehaviour
     public void HandRaiseClicked()
     {
         ISFSObject sfso = new SFSObject();
-        sfso.PutInt("rId", DroneSettings.myRoomID);
-        sfso.PutInt("sessionId", Network.Singleton.SFSConnection.MySessionID);
-        sfso.PutUtfString("code", DroneSettings.passcode);
+        sfso.PutInt("rId", GameManager.GS_room_Id);
+        sfso.PutInt("sessionId", Network.MessageDispatcher.Instance.GetControllerSessionId());
+        sfso.PutUtfString("code", GameManager.currentPasscode);
         if (!isHandRaisedOn)
         {
             handImage.sprite = handOffSprite;
             isHandRaisedOn = true;
-            Network.Singleton.SFSConnection.ExtensionSend("$Unity.handraising", sfso);
+            Network.MessageDispatcher.Instance.SendExtensionRequest("$Unity.handraising", sfso);
         }
         else
         {
             handImage.sprite = handOnSprite;
             isHandRaisedOn = false;
-            Network.Singleton.SFSConnection.ExtensionSend("$Unity.handraising_clear", sfso);
+            Network.MessageDispatcher.Instance.SendExtensionRequest("$Unity.handraising_clear", sfso);
         }
     }
 
@@ -215,9 +215,9 @@ public class ObserverCrew : MonoBehaviour
         SoundManager.instance.PlayButtonClick();
         ISFSObject sfso = new SFSObject();
         ISFSObject data = new SFSObject();
-        data.PutUtfString("twN", DroneSettings.myNickName);
+        data.PutUtfString("twN", GameManager.pilotName);
         data.PutUtfString("twA", "PublicObserver");
-        data.PutInt("srId", DroneSettings.myRoomID);
+        data.PutInt("srId", GameManager.GS_room_Id);
         data.PutUtfString("ret", "tour" + tourNo);
         sfso.PutSFSObject("requestData", data);
         // The vote is sent only when in a room, yet the buttons lock either way.
@@ -271,12 +271,12 @@ public class ObserverCrew : MonoBehaviour
         Debug.Log("sending  " + emo);
         ISFSObject sfso = new SFSObject();
         ISFSObject data = new SFSObject();
-        data.PutUtfString("twN", DroneSettings.myNickName);
+        data.PutUtfString("twN", GameManager.pilotName);
         data.PutUtfString("twA", "PublicObserver");
-        data.PutInt("srId", DroneSettings.myRoomID);
+        data.PutInt("srId", GameManager.GS_room_Id);
         data.PutUtfString("ret", emo);
         sfso.PutSFSObject("requestData", data);
-        Network.Singleton.SFSConnection.ExtensionSend("$Admin.TwitchEmo", sfso);
+        Network.MessageDispatcher.Instance.SendExtensionRequest("$Admin.TwitchEmo", sfso);
     }
 
 
@@ -301,7 +301,7 @@ public class ObserverCrew : MonoBehaviour
     public void HelpClicked()
     {
         HelpScreen.SetActive(true);
-        if (DroneSettings.isReplay)
+        if (GameManager.isReplay)
         {
             helpImage.sprite = replayHelpSprite;
         }

@@ -16,7 +16,7 @@ public class ObserverSeat : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        if (DroneSettings.playerRole == Role.PUBLIC_OBSERVER)
+        if (GameManager.playerType == CrewRole.PUBLIC_OBSERVER)
         {
             uiMic.GetComponent<Button>().interactable = false;
         }

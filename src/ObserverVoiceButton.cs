@@ -23,7 +23,7 @@ public class ObserverVoiceButton : MonoBehaviour
         UpdateImage();
 
         // With a single observer there is nothing to switch, so the button is disabled.
-        if (hq.isSingleObserver)
+        if (GameManager.isSingleObserver)
         {
             GetComponent<Button>().interactable = false;
         }

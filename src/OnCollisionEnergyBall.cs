@@ -31,11 +31,11 @@ public class OnCollisionEnergyBall : TriggerBase
         {
             OnCollisionEvent(this, EventArgs.Empty);
             SoundManager.instance.PlayExplosion(ballExplosionclip, transform.position);
-            if(AppSettings.enableGamePlay)
+            if(GameManager.enableGamePlay)
             {
                 // In gameplay mode, reports the hit collider's name and 0.2 to the race
                 // controller.
-                RacingController.instance.UpdatePlayerStateRace(collision.collider.name, 0.2f);
+                RacingController.instance.SheildDamaged(collision.collider.name, 0.2f);
 
             }
         }

@@ -21,7 +21,7 @@ public class OnGroundCollision : TriggerBase
         }
  
         // Fires on every frame the object stays below droneGroundHeight, not just once.
-        if (transform.position.y < AppSettings.droneGroundHeight)
+        if (transform.position.y < GameManager.groundLevel)
         {
             OnCollisionEvent(this, EventArgs.Empty);
         }

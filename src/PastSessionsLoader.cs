@@ -23,7 +23,7 @@ public class PastSessionsLoader : MonoBehaviour
     void Awake()
     {
        StartCoroutine(LoadMissions());
-       GameStateManager.instace.RemoveAllEntities(closeButtonObject); 
+       GameStateManager.instace.selectButton(closeButtonObject); 
     }
 
     public void OnCloseClicked()
@@ -31,7 +31,7 @@ public class PastSessionsLoader : MonoBehaviour
         gameObject.SetActive(false);
         if (closeGamepadHighlight != null)
         {
-            GameStateManager.instace.RemoveAllEntities(closeGamepadHighlight);
+            GameStateManager.instace.selectButton(closeGamepadHighlight);
         }
     }
 

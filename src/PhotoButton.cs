@@ -23,7 +23,7 @@ public class PhotoButton : MonoBehaviour
             takePhotoButton.LoadSprites("take_picture_button.png", "taking_picture_button.png", "take_picture_button_gp.png", "taking_picture_button_gp.png");
             // Observers get the images but no click handler, so the button only mirrors server
             // events.
-            if (!GlobalConfig.isObserverVS)
+            if (!GameManager.isObserver)
             {
                 btn.GetComponent<Button>().onClick.AddListener(OnPhotoClicked);
             }
@@ -35,7 +35,7 @@ public class PhotoButton : MonoBehaviour
             takePhotoMultiButton = btn.AddComponent<ToggleButton>();
             // The fourth image repeats the first file name rather than a separate active image.
             takePhotoMultiButton.LoadSprites("take_single_picture_multi_button.png", "take_single_picture_multi_active_button.png", "take_picture_multi_button_gp.png", "take_single_picture_multi_button.png");
-            if (!GlobalConfig.isObserverVS)
+            if (!GameManager.isObserver)
             {
                 btn.GetComponent<Button>().onClick.AddListener(OnPhotoMultiClicked);
             }
@@ -46,13 +46,13 @@ public class PhotoButton : MonoBehaviour
         {
             counterText = btn.GetComponent<TMP_Text>();
             // Starts from the current maximum and is refreshed on each badge counter event.
-            counterText.text = Media.maxMediaCount.ToString();
+            counterText.text = TSfsManager.countUpdate.ToString();
         }
 
 
-        Media.onTakePhotoEvent += OnTakePhoto;
-        Media.onResetPhotoCounterEvent += OnResetPhotoCounter;
-        Media.onUpdateBadgeCounterEvent += OnBadgeCounterUpdated;
+        TSfsManager.OnMoveAnother += OnTakePhoto;
+        TSfsManager.OnCaputurePhoto += OnResetPhotoCounter;
+        TSfsManager.OnCountUpdate += OnBadgeCounterUpdated;
 
     }
 
@@ -65,9 +65,9 @@ public class PhotoButton : MonoBehaviour
     }
     void OnDestroy()
     {
-        Media.onTakePhotoEvent -= OnTakePhoto;
-        Media.onResetPhotoCounterEvent -= OnResetPhotoCounter;
-        Media.onUpdateBadgeCounterEvent -= OnBadgeCounterUpdated;
+        TSfsManager.OnMoveAnother -= OnTakePhoto;
+        TSfsManager.OnCaputurePhoto -= OnResetPhotoCounter;
+        TSfsManager.OnCountUpdate -= OnBadgeCounterUpdated;
     }
     public void OnPhotoClicked()
     {
@@ -77,7 +77,7 @@ public class PhotoButton : MonoBehaviour
 
         // Tells the other participants first, then asks the native side to capture with no
         // payload.
-        SmartfoxManager.instance.sfsPublicMessages.SendTakePhotoEvent();
+        SmartfoxManager.instance.sfsPublicMessages.shoot_photo();
         Debug.Log("take photo");
         NativeBridge.SendEvent("imageCapture", null);
     }
@@ -94,7 +94,7 @@ public class PhotoButton : MonoBehaviour
 
         SoundManager.instance.PlayButtonClick();
 
-        SmartfoxManager.instance.sfsPublicMessages.SendTakeMultiplePhotoEvent(takePhotoMultiButton.IsOn);
+        SmartfoxManager.instance.sfsPublicMessages.camera_interval_shoot(takePhotoMultiButton.IsOn);
         Debug.Log("take photo");
     }
 
@@ -105,14 +105,14 @@ public class PhotoButton : MonoBehaviour
     {
        
         takePhotoMultiButton.IsOn = state;
-        GlobalConfig.isTakeMultiplePhoto = state;
+        GameManager.isTakeMultiplePhoto = state;
     }
 
     void OnBadgeCounterUpdated()
     {
         if (counterText != null)
         {
-            counterText.text = Media.maxMediaCount.ToString();
+            counterText.text = TSfsManager.countUpdate.ToString();
         }
     }
 }

@@ -174,7 +174,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     private void Start() {
 
-        if (HomeScript.isCameraObserver || HomeScript.userRole == UserRole.CAMERA_OBSERVER)
+        if (HomeScript.isCameraObserver || HomeScript.userRole == CrewRole.CAMERA_OBSERVER)
         {
             HomeScript.isCameraObserverLeft = true;
         }
@@ -241,7 +241,7 @@ public class PilotCockpitUI : MonoBehaviour
 
         enableControls(SmartfoxManager.instance.isControlsEnabled);
 
-        RalveLixInputManager.ButtonY += OnButtonY;
+        RalveLixInputManager.onChangePreset += OnButtonY;
         RalveLixInputManager.LeftStickMovement += LeftStick;
         RalveLixInputManager.RightStickMovement += RightStick;
     }
@@ -270,7 +270,7 @@ public class PilotCockpitUI : MonoBehaviour
         SmartfoxManager.instance.ToggleScreen -= ToggleScreen;
 
         SmartfoxManager.onPassedRings -= OnMissionUpdated;
-        RalveLixInputManager.ButtonY -= OnButtonY;
+        RalveLixInputManager.onChangePreset -= OnButtonY;
         RalveLixInputManager.LeftStickMovement -= LeftStick;
         RalveLixInputManager.RightStickMovement -= RightStick;
     }
@@ -334,7 +334,7 @@ public class PilotCockpitUI : MonoBehaviour
         missionTime = 0;
         if (!GameStateManager.isFromWebService)
         {
-            warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.Takeoff);
+            warnigMessages.showWarningMessage(DroneEvent.Takeoff);
         }
       
     }
@@ -458,7 +458,7 @@ public class PilotCockpitUI : MonoBehaviour
             if (Time.time - lastWarningTime > 5f)
             {
                 SoundManager.instance.PlayLoopingEffect(alarmClip);
-                warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.CheckShields);
+                warnigMessages.showWarningMessage(DroneEvent.CheckShields);
                 lastWarningTime = Time.time;
             }
 
@@ -477,9 +477,9 @@ public class PilotCockpitUI : MonoBehaviour
     /// Each shield or stat pickup adds 0.05. Shields are clamped to 1, but power, health and ammo
     /// are not clamped. All pickups flash the right glow.
     /// </summary>
-    public void OnCollectState(DroneStates state)
+    public void OnCollectState(HudIndicator state)
     {
-        if (state == DroneStates.SheildFront)
+        if (state == HudIndicator.SheildFront)
         {
             recGlowRight.color = colorHealth;
             LeanTween.alpha(recGlowRight.gameObject, 1f, 0.3f).setLoopPingPong(1);
@@ -492,7 +492,7 @@ public class PilotCockpitUI : MonoBehaviour
 
             OnSheildUpdated();
         }
-        else if (state == DroneStates.SheildBack)
+        else if (state == HudIndicator.SheildBack)
         {
             recGlowRight.color = colorHealth;
             LeanTween.alpha(recGlowRight.gameObject, 1f, 0.3f).setLoopPingPong(1);
@@ -504,7 +504,7 @@ public class PilotCockpitUI : MonoBehaviour
             sheildBackCollect.UpdateFill(droneState.backSheild);
             OnSheildUpdated();
         }
-        else if (state == DroneStates.SheildLeft)
+        else if (state == HudIndicator.SheildLeft)
         {
             recGlowRight.color = colorHealth;
             LeanTween.alpha(recGlowRight.gameObject, 1f, 0.3f).setLoopPingPong(1);
@@ -516,7 +516,7 @@ public class PilotCockpitUI : MonoBehaviour
             sheildLeftCollect.UpdateFill(droneState.leftSheild);
             OnSheildUpdated();
         }
-        else if (state == DroneStates.SheildRight)
+        else if (state == HudIndicator.SheildRight)
         {
             recGlowRight.color = colorHealth;
             LeanTween.alpha(recGlowRight.gameObject, 1f, 0.3f).setLoopPingPong(1);
@@ -531,7 +531,7 @@ public class PilotCockpitUI : MonoBehaviour
 
         // This is a separate if chain, so a shield pickup also falls into the final else and
         // flashes the left glow in the social colour.
-        if (state == DroneStates.Power)
+        if (state == HudIndicator.Power)
         {
             recGlowRight.color = colorPower;
 
@@ -539,7 +539,7 @@ public class PilotCockpitUI : MonoBehaviour
             powerValue += 0.05f;
             powerCollect.UpdateFill(powerValue);
         }
-        else if (state == DroneStates.Health)
+        else if (state == HudIndicator.Health)
         {
             recGlowRight.color = colorHealth;
 
@@ -547,7 +547,7 @@ public class PilotCockpitUI : MonoBehaviour
             healthValue += 0.05f;
             healthCollect.UpdateFill(healthValue);
         }
-        else if (state == DroneStates.Ammo)
+        else if (state == HudIndicator.Ammo)
         {
             recGlowRight.color = colorAmmo;
 
@@ -577,8 +577,8 @@ public class PilotCockpitUI : MonoBehaviour
 
         if (!HomeScript.isRaceOffline && time <= 0)
         {
-            warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.RaceFailed);
-            warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.ReturningToBase);
+            warnigMessages.showWarningMessage(DroneEvent.RaceFailed);
+            warnigMessages.showWarningMessage(DroneEvent.ReturningToBase);
             SendMissionCompleted(2);
         }
     }
@@ -617,7 +617,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void TakeOffError()
     {
-        warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.TakeoffError);
+        warnigMessages.showWarningMessage(DroneEvent.TakeoffError);
     }
 
    
@@ -642,7 +642,7 @@ public class PilotCockpitUI : MonoBehaviour
             SoundManager.instance.PlayButtonClick();
             HomeScript.isCameraObserverLeft = !HomeScript.isCameraObserverLeft;
 
-            SmartfoxManager.instance.sendSwitchToggle(HomeScript.isCameraObserverLeft);
+            SmartfoxManager.instance.SetPilotStatus(HomeScript.isCameraObserverLeft);
         }
 
     }
@@ -878,7 +878,7 @@ public class PilotCockpitUI : MonoBehaviour
 
 
         SoundManager.instance.StopLoopingEffect();
-        GameStateManager.instace.OnMissionCompleted();
+        GameStateManager.instace.missionComplete();
         // Only the camera observer reports the result to the server, and isEndMission makes sure
         // that report is sent once even though both the timeout path and the completion path call
         // this method.
@@ -999,8 +999,8 @@ public class PilotCockpitUI : MonoBehaviour
                 }
                 else if (!HomeScript.isDroneCameraObserver && !GameStateManager.instace.isMissionCompleted)
                 {
-                    warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.RaceCompleted);
-                    warnigMessages.showWarningMessage(WarningMessages.WarningMessageEnum.ReturningToBase);
+                    warnigMessages.showWarningMessage(DroneEvent.RaceCompleted);
+                    warnigMessages.showWarningMessage(DroneEvent.ReturningToBase);
                     SendMissionCompleted(1);
                 }
             }

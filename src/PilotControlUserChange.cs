@@ -23,7 +23,7 @@ public class PilotControlUserChange : MonoBehaviour, ISelectHandler, IDeselectHa
 		// Starts disabled and unlocks only when this user has pilot control and the drone has
 		// taken off, either now or later through OnTakeOff.
 		GetComponent<Button>().interactable = false;
-		if (GameData.hasPilotControl && SmartfoxManager.instance.isTakeOff)
+		if (GameManager.iAmLeft && SmartfoxManager.instance.isTakeOff)
 			GetComponent<Button>().interactable = true;
 		SmartfoxManager.instance.onTakeOff += OnTakeOff;
 		SmartfoxManager.onControlPilotChange += OnUserChange;
@@ -37,20 +37,20 @@ public class PilotControlUserChange : MonoBehaviour, ISelectHandler, IDeselectHa
 
 	void OnTakeOff()
 	{
-		if (GameData.hasPilotControl)
+		if (GameManager.iAmLeft)
 			GetComponent<Button>().interactable = true;
 	}
 
 	public void OnClicked()
 	{
-		if (GameData.hasPilotControl && SmartfoxManager.instance.isTakeOff)
+		if (GameManager.iAmLeft && SmartfoxManager.instance.isTakeOff)
 		{
 			SoundManager.instance.PlayButtonClick();
-			// The shared GameData flag and the local isOn are flipped separately, so a server user
+			// The shared GameManager flag and the local isOn are flipped separately, so a server user
 			// change can make them disagree until the next OnUserChange.
-			GameData.pilotControl = !GameData.pilotControl;
+			GameManager.shareAllCommands = !GameManager.shareAllCommands;
 			isOn = !isOn;
-			SmartfoxManager.instance.SetPilotStatus(GameData.pilotControl);
+			SmartfoxManager.instance.SetPilotStatus(GameManager.shareAllCommands);
 			ChangeSprite();
 		}
 	}

@@ -43,18 +43,18 @@ public class PilotNames : MonoBehaviour
 	{
 		if ( leftPilotName != null )
 		{
-			leftPilotName.text = GameStateManager.instace.LeftRacerName;
-			rightPilotName.text = GameStateManager.instace.RightRacerName;
+			leftPilotName.text = GameManager.currentPilotNick;
+			rightPilotName.text = GameManager.currentPco_pilotNick;
 			// Avatar indices index straight into avatarSprites, so each must lie within the array
 			// length.
-			LeftPilotImage.sprite = avatarSprites[ GameStateManager.instace.LeftRacerAvatarTexture ];
-			rightPilotImage.sprite = avatarSprites[ GameStateManager.instace.RightRacerAvatarTexture ];
+			LeftPilotImage.sprite = avatarSprites[ GameManager.avatarLeft ];
+			rightPilotImage.sprite = avatarSprites[ GameManager.avatarRight ];
 		}
 
 		// An empty name leaves the image as it is; only a non-empty name turns it on here.
-		if ( GameStateManager.instace.LeftRacerName != "" )
+		if ( GameManager.currentPilotNick != "" )
 			LeftPilotImage.gameObject.SetActive ( true );
-		if ( GameStateManager.instace.RightRacerName != "" )
+		if ( GameManager.currentPco_pilotNick != "" )
 			rightPilotImage.gameObject.SetActive ( true );
 	}
 
@@ -66,10 +66,10 @@ public class PilotNames : MonoBehaviour
 	{
 		if ( leftPilotName != null )
 		{
-			leftPilotName.text = GameStateManager.instace.LeftRacerName;
+			leftPilotName.text = GameManager.currentPilotNick;
         }
 
-		if ( GameStateManager.instace.LeftRacerName != "" )
+		if ( GameManager.currentPilotNick != "" )
 		{
 			LeftPilotImage.gameObject.SetActive ( true );
 			LeftPilotImage.sprite = avatarSprites[ textureId ];
@@ -85,10 +85,10 @@ public class PilotNames : MonoBehaviour
 	{
 		if ( leftPilotName != null )
 		{
-			rightPilotName.text = GameStateManager.instace.RightRacerName;
+			rightPilotName.text = GameManager.currentPco_pilotNick;
 		}
 
-		if ( GameStateManager.instace.RightRacerName != "" )
+		if ( GameManager.currentPco_pilotNick != "" )
 		{
 			rightPilotImage.gameObject.SetActive ( true );
 			rightPilotImage.sprite = avatarSprites[ textureId ];

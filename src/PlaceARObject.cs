@@ -46,7 +46,7 @@ public class PlaceARObject : MonoBehaviour
     {
 
         // Ignored before takeoff, after mission completion, in game mode "3" and in pilot view.
-        if(!SmartfoxManager.instance.isTakeOff  || GameStateManager.instace.isMissionCompleted || GameStateManager.gameMode == "3" || Global.isPilotView) return;
+        if(!SmartfoxManager.instance.isTakeOff  || GameStateManager.instace.isMissionCompleted || GameStateManager.gameMode == "3" || GameManager.isPilotView) return;
         
 
         if (Input.GetMouseButtonDown(0))
@@ -110,7 +110,7 @@ public class PlaceARObject : MonoBehaviour
                         so.PutFloat("y", selectScreenLocalY);
                     
 
-                        Network.netHandle.gameExtension.Send("ScreenClick", so);
+                        Network.MessageDispatcher.Instance.SendExtensionRequest("ScreenClick", so);
                 }
             }
 

@@ -21,7 +21,7 @@ public class PopupWindowManager : MonoBehaviour
     public void OpenINAppConfirmationPopup(string message, Action acceptCallback, Action cancelCallback)
     {
         // Chosen per call, so a change to is2dPanel affects later popups only.
-        var popup = DroneSettings.is2dPanel
+        var popup = GameManager.isTouch2DMode
             ? Instantiate(popup2d, transform)
             : Instantiate(popup3d, transform);
         popup.SetupConfirmationPopup(message, acceptCallback, cancelCallback);

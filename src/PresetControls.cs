@@ -44,7 +44,7 @@ public class PresetControls : MonoBehaviour
         
         // The mission id is appended to the shared API parameters, so GameManager.selectedMission
         // must be set before this object starts.
-        StartCoroutine(GetMisstion(GameManager.GetApiUrl("Presets", GameManager.apiParameters + "&missionId=" + GameManager.selectedMission.id.ToString())));
+        StartCoroutine(GetMisstion(GameManager.GetApiUrl("Presets", GameManager.apiParameters + "&missionId=" + GameManager.selectedMission.missionId.ToString())));
         p1Rect.GetComponent<Button>().onClick.AddListener(OnPreset1Clicked);
         p2Rect.GetComponent<Button>().onClick.AddListener(OnPreset2Clicked);
         p3Rect.GetComponent<Button>().onClick.AddListener(OnPreset3Clicked);
@@ -92,7 +92,7 @@ public class PresetControls : MonoBehaviour
 
             // Only the master applies and broadcasts preset 0 once data arrives; other clients
             // wait for the room update.
-            if (GameManager.isMaster)
+            if (GameManager.iAmLeft)
             {
                 OnPresetSelected(0);
             }

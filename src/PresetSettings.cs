@@ -119,7 +119,7 @@ public class PresetSettings : MonoBehaviour
     {
         // Only non-students get the open handler; students see the panel only when a received
         // state turns it on.
-        if (!AppGlobals.IsStudent)
+        if (!GameManager.isObserver)
         {
             SettingsButton.OpenPresets += OpenPresetsPopup;
         }
@@ -131,13 +131,13 @@ public class PresetSettings : MonoBehaviour
         
         // Saved presets are fetched only for a teacher outside demo mode; otherwise the current
         // values stay at zero while defaults still load.
-        if(!GameStateManager.isDemoMode && !AppGlobals.IsStudent)
+        if(!GameManager.isInDemoMode && !GameManager.isObserver)
         {
-            StartCoroutine(GetPresets(AppGlobals.GetApiUrl("Presets", AppGlobals.ApiQuery + "&missionId=" + AppGlobals.CurrentUser.MissionId.ToString())));
+            StartCoroutine(GetPresets(GameManager.GetApiUrl("Presets", GameManager.apiParameters + "&missionId=" + GameManager.selectedMission.missionId.ToString())));
         }
-        StartCoroutine(GetDefaultPresets(AppGlobals.GetApiUrl("PresetsDefaults", "")));
+        StartCoroutine(GetDefaultPresets(GameManager.GetApiUrl("PresetsDefaults", "")));
 
-        if (!AppGlobals.IsStudent)
+        if (!GameManager.isObserver)
         {
             tabControl.tabChanged += DilogIsOpen;
             SmartfoxManager.onWindowUpdate += ReceiveState;
@@ -161,11 +161,11 @@ public class PresetSettings : MonoBehaviour
     /// </summary>
     void OnDestroy()
     {
-        if (AppGlobals.IsTeacher)
+        if (GameManager.iAmLeft)
         {
             SettingsButton.OpenPresets -= OpenPresetsPopup;
         }   
-        if (!AppGlobals.IsStudent)
+        if (!GameManager.isObserver)
         {
             SmartfoxManager.onWindowUpdate -= ReceiveState;
         }
@@ -178,7 +178,7 @@ public class PresetSettings : MonoBehaviour
 
     private void DilogIsOpen(int tab)
     {
-        if (!AppGlobals.IsStudent)
+        if (!GameManager.isObserver)
         {
             this.tab = tab;
             SynchronizeState();
@@ -223,7 +223,7 @@ public class PresetSettings : MonoBehaviour
     /// </summary>
     public void SynchronizeState()
     {
-        if (!AppGlobals.IsStudent)
+        if (!GameManager.isObserver)
         {
             var presetTab = new SFSObject();
             presetTab.PutBool("state", presetsObject.activeSelf);
@@ -244,7 +244,7 @@ public class PresetSettings : MonoBehaviour
 
     public void P1Clicked()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -254,7 +254,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void P2Clicked()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -264,7 +264,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void P3Clicked()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -276,7 +276,7 @@ public class PresetSettings : MonoBehaviour
 
     public void RotationSpeedIncresePressed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -284,7 +284,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void RotationSpeedIncreseRelease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -293,7 +293,7 @@ public class PresetSettings : MonoBehaviour
 
     public void RotationSpeedDecreasePressed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -301,7 +301,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void RotationSpeedDecreaseRelease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -314,7 +314,7 @@ public class PresetSettings : MonoBehaviour
     /// </summary>
     public void RotationSpeedIncrease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -324,7 +324,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void RotationSpeedDecrease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -339,7 +339,7 @@ public class PresetSettings : MonoBehaviour
     /// </summary>
     void Decrease_Collboration_Rotationspeed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -356,7 +356,7 @@ public class PresetSettings : MonoBehaviour
 
     public void LeftRightSpeedIncresePressed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -364,7 +364,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void LeftRightSpeedIncreseRelease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -373,7 +373,7 @@ public class PresetSettings : MonoBehaviour
 
     public void LeftRightSpeedDecreasePressed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -381,7 +381,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void LeftRightSpeedDecreaseRelease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -390,7 +390,7 @@ public class PresetSettings : MonoBehaviour
 
     public void LeftRightSpeedIncrease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -400,7 +400,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void LeftRightSpeedDecrease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -411,7 +411,7 @@ public class PresetSettings : MonoBehaviour
 
     void Decrease_Collboration_LeftRightSpeed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -426,7 +426,7 @@ public class PresetSettings : MonoBehaviour
 
     public void ForwardBackSpeedIncresePressed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -434,7 +434,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void ForwardBackSpeedIncreseRelease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -443,7 +443,7 @@ public class PresetSettings : MonoBehaviour
 
     public void ForwardBackSpeedDecreasePressed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -451,7 +451,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void ForwardBackSpeedDecreaseRlease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -460,7 +460,7 @@ public class PresetSettings : MonoBehaviour
 
     public void ForwardBackSpeedIncrease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -470,7 +470,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void ForwardBackSpeedDecrease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -480,7 +480,7 @@ public class PresetSettings : MonoBehaviour
     }
     void Decrease_Collboration_ForwardBackSpeed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -495,7 +495,7 @@ public class PresetSettings : MonoBehaviour
     // Up Down Speed
     public void UpDownSpeedIncresePressed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -503,7 +503,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void UpDownSpeedIncreseRelease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -512,7 +512,7 @@ public class PresetSettings : MonoBehaviour
 
     public void UpDownSpeedDecreasePressed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -523,7 +523,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void UpDownSpeedDecreaseRelease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -532,7 +532,7 @@ public class PresetSettings : MonoBehaviour
 
     public void UpdownSpeedIncrease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -542,7 +542,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void UpdownSpeedDecrease()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -554,7 +554,7 @@ public class PresetSettings : MonoBehaviour
 
     void Decrease_Collboration_UpDownSpeed()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -566,7 +566,7 @@ public class PresetSettings : MonoBehaviour
 
     void Update()
     {
-        if (AppGlobals.IsStudent)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -605,7 +605,7 @@ public class PresetSettings : MonoBehaviour
         }
         // With controller navigation, the main canvas is made non-interactive while the panel is
         // open so focus stays inside it; closing turns it back on.
-        if (GameStateManager.isControllerNavigation)
+        if (GameStateManager.GamepadUsed)
         {
             if(mainCanvasGroup != null)
                 mainCanvasGroup.interactable = false;
@@ -615,7 +615,7 @@ public class PresetSettings : MonoBehaviour
     }
     public void ClosePresetPopup()
     {
-        if (AppGlobals.IsTeacher)
+        if (GameManager.iAmLeft)
         {
             // Save stays interactable after any unsaved edit, so it doubles as the dirty flag; in
             // that case the warning opens and the panel stays open.
@@ -630,12 +630,12 @@ public class PresetSettings : MonoBehaviour
         else
             presetsObject.SetActive(false);
 
-        if (GameStateManager.isControllerNavigation )
+        if (GameStateManager.GamepadUsed )
         {
             if (mainCanvasGroup != null)
             {
                 mainCanvasGroup.interactable = true;
-                GameStateManager.instace.SetFocusToButton(SettingsButton.settingsButtonObject);
+                GameStateManager.instace.selectButton(SettingsButton.settingsButtonObject);
             }
         }
     }
@@ -713,7 +713,7 @@ public class PresetSettings : MonoBehaviour
         }
         // The body is a JSON array of three objects with id and the four speeds, using the same
         // field names GetPresets reads.
-        StartCoroutine(PostRequest(AppGlobals.GetApiUrl("PresetSave", ""), presetsArray.ToString()));
+        StartCoroutine(PostRequest(GameManager.GetApiUrl("PresetSave", ""), presetsArray.ToString()));
         DeactivateSaveBUtton();
     }
 
@@ -777,7 +777,7 @@ public class PresetSettings : MonoBehaviour
         WWW www = new WWW(url);
         yield return www;
         // Skipped when the application is shutting down, so the UI is not touched during teardown.
-        if (AppGlobals.IsApplicationRunning && string.IsNullOrEmpty(www.error))
+        if (GameManager.IsApplicationRunning && string.IsNullOrEmpty(www.error))
         {
             JSONObject data = new JSONObject(www.text, -2, false, false);
             if (data["success"].n != 0)
@@ -802,7 +802,7 @@ public class PresetSettings : MonoBehaviour
     public void ClosePopupCancel()
     {
         closeWarningPopup.SetActive(false);
-        GameStateManager.instace.SetFocusToButton(closeButton.gameObject);
+        GameStateManager.instace.selectButton(closeButton.gameObject);
     }
     /// <summary>
     /// Closing without saving reverts all presets first, so the broadcast state and the next

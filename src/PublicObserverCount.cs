@@ -18,7 +18,7 @@ public class PublicObserverCount : MonoBehaviour
     {
         SmartfoxManager.observerCountChanged += OnObserverLeftRight;
         // Applies the current count at once so the display is right before any event arrives.
-        OnObserverLeftRight(GameStateManager.instace.numberObservers);
+        OnObserverLeftRight(GameManager.observerCount);
     }
 
     void OnDestroy()
@@ -29,7 +29,7 @@ public class PublicObserverCount : MonoBehaviour
     void OnObserverLeftRight(int observerCount)
     {
         // In PUBLIC_OBSERVER mode the counter is always hidden, whatever the count.
-        if(GameStateManager.instace.netSettings.gameMode == NetworkSettings.GameMode.PUBLIC_OBSERVER){
+        if(GameManager.playerType == NetworkSettings.GameMode.PUBLIC_OBSERVER){
             observerCountObject.SetActive(false);
             return;
         }

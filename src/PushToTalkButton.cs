@@ -27,9 +27,9 @@ public class PushToTalkButton : MonoBehaviour
         // Subscribed before UpdateMicState runs, since that reads buttonImage set above.
         UIMic.OnClickUpdateMicState += UpdateMicState;
 
-        trigger.triggers.Add(EventTriggerHelper.CreateTrigger(EventTriggerType.PointerDown, OnPushToTalkButtonDown));
-        trigger.triggers.Add(EventTriggerHelper.CreateTrigger(EventTriggerType.PointerUp, OnPushToTalkButtonUp));
-        trigger.triggers.Add(EventTriggerHelper.CreateTrigger(EventTriggerType.PointerExit, OnPushToTalkButtonUp));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerDown, OnPushToTalkButtonDown));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerUp, OnPushToTalkButtonUp));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerExit, OnPushToTalkButtonUp));
         UpdateMicState();
     }
 
@@ -40,7 +40,7 @@ public class PushToTalkButton : MonoBehaviour
 
     private void UpdateMicState()
     {
-        if (DroneSettings.isCockpitVoiceEnabled)
+        if (GameManager.isCockpitVoiceEnabled)
         {
             disableObject.SetActive(false);
         }
@@ -49,16 +49,16 @@ public class PushToTalkButton : MonoBehaviour
             disableObject.SetActive(true);
         }
 
-        buttonImage.sprite = DroneSettings.micEnable ? micOnSprite : micOffSprite;
-        GetComponent<Button>().interactable = DroneSettings.isCockpitVoiceEnabled;
+        buttonImage.sprite = GameManager.pushToTalkFlag ? micOnSprite : micOffSprite;
+        GetComponent<Button>().interactable = GameManager.isCockpitVoiceEnabled;
     }
 
     public void OnPushToTalkButtonDown()
     {
         // Press is ignored while crew voice is off.
-        if(DroneSettings.isCockpitVoiceEnabled)
+        if(GameManager.isCockpitVoiceEnabled)
         {
-            DroneSettings.micEnable = true;
+            GameManager.pushToTalkFlag = true;
             buttonImage.sprite = micOnSprite;
         }
     }
@@ -68,7 +68,7 @@ public class PushToTalkButton : MonoBehaviour
     /// </summary>
     public void OnPushToTalkButtonUp()
     {
-        DroneSettings.micEnable = false;
+        GameManager.pushToTalkFlag = false;
         buttonImage.sprite = micOffSprite;
     }
 }

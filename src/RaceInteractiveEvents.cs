@@ -44,9 +44,9 @@ public class RaceInteractiveEvents : MonoBehaviour
         ISFSObject objOut = new SFSObject();
 
         ISFSObject twitchAction = new SFSObject();
-        twitchAction.PutUtfString("twN", AppSettings.twitchUserName);
+        twitchAction.PutUtfString("twN", GameManager.pilotName);
         twitchAction.PutUtfString("twA", "PublicObserver");
-        twitchAction.PutInt("srId", AppSettings.SelectedRaceId);
+        twitchAction.PutInt("srId", GameManager.GS_room_Id);
         twitchAction.PutUtfString("ret", raceEvent);
 
         objOut.PutSFSObject("requestData", twitchAction);

@@ -70,7 +70,7 @@ public class RacingController : MonoBehaviour
                 {
                     // Spectators never send completion; isMissionCompleted stops this from
                     // repeating every frame.
-                    if (!GameManager.isSpectator && !GameStateManager.instace.isMissionCompleted)
+                    if (!GameManager.isObserver && !GameStateManager.instace.isMissionCompleted)
                     {
                         WarningMessages.Instance.showWarningMessage(DroneEvent.RaceCompleted);
                         WarningMessages.Instance.showWarningMessage(DroneEvent.ReturningToBase);
@@ -88,7 +88,7 @@ public class RacingController : MonoBehaviour
 
             // Only the master regenerates and broadcasts; other clients take the values from
             // DroneState messages.
-            if (GameManager.isMaster)
+            if (GameManager.iAmLeft)
             {
                 bool isChanged = false;
                 if (DroneMission.frontSheild < 1)
@@ -219,7 +219,7 @@ public class RacingController : MonoBehaviour
 
         // Non-master clients apply damage locally but leave broadcasting to the master, whose
         // values overwrite theirs.
-        if (GameManager.isMaster)
+        if (GameManager.iAmLeft)
         {
             ISFSObject req = new SFSObject();
             req.PutDouble("fs", DroneMission.frontSheild);
@@ -361,7 +361,7 @@ public class RacingController : MonoBehaviour
     public void SetTargetCount(int count, int total)
     {
         DroneMission.ringsCollected = total;
-        if (GameManager.isMaster)
+        if (GameManager.iAmLeft)
         {
             SmartfoxManager.instance.SendRingPass(TimeDisplay.serverTimer, total);
         }
@@ -394,7 +394,7 @@ public class RacingController : MonoBehaviour
             results.gameObject.SetActive(true);
         }
         SoundManager.instance.StopLoopingEffect();
-        GameStateManager.instace.MissionCompleted();
+        GameStateManager.instace.missionComplete();
     }
 
     /// <summary>
@@ -407,7 +407,7 @@ public class RacingController : MonoBehaviour
         {
             return;
         }
-        if (!GameManager.isMaster)
+        if (!GameManager.iAmLeft)
         {
             return;
         }
@@ -418,10 +418,10 @@ public class RacingController : MonoBehaviour
         // 0.25 gives 275.
         int score = (int)((DroneMission.frontSheild + DroneMission.backSheild + DroneMission.leftSheild + DroneMission.rightSheild) * 100);
         // Elapsed time is duration minus the remaining server timer, capped at the duration.
-        int time = GameManager.selectedMission.duration - TimeDisplay.serverTimer;
-        if (GameManager.selectedMission != null && time > GameManager.selectedMission.duration)
+        int time = GameManager.selectedMission.missionTimeLimit - TimeDisplay.serverTimer;
+        if (GameManager.selectedMission != null && time > GameManager.selectedMission.missionTimeLimit)
         {
-            time = GameManager.selectedMission.duration;
+            time = GameManager.selectedMission.missionTimeLimit;
         }
         int min = time / 60;
         int se = time % 60;
@@ -438,7 +438,7 @@ public class RacingController : MonoBehaviour
                 results.gameObject.SetActive(true);
             }
         SoundManager.instance.StopLoopingEffect();
-        GameStateManager.instace.MissionCompleted();
+        GameStateManager.instace.missionComplete();
 
         ISFSObject stats = new SFSObject();
         stats.PutInt("status", status);
@@ -450,7 +450,7 @@ public class RacingController : MonoBehaviour
         SmartfoxManager.instance.sendCommand("emission", stats);
 
         ISFSObject mission = new SFSObject();
-        mission.PutInt("mID", GameManager.selectedMission.id);
+        mission.PutInt("mID", GameManager.selectedMission.missionId);
         mission.PutInt("lID", 1);
         mission.PutInt("mSc", status);
         mission.PutInt("dur", time);
@@ -525,7 +525,7 @@ public class RacingController : MonoBehaviour
 
         ISFSObject fD = new SFSObject();
         fD.PutInt("cod", GameManager.selectedDrone);
-        fD.PutInt("iRS", GameManager.isMaster ? 0 : 1);
+        fD.PutInt("iRS", GameManager.iAmLeft ? 0 : 1);
         fD.PutInt("wID", -1);
         fD.PutInt("sho", -1);
         fD.PutInt("aOi", -1);

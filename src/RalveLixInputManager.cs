@@ -59,6 +59,21 @@ public class RalveLixInputManager : MonoBehaviour
     public static event Action ButtonFourteenPressed = () => { };
     public static event Action ButtonFifteenPressed = () => { };
 
+    /// <summary>
+    /// In the fallback (camera) mode every right-stick move raises camDirStickMove, and the stick
+    /// coming back to the centre raises camStickRelease.
+    /// </summary>
+    public static event Action camDirStickMove = () => { };
+    public static event Action camStickRelease = () => { };
+
+    // Jobs that listeners bind to a gamepad control: cycle the preset, show the exit menu, toggle
+    // the map size, report ready in the mission room. No action of the "Drone" map is bound to
+    // them yet, so nothing raises them.
+    public static event Action onChangePreset = () => { };
+    public static event Action TouchpadTapped = () => { };
+    public static event Action OnMapSizeToggle = () => { };
+    public static event Action missionReadyButtonEvent = () => { };
+
     void LeftStick(Vector2 direction)
     {
         Debug.Log("left stick " + direction);
@@ -86,6 +101,14 @@ public class RalveLixInputManager : MonoBehaviour
         else
         {
             RightStickFallback(direction);
+            if (direction == Vector2.zero)
+            {
+                camStickRelease();
+            }
+            else
+            {
+                camDirStickMove();
+            }
         }
     }
 
@@ -93,7 +116,7 @@ public class RalveLixInputManager : MonoBehaviour
     {
         // Only drone users can switch modes, but StickModeToggled is still raised for everyone
         // else.
-        if (AppSettings.isUserDrone) 
+        if (GameManager.isUserDrone) 
         {
             // Sends zero on the active event before flipping, so its listeners see a centred stick
             // and do not keep the last value.

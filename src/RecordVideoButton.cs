@@ -14,16 +14,16 @@ public class RecordVideoButton : MonoBehaviour
     {
         recordButton = gameObject.AddComponent<ToggleButton>();
         recordButton.LoadSprites("start_recording_button.png", "stop_recording_button.png", "start_recording_button_gp.png", "stop_recording_button_gp.png");
-        if (!GlobalConfig.isObserverVS)
+        if (!GameManager.isObserver)
         {
             gameObject.GetComponent<Button>().onClick.AddListener(OnRecordVideoClicked);
         }
-        Media.onRecordingEvent += OnRecordingEvent;
+        TSfsManager.OnRecardVideo += OnRecordingEvent;
     }
 
     void OnDestroy()
     {
-        Media.onRecordingEvent -= OnRecordingEvent;
+        TSfsManager.OnRecardVideo -= OnRecordingEvent;
     }
     public void OnRecordVideoClicked()
     {
@@ -33,7 +33,7 @@ public class RecordVideoButton : MonoBehaviour
         // overwrites it.
         recordButton.IsOn = !recordButton.IsOn;
 
-        SmartfoxManager.instance.sfsPublicMessages.SendRecordingEvent();
+        SmartfoxManager.instance.sfsPublicMessages.record_video();
 
         SoundManager.instance.PlayButtonClick();
     }

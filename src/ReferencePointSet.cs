@@ -18,7 +18,7 @@ public class ReferencePointSet : MonoBehaviour
 
         referenceButton = btn.AddComponent<ToggleButton>();
         referenceButton.LoadSprites("reference_set_button.png", "reference_set__done_button.png", "reference_set_button_gp.png", "reference_set__done_button_gp.png");
-        if (!GlobalConfig.isObserverVS)
+        if (!GameManager.isObserver)
         {
             btn.GetComponent<Button>().onClick.AddListener(OnReferenceSetClicked);
         }
@@ -26,7 +26,7 @@ public class ReferencePointSet : MonoBehaviour
         // Starts from the server's known state so a rebuilt screen matches the session.
         referenceButton.IsOn = SmartfoxManager.instance.isRefPointSet;
 
-        Debug.Log("basic mode " + GlobalConfig.basicSession.ToString());
+        Debug.Log("basic mode " + GameManager.isEnterpriseBasicMode.ToString());
 
         GameObject radiustxt = transform.Find("RadiusfText")?.gameObject;
         if (radiustxt != null)
@@ -35,19 +35,19 @@ public class ReferencePointSet : MonoBehaviour
         }
 
         MissionSelection.onSessionModeUpdate += OnSessionModeUpdated;
-        Media.onReferenceUpdated += OnReferenceUpdated;
-        Media.onRadiusUpdated += OnRadiusUpdated;
+        TSfsManager.OnRefPointChange += OnReferenceUpdated;
+        TSfsManager.OnRadiusData += OnRadiusUpdated;
     }
     void OnDestroy()
     {
         MissionSelection.onSessionModeUpdate -= OnSessionModeUpdated;
-        Media.onReferenceUpdated -= OnReferenceUpdated;
-        Media.onRadiusUpdated -= OnRadiusUpdated;
+        TSfsManager.OnRefPointChange -= OnReferenceUpdated;
+        TSfsManager.OnRadiusData -= OnRadiusUpdated;
     }
 
     public void OnReferenceSetClicked()
     {
-        if (GlobalConfig.isObserverVS)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -59,11 +59,11 @@ public class ReferencePointSet : MonoBehaviour
         if (referenceButton.IsOn)
         {
             // Longitude goes before latitude, the order SendReferenceSet takes here.
-            SmartfoxManager.instance.sfsPublicMessages.SendReferenceSet(SmartfoxManager.instance.current_longitude, SmartfoxManager.instance.current_latitude);
+            SmartfoxManager.instance.sfsPublicMessages.refPoint(SmartfoxManager.instance.current_longitude, SmartfoxManager.instance.current_latitude);
         }
         else
         {
-            SmartfoxManager.instance.sfsPublicMessages.SendReferenceDelete();
+            SmartfoxManager.instance.sfsPublicMessages.refPointRemoved();
         }
 
         SoundManager.instance.PlayButtonClick();
@@ -74,7 +74,7 @@ public class ReferencePointSet : MonoBehaviour
     /// </summary>
     public void OnReferenceUpdated(bool isRefPointSet, double lon, double lat)
     {
-        if (ConfigLoader.IsDemoScene)
+        if (GameManager.isInDemoMode)
         {
             referenceButton.IsOn = isRefPointSet;
         }
@@ -85,7 +85,7 @@ public class ReferencePointSet : MonoBehaviour
     /// </summary>
     public void OnSessionModeUpdated(int mode, int option)
     {
-        if (ConfigLoader.IsDemoScene)
+        if (GameManager.isInDemoMode)
         {
             if (mode == 0)
             {
@@ -103,7 +103,7 @@ public class ReferencePointSet : MonoBehaviour
     /// </summary>
     public void OnRadiusUpdated(int val)
     {
-        if (GlobalConfig.isMetric)
+        if (GameManager.isMetric)
         {
             radiusText.text = val.ToString() + "m";
         }

@@ -16,14 +16,14 @@ public class RingCountText : MonoBehaviour
     {
         // The total is read once at start, so a later change to it is not shown.
         totalRingText.text = ClientARObjectManager.instance.totalRingCount.ToString();
-        GateCollider.ObjectDestrod += OnRingDestroy;
+        Collectable.OnRingCollected += OnRingDestroy;
     }
 
     private void OnDestroy()
     {
-        GateCollider.ObjectDestrod -= OnRingDestroy;
+        Collectable.OnRingCollected -= OnRingDestroy;
     }
-    private void OnRingDestroy()
+    private void OnRingDestroy(Collectable collectable)
     {
         ringText.text = GameStateManager.instace.droneMissionState.ringsCollected.ToString();
     }

@@ -36,7 +36,7 @@ public class RotateWithKeyboard : MonoBehaviour
         if (VRManager.Instance.mode)
         {
 
-            if (VRManager.section == JsonUI.Roles.PUBLIC_OBSERVER || VRManager.jackpot)
+            if (VRManager.section == CrewRole.PUBLIC_OBSERVER || VRManager.jackpot)
             {
                 if (Input.GetMouseButton(1))
                 {
@@ -83,7 +83,7 @@ public class RotateWithKeyboard : MonoBehaviour
     {
         if (VRManager.Instance.mode)
         {
-            if (VRManager.section == JsonUI.Roles.PUBLIC_OBSERVER || VRManager.jackpot)
+            if (VRManager.section == CrewRole.PUBLIC_OBSERVER || VRManager.jackpot)
             {
                 CheckIsUserFlipJoystick();
                 // A null target skips all orbit handling.

@@ -14,29 +14,29 @@ public class ScanButton : MonoBehaviour
 
         scanButton.UpdateColor(SmartfoxManager.instance.isRefPointSet);
 
-        if (!GlobalConfig.isObserverVS)
+        if (!GameManager.isObserver)
         {
             gameObject.GetComponent<Button>().onClick.AddListener(OnScanClicked);
         }
 
 
-        Media.onReferenceUpdated += OnReferenceUpdated;
-        Media.onScanningEvent += OnScanningEvent;
+        TSfsManager.OnRefPointChange += OnReferenceUpdated;
+        TSfsManager.OnScanStartStop += OnScanningEvent;
         MissionSelection.onSessionModeUpdate += onObserverScanEvent;
-        Media.onScanningStateUpdated += OnScanningEventState;
+        TSfsManager.OnScanStartStop += OnScanningEventState;
     }
 
     void OnDestroy()
     {
-        Media.onReferenceUpdated -= OnReferenceUpdated;
-        Media.onScanningEvent -= OnScanningEvent;
+        TSfsManager.OnRefPointChange -= OnReferenceUpdated;
+        TSfsManager.OnScanStartStop -= OnScanningEvent;
         MissionSelection.onSessionModeUpdate -= onObserverScanEvent;
-        Media.onScanningStateUpdated -= OnScanningEventState;
+        TSfsManager.OnScanStartStop -= OnScanningEventState;
     }
    
     public void OnScanClicked()
     {
-        if (GlobalConfig.isObserverVS)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -54,7 +54,7 @@ public class ScanButton : MonoBehaviour
     {
         scanButton.isActive = !scanButton.isActive;
 
-        SmartfoxManager.instance.sfsPublicMessages.SendScanningEvent();
+        SmartfoxManager.instance.sfsPublicMessages.scan();
     }
 
     private void OnNoAction()
@@ -66,7 +66,7 @@ public class ScanButton : MonoBehaviour
     {
         scanButton.isActive = state;
         // Scanning also turns multi-photo on or off, shared with PhotoButton.
-        GlobalConfig.isTakeMultiplePhoto = state;
+        GameManager.isTakeMultiplePhoto = state;
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ public class ScanButton : MonoBehaviour
     /// </summary>
     public void onObserverScanEvent(int val, int references)
     {
-        if (!ConfigLoader.IsDemoScene)
+        if (!GameManager.isInDemoMode)
         {
             return;
         }

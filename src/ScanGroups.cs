@@ -71,6 +71,6 @@ public class ScanGroups : MonoBehaviour
          ISFSObject sObj = new SFSObject();
        
         sObj.PutBool("open",false);
-        Network.Instance.crtRoom.SendRoomList("GroupList", sObj);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("GroupList", sObj);
     }
 }

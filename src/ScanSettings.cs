@@ -62,7 +62,7 @@ public class ScanSettings : MonoBehaviour
     }
     void Start()
     {
-        if (SmartfoxManager.instance.isMetric)
+        if (GameManager.isMetric)
         {
             speed.suffix = " m/s";
         }
@@ -71,7 +71,7 @@ public class ScanSettings : MonoBehaviour
             speed.suffix = " ft/s";
         }
 
-        if (SmartfoxManager.instance.isMetric)
+        if (GameManager.isMetric)
         {
             waypointPhotoDistance.suffix = " m";
         }
@@ -95,9 +95,9 @@ public class ScanSettings : MonoBehaviour
         // Save starts disabled; only a user edit through ValuesChanged enables it.
         saveButton.interactable = false;
 
-        RacingManager.OnObserverSettingsChanged += OnObserverSettingsChanged;
+        TSfsManager.OnSyncSettings += OnObserverSettingsChanged;
         settingTabControl.tabChanged += onSettingTabChangeClicked;
-        RacingManager.OnSetSettingTab += SetSettingTab;
+        TSfsManager.OnSetTimeSub += SetSettingTab;
     }
     void SettingsChanged()
     {
@@ -112,9 +112,9 @@ public class ScanSettings : MonoBehaviour
         angularRate.OnValueChanged -= ValuesChanged;
         speed.OnValueChanged -= ValuesChanged;
         waypointPhotoDistance.OnValueChanged -= ValuesChanged;
-        RacingManager.OnObserverSettingsChanged -= OnObserverSettingsChanged;
+        TSfsManager.OnSyncSettings -= OnObserverSettingsChanged;
         settingTabControl.tabChanged -= onSettingTabChangeClicked;
-        RacingManager.OnSetSettingTab -= SetSettingTab;
+        TSfsManager.OnSetTimeSub -= SetSettingTab;
     }
 
     /// <summary>
@@ -122,7 +122,7 @@ public class ScanSettings : MonoBehaviour
     /// </summary>
     private void onSettingTabChangeClicked(int index)
     {
-        if (GameStateManager.isRacingMode == false)
+        if (GameStateManager.IsMission == false)
         {
             SmartfoxManager.instance.sfsPublicMessages.setTimeSub(index);
         }
@@ -151,8 +151,8 @@ public class ScanSettings : MonoBehaviour
     void ValuesChanged()
     {
         saveButton.interactable = true;
-        int angularspeedValue = SmartfoxManager.instance.isMetric ? (int)(speed.value * 3.28084f) : speed.value;
-        int wypointDistance = SmartfoxManager.instance.isMetric ? (int)(waypointPhotoDistance.value * 3.28084f) : waypointPhotoDistance.value;
+        int angularspeedValue = GameManager.isMetric ? (int)(speed.value * 3.28084f) : speed.value;
+        int wypointDistance = GameManager.isMetric ? (int)(waypointPhotoDistance.value * 3.28084f) : waypointPhotoDistance.value;
 
 
         SmartfoxManager.instance.sfsPublicMessages.scanSettings(imageCapturefrequency.value,
@@ -296,7 +296,7 @@ public class ScanSettings : MonoBehaviour
             imageCapturefrequency.SetMinMaxValue(photofreqval, CockpitSettingConfig.photofreqformat1min, 25, CockpitSettingConfig.photofreqformat1min);
         }
 
-        if (SmartfoxManager.instance.isMetric)
+        if (GameManager.isMetric)
         {
             speed.SetValue((int)(scansettings_speed * 0.3048f));
             waypointPhotoDistance.SetValue((int)(scansettings_wpd* 0.3048f));
@@ -327,8 +327,8 @@ public class ScanSettings : MonoBehaviour
 
     public void SaveClicked()
     {
-        int angularspeedValue = SmartfoxManager.instance.isMetric ? (int)(speed.value * 3.28084f) : speed.value;
-        int wypointDistance = SmartfoxManager.instance.isMetric ? (int)(waypointPhotoDistance.value * 3.28084f) : waypointPhotoDistance.value;
+        int angularspeedValue = GameManager.isMetric ? (int)(speed.value * 3.28084f) : speed.value;
+        int wypointDistance = GameManager.isMetric ? (int)(waypointPhotoDistance.value * 3.28084f) : waypointPhotoDistance.value;
 
         SmartfoxManager.instance.sfsPublicMessages.scanSetSync(imageCapturefrequency.value,
             angularRate.value, angularspeedValue, autoImageStart, wypointDistance, panoramaMode, ev, cameraHeading);
@@ -340,7 +340,7 @@ public class ScanSettings : MonoBehaviour
     /// </summary>
     public void CloseClicked()
     {
-        if (GameStateManager.isRacingMode)
+        if (GameStateManager.IsMission)
         {
             if (saveButton.interactable)
             {

@@ -94,7 +94,7 @@ public class ScanSteps : MonoBehaviour
 
         // Every value change, including this client's own, comes back through this event, so the
         // display is driven by the server's reply rather than by the local edit alone.
-        Network.Instance.Client.AddEventListener("mission_step_value", OnMissionNextStep);
+        Network.MessageDispatcher.Instance.AddMessageListener("mission_step_value", OnMissionNextStep);
 
         EventTrigger trigger3 = dropdown.gameObject.AddComponent<EventTrigger>();
         trigger3.triggers.Add(GetEntry(EventTriggerType.PointerDown, OnPointerDownDropDown));
@@ -105,7 +105,7 @@ public class ScanSteps : MonoBehaviour
 
     private void OnDestroy() {
         // Without this the client keeps calling into a destroyed panel after the scene unloads.
-        Network.Instance.Client.RemoveEventListener("mission_step_value", OnMissionNextStep);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("mission_step_value", OnMissionNextStep);
     }
 
     /// <summary>
@@ -152,7 +152,7 @@ public class ScanSteps : MonoBehaviour
     private void SetStepValue() {
         ISFSObject obj = new SFSObject();
         obj.PutInt("val", stepValue);
-        Network.Instance.Client.SendDataRequest("mission_step_value", obj);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("mission_step_value", obj);
     }
 
 
@@ -446,13 +446,13 @@ public class ScanSteps : MonoBehaviour
     /// double-advancing on repeated clicks.
     /// </summary>
     public void OnNextClick() {
-        Network.Instance.Client.SendRequest("mission_next_step");
+        Network.MessageDispatcher.Instance.SendPublicMessage("mission_next_step");
 
         nextButton.SetActive(false);
     }
 
     public void OnPrevClick() {
-        Network.Instance.Client.SendRequest("mission_prev_step");
+        Network.MessageDispatcher.Instance.SendPublicMessage("mission_prev_step");
 
         prevButton.SetActive(false);
     }

@@ -23,14 +23,14 @@ public class ScheduleLoader : MonoBehaviour
     {
         StartCoroutine(loadSchedulerData());
 
-        GameStateManager.instace.SetActiveHighlight(closeButtonObject);
+        GameStateManager.instace.selectButton(closeButtonObject);
     }
 
     public void OnCloseClicked()
     {
         gameObject.SetActive(false);
         if (closeGamepadHighlight != null)
-            GameStateManager.instace.SetActiveHighlight(closeGamepadHighlight);
+            GameStateManager.instace.selectButton(closeGamepadHighlight);
     }
 
 
@@ -52,7 +52,7 @@ public class ScheduleLoader : MonoBehaviour
         scheduleItemList.Clear();
 
 
-        string formUrl = MainApplication.GetConfigValue("ScheduleLoader", "");
+        string formUrl = GameManager.GetApiUrl("ScheduleLoader", "");
 
         using (UnityWebRequest www = UnityWebRequest.Get(formUrl))
         {

@@ -18,7 +18,7 @@ public class ScreenModeChange : MonoBehaviour
         image = GetComponent<Image>();
         GetComponent<Button>().onClick.AddListener(OnClicked);
         SmartfoxManager.remoteModeUpdated += OnRemoteUpdated;
-        // Syncs with the current Portrait.remoteMode at startup. The argument is ignored by the
+        // Syncs with the current GameManager.remoteMode at startup. The argument is ignored by the
         // handler.
         OnRemoteUpdated(0);
     }
@@ -35,18 +35,18 @@ public class ScreenModeChange : MonoBehaviour
     {
         // Outside remote mode the screen mode is forced off and listeners are told, even if it was
         // already off.
-        if (!Portrait.remoteMode)
+        if (!GameManager.remoteMode)
         {
             isOn = false;
             UpdateDisplay();
             ScreenModeChanger(isOn);
         }
         // The button can only be pressed in remote mode.
-        GetComponent<Button>().interactable = Portrait.remoteMode;
+        GetComponent<Button>().interactable = GameManager.remoteMode;
     }
     public void OnClicked()
     {
-        if (Portrait.mobileDevice) return;
+        if (GameManager.mobileDevice) return;
 
         SoundManager.instance.PlayButtonClick();
         isOn = !isOn;

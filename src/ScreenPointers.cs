@@ -33,13 +33,13 @@ public class ScreenPointers : MonoBehaviour
         mainDrone = GameStateManager.instace.mainDrone;
 
 
-        Network.Instance.messenger.AddListener("spointer", MouseMovementChanged);
+        Network.MessageDispatcher.Instance.AddMessageListener("spointer", MouseMovementChanged);
 
-        if (MainApplication.localDirector == DirectorType.LEFT)
+        if (GameManager.seatSide == Side.LEFT)
         {
             leftPointerLocal.gameObject.SetActive(true);
         }
-        else if (MainApplication.localDirector == DirectorType.RIGHT)
+        else if (GameManager.seatSide == Side.RIGHT)
         {
             rightPointerLocal.gameObject.SetActive(true);
         }
@@ -48,7 +48,7 @@ public class ScreenPointers : MonoBehaviour
 
     private void OnDestroy()
     {
-        Network.Instance.messenger.RemoveListener("spointer", MouseMovementChanged);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("spointer", MouseMovementChanged);
     }
 
     /// <summary>
@@ -105,18 +105,18 @@ public class ScreenPointers : MonoBehaviour
         }
 
         // In VR mode only remote pointers are drawn; nothing is sent.
-        if (MainApplication.isVRMode) return;
+        if (GameManager.isVRMode) return;
 
         if (VideoScreenRect.Instance == null) return;
         localMousePosition = VideoScreenRect.Instance.panel.InverseTransformPoint(Input.mousePosition);
 
         if (VideoScreenRect.Instance.panel.rect.Contains(localMousePosition))
         {
-            if (MainApplication.localDirector == DirectorType.LEFT)
+            if (GameManager.seatSide == Side.LEFT)
             {
                 leftPointerLocal.anchoredPosition = localMousePosition;
             }
-            else if (MainApplication.localDirector == DirectorType.RIGHT)
+            else if (GameManager.seatSide == Side.RIGHT)
             {
                 rightPointerLocal.anchoredPosition = localMousePosition;
             }
@@ -135,19 +135,19 @@ public class ScreenPointers : MonoBehaviour
                 ISFSObject data = new SFSObject();
                 data.PutDouble("x", normalisedX);
                 data.PutDouble("y", normalisedY);
-                data.PutInt("isLeft", MainApplication.isLeftDirector ? 1 : 0);
+                data.PutInt("isLeft", GameManager.iAmLeft ? 1 : 0);
 
-                Network.Instance.messenger.Send("spointer", data);
+                Network.MessageDispatcher.Instance.SendPublicMessageWithData("spointer", data);
             }
         }
         else
         {
-            if (MainApplication.localDirector == DirectorType.LEFT)
+            if (GameManager.seatSide == Side.LEFT)
             {
                 // Moves the local pointer far outside the panel instead of deactivating it.
                 leftPointerLocal.anchoredPosition = new Vector2(2000, 0);
             }
-            else if (MainApplication.localDirector == DirectorType.RIGHT)
+            else if (GameManager.seatSide == Side.RIGHT)
             {
                 rightPointerLocal.anchoredPosition = new Vector2(2000, 0);
             }

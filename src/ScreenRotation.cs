@@ -25,13 +25,13 @@ public class ScreenRotation : MonoBehaviour
 	{
 		instance = this;
 		SmartfoxManager.onBasestationRotation += OnDroneRotation;
-		UserPanelManager.onLockRotationChanged += OnLockRotationChanged;
+		TSfsManager.OnScreenLock += OnLockRotationChanged;
 	}
 
 	private void OnDestroy()
 	{
 		SmartfoxManager.onBasestationRotation -= OnDroneRotation;
-		UserPanelManager.onLockRotationChanged -= OnLockRotationChanged;
+		TSfsManager.OnScreenLock -= OnLockRotationChanged;
 	}
 
 	void OnLockRotationChanged(bool a)

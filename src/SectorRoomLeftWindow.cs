@@ -45,16 +45,16 @@ public class SectorRoomLeftWindow : MonoBehaviour
     {
         // Unsubscribed in OnDestroy; without that, a destroyed window would still receive
         // selection events.
-        ControlRoomManager.OnSectorDroneSelect += SetDroneInfoOnUI;
-        ControlRoomManager.OnSecotrDroneUpdate += UpdateDroneInfoOnUI;
-        ControlRoomManager.OnSpecialCameraSelect += SetCameraInfoOnUI;
+        ControlRoomManager.selectDroneEvent += SetDroneInfoOnUI;
+        ControlRoomManager.updatedroneInfoEvent += UpdateDroneInfoOnUI;
+        ControlRoomManager.selectMissionEvent += SetCameraInfoOnUI;
     }
 
     private void OnDestroy()
     {
-        ControlRoomManager.OnSectorDroneSelect -= SetDroneInfoOnUI;
-        ControlRoomManager.OnSpecialCameraSelect -= SetCameraInfoOnUI;
-        ControlRoomManager.OnSecotrDroneUpdate -= UpdateDroneInfoOnUI;
+        ControlRoomManager.selectDroneEvent -= SetDroneInfoOnUI;
+        ControlRoomManager.selectMissionEvent -= SetCameraInfoOnUI;
+        ControlRoomManager.updatedroneInfoEvent -= UpdateDroneInfoOnUI;
     }
 
     public void SetDroneInfoOnUI(DroneData drone)
@@ -76,7 +76,7 @@ public class SectorRoomLeftWindow : MonoBehaviour
 
 		// Gimbal units hide speed, signal, altitude and observer rows by disabling each text's
 		// parent row.
-		if( drone.drone_type == DroneType.GIMBAL )
+		if( drone.drone_type == ESType.GIMBAL )
 		{
             // gimbal
             speedText.transform.parent.gameObject.SetActive(false);

@@ -19,7 +19,7 @@ public class SelectedButtonWhenEnable : MonoBehaviour
         // Waiting a frame lets the UI finish activating before it is selected.
         yield return null;
         // Only gamepad users get a preselected control; mouse and touch keep no selection.
-        if (GameStateManager.Instance.IsGamepad())
+        if (GameStateManager.GamepadUsed)
         {
             // Clear selection first
             EventSystem.current.SetSelectedGameObject(null);

@@ -12,13 +12,13 @@ public class SettingsButton : MonoBehaviour
         GetComponent<UnityEngine.UI.Button>().onClick.AddListener(()=>SettingsModeChange());
         
         // On mobile the button stays clickable only in setup mode.
-        if (!Portrait.setupMode && Portrait.mobileDevice)
+        if (!GameManager.setupMode && GameManager.mobileDevice)
         {
             GetComponent<UnityEngine.UI.Button>().interactable = false;
         }
 
         // Cobra hides the button whatever the other flags say.
-        if (Portrait.isCobra)
+        if (GameManager.isCobra)
         {
             gameObject.SetActive(false);
         }

@@ -23,6 +23,11 @@ public static class SfsHelpers
         return result;
     }
 
+    public static Vector3 CreateVectorFloat(float x, float y, float z)
+    {
+        return new Vector3(x, y, z);
+    }
+
     public static float GetFloat(ISFSArray array, int index)
     {
         if (array.IsNull(index))

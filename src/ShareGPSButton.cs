@@ -24,16 +24,16 @@ public class ShareGPSButton : MonoBehaviour, ISelectHandler, IDeselectHandler
     /// </summary>
     void Start()
     {
-        Global.isAdminDeviceMode = (PlayerPrefs.GetInt("location",0) == 1);
+        GameManager.fcLocationShared = (PlayerPrefs.GetInt("location",0) == 1);
         UpdateColor();
     }
 
     public void Toggle()
     {
-        Global.isAdminDeviceMode = !Global.isAdminDeviceMode;
+        GameManager.fcLocationShared = !GameManager.fcLocationShared;
         UpdateColor();
         // Saved right away so the choice survives a restart.
-        PlayerPrefs.SetInt("location", Global.isAdminDeviceMode?1:0);
+        PlayerPrefs.SetInt("location", GameManager.fcLocationShared?1:0);
         PlayerPrefs.Save();
     }
     /// <summary>
@@ -41,7 +41,7 @@ public class ShareGPSButton : MonoBehaviour, ISelectHandler, IDeselectHandler
     /// system has this button selected.
     /// </summary>
     private void UpdateColor(){
-        if(!Global.isAdminDeviceMode){
+        if(!GameManager.fcLocationShared){
             iconImage.color = isSelect?highlightColor:normalColor;
         }else{
             iconImage.color = isSelect?highlightSelectColor:selectedColor;

@@ -55,7 +55,7 @@ public class ShootTargets : MonoBehaviour
     {
         // Mouse firing works only after take-off, before the mission is completed, in game mode
         // "0", and with enableUnility off.
-        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || GameStateManager.gameMode != "0" || AppSettings.enableUnility)
+        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || GameStateManager.gameMode != "0" || GameManager.enableUnility)
         {
             return;
         }
@@ -154,7 +154,7 @@ public class ShootTargets : MonoBehaviour
         Debug.Log("missile shoot");
         // Gamepad shots are also blocked in the simulator and in game mode "3", but allowed in
         // every other mode.
-        if ( !SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || AppSettings.enableSimulator || GameStateManager.gameMode == "3" || AppSettings.enableUnility)
+        if ( !SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || GameManager.playFromSimulator || GameStateManager.gameMode == "3" || GameManager.enableUnility)
         {
             return;
         }
@@ -175,7 +175,7 @@ public class ShootTargets : MonoBehaviour
     //Shoot With Someother button from controller
     void ShootFlare()
     {
-        if ( !SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || AppSettings.enableSimulator || GameStateManager.gameMode == "3" || AppSettings.enableUnility)
+        if ( !SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || GameManager.playFromSimulator || GameStateManager.gameMode == "3" || GameManager.enableUnility)
         {
             return;
         }
@@ -194,7 +194,7 @@ public class ShootTargets : MonoBehaviour
     //Shoot With RB
     void ShootLazer()
     {
-        if (  !SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || AppSettings.enableSimulator || GameStateManager.gameMode == "3" || AppSettings.enableUnility)
+        if (  !SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || GameManager.playFromSimulator || GameStateManager.gameMode == "3" || GameManager.enableUnility)
         {
             return;
         }
@@ -215,7 +215,7 @@ public class ShootTargets : MonoBehaviour
 
         // Spawns 2.165 units below the drone, facing along the given direction.
         GameObject go = (GameObject)Instantiate(_bulletPrefab, cameraTransform.position - new Vector3(0, 2.165f, 0), Quaternion.LookRotation(direction));
-        go.transform.localScale = Vector3.one * AppSettings.drawMultiplier;
+        go.transform.localScale = Vector3.one * GameManager.drawMultiplier;
         MissileController missileController = go.GetComponent<MissileController>();
         missileController.Speed = _weaponSettings.missileSpeed;
         DestroyAfterTime destroyController = go.GetComponent<DestroyAfterTime>();

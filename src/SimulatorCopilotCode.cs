@@ -7,7 +7,6 @@ using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using Sfs2X.Core;
-using Norvirix;
 
 
 public class SimulatorCopilotCode : MonoBehaviour
@@ -19,8 +18,8 @@ public class SimulatorCopilotCode : MonoBehaviour
 
     void Start()
     {
-        // The button and code text are shown only when hq.eug() returns true.
-        if(hq.eug()==true)
+        // The button and code text are shown only when GameManager.IsProductionUser() returns true.
+        if(GameManager.IsProductionUser()==true)
         {
             getCodeButton.SetActive(true);
             codeText.gameObject.SetActive(true);
@@ -45,7 +44,7 @@ public class SimulatorCopilotCode : MonoBehaviour
 
     IEnumerator GetSimulatorCopilotCode()
     {
-        UnityWebRequest www = UnityWebRequest.Get(hq.euh("SimulatorCopilotCode", SimulatorMenu.leftCodeRID));
+        UnityWebRequest www = UnityWebRequest.Get(GameManager.GetApiUrl("SimulatorCopilotCode", SimulatorMenu.leftCodeRID));
         yield return www.SendWebRequest();
 
         // On failure the code text is left unchanged; nothing is retried.

@@ -7,7 +7,6 @@ using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using Sfs2X.Core;
-using Norvirix;
 using System;
 
 public class SimulatorMenu : MonoBehaviour
@@ -194,7 +193,7 @@ public class SimulatorMenu : MonoBehaviour
 
         // The timestamp parameter makes each URL unique, e.g. "&t=2024-01-05_13-07-42", so cached
         // responses are not reused.
-        UnityWebRequest www = UnityWebRequest.Get(hq.euh("StartSimulator", "&t=" + System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss")));
+        UnityWebRequest www = UnityWebRequest.Get(GameManager.GetApiUrl("StartSimulator", "&t=" + System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss")));
         yield return www.SendWebRequest();
 
         if (www.isNetworkError || www.isHttpError)
@@ -318,7 +317,7 @@ public class SimulatorMenu : MonoBehaviour
 
     IEnumerator GetSimulatorCode(int mId, int rId)
     {
-        string simUrl=hq.euh("SimulatorCode", mId + "&roomDBId=" + rId + "&szone=1");
+        string simUrl=GameManager.GetApiUrl("SimulatorCode", mId + "&roomDBId=" + rId + "&szone=1");
 
         Debug.Log(" simulator url : "+simUrl);
         UnityWebRequest www = UnityWebRequest.Get(simUrl);

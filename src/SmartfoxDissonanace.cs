@@ -164,7 +164,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             Debug.Log("SFS2X API version: " + sfs.Version);
             Debug.Log("Connection mode is: " + sfs.ConnectionMode);
 
-            SmartFoxConnection.Connection = sfs;
+            SmartfoxManager.instance.sfs = sfs;
 
             // Login
             ISFSObject pars = new SFSObject();
@@ -204,7 +204,7 @@ public class SmartfoxDissonanace : MonoBehaviour
     {
         EnableGui();
         Debug.Log("property count  " + sfs.MySelf.Properties.Count);
-        Global.staticMyUserId = sfs.MySelf.Id;
+        GameManager.staticMyUserId = sfs.MySelf.Id;
         myID = sfs.MySelf.Id;
 
         Debug.Log("OnLogin ");
@@ -624,7 +624,7 @@ public class SmartfoxDissonanace : MonoBehaviour
 
             if ( AvatarDataSender.Instance.p2pManager!= null)
             {
-              AvatarDataSender.Instance.p2pManager.recvAvatar(eventData);
+              AvatarDataSender.Instance.p2pManager.OnUserUdpUpdateAvatar(eventData);
             }
 
             return;

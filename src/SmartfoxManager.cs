@@ -33,6 +33,8 @@ public class SmartfoxManager : MonoBehaviour
     public event DroneAltitude onDroneAltitude;
     public event DroneRotation onDroneRotation;
     public static event Action<float, int> onDroneCommandLocal;
+    public static event Action<int, int> speedUpdateEvent = delegate { };
+    public static event Action<float, int> altitudeUpdateEvent = delegate { };
     public event UpdateTime onTimerUpdation;
     public event UpdateMapPosition onBasestationLocal;
     public event UpdateMapPosition onDroneLocal;
@@ -56,6 +58,7 @@ public class SmartfoxManager : MonoBehaviour
     public event SFSDelegate onCrosshair2d;
     public event SFSDelegate onfilterEvent;
     public event SFSDelegate ontourcocktimer;
+    public event SFSDelegate onVoteEnded;
     public static event SFSDelegate onChangeMapSize;
 
     public event DroneDelegate onSendNext;
@@ -65,6 +68,7 @@ public class SmartfoxManager : MonoBehaviour
     public event DroneDelegate onPilotPositionRefresh;
     public event DroneDelegate onAudienceStart;
     public event DroneDelegate onPlaceClose;
+    public event DroneDelegate ToggleScreen;
 
     public event Action onTakeOff = delegate { };
 
@@ -80,6 +84,10 @@ public class SmartfoxManager : MonoBehaviour
 
     public static event Action<int, string, int, int> onAddPilot = delegate { };
     public static event Action<int, string, int, int> onAddPlane = delegate { };
+    public static event Action onPilotLeaveLeft = delegate { };
+    public static event Action<int, string, int, int> SoMissionFinish = delegate { };
+    public static event Action<bool> remoteModeChanged = delegate { };
+    public static event Action<int> remoteModeUpdated = delegate { };
 
     public static event Action onSenseOff = delegate { };
     public static event Action OnRelogin = delegate { };
@@ -226,7 +234,7 @@ public class SmartfoxManager : MonoBehaviour
         SFSObject sfso = new SFSObject();
         sfso.PutInt("sid", sfs.MySelf.Id);
         sfso.PutBool("ob", GameManager.isObserver);
-        sfso.PutBool("isLeft", GameManager.seatSide == PlayRole.LEFT);
+        sfso.PutBool("isLeft", GameManager.seatSide == Side.LEFT);
         sfso.PutInt("avatarId", GameManager.tiltVideo);
 
         sfso.PutInt("pilotId", GameManager.player_id);
@@ -307,6 +315,22 @@ public class SmartfoxManager : MonoBehaviour
     public bool isTakeOff;
     public bool isControlsEnabled;
 
+    /// <summary>
+    /// This client's role as the take-off controls see it: the seat pilot drives (PILOT_PREVIEW);
+    /// every other role only watches.
+    /// </summary>
+    public UserType userType
+    {
+        get
+        {
+            if (GameManager.playerType == CrewRole.PILOT)
+            {
+                return UserType.PILOT_PREVIEW;
+            }
+            return UserType.CAMERA_OBSERVER;
+        }
+    }
+
     private float lastTilt;
     private float lastYaw;
     private float lastRoll;
@@ -362,7 +386,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             return;
         }
-        ConfigLoader.newAppMode(roomVar.GetIntValue());
+        ConfigLoader.cta(roomVar.GetIntValue());
 
     }
     private void activeMarkerMissionId()
@@ -375,7 +399,7 @@ public class SmartfoxManager : MonoBehaviour
             if (active != GameManager.activeMarkerMissionId)
             {
                 GameManager.activeMarkerMissionId = active;
-                ARMarkerManager.instance.Load();
+                ARMarkerManager.Instance.Load();
             }
         }
     }
@@ -470,6 +494,13 @@ public class SmartfoxManager : MonoBehaviour
             onAddPilot(-1, GameManager.currentPilotNick,0,GameManager.isVRPlayer);
             return;
         }
+        AvatarManager.Instance.RemoveLeftPilot(-1);
+    }
+    /// <summary>
+    /// Hides the placeholder pilot (id -1) once a crew member takes the pilot seat.
+    /// </summary>
+    public void hideplayer()
+    {
         AvatarManager.Instance.RemoveLeftPilot(-1);
     }
     public static ISFSObject storageSFSO;
@@ -731,6 +762,8 @@ public class SmartfoxManager : MonoBehaviour
         }
         SmartfoxDDARequests.instance.HandleRoomVariables(evt);
         SmartfoxDDAResponce.instance.HandleRoomVariables(evt);
+        MessageDispatcher.Instance.DispatchRoomVarChanges(evt);
+        RoomVariableRouter.Instance.DispatchRoomVarChanges(evt);
         var changedVars = (List<string>)evt.Params["changedVars"];
 
         foreach (var item in changedVars)
@@ -759,7 +792,7 @@ public class SmartfoxManager : MonoBehaviour
     }
     private void pilotLeftType()
     {
-        if(GameManager.seatSide == PlayRole.LEFT)
+        if(GameManager.seatSide == Side.LEFT)
         {
             var type = SmartfoxDDAResponce.instance.GetVariable("left_seat_pilot_type");
             if(type != null)
@@ -772,7 +805,7 @@ public class SmartfoxManager : MonoBehaviour
     }
     private void pilotRightType()
     {
-        if (GameManager.seatSide == PlayRole.RIGHT)
+        if (GameManager.seatSide == Side.RIGHT)
         {
             var type = SmartfoxDDAResponce.instance.GetVariable("right_seat_pilot_type");
             if (type != null)
@@ -798,13 +831,13 @@ public class SmartfoxManager : MonoBehaviour
                 GameManager.iAmLeft = true;
                 GameManager.shareAllCommands = true;
                 GameManager.isObserver = false;
-                GameManager.seatSide = PlayRole.LEFT;
+                GameManager.seatSide = Side.LEFT;
                 break;
             case "copilot":
                 
                 GameManager.playerType = CrewRole.COPILOT;
                 GameManager.isObserver = false;
-                GameManager.seatSide = PlayRole.RIGHT;
+                GameManager.seatSide = Side.RIGHT;
                 break;
 
             case "camera":
@@ -893,11 +926,11 @@ public class SmartfoxManager : MonoBehaviour
 
         }
         GameManager.shareAllCommands = false;
-        if (GameManager.crewIndex == 0 && GameManager.seatSide == PlayRole.LEFT)
+        if (GameManager.crewIndex == 0 && GameManager.seatSide == Side.LEFT)
         {
             GameManager.shareAllCommands = true;
         }
-        if (GameManager.crewIndex == 1 && GameManager.seatSide == PlayRole.RIGHT)
+        if (GameManager.crewIndex == 1 && GameManager.seatSide == Side.RIGHT)
         {
             GameManager.shareAllCommands = true;
         }
@@ -915,7 +948,7 @@ public class SmartfoxManager : MonoBehaviour
         SFSRoomVariable roomVar = (SFSRoomVariable)myRoom.GetVariable("isCockpit");
         IsCockpit = roomVar.GetBoolValue();
         Debug.Log("UpdateCockpit IsCockpit" + IsCockpit);
-        if (IsCockpit && !GameStateManager.instace.isLevelLoaded())
+        if (IsCockpit && !GameStateManager.instace.IsCockpit())
         {
             NowReadyCheck();
         }
@@ -1139,6 +1172,14 @@ public class SmartfoxManager : MonoBehaviour
         }
     }
 
+    public void SendOrb()
+    {
+        if (myRoom != null)
+        {
+            sfs.Send(new PublicMessageRequest("orb"));
+        }
+    }
+
     public void sendPlaceClose()
     {
 
@@ -1216,11 +1257,11 @@ public class SmartfoxManager : MonoBehaviour
             {
                 if (!GameManager.isObserver) //only for player not observer.
                 {
-                    if (GameManager.seatSide == PlayRole.LEFT)
+                    if (GameManager.seatSide == Side.LEFT)
                     {
                         UpdateLeftPilotStatus(0);
                     }
-                    else if (GameManager.seatSide == PlayRole.RIGHT)
+                    else if (GameManager.seatSide == Side.RIGHT)
                     {
                         UpdateRightPilotStatus(0);
                     }
@@ -1353,10 +1394,10 @@ public class SmartfoxManager : MonoBehaviour
 
         if (!GameManager.isObserver)
         {
-            if (GameManager.seatSide == PlayRole.LEFT)
+            if (GameManager.seatSide == Side.LEFT)
             {
                 UpdateLeftPilotStatus(1);
-            }else if (GameManager.seatSide == PlayRole.RIGHT)
+            }else if (GameManager.seatSide == Side.RIGHT)
             {
                 UpdateRightPilotStatus(1);
             }
@@ -1374,6 +1415,7 @@ public class SmartfoxManager : MonoBehaviour
         alertsstatus();
         gimbalstatus();
         StartCoroutine(LoadRoomVariables());
+        RoomVariableRouter.Instance.InvokeAllRoomVarHandlers();
         var roomVar = myRoom.GetVariable("isFullCommands");
         if(roomVar != null)
         {
@@ -1456,6 +1498,7 @@ public class SmartfoxManager : MonoBehaviour
         }
 
         sfs.Send(new PublicMessageRequest("settings_request"));
+        sfsPublicMessages.SendPendingMarkers();
         SmartfoxDDARequests.instance.SendInfo();
 
         if (GameManager.iAmLeft)
@@ -1662,6 +1705,7 @@ public class SmartfoxManager : MonoBehaviour
         }
 
         SmartfoxDDAResponce.instance.HandleApprovals(evt);
+        MessageDispatcher.Instance.DispatchCommand(evt);
 
         if (extensionFunctions.ContainsKey(cmd))
         {
@@ -1740,7 +1784,7 @@ public class SmartfoxManager : MonoBehaviour
             var data = (SFSObject)evt.Params["params"];
             if (AvatarDataSender.Instance.p2pManager != null)
             {
-                AvatarDataSender.Instance.p2pManager.HandleP2P(data);
+                AvatarDataSender.Instance.p2pManager.OnUserUdpUpdateAvatar(data);
             }
             return;
         }
@@ -1804,7 +1848,8 @@ public class SmartfoxManager : MonoBehaviour
             {
                 onBasestationLocal(current_longitude, current_latitude, current_altitude,roomID);
             }
-            if (!GameStateManager.gameState9 && onDroneAltitude != null)
+            altitudeUpdateEvent(current_altitude, roomID);
+            if (!GameStateManager.IsRobot && onDroneAltitude != null)
            {
                 onDroneAltitude((float)current_altitude);
             }
@@ -1836,6 +1881,7 @@ public class SmartfoxManager : MonoBehaviour
             {
                 onDroneCommandLocal(distaWithBasestation,roomId);
             }
+            speedUpdateEvent((int)distaWithBasestation, roomId);
         }
         if (cmd == "timer")
         {
@@ -1971,6 +2017,7 @@ public class SmartfoxManager : MonoBehaviour
         publicMessageDict["confirm_landing"] = sfsPublicMessages.ConfirmLanding;
         publicMessageDict["returnhome"] = sfsPublicMessages.HomeReturnStatus;
         publicMessageDict["boundarysettingsSync"] = sfsPublicMessages.boundarysettingsSync;
+        publicMessageDict["extrasettingsSync"] = sfsPublicMessages.extrasettingsSync;
         publicMessageDict["CrewReady"] = sfsPublicMessages.CrewReady;
     }
 
@@ -2164,7 +2211,9 @@ public class SmartfoxManager : MonoBehaviour
         }
         var data = (SFSObject)evt.Params["data"];
         var status = data.GetInt("status");
-        RacingController.instance?.gameEnd(data);
+        RacingController.instance?.OnAddMissionComplete(data);
+        User finisher = (User)evt.Params["sender"];
+        SoMissionFinish(finisher.Id, getUserName(finisher.Id), data.ContainsKey("missionTime") ? data.GetInt("missionTime") : 0, status);
         if(GameManager.isReplay)
         {
             ResetAll();
@@ -2182,7 +2231,7 @@ public class SmartfoxManager : MonoBehaviour
         GameManager.isReplay = false;
         GameManager.videoRecording = false;
         myRoom = null;
-        ARMarkerManager.instance.resetArRectBound();
+        ARMarkerManager.Instance.ResetMarkers();
         doNotCleanDestroy = true;
         if (sfs!= null)
         {
@@ -2280,6 +2329,8 @@ public class SmartfoxManager : MonoBehaviour
         {
             return;
         }
+        MessageDispatcher.Instance.DispatchMessage(evt);
+        MessageRouter.Instance.DispatchMessage(evt);
         if (message == "multi")
         {
             multiInput(evt);
@@ -2314,9 +2365,9 @@ public class SmartfoxManager : MonoBehaviour
         }
         else if (message == "gps_lla" || message == "gps_lla_hh")
         {
-            ARMarkerManager.instance.UpdateGps(evt);
+            ARMarkerManager.Instance.AddPlayerMarker(evt);
         }
-        if (sender.IsItMe && !GameConfigurations.isReplay)
+        if (sender.IsItMe && !GameManager.isReplay)
         {
             return;
         }
@@ -2340,7 +2391,7 @@ public class SmartfoxManager : MonoBehaviour
                 float duration = 1f;
                 if (data.ContainsKey("ffbDuration"))
                 {
-                    duration = SfsExtensions.GetFloatValue(data, "ffbDuration");
+                    duration = SfsHelpers.GetObjectFloat(data, "ffbDuration");
                 }
                 if (data.GetBool("isLeftHand"))
                 {
@@ -2357,7 +2408,7 @@ public class SmartfoxManager : MonoBehaviour
                 float duration = 1f;
                 if (data.ContainsKey("buzzDuration"))
                 {
-                    duration = SfsExtensions.GetFloatValue(data, "buzzDuration");
+                    duration = SfsHelpers.GetObjectFloat(data, "buzzDuration");
                 }
                 if (data.GetBool("isLeftHand"))
                 {
@@ -2377,11 +2428,11 @@ public class SmartfoxManager : MonoBehaviour
         if (message == "dronelanded" || message == "endmission")
         {
             Debug.Log("End mission");
-            GameStateManager.instace.OnMissionEnd();
+            GameStateManager.instace.missionComplete();
             isTakeOff = false;
             isControlsEnabled = false;
             SoundManager.instance.StopAll();
-            if (GameConfigurations.isReplay)
+            if (GameManager.isReplay)
             {
                 ResetAll();
             }
@@ -2452,7 +2503,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             if (RacingController.instance != null)
             {
-                RacingController.instance.RestoreShields();
+                RacingController.instance.ResetSheilds();
             }
         }
         else if (message == "warningzone")
@@ -2490,8 +2541,8 @@ public class SmartfoxManager : MonoBehaviour
                     UpdateControl();
                     return;
                 }
-                GameConfigurations.shareAllCommands = false;
-                onControlPilotChange(GameConfigurations.control);
+                GameManager.shareAllCommands = false;
+                onControlPilotChange(GameManager.crewIndex);
             }
             return;
         }
@@ -2508,7 +2559,7 @@ public class SmartfoxManager : MonoBehaviour
                 {
                     onTakeOff();
                 }
-                if (!GameConfigurations.sfsloginOnce && GameConfigurations.isPilotReady)
+                if (!GameManager.sfsloginOnce && GameManager.isPilotReady)
                 {
                     WarningMessages.Instance?.showWarningMessage(DroneEvent.Takeoff);
                 }
@@ -2639,15 +2690,15 @@ public class SmartfoxManager : MonoBehaviour
         {
             bool audioStatus = false;
             ISFSObject response = new SFSObject();
-            response.PutInt("clienttype", GameConfigurations.isObserver ? 1 : 0);
-            response.PutInt("isleftseat", GameConfigurations.isRightSeat ? 1 : 0);
-            response.PutInt("status", GameConfigurations.isPilotReady ? 1 : 0);
+            response.PutInt("clienttype", GameManager.isObserver ? 1 : 0);
+            response.PutInt("isleftseat", GameManager.iAmLeft ? 1 : 0);
+            response.PutInt("status", GameManager.isPilotReady ? 1 : 0);
             response.PutInt("audioStatus", audioStatus ? 1 : 0);
             if (CockpitLoader.instance != null)
             {
                 response.PutInt("videoStatus", CockpitLoader.instance.isVideoLoaded ? 1 : 0);
             }
-            response.PutInt("passcode", GameConfigurations.passcodeId);
+            response.PutInt("passcode", GameManager.actualPasscode);
             sfs.Send(new PublicMessageRequest("clientStatusResponse", response));
             return;
         }
@@ -2663,7 +2714,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             ISFSObject data = (SFSObject)evt.Params["data"];
             int value = data.GetInt("v");
-            int roomId = GameConfigurations.gameLevel;
+            int roomId = GameManager.GS_room_Id;
             if (data.ContainsKey("roomId"))
             {
                 roomId = data.GetInt("roomId");
@@ -2809,21 +2860,21 @@ public class SmartfoxManager : MonoBehaviour
                     }
                     if (data.GetBool("isLeft"))
                     {
-                        GameConfigurations.currentPilotNick = data.GetUtfString("name");
-                        GameConfigurations.avatarLeft = av;
-                        GameConfigurations.currentPilotId = data.GetInt("pilotId");
+                        GameManager.currentPilotNick = data.GetUtfString("name");
+                        GameManager.avatarLeft = av;
+                        GameManager.currentPilotId = data.GetInt("pilotId");
                         if (onAddPilot != null)
                         {
-                            onAddPilot(user.Id, GameConfigurations.currentPilotNick, av, avtype);
+                            onAddPilot(user.Id, GameManager.currentPilotNick, av, avtype);
                         }
                     }
                     else
                     {
-                        GameConfigurations.currentPco_pilotNick = data.GetUtfString("name");
-                        GameConfigurations.avatarRight = av;
+                        GameManager.currentPco_pilotNick = data.GetUtfString("name");
+                        GameManager.avatarRight = av;
                         if (onAddPlane != null)
                         {
-                            onAddPlane(user.Id, GameConfigurations.currentPco_pilotNick, av, avtype);
+                            onAddPlane(user.Id, GameManager.currentPco_pilotNick, av, avtype);
                         }
                     }
                     if (onPilotPositionRefresh != null)
@@ -2833,7 +2884,7 @@ public class SmartfoxManager : MonoBehaviour
                 }
             }
         }
-        if (GameConfigurations.isRightSeat)
+        if (GameManager.iAmLeft)
         {
             sfsPublicMessages.sendNext();
             PilotStateSync.instance.SendState();
@@ -2872,16 +2923,17 @@ public class SmartfoxManager : MonoBehaviour
                     }
                     if (data.GetBool("isLeft"))
                     {
-                        GameConfigurations.currentPilotNick = "";
+                        GameManager.currentPilotNick = "";
                         if (onAddPilot != null)
                         {
                             onAddPilot(user.Id, "", 0, avtype);
                         }
-                        ARMarkerManager.instance.resetArRectBound();
+                        onPilotLeaveLeft();
+                        ARMarkerManager.Instance.ResetMarkers();
                     }
                     else
                     {
-                        GameConfigurations.currentPco_pilotNick = "";
+                        GameManager.currentPco_pilotNick = "";
                         if (onAddPlane != null)
                         {
                             onAddPlane(user.Id, "", 0, avtype);
@@ -2908,7 +2960,7 @@ public class SmartfoxManager : MonoBehaviour
             return;
         }
         SFSObject sfso = new SFSObject();
-        sfso.PutInt("rId", GameConfigurations.gameLevel);
+        sfso.PutInt("rId", GameManager.GS_room_Id);
         sfso.PutInt("rNum", ringNo);
         sfso.PutInt("tm", (int)passtime);
         sendExtensionCommand(c_Unity_ring_pass_time, sfso, false);
@@ -2958,7 +3010,7 @@ public class SmartfoxManager : MonoBehaviour
     {
         if (onBasestationRotation != null)
         {
-            onBasestationRotation(rotation.x, rotation.y, rotation.z, GameConfigurations.gameLevel);
+            onBasestationRotation(rotation.x, rotation.y, rotation.z, GameManager.GS_room_Id);
         }
     }
     public void SetDronePosition(Vector3 position, int roomId)
@@ -2972,7 +3024,7 @@ public class SmartfoxManager : MonoBehaviour
     {
         if (onDroneRotationLocal != null)
         {
-            onDroneRotationLocal(rotation.x, rotation.y, rotation.z, GameConfigurations.gameLevel);
+            onDroneRotationLocal(rotation.x, rotation.y, rotation.z, GameManager.GS_room_Id);
         }
     }
 

@@ -326,8 +326,8 @@ public class SoundManager : MonoBehaviour
     public void PlayEffect(AudioClip clip, bool canOverlap = true)
     {
 
-        // Only this method checks AppSettings.IS_SOUND; the other Play methods ignore it.
-        if (!AppSettings.IS_SOUND)
+        // Only this method checks GameManager.soundEnabled; the other Play methods ignore it.
+        if (!GameManager.soundEnabled)
         {
             return;
         }

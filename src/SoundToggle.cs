@@ -17,7 +17,7 @@ public class SoundToggle : Button3D
         Debug.Log(" awake button toggle");
         audioSource = GetComponent<AudioSource>();
         UpdateLook();
-        Gaze(false);
+        SetGaze(false);
 
     }
 
@@ -43,7 +43,7 @@ public class SoundToggle : Button3D
             myMaterial = offObject.GetComponent<Renderer>().material;
 
         // Reapplies the gaze state so the newly selected material gets the current highlight.
-        Gaze(isGazed);
+        SetGaze(isGazed);
     }
 
     #endregion UNITY_METHODS
@@ -66,7 +66,7 @@ public class SoundToggle : Button3D
         offObject.SetActive(!isOn);
     }
 
-    public override void Action()
+    public override void SendButtonClick()
     {
     }
 

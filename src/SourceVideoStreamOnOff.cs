@@ -21,20 +21,20 @@ public class SourceVideoStreamOnOff : MonoBehaviour
     void Start()
     {
         // The listener is added only for non-engineers; the check in OnClick guards the same rule.
-        if (!AppSession.engineer)
+        if (!GameManager.engineer)
         {
             button.onClick.AddListener(OnClick);
         }
         // Incoming updates from any member overwrite the local state; s is 1 for on and anything
         // else for off.
-        Network.mysmartFox.imp.AddEventListener("start_stop_stream", OnStreamChange);
+        Network.MessageDispatcher.Instance.AddMessageListener("start_stop_stream", OnStreamChange);
     }
 
     
 
     void OnClick()
     {
-        if (AppSession.engineer)
+        if (GameManager.engineer)
         {
             return;
         }
@@ -45,7 +45,7 @@ public class SourceVideoStreamOnOff : MonoBehaviour
         SFSObject data = new SFSObject();
         data.PutInt("s",streamOn?1:0);
         Debug.Log("stream on/off");
-        Network.mysmartFox.imp.SendExtensionResponse("start_stop_stream", data);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("start_stop_stream", data);
     }
 
     void OnStreamChange(BaseEvent evt)

@@ -21,9 +21,9 @@ public class SpeedDisplay : MonoBehaviour
 
     public void OnDroneSpeed(float velocity, int direction)
     {
-        if (Portrait.imperial_units)
+        if (GameManager.isMetric)
         {
-            // With imperial_units set the value is multiplied by 1.60934, so 60 becomes 96.
+            // With isMetric set the value is multiplied by 1.60934, so 60 becomes 96.
             // Otherwise it is shown unchanged.
             velocity = velocity * 1.60934f;
         }
@@ -33,7 +33,7 @@ public class SpeedDisplay : MonoBehaviour
 
     void OnUnitsUpdated()
     {
-        if (Portrait.imperial_units)
+        if (GameManager.isMetric)
         {
             // The label follows the same flag as the conversion in OnDroneSpeed.
             speedUnits.text = "KPH";

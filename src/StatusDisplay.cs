@@ -12,12 +12,12 @@ public class StatusDisplay : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        Network.OnSetCtrlStatus += Network_OnSetCtrlStatus;
+        Network.RobotTelemetryHandler.StatusReceived += Network_OnSetCtrlStatus;
     }
 
     void OnDestroy()
     {
-        Network.OnSetCtrlStatus -= Network_OnSetCtrlStatus;
+        Network.RobotTelemetryHandler.StatusReceived -= Network_OnSetCtrlStatus;
     }
 
     void Network_OnSetCtrlStatus(ISFSObject obj)

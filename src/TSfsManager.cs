@@ -41,7 +41,7 @@ public class TSfsManager
         if (SmartfoxManager.instance.myRoom != null)
         {
             ISFSObject param = new SFSObject();
-            param.PutUtfString("name", SmartfoxGameProperties.myName);
+            param.PutUtfString("name", GameManager.pilotName);
             param.PutDouble("lat", lat);
             param.PutDouble("lng", lng);
             param.PutInt("uId", SmartfoxManager.instance.sfs.MySelf.Id);
@@ -202,7 +202,13 @@ public class TSfsManager
       
         // Removal passes zero coordinates, which listeners must not treat as a real location.
         OnRefPointChange?.Invoke(false,0,0);
+        OnRefPointSetChange?.Invoke(false);
     }
+
+    /// <summary>
+    /// Only whether a reference point is set, for listeners that do not need its coordinates.
+    /// </summary>
+    public static event Action<bool> OnRefPointSetChange = (isSet) => { };
     public void RefPoint(BaseEvent evt)
     {
       
@@ -214,6 +220,7 @@ public class TSfsManager
         double lat = param.GetDouble("lat");
 
         OnRefPointChange?.Invoke(true, lng, lat);
+        OnRefPointSetChange?.Invoke(true);
     }
 
 
@@ -397,7 +404,7 @@ public class TSfsManager
         User sender = (User)evt.Params["sender"];
         // In single-player mode the echo of our own scan request is dropped; in multiplayer the
         // sender also starts the mission from its own echo.
-        if (!SmartfoxGameProperties.multiplayer && sender.IsItMe)
+        if (!GameManager.isMultiplayer && sender.IsItMe)
             return;
 
         SFSObject param = (SFSObject)evt.Params["data"];
@@ -406,7 +413,7 @@ public class TSfsManager
 
         string scanReq = param.GetUtfString("scanMode");
         int sMission = param.GetInt("mId");
-        int roomId = SmartfoxGameProperties.roomId;
+        int roomId = GameManager.GS_room_Id;
 
         // roomId falls back to the local room when the message omits it, so older senders without
         // the key still target the current room.
@@ -493,6 +500,19 @@ public class TSfsManager
 
 
         OnStreamStopStatus?.Invoke(s, roomId);
+    }
+
+    public static event Action<int, int> OnMultiAutopilotStatus = (s, id) => { };
+    /// <summary>
+    /// Auto-pilot state of one drone room ("multi_autopilot"), with the same fields as the other
+    /// multi-drone status messages.
+    /// </summary>
+    public void multi_auoipilot(BaseEvent evt)
+    {
+        SFSObject param = (SFSObject)evt.Params["data"];
+        int s = param.GetInt("s");
+        int roomId = param.GetInt("roomId");
+        OnMultiAutopilotStatus?.Invoke(s, roomId);
     }
 
     public static event Action<bool> OnMediaRequestStatus = (s) => { };
@@ -606,6 +626,30 @@ public class TSfsManager
     }
     #endregion
 
+    #region WindWarning
+    public static event Action OnWindWarning = () => { };
+    public static ISFSObject WindWarningData = null;
+    public void windwarning(BaseEvent evt)
+    {
+        // Kept statically like the weather report, so a late reader still finds the last level.
+        WindWarningData = (SFSObject)evt.Params["data"];
+        OnWindWarning();
+    }
+    #endregion
+
+    #region Settings sync
+    public static event Action<ISFSObject> onBoundarySyncReceived = (param) => { };
+    public static event Action<ISFSObject> onExtraSettingsSyncReceived = (param) => { };
+    public void boundarysettingsSync(BaseEvent evt)
+    {
+        onBoundarySyncReceived?.Invoke((SFSObject)evt.Params["data"]);
+    }
+    public void extrasettingsSync(BaseEvent evt)
+    {
+        onExtraSettingsSyncReceived?.Invoke((SFSObject)evt.Params["data"]);
+    }
+    #endregion
+
     #region LandingConfirm 
     public static event Action OnLandingConfirm = () => { }; //landing confirm event
     public void ConfirmLanding(BaseEvent evt)
@@ -659,8 +703,11 @@ public class TSfsManager
         ISFSObject param = (SFSObject)evt.Params["data"];
         // Invoked without a null check, relying on the empty default handler.
         OnMissionStatus(param);
+        OnMultiMissionStatus?.Invoke(param.GetInt("s"), param.GetInt("roomId"));
 
     }
+
+    public static event Action<int, int> OnMultiMissionStatus = (s, id) => { };
 
     public void WeaponStatus(BaseEvent evt)
     {
@@ -674,6 +721,19 @@ public class TSfsManager
     {
         OnCrewReady?.Invoke();
     }
+
+    /// <summary>
+    /// Tells the others in the room to move on ("sendNext"); they raise SmartfoxManager.onSendNext.
+    /// </summary>
+    public void sendNext()
+    {
+        if (SmartfoxManager.instance.myRoom == null)
+            return;
+
+        SmartfoxManager.instance.sfs.Send(new PublicMessageRequest("sendNext"));
+    }
+
+    public static event Action OnPreviewTextureDownloaded = () => { };
     
 
     #endregion
@@ -686,39 +746,39 @@ public class TSfsManager
     /// <summary>
     /// Serializes a marker with the same keys that ParseGameMarker reads, plus position.
     /// </summary>
-    private ISFSObject GetGameMarkerData(GameMarker g)
+    private ISFSObject GetGameMarkerData(MarkerInfo g)
     {
         ISFSObject param = new SFSObject();
 
-        param.PutInt("id", g.id);
-        param.PutUtfString("name", g.cardName);
-        param.PutDouble("lon", g.lon);
-        param.PutDouble("lat", g.lat);
-        param.PutFloat("px", g.position.x);
-        param.PutFloat("py", g.position.y);
-        param.PutFloat("pz", g.position.z);
-        param.PutInt("type", g.markerType);
-        param.PutInt("sid", g.sId);
+        param.PutInt("id", g.ID);
+        param.PutUtfString("name", g.placeName);
+        param.PutDouble("lon", g.long_italuge);
+        param.PutDouble("lat", g.lat_itatuge);
+        param.PutFloat("px", g.pos.x);
+        param.PutFloat("py", g.pos.y);
+        param.PutFloat("pz", g.pos.z);
+        param.PutInt("type", g.type);
+        param.PutInt("sid", g.sfsId);
 
         return param;
     }
 
-    private GameMarker ParseGameMarker(ISFSObject param)
+    private MarkerInfo ParseGameMarker(ISFSObject param)
     {
         // Position (px/py/pz) is written by GetGameMarkerData but not read back here, so a
         // received marker never carries the sender's local position.
-        return new GameMarker
+        return new MarkerInfo
         {
-            id = param.GetInt("id"),
-            cardName = param.GetUtfString("name"),
-            lon = param.GetDouble("lon"),
-            lat = param.GetDouble("lat"),
-            markerType = param.GetInt("type"),
-            sId = param.GetInt("sid")
+            ID = param.GetInt("id"),
+            placeName = param.GetUtfString("name"),
+            long_italuge = param.GetDouble("lon"),
+            lat_itatuge = param.GetDouble("lat"),
+            type = param.GetInt("type"),
+            sfsId = param.GetInt("sid")
         };
     }
 
-    public void addMarker(GameMarker g)
+    public void addMarker(MarkerInfo g)
     {
         if (SmartfoxManager.instance.myRoom == null)
             return;
@@ -733,7 +793,7 @@ public class TSfsManager
         if (((User)evt.Params["sender"]).Id == SmartfoxManager.instance.sfs.MySelf.Id)
             return;
         ISFSObject param = (SFSObject)evt.Params["data"];
-        ARMarkerManager.instance.addNewMarker(ParseGameMarker(param));
+        ARMarkerManager.Instance.GetMarkSfsEvent(ParseGameMarker(param));
     }
 
     public void removeMarker(int id)
@@ -751,7 +811,7 @@ public class TSfsManager
     public void RemoveMarker(BaseEvent evt)
     {
         int id = (evt.Params["data"] as SFSObject).GetInt("id");
-        ARMarkerManager.instance.removeMarker(id);
+        ARMarkerManager.Instance.RemoveMarkerLocal(id);
     }
 
     public void GetAllMarkers()
@@ -771,15 +831,15 @@ public class TSfsManager
     public void SendAllMarkers()
     {
         // Returning early means a client with no markers never answers a marker request.
-        if (ARMarkerManager.instance.gameMarkers.Count == 0)
+        if (ARMarkerManager.Instance.GetGPSMarkers.Count == 0)
         {
             return;
         }
         ISFSArray param = new SFSArray();
 
-        foreach (GameMarker m in ARMarkerManager.instance.gameMarkers.Values)
+        foreach (MarkerInfo m in ARMarkerManager.Instance.GetGPSMarkers.Values)
         {
-            // Markers are serialized in the order the values of ARMarkerManager.gameMarkers are
+            // Markers are serialized in the order the values of ARMarkerManager.GetGPSMarkers are
             // enumerated; an empty collection sends nothing, so remote clients never receive an
             // empty "AllMarkers" through this method.
             param.AddSFSObject(GetGameMarkerData(m));
@@ -805,20 +865,20 @@ public class TSfsManager
             // An explicitly empty "markers" array clears every local marker; a non-empty array is
             // only added on top of the existing markers and never removes ones missing from it.
             if (param.Size() == 0)
-                ARMarkerManager.instance.ClearAllMarkers();
+                ARMarkerManager.Instance.ResetMarkers();
 
             for (int i = 0; i < param.Size(); i++)
             {
                 ISFSObject gameMarkerObj = param.GetSFSObject(i);
 
-                ARMarkerManager.instance.addNewMarker(ParseGameMarker(gameMarkerObj));
+                ARMarkerManager.Instance.GetMarkSfsEvent(ParseGameMarker(gameMarkerObj));
             }
         }
     }
     #endregion
 
     #region Destination flying 
-    public void addDest(GameMarker g)
+    public void addDest(MarkerInfo g)
     {
         if (SmartfoxManager.instance.myRoom == null)
             return;
@@ -831,10 +891,10 @@ public class TSfsManager
     {
         // Destination add and remove messages are acted on only by the stick controller client;
         // other clients ignore them.
-        if (SmartfoxGameProperties.isStickController)
+        if (GameManager.shareAllCommands)
         {
             ISFSObject param = (SFSObject)evt.Params["data"];
-            ARMarkerManager.instance.addNewDest(ParseGameMarker(param));
+            ARMarkerManager.Instance.AddLocalMakerUdp(ParseGameMarker(param));
         }
     }
     public void removeDest(int id)
@@ -845,12 +905,12 @@ public class TSfsManager
     }
     public void RemoveDest(BaseEvent evt)
     {
-        if (SmartfoxGameProperties.isStickController)
+        if (GameManager.shareAllCommands)
         {
             int id = (evt.Params["data"] as SFSObject).GetInt("id");
             // Destination removal calls RemoveMarker, while RemoveMarker(BaseEvent) uses the
             // lowercase removeMarker.
-            ARMarkerManager.instance.RemoveMarker(id);
+            ARMarkerManager.Instance.RemoveMarker(id);
         }
     }
 
@@ -871,27 +931,27 @@ public class TSfsManager
         if (param.ContainsKey("isFixed"))
             isFixed = param.GetBool("isFixed");
 
-        ARMarkerManager.instance.SelectDest(param.GetInt("id"), isFixed);
+        ARMarkerManager.Instance.SlectMarkerLocal(param.GetInt("id"), isFixed);
     }
     #endregion
 
     #region AutoFly
-    public void sendAutoFlyPoint(GameMarker d)
+    public void sendAutoFlyPoint(MarkerInfo d)
     {
         ISFSObject param = new SFSObject();
 
-        param.PutDouble("lng", d.lon);
-        param.PutDouble("lat", d.lat);
+        param.PutDouble("lng", d.long_italuge);
+        param.PutDouble("lat", d.lat_itatuge);
 
         // markerType 2 maps to type 0 and every other markerType maps to type 1, so a marker is
         // treated as a followed target unless it is exactly type 2.
-        int t = d.markerType == 2 ? 0 : 1; //Type of control dest marker //0 - default position, 1 - followed target
+        int t = d.type == 2 ? 0 : 1; //Type of control dest marker //0 - default position, 1 - followed target
         param.PutInt("type", t);
 
         // uId is sent only for the followed-target case; for type 0 the receiver gets no "uId"
         // key.
         if (t == 1) //trg Id
-            param.PutInt("uId", d.sId);
+            param.PutInt("uId", d.sfsId);
 
         SmartfoxManager.instance.sfs.Send(new PublicMessageRequest("dest_points", param));
     }
@@ -899,6 +959,37 @@ public class TSfsManager
     {
         SmartfoxManager.instance.sfs.Send(new PublicMessageRequest("dest_cancel"));
 
+    }
+    #endregion
+
+    #region Pending markers
+    // Markers added or removed while not connected wait here until SendPendingMarkers, which
+    // SmartfoxManager calls when a room is joined.
+    private readonly System.Collections.Generic.List<MarkerInfo> pendingMarkers = new System.Collections.Generic.List<MarkerInfo>();
+    private readonly System.Collections.Generic.List<int> pendingRemovedMarkers = new System.Collections.Generic.List<int>();
+
+    public void LocalPendMarker(MarkerInfo marker)
+    {
+        pendingMarkers.Add(marker);
+    }
+
+    public void LocalPendRemoveMarker(int id)
+    {
+        pendingRemovedMarkers.Add(id);
+    }
+
+    public void SendPendingMarkers()
+    {
+        foreach (MarkerInfo marker in pendingMarkers)
+        {
+            addMarker(marker);
+        }
+        foreach (int id in pendingRemovedMarkers)
+        {
+            removeMarker(id);
+        }
+        pendingMarkers.Clear();
+        pendingRemovedMarkers.Clear();
     }
     #endregion
 

@@ -39,7 +39,7 @@ public class TabControl : MonoBehaviour
         // OnEnable can run before Start, so initialisation is guarded here as well.
         if (!isInit)
             Init();
-        GameStateManager.instace.SetSelectedObject(tabs[selected].gameObject);
+        GameStateManager.instace.selectButton(tabs[selected].gameObject);
     }
 
     //This method is Init whole tab-list.(All Tab SetActive(False))

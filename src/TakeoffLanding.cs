@@ -55,9 +55,9 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
     void Start()
     {
         image = GetComponent<Image>();
-        Debug.Log("Takeoff  " + GameStateManager.isRacingMode.ToString() + SmartfoxManager.instance.userType.ToString());
-        if (GameStateManager.isRacingMode ||
-            SmartfoxManager.instance.userType == SmartfoxManager.UserType.CAMERA_OBSERVER)
+        Debug.Log("Takeoff  " + GameStateManager.IsMission.ToString() + SmartfoxManager.instance.userType.ToString());
+        if (GameStateManager.IsMission ||
+            SmartfoxManager.instance.userType == UserType.CAMERA_OBSERVER)
         {
             DisableTakeoff();
         }
@@ -82,7 +82,7 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
             SetTakeOffLandBtn();
         }
 
-        if(SmartfoxManager.instance.isV360)
+        if(GameManager.ActiveStream360)
         {
             gameObject.SetActive(false);
         }
@@ -96,11 +96,11 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
         }
 
         // Pilot preview re-enables on each enable, and racing mode disables.
-        if (SmartfoxManager.instance.userType == SmartfoxManager.UserType.PILOT_PREVIEW)
+        if (SmartfoxManager.instance.userType == UserType.PILOT_PREVIEW)
         {
             EnableTakeoff();
         }
-        else if (GameStateManager.isRacingMode)
+        else if (GameStateManager.IsMission)
         {
             DisableTakeoff();
         }
@@ -145,14 +145,14 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
 
     public void OnClicked()
     {
-        Debug.Log("Land clicked " + btnEnabled.ToString() + "  " + GameStateManager.isRacingMode.ToString() + "    " + GameStateManager.isRacingMode.ToString());
+        Debug.Log("Land clicked " + btnEnabled.ToString() + "  " + GameStateManager.IsMission.ToString() + "    " + GameStateManager.IsMission.ToString());
         if (!btnEnabled)
         {
             return;
         }
         // Only pilot preview sends commands; the button is then disabled until a server event
         // enables it again.
-        if(SmartfoxManager.instance.userType == SmartfoxManager.UserType.PILOT_PREVIEW)
+        if(SmartfoxManager.instance.userType == UserType.PILOT_PREVIEW)
         {
             SoundManager.instance.PlayButtonClick();
             DisableTakeoff();
@@ -162,7 +162,7 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
                     SmartfoxManager.instance.sendGameCommand("t1");
                     // The takeoff voice cue plays only when the loaded config's start message is
                     // "takeoff".
-                    if (ConfigLoader.isLoaded && ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
+                    if (ConfigLoader.bcxy && ConfigLoader.configData["messages"]["startmessage"].str == "takeoff")
                         SoundManager.instance.PlayEffect(takeoffClip, true);
                     break;
                 case TakeOffLandState.Home:
@@ -170,7 +170,7 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
                     // sent directly.
                     if(RacingController.instance != null)
 					{
-                        RacingController.instance.TriggerReturnHome(2);
+                        RacingController.instance.SendMissionComplete(2);
                     }
                     else
 					{
@@ -251,7 +251,7 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, ISubmitHandler, IDe
     /// </summary>
     void EnableTakeoff()
     {
-        if (!GameStateManager.isRacingMode)
+        if (!GameStateManager.IsMission)
         {
             btnEnabled = true;
             image.color = normalColor;

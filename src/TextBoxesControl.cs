@@ -9,19 +9,19 @@ public class TextBoxesControl : MonoBehaviour
 {
     [SerializeField] TextBoxDisplay textboxPrefab;
 
-    Network.TextBoxNetworkClient client;
+    Network.TextboxesHandler client;
 
     Dictionary<string, TextBoxDisplay> boxes = new Dictionary<string, TextBoxDisplay>();
 
     // Start is called before the first frame update
     void Start()
     {
-        client = Network.NetworkManager.instance.GetNetworkClient<Network.TextBoxNetworkClient>();
-        client.onRoomStateUpdated += OnRoomVariableUpdated;
+        client = (Network.TextboxesHandler)Network.RoomVariableRouter.Instance.GetHandler<Network.TextboxesHandler>();
+        client.TextboxesUpdated += OnRoomVariableUpdated;
        
 
         // Applies state that arrived before this Start, since only later changes raise the event.
-        if (client.roomState != null)
+        if (client.Textboxes != null)
         {
             OnRoomVariableUpdated();
         }
@@ -30,7 +30,7 @@ public class TextBoxesControl : MonoBehaviour
 
     private void OnDestroy()
     {
-        client.onRoomStateUpdated -= OnRoomVariableUpdated;
+        client.TextboxesUpdated -= OnRoomVariableUpdated;
        
     }
 
@@ -40,14 +40,14 @@ public class TextBoxesControl : MonoBehaviour
         // The T key asks the client to update state, a debug trigger.
         if (Input.GetKeyUp(KeyCode.T))
         {
-            client.UpdateState();
+            client.SendTextboxes();
         }
        
     }
 
     void OnRoomVariableUpdated()
     {
-        ISFSArray textboxes = client.roomState.GetSFSArray("texts");
+        ISFSArray textboxes = client.Textboxes.GetSFSArray("texts");
 
 
         if (textboxes == null)
@@ -86,19 +86,19 @@ public class TextBoxesControl : MonoBehaviour
     {
         
         string text = state.GetUtfString("text");
-        float textScale = NetworkUtils.GetFloatObject(state, "scale");
+        float textScale = SfsHelpers.GetObjectFloat(state, "scale");
         component.UpdateTextBox(text, textScale);
 
         bool isEnabled = state.GetBool("enabled");
         component.gameObject.SetActive(isEnabled);
 
         ISFSArray arr = state.GetSFSArray("position");
-        float x = NetworkUtils.GetFloatArray(arr, 0);
-        float y = NetworkUtils.GetFloatArray(arr, 1);
-        float z = NetworkUtils.GetFloatArray(arr, 2);
+        float x = SfsHelpers.GetFloat(arr, 0);
+        float y = SfsHelpers.GetFloat(arr, 1);
+        float z = SfsHelpers.GetFloat(arr, 2);
 
         // Server y is raised by 1.5 units in local space.
-        component.transform.localPosition = NetworkUtils.CreateVectorFloat(x, 1.5f + y, z);
+        component.transform.localPosition = SfsHelpers.CreateVectorFloat(x, 1.5f + y, z);
 
         if (state.GetBool("lookAt"))
         {
@@ -109,9 +109,9 @@ public class TextBoxesControl : MonoBehaviour
         {
             ISFSArray arr2 = state.GetSFSArray("rotation");
 
-            float rx = NetworkUtils.GetFloatArray(arr2, 0);
-            float ry = NetworkUtils.GetFloatArray(arr2, 1);
-            float rz = NetworkUtils.GetFloatArray(arr2, 2);
+            float rx = SfsHelpers.GetFloat(arr2, 0);
+            float ry = SfsHelpers.GetFloat(arr2, 1);
+            float rz = SfsHelpers.GetFloat(arr2, 2);
 
             component.transform.localEulerAngles = new Vector3(rx, ry, rz);
         }

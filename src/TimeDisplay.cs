@@ -31,14 +31,14 @@ public class TimeDisplay : MonoBehaviour
         serverTimer = seconds;
         // Example: missionTime 600 and 130 seconds elapsed shows 7:50; it goes negative once time
         // runs out.
-        float missionTimer = GlobalConfig.currentMission.missionTime - serverTimer;
+        float missionTimer = GameManager.selectedMission.missionTimeLimit - serverTimer;
         minutes = (int)missionTimer / 60;
         secondsRest = (int)missionTimer % 60;
         missiontimeText.text = string.Format("{0:0}:{1:00}", minutes, secondsRest);
         // Observer sessions never end the mission from this client.
-        if (!GlobalConfig.isObserverSessionMode && seconds <= 0)
+        if (!GameManager.isObserver && seconds <= 0)
         {
-           Mediator.instance.Get<M_MissionEnded>(new M_MissionEnded());
+           EventBus.Instance.Publish<M_MissionEnded>(new M_MissionEnded());
         }
     }
 }

@@ -67,7 +67,7 @@ public class TourInteractiveEvents : MonoBehaviour
         // Voting starts locked and opens only when the onDroneDocked event fires.
         HideVotingButtons();
         selectedTransform.gameObject.SetActive(false);
-        userNameText.text = AppSettings.twitchUserName;
+        userNameText.text = GameManager.pilotName;
     }
 
     void OnDisable()
@@ -183,9 +183,9 @@ public class TourInteractiveEvents : MonoBehaviour
     public void HandRaiseClicked()
     {
         ISFSObject objOut = new SFSObject();
-        objOut.PutInt("rId", AppSettings.SelectedRaceId);
+        objOut.PutInt("rId", GameManager.GS_room_Id);
         objOut.PutInt("sessionId", Network.MessageDispatcher.Instance.GetControllerSessionId());
-        objOut.PutUtfString("code", AppSettings.userConnectCode);
+        objOut.PutUtfString("code", GameManager.currentPasscode);
         if (!isHandRaised)
         {
             handImage.sprite = handOffSprite;
@@ -211,9 +211,9 @@ public class TourInteractiveEvents : MonoBehaviour
         ISFSObject objOut = new SFSObject();
 
         ISFSObject twitchAction = new SFSObject();
-        twitchAction.PutUtfString("twN", AppSettings.twitchUserName);
+        twitchAction.PutUtfString("twN", GameManager.pilotName);
         twitchAction.PutUtfString("twA", "PublicObserver");
-        twitchAction.PutInt("srId", AppSettings.SelectedRaceId);
+        twitchAction.PutInt("srId", GameManager.GS_room_Id);
         // The stops go out as "tour1" through "tour5".
         twitchAction.PutUtfString("ret", "tour" + i.ToString());
 
@@ -242,9 +242,9 @@ public class TourInteractiveEvents : MonoBehaviour
         ISFSObject objOut = new SFSObject();
 
         ISFSObject twitchAction = new SFSObject();
-        twitchAction.PutUtfString("twN", AppSettings.twitchUserName);
+        twitchAction.PutUtfString("twN", GameManager.pilotName);
         twitchAction.PutUtfString("twA", "PublicObserver");
-        twitchAction.PutInt("srId", AppSettings.SelectedRaceId);
+        twitchAction.PutInt("srId", GameManager.GS_room_Id);
         twitchAction.PutUtfString("ret", raceEvent);
 
         objOut.PutSFSObject("requestData", twitchAction);

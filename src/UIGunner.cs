@@ -56,7 +56,7 @@ public class UIGunner : MonoBehaviour
     {
         // Unit labels are refreshed each time the panel is enabled, so a change to isMetric shows
         // on the next enable.
-        if (GameStateManager.instace.isMetric)
+        if (GameManager.isMetric)
         {
             speedUnits.text = "km/hr";
             AltitudeUnits.text = "meters";

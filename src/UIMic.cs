@@ -36,7 +36,7 @@ public class UIMic : MonoBehaviour, ISelectHandler, IDeselectHandler
 
         // Observers who are not communicators, and everyone in PUBLIC_OBSERVER mode, get a
         // non-interactive button.
-        if ((GameStateManager.instace.isObserver && !GameStateManager.instace.isCommunicator) || GameStateManager.instace.netSettings.gameMode == NetworkSettings.GameMode.PUBLIC_OBSERVER)
+        if ((GameManager.isObserver && !GameManager.canSpeak) || GameManager.playerType == NetworkSettings.GameMode.PUBLIC_OBSERVER)
         {
 			GetComponent<Button>().interactable = false;
 			if ( disableObject != null )
@@ -60,7 +60,7 @@ public class UIMic : MonoBehaviour, ISelectHandler, IDeselectHandler
 	public void OnMicButtonCliecked()
 	{
 		// The flag is flipped before the event so every listener reads the new state.
-		GameStateManager.instace.isMicOn = !GameStateManager.instace.isMicOn;
+		GameManager.isVoiceOn = !GameManager.isVoiceOn;
 		OnClickUpdateMicState();
 	}
 
@@ -74,7 +74,7 @@ public class UIMic : MonoBehaviour, ISelectHandler, IDeselectHandler
 
 		// This check looks only at isCommunicator, so a communicator in PUBLIC_OBSERVER mode
 		// becomes interactive here.
-		if ( !GameStateManager.instace.isCommunicator )
+		if ( !GameManager.canSpeak )
 		{
 			GetComponent<Button>().interactable = false;
 			if ( disableObject != null )
@@ -90,7 +90,7 @@ public class UIMic : MonoBehaviour, ISelectHandler, IDeselectHandler
 
 	void OnUpdateMicSprite()
 	{
-		if ( GameStateManager.instace.isMicOn )
+		if ( GameManager.isVoiceOn )
 		{
 			image.sprite = micOnSprite;
 		}
@@ -101,7 +101,7 @@ public class UIMic : MonoBehaviour, ISelectHandler, IDeselectHandler
 
 	void OnUpdateMicSelectedSprite()
 	{
-		if ( GameStateManager.instace.isMicOn )
+		if ( GameManager.isVoiceOn )
 		{
 			image.sprite = micOnSelectedSprite;
 		}

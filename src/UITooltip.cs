@@ -16,8 +16,8 @@ public class UITooltip : MonoBehaviour
         {
             trigger = transform.parent.gameObject.AddComponent<EventTrigger>();
         }
-        trigger.triggers.Add(Utility.SetEventListener(EventTriggerType.PointerEnter, OnHover));
-        trigger.triggers.Add(Utility.SetEventListener(EventTriggerType.PointerExit, OnHoverExit));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerEnter, OnHover));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerExit, OnHoverExit));
 
         tooltipObject = transform.GetChild(0).gameObject;
         tooltipObject.SetActive(false);

@@ -28,6 +28,10 @@ public class UserData
     /// </summary>
     public event Action<UserData> onDataChanged = delegate { };
     public UserDataPara dataPara = new UserDataPara();
+    /// <summary>
+    /// The user's last avatar pose packet ("$Udp.av"), as AvatarUpdate parses it.
+    /// </summary>
+    public AvatarUpdateData avatarUpdate = new AvatarUpdateData();
 
     public event Action onUserCleared = delegate { };
     public bool onlyMainAvatar = true;
@@ -44,7 +48,7 @@ public class UserDataPara
     public Vector3 leftHandPos;
     public Quaternion leftHandRot;
     public int voiceAmplitudeInt;
-    public ControllerType currentRightController;
+    public HeadsetModel currentRightController;
     public float waveTime;
     public Vector3 forward;
     public float prefabId;

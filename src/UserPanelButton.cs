@@ -14,7 +14,7 @@ public class UserPanelButton : UnityEngine.MonoBehaviour
 
     private void Start()
     {
-        if (!DroneSettings.isObserverSeat)
+        if (!GameManager.isObserver)
         {
             GetComponent<Button>().onClick.AddListener(delegate { OnButtonClicked(); });
         }

@@ -61,12 +61,12 @@ public class VRInputTest : MonoBehaviour
 
         // A left trigger press returns early, so the right trigger is not checked in the same
         // poll.
-        if(XRManager.Instance.LeftHandIndexDown(XRManager.ControllerButton.PrimaryIndexTrigger)){
+        if(XRManager.Instance.GetButtonDown(XRManager.ControllerButton.PrimaryIndexTrigger)){
             Debug.Log("left down");
             return;
         }
 
-        if(XRManager.Instance.RightHandIndexDown(XRManager.ControllerButton.PrimaryIndexTrigger)){
+        if(XRManager.Instance.GetRightButtonDown(XRManager.ControllerButton.PrimaryIndexTrigger)){
             Debug.Log("right down");
         }
     }

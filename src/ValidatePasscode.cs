@@ -22,17 +22,17 @@ public class ValidatePasscode : MonoBehaviour
     void OnApplicationFocus(bool hasFocus)
     {
         Debug.Log("Validate passcode");
-        StartCoroutine(ValidateServer(AppSettings.passcode));
+        StartCoroutine(ValidateServer(GameManager.currentPasscode));
     }
 
     void OnApplicationPause(bool pauseStatus)
     {
-        StartCoroutine(ValidateServer(AppSettings.passcode));
+        StartCoroutine(ValidateServer(GameManager.currentPasscode));
     }
 
     IEnumerator ValidateServer(string passcode)
     {
-        AppSettings.passcode = passcode;
+        GameManager.currentPasscode = passcode;
 
         string url = "http://drone.zenbemex.example/admin/api.php?action=passcode&code=" + UnityWebRequest.EscapeURL(passcode ?? string.Empty);
 

@@ -61,7 +61,7 @@ public class ValueChange : MonoBehaviour
 
     public void ValueIncresePressed()
     {
-        if(GameStateManager.isRacingMode)
+        if(GameStateManager.IsMission)
         {
             return;
         }
@@ -71,7 +71,7 @@ public class ValueChange : MonoBehaviour
 
     public void ValueIncreseRelease()
     {
-        if (GameStateManager.isRacingMode)
+        if (GameStateManager.IsMission)
         {
             return;
         }
@@ -81,7 +81,7 @@ public class ValueChange : MonoBehaviour
 
     public void ValuenDecreasePressed()
     {
-        if (GameStateManager.isRacingMode)
+        if (GameStateManager.IsMission)
         {
             return;
         }
@@ -91,7 +91,7 @@ public class ValueChange : MonoBehaviour
 
     public void ValuenDecreaseRelease()
     {
-        if (GameStateManager.isRacingMode)
+        if (GameStateManager.IsMission)
         {
             return;
         }

@@ -25,8 +25,8 @@ public class VibrationSettings : MonoBehaviour
         EventTrigger trigger = sliderObject.AddComponent<EventTrigger>();
         // Only a user press sets the flag, so setting the slider value in code is not sent back
         // out to the session.
-        trigger.triggers.Add(EventTriggerHelper.CreateEntry(EventTriggerType.PointerDown, () => OnClicked()));
-        trigger.triggers.Add(EventTriggerHelper.CreateEntry(EventTriggerType.Submit, () => OnClicked()));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerDown, () => OnClicked()));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.Submit, () => OnClicked()));
 
 
         mSlider = sliderObject.GetComponent<Slider>();
@@ -34,7 +34,7 @@ public class VibrationSettings : MonoBehaviour
         vibrateValueChange(vibrationStrenth);
         mSlider.onValueChanged.AddListener(delegate { VibrateValueChangeOnDrop(mSlider.value); });
 
-        Network.mysmartFox.imp.AddEventListener("vibration_setting", OnVibrateSettingsUpdate);
+        Network.MessageDispatcher.Instance.AddMessageListener("vibration_setting", OnVibrateSettingsUpdate);
 
     }
 
@@ -57,7 +57,7 @@ public class VibrationSettings : MonoBehaviour
             vibrateValueChange(val);
             SFSObject sfso = new SFSObject();
             sfso.PutFloat("val", val);
-            Network.mysmartFox.imp.SendExtensionResponse("vibration_setting", sfso);
+            Network.MessageDispatcher.Instance.SendPublicMessageWithData("vibration_setting", sfso);
         }
 
     }

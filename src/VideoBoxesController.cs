@@ -11,7 +11,7 @@ public class VideoBoxesController : MonoBehaviour
 {
     [SerializeField] VideoBox videoBox;
 
-    Network.VideoBoxNetworkClient client;
+    Network.VideoStreamsHandler client;
 
     Dictionary<string, VideoBox> boxes = new Dictionary<string, VideoBox>();
 
@@ -26,11 +26,11 @@ public class VideoBoxesController : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        client = Network.NetworkManager.instance.GetNetworkClient<Network.VideoBoxNetworkClient>();
-        client.onRoomStateUpdated += OnRoomStateUpdated;
+        client = (Network.VideoStreamsHandler)Network.RoomVariableRouter.Instance.GetHandler<Network.VideoStreamsHandler>();
+        client.StreamsUpdated += OnRoomStateUpdated;
        
 
-        if (client.roomState != null)
+        if (client.StreamsObject != null)
         {
             OnRoomStateUpdated();
         }
@@ -39,7 +39,7 @@ public class VideoBoxesController : MonoBehaviour
 
     private void OnDestroy()
     {
-        client.onRoomStateUpdated -= OnRoomStateUpdated;
+        client.StreamsUpdated -= OnRoomStateUpdated;
        
     }
 
@@ -52,7 +52,7 @@ public class VideoBoxesController : MonoBehaviour
     {
         if (Input.GetKeyUp(KeyCode.T))
         {
-            client.UpdatePosition(position);
+            client.SendStreams(position);
         }
 
         // Waits until the current box stops loading, on success or error, before dequeuing the
@@ -77,7 +77,7 @@ public class VideoBoxesController : MonoBehaviour
 
     void OnRoomStateUpdated()
     {
-        ISFSArray boxStates = client.roomState.GetSFSArray("streams");
+        ISFSArray boxStates = client.StreamsObject.GetSFSArray("streams");
 
         if (boxStates == null)
         {
@@ -118,12 +118,12 @@ public class VideoBoxesController : MonoBehaviour
         box.gameObject.SetActive(isEnabled);
 
         ISFSArray arr = state.GetSFSArray("position");
-        float x = NetworkUtils.GetFloatArray(arr, 0);
-        float y = NetworkUtils.GetFloatArray(arr, 1);
-        float z = NetworkUtils.GetFloatArray(arr, 2);
+        float x = SfsHelpers.GetFloat(arr, 0);
+        float y = SfsHelpers.GetFloat(arr, 1);
+        float z = SfsHelpers.GetFloat(arr, 2);
 
         // Same 1.5 vertical offset as text boxes.
-        box.transform.localPosition = NetworkUtils.CreateVectorFloat(x, 1.5f + y, z);
+        box.transform.localPosition = SfsHelpers.CreateVectorFloat(x, 1.5f + y, z);
 
 
         if (state.GetBool("lookAt"))
@@ -134,14 +134,14 @@ public class VideoBoxesController : MonoBehaviour
         {
             ISFSArray arr2 = state.GetSFSArray("rotation");
 
-            float rx = NetworkUtils.GetFloatArray(arr2, 0);
-            float ry = NetworkUtils.GetFloatArray(arr2, 1);
-            float rz = NetworkUtils.GetFloatArray(arr2, 2);
+            float rx = SfsHelpers.GetFloat(arr2, 0);
+            float ry = SfsHelpers.GetFloat(arr2, 1);
+            float rz = SfsHelpers.GetFloat(arr2, 2);
 
             box.transform.localEulerAngles = new Vector3(rx, ry, rz);
         }
 
-        float scale = NetworkUtils.GetFloatObject(state, "scale");
+        float scale = SfsHelpers.GetObjectFloat(state, "scale");
         // Absolute scale, unlike text boxes, which scale relative to the prefab.
         box.transform.localScale = Vector3.one * scale;
 

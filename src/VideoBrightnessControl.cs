@@ -19,9 +19,9 @@ public class VideoBrightnessControl : MonoBehaviour
     void Start()
     {
         img = GetComponent<Image>();
-        Network.RoomVariablesManager.instance.Subscribe("torchlevel", OnTorchLevelChanged);
+        Network.MessageDispatcher.Instance.AddRoomVarListener("torchlevel", OnTorchLevelChanged);
         // Observer and public observer roles see the level but cannot change it.
-        if (GlobalConfig.observerRole != CrewRole.OBSERVER && GlobalConfig.observerRole != CrewRole.PUBLIC_OBSERVER)
+        if (GameManager.playerType != CrewRole.OBSERVER && GameManager.playerType != CrewRole.PUBLIC_OBSERVER)
         {
             GetComponent<Button>().onClick.AddListener(OnButtonClicked);
         }
@@ -31,7 +31,7 @@ public class VideoBrightnessControl : MonoBehaviour
         }
 
         // Applies the current value, since the subscription reports only later changes.
-        RoomVariable torchRV = Network.RoomVariablesManager.instance.GetRoomVariable("torchlevel");
+        RoomVariable torchRV = Network.MessageDispatcher.Instance.GetRoomVariable("torchlevel");
         if (torchRV != null)
         {
             OnTorchLevelChanged(torchRV);
@@ -40,7 +40,7 @@ public class VideoBrightnessControl : MonoBehaviour
 
     void OnDestroy()
     {
-        Network.RoomVariablesManager.instance.Unsubscribe("torchlevel", OnTorchLevelChanged);
+        Network.MessageDispatcher.Instance.RemoveRoomVarListener("torchlevel", OnTorchLevelChanged);
     }
 
     void OnButtonClicked()
@@ -73,7 +73,7 @@ public class VideoBrightnessControl : MonoBehaviour
         obj.PutInt("level", torchlevel);
         // Sends "changeTorch" while listening on "torchlevel"; the display follows whatever comes
         // back.
-        Network.RoomVariablesManager.instance.UpdateRoomVariable("changeTorch", obj);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("changeTorch", obj);
     }
 
     void OnTorchLevelChanged(RoomVariable rv)

@@ -21,8 +21,8 @@ public class VideoRestartAndroid : MonoBehaviour
         yield return new WaitForSeconds(2);
         if (Time.time - lastVideoStarterTime > 8)
         {
-            if (AppSettings.videoMgr != null)
-                AppSettings.videoMgr.RestartVideo();
+            if (CockpitLoader.webRTCPlayer != null)
+                CockpitLoader.webRTCPlayer.ResetWatch();
 
             lastVideoStarterTime = Time.time;
         }
@@ -30,8 +30,8 @@ public class VideoRestartAndroid : MonoBehaviour
         {
             wait = true;
             yield return new WaitForSeconds(8);
-            if (AppSettings.videoMgr != null)
-                AppSettings.videoMgr.RestartVideo();
+            if (CockpitLoader.webRTCPlayer != null)
+                CockpitLoader.webRTCPlayer.ResetWatch();
 
             lastVideoStarterTime = Time.time;
             wait = false;

@@ -24,8 +24,8 @@ public class VideoScreenRect : MonoBehaviour
         // Last instance to wake wins.
         Instance = this;
         EventTrigger trigger = gameObject.AddComponent<EventTrigger>();
-        trigger.triggers.Add(GeneralFunctions.CreateEntry(EventTriggerType.PointerDown, OnScreenPointerDown));
-        trigger.triggers.Add(GeneralFunctions.CreateEntry(EventTriggerType.PointerUp, OnScreenPointerUp));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerDown, OnScreenPointerDown));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerUp, OnScreenPointerUp));
 
         if (CockpitLoader.webRTCPlayer != null)
         {

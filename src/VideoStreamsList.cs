@@ -30,7 +30,7 @@ public class VideoStreamsList : MonoBehaviour
 	
 	IEnumerator GetMissionContent()
 	{
-		using (UnityWebRequest request = UnityWebRequest.Get(GameData.GetURL("VideoStreams", GameData.gameId.ToString())))
+		using (UnityWebRequest request = UnityWebRequest.Get(GameManager.GetApiUrl("VideoStreams", GameManager.GS_room_Id.ToString())))
 		{
 			yield return request.SendWebRequest();
 

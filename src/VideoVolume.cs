@@ -21,17 +21,17 @@ public class VideoVolume : MonoBehaviour
     void Start()
     {
         EventTrigger trigger = sliderObject.AddComponent<EventTrigger>();
-        trigger.triggers.Add(EventTriggerHelper.CreateEntry(EventTriggerType.PointerDown, () => OnClicked()));
-        trigger.triggers.Add(EventTriggerHelper.CreateEntry(EventTriggerType.Submit, () => OnClicked()));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerDown, () => OnClicked()));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.Submit, () => OnClicked()));
         // Broadcasts only on release, so a drag sends one message instead of one per step.
-        trigger.triggers.Add(EventTriggerHelper.CreateEntry(EventTriggerType.PointerUp, () => VolumeValueChangeMaster()));
+        trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerUp, () => VolumeValueChangeMaster()));
 
         mSlider = sliderObject.GetComponent<Slider>();
         mSlider.value = volumeval;
         VolumeValueChange(volumeval);
         mSlider.onValueChanged.AddListener(delegate { VolumeValueChangeOnDrop(mSlider.value); });
 
-        Network.mysmartFox.imp.AddEventListener("video_volume", OnVolumeSettingsUpdated);
+        Network.MessageDispatcher.Instance.AddMessageListener("video_volume", OnVolumeSettingsUpdated);
     }
 
     public void OnClicked()
@@ -53,7 +53,7 @@ public class VideoVolume : MonoBehaviour
     {
         SFSObject sfso = new SFSObject();
         sfso.PutFloat("val", volumeval);
-        Network.mysmartFox.imp.SendExtensionResponse("video_volume", sfso);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("video_volume", sfso);
     }
 
     public void VolumeValueChange(float val)

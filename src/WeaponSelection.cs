@@ -46,9 +46,9 @@ public class WeaponSelection : MonoBehaviour
     {
         instance = this;
         // PointerDown triggers act before the Toggle's own click, so selection is sent on touch.
-        laserSelect.gameObject.AddComponent<EventTrigger>().triggers.Add(NetworkUtils.CreateTriggerEntry(EventTriggerType.PointerDown, OnLaserSelected));
-        missileSelect.gameObject.AddComponent<EventTrigger>().triggers.Add(NetworkUtils.CreateTriggerEntry(EventTriggerType.PointerDown, OnMissileSelected));
-        flareSelect.gameObject.AddComponent<EventTrigger>().triggers.Add(NetworkUtils.CreateTriggerEntry(EventTriggerType.PointerDown, OnFlareSelected));
+        laserSelect.gameObject.AddComponent<EventTrigger>().triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerDown, OnLaserSelected));
+        missileSelect.gameObject.AddComponent<EventTrigger>().triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerDown, OnMissileSelected));
+        flareSelect.gameObject.AddComponent<EventTrigger>().triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerDown, OnFlareSelected));
         SmartfoxManager.instance.onSelectedWeapon += OnWeaponSelectedEvent;
     }
     void OnDestroy()
@@ -89,7 +89,7 @@ public class WeaponSelection : MonoBehaviour
     public void OnLaserSelected()
     {
         // Observers cannot change the weapon; the server event still updates their display.
-        if (GlobalConfig.isObserverVS)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -101,7 +101,7 @@ public class WeaponSelection : MonoBehaviour
 
     public void OnMissileSelected()
     {
-        if (GlobalConfig.isObserverVS)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -113,7 +113,7 @@ public class WeaponSelection : MonoBehaviour
 
     public void OnFlareSelected()
     {
-        if (GlobalConfig.isObserverVS)
+        if (GameManager.isObserver)
         {
             return;
         }
@@ -128,7 +128,7 @@ public class WeaponSelection : MonoBehaviour
     /// </summary>
     public void NotifyWeaponSelection()
     {
-        if (GlobalConfig.isLeft)
+        if (GameManager.iAmLeft)
         {
             weaponSelectedLeft = weaponSelected;
         }
@@ -139,7 +139,7 @@ public class WeaponSelection : MonoBehaviour
 
         ISFSObject obj = new SFSObject();
         obj.PutInt("Selected", (int)weaponSelected);
-        obj.PutBool("isLeft", GlobalConfig.isLeft);
+        obj.PutBool("isLeft", GameManager.iAmLeft);
        
 
         // The event is handled in OnWeaponSelectedEvent, which redraws from the packet's isLeft
@@ -172,7 +172,7 @@ public class WeaponSelection : MonoBehaviour
         laserSelect.isOn = false;
         missileSelect.isOn = false;
         flareSelect.isOn = false;
-        Debug.Log(weaponSelectedLeft.ToString() + "  weapon  " + weaponSelectedRight.ToString() + "   " + GlobalConfig.isLeft.ToString());
+        Debug.Log(weaponSelectedLeft.ToString() + "  weapon  " + weaponSelectedRight.ToString() + "   " + GameManager.iAmLeft.ToString());
         SetWeaponSelectDisplay(weaponSelectedLeft, true);
 
         SetWeaponSelectDisplay(weaponSelectedRight, false);

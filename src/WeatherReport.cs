@@ -47,9 +47,9 @@ public class WeatherReport : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        if (GameStateManager.isRacingMode)
+        if (GameStateManager.IsMission)
         {
-            RacingManager.GetWeatherReport += OnGetWeatherReport;
+            TSfsManager.OnWeatherReport += OnGetWeatherReport;
             OnGetWeatherReport();
         }
         else
@@ -60,9 +60,9 @@ public class WeatherReport : MonoBehaviour
 
     void OnDestroy()
     {
-        if (GameStateManager.isRacingMode)
+        if (GameStateManager.IsMission)
         {
-            RacingManager.GetWeatherReport -= OnGetWeatherReport;
+            TSfsManager.OnWeatherReport -= OnGetWeatherReport;
         }
     }
 
@@ -70,7 +70,7 @@ public class WeatherReport : MonoBehaviour
     {
         Debug.Log("GetWeatherReport");
 
-        string url = SmartfoxManager.instance.GetApiURL("WeatherReport", "" + SmartfoxManager.instance.myRoom.Id);
+        string url = GameManager.GetApiUrl("WeatherReport", "" + SmartfoxManager.instance.myRoom.Id);
         Debug.Log("GetWeatherReport  " + url);
         using (UnityWebRequest webRequest = UnityWebRequest.Get(url))
         {
@@ -89,7 +89,7 @@ public class WeatherReport : MonoBehaviour
 
                 // Start takes the fetch path only outside racing mode, so this relay branch only
                 // runs if the mode changes during the request.
-                if (GameStateManager.isRacingMode)
+                if (GameStateManager.IsMission)
                 {
                     // Send Weather report to Pilot
                     SmartfoxManager.instance.sfsPublicMessages.SendWeatherReport(txt);
@@ -107,7 +107,7 @@ public class WeatherReport : MonoBehaviour
     /// </summary>
     void Update()
     {
-        if (isMetric != SmartfoxManager.instance.isMetric)
+        if (isMetric != GameManager.isMetric)
         {
             UpdateValues();
         }
@@ -124,9 +124,9 @@ public class WeatherReport : MonoBehaviour
         // stale.
         if (weatherReport["success"].n == 1.0f)
         {
-            isMetric = SmartfoxManager.instance.isMetric;
+            isMetric = GameManager.isMetric;
 
-            if (SmartfoxManager.instance.isMetric)
+            if (GameManager.isMetric)
             {
                 temparatureText.text = weatherReport["info"]["temperature"].n.ToString() + " °C";
                 // Wind arrives in m/s: 5 m/s is shown as 18.0kph.
@@ -185,14 +185,14 @@ public class WeatherReport : MonoBehaviour
 
     void OnGetWeatherReport()
     {
-        if (!GameStateManager.isRacingMode)
+        if (!GameStateManager.IsMission)
         {
             return;
         }
 
-        if (RacingManager.weatherReport != null)
+        if (TSfsManager.WeatherReportData != null)
         {
-            string weatherText = RacingManager.weatherReport.GetUtfString("report");
+            string weatherText = TSfsManager.WeatherReportData.GetUtfString("report");
             weatherReport = new JSONObject(weatherText);
 
             UpdateValues();

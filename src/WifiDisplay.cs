@@ -19,12 +19,12 @@ public class WifiDisplay : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        SmartfoxManager.wifiAction += UpdateSignal;
+        SmartfoxManager.rssiBattery += UpdateSignal;
     }
 
     private void OnDestroy()
     {
-        SmartfoxManager.wifiAction -= UpdateSignal;
+        SmartfoxManager.rssiBattery -= UpdateSignal;
     }
 
     public void UpdateSignal(int wifi, int statusCode)

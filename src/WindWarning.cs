@@ -13,10 +13,10 @@ public class WindWarning : MonoBehaviour
     {
         // Subscribes before the object may be deactivated, so OnDestroy's unsubscribe still
         // matches.
-        BeaufortUpdater.onValue += SetValue;
+        TSfsManager.OnWindWarning += SetValue;
         _image = GetComponent<Image>();
         _image.enabled = false;
-        if (GameStateManager.isFlightSimulator || GameStateManager.isCrewMode)
+        if (GameManager.playFromSimulator || GameManager.isCrewMember)
         {
             gameObject.SetActive(false);
         }
@@ -24,16 +24,16 @@ public class WindWarning : MonoBehaviour
 
     private void OnDestroy()
     {
-        BeaufortUpdater.onValue -= SetValue;
+        TSfsManager.OnWindWarning -= SetValue;
     }
 
     public void SetValue()
     {
-        if(BeaufortUpdater.beaufortValues==null)
+        if(TSfsManager.WindWarningData==null)
             return;
         // Level index picks the sprite; values at or past the sprite count keep the previous
         // sprite while still showing the image.
-        int zValue = BeaufortUpdater.beaufortValues.GetInt("l");
+        int zValue = TSfsManager.WindWarningData.GetInt("l");
         _image.gameObject.SetActive(true);
         _image.enabled = true;
         if (zValue < levelSprites.Length)

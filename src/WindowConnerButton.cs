@@ -20,7 +20,7 @@ public class WindowConnerButton : MonoBehaviour, IPointerDownHandler, IPointerUp
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        if (AppSettings.mainPanelHasFocus)
+        if (GameManager.mainPanelHasFocus)
             return;
         anckerPosition = transform.position;
         isActive = true;
@@ -29,7 +29,7 @@ public class WindowConnerButton : MonoBehaviour, IPointerDownHandler, IPointerUp
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        if (AppSettings.mainPanelHasFocus)
+        if (GameManager.mainPanelHasFocus)
             return;
         anckerPosition = transform.position;
         isActive = false;
@@ -39,14 +39,14 @@ public class WindowConnerButton : MonoBehaviour, IPointerDownHandler, IPointerUp
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        if (AppSettings.mainPanelHasFocus)
+        if (GameManager.mainPanelHasFocus)
             return;
         image.color = Color.white;
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        if (AppSettings.mainPanelHasFocus)
+        if (GameManager.mainPanelHasFocus)
             return;
 
         if (!isActive)

@@ -51,18 +51,18 @@ public class WindowMove : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (AppSettings.mainPanelHasFocus)
+        if (GameManager.mainPanelHasFocus)
             return;
 
         if (moveHandle.isActive)
         {
             if (!active)
             {
-                if (XRManager.Instance.GetPressedOneFrame(XRManager.ControllerButton.PrimaryIndexTrigger))
+                if (XRManager.Instance.GetButtonDown(XRManager.ControllerButton.PrimaryIndexTrigger))
                 {
                     sourceTransform = XRManager.Instance.leftHand;
                 }
-                else if (XRManager.Instance.GetPressedSelectOneFrame(XRManager.ControllerButton.PrimaryIndexTrigger))
+                else if (XRManager.Instance.GetRightButtonDown(XRManager.ControllerButton.PrimaryIndexTrigger))
                 {
                     sourceTransform = XRManager.Instance.rightHand;
                 }
@@ -94,7 +94,7 @@ public class WindowMove : MonoBehaviour
 
     void OnMoveHandleActive(bool isActive)
     {
-        if (AppSettings.mainPanelHasFocus)
+        if (GameManager.mainPanelHasFocus)
             return;
 
         UnityEngine.Debug.Log("OnMoveHandleActive");

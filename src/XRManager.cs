@@ -93,7 +93,7 @@ public class XRManager : MonoBehaviour
 
     public static bool isRightTriggerActive = false;
 
-    public ControllerType controllerType;
+    public HeadsetModel controllerType;
 
     public static XRType xrType;
 
@@ -223,6 +223,22 @@ public class XRManager : MonoBehaviour
         rightHand.GetComponent<XRInteractorLineVisual>().enabled = false;
         rightHand.GetComponent<XRRayInteractor>().enabled = false;
     }
+
+    /// <summary>
+    /// Follows the menu in the first-person modes: hide switches both hands' rays off, and
+    /// false brings back the active hand.
+    /// </summary>
+    public void HideHand(bool hide)
+    {
+        if (hide)
+        {
+            DisableBothHands();
+        }
+        else
+        {
+            AutoChangeActiveHand();
+        }
+    }
     public void AutoChangeActiveHand()
     {
        
@@ -295,14 +311,14 @@ public class XRManager : MonoBehaviour
         {
             leftControllerLoaded = false;
 
-            leftControllerLoader.ClearLoadedModel();
+            leftControllerLoader.Clear();
             leftControllerLoader.gameObject.SetActive(false);
         }
         else if (device.characteristics == InputDeviceCharacteristics.Right)
         {
             rightControllerLoaded = false;
 
-            rightControllerLoader.ClearLoadedModel();
+            rightControllerLoader.Clear();
             rightControllerLoader.gameObject.SetActive(false);
         }
     }

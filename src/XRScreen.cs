@@ -29,7 +29,7 @@ public class XRScreen
 
     private XRScreen()
     {
-        AvatarNetworking.avatarNetwork.Subscribe("xrscreen", Received);
+        Network.MessageDispatcher.Instance.AddMessageListener("xrscreen", Received);
         SmartfoxManager.onUserEnterRoom += OnUserEnterRoom;
     }
 
@@ -62,7 +62,7 @@ public class XRScreen
         obj.PutFloat("s", scale);
 
 
-        AvatarNetworking.avatarNetwork.SendTeam("", obj);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("", obj);
     }
 
     public void Received(BaseEvent evt)

@@ -44,10 +44,10 @@ public class ZoomControl : MonoBehaviour
     #region METHODS
     void Start()
     {
-        if (GameData.userType == UserGameMode.OBSERVER || GameData.userType == UserGameMode.PUBLIC_OBSERVER)
+        if (GameManager.playerType == CrewRole.OBSERVER || GameManager.playerType == CrewRole.PUBLIC_OBSERVER)
 			zoomSlider.interactable = false;
 		
-        if (GameData.userType == UserGameMode.CAMERA_OBSERVER || !GameData.isARMode)
+        if (GameManager.playerType == CrewRole.CAMERA_OBSERVER || !GameManager.isARMode)
 		{
 			// Zoom buttons and gamepad hooks exist only in game modes 1, 3 and 6, and only for
 			// camera observers or non-AR users.
@@ -73,13 +73,13 @@ public class ZoomControl : MonoBehaviour
 			
 				RalveLixInputManager.StickModeToggled += OnToggleMovementEvent;
 				RalveLixInputManager.ButtonOnePressed += OnAction1;
-				var missionStepsProp = Network.client.mySelf.GetVariable ("missionsteps");
+				var missionStepsProp = Network.MessageDispatcher.Instance.GetRoomVariable ("missionsteps");
 				if (missionStepsProp != null)
 				{
 					OnFeautureHintsProps (missionStepsProp);
 				}
-				// The hint variable can change the zoom UI's visibility later, but only once.
-				Network.client.mySelf.AddVariableSetEventOnce ("feautures", OnFeautureHintsProps);
+				// The hint variable can change the zoom UI's visibility later.
+				Network.MessageDispatcher.Instance.AddRoomVarListener ("feautures", OnFeautureHintsProps);
 			}
 			else
 			{
@@ -90,7 +90,7 @@ public class ZoomControl : MonoBehaviour
 
         // Every user listens for zoom changes, so the slider follows zoom values from other
         // clients.
-        Network.client.mySelf.AddVariableSetEvent("zoom", OnZoomControl);
+        Network.MessageDispatcher.Instance.AddMessageListener("zoom", OnZoomControl);
     }
 
 	void OnDestroy()
@@ -100,14 +100,14 @@ public class ZoomControl : MonoBehaviour
         if (GameStateManager.gameMode == "1" ||
            GameStateManager.gameMode == "3")
         {
-			if(!GameData.isARMode)
+			if(!GameManager.isARMode)
 			{
                 RalveLixInputManager.StickModeToggled -= OnToggleMovementEvent;
                 RalveLixInputManager.ButtonOnePressed -= OnAction1;
-                Network.client.mySelf.RemoveVariableSetEvent("feautures", OnFeautureHintsProps);
+                Network.MessageDispatcher.Instance.RemoveRoomVarListener("feautures", OnFeautureHintsProps);
             }
         }
-        Network.client.mySelf.RemoveVariableSetEvent("zoom", OnZoomControl);
+        Network.MessageDispatcher.Instance.RemoveMessageListener("zoom", OnZoomControl);
     }
 
     void OnFeautureHintsProps(RoomVariable bVal)
@@ -154,7 +154,7 @@ public class ZoomControl : MonoBehaviour
         obj.PutInt("val", (int)zoomValue);
         // "s" is 1 while the slider is being dragged and 0 on release or any other change.
         obj.PutInt("s", iSDragHold);
-        Network.client.mySelf.SetVariable("zoom", obj);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("zoom", obj);
         // zoomUpdate must have a subscriber, because it is invoked without a null check.
         zoomUpdate((int)zoomValue);
     }
@@ -165,7 +165,7 @@ public class ZoomControl : MonoBehaviour
     /// </summary>
     void Update()
     {
-        if (GameData.networkState)
+        if (GameManager.networkState)
             return;
 
         if (zoomInClicked)
@@ -176,7 +176,7 @@ public class ZoomControl : MonoBehaviour
                 zoomInClicked = false;
             }
         }
-        if (GameData.userType == UserGameMode.OBSERVER || GameData.userType == UserGameMode.PUBLIC_OBSERVER)
+        if (GameManager.playerType == CrewRole.OBSERVER || GameManager.playerType == CrewRole.PUBLIC_OBSERVER)
             return;
 
         if (Input.touchCount == 2)

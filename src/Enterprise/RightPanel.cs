@@ -41,7 +41,7 @@ namespace Enterprise
                
                 // Observers get the button image but no click handler, so they see the state
                 // without being able to change it.
-                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
+                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != CrewRole.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnReferenceSetClicked);
                 }
@@ -66,7 +66,7 @@ namespace Enterprise
                 scanButton.SetStatus(SmartfoxManager.instance.isRefPointSet);
                 
 
-                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
+                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != CrewRole.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnScanClicked);
                 }
@@ -82,7 +82,7 @@ namespace Enterprise
             {
                 photoButton = main.AddComponent<ToggleButton>();
                 photoButton.LoadSprites("take_picture_button.png", "taking_picture_button.png", "take_picture_button_gp.png", "taking_picture_button_gp.png");
-                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
+                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != CrewRole.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnPhotoClicked);
                 }
@@ -92,7 +92,7 @@ namespace Enterprise
             {
                 photoMultiButton = main.AddComponent<ToggleButton>();
                 photoMultiButton.LoadSprites("take_single_picture_multi_button.png", "take_single_picture_multi_active_button.png", "take_picture_multi_button_gp.png", "take_single_picture_multi_button.png");
-                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
+                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != CrewRole.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnPhotoMultiClicked);
                 }
@@ -108,7 +108,7 @@ namespace Enterprise
             {
                 recordButton = main.AddComponent<ToggleButton>();
                 recordButton.LoadSprites("start_recording_button.png", "stop_recording_button.png","start_recording_button_gp.png", "stop_recording_button_gp.png");
-                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != EntType.CAMERA_OBSERVER)
+                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != CrewRole.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnRecordVideoClicked);
                 }
@@ -135,25 +135,25 @@ namespace Enterprise
                 mediaCountText = main.GetComponent<TMP_Text>();
                 // Seeds the count that is already known, since the change event only fires on
                 // later updates.
-                mediaCountText.text = SfsEvents.sharedMediaCount.ToString();
+                mediaCountText.text = TSfsManager.countUpdate.ToString();
 
             }
-            SfsEvents.onServerMediaStatusChange += OnMediaStatusChange;////video
-            SfsEvents.onDistanceMChange += OnDistanceMChange;
+            TSfsManager.OnRecardVideo += OnMediaStatusChange;////video
+            TSfsManager.OnRadiusData += OnDistanceMChange;
 
-            SfsEvents.onLocationAndRefPointChange += OnLocationSetChange;
-            SfsEvents.onScanStatusChange += OnScanStatusChange;
-            SfsEvents.onPhotoMultiChange += OnPhotoMultiChange;
-            SfsEvents.onSharedMediaCountChange += OnSharedMediaCountChange;
+            TSfsManager.OnRefPointChange += OnLocationSetChange;
+            TSfsManager.OnScanStartStop += OnScanStatusChange;
+            TSfsManager.OnMoveAnother += OnPhotoMultiChange;
+            TSfsManager.OnCountUpdate += OnSharedMediaCountChange;
             MissionSelection.OnMissionChanged += OnMissionChanged;
-            SfsEvents.onRefPointSetChange += OnRefPointSetChange;
+            TSfsManager.OnRefPointSetChange += OnRefPointSetChange;
         }
 
         void OnSharedMediaCountChange()
         {
             if (mediaCountText!=null)
             {
-                mediaCountText.text = SfsEvents.sharedMediaCount.ToString();
+                mediaCountText.text = TSfsManager.countUpdate.ToString();
             }
         }
 
@@ -173,14 +173,14 @@ namespace Enterprise
 
         void OnDestroy()
         {
-            SfsEvents.onServerMediaStatusChange -= OnMediaStatusChange;////video
-            SfsEvents.onDistanceMChange -= OnDistanceMChange;
-            SfsEvents.onLocationAndRefPointChange -= OnLocationSetChange;
-            SfsEvents.onScanStatusChange -= OnScanStatusChange;
-            SfsEvents.onPhotoMultiChange -= OnPhotoMultiChange;
-            SfsEvents.onSharedMediaCountChange -= OnSharedMediaCountChange;
+            TSfsManager.OnRecardVideo -= OnMediaStatusChange;////video
+            TSfsManager.OnRadiusData -= OnDistanceMChange;
+            TSfsManager.OnRefPointChange -= OnLocationSetChange;
+            TSfsManager.OnScanStartStop -= OnScanStatusChange;
+            TSfsManager.OnMoveAnother -= OnPhotoMultiChange;
+            TSfsManager.OnCountUpdate -= OnSharedMediaCountChange;
             MissionSelection.OnMissionChanged -= OnMissionChanged;
-            SfsEvents.onRefPointSetChange -= OnRefPointSetChange;
+            TSfsManager.OnRefPointSetChange -= OnRefPointSetChange;
         }
 
         /// <summary>
@@ -252,11 +252,11 @@ namespace Enterprise
             referenceSetButton.IsOn = !referenceSetButton.IsOn;
             if (referenceSetButton.IsOn)
             {
-                SmartfoxManager.instance.sfsPublicMessages.RefPointSend(SmartfoxManager.instance.current_longitude, SmartfoxManager.instance.current_latitude);
+                SmartfoxManager.instance.sfsPublicMessages.refPoint(SmartfoxManager.instance.current_longitude, SmartfoxManager.instance.current_latitude);
             }
             else
             {
-                SmartfoxManager.instance.sfsPublicMessages.RefPointClear();
+                SmartfoxManager.instance.sfsPublicMessages.refPointRemoved();
             }
             SoundManager.instance.PlayButtonClick();
         }
@@ -268,7 +268,7 @@ namespace Enterprise
             // changes nothing.
             PopupWindowManager.Instance.ShowConfirmation(scanButton.userSelected ? "Stop Scan ?":"Start Scan ?", ()=> {              
                                                                                         scanButton.userSelected = !scanButton.userSelected;                                                                                        
-                                                                                                SmartfoxManager.instance.sfsPublicMessages.ScanButtonClick();
+                                                                                                SmartfoxManager.instance.sfsPublicMessages.scan();
                                                                                     },
                                                                                     () => {});
             SoundManager.instance.PlayButtonClick();
@@ -278,7 +278,7 @@ namespace Enterprise
         {
             SoundManager.instance.PlayButtonClick();
             photoButton.PressButton();
-            SmartfoxManager.instance.sfsPublicMessages.TakePhoto();
+            SmartfoxManager.instance.sfsPublicMessages.shoot_photo();
             Debug.Log("take photo");
         }
         public void OnPhotoMultiClicked()
@@ -287,7 +287,7 @@ namespace Enterprise
             // plain toggle request.
             photoMultiButton.IsOn = !photoMultiButton.IsOn;
             SoundManager.instance.PlayButtonClick();
-            SmartfoxManager.instance.sfsPublicMessages.TakePhotoMulti(photoMultiButton.IsOn);
+            SmartfoxManager.instance.sfsPublicMessages.camera_interval_shoot(photoMultiButton.IsOn);
             Debug.Log("take photo");
         }
         void OnPhotoMultiChange(bool status)
@@ -302,7 +302,7 @@ namespace Enterprise
             // The visual is flipped locally. VideoRecord sends no state, and OnMediaStatusChange
             // later overwrites the visual with the server's state.
             recordButton.IsOn = !recordButton.IsOn;
-            SmartfoxManager.instance.sfsPublicMessages.VideoRecord();
+            SmartfoxManager.instance.sfsPublicMessages.record_video();
             SoundManager.instance.PlayButtonClick();
         }
 
@@ -310,7 +310,7 @@ namespace Enterprise
         {
             Debug.Log("OnPanoramaClicked");
             panoramaButton.IsOn = !panoramaButton.IsOn;
-            SmartfoxManager.instance.sfsPublicMessages.Panorama();
+            SmartfoxManager.instance.sfsPublicMessages.panorama();
             SoundManager.instance.PlayButtonClick();
         }
     }

@@ -77,7 +77,7 @@ namespace JsonUI
             Debug.Log("menu pressed");
             // Mirror instances outside the pilot cockpit ignore the menu button. Update applies
             // the same check.
-            if (!HandRaiseController.isPilotCockpit && AppSettings.isMirror)
+            if (!HandRaiseController.isPilotCockpit && GameManager.isMirror)
             {
                 return;
             }
@@ -86,11 +86,11 @@ namespace JsonUI
 
         void Update()
         {
-            if (!HandRaiseController.isPilotCockpit && AppSettings.isMirror)
+            if (!HandRaiseController.isPilotCockpit && GameManager.isMirror)
             {
                 return;
             }
-            if (XRManager.Instance.GetButton(XRManager.ControllerButton.Menu))
+            if (XRManager.Instance.GetButtonDown(XRManager.ControllerButton.Menu))
                 OpenMenu();
 
             Vector2 scrollSpeed = Vector2.zero;

@@ -62,7 +62,7 @@ namespace JsonUI
             var trigger = optionToggle.gameObject.AddComponent<EventTrigger>();  //// check pointer detail for click
             // A pointer click marks the next value change as user-made. Changes from
             // SetCurrentOption come without a click and are not reported back.
-            trigger.triggers.Add(SRUtility.EntryMaker(EventTriggerType.PointerClick, () => { OnClicked(); }));
+            trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerClick, () => { OnClicked(); }));
         }
 
         void OnClicked()
@@ -74,7 +74,7 @@ namespace JsonUI
 
         /// <summary>
         /// Every toggle shares this handler, so turning one on or off reports the whole set through
-        /// OnUserChangeItem.
+        /// NotifyClicked.
         /// </summary>
         void CheckBoxSelected(bool value)
         {
@@ -89,7 +89,7 @@ namespace JsonUI
             {
                 // The flag is cleared before reporting, so one click produces at most one report.
                 needToCheck = false;
-                OnUserChangeItem();
+                NotifyClicked();
             }
         }
 

@@ -61,7 +61,7 @@ namespace JsonUI
             // ignored, and the option string is captured per toggle.
             optionToggle.onValueChanged.AddListener(delegate (bool isOn) { if (isOn) { CheckSelectedOption(option); } });
             var trigger = optionToggle.gameObject.AddComponent<EventTrigger>();  //// check pointer detail for click
-            trigger.triggers.Add(SRUtility.EntryMaker(EventTriggerType.PointerClick, () => { OnClicked(); }));
+            trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerClick, () => { OnClicked(); }));
         }
 
         void OnClicked()
@@ -80,7 +80,7 @@ namespace JsonUI
                 if (selectedOption != option)
                 {
                     selectedOption = option;
-                    OnUserChangeItem(); 
+                    NotifyClicked(); 
                 }
             }
         }

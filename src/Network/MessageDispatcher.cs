@@ -71,7 +71,7 @@ namespace Network
                 return;
             }
             // Version 3 targets the room explicitly. The other form sends to the last joined room.
-            if (AppSettings.version == 3)
+            if (GameManager.userType == 3)
             {
                 SmartfoxManager.instance.sfs.Send(new Sfs2X.Requests.PublicMessageRequest(messe, null, SmartfoxManager.instance.myRoom));
             }
@@ -88,7 +88,7 @@ namespace Network
                 return;
             }
 
-            if (AppSettings.version == 3)
+            if (GameManager.userType == 3)
             {
                 SmartfoxManager.instance.sfs.Send(new Sfs2X.Requests.PublicMessageRequest(messe, obj, SmartfoxManager.instance.myRoom));
             } else
@@ -211,7 +211,7 @@ namespace Network
                 return;
             }
 
-            if (AppSettings.version == 3)
+            if (GameManager.userType == 3)
             {
                 SmartfoxManager.instance.sfs.Send(new Sfs2X.Requests.ExtensionRequest(command, obj, SmartfoxManager.instance.myRoom, false));
             }

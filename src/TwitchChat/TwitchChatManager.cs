@@ -55,13 +55,13 @@ namespace TwitchChat
         GameObject uiRoot;
         private void Start()
         {
-            SfsEvents.OnChatRobotMessage += OnChatRobotMessage;
+            TSfsManager.OnTextChat += OnChatRobotMessage;
             CockpitChangeButton.OnCockpitPanelChange += OnCockpitPanelChange;
         }
 
         private void OnDestroy()
         {
-            SfsEvents.OnChatRobotMessage -= OnChatRobotMessage;
+            TSfsManager.OnTextChat -= OnChatRobotMessage;
             CockpitChangeButton.OnCockpitPanelChange -= OnCockpitPanelChange;         
             if (twitchClient != null)
             {
@@ -152,7 +152,7 @@ namespace TwitchChat
                 // it back through OnChatRobotMessage.
                 if (StToClient.isSuperUser)  // superuser
                 {
-                    SmartfoxManager.instance.sfsPublicMessages.RobotMessage(message);
+                    SmartfoxManager.instance.sfsPublicMessages.sendMsg(message);
                 }
                
                 // The added numbers skip the key text itself: "display-name=" is 13 characters,

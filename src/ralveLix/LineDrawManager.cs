@@ -66,7 +66,7 @@ namespace ralveLix
                 // The colour comes from the sender's isLeft flag and is set only when the renderer
                 // is created.
                 if (!isLeft)
-                    receiverLR.color = AppSettings.otherPlayerDrawingColor;
+                    receiverLR.color = GameManager.otherPlayerDrawingColor;
 
                 receiverLR.SetMaterialDirty();
             }
@@ -148,7 +148,7 @@ namespace ralveLix
         void SendLineUpdate()
         {
             ISFSObject sfsObj = new SFSObject();
-            sfsObj.PutBool("isLeft", AppSettings.IsHostLeft);
+            sfsObj.PutBool("isLeft", GameManager.iAmLeft);
             sfsObj.PutBool("active", drawing);
 
             ISFSArray sfsPoints = new SFSArray();
@@ -175,8 +175,8 @@ namespace ralveLix
                 lr = Instantiate(uiLine, transform).GetComponent<UILineRenderer>();
                 lr.points.Clear();
 
-                if (!AppSettings.IsHostLeft)
-                    lr.color = AppSettings.otherPlayerDrawingColor;
+                if (!GameManager.iAmLeft)
+                    lr.color = GameManager.otherPlayerDrawingColor;
 
                 // Points are stored in the new line's local space.
                 Vector2 convertedPosition = lr.GetComponent<RectTransform>().InverseTransformPoint(position);

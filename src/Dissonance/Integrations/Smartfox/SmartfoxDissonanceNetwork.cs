@@ -196,12 +196,12 @@ namespace Dissonance.Integrations.Smartfox
         //Buffer for a voice packet that will be disposed when it has been transmitted
         public void SendVoiceData([NotNull] ArraySegment<byte> value)
         {    
-            // Nothing is sent until AppSettings.logintype is set. When accessLevel is set, sending
+            // Nothing is sent until GameManager.logintype is set. When accessLevel is set, sending
             // is also held back until the game has loaded.
-            if (AppSettings.logintype == false)
+            if (GameManager.logintype == false)
                 return;
 
-            if(AppSettings.accessLevel && AppSettings.Gameloaded == false)
+            if(GameManager.accessLevel && GameManager.Gameloaded == false)
                 return;
 
             // ToBinary keeps the UTC kind, so the receiver's DateTime.FromBinary can subtract it
@@ -326,7 +326,7 @@ namespace Dissonance.Integrations.Smartfox
         private void Update()
         {
             // Amplitude tracking waits for the same login flag as sending.
-            if (AppSettings.logintype == false)
+            if (GameManager.logintype == false)
                 return;
 
             // set voice  amplitude
