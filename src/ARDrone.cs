@@ -50,7 +50,7 @@ public class ARDrone : DroneTransform
         // model.
         if(seatNo == ControlRoomManager.selectedDrone)
         {
-            base.UpdateMapPosition(latitude, longitude, altitude, seatNo);
+            base.SetTargetPosition(latitude, longitude, altitude, seatNo);
         }
     }
     private void UpdatePosition(float x, float y, float z, int seatNo)
@@ -59,7 +59,7 @@ public class ARDrone : DroneTransform
        
         if(seatNo == ControlRoomManager.selectedDrone)
         {
-            base.UpdatePosition(x,y,z, seatNo);
+            base.SetTargetRotation(x,y,z, seatNo);
         }
     }
     public void OnCameraChanged(MissionInfo control)

@@ -589,7 +589,7 @@ public class ARMarkerManager : MonoBehaviour
     {
         // In remove mode, clicking a normal marker deletes it; user-bound markers cannot be
         // removed this way.
-        if (MouseFuntionSelection.IsRemoveMarkerMode())
+        if (MouseFuntionSelection.isPointAndRemovePartEnabled())
         {
             if (markerList.ContainsKey(id) && markerList[id].type == TYPE_NORMAL)
             {

@@ -59,7 +59,7 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
         ARMarkerManager.removeMarkerEvent += RemoveMarker; 
         ARMarkerManager.selectEvent += OnMarkerSelected;
         TSfsManager.OnRefPointChange += SetReferencePoint;
-        MapSizeController.OnScaleChanged += OnScaleChanged;
+        MapSizeController.OnMapSizeChange += OnScaleChanged;
         GameStateManager.GeoCoordinateUpdated += GeoCoordinateUpdated;
         ARMarkerManager.markerMovedEvent += OnMarkerSelected;
 
@@ -75,7 +75,7 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
         ARMarkerManager.selectEvent -= OnMarkerSelected;
         TSfsManager.OnRefPointChange -= SetReferencePoint;
         ARMarkerManager.markerMovedEvent -= OnMarkerSelected;
-        MapSizeController.OnScaleChanged -= OnScaleChanged;
+        MapSizeController.OnMapSizeChange -= OnScaleChanged;
         ARMarkerManager.markerListLoaded -= OnMissionListUpdated;
         GameStateManager.GeoCoordinateUpdated -= GeoCoordinateUpdated;
     }
@@ -232,7 +232,7 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
         if(!GameStateManager.isFlightPreview && !GameStateManager.IsMission) return;
 
         Debug.Log("pointer click ");
-        if(MouseFuntionSelection.isPlaceMarkerFunction() && !GameManager.isPilotView)
+        if(MouseFuntionSelection.isAddNewMarkerEnabled() && !GameManager.isPilotView)
         {
             Debug.Log("pointer click 1");
             

@@ -35,7 +35,7 @@ public class ARObjectSilo : MonoBehaviour
                     // The cooldown is fire_rate plus up to one random second, so nearby silos do
                     // not fire in step.
                     currentTime = (arObject.fire_rate + UnityEngine.Random.Range(0, 1.0f));
-                    ClientARObjectManager.instance.CreateEnergyBall(this.startPosition.position, this.startPosition.rotation);
+                    ClientARObjectManager.instance.FireEnegyBall(this.startPosition.position, this.startPosition.rotation);
                 }
             }
         }

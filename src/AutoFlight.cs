@@ -56,7 +56,7 @@ public class AutoFlight : MonoBehaviour
     void Start()
     {
         // messages
-        MissionSelection.OnTrainingMissionSelected += MissionSelected;
+        MissionSelection.MissionIndexChanged += MissionSelected;
 
         // room var
 
@@ -81,7 +81,7 @@ public class AutoFlight : MonoBehaviour
 
     private void OnDestroy()
     {
-        MissionSelection.OnTrainingMissionSelected -= MissionSelected;
+        MissionSelection.MissionIndexChanged -= MissionSelected;
 
         Network.MessageDispatcher.Instance.RemoveMessageListener("GroupList", ResponseScanList);
         Network.MessageDispatcher.Instance.RemoveRoomVarListener("missionsteps", MissionSteps);
@@ -375,7 +375,7 @@ public class AutoFlight : MonoBehaviour
     {
         string description=scanSteps["info"][currentGroup]["scan_step_name"].str;
         // The step dialog gets the server's step id, position and the current group's step list.
-        steps.ShowSteps(currentStepId, description, currentStepPosition, scanSteps["info"][currentGroup]["steps"], OnStepConfirmClick, OnStepCloseClick);
+        steps.Load(currentStepId, description, currentStepPosition, scanSteps["info"][currentGroup]["steps"], OnStepConfirmClick, OnStepCloseClick);
     }
 
     private void OnStepCloseClick(int id)

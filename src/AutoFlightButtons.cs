@@ -185,7 +185,7 @@ public class AutoFlightButtons : MonoBehaviour
                 txt = index.ToString() + unit;
             }
             // forward/back/gimble tilt/ if yaw entered use entered value
-            else if (ScanSteps.HasStepsDefaultValue(key))
+            else if (ScanSteps.ShouldHideSubValueOnMenu(key))
             {
                 txt = "";
             }

@@ -19,15 +19,15 @@ public class AvatarBox : MonoBehaviour
 
     void Awake()
     {
-        // The handler names are crossed over: RightUserJoined calls the left handler and
-        // LeftUserJoined calls the right handler.
-        AvatarManager.Instance.RightUserJoined += OnLeftCustomAvatarJoined;
-        AvatarManager.Instance.LeftUserJoined += OnRightCustomAvatarJoined;
-        if (!VariableSettings.isTrial)
+        // The handler names are crossed over: onRightFound calls the left handler and
+        // onLeftFound calls the right handler.
+        AvatarManager.Instance.onRightFound += OnLeftCustomAvatarJoined;
+        AvatarManager.Instance.onLeftFound += OnRightCustomAvatarJoined;
+        if (!GameManager.isTrial)
         {
             // The local avatar is added first and put in a seat slot, so the join calls below
             // replace it when a remote user already holds that seat.
-            AddLocalCustomAvatar(VariableSettings.isLocalLeftSeat);
+            AddLocalCustomAvatar(GameManager.iAmLeft);
         }
         // Pilots who joined before this object existed get their avatars here, since no join event
         // will fire for them.
@@ -121,7 +121,7 @@ public class AvatarBox : MonoBehaviour
             Object.Destroy(localAvatar.gameObject);
         }
         localAvatar = null;
-        int avatarIndex = VariableSettings.customAvatarIndex;
+        int avatarIndex = GameManager.tiltVideo;
         Debug.Log("AddLocalCustomAvatar" + avatarIndex.ToString());
         localAvatar = Object.Instantiate(setCustomAvatarPrefab(avatarIndex));
         localAvatar.transform.SetParent(this.transform, false);

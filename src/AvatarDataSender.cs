@@ -34,7 +34,7 @@ public class AvatarDataSender : MonoBehaviour
 
     public virtual void Update() {
         // A pilot who is not in the cockpit sends nothing.
-        if(GameState.isPilot && !HandRaiseController.isPilotCockpit) {
+        if(GameManager.isCrewMember && !HandRaiseController.isPilotCockpit) {
             return;
         }
 

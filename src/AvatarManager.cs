@@ -57,32 +57,32 @@ public class AvatarManager : MonoBehaviour
             Instance.RemoveCustomAvatar(uId);
             // Only the seat recorded for this user is cleared; leftHandPilot and rightHandPilot
             // keep the old id.
-            if (GameState.leftHandPilot == uId)
+            if (GameManager.leftHandPilot == uId)
             {
-                GameState.pilotName = "";
-                SmartfoxManager.instance.OnAddPilot(uId, "", avatarId, GameState.XrType);
+                GameManager.currentPilotNick = "";
+                SmartfoxManager.instance.OnAddPilot(uId, "", avatarId, GameManager.isVRPlayer);
             }
-            else if (GameState.rightHandPilot == uId)
+            else if (GameManager.rightHandPilot == uId)
             {
-                GameState.swo = "";
-                SmartfoxManager.instance.OnAddPlane(uId, "", avatarId, GameState.XrType);
+                GameManager.currentPco_pilotNick = "";
+                SmartfoxManager.instance.OnAddPlane(uId, "", avatarId, GameManager.isVRPlayer);
             }
         }
         else
         {
             if (seat == "LEFT")
             {
-                GameState.pilotName = userName;
-                GameState.leftHandPilot = uId;
-                SmartfoxManager.instance.OnAddPilot(uId, userName, avatarId, GameState.XrType);
-                InIt(uId, avatarId, true, GameState.XrType);
+                GameManager.currentPilotNick = userName;
+                GameManager.leftHandPilot = uId;
+                SmartfoxManager.instance.OnAddPilot(uId, userName, avatarId, GameManager.isVRPlayer);
+                InIt(uId, avatarId, true, GameManager.isVRPlayer);
             }
             else if (seat == "RIGHT")
             {
-                GameState.swo = userName;
-                GameState.rightHandPilot = uId;
-                SmartfoxManager.instance.OnAddPlane(uId, userName, avatarId, GameState.XrType);
-                InIt(uId, avatarId, false, GameState.XrType);
+                GameManager.currentPco_pilotNick = userName;
+                GameManager.rightHandPilot = uId;
+                SmartfoxManager.instance.OnAddPlane(uId, userName, avatarId, GameManager.isVRPlayer);
+                InIt(uId, avatarId, false, GameManager.isVRPlayer);
             }
         }
     }
@@ -91,7 +91,7 @@ public class AvatarManager : MonoBehaviour
     /// </summary>
     public void AddLocalCustomAvatar()
     {
-        if (!GameState.isPilotMode && !GameState.isVR)
+        if (!GameManager.isPilotActiveType && !GameManager.isVRMode)
         {
             return;
         }
@@ -114,7 +114,7 @@ public class AvatarManager : MonoBehaviour
 
         localCustomAvatar = null;
 
-        int avatarSelect = GameState.avatarId;
+        int avatarSelect = GameManager.tiltVideo;
 
         Debug.Log("AddLocalCustomAvatar" + avatarSelect);
 
@@ -205,7 +205,7 @@ public class AvatarManager : MonoBehaviour
 
         remoteCustomAvatars[userData.uId].transform.SetParent(avatarRoot.transform, false);
 
-        if (GameState.isCockpitView)
+        if (GameManager.cockpitViewFlag)
         {
             if (XRManager.xrType == XRType.AR)
             {
@@ -242,6 +242,7 @@ public class AvatarManager : MonoBehaviour
         }
 
         remoteCustomAvatars[userData.uId].gameObject.SetActive(true);
+        userData.isInitialized = true;
 
         if (isLeft)
         {
@@ -262,7 +263,7 @@ public class AvatarManager : MonoBehaviour
     {
         if (remoteCustomAvatars.ContainsKey(userData.uId))
         {
-            remoteCustomAvatars[userData.uId].InItUserData(userData.dataPara,XRManager.xrType == XRType.AR);
+            remoteCustomAvatars[userData.uId].SetPlayerParameters(userData.avatarUpdate,XRManager.xrType == XRType.AR);
         }
     }
 

@@ -22,7 +22,7 @@ public class AvatarUpdate
         // When the dummy flag is 1, a placeholder avatar with id -1 is added in the right pilot's
         // seat. Otherwise that placeholder is removed.
         if(SmartfoxManager.LeftPilotDummy == 1) { // I am left pilot
-            AvatarManager.Instance.AddCustomAvatar(-1, 0, true, GameManager.isVRPlayer);
+            AvatarManager.Instance.InIt(-1, 0, true, GameManager.isVRPlayer);
         } else
         {
             AvatarManager.Instance.RemoveCustomAvatar(-1);
@@ -34,14 +34,14 @@ public class AvatarUpdate
         Debug.Log("avatar left "+userId);
         // An empty player name means there is no avatar to create, so nothing is added.
         if (playerName != "")
-            AvatarManager.Instance.AddCustomAvatar(userId, avatarStyle, true, seat);
+            AvatarManager.Instance.InIt(userId, avatarStyle, true, seat);
     }
 
     public void RightAvatar(int userId, string playerName, int avatarStyle,int seat)
     {
         Debug.Log("avatar right " + userId);
         if (playerName != "")
-            AvatarManager.Instance.AddCustomAvatar(userId, avatarStyle, false, seat);
+            AvatarManager.Instance.InIt(userId, avatarStyle, false, seat);
     }
 
     public static event Action onAvatarUpdate = delegate { };
@@ -137,7 +137,7 @@ public class AvatarUpdate
 
         // The version and flying flag are single bytes. The parser skips exactly these two bytes,
         // so they must stay one byte each.
-        byteArray[index++] = (byte)SmartfoxManager.instance.sfs.Version;
+        byteArray[index++] = (byte)new Version(SmartfoxManager.instance.sfs.Version).Major;
         byteArray[index++] = (byte)((isFlying) ? 1 : 0);
 
         // For this XR type the camera offset is forced to zero before packing.
@@ -232,7 +232,7 @@ public class AvatarUpdate
         avaterCuid = BitConverter.ToInt32(d, index);
         index += 4;
 
-        var avatar = AvatarManager.Instance.GetAvatarByUserId(avaterCuid);
+        var avatar = AvatarManager.Instance.FinduserDataByCrew(avaterCuid);
 
         if (avatar != null) {
 
@@ -317,7 +317,7 @@ public class AvatarUpdate
 
                 // The rpm field carries the sender's fps value. It goes to the left or right
                 // display depending on which seat the avatar holds.
-                if (avatar.isLeftPilot)
+                if (avatar.left)
                 {
                     GameStateManager.instace.UpdateLeftSnlRpm(rpm);
                 }
@@ -371,7 +371,7 @@ public class AvatarUpdate
                 avatar.avatarUpdate.fbPosition = _avatarBodyPosition;
                 avatar.avatarUpdate.fbCamPos = _camerPos;
 
-                avatar.UpdateAvatar();
+                avatar.OnDataChanged();
 
                 
             }

@@ -14,15 +14,15 @@ public class BasicModeHelp : MonoBehaviour
 
     void Start()
     {
-        if(!GameState.isScanMode) {
+        if(!GameManager.isScanMode) {
             return;
         }
 
-        if(GameState.editScan) {
+        if(GameManager.editScan) {
             return;
         }
 
-        if(GameState.copyScan) {
+        if(GameManager.copyScan) {
             return;
         }
 

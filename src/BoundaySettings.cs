@@ -42,7 +42,7 @@ public class BoundaySettings : MonoBehaviour
             strings.Add(MapScaleOptions[i].ToString());
         }
 
-        mapScaleDropdown.OptionsUpdate(strings);
+        mapScaleDropdown.SetSourcesList(strings);
 
         // The foot-based lists get an " ft" suffix; map scale is a plain multiplier and is filled
         // without a unit above.
@@ -54,11 +54,11 @@ public class BoundaySettings : MonoBehaviour
 
 
         // Add listeners to dropdowns
-        takeOffDropdown.onValueChanged += OnTakeOffChanged;
-        mapScaleDropdown.onValueChanged += OnValueChanged;
-        minAltitudeDropdown.onValueChanged += OnValueChanged;
-        maxAltitudeDropdown.onValueChanged += OnValueChanged;
-        boundaryWidthDropdown.onValueChanged += OnValueChanged;
+        takeOffDropdown.OnCurrentDropDownValueChanged += OnTakeOffChanged;
+        mapScaleDropdown.OnCurrentDropDownValueChanged += OnValueChanged;
+        minAltitudeDropdown.OnCurrentDropDownValueChanged += OnValueChanged;
+        maxAltitudeDropdown.OnCurrentDropDownValueChanged += OnValueChanged;
+        boundaryWidthDropdown.OnCurrentDropDownValueChanged += OnValueChanged;
 
         // Room-variable updates reload from the saved values, while sync messages carry only
         // indices from other members.
@@ -90,7 +90,7 @@ public class BoundaySettings : MonoBehaviour
             strings.Add(options[i].ToString() + " ft");
         }
 
-        dropdown.OptionsUpdate(strings);
+        dropdown.SetSourcesList(strings);
     }
 
 
@@ -101,9 +101,9 @@ public class BoundaySettings : MonoBehaviour
     /// </summary>
     void OnTakeOffChanged()
     {
-        int value = takeoffOptions[takeOffDropdown.value];
-        if (value >= MinAltitudeOptions[minAltitudeDropdown.value]
-            && value <= MaxAltitudeOptions[maxAltitudeDropdown.value])
+        int value = takeoffOptions[takeOffDropdown.Value];
+        if (value >= MinAltitudeOptions[minAltitudeDropdown.Value]
+            && value <= MaxAltitudeOptions[maxAltitudeDropdown.Value])
         {
             OnValueChanged();
         }
@@ -111,7 +111,7 @@ public class BoundaySettings : MonoBehaviour
         {
             // The index stored here is only refreshed in InitBoundarySettings, so the revert goes
             // back to the server value, not the last accepted choice.
-            takeOffDropdown.value = takeOffValue;
+            takeOffDropdown.Value = takeOffValue;
 
         }
     }
@@ -144,11 +144,11 @@ public class BoundaySettings : MonoBehaviour
     {
         SFSObject sfo = new SFSObject();
 
-        sfo.PutInt("wd", widthOptions[boundaryWidthDropdown.value]);
-        sfo.PutInt("maxa", MaxAltitudeOptions[maxAltitudeDropdown.value]);
-        sfo.PutInt("mina", MinAltitudeOptions[minAltitudeDropdown.value]);
-        sfo.PutInt("ta", takeoffOptions[takeOffDropdown.value]);
-        sfo.PutDouble("ms", MapScaleOptions[mapScaleDropdown.value]);
+        sfo.PutInt("wd", widthOptions[boundaryWidthDropdown.Value]);
+        sfo.PutInt("maxa", MaxAltitudeOptions[maxAltitudeDropdown.Value]);
+        sfo.PutInt("mina", MinAltitudeOptions[minAltitudeDropdown.Value]);
+        sfo.PutInt("ta", takeoffOptions[takeOffDropdown.Value]);
+        sfo.PutDouble("ms", MapScaleOptions[mapScaleDropdown.Value]);
         return sfo;
     }
 
@@ -159,24 +159,24 @@ public class BoundaySettings : MonoBehaviour
     {
         SFSObject sfo = new SFSObject();
 
-        sfo.PutInt("wdi", boundaryWidthDropdown.value);
-        sfo.PutInt("maxai", maxAltitudeDropdown.value);
-        sfo.PutInt("minai", minAltitudeDropdown.value);
-        sfo.PutInt("tai", takeOffDropdown.value);
-        sfo.PutInt("msi", mapScaleDropdown.value);
+        sfo.PutInt("wdi", boundaryWidthDropdown.Value);
+        sfo.PutInt("maxai", maxAltitudeDropdown.Value);
+        sfo.PutInt("minai", minAltitudeDropdown.Value);
+        sfo.PutInt("tai", takeOffDropdown.Value);
+        sfo.PutInt("msi", mapScaleDropdown.Value);
         return sfo;
     }
 
     void UpdateBoundaryData(ISFSObject data)
     {
 
-        boundaryWidthDropdown.value = data.GetInt("wdi");
+        boundaryWidthDropdown.Value = data.GetInt("wdi");
 
-        maxAltitudeDropdown.value = data.GetInt("maxai");
+        maxAltitudeDropdown.Value = data.GetInt("maxai");
 
-        minAltitudeDropdown.value = data.GetInt("minai");
-        takeOffDropdown.value = data.GetInt("tai");
-        mapScaleDropdown.value = data.GetInt("msi");
+        minAltitudeDropdown.Value = data.GetInt("minai");
+        takeOffDropdown.Value = data.GetInt("tai");
+        mapScaleDropdown.Value = data.GetInt("msi");
 
 
     }
@@ -201,11 +201,11 @@ public class BoundaySettings : MonoBehaviour
             // matches exactly either way.
             int scalevalue = Array.IndexOf(MapScaleOptions, (float)SmartfoxManager.boundarySFSO.GetDouble("ms"));
 
-            takeOffDropdown.value = takeOffValue;
-            mapScaleDropdown.value = scalevalue;
-            minAltitudeDropdown.value = minAltValue;
-            maxAltitudeDropdown.value = maxAltValue;
-            boundaryWidthDropdown.value = boundaryWidthValue;
+            takeOffDropdown.Value = takeOffValue;
+            mapScaleDropdown.Value = scalevalue;
+            minAltitudeDropdown.Value = minAltValue;
+            maxAltitudeDropdown.Value = maxAltValue;
+            boundaryWidthDropdown.Value = boundaryWidthValue;
 
             // Keeps the loaded take-off index as the fallback used by OnTakeOffChanged.
             this.takeOffValue = takeOffValue;

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Despite the name, this places button transforms by XR type using fixed local positions; Instance
-/// refers to the last one to wake.
+/// Places the camera rig at the left, right and back seats or the default view by XR type, using
+/// fixed local positions; Instance refers to the last one to wake.
 /// </summary>
 public class CameraController : MonoBehaviour 
 {

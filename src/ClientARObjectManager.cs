@@ -144,7 +144,7 @@ public class ClientARObjectManager : MonoBehaviour
                     weaponSettings.Add(WeaponType.EnergyBall, settings);
                 }
             }
-            WeaponSelection.instance.RefreshWeapons();
+            WeaponSelection.instance.RemoveFlareTimeout();
         }
     }
     public WeaponSettings GetWeaponSettings(WeaponType category)

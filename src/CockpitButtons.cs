@@ -11,7 +11,7 @@ public class CockpitButtons : MonoBehaviour
 
     void Start()
     {
-        CockpitChangeButton.CockpitButtonAction += OnCockpitChange;
+        CockpitChangeButton.CockpitModeChange += OnCockpitChange;
         // Applies the current state at once so the controls are right before the first change
         // event.
         OnCockpitChange(CockpitChangeButton.isOn);
@@ -19,7 +19,7 @@ public class CockpitButtons : MonoBehaviour
 
     private void OnDestroy()
     {
-        CockpitChangeButton.CockpitButtonAction -= OnCockpitChange;
+        CockpitChangeButton.CockpitModeChange -= OnCockpitChange;
     }
 
     /// <summary>
@@ -42,7 +42,7 @@ public class CockpitButtons : MonoBehaviour
 
     public void OnExitClicked()
     {
-        if (DroneManager.isRem)
+        if (GameManager.remoteMode)
             Application.Quit();
         else
             GameStateManager.instace.toTwitchChat();

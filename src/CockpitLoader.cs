@@ -40,7 +40,7 @@ public class CockpitLoader : MonoBehaviour
         isVideoLoaded = false;
         // The handler is never removed in this class, so the static event keeps this loader alive
         // after it is destroyed.
-        CockpitChangeButton.OnCockpitChange += OnCockpitChange;
+        CockpitChangeButton.CockpitModeChange += OnCockpitChange;
     }
 
     void OnCockpitChange(bool isActive)

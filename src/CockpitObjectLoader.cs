@@ -143,8 +143,8 @@ public class CockpitObjectLoader : MonoBehaviour
         _smartfoxManager = (Network.MenuRoomVariableHandler)Network.RoomVariableRouter.Instance.GetHandler<Network.MenuRoomVariableHandler>();
 
         var payload = new Dictionary<string, object>();
-        // Requests the cockpit's cached assets with an empty payload.
-        SFSManager.RequestCachedAssetForLobby("cockpit", payload);
+        // Reports the cockpit screen load to analytics with an empty payload.
+        GameAnalyticsHelper.screenLoad("cockpit", payload);
     }
 
     public void Load()
@@ -241,14 +241,14 @@ public class CockpitObjectLoader : MonoBehaviour
                 _photoButton = Instantiate(photoButtonPrefab, rightParent).GetComponent<PhotoButton>();
                 // Photo setup uses the multi flag as it stands now; a "multiphoto" entry listed
                 // later calls setup again.
-                _photoButton.PhotoButtonSetup(_isMultiOn);
+                _photoButton.OnObserverTakePhotoEvent(_isMultiOn);
             }
             else if (iData["key"].str == "multiphoto")
             {
                 _isMultiOn = true;
                 if (_photoButton != null)
                 {
-                    _photoButton.PhotoButtonSetup(_isMultiOn);
+                    _photoButton.OnObserverTakePhotoEvent(_isMultiOn);
                 }
             }
             else
@@ -308,7 +308,7 @@ public class CockpitObjectLoader : MonoBehaviour
         btnInstance.key = id;
         string text = item.GetUtfString("text");
         btnInstance.Load(text);
-        btnInstance.buttonSelected += UpdateSFSData;
+        btnInstance.Clicked += UpdateSFSData;
     }
 
     private void UpdateSFSData(MenuItem item)

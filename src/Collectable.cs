@@ -53,6 +53,21 @@ public class Collectable : MonoBehaviour
         Done();
         SoundManager.instance.PlayEfxAt(collectClip,transform.position);
     }
+    /// <summary>
+    /// Plays only the collect sound, for a ring another seat reported as passed; hiding it and
+    /// advancing the sequence are left to ClientARObjectManager.
+    /// </summary>
+    public void CollectSound()
+    {
+        SoundManager.instance.PlayEfxAt(collectClip, transform.position);
+    }
+    /// <summary>
+    /// Takes a ring another seat reported as passed out of the scene, without counting it again.
+    /// </summary>
+    public void DestroyObject()
+    {
+        gameObject.SetActive(false);
+    }
     void Done()
     {
         Collected = true;

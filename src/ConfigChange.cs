@@ -16,8 +16,8 @@ public class ConfigChange : MonoBehaviour
         toggle = !ConfigLoader.uiBasic;
         toggleButton.onClick.AddListener(ToggleBool);
         toggleButton.GetComponent<Image>().sprite = toggle ? basicOn : basicOff;
-        // With UIMode 0 the toggle is hidden, but its listener and sprite are already set.
-        if (AppConfig.UIMode == 0)
+        // In the basic tier (config 0) the toggle is hidden, but its listener and sprite are already set.
+        if (ConfigLoader.currentConfig == 0)
         {
             gameObject.SetActive(false);
         }

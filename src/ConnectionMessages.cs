@@ -65,7 +65,7 @@ public class ConnectionMessages : MonoBehaviour
         // While the video is down, input is turned off.
         if (InputCommands.instance != null)
         {
-            InputCommands.instance.SetInputActive(false);
+            InputCommands.instance.OuOpRemoteUpdated(false);
         }
     }
 
@@ -76,7 +76,7 @@ public class ConnectionMessages : MonoBehaviour
         {
             // On reconnect, input is restored according to the server's controls flag rather than
             // simply turned on.
-            InputCommands.instance.SetInputActive(SmartfoxManager.instance.isControlsEnabled);
+            InputCommands.instance.OuOpRemoteUpdated(SmartfoxManager.instance.isControlsEnabled);
         }
     }
 

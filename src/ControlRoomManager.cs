@@ -38,6 +38,10 @@ public class ControlRoomMarker
     public bool isVisualNavigator = false;
     public int missionNumber;
     public int battery;
+    /// <summary>
+    /// Last "rssi" value reported for the room, in percent.
+    /// </summary>
+    public int SignalStrength;
     public float altitude;
     public int speed;
     public float heading;
@@ -144,6 +148,7 @@ public class ControlRoomManager : MonoBehaviour
         TSfsManager.OnMultiMissionStatus += VehicleStatusUpdateMission;
         TSfsManager.OnMultiAutopilotStatus += VehicleStatusUpdateAutoMode;
         SmartfoxManager.droneBattery += VehicleBatteryUpdate;
+        SmartfoxManager.rssiBattery += VehicleSignalUpdate;
         SmartfoxManager.speedUpdateEvent += VehicleStatusTelemetry;
         SmartfoxManager.altitudeUpdateEvent += VehicleAltitudeUpdate;
         SmartfoxManager.onBasestationRotation += cup;
@@ -161,6 +166,7 @@ public class ControlRoomManager : MonoBehaviour
         TSfsManager.OnMultiMissionStatus -= VehicleStatusUpdateMission;
         TSfsManager.OnMultiAutopilotStatus -= VehicleStatusUpdateAutoMode;
         SmartfoxManager.droneBattery -= VehicleBatteryUpdate;
+        SmartfoxManager.rssiBattery -= VehicleSignalUpdate;
         SmartfoxManager.speedUpdateEvent -= VehicleStatusTelemetry;
         SmartfoxManager.altitudeUpdateEvent -= VehicleAltitudeUpdate;
         SmartfoxManager.onBasestationRotation -= cup;
@@ -219,7 +225,7 @@ public class ControlRoomManager : MonoBehaviour
                                     double.TryParse(missionData["sequence_points"][j]["latitude"].str, out points[j].x);
                                     double.TryParse(missionData["sequence_points"][j]["longitude"].str, out points[j].y);
                                 }
-                                _roomMarkers[roomId].missionMarker = markerManager.AddMissionMarker(points);
+                                _roomMarkers[roomId].missionMarker = markerManager.CreateLine(points);
                             }
                             _roomMarkers[roomId].missionInfo = missionData;
                             // Only the selected drone's panel is told to refresh.
@@ -281,7 +287,7 @@ public class ControlRoomManager : MonoBehaviour
             {
                 ListItemSelected(bnSN);
             });
-            CameraMarker mapCameraMarker = markerManager.CreateCamera(lat, lon);
+            CameraMarker mapCameraMarker = markerManager.createCameraMarker(lat, lon);
             mapCameraMarker.markerName.text = CameraListInfo[i]["camerea_name"].str;
             mapCameraMarker.markerSN.text = buttonSN.ToString();
             mapCameraMarker.ctg(degree,type);
@@ -416,7 +422,7 @@ public class ControlRoomManager : MonoBehaviour
             _roomMarkers.Add(roomid, roomMarker);       //for location
 
             //map marker
-            DroneMarker mapDroneMarker =  markerManager.CreateDrone(centerLat, centerLon);
+            DroneMarker mapDroneMarker =  markerManager.createDroneMarker(centerLat, centerLon);
             mapDroneMarker.markerName.text = roomName;
             mapDroneMarker.markerSN.text = buttonSN.ToString();
             mapDroneMarker.batteryText.text = "";
@@ -428,7 +434,7 @@ public class ControlRoomManager : MonoBehaviour
             mapDroneMarker.gameObject.SetActive(false);
 
             //3d marker
-            DroneMarker3D marker3D = ARSystem.instance.AddVehicle3DMesage();
+            DroneMarker3D marker3D = ARSystem.instance.Create3DDroneMarker();
 
             marker3D.droneNameText.text = roomName;
             marker3D.dronePosText.text = buttonSN.ToString();
@@ -453,7 +459,7 @@ public class ControlRoomManager : MonoBehaviour
                 markerManager.RemoveMarker(_roomMarkers[roomid].mapMarker);
                 if(_roomMarkers[roomid].missionMarker!= null)
                 {
-                    markerManager.RemoveMission(_roomMarkers[roomid].missionMarker);
+                    markerManager.RemoveLine(_roomMarkers[roomid].missionMarker);
                 }
                 Destroy(_roomMarkers[roomid].vps.gameObject);
                 _roomMarkers.Remove(roomid);    //for location
@@ -471,7 +477,7 @@ public class ControlRoomManager : MonoBehaviour
 
         // Callbacks give x as longitude and y as latitude, while Vector2d takes latitude first.
         _roomMarkers[roomid].mapMarker.geoLoaction = new Vector2d(y, x);
-        _roomMarkers[roomid].vps.cip(y, x, heading);
+        _roomMarkers[roomid].vps.UpdatePosition(y, x, heading);
         _roomMarkers[roomid].positionHeading = (float)heading;
 
         _roomMarkers[roomid].mapMarker.gameObject.SetActive(true);
@@ -600,6 +606,21 @@ public class ControlRoomManager : MonoBehaviour
 
     }
 
+    void VehicleSignalUpdate(int level, int roomid)
+    {
+        if (!_roomMarkers.ContainsKey(roomid))
+        {
+            return;
+        }
+        _roomMarkers[roomid].SignalStrength = level;
+
+        if (selectedDrone == roomid)
+        {
+            updatedroneInfoEvent.Invoke(_roomMarkers[roomid]);
+        }
+
+    }
+
     void VehicleStatusTelemetry(int level, int roomid)
     {
         if (!_roomMarkers.ContainsKey(roomid))
@@ -642,7 +663,7 @@ public class ControlRoomManager : MonoBehaviour
         }
         _roomMarkers[roomid].heading = level2;
         _roomMarkers[roomid].mapMarker.droneTrans.localRotation = Quaternion.Euler(0,0,-level2);
-        _roomMarkers[roomid].vps.ciq(level2);
+        _roomMarkers[roomid].vps.UpdateOrientation(level2);
 
         if (selectedDrone == roomid)
         {
@@ -664,7 +685,7 @@ public class ControlRoomManager : MonoBehaviour
 
         if (_roomMarkers[roomId].missionMarker != null)
         {
-            markerManager.RemoveMission(_roomMarkers[roomId].missionMarker);
+            markerManager.RemoveLine(_roomMarkers[roomId].missionMarker);
             _roomMarkers[roomId].missionMarker = null;
         }
 

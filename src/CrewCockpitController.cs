@@ -52,31 +52,31 @@ public class CrewCockpitController : MonoBehaviour
                     Debug.Log("pilot type " + type);
                     if (type == "pilot")
                     {
-                        StateUpdater.Instance._crewType = AppConfig.CREWTYPES.PILOT;
+                        GameManager.playerType = CrewRole.PILOT;
                         // Only the pilot type sets main crew and tablet access; copilot, camera
                         // and observer leave those flags unchanged.
-                        StateUpdater.Instance._IsMainCrew = true;
-                        StateUpdater.Instance._canGrabTablet = true;
-                        StateUpdater.Instance._IsPublicObserver = false;
+                        GameManager.isPilotActiveType = true;
+                        GameManager.seatManagable = true;
+                        GameManager.isObserver = false;
                     }
                     else if (type == "copilot")
                     {
-                        StateUpdater.Instance._crewType = AppConfig.CREWTYPES.COPILOT;
-                        StateUpdater.Instance._IsPublicObserver = false;
+                        GameManager.playerType = CrewRole.COPILOT;
+                        GameManager.isObserver = false;
                     }
                     else if (type == "camera")
                     {
-                        StateUpdater.Instance._crewType = AppConfig.CREWTYPES.CAMERA_OBSERVER;
-                        StateUpdater.Instance._IsPublicObserver = false;
+                        GameManager.playerType = CrewRole.CAMERA_OBSERVER;
+                        GameManager.isObserver = false;
                     }
                     else if (type == "observer")
                     {
-                        StateUpdater.Instance._crewType = AppConfig.CREWTYPES.OBSERVER;
-                        StateUpdater.Instance._IsPublicObserver = true;
+                        GameManager.playerType = CrewRole.OBSERVER;
+                        GameManager.isObserver = true;
                     }
                 }
-                CameraController.Instance.ChangeToLeftSeat();
-                StateUpdater.Instance._TargetSeat = AppConfig.CREWTYPES.LEFT;
+                CameraController.Instance.SetPilotControlButton();
+                GameManager.seatSide = Side.LEFT;
 
                 // CompleteChange runs before SendUpdate, so the local cockpit is fully set up
                 // before the session hears of the move.
@@ -95,29 +95,29 @@ public class CrewCockpitController : MonoBehaviour
                     Debug.Log("pilot type " + type);
                     if (type == "pilot")
                     {
-                        StateUpdater.Instance._crewType = AppConfig.CREWTYPES.PILOT;
-                        StateUpdater.Instance._IsMainCrew = true;
-                        StateUpdater.Instance._IsPublicObserver = false;
-                        StateUpdater.Instance._canGrabTablet = true;
+                        GameManager.playerType = CrewRole.PILOT;
+                        GameManager.isPilotActiveType = true;
+                        GameManager.isObserver = false;
+                        GameManager.seatManagable = true;
                     }
                     else if (type == "copilot")
                     {
-                        StateUpdater.Instance._crewType = AppConfig.CREWTYPES.COPILOT;
-                        StateUpdater.Instance._IsPublicObserver = false;
+                        GameManager.playerType = CrewRole.COPILOT;
+                        GameManager.isObserver = false;
                     }
                     else if (type == "camera")
                     {
-                        StateUpdater.Instance._crewType = AppConfig.CREWTYPES.CAMERA_OBSERVER;
-                        StateUpdater.Instance._IsPublicObserver = false;
+                        GameManager.playerType = CrewRole.CAMERA_OBSERVER;
+                        GameManager.isObserver = false;
                     }
                     else if (type == "observer")
                     {
-                        StateUpdater.Instance._crewType = AppConfig.CREWTYPES.OBSERVER;
-                        StateUpdater.Instance._IsPublicObserver = true;
+                        GameManager.playerType = CrewRole.OBSERVER;
+                        GameManager.isObserver = true;
                     }
                 }
-                CameraController.Instance.ChangeToRightSeat();
-                StateUpdater.Instance._TargetSeat = AppConfig.CREWTYPES.RIGHT;
+                CameraController.Instance.SetScreenRotationButton();
+                GameManager.seatSide = Side.RIGHT;
                 CompleteChange();
                 SendUpdate(AvailableSeat);
             }
@@ -128,8 +128,8 @@ public class CrewCockpitController : MonoBehaviour
             if (HandRaiseController.isPilotCockpit)
             {
                 CompleteChangeBack();
-                CameraController.Instance.ChangeToBackSeat();
-                StateUpdater.Instance._TargetSeat = AppConfig.CREWTYPES.BACK;
+                CameraController.Instance.SetQuestionAndAnswerButton();
+                GameManager.seatSide = Side.BACK;
 
                 SendUpdate(AvailableSeat);
             }
@@ -145,10 +145,10 @@ public class CrewCockpitController : MonoBehaviour
         HandRaiseController.isPilotCockpit = true;
         SmartfoxManager.instance.hideplayer();
         HandRaiseController.SeatChangeComplete();
-        StateUpdater.Instance._canCrewSeeThirdPerson = false;
-        StateUpdater.Instance._CanCrewMove = true;
-        StateUpdater.Instance._IsInPlane = true;
-        AvatarManager.Instance.UpdateShadows();
+        GameManager.canCrewSeeThirdPerson = false;
+        GameManager.canMove = true;
+        HapticsManager.isInsideCockpit = true;
+        AvatarManager.Instance.AddLocalCustomAvatar();
         // Cockpit objects are loaded before the cockpit is shown, and the cabin cockpit is hidden
         // only after that.
         pilotCockpit.GetComponent<CockpitObjectLoader>().Load();
@@ -165,14 +165,14 @@ public class CrewCockpitController : MonoBehaviour
         HandRaiseController.isPilotCockpit = false;
         pilotCockpit.SetActive(false);
         CrewCokpit.SetActive(true);
-        StateUpdater.Instance._IsMainCrew = false;
-        StateUpdater.Instance._crewType = AppConfig.CREWTYPES.PUBLIC_OBSERVER;
-        StateUpdater.Instance._IsPublicObserver = true;
-        StateUpdater.Instance._canGrabTablet = false;
-        AvatarManager.Instance.UpdateShadows();
+        GameManager.isPilotActiveType = false;
+        GameManager.playerType = CrewRole.PUBLIC_OBSERVER;
+        GameManager.isObserver = true;
+        GameManager.seatManagable = false;
+        AvatarManager.Instance.AddLocalCustomAvatar();
         HandRaiseController.SeatChangeComplete();
-        StateUpdater.Instance._canCrewSeeThirdPerson = true;
-        StateUpdater.Instance._CanCrewMove = false;
+        GameManager.canCrewSeeThirdPerson = true;
+        GameManager.canMove = false;
         UIMic.SendUpdateMicStateEvent();
     }
     /// <summary>
@@ -184,7 +184,7 @@ public class CrewCockpitController : MonoBehaviour
         ISFSObject sfsobject = new SFSObject();
         sfsobject.PutUtfString("seat", seat);
         sfsobject.PutInt("sId", SmartfoxManager.instance.myID);
-        sfsobject.PutUtfString("name", StateUpdater.Instance.PlayerName);
+        sfsobject.PutUtfString("name", GameManager.pilotName);
         Network.MessageDispatcher.Instance.SendPublicMessageWithData("crewseatupdate", sfsobject);
     }
 

@@ -15,14 +15,14 @@ public class DisableInteractionObserver : MonoBehaviour
             GetComponent<CanvasGroup>().interactable = false;
         }
 
-        // Interactivity is re-applied when ToawMapEngageChange fires, since the observer flag can
+        // Interactivity is re-applied when OnSeatChanged fires, since the observer flag can
         // change.
-        HandRaiseController.ToawMapEngageChange += OnObserverComunicatorChange;
+        HandRaiseController.OnSeatChanged += OnObserverComunicatorChange;
     }
 
     private void OnDestroy()
     {
-        HandRaiseController.ToawMapEngageChange -= OnObserverComunicatorChange;
+        HandRaiseController.OnSeatChanged -= OnObserverComunicatorChange;
     }
 
     private void OnObserverComunicatorChange()

@@ -43,7 +43,7 @@ public class PlayData : MonoBehaviour
          if (playTime  > data.dronePositions[positionDataPoint].time)
          {
             Vector3 pos = data.dronePositions[positionDataPoint].pos;
-            SmartfoxManager.instance.SetBasestationPosition(pos, GameModeConfig.SFSVars.POSITION);
+            SmartfoxManager.instance.SetBasestationPosition(pos, GameManager.GS_room_Id);
             positionDataPoint++;
          }
         
@@ -67,7 +67,7 @@ public class PlayData : MonoBehaviour
          if (playTime  > data.dronePositionsfr[positionDataPointfr].time)
          {
             Vector3 pos = data.dronePositionsfr[positionDataPointfr].pos;
-            SmartfoxManager.instance.SetDronePosition(pos, GameModeConfig.SFSVars.POSITION);
+            SmartfoxManager.instance.SetDronePosition(pos, GameManager.GS_room_Id);
             positionDataPointfr++;
          }
         

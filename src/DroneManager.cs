@@ -37,7 +37,7 @@ public class DroneManager : MonoBehaviour
     bool isMissionStateCompleted = false;
     void Start ()
     {
-        DeviceCameraSwitchButton.enableDeviceCameraEvent += SetDeviceCam;
+        DeviceCameraSwitchButton.OnSwitch += SetDeviceCam;
         GroundCameraSwitchButton.OnGroundCameraSwitch += SetDeviceCam;
         
         SmartfoxManager.onLoginSuccess += OnConnectSuccessEnable;
@@ -45,7 +45,7 @@ public class DroneManager : MonoBehaviour
     }
     void OnDestroy()
     {
-        DeviceCameraSwitchButton.enableDeviceCameraEvent -= SetDeviceCam;
+        DeviceCameraSwitchButton.OnSwitch -= SetDeviceCam;
         SmartfoxManager.onLoginSuccess -= OnConnectSuccessEnable;
         GameStateManager.GameStartedEvent -= OnGameStarted;
      
@@ -105,7 +105,7 @@ public class DroneManager : MonoBehaviour
     void OnPlayerPassRing(Collectable c)
     {
         playerDrone.sequence = c.sequence;
-        Collectable nextRing = ClientARObjectManager.instance.GetRing(playerDrone.sequence);
+        Collectable nextRing = ClientARObjectManager.instance.GetACollectable(playerDrone.sequence);
         if (nextRing != null)
         {
             playerDrone.ditanceToNextRing = Vector3.Distance(CockpitLoader.instance.virtualCamera.transform.position, nextRing.transform.position);
@@ -277,7 +277,7 @@ public class DroneManager : MonoBehaviour
         totalDrones = dronesList.Count;
         
         SmartfoxManager.onDroneLocation += OnPositionUpdate;
-        Collectable.PlayerPassingEvent += OnPlayerPassRing;
+        Collectable.OnRingCollected += OnPlayerPassRing;
     }
     void OnDisable()
     {
@@ -288,7 +288,7 @@ public class DroneManager : MonoBehaviour
             SmartfoxManager.onAddPilot -= OnRemotePositionAvatar;
         }
         SmartfoxManager.onDroneLocation -= OnPositionUpdate;
-        Collectable.PlayerPassingEvent -= OnPlayerPassRing;
+        Collectable.OnRingCollected -= OnPlayerPassRing;
     }
     public void OnRemotePositionAvatar(int id, string name, int pos, int elo)
     {
@@ -312,9 +312,9 @@ public class DroneManager : MonoBehaviour
                 // Longitude degrees shrink by cos(latitude), so the east-west offset is scaled to
                 // match the north-south one. 364173 is applied to both as a degrees-to-units
                 // factor.
-                float cosY = Mathf.Cos((float)HomeLocationDataClient.latitude * Mathf.Deg2Rad);
-                float deltaX = (float)((SmartfoxManager.instance.current_longitude - HomeLocationDataClient.longitude) * cosY) * 364173f; // 동서방향 실제 거리
-                float deltaY = (float)(SmartfoxManager.instance.current_latitude  - HomeLocationDataClient.latitude) * 364173f; // 남북방향 실제 거리
+                float cosY = Mathf.Cos((float)GameManager.CenterLatitude * Mathf.Deg2Rad);
+                float deltaX = (float)((SmartfoxManager.instance.current_longitude - GameManager.CenterLongitude) * cosY) * 364173f; // 동서방향 실제 거리
+                float deltaY = (float)(SmartfoxManager.instance.current_latitude  - GameManager.CenterLatitude) * 364173f; // 남북방향 실제 거리
 
                 remoteDataUpdateTime = 0;
                 playerDrone.StartPos = playerDrone.TargetPos;
@@ -326,7 +326,7 @@ public class DroneManager : MonoBehaviour
             
         }
 
-        Collectable ring = ClientARObjectManager.instance.GetRing(playerDrone.sequence);
+        Collectable ring = ClientARObjectManager.instance.GetACollectable(playerDrone.sequence);
         if(ring != null)
         {
             playerDrone.ditanceToNextRing = Vector3.Distance(CockpitLoader.instance.virtualCamera.transform.position, ring.transform.position);
@@ -395,17 +395,17 @@ public class DroneManager : MonoBehaviour
         // Ring effects fire only when seq rises, so a repeated update does not blink again.
         if(droneControler.sequence < seq)
         {
-            Collectable r = ClientARObjectManager.instance.GetRing(seq-1);
+            Collectable r = ClientARObjectManager.instance.GetACollectable(seq-1);
             if (r != null)
             {
-                r.BlackOutLocal();
+                r.Highlight();
                 droneControler.virtualDrone.BlinkText();
             }
             
-            Collectable nextRing = ClientARObjectManager.instance.GetRing(seq);
+            Collectable nextRing = ClientARObjectManager.instance.GetACollectable(seq);
             if (nextRing != null)
             {
-                // The distance uses the previous target, because SetRemoteData runs after this
+                // The distance uses the previous target, because SetData runs after this
                 // line.
                 droneControler.ditanceToNextRing = Vector3.Distance( droneControler.TargetPos, nextRing.transform.localPosition);
             }
@@ -415,7 +415,7 @@ public class DroneManager : MonoBehaviour
             }
         }
         
-        droneControler.SetRemoteData(lng, lat, alt, rot, seq);
+        droneControler.SetData(lng, lat, alt, rot, seq);
         
         
         SortDrone();

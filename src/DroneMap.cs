@@ -47,12 +47,12 @@ public class DroneMap : MonoBehaviour
         if ((closestPoint).magnitude > scaleFactor * 20)
         {
             scaleFactor *= 5;
-            radarDiplay.UpdateScale(scaleFactor);
+            radarDiplay.SetScale(scaleFactor);
         }
         else if (scaleFactor > 1 && closestPoint.magnitude < scaleFactor * 20 / 5)
         {
             scaleFactor /= 5;
-            radarDiplay.UpdateScale(scaleFactor);
+            radarDiplay.SetScale(scaleFactor);
         }
 
 

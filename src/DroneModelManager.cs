@@ -111,6 +111,14 @@ public class DroneModelManager : MonoBehaviour {
         }
     }
     /// <summary>
+    /// Shows the first screen's video plane again, for an observer once a pilot shares the video
+    /// (room variable "jc" = 1). The part it shows is left as it is.
+    /// </summary>
+    public void ShowVideoPlane()
+    {
+        screenTrans.gameObject.SetActive(true);
+    }
+    /// <summary>
     /// Like loadVideoScreen1 for the second screen. The video branch is skipped when screen2Trans
     /// is unassigned, and the right comment panel is only ever switched on here.
     /// </summary>

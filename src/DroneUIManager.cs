@@ -186,12 +186,12 @@ public class DroneUIManager : MonoBehaviour
 
     public void UpdateBattery(int percent)
     {
-        battery.UpdateBatteryPercentage(percent, GameManager.isPilotActiveType);
+        battery.SetBatteryLevel(percent, GameManager.GS_room_Id);
     }
 
     public void UpdateWifiSignal(int strength)
     {
-        wifiDisplay.UpdateWifiSingleStrength(strength, GameManager.isPilotActiveType);
+        wifiDisplay.UpdateSignal(strength, GameManager.GS_room_Id);
     }
 
 }

@@ -18,7 +18,7 @@ public class DualCockpitController : MonoBehaviour
 
     private void Start()
     {
-        CockpitChangeButton.OnCockpitChanged += OnCockpitChanged;
+        CockpitChangeButton.CockpitModeChange += OnCockpitChanged;
 
         //default mode when you enter vr2.0
         mode = "1";
@@ -32,15 +32,15 @@ public class DualCockpitController : MonoBehaviour
         OnCockpitChanged(isOn);
         CockpitChangeButton.isOn = isOn;
 
-        if (!VRManager.userGameMode)
+        if (!GameManager.userGameMode)
         {
             // Shifts the JSON menu when the user is not in game mode.
             jsonMenu.transform.localPosition = new Vector3(-0.34f, 0, 0);
         }
 
         // These headset events are never unsubscribed in OnDestroy.
-        OVRTemp.HeadsetRemoved += OnHeadsetRemoved;
-        OVRTemp.HeadsetAttached += OnHeadSetAttached;
+        OVRTemp.OnHmdUnmounted += OnHeadsetRemoved;
+        OVRTemp.OnHmdMounted += OnHeadSetAttached;
     }
 
   
@@ -48,7 +48,7 @@ public class DualCockpitController : MonoBehaviour
   
     void OnDestroy()
     {
-        CockpitChangeButton.OnCockpitChanged -= OnCockpitChanged;
+        CockpitChangeButton.CockpitModeChange -= OnCockpitChanged;
     }
 
     // Update is called once per frame
@@ -93,7 +93,7 @@ public class DualCockpitController : MonoBehaviour
     /// </summary>
     void OnHeadsetRemoved()
     {
-        if (VRManager.Instance.vrMode)
+        if (GameManager.isVRMode)
         {
             Sfs2X.Entities.Variables.RoomVariable rVar = new Sfs2X.Entities.Variables.SFSRoomVariable("headSet", true);
             Network.MessageDispatcher.Instance.SendRoomVariable(rVar);
@@ -101,7 +101,7 @@ public class DualCockpitController : MonoBehaviour
     }
     void OnHeadSetAttached()
     {
-        if (VRManager.Instance.vrMode)
+        if (GameManager.isVRMode)
         {
             Sfs2X.Entities.Variables.RoomVariable rVar = new Sfs2X.Entities.Variables.SFSRoomVariable("headSet", false);
             Network.MessageDispatcher.Instance.SendRoomVariable(rVar);

@@ -45,9 +45,9 @@ public class ExtraSettings : MonoBehaviour
             PopulateDropdown(returnHomeTimeDropdown, returnHomeTimeOptions, " s");
             PopulateDropdown(returnHomeAltitudeDropdown, returnHomeAltitudeOptions, " ft");
 
-            hoverTimeDropdown.onValueChanged += OnValueChanged;
-            returnHomeTimeDropdown.onValueChanged += OnValueChanged;
-            returnHomeAltitudeDropdown.onValueChanged += OnValueChanged;
+            hoverTimeDropdown.OnCurrentDropDownValueChanged += OnValueChanged;
+            returnHomeTimeDropdown.OnCurrentDropDownValueChanged += OnValueChanged;
+            returnHomeAltitudeDropdown.OnCurrentDropDownValueChanged += OnValueChanged;
 
             SmartfoxManager.onExtraSettings += InitExtraSettings;
 
@@ -87,7 +87,7 @@ public class ExtraSettings : MonoBehaviour
             strings.Add(options[i].ToString() + unit);
         }
 
-        dropdown.OptionsUpdate(strings);
+        dropdown.SetSourcesList(strings);
     }
 
 
@@ -156,12 +156,12 @@ public class ExtraSettings : MonoBehaviour
 
 
             strings.Add(categroyName);
-            imageCategoryDropdown.OptionsUpdate(strings);
+            imageCategoryDropdown.SetSourcesList(strings);
         }
 
         // Hooked only once the list exists, so category changes can't sync before there are
         // options.
-        imageCategoryDropdown.onValueChanged += OnImageCatChange;
+        imageCategoryDropdown.OnCurrentDropDownValueChanged += OnImageCatChange;
 
         // Run again so the saved category can be selected now that the list exists.
         InitExtraSettings();
@@ -174,7 +174,7 @@ public class ExtraSettings : MonoBehaviour
         if (categoryData != null)
         {
             // The category id is read by dropdown index and sent as the pilotCatId query value.
-            string catId = categoryData["info"][imageCategoryDropdown.value]["id"].str;
+            string catId = categoryData["info"][imageCategoryDropdown.Value]["id"].str;
 
             using (UnityWebRequest webRequest = UnityWebRequest.Get(GameManager.GetApiUrl("ImageCatUpload", GameManager.player_id.ToString() + ("&pilotCatId=" + catId))))
             {
@@ -227,12 +227,12 @@ public class ExtraSettings : MonoBehaviour
         SFSObject sfo = new SFSObject();
 
         int imageCategoryOption = 0;
-        int.TryParse(categoryData["info"][imageCategoryDropdown.value]["id"].str, out imageCategoryOption);
+        int.TryParse(categoryData["info"][imageCategoryDropdown.Value]["id"].str, out imageCategoryOption);
 
         sfo.PutInt("cat", imageCategoryOption);
-        sfo.PutInt("dh", returnHomeTimeOptions[hoverTimeDropdown.value]);
-        sfo.PutInt("dr", returnHomeTimeOptions[returnHomeTimeDropdown.value]);
-        sfo.PutInt("ra", returnHomeAltitudeOptions[returnHomeAltitudeDropdown.value]);
+        sfo.PutInt("dh", returnHomeTimeOptions[hoverTimeDropdown.Value]);
+        sfo.PutInt("dr", returnHomeTimeOptions[returnHomeTimeDropdown.Value]);
+        sfo.PutInt("ra", returnHomeAltitudeOptions[returnHomeAltitudeDropdown.Value]);
 
 
         return sfo;
@@ -242,20 +242,20 @@ public class ExtraSettings : MonoBehaviour
     {
         SFSObject sfo = new SFSObject();
 
-        sfo.PutInt("cati", imageCategoryDropdown.value);
-        sfo.PutInt("dhi", hoverTimeDropdown.value);
-        sfo.PutInt("dri", returnHomeTimeDropdown.value);
-        sfo.PutInt("rai", returnHomeAltitudeDropdown.value);
+        sfo.PutInt("cati", imageCategoryDropdown.Value);
+        sfo.PutInt("dhi", hoverTimeDropdown.Value);
+        sfo.PutInt("dri", returnHomeTimeDropdown.Value);
+        sfo.PutInt("rai", returnHomeAltitudeDropdown.Value);
 
         return sfo;
     }
 
     void UpdateExtraSettingsObject(ISFSObject data)
     {
-        imageCategoryDropdown.value = data.GetInt("cati");
-        hoverTimeDropdown.value = data.GetInt("dhi");
-        returnHomeTimeDropdown.value = data.GetInt("dri");
-        returnHomeAltitudeDropdown.value = data.GetInt("rai");
+        imageCategoryDropdown.Value = data.GetInt("cati");
+        hoverTimeDropdown.Value = data.GetInt("dhi");
+        returnHomeTimeDropdown.Value = data.GetInt("dri");
+        returnHomeAltitudeDropdown.Value = data.GetInt("rai");
 
 
     }
@@ -277,9 +277,9 @@ public class ExtraSettings : MonoBehaviour
             int returnHomeTimeValue = Array.IndexOf(returnHomeTimeOptions, SmartfoxManager.extraSettingsSFSO.GetInt("dr"));
             int raVal = Array.IndexOf(returnHomeAltitudeOptions, SmartfoxManager.extraSettingsSFSO.GetInt("ra"));
 
-            hoverTimeDropdown.value = hoverVal;
-            returnHomeTimeDropdown.value = returnHomeTimeValue;
-            returnHomeAltitudeDropdown.value = raVal;
+            hoverTimeDropdown.Value = hoverVal;
+            returnHomeTimeDropdown.Value = returnHomeTimeValue;
+            returnHomeAltitudeDropdown.Value = raVal;
 
             if (categoryData != null && categoryData["info"] != null)
             {
@@ -287,7 +287,7 @@ public class ExtraSettings : MonoBehaviour
                 {
                     if ("" + categoryData["info"][i]["id"].str == iccstring)
                     {
-                        imageCategoryDropdown.value = i;
+                        imageCategoryDropdown.Value = i;
                         break;
                     }
                 }

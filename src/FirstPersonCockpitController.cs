@@ -51,17 +51,17 @@ public class FirstPersonCockpitController : MonoBehaviour
         // The screen depth is kept on z and clamped to [-14, -3].
         targetVerticalPosition = startPosition.z;
 
-        StereoZoomControl.OnZoomChange += OnZoomChanged;
-        ScreenModeChange.OnScreenChange += ChangeScreenParallelHead;
+        StereoZoomControl.OnZoomValueChanged += OnZoomChanged;
+        ScreenModeChange.ScreenModeChanger += ChangeScreenParallelHead;
         SmartfoxManager.onHeadTranslation += addToQue;
         SmartfoxManager.onBasestationCommand += OnHorizonCurrentAngleChange;
 
-        if (VRManager.section == CrewRole.PILOT)
+        if (GameManager.playerType == CrewRole.PILOT)
         {
             // Seat position depends on role. Pilot, copilot, and others each get a different x
             // offset.
             transform.position = new Vector3(0f, 0.165f, -0.197f);
-        }else if (VRManager.section == CrewRole.COPILOT)
+        }else if (GameManager.playerType == CrewRole.COPILOT)
         {
             transform.position = new Vector3(0.72f, 0.165f, -0.197f);
         }else
@@ -70,7 +70,7 @@ public class FirstPersonCockpitController : MonoBehaviour
         }
 
         // Only a pilot in VR starts with the screen following the server angle.
-        if(VRManager.section == CrewRole.PILOT && VRManager.Instance.vrMode)
+        if(GameManager.playerType == CrewRole.PILOT && GameManager.isVRMode)
         {
             ScreenModeChange.isOn = true;
             ChangeScreenParallelHead(true);
@@ -83,7 +83,7 @@ public class FirstPersonCockpitController : MonoBehaviour
         }
 
         cockpitXrHead = Camera.main.transform;
-        OnZoomChanged(VRManager.currentZoom);
+        OnZoomChanged(GameManager.FPZoomLevel);
 
         homingActionReference.action.performed += HomingPosition;
 
@@ -91,8 +91,8 @@ public class FirstPersonCockpitController : MonoBehaviour
 
     void OnDestroy()
     {
-        StereoZoomControl.OnZoomChange -= OnZoomChanged;
-        ScreenModeChange.OnScreenChange -= ChangeScreenParallelHead;
+        StereoZoomControl.OnZoomValueChanged -= OnZoomChanged;
+        ScreenModeChange.ScreenModeChanger -= ChangeScreenParallelHead;
         SmartfoxManager.onHeadTranslation -= addToQue;
         SmartfoxManager.onBasestationCommand -= OnHorizonCurrentAngleChange;
 
@@ -172,7 +172,7 @@ public class FirstPersonCockpitController : MonoBehaviour
             screenRotationParent.localRotation = Quaternion.Lerp(screenRotationParent.localRotation, newRot, Time.deltaTime * 10);
             // Head orientation is sent at most every 0.1 s, and only with VR, xrHead, and controls
             // enabled.
-            if (VRManager.Instance.vrMode && ConfigLoader.xrHead && SmartfoxManager.instance.isControlsEnabled
+            if (GameManager.isVRMode && ConfigLoader.xrHead && SmartfoxManager.instance.isControlsEnabled
                 && Time.time - lastMoveTime > 0.1f)
             {
                 lastMoveTime = Time.time;

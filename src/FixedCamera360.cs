@@ -2,7 +2,7 @@ using ixdebex_connect.Communication.Models.VR.Config;
 using UnityEngine;
 
 /// <summary>
-/// Places this object at the latitude/longitude extent of VRManager.latLong, scaled to local units,
+/// Places this object at the latitude/longitude extent of the GameManager map bounds, scaled to local units,
 /// and lets M/N spin the sphere.
 /// </summary>
 public class FixedCamera360 : MonoBehaviour
@@ -13,9 +13,9 @@ public class FixedCamera360 : MonoBehaviour
     void Start()
     {
         // Longitude degrees shrink by cos(latitude). For example, at latMin 60 the factor is 0.5.
-        float rad = Mathf.Cos((float)VRManager.latLong.latMin * Mathf.Deg2Rad);
-        float x = (float)((VRManager.latLong.lonMax - VRManager.latLong.lonMin) * rad);
-        float y = (float)(VRManager.latLong.latMax - VRManager.latLong.latMin);
+        float rad = Mathf.Cos((float)GameManager.minLatitude * Mathf.Deg2Rad);
+        float x = (float)((GameManager.maxLongitude - GameManager.minLongitude) * rad);
+        float y = (float)(GameManager.maxLatitude - GameManager.minLatitude);
         // The 364173 factor converts degrees to scene units. Longitude extent maps to x, latitude
         // extent to z.
         transform.localPosition = new Vector3((float)x * 364173, 0f, (float)y * 364173);

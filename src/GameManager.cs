@@ -396,6 +396,27 @@ public partial class GameManager
     public static float groundCameraVFOV = 42f;
     public static bool IsTutorial;
 
+    // Crew cabin, avatar seats, observer view and input tuning.
+    public static bool canCrewSeeThirdPerson = true;
+    public static int leftHandPilot;
+    public static int rightHandPilot;
+    public static bool isRaceOffline;
+    public static bool isTrial;
+    public static bool isSuperUser;
+    public static bool jcActive;
+    public static bool userGameMode;
+    public static bool jackpot;
+    public static bool isScanMode;
+    public static bool editScan;
+    public static bool copyScan;
+    public static bool gimbalTour;
+    public static bool useSecondStickToRotate;
+    /// <summary>
+    /// Subtracted from a stick's 0-9 strength step, so a small shake of a held stick does not
+    /// change the step sent.
+    /// </summary>
+    public static int joystickWobbleCorrection = 1;
+
     /// <summary>
     /// True when this client's role is a public observer.
     /// </summary>

@@ -402,7 +402,7 @@ public class GameStateManager : MonoBehaviour
 
                 if (gameState == RoomView.CodeEntry)
                 {                  
-                    CameraController.Instance.foceCameraDefault();
+                    CameraController.Instance.SetControlSettingButton();
                     return;
                 }
 
@@ -415,13 +415,13 @@ public class GameStateManager : MonoBehaviour
                 switch (GameManager.seatSide)
                 {
                     case Side.LEFT:
-                        CameraController.Instance.foceCameraLeftSeat();
+                        CameraController.Instance.SetPilotControlButton();
                         break;
                     case Side.RIGHT:
-                        CameraController.Instance.foceCameraRightSeat();
+                        CameraController.Instance.SetScreenRotationButton();
                         break;
                     case Side.BACK:
-                        CameraController.Instance.foceCameraBackSeat();
+                        CameraController.Instance.SetQuestionAndAnswerButton();
                         break;
                 }
 
@@ -452,7 +452,7 @@ public class GameStateManager : MonoBehaviour
                     Debug.Log("enable avatars");
                     // Avatars are hidden in changeState and only shown again once the fade has
                     // fully finished.
-                    AvatarManager.Instance.SetAvatars(true);
+                    AvatarManager.Instance.SetVisible(true);
 
                     if (gameState == RoomView.Cockpit)
                     {
@@ -474,7 +474,7 @@ public class GameStateManager : MonoBehaviour
                             AvatarManager.Instance.avatarSeat = "RIGHT";
                         }
 
-                        AvatarManager.Instance.SetAvatarSeat();
+                        AvatarManager.Instance.AddLocalCustomAvatar();
                         }
 
                         GameStartedEvent();
@@ -604,7 +604,7 @@ public class GameStateManager : MonoBehaviour
             }
         }
 
-        AvatarManager.Instance.SetAvatars(false);
+        AvatarManager.Instance.SetVisible(false);
 
         // The map is fetched on the first transition only. isMapLoaded is set at the end of a
         // successful load, so every transition before that starts another fetch.
@@ -683,7 +683,7 @@ public class GameStateManager : MonoBehaviour
             case RoomView.CodeEntry:
                 HapticsManager.isInsideCockpit = false;
                 Debug.Log("loading code entry ");
-                cockpitLoader.FlushResources();
+                cockpitLoader.ReleaseObjects();
 
                 // AR loads the menu synchronously, while PC loads it asynchronously. Both return
                 // true at once.
@@ -784,7 +784,7 @@ public class GameStateManager : MonoBehaviour
                 if (!isMapLoaded || !ConfigLoader.bcxy)
                     return false;
 
-                cockpitLoader.FlushResources();
+                cockpitLoader.ReleaseObjects();
 
                 GameManager.cockpitViewFlag = false;
 
@@ -832,7 +832,7 @@ public class GameStateManager : MonoBehaviour
                 HapticsManager.isInsideCockpit = false;
 
                 // Cockpit resources are released before every non-cockpit scene.
-                cockpitLoader.FlushResources();
+                cockpitLoader.ReleaseObjects();
 
                 SceneManager.LoadScene("ControlRoom");
 
@@ -1123,7 +1123,7 @@ public class GameStateManager : MonoBehaviour
             GameManager.selectedMission.missionObjects = missionObjectData["objects"];
 
             if(DebugText.instance!=null)
-                DebugText.instance.DebugTextShow(jsonString);
+                DebugText.instance.UpdateText(jsonString);
 
         }
 

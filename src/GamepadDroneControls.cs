@@ -52,7 +52,7 @@ public class GamepadDroneControls : MonoBehaviour
         || !SmartfoxManager.instance.isControlsEnabled){
             return;
         }
-        if(Utility.useSecondStickToRotate)
+        if(GameManager.useSecondStickToRotate)
         {
             // Axes are scaled to whole percent, e.g. 0.734 becomes 73; the cast truncates toward
             // zero.

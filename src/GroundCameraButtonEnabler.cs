@@ -11,12 +11,12 @@ public class GroundCameraButtonEnabler : MonoBehaviour
     void Start()
     {
         groundCamera.SetActive(false);
-        MissionSelection.OnMissionLoad += EnableButton;
+        MissionSelection.GroundCameraChanged += EnableButton;
     }
 
     private void OnDestroy()
     {
-        MissionSelection.OnMissionLoad -= EnableButton;
+        MissionSelection.GroundCameraChanged -= EnableButton;
     }
 
     void EnableButton()

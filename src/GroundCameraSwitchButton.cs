@@ -36,9 +36,9 @@ public class GroundCameraSwitchButton : MonoBehaviour, ISelectHandler, IDeselect
         OnGroundCameraSwitch(isEnable);
         // Switches the active room to match the new state; the event has already fired.
         if (isEnable)
-            CockpitLoader.instance.SetActiveGroundCameraRoom();
+            CockpitLoader.instance.ShowGroundCameraPlayer();
         else
-            CockpitLoader.instance.SetActiveOwnDroneRoom();
+            CockpitLoader.instance.ShowSwitchedPlayer();
     }
 
     public void OnSelect(BaseEventData eventData)

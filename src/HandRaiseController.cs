@@ -128,7 +128,7 @@ public class HandRaiseController : MonoBehaviour
             GameManager.playerType = CrewRole.PUBLIC_OBSERVER;
             GameManager.isObserver = true;
             GameManager.seatManagable = false;
-            AvatarManager.Instance.SetCockpitSeat();
+            AvatarManager.Instance.AddLocalCustomAvatar();
             OnSeatChanged();
 
             GameManager.canMove = true;
@@ -294,11 +294,11 @@ public class HandRaiseController : MonoBehaviour
         item.nameText.text = element.GetUtfString("nickName");
         string pilotType = element.GetUtfString("pilotType");
         item.SerialNumberText.text = (i + 1).ToString() ?? "";
-        item.UpdatePilot(pilotType);
+        item.setPilotTypeIcon(pilotType);
         int handraiseSeq = element.GetInt("handraise_seq");
-        item.UpdateHandRaise(handraiseSeq != 0);
+        item.UpdateHandRaiseIcon(handraiseSeq != 0);
         item.isMicEnabled = element.GetBool("crewVoice");
-        item.UpdateMic();
+        item.UpdateMicIcon();
 
         string availableSeat = element.GetUtfString("availableSeat");
         if (availableSeat == "LEFT")
@@ -462,7 +462,7 @@ public class HandRaiseController : MonoBehaviour
         // Flipped locally before sending so the icon changes right away; the next seat list resets
         // it to the server value.
         item.isMicEnabled = !item.isMicEnabled;
-        item.UpdateMic();
+        item.UpdateMicIcon();
 
         ISFSObject sfso = new SFSObject();
         sfso.PutUtfString("code", passcode);

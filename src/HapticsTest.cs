@@ -52,7 +52,7 @@ public class HapticsTest : MonoBehaviour
         durationTextRight.text = durationRight.ToString();
         totalDurationTextRight.text = totalDurationRight.ToString();
         scaleTextRight.text = scaleRight.ToString();
-        LwsHapticsManager.Init();
+        SimpleDiskUtils.MediaUtils.Init();
     }
 
 

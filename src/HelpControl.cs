@@ -45,7 +45,7 @@ public class HelpControl : MonoBehaviour
         }
         else if (GameStateManager.gameMode == "3")
         {
-            if (Utility.gimbalTour)
+            if (GameManager.gimbalTour)
             {
                 helpImage.sprite = gimbalTourSprite;
             }

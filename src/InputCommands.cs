@@ -64,7 +64,7 @@ public class InputCommands : MonoBehaviour
     {
         // Any remote-mode change recentres the joystick. Entering remote mode also restarts the
         // idle count so zero commands are sent again.
-        joystick.GetComponent<VRDraggable>().ResetPosition();
+        joystick.GetComponent<VRDraggable>().ForceStopDrag();
         if (GameManager.remoteMode)
         {
             inactiveCount = 0;
@@ -109,7 +109,7 @@ public class InputCommands : MonoBehaviour
         // never becomes a command.
         if (!opInCockpit && isOn)
         {
-            joystick.GetComponent<VRDraggable>().ResetPosition();
+            joystick.GetComponent<VRDraggable>().ForceStopDrag();
         }
         opInCockpit = isOn;
         controlObject.SetActive(opInCockpit);

@@ -168,8 +168,8 @@ public class InputCotrol : MonoBehaviour
     {
         // Magnitude in tenths minus the wobble correction, e.g. 0.87 gives 8, minus 1 is 7; it is
         // capped at 9 below but can go negative.
-        int x1 = Mathf.Abs((int)(x * 10)) - Utility.joystickWobbleCorrection;
-        int y1 = Mathf.Abs((int)(y * 10)) - Utility.joystickWobbleCorrection;
+        int x1 = Mathf.Abs((int)(x * 10)) - GameManager.joystickWobbleCorrection;
+        int y1 = Mathf.Abs((int)(y * 10)) - GameManager.joystickWobbleCorrection;
         if (x1 >= 9)
         {
             x1 = 9;
@@ -183,12 +183,12 @@ public class InputCotrol : MonoBehaviour
         string s = "es0:0;";
         // Negative y is up (ea1) and positive is down (ea2), inside the minimum deflection it is
         // centred.
-        if (y < -Utility.JoystickMinDeflection)
+        if (y < -GameManager.joyStickDeadZone)
         {
             moveyActive = true;
             s += "ea1:" + y1.ToString() + ";";
         }
-        else if (y > Utility.JoystickMinDeflection)
+        else if (y > GameManager.joyStickDeadZone)
         {
             moveyActive = true;
             s += "ea2:" + y1.ToString() + ";";
@@ -200,12 +200,12 @@ public class InputCotrol : MonoBehaviour
         }
 
         s += "em0:0;";
-        if (x < -Utility.JoystickMinDeflection)
+        if (x < -GameManager.joyStickDeadZone)
         {
             s += "er1:" + x1.ToString();
             rotationActive = true;
         }
-        else if (x > Utility.JoystickMinDeflection)
+        else if (x > GameManager.joyStickDeadZone)
         {
             s += "er2:" + x1.ToString();
             rotationActive = true;
@@ -227,8 +227,8 @@ public class InputCotrol : MonoBehaviour
     /// </summary>
     public string GetRightDronePlaneCommand(float x, float y)
     {
-        int x1 = Mathf.Abs((int)(x * 10)) - Utility.joystickWobbleCorrection;
-        int y1 = Mathf.Abs((int)(y * 10)) - Utility.joystickWobbleCorrection;
+        int x1 = Mathf.Abs((int)(x * 10)) - GameManager.joystickWobbleCorrection;
+        int y1 = Mathf.Abs((int)(y * 10)) - GameManager.joystickWobbleCorrection;
         if (x1 >= 9)
         {
             x1 = 9;
@@ -240,12 +240,12 @@ public class InputCotrol : MonoBehaviour
 
 
         string s = "";
-        if (x < -Utility.JoystickMinDeflection)
+        if (x < -GameManager.joyStickDeadZone)
         {
             moveSideActive = true;
             s += "es1:" + x1.ToString() + ";";
         }
-        else if (x > Utility.JoystickMinDeflection)
+        else if (x > GameManager.joyStickDeadZone)
         {
             moveSideActive = true;
             s += "es2:" + x1.ToString() + ";";
@@ -258,12 +258,12 @@ public class InputCotrol : MonoBehaviour
 
         s += "ea0:0;";
         // Here positive y is forward (em1), the opposite sign sense to the left stick's altitude.
-        if (y > Utility.JoystickMinDeflection)
+        if (y > GameManager.joyStickDeadZone)
         {
             s += "em1:" + y1.ToString() + ";";
             motionActive = true;
         }
-        else if (y < -Utility.JoystickMinDeflection)
+        else if (y < -GameManager.joyStickDeadZone)
         {
             s += "em2:" + y1.ToString() + ";";
             motionActive = true;
@@ -371,14 +371,14 @@ public class InputCotrol : MonoBehaviour
 
         DroneModelManager.instance.currentSeat.joystick1Trans.localEulerAngles = new Vector3(-joystickIncrements * y, 0, joystickIncrements * x);
 
-        // A centred stick passes 3.0 to StopStickAnimation, any deflection passes 1.0.
+        // A centred stick passes 3.0 to setGlow1, any deflection passes 1.0.
         if (y == 0 && x == 0)
         {
-            DroneModelManager.instance.currentSeat.StopStickAnimation(3.0f);
+            DroneModelManager.instance.currentSeat.setGlow1(3.0f);
         }
         else
         {
-            DroneModelManager.instance.currentSeat.StopStickAnimation(1.0f);
+            DroneModelManager.instance.currentSeat.setGlow1(1.0f);
         }
 
     }
@@ -472,10 +472,10 @@ public class InputCotrol : MonoBehaviour
         DroneModelManager.instance.currentSeat.joystick2Trans.localEulerAngles = new Vector3(-joystickIncrements*y, 0, joystickIncrements*x);
 
         if(y == 0 && x == 0){
-            DroneModelManager.instance.currentSeat.StopStickAnimation2(3.0f);
+            DroneModelManager.instance.currentSeat.setGlow2(3.0f);
 
         }else{
-            DroneModelManager.instance.currentSeat.StopStickAnimation2(1.0f);
+            DroneModelManager.instance.currentSeat.setGlow2(1.0f);
 
         }
 

@@ -51,6 +51,6 @@ public class LiveComments : MonoBehaviour
         sadObject.SetActive(sad);
         wowObject.SetActive(wow);
 
-        reactionAnimation.ShowScreenAnimation(angry, like, love, haha, wow, sad);
+        reactionAnimation.ShowFeedback(angry, like, love, haha, wow, sad);
     }
 }

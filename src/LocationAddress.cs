@@ -43,7 +43,7 @@ public class LocationAddress : MonoBehaviour
         // condition so unsubscription matches.
         if (GameStateManager.isConnectedToDrone && ConfigLoader.is_mgi)
         {
-            PlaceARObject.PlaceSelectEvent += OnMapSelect;
+            PlaceARObject.PlaceARObjectPoint += OnMapSelect;
             TSfsManager.OnLocAdress += OnAddressLoad;
 
         }
@@ -54,14 +54,14 @@ public class LocationAddress : MonoBehaviour
     {
         if (GameStateManager.isConnectedToDrone && ConfigLoader.is_mgi)
         {
-            PlaceARObject.PlaceSelectEvent -= OnMapSelect;
+            PlaceARObject.PlaceARObjectPoint -= OnMapSelect;
             TSfsManager.OnLocAdress -= OnAddressLoad;
         }
     }
 
     void OnMapSelect(Vector3 screenPoint, Vector3 position_in_esuit)
     {
-        if (!MouseFuntionSelection.isMouseLookFunctionSelected())
+        if (!MouseFuntionSelection.isGotoLocationEnabled())
         {
             return;
         }

@@ -25,7 +25,7 @@ public class MainDrone : DroneTransform
             SmartfoxManager.instance.onTakeOff += OnTakeOff;
         }
 
-        DeviceCameraSwitchButton.OnDeviceCamSwitch += SetDeviceCam;
+        DeviceCameraSwitchButton.OnSwitch += SetDeviceCam;
         GroundCameraSwitchButton.OnGroundCameraSwitch+= OnGroundCamSwitch;
         MissionSelection.GroundCameraChanged += OnMissionCameraData;
     }
@@ -40,7 +40,7 @@ public class MainDrone : DroneTransform
             SmartfoxManager.instance.onBasestationLocal -= SetTargetPosition;
             SmartfoxManager.instance.onTakeOff -= OnTakeOff;
         }
-        DeviceCameraSwitchButton.OnDeviceCamSwitch -= SetDeviceCam;
+        DeviceCameraSwitchButton.OnSwitch -= SetDeviceCam;
         GroundCameraSwitchButton.OnGroundCameraSwitch -= OnGroundCamSwitch;
         MissionSelection.GroundCameraChanged -= OnMissionCameraData;
     }
@@ -139,13 +139,13 @@ public class MainDrone : DroneTransform
             SmartfoxManager.instance.onBasestationLocal -= SetTargetPosition;
             // In device mode, the position comes from mobile ground unit events instead of the
             // server.
-            MobileGroundUnits.OnAMobileGround += UpdateDevicePosition;
+            MobileGroundUnits.GpsLocationChanged += UpdateDevicePosition;
         }
         else
         {
             SmartfoxManager.onBasestationRotation += SetTargetRotation;
             SmartfoxManager.instance.onBasestationLocal += SetTargetPosition;
-            MobileGroundUnits.OnAMobileGround -= UpdateDevicePosition;
+            MobileGroundUnits.GpsLocationChanged -= UpdateDevicePosition;
         }
     }
 

@@ -636,7 +636,7 @@ public class MainMenu : MonoBehaviour
         }
         if (data["info"].HasField("downloadable"))
         {
-            Files.DownloadManager.instance.OnLoadDownload(data["info"]["downloadable"]);
+            AddressableDownloader.instance.Load(data["info"]["downloadable"]);
         }
         // A STEREO main stream sets a 3840 by 1080 frame, which is two 1920 by 1080 views side by
         // side.
@@ -797,7 +797,7 @@ public class MainMenu : MonoBehaviour
         
 		StartCoroutine (ReplayserverRequestMethod ());
         Dictionary<string, object> parametersEvent = new Dictionary<string, object>();
-        GA.Logger.CustomEvent("replayStart", parametersEvent);
+        GameAnalyticsHelper.screenLoad("replayStart", parametersEvent);
 
 
     }
@@ -843,14 +843,14 @@ public class MainMenu : MonoBehaviour
 	public void ResourceTestClicked()
 	{
        
-            resourceCheck.LoadingStart();
+            resourceCheck.CheckResource();
             mainmenuObject.SetActive(false);
             passcodeKeyboard.SetActive(false);
         
     }
 	public void ResourceTestDoneClicked()
 	{
-        resourceCheck.ReloadDone();
+        resourceCheck.CloseCanvas();
         EnableMainMenu();
     }
     public void OnExitClicked()

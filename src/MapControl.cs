@@ -85,7 +85,7 @@ public class MapControl : MonoBehaviour
             SmartfoxManager.instance.onTimeMap += onDronePlayerChange;
             SmartfoxManager.instance.onChangeMap += MapChanged ;
             SmartfoxManager.instance.onPlaceClose += DecriptionDataClosed;
-            Collectable.OnCollect += onCollect;
+            Collectable.OnRingCollected += onCollect;
             ARObject.OnARObjectDestroyed += OnDestroyEvent;
             GameStateManager.loadMap += Restart;
             GameStateManager.missionCompleteReload += OnGameFinishedEvent;
@@ -105,7 +105,7 @@ public class MapControl : MonoBehaviour
         SmartfoxManager.instance.onTimeMap -= onDronePlayerChange;
         SmartfoxManager.instance.onChangeMap -= MapChanged;
         SmartfoxManager.instance.onPlaceClose -= DecriptionDataClosed;
-        Collectable.OnCollect -= onCollect;
+        Collectable.OnRingCollected -= onCollect;
         ARObject.OnARObjectDestroyed -= OnDestroyEvent;
         GameStateManager.loadMap -= Restart;
         GameStateManager.missionCompleteReload -= OnGameFinishedEvent;
@@ -245,8 +245,8 @@ public class MapControl : MonoBehaviour
             displayHeaderText.text = mapTourishItems[droneId].placeName;
         }
         // Moves the highlight border from the old selection to the new one.
-        mapTourishItems[currentSelectedTouristId].ShowBorder(false);
-        mapTourishItems[droneId].ShowBorder(true);
+        mapTourishItems[currentSelectedTouristId].ClickButton(false);
+        mapTourishItems[droneId].ClickButton(true);
         currentSelectedTouristId = droneId;
     }
 
@@ -355,7 +355,7 @@ public class MapControl : MonoBehaviour
 
         if (DebugText.instance != null)
         {
-            DebugText.instance.AppendLogText("objects Loading");
+            DebugText.instance.AddText("objects Loading");
         }
 
         for (int i = 0; i < jSONArray.Count; i++)
@@ -363,7 +363,7 @@ public class MapControl : MonoBehaviour
             int objectId = (int)jSONArray[i]["objectID"].n;
             if (DebugText.instance != null)
             {
-                DebugText.instance.AppendLogText("objectid:" + objectId.ToString());
+                DebugText.instance.AddText("objectid:" + objectId.ToString());
             }
             if (objectId != 0)
             {
@@ -423,7 +423,7 @@ public class MapControl : MonoBehaviour
 
                 if (DebugText.instance != null)
                 {
-                    DebugText.instance.AppendLogText("loaded :" + objectId.ToString());
+                    DebugText.instance.AddText("loaded :" + objectId.ToString());
                 }
             }
         }

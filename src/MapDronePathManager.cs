@@ -10,12 +10,12 @@ public class MapDronePathManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        DroneManager.onDroneAdd += OnDroneAdd;
+        DroneManager.AddRemoteDroneEvent += OnDroneAdd;
     }
 
     private void OnDestroy()
     {
-        DroneManager.onDroneAdd -= OnDroneAdd;
+        DroneManager.AddRemoteDroneEvent -= OnDroneAdd;
     }
 
     // Update is called once per frame

@@ -21,12 +21,12 @@ public class MapWaypoints : MonoBehaviour
     // Start is called before the first frame update
     private void Start()
     {
-        MissionSelection.OnMissionSegmentLoad += loadMission;
+        MissionSelection.MissionIndexChanged += loadMission;
     }
 
     private void OnDestroy()
     {
-        MissionSelection.OnMissionSegmentLoad -= loadMission;
+        MissionSelection.MissionIndexChanged -= loadMission;
     }
 
     public void loadMission(int _missionSno, int _segmentSno)

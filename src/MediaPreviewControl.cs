@@ -145,13 +145,13 @@ public class MediaPreviewControl : MonoBehaviour
     {
         if (selectedStorageId == 0)
         {
-            internalStorage.isGreenColor = true;
-            sdStorage.isGreenColor = false;
+            internalStorage.IsOn = true;
+            sdStorage.IsOn = false;
         }
         else if (selectedStorageId == 1)
         {
-            internalStorage.isGreenColor = false;
-            sdStorage.isGreenColor = true;
+            internalStorage.IsOn = false;
+            sdStorage.IsOn = true;
         }
         UpdateStorageSpaceText();
     }
@@ -300,10 +300,10 @@ public class MediaPreviewControl : MonoBehaviour
         // Any id other than 0 gets the SD card wording.
         if (selectedStorageId == 0)
         {
-            PopupWindowManager.Instance.ConfirmationWindowShow("Do you want to format internal memory ?", FormatDConfirmed, OnFormatCanceled);
+            PopupWindowManager.Instance.OpenINAppConfirmationPopup("Do you want to format internal memory ?", FormatDConfirmed, OnFormatCanceled);
         }else
         {
-            PopupWindowManager.Instance.ConfirmationWindowShow("Do you want to format sd card ?", FormatDConfirmed, OnFormatCanceled);
+            PopupWindowManager.Instance.OpenINAppConfirmationPopup("Do you want to format sd card ?", FormatDConfirmed, OnFormatCanceled);
 
         }
     }

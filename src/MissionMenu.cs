@@ -106,7 +106,7 @@ public class MissionMenu : MonoBehaviour
         // Player state 3 always hides the ready button, even if the briefing asks for it.
         if(GameManager.userType==3)
             readyButton.SetActive(false);
-        GA.Event("briefingRoom", null);
+        GameAnalyticsHelper.screenLoad("briefingRoom", null);
     }
 
     private void OnDestroy()

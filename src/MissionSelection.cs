@@ -290,12 +290,12 @@ public class MissionSelection : MonoBehaviour
             groundCameraTab.SetActive(true);
             // Reset because the previous index may be past the end of the new, shorter array.
             currentCameraIndex = 0;
-            CockpitLoader.instance.ShowLoading();
+            CockpitLoader.instance.ReleaseGroundCameraPlayer();
         }
         else
         {
             groundCameraTab.SetActive(false);
-            CockpitLoader.instance.ShowLoading();
+            CockpitLoader.instance.ReleaseGroundCameraPlayer();
             // With no cameras, the previous camera selection no longer applies.
             groundCameraData = null;
         }
@@ -349,7 +349,7 @@ public class MissionSelection : MonoBehaviour
     /// </summary>
     public void SelectGroundCamera(int id)
     {
-        CockpitLoader.instance.ChangeGroundCamera(missionData["cameraInfo"][id]["publish_url"].str);
+        CockpitLoader.instance.PlayGroundCamera(missionData["cameraInfo"][id]["publish_url"].str);
         groundCameraData = missionData["cameraInfo"][id];
 
         var horizontalFOV = 75;

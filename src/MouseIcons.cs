@@ -31,7 +31,7 @@ public class MouseIcons : MonoBehaviour
     {
         SmartfoxManager.instance.onMouse += SpawnUIMouseIcon;
         UnityEngine.Cursor.visible = false;
-        VRDraggable.OnDrag += ActivatePointerPanel;
+        VRDraggable.DraggingChanged += ActivatePointerPanel;
     }
 
     /// <summary>

@@ -192,7 +192,7 @@ public static class NetworkedController
         if (SenseGloveLeftHand.Instance != null)
         {
             ISFSObject SenseGlovedata = new SFSObject();
-            float[] fingers = SenseGloveLeftHand.Instance.GetFingers();
+            float[] fingers = SenseGloveLeftHand.Instance.GetSenseGloveEncoderData();
 
             if (fingers != null)
             {

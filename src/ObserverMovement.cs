@@ -23,7 +23,7 @@ public class ObserverMovement : MonoBehaviour
     {
         // The seat set is chosen once per enable, so a change to the two-seater flag takes effect
         // only after the component is re-enabled.
-        if (SonderRenderer.IsTwoSeaterdrone)
+        if (GameManager.isMultiplayer)
         {
             _spawnPoints = twoSeatpoints;
         }
@@ -37,7 +37,7 @@ public class ObserverMovement : MonoBehaviour
 
     private void Update()
     {
-        if (!SonderRenderer.IsObserver)
+        if (!GameManager.isObserver)
         {
             return;
         }

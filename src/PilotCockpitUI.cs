@@ -174,15 +174,15 @@ public class PilotCockpitUI : MonoBehaviour
 
     private void Start() {
 
-        if (HomeScript.isCameraObserver || HomeScript.userRole == CrewRole.CAMERA_OBSERVER)
+        if (GameManager.iAmLeft || GameManager.playerType == CrewRole.CAMERA_OBSERVER)
         {
-            HomeScript.isCameraObserverLeft = true;
+            GameManager.shareAllCommands = true;
         }
         instance = this;
 
         if (teamText!= null)
         {
-            teamText.text = HomeScript.singleMissionConfig.missionName;
+            teamText.text = GameManager.selectedMission.missionName;
         }
         
         SmartfoxManager.instance.onTimerUpdation += timeUpdate;
@@ -208,9 +208,9 @@ public class PilotCockpitUI : MonoBehaviour
 
         missionTime = 0;
 
-        if (!HomeScript.isIntroMission)
+        if (!GameManager.IsTutorial)
         {
-            StartCoroutine(GetPresets(HomeScript.BuildUrl("Presets", HomeScript.serverPassCode+"&missionId="+ HomeScript.singleMissionConfig.missionIDint.ToString())));
+            StartCoroutine(GetPresets(GameManager.GetApiUrl("Presets", GameManager.currentPasscode+"&missionId="+ GameManager.selectedMission.missionId.ToString())));
         }
 
         droneState = GameStateManager.instace.droneMissionState;
@@ -226,17 +226,17 @@ public class PilotCockpitUI : MonoBehaviour
 
         if (titleText!=null)
         {
-            titleText.text = HomeScript.singleMissionConfig.missionName;
+            titleText.text = GameManager.selectedMission.missionName;
         }
 
         if (leftUserText != null)
         {
-            leftUserText.text = HomeScript.leftUserName;
+            leftUserText.text = GameManager.currentPilotNick;
         }
 
         if (rightUserText != null)
         {
-            rightUserText.text = HomeScript.rightUserName;
+            rightUserText.text = GameManager.currentPco_pilotNick;
         }
 
         enableControls(SmartfoxManager.instance.isControlsEnabled);
@@ -405,17 +405,25 @@ public class PilotCockpitUI : MonoBehaviour
 
         // Only the camera observer broadcasts the new shield values, so a single client is the
         // source of shield state.
-        if (HomeScript.isCameraObserver)
+        if (GameManager.iAmLeft)
         {
-            ISFSObject sFSObject = new SFSObject();
-            sFSObject.PutDouble("fs", (double)droneState.frontSheild);
-            sFSObject.PutDouble("bs", (double)droneState.backSheild);
-            sFSObject.PutDouble("ls", (double)droneState.leftSheild);
-            sFSObject.PutDouble("rs", (double)droneState.rightSheild);
-            SmartfoxManager.instance.sfs.Send(new PublicMessageRequest("DroneState", sFSObject));
+            SendState();
         }
 
         
+    }
+
+    /// <summary>
+    /// Broadcasts the shield values as "DroneState"; also sent again when a user enters the room.
+    /// </summary>
+    public void SendState()
+    {
+        ISFSObject sFSObject = new SFSObject();
+        sFSObject.PutDouble("fs", (double)droneState.frontSheild);
+        sFSObject.PutDouble("bs", (double)droneState.backSheild);
+        sFSObject.PutDouble("ls", (double)droneState.leftSheild);
+        sFSObject.PutDouble("rs", (double)droneState.rightSheild);
+        SmartfoxManager.instance.sfs.Send(new PublicMessageRequest("DroneState", sFSObject));
     }
 
     /// <summary>
@@ -575,7 +583,7 @@ public class PilotCockpitUI : MonoBehaviour
         timeText.text = string.Format("{0:0}:{1:00}", min, sec);
         missionTimeint = time;
 
-        if (!HomeScript.isRaceOffline && time <= 0)
+        if (!GameManager.isRaceOffline && time <= 0)
         {
             warnigMessages.showWarningMessage(DroneEvent.RaceFailed);
             warnigMessages.showWarningMessage(DroneEvent.ReturningToBase);
@@ -628,21 +636,21 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void OnTakeOffClick()
     {
-        if (HomeScript.isCameraObserver && !HomeScript.isIntroMission)
+        if (GameManager.iAmLeft && !GameManager.IsTutorial)
         {
             SoundManager.instance.PlayButtonClick();
-            InputCotrol.instance.TriggerOnTakeOff(true);
+            InputCotrol.instance.JumpPressed();
         }
     }
 
     public void OnSwitchControl()
     {
-        if (HomeScript.isCameraObserver)
+        if (GameManager.iAmLeft)
         {
             SoundManager.instance.PlayButtonClick();
-            HomeScript.isCameraObserverLeft = !HomeScript.isCameraObserverLeft;
+            GameManager.shareAllCommands = !GameManager.shareAllCommands;
 
-            SmartfoxManager.instance.SetPilotStatus(HomeScript.isCameraObserverLeft);
+            SmartfoxManager.instance.SetPilotStatus(GameManager.shareAllCommands);
         }
 
     }
@@ -663,7 +671,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void OnLaserSelected()
     {
-        if (HomeScript.isIntroMission)
+        if (GameManager.IsTutorial)
         {
             return;
         }
@@ -679,7 +687,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void OnMissileSelected()
     {
-        if (HomeScript.isIntroMission)
+        if (GameManager.IsTutorial)
         {
             return;
         }
@@ -693,7 +701,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void OnFlareSelected()
     {
-        if (HomeScript.isIntroMission)
+        if (GameManager.IsTutorial)
         {
             return;
         }
@@ -710,7 +718,7 @@ public class PilotCockpitUI : MonoBehaviour
     /// </summary>
     public void syncSelectedWeapon()
     {
-        if (HomeScript.isCameraObserver)
+        if (GameManager.iAmLeft)
         {
             weaponSelectedLeft = weaponSelected;
 
@@ -722,7 +730,7 @@ public class PilotCockpitUI : MonoBehaviour
 
         ISFSObject sFS = new SFSObject();
         sFS.PutInt("Selected", (int)weaponSelected);
-        sFS.PutBool("isLeft", HomeScript.isCameraObserver);
+        sFS.PutBool("isLeft", GameManager.iAmLeft);
         SmartfoxManager.instance.sfs.Send(new PublicMessageRequest("SelectedWeapon", sFS));
 
         OnSelectionChanged();
@@ -757,7 +765,7 @@ public class PilotCockpitUI : MonoBehaviour
         laserSelect.isOn = false;
         missileSelect.isOn = false;
         flareSelect.isOn = false;
-        Debug.Log(weaponSelectedLeft.ToString() + "  weapon  " + weaponSelectedRight.ToString()+"   "+HomeScript.isCameraObserver.ToString());
+        Debug.Log(weaponSelectedLeft.ToString() + "  weapon  " + weaponSelectedRight.ToString()+"   "+GameManager.iAmLeft.ToString());
         WeaponChange(weaponSelectedLeft, true);
         WeaponChange(weaponSelectedRight, false);
     }
@@ -815,7 +823,7 @@ public class PilotCockpitUI : MonoBehaviour
     public void EndMission()
     {
         Debug.Log("Return home Clicked ");
-        if (!HomeScript.isIntroMission && SmartfoxManager.instance.isTakeOff)
+        if (!GameManager.IsTutorial && SmartfoxManager.instance.isTakeOff)
         {
             SendMissionCompleted(2);
         }
@@ -828,9 +836,9 @@ public class PilotCockpitUI : MonoBehaviour
   IEnumerator lastrace()
     {
         ISFSObject sFSObject = new SFSObject();
-        sFSObject.PutInt("missionID", HomeScript.singleMissionConfig.missionIDint);
+        sFSObject.PutInt("missionID", GameManager.selectedMission.missionId);
         sFSObject.PutInt("levelID", 1);
-        sFSObject.PutUtfString("passcode", HomeScript.serverPassCode);
+        sFSObject.PutUtfString("passcode", GameManager.currentPasscode);
         List<RemoteDroneData> dronesList = GameStateManager.instace.droneManager.dronesList;
         ISFSArray iSFSArray = new SFSArray();
         for (int i = 0; i < dronesList.Count; i++)
@@ -857,9 +865,9 @@ public class PilotCockpitUI : MonoBehaviour
         int resultScore = (int)((droneState.frontSheild + droneState.backSheild + droneState.leftSheild + droneState.rightSheild) * 100);
         int time = (int)missionTime;
         // Reported duration is capped at the configured mission length.
-        if (HomeScript.singleMissionConfig != null && time > HomeScript.singleMissionConfig.missionTimeint)
+        if (GameManager.selectedMission != null && time > GameManager.selectedMission.missionTimeLimit)
         {
-            time = HomeScript.singleMissionConfig.missionTimeint;
+            time = GameManager.selectedMission.missionTimeLimit;
         }
         int min = time / 60;
         int sec = time % 60;
@@ -882,7 +890,7 @@ public class PilotCockpitUI : MonoBehaviour
         // Only the camera observer reports the result to the server, and isEndMission makes sure
         // that report is sent once even though both the timeout path and the completion path call
         // this method.
-        if (!HomeScript.isCameraObserver)
+        if (!GameManager.iAmLeft)
         {
             return;
         }
@@ -899,7 +907,7 @@ public class PilotCockpitUI : MonoBehaviour
         dataObj.PutInt("defenceCount", ClientARObjectManager.instance.totalDefenceCount);
         SmartfoxManager.instance.sendCommand("emission", dataObj);
         ISFSObject sFSObject = new SFSObject();
-        sFSObject.PutInt("mID", HomeScript.singleMissionConfig.missionIDint);
+        sFSObject.PutInt("mID", GameManager.selectedMission.missionId);
         sFSObject.PutInt("lID", 1);
         sFSObject.PutInt("mSc", status);
         sFSObject.PutInt("dur", time);
@@ -960,8 +968,8 @@ public class PilotCockpitUI : MonoBehaviour
         sFSObject.PutSFSObject("DRS", iSFSObject4);
         ISFSArray iSFSArray4 = new SFSArray();
         ISFSObject iSFSObject5 = new SFSObject();
-        iSFSObject5.PutInt("cod", HomeScript.serverclientCode);
-        iSFSObject5.PutInt("iRS", HomeScript.isCameraObserver ? 0 : 1);
+        iSFSObject5.PutInt("cod", GameManager.selectedDrone);
+        iSFSObject5.PutInt("iRS", GameManager.iAmLeft ? 0 : 1);
         iSFSObject5.PutInt("wID", -1);
         iSFSObject5.PutInt("sho", -1);
         iSFSObject5.PutInt("aOi", -1);
@@ -992,12 +1000,12 @@ public class PilotCockpitUI : MonoBehaviour
             {
                 if (droneState.ringsCollected + missionIdCounter < ClientARObjectManager.instance.totalRingCount + ClientARObjectManager.instance.totalDiskCount)
                 {
-                    missionTime = HomeScript.singleMissionConfig.missionTimeint - missionTimeint;
+                    missionTime = GameManager.selectedMission.missionTimeLimit - missionTimeint;
                     int min = (int)missionTime / 60;
                     int sec = (int)missionTime % 60;
                     missiontimeText.text = string.Format("{0:0}:{1:00}", min, sec);
                 }
-                else if (!HomeScript.isDroneCameraObserver && !GameStateManager.instace.isMissionCompleted)
+                else if (!GameManager.isObserver && !GameStateManager.instace.isMissionCompleted)
                 {
                     warnigMessages.showWarningMessage(DroneEvent.RaceCompleted);
                     warnigMessages.showWarningMessage(DroneEvent.ReturningToBase);
@@ -1005,7 +1013,7 @@ public class PilotCockpitUI : MonoBehaviour
                 }
             }
             else{
-                missionTime = HomeScript.singleMissionConfig.missionTimeint - missionTimeint;
+                missionTime = GameManager.selectedMission.missionTimeLimit - missionTimeint;
                 int min = (int)missionTime / 60;
                 int sec = (int)missionTime % 60;
                 missiontimeText.text = string.Format("{0:0}:{1:00}", min, sec);
@@ -1039,14 +1047,14 @@ public class PilotCockpitUI : MonoBehaviour
             }
         }
 
-        // Shields regenerate by 0.01 per sync tick, which is HomeScript.systemUptadeRate seconds,
+        // Shields regenerate by 0.01 per sync tick, which is GameManager.allUpdateDelay seconds,
         // capped at 1. This happens only on the camera observer, and only changed state is
         // broadcast.
-        if (Time.time - lastUdateSyncTime > HomeScript.systemUptadeRate)
+        if (Time.time - lastUdateSyncTime > GameManager.allUpdateDelay)
         {
             lastUdateSyncTime = Time.time;
 
-            if (HomeScript.isCameraObserver)
+            if (GameManager.iAmLeft)
             {
                 bool isDirty = false;
                 if (droneState.frontSheild < 1)
@@ -1174,7 +1182,7 @@ public class PilotCockpitUI : MonoBehaviour
         Vector2 rotationStick = Vector2.zero;
 
 
-        if (!HomeScript.isCameraObserverLeft)
+        if (!GameManager.shareAllCommands)
         {
             joystick.localPosition = Vector3.Lerp(joystick.localPosition, joystickPos, 0.2f);
         }
@@ -1262,7 +1270,7 @@ public class PilotCockpitUI : MonoBehaviour
         float h = standardUserMove.y;
         float v = standardUserMove.x;
 
-        if (HomeScript.isCameraObserverLeft)
+        if (GameManager.shareAllCommands)
         {
             thumbPos.localPosition = rotationStick * 31;
         }
@@ -1344,7 +1352,7 @@ public class PilotCockpitUI : MonoBehaviour
 
         // Only the left-seat pilot sends drive commands, and only while in a room. The joystick
         // and thumb positions are mirrored to other clients.
-        if (HomeScript.isCameraObserverLeft && SmartfoxManager.instance.myRoom!=null)
+        if (GameManager.shareAllCommands && SmartfoxManager.instance.myRoom!=null)
         {
             SmartfoxManager.instance.SendMouseInputs(leftMove, rightMove, forwardRight, upRight);
             ISFSObject sFSObject = new SFSObject();
@@ -1386,7 +1394,7 @@ public class PilotCockpitUI : MonoBehaviour
     {
         isDiskEnable = false;
 
-        if (HomeScript.isCameraObserverLeft)
+        if (GameManager.shareAllCommands)
         {
             ISFSObject sFSObject = new SFSObject();
             sFSObject.PutFloat("x", 0);
@@ -1530,7 +1538,7 @@ public class PilotCockpitUI : MonoBehaviour
             preset = gwWeaponUI;
             // Only the camera observer pushes the initial preset, so the first preset_change is
             // sent by one client rather than by every client that loads the presets.
-            if (HomeScript.isCameraObserver)
+            if (GameManager.iAmLeft)
             {
                 PresetChangeCall(0);
             }
@@ -1552,7 +1560,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void OnPreset1Clicked()
     {
-        if (HomeScript.isIntroMission)
+        if (GameManager.IsTutorial)
         {
             return;
         }
@@ -1562,7 +1570,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void OnPreset2Clicked()
     {
-        if (HomeScript.isIntroMission)
+        if (GameManager.IsTutorial)
         {
             return;
         }
@@ -1572,7 +1580,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void OnPreset3Clicked()
     {
-        if (HomeScript.isIntroMission)
+        if (GameManager.IsTutorial)
         {
             return;
         }
@@ -1667,7 +1675,7 @@ public class PilotCockpitUI : MonoBehaviour
     {
         if (droneState.ringsCollected < order)
         {
-            Collectable collectable = ClientARObjectManager.instance.GetItemById(order - 1);
+            Collectable collectable = ClientARObjectManager.instance.GetACollectable(order - 1);
             if (collectable != null)
             {
                 collectable.DestroyObject();
@@ -1684,7 +1692,7 @@ public class PilotCockpitUI : MonoBehaviour
     public void OnCollectionUpdated(int missionId, int collectionIndex)
     {
         droneState.ringsCollected = collectionIndex;
-        if (HomeScript.isCameraObserver)
+        if (GameManager.iAmLeft)
         {
             SmartfoxManager.instance.SendRingPass(missionTimeint, collectionIndex);
         }

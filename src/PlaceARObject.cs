@@ -91,7 +91,7 @@ public class PlaceARObject : MonoBehaviour
                 }
             }
 
-            if(MouseFuntionSelection.isDroneSelectFunction())
+            if(MouseFuntionSelection.isVideofocusEnabled())
             {
                 if(VideoScreenRect.Instance.panel.rect.Contains( localCursor2 )){
                     
@@ -132,7 +132,7 @@ public class PlaceARObject : MonoBehaviour
                 Debug.Log("  ground hit");
 
                 
-                if(MouseFuntionSelection.isPlaceMarkerFunction())
+                if(MouseFuntionSelection.isAddNewMarkerEnabled())
                 {
                     // Hit point is stored relative to the AR parent so it stays in the same space
                     // as the other AR objects.

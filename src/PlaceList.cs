@@ -53,7 +53,7 @@ public class PlaceList : MonoBehaviour
                 // The lambda captures this iteration's id, so each button navigates to its own
                 // place.
                 item.GetComponent<Button>().onClick.AddListener(() => {
-                    MapControl.instance.BtnNavigateToSelectedID(id);
+                    MapControl.instance.FindObject(id);
                 });
             }
          
@@ -61,13 +61,13 @@ public class PlaceList : MonoBehaviour
 
         // The subscription comes after the list is built, so selections only arrive once items
         // exist.
-        MapControl.mapTargetChanged += OnPlaceSelected;
+        MapControl.onDronePlayerChangeEvent += OnPlaceSelected;
 
     }
 
     private void OnDestroy()
     {
-        MapControl.mapTargetChanged -= OnPlaceSelected;
+        MapControl.onDronePlayerChangeEvent -= OnPlaceSelected;
 
     }
     /// <summary>

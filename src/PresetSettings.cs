@@ -121,7 +121,7 @@ public class PresetSettings : MonoBehaviour
         // state turns it on.
         if (!GameManager.isObserver)
         {
-            SettingsButton.OpenPresets += OpenPresetsPopup;
+            SettingsButton.SettingsModeChange += OpenPresetsPopup;
         }
         else
         {
@@ -163,7 +163,7 @@ public class PresetSettings : MonoBehaviour
     {
         if (GameManager.iAmLeft)
         {
-            SettingsButton.OpenPresets -= OpenPresetsPopup;
+            SettingsButton.SettingsModeChange -= OpenPresetsPopup;
         }   
         if (!GameManager.isObserver)
         {
@@ -631,6 +631,23 @@ public class PresetSettings : MonoBehaviour
             presetsObject.SetActive(false);
 
         if (GameStateManager.GamepadUsed )
+        {
+            if (mainCanvasGroup != null)
+            {
+                mainCanvasGroup.interactable = true;
+                GameStateManager.instace.selectButton(SettingsButton.settingsButtonObject);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Ends the modal state after ScanSettings on this object has closed its own popup: with
+    /// controller navigation the main canvas takes input again and focus returns to the settings
+    /// button, as at the end of ClosePresetPopup. The presets panel itself is left as it is.
+    /// </summary>
+    public void dim()
+    {
+        if (GameStateManager.GamepadUsed)
         {
             if (mainCanvasGroup != null)
             {

@@ -29,7 +29,7 @@ public class PublicObserverCount : MonoBehaviour
     void OnObserverLeftRight(int observerCount)
     {
         // In PUBLIC_OBSERVER mode the counter is always hidden, whatever the count.
-        if(GameManager.playerType == NetworkSettings.GameMode.PUBLIC_OBSERVER){
+        if(GameManager.playerType == CrewRole.PUBLIC_OBSERVER){
             observerCountObject.SetActive(false);
             return;
         }

@@ -346,7 +346,7 @@ public class RacingController : MonoBehaviour
     {
         if (DroneMission.ringsCollected < count)
         {
-            Collectable collectable = ClientARObjectManager.instance.GetCollectable(count-1);
+            Collectable collectable = ClientARObjectManager.instance.GetACollectable(count-1);
             if (collectable != null)
             {
                 collectable.CollectSound();

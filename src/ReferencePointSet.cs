@@ -34,13 +34,13 @@ public class ReferencePointSet : MonoBehaviour
             radiusText = radiustxt.GetComponent<TMP_Text>();
         }
 
-        MissionSelection.onSessionModeUpdate += OnSessionModeUpdated;
+        MissionSelection.MissionIndexChanged += OnSessionModeUpdated;
         TSfsManager.OnRefPointChange += OnReferenceUpdated;
         TSfsManager.OnRadiusData += OnRadiusUpdated;
     }
     void OnDestroy()
     {
-        MissionSelection.onSessionModeUpdate -= OnSessionModeUpdated;
+        MissionSelection.MissionIndexChanged -= OnSessionModeUpdated;
         TSfsManager.OnRefPointChange -= OnReferenceUpdated;
         TSfsManager.OnRadiusData -= OnRadiusUpdated;
     }

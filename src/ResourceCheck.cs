@@ -190,7 +190,7 @@ public class ResourceCheck : MonoBehaviour
         
         if(enableLowStreaming == true)
         {
-            HomeLocationDataClient.downloadChoice = 2;
+            VideoQuality.instance.value = 2;
             yield return new WaitForEndOfFrame();
         }
         else
@@ -198,15 +198,15 @@ public class ResourceCheck : MonoBehaviour
              if (serverConnected == true)
              {
                  string assetUrl = url;
-                 if (!string.IsNullOrEmpty(HomeLocationDataClient.host))
+                 if (!string.IsNullOrEmpty(GameManager.serverName))
                  {
-                     assetUrl = "http://" + HomeLocationDataClient.host + (filename);
+                     assetUrl = "http://" + GameManager.serverName + (filename);
                  }
 
                  // The private-server choice overrides both the metadata URL and the host URL.
                  if (ServerSettingsPopup.privateServerSelected == 1)
                  {
-                     assetUrl = HomeLocationDataClient.privateHost + "data/image_10mb.png";
+                     assetUrl = GameManager.baseServerUrl + "data/image_10mb.png";
                  }
             
                  bandwidthText.text = "";
@@ -223,7 +223,7 @@ public class ResourceCheck : MonoBehaviour
                          bandwidthCheckImage.color = red;
                          // A failed download sets downloadChoice 3, and the value is still saved
                          // to prefs below.
-                         HomeLocationDataClient.downloadChoice = 3;
+                         VideoQuality.instance.value = 3;
                          Debug.Log(w.error);
                      }
                      else
@@ -262,7 +262,7 @@ public class ResourceCheck : MonoBehaviour
                  bandwidthLoading.SetActive(false);
 
                  
-                 PlayerPrefs.SetInt("videoQuality", HomeLocationDataClient.downloadChoice);
+                 PlayerPrefs.SetInt("videoQuality", VideoQuality.instance.value);
                  PlayerPrefs.Save();
              }
         }

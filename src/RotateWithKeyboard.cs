@@ -33,10 +33,10 @@ public class RotateWithKeyboard : MonoBehaviour
     /// </summary>
     void RotateControls()
     {
-        if (VRManager.Instance.mode)
+        if (GameManager.isFreelyFloats)
         {
 
-            if (VRManager.section == CrewRole.PUBLIC_OBSERVER || VRManager.jackpot)
+            if (GameManager.playerType == CrewRole.PUBLIC_OBSERVER || GameManager.jackpot)
             {
                 if (Input.GetMouseButton(1))
                 {
@@ -81,9 +81,9 @@ public class RotateWithKeyboard : MonoBehaviour
     }
     void LateUpdate()
     {
-        if (VRManager.Instance.mode)
+        if (GameManager.isFreelyFloats)
         {
-            if (VRManager.section == CrewRole.PUBLIC_OBSERVER || VRManager.jackpot)
+            if (GameManager.playerType == CrewRole.PUBLIC_OBSERVER || GameManager.jackpot)
             {
                 CheckIsUserFlipJoystick();
                 // A null target skips all orbit handling.

@@ -12,7 +12,7 @@ public class ScanButton : MonoBehaviour
     {
         scanButton = gameObject.GetComponent<ToggleButtonColor>();
 
-        scanButton.UpdateColor(SmartfoxManager.instance.isRefPointSet);
+        scanButton.SetInteractable(SmartfoxManager.instance.isRefPointSet);
 
         if (!GameManager.isObserver)
         {
@@ -22,7 +22,7 @@ public class ScanButton : MonoBehaviour
 
         TSfsManager.OnRefPointChange += OnReferenceUpdated;
         TSfsManager.OnScanStartStop += OnScanningEvent;
-        MissionSelection.onSessionModeUpdate += onObserverScanEvent;
+        MissionSelection.MissionIndexChanged += onObserverScanEvent;
         TSfsManager.OnScanStartStop += OnScanningEventState;
     }
 
@@ -30,7 +30,7 @@ public class ScanButton : MonoBehaviour
     {
         TSfsManager.OnRefPointChange -= OnReferenceUpdated;
         TSfsManager.OnScanStartStop -= OnScanningEvent;
-        MissionSelection.onSessionModeUpdate -= onObserverScanEvent;
+        MissionSelection.MissionIndexChanged -= onObserverScanEvent;
         TSfsManager.OnScanStartStop -= OnScanningEventState;
     }
    
@@ -43,7 +43,7 @@ public class ScanButton : MonoBehaviour
         Debug.Log("OnScanClicked");
 
         // The prompt is based on the current state, and only Yes changes it.
-        PopupWindowManager.Instance.ShowPopup(scanButton.isActive ? "Stop Scan ?" : "Start Scan ?", OnYesAction, OnNoAction);
+        PopupWindowManager.Instance.OpenINAppConfirmationPopup(scanButton.IsOn ? "Stop Scan ?" : "Start Scan ?", OnYesAction, OnNoAction);
         SoundManager.instance.PlayButtonClick();
     }
 
@@ -52,7 +52,7 @@ public class ScanButton : MonoBehaviour
     /// </summary>
     private void OnYesAction()
     {
-        scanButton.isActive = !scanButton.isActive;
+        scanButton.IsOn = !scanButton.IsOn;
 
         SmartfoxManager.instance.sfsPublicMessages.scan();
     }
@@ -64,7 +64,7 @@ public class ScanButton : MonoBehaviour
 
     void OnScanningEvent(bool state)
     {
-        scanButton.isActive = state;
+        scanButton.IsOn = state;
         // Scanning also turns multi-photo on or off, shared with PhotoButton.
         GameManager.isTakeMultiplePhoto = state;
     }
@@ -82,21 +82,21 @@ public class ScanButton : MonoBehaviour
 
         if (val == 0)
         {
-            scanButton.UpdateColor(SmartfoxManager.instance.isRefPointSet);
+            scanButton.SetInteractable(SmartfoxManager.instance.isRefPointSet);
         }
         else
         {
-            scanButton.UpdateColor(true);
+            scanButton.SetInteractable(true);
         }
 
     }
     void OnScanningEventState(bool state)
     {
-        scanButton.UpdateColor(state);
+        scanButton.SetInteractable(state);
     }
 
     public void OnReferenceUpdated(bool isRefPointSet, double lon, double lat)
     {
-        scanButton.UpdateColor(isRefPointSet);
+        scanButton.SetInteractable(isRefPointSet);
     }
 }

@@ -45,18 +45,18 @@ public class ScanGroups : MonoBehaviour
 
         // Clears every item first, so only one group is ever shown as running. An id beyond the
         // list throws.
-        groupItems[id].SetColorCode("STOP");
+        groupItems[id].SetButtonText("STOP");
     }
 
     public void SetStopped(int id)
     {
-        groupItems[id].SetColorCode("START");
+        groupItems[id].SetButtonText("START");
     }
     public void ResetStarted()
     {
         for (int i = 0; i < groupItems.Count; i++)
         {
-            groupItems[i].SetColorCode("START");
+            groupItems[i].SetButtonText("START");
         }
     }
 

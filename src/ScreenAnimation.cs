@@ -93,7 +93,7 @@ public class ScreenAnimation : MonoBehaviour
                 {
                     if(!particles[i].gameObject.activeSelf)
                     {
-                        particles[i].Init(emojis[Random.Range(0, emojis.Count)], new Vector2(900, Random.Range(-300, -600)), new Vector2(Random.Range(-800, -300), 100));
+                        particles[i].UpdateEmoji(emojis[Random.Range(0, emojis.Count)], new Vector2(900, Random.Range(-300, -600)), new Vector2(Random.Range(-800, -300), 100));
                         break;
                     }
                 }

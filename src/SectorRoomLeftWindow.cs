@@ -57,7 +57,7 @@ public class SectorRoomLeftWindow : MonoBehaviour
         ControlRoomManager.updatedroneInfoEvent -= UpdateDroneInfoOnUI;
     }
 
-    public void SetDroneInfoOnUI(DroneData drone)
+    public void SetDroneInfoOnUI(ControlRoomMarker drone)
     {
         // A null drone clears the selection: video removed, panel hidden and the last URL reset,
         // so selecting the same stream again rebuilds the player.
@@ -76,7 +76,7 @@ public class SectorRoomLeftWindow : MonoBehaviour
 
 		// Gimbal units hide speed, signal, altitude and observer rows by disabling each text's
 		// parent row.
-		if( drone.drone_type == ESType.GIMBAL )
+		if( drone.type == ESType.GIMBAL )
 		{
             // gimbal
             speedText.transform.parent.gameObject.SetActive(false);
@@ -96,43 +96,43 @@ public class SectorRoomLeftWindow : MonoBehaviour
         dronePanel.SetActive(true);
         cameraPanel.SetActive(false);
         // Called last so the panels are already switched when the video changes.
-        SetVideoURL(drone.PublishUrl);
+        SetVideoURL(drone.url);
     }
 
     /// <summary>
     /// Also used for live updates, so it must only refresh text and not touch panels or video.
     /// </summary>
-    void UpdateDroneInfoOnUI(DroneData drone)
+    void UpdateDroneInfoOnUI(ControlRoomMarker drone)
     {
-        battaryText.text = drone.Battary.ToString() + "%";
-        speedText.text = ((int)drone.Speed).ToString() + " mph";
-        compassText.text = ((int)drone.Compass).ToString() + " DEG";
+        battaryText.text = drone.battery.ToString() + "%";
+        speedText.text = ((int)drone.speed).ToString() + " mph";
+        compassText.text = ((int)drone.heading).ToString() + " DEG";
         signalText.text = drone.SignalStrength.ToString() + "%";
-        altitudeText.text = ((int)drone.Altitude).ToString() + " ft";
-        userText.text = drone.User;
-        leftCodeText.text = drone.LeftCode.ToString() ?? "";
-        observerCodeText.text = drone.ObserverCode.ToString() ?? "";
+        altitudeText.text = ((int)drone.altitude).ToString() + " ft";
+        userText.text = drone.fName;
+        leftCodeText.text = drone.la.ToString() ?? "";
+        observerCodeText.text = drone.lo.ToString() ?? "";
     }
 
-    public void SetCameraInfoOnUI(CameraMarker cam)
+    public void SetCameraInfoOnUI(MissionInfo cam)
     {
         dronePanel.SetActive(false);
         cameraPanel.SetActive(true);
 
-        // Each key is read from markerDetails as spelled here; a different key name yields no
+        // Each key is read from info as spelled here; a different key name yields no
         // value.
-        cameraNameText.text = cam.markerDetails["camerea_name"].str;
-        vFOVText.text = cam.markerDetails["vfov"].str;
-        hFOVText.text = cam.markerDetails["hfov"].str;
+        cameraNameText.text = cam.info["camerea_name"].str;
+        vFOVText.text = cam.info["vfov"].str;
+        hFOVText.text = cam.info["hfov"].str;
         int _conttructor_type = 0;
         // A failed parse leaves 0, so an unreadable type shows the first sprite; a number past the
         // array throws.
-        int.TryParse(cam.markerDetails["camera_type"].str, out _conttructor_type);
+        int.TryParse(cam.info["camera_type"].str, out _conttructor_type);
         cameraTypeImage.sprite = cameraTypeSprite[_conttructor_type];
         cameraTypeImage.SetNativeSize();
-        cameraTiltText.text = cam.markerDetails["tilt"].str;
-        cameraAngleText.text = cam.markerDetails["camera_degrees"].str;
-        SetVideoURL(cam.markerDetails["publish_url"].str);
+        cameraTiltText.text = cam.info["tilt"].str;
+        cameraAngleText.text = cam.info["camera_degrees"].str;
+        SetVideoURL(cam.info["publish_url"].str);
     }
 
     private string lastVideoURL = "";

@@ -84,7 +84,7 @@ public class ShootTargets : MonoBehaviour
                 // Vector3.zero.
                 if (rect.rect.Contains(localPoint))
                 {
-                    CameraController cameracontoller = GameStateManager.instace.virtualCamera;
+                    GameObject cameracontoller = GameStateManager.instace.virtualCamera;
                     pos = cameracontoller.GetComponent<Camera>().ScreenPointToRay(tempVect).direction;
                 }
             }
@@ -96,7 +96,7 @@ public class ShootTargets : MonoBehaviour
                 if (WeaponSelection.instance.weaponSelected == WeaponType.Missile)
                 {
                     // Missiles and flares need a loaded round; the laser fires without any check.
-                    if (!WeaponSelection.instance.IsMissileLoaded())
+                    if (!WeaponSelection.instance.UseMissile())
                         return;
                     SoundManager.instance.PlayShot(ClientARObjectManager.instance.missileClip);
 
@@ -104,7 +104,7 @@ public class ShootTargets : MonoBehaviour
                 }
                 else if (WeaponSelection.instance.weaponSelected == WeaponType.Flare)
                 {
-                    if (!WeaponSelection.instance.IsFlareLoaded())
+                    if (!WeaponSelection.instance.UseFlare())
                         return;
                     SoundManager.instance.PlayShot(ClientARObjectManager.instance.flareClip);
                     Shoot(WeaponType.Flare, flarePrefab, pos );
@@ -138,7 +138,7 @@ public class ShootTargets : MonoBehaviour
             return cameraTransform.forward;
         }
 
-        CameraController cameraContoller = GameStateManager.instace.virtualCamera;
+        GameObject cameraContoller = GameStateManager.instace.virtualCamera;
 
         Vector3 tempVect = (Vector3)localPoint;
 
@@ -159,14 +159,14 @@ public class ShootTargets : MonoBehaviour
             return;
         }
 
-        if (!WeaponSelection.instance.IsMissileLoaded())
+        if (!WeaponSelection.instance.UseMissile())
             return;
 
         Vector3 direction = FirePos(GamePadCursor.CursorPosition);
 
         // Selecting the weapon first keeps the broadcast weaponType in line with this shot.
         WeaponSelection.instance.weaponSelected = WeaponType.Missile;
-        WeaponSelection.instance.ShowInUI();
+        WeaponSelection.instance.NotifyWeaponSelection();
         SoundManager.instance.PlayShot(ClientARObjectManager.instance.missileClip);
 
         Shoot(WeaponType.Missile, bulletPrefab, direction);
@@ -180,14 +180,14 @@ public class ShootTargets : MonoBehaviour
             return;
         }
 
-        if (!WeaponSelection.instance.IsFlareLoaded())
+        if (!WeaponSelection.instance.UseFlare())
             return;
 
         Vector3 direction = FirePos(GamePadCursor.CursorPosition);
 
         SoundManager.instance.PlayShot(ClientARObjectManager.instance.flareClip);
         WeaponSelection.instance.weaponSelected = WeaponType.Flare;
-        WeaponSelection.instance.ShowInUI();
+        WeaponSelection.instance.NotifyWeaponSelection();
         Shoot(WeaponType.Flare, flarePrefab, direction);
     }
 
@@ -205,7 +205,7 @@ public class ShootTargets : MonoBehaviour
         WeaponSelection.instance.weaponSelected = WeaponType.Lazer;
         SoundManager.instance.PlayShot(ClientARObjectManager.instance.laserClip);
 
-        WeaponSelection.instance.ShowInUI();
+        WeaponSelection.instance.NotifyWeaponSelection();
         Shoot(WeaponType.Lazer, lazer, direction);
     }
 
@@ -217,15 +217,15 @@ public class ShootTargets : MonoBehaviour
         GameObject go = (GameObject)Instantiate(_bulletPrefab, cameraTransform.position - new Vector3(0, 2.165f, 0), Quaternion.LookRotation(direction));
         go.transform.localScale = Vector3.one * GameManager.drawMultiplier;
         MissileController missileController = go.GetComponent<MissileController>();
-        missileController.Speed = _weaponSettings.missileSpeed;
+        missileController.Speed = _weaponSettings.launchForce;
         DestroyAfterTime destroyController = go.GetComponent<DestroyAfterTime>();
-        destroyController.time = _weaponSettings.missileDestroyTime;
+        destroyController.time = _weaponSettings.lifeTimeSeconds;
         Rigidbody rigidBody = go.GetComponent<Rigidbody>();
-        rigidBody.mass = _weaponSettings.missileMass;
-        rigidBody.drag = _weaponSettings.missileDrag;
+        rigidBody.mass = _weaponSettings.objectMass;
+        rigidBody.drag = _weaponSettings.dragForce;
         // Gravity is switched on only for a setting of 1; otherwise the prefab's own value is
         // kept.
-        if (_weaponSettings.useGravity == 1)
+        if (_weaponSettings.gravityOnOFF == 1)
         {
             rigidBody.useGravity = true;
         }

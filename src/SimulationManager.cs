@@ -60,8 +60,8 @@ public class SimulationManager : MonoBehaviour
 
        
 
-        originPosX = DroneData.instance.originPosX;
-        originPosY = DroneData.instance.originPosY;
+        originPosX = GameManager.CenterLongitude;
+        originPosY = GameManager.CenterLatitude;
         missionStatus = MISSIONSTATUS.GROUND;
 
       
@@ -73,10 +73,10 @@ public class SimulationManager : MonoBehaviour
         environment = opHandle.Result;
         environmentObject = Instantiate(environment,transform);
         
-        // Origin is read again here because DroneData may have changed while the environment was
-        // loading.
-        this.originPosX = DroneData.instance.originPosX;
-        this.originPosY = DroneData.instance.originPosY;
+        // Origin is read again here because the GameManager centre may have changed while the
+        // environment was loading.
+        this.originPosX = GameManager.CenterLongitude;
+        this.originPosY = GameManager.CenterLatitude;
     }
 
 
@@ -105,14 +105,34 @@ public class SimulationManager : MonoBehaviour
         SmartfoxManager.instance.sfs.Send(new PublicMessageRequest("takeoffstatus", isfsobj));
     }
 
+    /// <summary>
+    /// Moves the simulated mission one status on, in MISSIONSTATUS order: on the ground it takes
+    /// off, taking off becomes flying, flying starts the landing; a landing stays as it is.
+    /// </summary>
+    public void NextStep()
+    {
+        switch (missionStatus)
+        {
+            case MISSIONSTATUS.GROUND:
+                StartButtonClicked();
+                break;
+            case MISSIONSTATUS.TAKINGOFF:
+                missionStatus = MISSIONSTATUS.FLYING;
+                break;
+            case MISSIONSTATUS.FLYING:
+                EndMission();
+                break;
+        }
+    }
+
     public void EndMission()
     {
         missionStatus = MISSIONSTATUS.LANDING;
 
-        // Direction points from the stored origin to the current DroneData origin; identical
+        // Direction points from the stored origin to the current GameManager centre; identical
         // origins give a zero vector, which Normalize leaves at zero.
-        dir.x = (float)(DroneData.instance.originPosX - this.originPosX);
-        dir.y = (float)(DroneData.instance.originPosY - this.originPosY);
+        dir.x = (float)(GameManager.CenterLongitude - this.originPosX);
+        dir.y = (float)(GameManager.CenterLatitude - this.originPosY);
         dir.Normalize();
 
         // Resets the landing timer so the landing phase counts from this call.

@@ -123,16 +123,16 @@ public class SmartfoxDissonanace : MonoBehaviour
         sfs.AddEventListener(SFSEvent.USER_VARIABLES_UPDATE, OnUserVariablesUpdate);
         sfs.AddEventListener(SFSEvent.ROOM_VARIABLES_UPDATE, OnRoomVariableUpdate);
 
-        GlobalInfo.passcode = passcode;
+        GameManager.currentPasscode = passcode;
 
-        GlobalInfo.isTestMode = true;
+        GameManager.isMultiplayer = true;
 
-        GlobalInfo.isLeft = isLeft;
-        GlobalInfo.isObserver = false;
-        GlobalInfo.roomId = 5;
+        GameManager.iAmLeft = isLeft;
+        GameManager.isObserver = false;
+        GameManager.GS_room_Id = 5;
         OnLoginButtonClick();
 
-        if (!GlobalInfo.ShowCMD)
+        if (!GameManager.debugMode)
         {
             cmdText.gameObject.SetActive(false);
             cmdSentText.gameObject.SetActive(false);
@@ -168,10 +168,10 @@ public class SmartfoxDissonanace : MonoBehaviour
 
             // Login
             ISFSObject pars = new SFSObject();
-            pars.PutUtfString("passcode", GlobalInfo.passcode);
-            pars.PutInt("is_single_player", GlobalInfo.isTestMode == true ? 0 : 1);
-            pars.PutInt("is_right_seat", GlobalInfo.isLeft ? 0 : 1);
-            pars.PutInt("is_observer", GlobalInfo.isObserver ? 1 : 0);
+            pars.PutUtfString("passcode", GameManager.currentPasscode);
+            pars.PutInt("is_single_player", GameManager.isMultiplayer == true ? 0 : 1);
+            pars.PutInt("is_right_seat", GameManager.iAmLeft ? 0 : 1);
+            pars.PutInt("is_observer", GameManager.isObserver ? 1 : 0);
             sfs.Send(new Sfs2X.Requests.LoginRequest("", "", "Drone", pars));
         }
         else
@@ -189,8 +189,8 @@ public class SmartfoxDissonanace : MonoBehaviour
 
         ISFSObject userData = new SFSObject();
         userData.PutInt("sid", sfs.MySelf.Id);
-        userData.PutBool("ob", GlobalInfo.isObserver);
-        userData.PutBool("isLeft", GlobalInfo.isLeft);
+        userData.PutBool("ob", GameManager.isObserver);
+        userData.PutBool("isLeft", GameManager.iAmLeft);
         CodecSettings codecSettings = voipNetwork.Codec;
         userData.PutByte("Codec", (byte)codecSettings.Codec);
         userData.PutInt("FrameSize", (int)codecSettings.FrameSize);
@@ -198,7 +198,7 @@ public class SmartfoxDissonanace : MonoBehaviour
         UserVariable userVariable = new SFSUserVariable("us", userData);
         sfs.MySelf.SetVariable(userVariable);
         sfs.Send(new SetUserVariablesRequest(sfs.MySelf.GetVariables()));
-        SendJoin(GlobalInfo.roomId);
+        SendJoin(GameManager.GS_room_Id);
     }
     private void OnLogin(BaseEvent evt)
     {
@@ -238,7 +238,7 @@ public class SmartfoxDissonanace : MonoBehaviour
         }
 
 
-        if (GlobalInfo.isObserver)
+        if (GameManager.isObserver)
         {
             foreach (User user in myRoom.UserList)
             {
@@ -262,9 +262,9 @@ public class SmartfoxDissonanace : MonoBehaviour
         }
         else
         {
-            if (!GlobalInfo.isLeft)
+            if (!GameManager.iAmLeft)
             {
-                GlobalInfo.jcActive = rv.GetIntValue() == 1;
+                GameManager.jcActive = rv.GetIntValue() == 1;
             }
 
 
@@ -482,7 +482,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             if (sfs.MySelf.Id != user.Id)
             {
                 Debug.Log(" send to userid " + user.Id);
-                sfs.Send(new PrivateMessageRequest("videopart:" + GlobalInfo.currentVideoPart, user.Id));
+                sfs.Send(new PrivateMessageRequest("videopart:" + GameManager.currentVideopart, user.Id));
             }
         }
         Debug.Log(" send failed ");
@@ -549,7 +549,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             roomIdToJoin = data.GetInt("sfsRoomId");
 
             recordingObserver = true;
-            GlobalInfo.roomId = roomIdToJoin;
+            GameManager.GS_room_Id = roomIdToJoin;
 
             Debug.Log("roomid to join " + roomIdToJoin);
 
@@ -578,7 +578,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             int time = 0;
             Int32.TryParse(temp[1], out time);
 
-            if (!GlobalInfo.isObserver)
+            if (!GameManager.isObserver)
             {
                 DroneModelManager.instance.SetScreen2Part(time);
             }
@@ -724,12 +724,12 @@ public class SmartfoxDissonanace : MonoBehaviour
 
 
             SFSObject data = new SFSObject();
-            data.PutInt("clienttype", GlobalInfo.isObserver?1:0);
-            data.PutInt("isleftseat", GlobalInfo.isLeft ? 1 : 0);
-            data.PutInt("status", GlobalInfo.isReady?1:0);
+            data.PutInt("clienttype", GameManager.isObserver?1:0);
+            data.PutInt("isleftseat", GameManager.iAmLeft ? 1 : 0);
+            data.PutInt("status", GameManager.isPilotReady?1:0);
             data.PutInt("audioStatus", audioEnable ? 1 : 0);
             data.PutInt("videoStatus", 0);
-            data.PutInt("passcode", GlobalInfo.VideoPartIndex);
+            data.PutInt("passcode", GameManager.actualPasscode);
             sfs.Send(new PublicMessageRequest("clientStatusResponse", data)); return;
 
         }
@@ -816,7 +816,7 @@ public class SmartfoxDissonanace : MonoBehaviour
         {
             if (DroneModelManager.instance != null)
             {
-                DroneModelManager.instance.SetFrontCameraFeed();
+                DroneModelManager.instance.showEndMessage();
             }
             return;
         }
@@ -936,12 +936,12 @@ public class SmartfoxDissonanace : MonoBehaviour
                     
                     if (dataObj.GetBool("isLeft"))
                     {
-                        GlobalInfo.leftPlaneName = dataObj.GetUtfString("name");
+                        GameManager.currentPilotNick = dataObj.GetUtfString("name");
                         sourcePostion = new Vector3(-1, 0, 0);
                     }
                     else
                     {
-                        GlobalInfo.rightPaneName = dataObj.GetUtfString("name");
+                        GameManager.currentPco_pilotNick = dataObj.GetUtfString("name");
                         sourcePostion = new Vector3(1, 0, 0);
 
                     }
@@ -1019,12 +1019,12 @@ public class SmartfoxDissonanace : MonoBehaviour
 
                         if (dataObj.GetBool("isLeft"))
                         {
-                            GlobalInfo.leftPlaneName = dataObj.GetUtfString("name");
+                            GameManager.currentPilotNick = dataObj.GetUtfString("name");
                             sourcePostion = new Vector3(-1, 0, 0);
                         }
                         else
                         {
-                            GlobalInfo.rightPaneName = dataObj.GetUtfString("name");
+                            GameManager.currentPco_pilotNick = dataObj.GetUtfString("name");
                             sourcePostion = new Vector3(1, 0, 0);
 
                         }

@@ -494,14 +494,14 @@ public class SmartfoxManager : MonoBehaviour
             onAddPilot(-1, GameManager.currentPilotNick,0,GameManager.isVRPlayer);
             return;
         }
-        AvatarManager.Instance.RemoveLeftPilot(-1);
+        AvatarManager.Instance.RemoveCustomAvatar(-1);
     }
     /// <summary>
     /// Hides the placeholder pilot (id -1) once a crew member takes the pilot seat.
     /// </summary>
     public void hideplayer()
     {
-        AvatarManager.Instance.RemoveLeftPilot(-1);
+        AvatarManager.Instance.RemoveCustomAvatar(-1);
     }
     public static ISFSObject storageSFSO;
 
@@ -760,10 +760,8 @@ public class SmartfoxManager : MonoBehaviour
         {
             return;
         }
-        SmartfoxDDARequests.instance.HandleRoomVariables(evt);
-        SmartfoxDDAResponce.instance.HandleRoomVariables(evt);
-        MessageDispatcher.Instance.DispatchRoomVarChanges(evt);
         RoomVariableRouter.Instance.DispatchRoomVarChanges(evt);
+        MessageDispatcher.Instance.DispatchRoomVarChanges(evt);
         var changedVars = (List<string>)evt.Params["changedVars"];
 
         foreach (var item in changedVars)
@@ -794,7 +792,7 @@ public class SmartfoxManager : MonoBehaviour
     {
         if(GameManager.seatSide == Side.LEFT)
         {
-            var type = SmartfoxDDAResponce.instance.GetVariable("left_seat_pilot_type");
+            var type = MessageDispatcher.Instance.GetRoomVariable("left_seat_pilot_type");
             if(type != null)
             {
                 string now_pilot_type = type.GetStringValue();
@@ -807,7 +805,7 @@ public class SmartfoxManager : MonoBehaviour
     {
         if (GameManager.seatSide == Side.RIGHT)
         {
-            var type = SmartfoxDDAResponce.instance.GetVariable("right_seat_pilot_type");
+            var type = MessageDispatcher.Instance.GetRoomVariable("right_seat_pilot_type");
             if (type != null)
             {
                 string now_pilot_type = type.GetStringValue();
@@ -939,7 +937,7 @@ public class SmartfoxManager : MonoBehaviour
         if (GameManager.shareAllCommands)
         {
             var roomvar = new SFSRoomVariable("headSet", OVRTemp.isHmdPresent);
-            SmartfoxDDAResponce.instance.PrivateRequest(roomvar);
+            MessageDispatcher.Instance.SendRoomVariable(roomvar);
         }
 
     }
@@ -1415,7 +1413,6 @@ public class SmartfoxManager : MonoBehaviour
         alertsstatus();
         gimbalstatus();
         StartCoroutine(LoadRoomVariables());
-        RoomVariableRouter.Instance.InvokeAllRoomVarHandlers();
         var roomVar = myRoom.GetVariable("isFullCommands");
         if(roomVar != null)
         {
@@ -1499,7 +1496,7 @@ public class SmartfoxManager : MonoBehaviour
 
         sfs.Send(new PublicMessageRequest("settings_request"));
         sfsPublicMessages.SendPendingMarkers();
-        SmartfoxDDARequests.instance.SendInfo();
+        RoomVariableRouter.Instance.InvokeAllRoomVarHandlers();
 
         if (GameManager.iAmLeft)
         {
@@ -1704,7 +1701,6 @@ public class SmartfoxManager : MonoBehaviour
             StartCoroutine(replayStater());
         }
 
-        SmartfoxDDAResponce.instance.HandleApprovals(evt);
         MessageDispatcher.Instance.DispatchCommand(evt);
 
         if (extensionFunctions.ContainsKey(cmd))
@@ -2097,7 +2093,7 @@ public class SmartfoxManager : MonoBehaviour
         ISFSObject data = (SFSObject)evt.Params["data"];
         if (VoiceCommandsManager.instance != null)
         {
-            VoiceCommandsManager.instance.UpdatePanTilt(data);
+            VoiceCommandsManager.instance.OnPilotGimbalAngleChanged(data);
         }
     }
 
@@ -2166,7 +2162,7 @@ public class SmartfoxManager : MonoBehaviour
         ISFSObject data = (SFSObject)evt.Params["data"];
         if (GameStateManager.gameMode != "6" && DroneSoundManager.instace != null)
         {
-            DroneSoundManager.instace.UpdateInputs(data);
+            DroneSoundManager.instace.PlayLog(data);
         }
     }
 
@@ -2249,7 +2245,7 @@ public class SmartfoxManager : MonoBehaviour
         GameManager.sfsloginOnce = false;
         serverPingTest = false;
         GameManager.ActiveStreamNormal = false;
-        AvatarManager.Instance.RemoveAllUsers();
+        AvatarManager.Instance.ClearAvatarData();
 
         if(GameStateManager.isSynced)
         {
@@ -2329,8 +2325,6 @@ public class SmartfoxManager : MonoBehaviour
         {
             return;
         }
-        MessageDispatcher.Instance.DispatchMessage(evt);
-        MessageRouter.Instance.DispatchMessage(evt);
         if (message == "multi")
         {
             multiInput(evt);
@@ -2371,7 +2365,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             return;
         }
-        SmartfoxDDAResponce.instance.HandlePublicMessage(evt);
+        MessageDispatcher.Instance.DispatchMessage(evt);
         if (message == "au")
         {
             HandleAudioPacket((SFSObject)evt.Params["data"]);
@@ -2420,7 +2414,7 @@ public class SmartfoxManager : MonoBehaviour
                 }
             }
         }
-        SmartfoxDDAUI.instance.HandlePublicMessage(evt);
+        MessageRouter.Instance.DispatchMessage(evt);
         if (publicMessageDict.ContainsKey(message))
         {
             publicMessageDict[message](evt);
@@ -2733,7 +2727,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             if (DroneModelManager.instance != null)
             {
-                DroneModelManager.instance.OnFlightController();
+                DroneModelManager.instance.showEndMessage();
             }
             return;
         }
@@ -2758,7 +2752,7 @@ public class SmartfoxManager : MonoBehaviour
         if (message == "t0")
         {
             isTakeOff = false;
-            InputCotrol.instance.ResetInput();
+            InputCotrol.instance.OntakeOffToggle();
         }
         if (message == "aguc")
         {
@@ -2887,7 +2881,7 @@ public class SmartfoxManager : MonoBehaviour
         if (GameManager.iAmLeft)
         {
             sfsPublicMessages.sendNext();
-            PilotStateSync.instance.SendState();
+            PilotCockpitUI.instance.SendState();
         }
         Debug.Log("User " + user.Name + " entered the room");
     }
@@ -2903,7 +2897,7 @@ public class SmartfoxManager : MonoBehaviour
         Debug.Log(user.Id + "User " + user.Name + " left the room");
         if (user != sfs.MySelf)
         {
-            AvatarManager.Instance.RemoveLeftPilot(user.Id);
+            AvatarManager.Instance.RemoveCustomAvatar(user.Id);
             UserVariable userVar = user.GetVariable("us");
             if (userVar != null)
             {

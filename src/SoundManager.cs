@@ -130,7 +130,7 @@ public class SoundManager : MonoBehaviour
         efxSource.clip = buttonActivateClip; 
         efxSource.Play();
         // Activate and deactivate also vibrate; a plain click and a swipe play sound only.
-        HapticsManager.Instance.VibrateForTime(idleFrequency: 128, fadeTime: 300, idleAmplitude: 128);
+        HapticsManager.Instance.Vibrate(sharpness: 128, duration: 300, amplitude: 128);
     }
 
     //button De activate sound
@@ -139,7 +139,7 @@ public class SoundManager : MonoBehaviour
         efxSource.clip = buttonDeActivateClip; 
         efxSource.Play();
         
-        HapticsManager.Instance.VibrateForTime(idleFrequency: 128, fadeTime: 300, idleAmplitude: 128);
+        HapticsManager.Instance.Vibrate(sharpness: 128, duration: 300, amplitude: 128);
     }
 
     //swipe sound

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 3D toggle that mirrors its state into DroneManager.SoundOn and shows either the on or the off
+/// 3D toggle that mirrors its state into GameManager.soundEnabled and shows either the on or the off
 /// object.
 /// </summary>
 public class SoundToggle : Button3D
@@ -33,7 +33,7 @@ public class SoundToggle : Button3D
     {
         // Sound state is pushed globally here, so every look refresh also changes the sound
         // setting.
-        DroneManager.SoundOn = isOn;
+        GameManager.soundEnabled = isOn;
 
         onObject.SetActive(isOn);
         offObject.SetActive(!isOn);
@@ -51,7 +51,7 @@ public class SoundToggle : Button3D
     #region OTHER_FUNCTIONS
 
     /// <summary>
-    /// Any nonzero value means on; only the objects are switched, so DroneManager.SoundOn and the
+    /// Any nonzero value means on; only the objects are switched, so GameManager.soundEnabled and the
     /// material are not updated here.
     /// </summary>
     public override void SetOption(int value)

@@ -13,7 +13,7 @@ public class StereoEnabler : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        if(SettingsManager.Instance.isStereoScreen)
+        if(GameManager.airConditioner)
         {
             screenStereo.SetActive(true);
             screenMono.SetActive(false);

@@ -11,12 +11,12 @@ public class StereoSeparationControl : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        StereoSeparateController.OnDistanceController += OnStereoChange;
+        StereoSeparateController.OnSeparationValueChanged += OnStereoChange;
     }
 
     void OnDestroy()
     {
-        StereoSeparateController.OnDistanceController -= OnStereoChange;
+        StereoSeparateController.OnSeparationValueChanged -= OnStereoChange;
     }
 
     void OnStereoChange(float value)

@@ -12,12 +12,12 @@ public class StreamSettings : MonoBehaviour
         dropdown = GetComponent<TMP_Dropdown>();
         dropdown.onValueChanged.AddListener(OnDropArrayChanged);
         dropdown.value = StreamSettingManager.instance.studioSettingIndex;
-        ResourceCheck.VideoArrayIndexChanged += OnArrayValueChanged;
+        ResourceCheck.BandwidthCheckEvent += OnArrayValueChanged;
     }
 
     void OnDestroy()
     {
-        ResourceCheck.VideoArrayIndexChanged -= OnArrayValueChanged;
+        ResourceCheck.BandwidthCheckEvent -= OnArrayValueChanged;
     }
 
     void OnEnable()

@@ -40,9 +40,9 @@ public class ToggleButtonColor : MonoBehaviour
     void Awake()
     {
         Load();
-        // On the DroneManager.isRem path no focus triggers are added, so the pressed look never
+        // On the GameManager.remoteMode path no focus triggers are added, so the pressed look never
         // appears.
-        if (DroneManager.isRem)
+        if (GameManager.remoteMode)
             return;
 
         EventTrigger evenTrigger = gameObject.AddComponent<EventTrigger>();

@@ -47,11 +47,11 @@ public class TourInteractiveEvents : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        HandRaiseController.onHandRaised += DetectHandRaise;
+        HandRaiseController.OnMyHandRaiseUpdated += DetectHandRaise;
     }
     private void OnDestroy()
     {
-        HandRaiseController.onHandRaised -= DetectHandRaise;
+        HandRaiseController.OnMyHandRaiseUpdated -= DetectHandRaise;
 
     }
     /// <summary>

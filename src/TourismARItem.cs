@@ -33,11 +33,11 @@ public class TourismARItem : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        MapControl.mapTargetChanged += OnSelectionChanged;
+        MapControl.onDronePlayerChangeEvent += OnSelectionChanged;
     }
     private void OnDisable()
     {
-        MapControl.mapTargetChanged -= OnSelectionChanged;
+        MapControl.onDronePlayerChangeEvent -= OnSelectionChanged;
     }
 
     public void Load(string titleStr,string url, int id)

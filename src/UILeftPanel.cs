@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine.UI;
 
 /// <summary>
-/// Heading dial, speed and altitude readouts with unit labels that follow DroneManager.useMetric.
+/// Heading dial, speed and altitude readouts with unit labels that follow GameManager.isMetric.
 /// </summary>
 public class UILeftPanel : MonoBehaviour
 {
@@ -42,7 +42,7 @@ public class UILeftPanel : MonoBehaviour
 
     void OnUnitAction()
     {
-        if(DroneManager.useMetric)
+        if(GameManager.isMetric)
         {
             speedUnits.text = "km/hr";
             AltitudeUnits.text = "meters";
@@ -73,7 +73,7 @@ public class UILeftPanel : MonoBehaviour
     
     public void OnSpeedUpdated(float speed, int statusCode)
     {
-        if(DroneManager.useMetric)
+        if(GameManager.isMetric)
         {
             // Incoming speed is taken as mph; for example 10 mph becomes 16.09, shown as 16 km/hr.
             speed *= 1.60934f;
@@ -84,7 +84,7 @@ public class UILeftPanel : MonoBehaviour
 
     public void OnDroneAltitude(float altitude) 
     {
-        if (DroneManager.useMetric)
+        if (GameManager.isMetric)
         {
             // Incoming altitude is taken as feet; for example 100 ft becomes 30.48, shown as 30
             // meters.

@@ -36,7 +36,7 @@ public class UIMic : MonoBehaviour, ISelectHandler, IDeselectHandler
 
         // Observers who are not communicators, and everyone in PUBLIC_OBSERVER mode, get a
         // non-interactive button.
-        if ((GameManager.isObserver && !GameManager.canSpeak) || GameManager.playerType == NetworkSettings.GameMode.PUBLIC_OBSERVER)
+        if ((GameManager.isObserver && !GameManager.canSpeak) || GameManager.playerType == CrewRole.PUBLIC_OBSERVER)
         {
 			GetComponent<Button>().interactable = false;
 			if ( disableObject != null )

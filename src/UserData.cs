@@ -12,6 +12,11 @@ public class UserData
     public bool left;
 
     public int avatarType;
+    /// <summary>
+    /// Set once AvatarManager has created this user's avatar; AvatarUpdate applies pose packets
+    /// only from then on.
+    /// </summary>
+    public bool isInitialized;
 
     public void Clear()
     {

@@ -119,10 +119,10 @@ public class VirtualCameraControl : MonoBehaviour
             {
                 // Progress can pass 1 when no new sample arrives; Vector3.Lerp clamps, so the
                 // position holds at toPosition.
-                transform.localPosition = Vector3.Lerp(fromPosition, toPosition, positionTime / VariableSettings.TimeForRotationUpdate);
+                transform.localPosition = Vector3.Lerp(fromPosition, toPosition, positionTime / GameManager.gpsTime);
                 if (debugPosCurrent != null)
                 {
-                    debugPosCurrent.text = "QPosition Current " + transform.localPosition.ToString() + "          time" + (positionTime / VariableSettings.TimeForRotationUpdate).ToString();
+                    debugPosCurrent.text = "QPosition Current " + transform.localPosition.ToString() + "          time" + (positionTime / GameManager.gpsTime).ToString();
                 }
             }
 
@@ -130,7 +130,7 @@ public class VirtualCameraControl : MonoBehaviour
             // sample to arrive before the current move ends. Every sample already older than that
             // is consumed here, so after a stall the camera skips to the latest due target instead
             // of walking through each one.
-            while ((currentLocation != null) && (Time.time - currentLocation.TimeIndex > VariableSettings.TimeForRotationUpdate))
+            while ((currentLocation != null) && (Time.time - currentLocation.TimeIndex > GameManager.gpsTime))
             {
                 toPosition = currentLocation.Position;
                 fromPosition = transform.localPosition;
@@ -138,7 +138,7 @@ public class VirtualCameraControl : MonoBehaviour
                 currentLocation = locationQueue.Dequeue();
             }
 
-            if (!VariableSettings.cameraRotAxis)
+            if (!GameManager.slerpEnabled)
             {
                 if (currentRotation == null)
                 {
@@ -153,17 +153,17 @@ public class VirtualCameraControl : MonoBehaviour
                 {
                     // fromRotation stays identity until the first due sample is consumed, so the
                     // first slerp can start from identity.
-                    transform.rotation = Quaternion.Slerp(fromRotation, toRotation, rotationTime / VariableSettings.TimeForRotationUpdate);
+                    transform.rotation = Quaternion.Slerp(fromRotation, toRotation, rotationTime / GameManager.gpsTime);
 
                     if (debugRotCurrent != null)
                     {
-                        debugRotCurrent.text = "QRotation Current  " + transform.rotation.eulerAngles.ToString() + "       " + (rotationTime / VariableSettings.TimeForRotationUpdate).ToString();
+                        debugRotCurrent.text = "QRotation Current  " + transform.rotation.eulerAngles.ToString() + "       " + (rotationTime / GameManager.gpsTime).ToString();
                     }
                 }
 
                 // Uses >= where the position loop uses >, so a rotation sample exactly one
                 // interval old is applied one frame earlier than a position sample.
-                while ((currentRotation != null) && (Time.time - currentRotation.TimeIndex >= VariableSettings.TimeForRotationUpdate))
+                while ((currentRotation != null) && (Time.time - currentRotation.TimeIndex >= GameManager.gpsTime))
                 {
                     toRotation = currentRotation.Rotation;
                     fromRotation = transform.rotation;
@@ -177,25 +177,25 @@ public class VirtualCameraControl : MonoBehaviour
             positionTime += Time.deltaTime;
             // Once progress reaches 1 the transform is left as is, so it stays at the last target
             // until a new update resets the timer.
-            if (positionTime < VariableSettings.TimeForRotationUpdate)
+            if (positionTime < GameManager.gpsTime)
             {
-                transform.localPosition = Vector3.Lerp(fromPosition, toPosition, positionTime / VariableSettings.TimeForRotationUpdate);
+                transform.localPosition = Vector3.Lerp(fromPosition, toPosition, positionTime / GameManager.gpsTime);
 
                 if (debugPosCurrent != null)
                 {
-                    debugPosCurrent.text = "Position Current " + transform.localPosition.ToString() + "          time" + (positionTime / VariableSettings.TimeForRotationUpdate).ToString();
+                    debugPosCurrent.text = "Position Current " + transform.localPosition.ToString() + "          time" + (positionTime / GameManager.gpsTime).ToString();
                 }
             }
-            if (!VariableSettings.cameraRotAxis)
+            if (!GameManager.slerpEnabled)
             {
                 rotationTime += Time.deltaTime;
-                if (rotationTime < VariableSettings.TimeForRotationUpdate)
+                if (rotationTime < GameManager.gpsTime)
                 {
-                    transform.rotation = Quaternion.Slerp(fromRotation, toRotation, rotationTime / VariableSettings.TimeForRotationUpdate);
+                    transform.rotation = Quaternion.Slerp(fromRotation, toRotation, rotationTime / GameManager.gpsTime);
 
                     if (debugRotCurrent != null)
                     {
-                        debugRotCurrent.text = "Rotation Current  " + transform.rotation.eulerAngles.ToString() + "       " + (rotationTime / VariableSettings.TimeForRotationUpdate).ToString();
+                        debugRotCurrent.text = "Rotation Current  " + transform.rotation.eulerAngles.ToString() + "       " + (rotationTime / GameManager.gpsTime).ToString();
                     }
                 }
             }
@@ -205,7 +205,7 @@ public class VirtualCameraControl : MonoBehaviour
 
     public void OnOrientationUpdate(float roll, float pitch, float yaw, int uid)
     {
-        if (!VariableSettings.cameraRotAxis)
+        if (!GameManager.slerpEnabled)
         {
             if (useQueue)
             {
@@ -230,7 +230,7 @@ public class VirtualCameraControl : MonoBehaviour
     public void OnPositionUpdate(double lon, double lat, double alt, int userId)
     {
         // Updates from any user other than the selected one are ignored.
-        if (VariableSettings.selectedUserId != userId)
+        if (GameManager.GS_room_Id != userId)
         {
             return;
         }

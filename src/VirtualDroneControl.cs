@@ -62,7 +62,7 @@ public class VirtualDroneControl : MonoBehaviour
             this.transform.localRotation = Quaternion.Lerp(this.transform.localRotation, droneData.TargetRot, droneData.lerpTime);
             dronePosText.text = droneData.pos.ToString();
             
-            Collectable ring = ClientARObjectManager.instance.GetRing(droneData.sequence);
+            Collectable ring = ClientARObjectManager.instance.GetACollectable(droneData.sequence);
             if(ring != null)
             {
                 droneData.ditanceToNextRing = Vector3.Distance(this.transform.localPosition, ring.transform.localPosition);

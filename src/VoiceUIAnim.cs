@@ -17,7 +17,7 @@ public class VoiceUIAnim : MonoBehaviour
         voiceUIImage.color = newColor;
         // Trial sessions always show the seat's remote voice level; otherwise the panel on the
         // local seat shows the local microphone level.
-        if (VariableSettings.isTrial)
+        if (GameManager.isTrial)
         {
             if (isLeft)
             {
@@ -30,7 +30,7 @@ public class VoiceUIAnim : MonoBehaviour
         }
         else
         {
-            if ((isLeft && VariableSettings.isLocalLeftSeat) || (!isLeft && !VariableSettings.isLocalLeftSeat))
+            if ((isLeft && GameManager.iAmLeft) || (!isLeft && !GameManager.iAmLeft))
             {
                 GameStateManager.instace.LocalPlayerVoiceFloatUpdate += ChangeAlpha;
             }

@@ -23,6 +23,6 @@ public class Weapon : MonoBehaviour, LoadingGate
     void OnDestroy()
     {
         // Destroying the object by any route unregisters it from the manager.
-        ClientARObjectManager.instance.RemoveWeapon(this);
+        ClientARObjectManager.instance.RemoveEnegyBall(this);
     }
 }

@@ -192,9 +192,9 @@ public class WebRTCPlayer : MonoBehaviour {
             var vh = height;
 
 
-            // Halves the width when HardwareSettings.isWebRT is set, e.g. 3840x1080 gives a ratio
+            // Halves the width when GameManager.airConditioner is set, e.g. 3840x1080 gives a ratio
             // of 1080/1920 = 0.5625.
-            if (HardwareSettings.isWebRT)
+            if (GameManager.airConditioner)
             {
                 vw = vw / 2;
             }

@@ -34,14 +34,14 @@ public class WindowResize : MonoBehaviour
         // define a plane on which the movement of the corner is used to determine the scaling of the window
         dragPlane = new Plane(Vector3.forward, windowTransform.position);
 
-        bottomRightCorner.OnClick += Recalibrate;
+        bottomRightCorner.ActiveChanged += Recalibrate;
 
         XRScreen.Instance.reciveData += Resize;
 
     }
     private void OnDestroy()
     {
-        bottomRightCorner.OnClick -= Recalibrate;
+        bottomRightCorner.ActiveChanged -= Recalibrate;
         XRScreen.Instance.reciveData -= Resize;
     }
 
@@ -60,7 +60,7 @@ public class WindowResize : MonoBehaviour
 
     void Recalibrate(bool a)
     {
-        if (GlobalState.isVisitor)//  is in lesson
+        if (GameManager.isObserver)//  is in lesson
         {
             return;
         }
@@ -82,7 +82,7 @@ public class WindowResize : MonoBehaviour
     {
 
 
-        if (GlobalState.isVisitor)//  is in lesson
+        if (GameManager.isObserver)//  is in lesson
         {
             return;
         }

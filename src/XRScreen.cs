@@ -85,7 +85,7 @@ public class XRScreen
     //Inform users joining the room about the current screen
     void OnUserEnterRoom(User user)
     {
-        if (GlobalState.isHost)
+        if (GameManager.iAmLeft)
         {
             Send();
         }

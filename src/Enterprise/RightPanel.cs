@@ -41,7 +41,7 @@ namespace Enterprise
                
                 // Observers get the button image but no click handler, so they see the state
                 // without being able to change it.
-                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != CrewRole.CAMERA_OBSERVER)
+                if (!GameManager.isObserver && GameManager.playerType != CrewRole.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnReferenceSetClicked);
                 }
@@ -49,10 +49,10 @@ namespace Enterprise
                 // The initial state comes from the manager's cached flag, because later changes
                 // only arrive as events.
                 referenceSetButton.IsOn = SmartfoxManager.instance.isRefPointSet;
-                Debug.Log("basic mode " + StToClient.basicMode.ToString());
+                Debug.Log("basic mode " + GameManager.isEnterpriseBasicMode.ToString());
                 // In basic mode the reference button is hidden. Its handlers below return early
                 // for the same reason.
-                if (StToClient.basicMode)  // disble basic functions for vtol cam,truck
+                if (GameManager.isEnterpriseBasicMode)  // disble basic functions for vtol cam,truck
                 {
                     main.SetActive(false);
                 }
@@ -63,15 +63,15 @@ namespace Enterprise
             {
                 scanButton = main.GetComponent<ToggleButtonColor>();
                 // Scan is enabled only once a reference point exists.
-                scanButton.SetStatus(SmartfoxManager.instance.isRefPointSet);
+                scanButton.SetInteractable(SmartfoxManager.instance.isRefPointSet);
                 
 
-                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != CrewRole.CAMERA_OBSERVER)
+                if (!GameManager.isObserver && GameManager.playerType != CrewRole.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnScanClicked);
                 }
 
-                if (StToClient.basicMode)  // disble basic functions for vtol cam,truck
+                if (GameManager.isEnterpriseBasicMode)  // disble basic functions for vtol cam,truck
                 {
                     main.SetActive(false);
                 }
@@ -82,7 +82,7 @@ namespace Enterprise
             {
                 photoButton = main.AddComponent<ToggleButton>();
                 photoButton.LoadSprites("take_picture_button.png", "taking_picture_button.png", "take_picture_button_gp.png", "taking_picture_button_gp.png");
-                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != CrewRole.CAMERA_OBSERVER)
+                if (!GameManager.isObserver && GameManager.playerType != CrewRole.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnPhotoClicked);
                 }
@@ -92,12 +92,12 @@ namespace Enterprise
             {
                 photoMultiButton = main.AddComponent<ToggleButton>();
                 photoMultiButton.LoadSprites("take_single_picture_multi_button.png", "take_single_picture_multi_active_button.png", "take_picture_multi_button_gp.png", "take_single_picture_multi_button.png");
-                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != CrewRole.CAMERA_OBSERVER)
+                if (!GameManager.isObserver && GameManager.playerType != CrewRole.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnPhotoMultiClicked);
                 }
 
-                if (StToClient.basicMode)  // disble basic functions for vtol cam,truck
+                if (GameManager.isEnterpriseBasicMode)  // disble basic functions for vtol cam,truck
                 {
                     main.SetActive(false);
                 }
@@ -108,7 +108,7 @@ namespace Enterprise
             {
                 recordButton = main.AddComponent<ToggleButton>();
                 recordButton.LoadSprites("start_recording_button.png", "stop_recording_button.png","start_recording_button_gp.png", "stop_recording_button_gp.png");
-                if (!StToClient.currentObserverType && StToClient.currentObserverTypeStr != CrewRole.CAMERA_OBSERVER)
+                if (!GameManager.isObserver && GameManager.playerType != CrewRole.CAMERA_OBSERVER)
                 {
                     main.GetComponent<Button>().onClick.AddListener(OnRecordVideoClicked);
                 }
@@ -145,7 +145,7 @@ namespace Enterprise
             TSfsManager.OnScanStartStop += OnScanStatusChange;
             TSfsManager.OnMoveAnother += OnPhotoMultiChange;
             TSfsManager.OnCountUpdate += OnSharedMediaCountChange;
-            MissionSelection.OnMissionChanged += OnMissionChanged;
+            MissionSelection.MissionIndexChanged += OnMissionChanged;
             TSfsManager.OnRefPointSetChange += OnRefPointSetChange;
         }
 
@@ -159,9 +159,9 @@ namespace Enterprise
 
         public void OnDistanceMChange(int distanceM)
         {
-            // The unit suffix is chosen by the StToClient.isUSA flag. The number itself is shown
+            // The unit suffix is chosen by the GameManager.isMetric flag. The number itself is shown
             // unconverted.
-            if (StToClient.isUSA)
+            if (GameManager.isMetric)
             {
                 distanceMText.text = distanceM.ToString() + "m";
             }
@@ -179,7 +179,7 @@ namespace Enterprise
             TSfsManager.OnScanStartStop -= OnScanStatusChange;
             TSfsManager.OnMoveAnother -= OnPhotoMultiChange;
             TSfsManager.OnCountUpdate -= OnSharedMediaCountChange;
-            MissionSelection.OnMissionChanged -= OnMissionChanged;
+            MissionSelection.MissionIndexChanged -= OnMissionChanged;
             TSfsManager.OnRefPointSetChange -= OnRefPointSetChange;
         }
 
@@ -189,48 +189,48 @@ namespace Enterprise
         /// </summary>
         public void OnMissionChanged(int byUser, int missionId)
         {
-            if (StToClient.basicMode)
+            if (GameManager.isEnterpriseBasicMode)
                 return;
             if (byUser == 0)
             {
                 referenceSetButton.gameObject.SetActive(true);
-                scanButton.SetStatus(SmartfoxManager.instance.isRefPointSet);
+                scanButton.SetInteractable(SmartfoxManager.instance.isRefPointSet);
             }
             else
             {
                 referenceSetButton.gameObject.SetActive(false);
-                scanButton.SetStatus(true);
+                scanButton.SetInteractable(true);
             }
 
         }
 
         void OnRefPointSetChange(bool isSet)
         {
-            scanButton.SetStatus(isSet);
+            scanButton.SetInteractable(isSet);
         }
         public void OnLocationSetChange(bool isSet, double longi, double lat)
         {
-            if (StToClient.basicMode)
+            if (GameManager.isEnterpriseBasicMode)
                 return;
             // The button reflects the server state and does not send anything, unlike the click
             // handler.
             referenceSetButton.IsOn = isSet;
-            scanButton.SetStatus(isSet);
+            scanButton.SetInteractable(isSet);
         }
 
         void OnScanStatusChange(bool isSet)
         {
             // The server's scan state overwrites the local toggle, so it wins over any local
             // guess.
-            scanButton.userSelected = isSet;
-            StToClient.isMediaSharingEnabled = isSet;
+            scanButton.IsOn = isSet;
+            GameManager.isTakeMultiplePhoto = isSet;
         }
         void OnMediaStatusChange(int status)
         {
             // Only status 1 counts as recording. Any other value shows the record button as off.
             bool newStatus = status == 1;
             recordButton.IsOn = newStatus;
-            StToClient.isMediaSharingEnabled = newStatus;
+            GameManager.isTakeMultiplePhoto = newStatus;
         }
 
         EventTrigger.Entry EntryMaker(EventTriggerType type, UnityAction action) /// single pointer trigger setup
@@ -266,8 +266,8 @@ namespace Enterprise
             Debug.Log("OnScanClicked");
             // The scan state flips and the server is told only if the user confirms. Cancelling
             // changes nothing.
-            PopupWindowManager.Instance.ShowConfirmation(scanButton.userSelected ? "Stop Scan ?":"Start Scan ?", ()=> {              
-                                                                                        scanButton.userSelected = !scanButton.userSelected;                                                                                        
+            PopupWindowManager.Instance.OpenINAppConfirmationPopup(scanButton.IsOn ? "Stop Scan ?":"Start Scan ?", ()=> {              
+                                                                                        scanButton.IsOn = !scanButton.IsOn;                                                                                        
                                                                                                 SmartfoxManager.instance.sfsPublicMessages.scan();
                                                                                     },
                                                                                     () => {});
@@ -293,7 +293,7 @@ namespace Enterprise
         void OnPhotoMultiChange(bool status)
         {
             photoMultiButton.IsOn = status;
-            StToClient.isMediaSharingEnabled = status;
+            GameManager.isTakeMultiplePhoto = status;
         }
       
         public void OnRecordVideoClicked()

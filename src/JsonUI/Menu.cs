@@ -40,7 +40,7 @@ namespace JsonUI
         {
             // Builds from any data already present before subscribing to later updates.
             UpdateUI();
-            menuHandler = RoomVariableRouter.Instance.GetHandler<MenuRoomVariableHandler>();
+            menuHandler = (MenuRoomVariableHandler)RoomVariableRouter.Instance.GetHandler<MenuRoomVariableHandler>();
             menuHandler.MenuUpdated += UpdateUI;
             activateButton.action.started += MenuPressed;
 
@@ -159,7 +159,7 @@ namespace JsonUI
             if (menuItems[key].type == MenuItemType.MUltiSelect || menuItems[key].type == MenuItemType.SingleSelect)
             {
                 var options = item.GetSFSArray("state");
-                ((SelectionItem)menuItems[key]).SetSelected(options);
+                ((SelectionItem)menuItems[key]).SetCurrentOption(options);
 
             }
             else if (menuItems[key].type == MenuItemType.Button)
@@ -239,7 +239,7 @@ namespace JsonUI
             menuItem.key = key;
             var text = item.GetUtfString("text");
             var options = item.GetSFSArray("options");
-            menuItem.Load(text, options);
+            menuItem.Init(text, options);
             menuItem.Clicked += SelectionItemOnAction;
             menuItems.Add(key, menuItem);
             // Applies the item's initial "state" right after creation, so a new list starts with
@@ -268,7 +268,7 @@ namespace JsonUI
         private void SelectionItemOnAction(MenuItem item)
         {
             Sfs2X.Entities.Data.ISFSObject itemSFSO = FindMenuItemSFSO(item.key);
-            Sfs2X.Entities.Data.ISFSArray state = ((SelectionItem)item).GetSelected();
+            Sfs2X.Entities.Data.ISFSArray state = ((SelectionItem)item).GetCurrentOption();
 
             // The selection is written only if the entry is found, but the room variable is sent
             // either way.

@@ -53,16 +53,21 @@ namespace TwitchChat
         Transform parentTransform;
         [SerializeField]
         GameObject uiRoot;
+        /// <summary>
+        /// Shows the message response that SetMessageText puts on screen.
+        /// </summary>
+        [SerializeField]
+        TMP_Text messageText;
         private void Start()
         {
             TSfsManager.OnTextChat += OnChatRobotMessage;
-            CockpitChangeButton.OnCockpitPanelChange += OnCockpitPanelChange;
+            CockpitChangeButton.CockpitModeChange += OnCockpitPanelChange;
         }
 
         private void OnDestroy()
         {
             TSfsManager.OnTextChat -= OnChatRobotMessage;
-            CockpitChangeButton.OnCockpitPanelChange -= OnCockpitPanelChange;         
+            CockpitChangeButton.CockpitModeChange -= OnCockpitPanelChange;         
             if (twitchClient != null)
             {
                 twitchClient.Close();
@@ -88,7 +93,7 @@ namespace TwitchChat
         }
         void OnChatRobotMessage(string chatMessage)
         {
-            if (StToClient.twitchEnabled)
+            if (GameManager.isChatEnabled)
             {
                 SendSfsMessage(chatMessage);
             }
@@ -132,6 +137,36 @@ namespace TwitchChat
             writer.Flush();
         }
 
+        /// <summary>
+        /// Puts a message response on screen; the previous one is replaced.
+        /// </summary>
+        public void SetMessageText(string message)
+        {
+            messageText.text = EscapeRichText(message);
+        }
+
+        /// <summary>
+        /// Adds a message as a chat line of its own, with no sender name or emotes. Like the lines
+        /// read from the channel it counts towards the 15 lines kept.
+        /// </summary>
+        public void SendMessageToChat(string message)
+        {
+            ChatLists chatInfo = new ChatLists();
+            TMP_Text displayText = Instantiate(textPrefab, parentTransform);
+            displayText.text = EscapeRichText(message);
+            displayText.ForceMeshUpdate();
+            chatInfo.chatText = displayText;
+
+            chatList.Enqueue(chatInfo);
+            if (chatList.Count > 15)
+            {
+                Destroy(chatList.Dequeue().chatText.gameObject);
+            }
+
+            RectTransform textRect = displayText.GetComponent<RectTransform>();
+            textRect.sizeDelta = new Vector2(textRect.sizeDelta.x, displayText.textInfo.lineCount * (displayText.fontSize + 3));
+        }
+
         void ReadMessage()
         {
             float time1 = Time.time;
@@ -150,7 +185,7 @@ namespace TwitchChat
             {
                 // A superuser forwards each raw chat line to the server, and other clients receive
                 // it back through OnChatRobotMessage.
-                if (StToClient.isSuperUser)  // superuser
+                if (GameManager.isSuperUser)  // superuser
                 {
                     SmartfoxManager.instance.sfsPublicMessages.sendMsg(message);
                 }

@@ -99,7 +99,7 @@ namespace ralveLix
         // Update is called once per frame
         void Update()
         {
-            if (!MouseFuntionSelection.CanMouseInteractWithLineDrawings())
+            if (!MouseFuntionSelection.isRemovingPart())
                 return;
 
             if (Input.GetMouseButtonDown(0))
