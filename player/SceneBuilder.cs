@@ -50,7 +50,8 @@ public static class SceneBuilder
 
     /// <summary>
     /// Fills each serialized reference of the component that is still empty with a new child object of the
-    /// field's type (a GameObject, or an object holding that component), so that a set-up names only what matters.
+    /// field's type (a GameObject, or an object holding that engine component), so that a set-up names only what
+    /// matters. The project's own components are left to the set-up, which names the ones a scene holds.
     /// </summary>
     public static T Fill<T>(this T target) where T : Component
     {
@@ -60,7 +61,7 @@ public static class SceneBuilder
                 if (f.IsStatic || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
                 if (f.GetValue(target) is UnityEngine.Object o && o != null) continue;
                 if (f.FieldType == typeof(GameObject)) f.SetValue(target, Child(f.Name, target.transform));
-                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType.Assembly != typeof(Scenes).Assembly && f.FieldType.Assembly != typeof(MainMenu).Assembly)
                     f.SetValue(target, Child(f.Name, target.transform).AddComponent(f.FieldType));
             }
         return target;

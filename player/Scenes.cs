@@ -8,7 +8,7 @@ using static SceneBuilder;
 /// The scene set-ups: for each scene name that the code loads, the objects of that scene with the project's
 /// own components and the serialized fields that matter, in the plainest form that lets the scene's jobs run.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public const string First = "SplashScreen";
 
@@ -16,6 +16,9 @@ public static class Scenes
     {
         SceneManager.Register(First, Splash);
         SceneManager.Register("Loading2d", Loading2d);
+        SceneManager.Register("LoadingScene", LoadingScene);
+        SceneManager.Register("MenuPC", MenuPC);
+        RegisterLater();
     }
 
     /// <summary>The first scene: the splash hands on to "Loading2d" after 1 s.</summary>
@@ -46,8 +49,20 @@ public static class Scenes
             .Set("parent", window.transform)
             .Set("privacypolicyPrefab", Engine.NewPrefab("PrivacyPolicy"))
             .Set("termsAndConditionsPrefab", Engine.NewPrefab("TermsAndConditions"));
+        var loading = Add<Loading>("Loading", canvas)
+            .Set("logoObject", Child("Logo", canvas).gameObject)
+            .Set("settingsPopup", popup)
+            .Set("TC_PrivacypolicyWindow", window);
+        Button("AgreeAndContinue", window.transform, loading, nameof(global::Loading.AgreeAndContinue));
+        Button("NotAgreeAndExit", window.transform, loading, nameof(global::Loading.NotAgreeAndExit));
         Button("TermsAndConditions", window.transform, policy, nameof(PrivayPolicyTC.OpenTermsAndConditions));
         Button("PrivacyPolicy", window.transform, policy, nameof(PrivayPolicyTC.OpenPrivacyPolicy));
         Add<LoadingDots>("LoadingDots", canvas).Fill();
+    }
+
+    /// <summary>The loading screen: on to "MenuAR" or "MenuPC" by the XR type.</summary>
+    static void LoadingScene()
+    {
+        Add<LoadingScreen>("LoadingScreen");
     }
 }

@@ -35,7 +35,7 @@ public abstract class StartTest : IDisposable
     protected static void RunUntilScene(string name, int maxFrames = 2000) =>
         Assert.True(Engine.RunUntil(() => Scene == name, maxFrames), "scene " + name + " not reached; now " + Scene);
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Engine.Reset();
         if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);

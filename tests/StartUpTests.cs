@@ -16,6 +16,51 @@ public class StartUpTests : StartTest
         Engine.Seconds(0.2f);
         Assert.Equal("Loading2d", Scene);
     }
+
+    [Fact]
+    public void FirstStartShowsTheTermsUntilAcceptedAndTheNextStartSkipsThem()
+    {
+        Launch();
+        RunUntilScene("Loading2d");
+        var window = Find<GameObject>("TC_PrivacypolicyWindow");
+        Assert.False(window.activeSelf);
+        Engine.Seconds(2.1f);
+        Assert.True(window.activeSelf);
+        Assert.False(Find<GameObject>("Logo").activeSelf);
+        Engine.Seconds(3f);
+        Assert.Equal("Loading2d", Scene);
+
+        Find<Button>("AgreeAndContinue").Click();
+        Assert.False(window.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("pv"));
+        RunUntilScene("LoadingScene");
+
+        Restart();
+        RunUntilScene("Loading2d");
+        float start = Time.time;
+        Engine.Seconds(1.9f);
+        Assert.False(Find<GameObject>("TC_PrivacypolicyWindow").activeSelf);
+        RunUntilScene("LoadingScene");
+        Assert.InRange(Time.time - start, 2f, 2.2f);
+    }
+
+    [Fact]
+    public void NotAgreeingQuits()
+    {
+        Launch();
+        RunUntilScene("Loading2d");
+        Engine.Seconds(2.1f);
+        Find<Button>("NotAgreeAndExit").Click();
+        Assert.True(Engine.QuitRequested);
+    }
+
+    [Fact]
+    public void LoadingScreenGoesOnToThePcMenu()
+    {
+        PlayerPrefs.SetInt("pv", 1);
+        Launch();
+        Assert.True(Engine.RunUntil(() => Debug.Lines.Any(l => l.Contains("'MenuPC'") || l.Contains("Scene loaded: MenuPC"))));
+    }
 }
 
 /// <summary>Use a private server (job A2): the settings popup opens with the I key and keeps the choice.</summary>
@@ -38,6 +83,8 @@ public class ServerSettingsTests : StartTest
         Assert.Equal(1, PlayerPrefs.GetInt("prs_selected"));
         Assert.Equal("127.0.0.1:8085", PlayerPrefs.GetString("serverip"));
 
+        PlayerPrefs.SetInt("pv", 1);
+        PlayerPrefs.Save();
         Restart();
         ServerSettingsPopup.privateServerSelected = 0;
         RunUntilScene("Loading2d");
@@ -47,6 +94,14 @@ public class ServerSettingsTests : StartTest
         Assert.Equal("127.0.0.1:8085", ServerSettingsPopup.serverip);
         Assert.True(((GameObject)settings.Get("popupObject")).activeSelf);
         Assert.True(((Toggle)settings.Get("privateToggle")).isOn);
+
+        // The popup holds the start until it is closed; then Loading hands the choice on.
+        Engine.Seconds(3f);
+        Assert.Equal("Loading2d", Scene);
+        Find<Button>("Close").Click();
+        RunUntilScene("LoadingScene");
+        Assert.Equal("http://127.0.0.1:8085/", GameManager.baseServerUrl);
+        Assert.Equal("127.0.0.1:8085", GameManager.serverLoc);
     }
 
     [Fact]

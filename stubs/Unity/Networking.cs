@@ -56,7 +56,8 @@ namespace UnityEngine.Networking
         {
             if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin sending the request again");
             operation = new UnityWebRequestAsyncOperation();
-            task = Fetch(cancel.Token);
+            // Off the frame loop's context, so the reply can complete while a frame waits for it.
+            task = Task.Run(() => Fetch(cancel.Token));
             inFlight.Add(this);
             return operation;
         }

@@ -1,0 +1,82 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static SceneBuilder;
+
+public static partial class Scenes
+{
+    /// <summary>
+    /// The PC menu: version check, resource check, main menu, code entry with its keypad, and the managers that
+    /// sign in (SmartfoxManager), change scenes (GameStateManager with LoadingFade) and play sounds.
+    /// </summary>
+    static void MenuPC()
+    {
+        Add<SoundManager>("SoundManager").Fill();
+        var fade = Add<LoadingFade>("LoadingFade");
+        fade.loadingGroup2d = Child("Loading2d", fade.transform).AddComponent<CanvasGroup>();
+        fade.loadingGroup3d = Child("Loading3d", fade.transform).AddComponent<CanvasGroup>();
+        fade.loading2dText = Child("Loading2dText", fade.transform).AddComponent<Text>();
+        Add<SmartfoxManager>("SmartfoxManager").Set("exitScreen", Child("ExitScreen", null, false));
+        var states = Child("GameStateManager", null, false).AddComponent<GameStateManager>();
+        states.mouseIcons = Child("MouseIcons", states.transform);
+        states.loadingText = Child("LoadingText", states.transform).AddComponent<Text>();
+        states.twitchTrans2d = Child("TwitchChat2d", states.transform).AddComponent<Image>().rectTransform;
+        states.cockpitLoader = Child("CockpitLoader", states.transform).AddComponent<CockpitLoader>().Fill();
+        states.Fill().gameObject.SetActive(true);
+
+        Add<CameraController>("CameraRig");
+        Add<AvatarManager>("AvatarManager").Fill();
+        var canvas = Add<Canvas>("Canvas").transform;
+        var check = Child("ResourceCheck", canvas, false);
+        Child("ResourceCanvas", check.transform, false);
+        var resources = check.AddComponent<ResourceCheck>().Fill();
+        check.SetActive(true);
+        var menu = Child("MainMenu", canvas, false).AddComponent<MainMenu>();
+        menu.mainmenuObject = Child("MainMenuPanel", canvas);
+        menu.EnterCodeObject = Child("EnterCode", canvas, false);
+        menu.versionCheckObject = Child("VersionCheck", canvas);
+        menu.simulatorMenuObject = Child("SimulatorMenu", canvas, false);
+        menu.loadingMenuObject = Child("LoadingMenu", canvas, false);
+        menu.loadingObject = Child("Loading", canvas, false);
+        menu.loadingText = Child("LoadingText", menu.loadingObject.transform).AddComponent<Text>();
+        menu.connectingStatus = Child("ConnectingStatus", canvas).AddComponent<Text>();
+        menu.settings = ScriptableObject.CreateInstance<RalveLixSettings>();
+        menu.resourceCheck = resources;
+        menu.JoinCrew = Child("JoinCrew", menu.mainmenuObject.transform).AddComponent<Button>();
+        menu.replayButton = Child("Replay", menu.mainmenuObject.transform);
+        menu.cheatDot = Child("CheatDot", canvas, false);
+        menu.crewWelocme = Child("CrewWelcome", canvas, false);
+        menu.crewWelocme2D = Child("CrewWelcome2D", canvas, false);
+        menu.basicWelocme = Child("BasicWelcome", canvas, false);
+        Button("Done", resources.transform.Find("ResourceCanvas"), menu, nameof(MainMenu.ResourceTestDoneClicked));
+        Button("EnterCodeButton", menu.mainmenuObject.transform, menu, nameof(MainMenu.EnterCodeClicked));
+        Button("Exit", menu.mainmenuObject.transform, menu, nameof(MainMenu.OnExitClicked));
+
+        // Code entry: the two fields and the next button; the on-screen keypad shows again after a failed sign-in.
+        var entry = menu.EnterCodeObject.transform;
+        menu.passcodeInput = Child("Passcode", entry).AddComponent<TMP_InputField>();
+        menu.passcodeInput.gameObject.AddComponent<Image>();
+        menu.passwordInput = Child("Password", entry).AddComponent<TMP_InputField>();
+        menu.passwordInput.gameObject.AddComponent<Image>();
+        menu.passcodeKeyboard = Child("Keypad", entry);
+        var keys = Child("Keys", menu.passcodeKeyboard.transform);
+        foreach (var key in "0123456789abcdefghijklmnopqrstuvwxyz")
+        {
+            var k = Child(key.ToString(), keys.transform);
+            k.AddComponent<Button>();
+            Child("Label", k.transform).AddComponent<TextMeshProUGUI>();
+            k.AddComponent<KeyValue>();
+        }
+        var input = entry.gameObject.AddComponent<CodeEntryInputManager>();
+        input.passCodeInput = menu.passcodeInput;
+        input.passwordInput = menu.passwordInput;
+        input.capsLockImage = Child("CapsLock", entry).AddComponent<Image>();
+        input.alphabetObject = keys;
+        input.nextButton = Button("Next", entry, menu, nameof(MainMenu.OnSubmitClicked)).gameObject;
+        Button("PasscodeField", entry, input, nameof(CodeEntryInputManager.OnPasscodeClicked));
+        Button("PasswordField", entry, input, nameof(CodeEntryInputManager.OnPasswordClicked));
+        Button("Backspace", menu.passcodeKeyboard.transform, input, nameof(CodeEntryInputManager.OnBackSpacePressed));
+        Button("CapsLockKey", menu.passcodeKeyboard.transform, input, nameof(CodeEntryInputManager.OnCapslockPressed));
+        menu.gameObject.SetActive(true);
+    }
+}
