@@ -12,18 +12,20 @@ public static partial class Scenes
     static void MenuPC()
     {
         Add<SoundManager>("SoundManager").Fill();
-        var fade = Add<LoadingFade>("LoadingFade");
-        fade.loadingGroup2d = Child("Loading2d", fade.transform).AddComponent<CanvasGroup>();
-        fade.loadingGroup3d = Child("Loading3d", fade.transform).AddComponent<CanvasGroup>();
-        fade.loading2dText = Child("Loading2dText", fade.transform).AddComponent<Text>();
-        Add<SmartfoxManager>("SmartfoxManager").Set("exitScreen", Child("ExitScreen", null, false));
-        var states = Child("GameStateManager", null, false).AddComponent<GameStateManager>();
-        states.mouseIcons = Child("MouseIcons", states.transform);
-        states.loadingText = Child("LoadingText", states.transform).AddComponent<Text>();
-        states.twitchTrans2d = Child("TwitchChat2d", states.transform).AddComponent<Image>().rectTransform;
-        states.cockpitLoader = Child("CockpitLoader", states.transform).AddComponent<CockpitLoader>().Fill();
+        // The managers that outlive the menu: GameStateManager keeps its object (and so SmartfoxManager, the
+        // loading overlays and the cockpit loader on it) across scene loads.
+        var managers = Child("Managers", null, false).transform;
+        var fade = managers.gameObject.AddComponent<LoadingFade>();
+        fade.loadingGroup2d = Child("Loading2d", managers).AddComponent<CanvasGroup>();
+        fade.loadingGroup3d = Child("Loading3d", managers).AddComponent<CanvasGroup>();
+        fade.loading2dText = Child("Loading2dText", managers).AddComponent<Text>();
+        managers.gameObject.AddComponent<SmartfoxManager>().Set("exitScreen", Child("ExitScreen", managers, false));
+        var states = managers.gameObject.AddComponent<GameStateManager>();
+        states.mouseIcons = Child("MouseIcons", managers);
+        states.loadingText = Child("LoadingText", managers).AddComponent<Text>();
+        states.twitchTrans2d = Child("TwitchChat2d", managers).AddComponent<Image>().rectTransform;
+        states.cockpitLoader = Child("CockpitLoader", managers).AddComponent<CockpitLoader>().Fill();
         states.Fill().gameObject.SetActive(true);
-
         Add<CameraController>("CameraRig");
         Add<AvatarManager>("AvatarManager").Fill();
         var canvas = Add<Canvas>("Canvas").transform;

@@ -1,21 +1,25 @@
-using System;
 using System.IO;
 using System.Linq;
 using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
+using Sfs2X.Util;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static SceneBuilder;
 
-/// <summary>Sign in with a session code against the REST backend and game server stand-ins (jobs A4, B1).</summary>
+/// <summary>Sign in with a session code against the REST backend and game server stand-ins (jobs A4, A5, B1, B2).</summary>
 public class SignInTests : StartTest
 {
+    readonly string data;
     readonly BackendServer backend;
 
     public SignInTests()
     {
-        var data = Path.Combine(dataPath, "backend");
+        data = Path.Combine(dataPath, "backend");
         Directory.CreateDirectory(data);
         foreach (var f in Directory.GetFiles(BackendServer.DefaultDataFolder())) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
         backend = BackendServer.Start(0, data);
@@ -29,6 +33,13 @@ public class SignInTests : StartTest
 
     public override void Dispose() { backend.Dispose(); base.Dispose(); }
 
+    /// <summary>Changes the passcode reply the backend gives, e.g. "\"result\": 1" to "\"result\": 0".</summary>
+    void Reply(string from, string to)
+    {
+        var file = Path.Combine(data, "checkpasscodewithpassword.json");
+        File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
+    }
+
     void ReachCodeEntry()
     {
         Launch();
@@ -36,25 +47,109 @@ public class SignInTests : StartTest
         Engine.Frames(2);
         Find<Button>("Close").Click();
         RunUntilScene("MenuPC");
-        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true), string.Join("\n", Debug.Lines.TakeLast(40)));
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
         Find<Button>("Done").Click();
         Find<Button>("EnterCodeButton").Click();
+        Assert.False(Find<GameObject>("Keypad").activeSelf);
     }
 
-    void Submit(string code, string password)
+    /// <summary>Types the code on the on-screen keys and the password in its field, then presses next.</summary>
+    static void Submit(string code, string password)
     {
-        Find<TMP_InputField>("Passcode").text = code;
-        Find<TMP_InputField>("Password").text = password;
+        Find<GameObject>("Keypad").SetActive(true);
         Engine.Frame();
+        foreach (var key in code) Find<Button>(key.ToString()).Click();
+        Find<Button>("PasswordField").Click();
+        foreach (var key in password) Find<Button>(key.ToString()).Click();
+        Engine.Frame();
+        Assert.Equal(code, Find<TMP_InputField>("Passcode").text);
+        Assert.True(Find<GameObject>("Next").activeSelf);
         Find<Button>("Next").Click();
     }
 
+    static string Status => Find<Text>("ConnectingStatus").text;
+
     [Fact]
-    public void AGoodSessionCodeJoinsTheRoomAndGoesOnToTheNextScene()
+    public void AGoodSessionCodeJoinsTheRoomAndGoesOnToTheMissionRoom()
     {
         ReachCodeEntry();
         Submit("123456", "pw");
-        Assert.True(Engine.RunUntil(() => SmartfoxManager.instance != null && SmartfoxManager.instance.myRoom != null), string.Join("\n", Debug.Lines.SkipWhile(l => !l.StartsWith("}")).Take(60)));
-        Assert.True(Engine.RunUntil(() => Scene != "MenuPC", 3000), string.Join("\n", Debug.Lines.SkipWhile(l => !l.StartsWith("passcodeapi")).Skip(2).Take(60)));
+        Assert.True(Engine.RunUntil(() => SmartfoxManager.instance != null && SmartfoxManager.instance.myRoom != null));
+        Assert.Equal(1, SmartfoxManager.instance.myRoom.Id);
+        Assert.Equal("Pilot", GameManager.pilotName);
+        RunUntilScene("mission2d");
+        Assert.NotNull(SmartfoxManager.instance.myRoom);
+    }
+
+    [Fact]
+    public void ARejectedCodeShowsTheServersMessageAndBringsTheKeypadBack()
+    {
+        Reply("\"result\": 1", "\"result\": 0");
+        Reply("\"message\": \"\"", "\"message\": \"Invalid session code\"");
+        ReachCodeEntry();
+        Submit("999999", "pw");
+        Assert.True(Engine.RunUntil(() => Status == "Invalid session code"));
+        Assert.True(Find<GameObject>("Keypad").activeSelf);
+        Assert.False(Find<GameObject>("Loading").activeSelf);
+        Assert.Null(SmartfoxManager.instance.sfs);
+    }
+
+    [Fact]
+    public void ACodeInUseIsRefused()
+    {
+        Reply("\"status\": 0", "\"status\": 1");
+        ReachCodeEntry();
+        Submit("123456", "pw");
+        Assert.True(Engine.RunUntil(() => Status == "Sorry, your session code is currently in use."));
+        Assert.True(Find<GameObject>("Keypad").activeSelf);
+    }
+
+    [Fact]
+    public void AnUnreachableBackendShowsTheErrorAndBringsTheKeypadBack()
+    {
+        ReachCodeEntry();
+        backend.Dispose();
+        Submit("123456", "pw");
+        Assert.True(Engine.RunUntil(() => Status == "Cannot connect to destination host"));
+        Assert.True(Find<GameObject>("Keypad").activeSelf);
+    }
+
+    [Fact]
+    public void AnUnknownActionReachesTheErrorPath()
+    {
+        File.Delete(Path.Combine(data, "checkpasscodewithpassword.json"));
+        ReachCodeEntry();
+        Submit("123456", "pw");
+        Assert.True(Engine.RunUntil(() => Status == "HTTP/1.1 404 Not Found"));
+        Assert.True(Find<GameObject>("Keypad").activeSelf);
+    }
+
+    [Fact]
+    public void ALostServerPingIsReportedAndTheClientLogsInAgain()
+    {
+        ReachCodeEntry();
+        Submit("123456", "pw");
+        RunUntilScene("mission2d");
+        var sfm = SmartfoxManager.instance;
+        bool reported = false;
+        SmartfoxManager.onSenseOff += () => reported = true;
+
+        // The game server's ping, played by a second client in the room; after it, the server goes quiet.
+        var server = new SmartFox();
+        server.Connect(new ConfigData { Host = "127.0.0.1", Port = 9933, Zone = "Drone" });
+        server.Send(new LoginRequest("", "", "Drone", new SFSObject()));
+        server.Send(new JoinRoomRequest(1));
+        string answer = null;
+        server.AddEventListener(SFSEvent.EXTENSION_RESPONSE, e => answer = (string)e.Params["cmd"]);
+        server.Send(new ExtensionRequest("$Unity.PING", new SFSObject()));
+        Assert.True(Engine.RunUntil(() => answer != null));
+        Assert.Equal("$Unity.PONG", answer);
+        Assert.True(sfm.serverPingTest);
+
+        Engine.Seconds(14f);
+        Assert.False(reported);
+        Assert.True(Engine.RunUntil(() => reported, 200));
+        Assert.True(Engine.RunUntil(() => sfm.myRoom != null && sfm.sfs.IsConnected));
+        Assert.Equal(1, sfm.myRoom.Id);
     }
 }
