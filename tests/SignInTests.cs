@@ -12,61 +12,8 @@ using Xunit;
 using static SceneBuilder;
 
 /// <summary>Sign in with a session code against the REST backend and game server stand-ins (jobs A4, A5, B1, B2).</summary>
-public class SignInTests : StartTest
+public class SignInTests : SignedInTest
 {
-    readonly string data;
-    readonly BackendServer backend;
-
-    public SignInTests()
-    {
-        data = Path.Combine(dataPath, "backend");
-        Directory.CreateDirectory(data);
-        foreach (var f in Directory.GetFiles(BackendServer.DefaultDataFolder())) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
-        backend = BackendServer.Start(0, data);
-        GameServer.Reset();
-        // The private-server choice, as the settings popup saves it, and the terms already accepted.
-        PlayerPrefs.SetInt("prs_selected", 1);
-        PlayerPrefs.SetString("serverip", "127.0.0.1:" + backend.Port);
-        PlayerPrefs.SetInt("pv", 1);
-        PlayerPrefs.Save();
-    }
-
-    public override void Dispose() { backend.Dispose(); base.Dispose(); }
-
-    /// <summary>Changes the passcode reply the backend gives, e.g. "\"result\": 1" to "\"result\": 0".</summary>
-    void Reply(string from, string to)
-    {
-        var file = Path.Combine(data, "checkpasscodewithpassword.json");
-        File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
-    }
-
-    void ReachCodeEntry()
-    {
-        Launch();
-        RunUntilScene("Loading2d");
-        Engine.Frames(2);
-        Find<Button>("Close").Click();
-        RunUntilScene("MenuPC");
-        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
-        Find<Button>("Done").Click();
-        Find<Button>("EnterCodeButton").Click();
-        Assert.False(Find<GameObject>("Keypad").activeSelf);
-    }
-
-    /// <summary>Types the code on the on-screen keys and the password in its field, then presses next.</summary>
-    static void Submit(string code, string password)
-    {
-        Find<GameObject>("Keypad").SetActive(true);
-        Engine.Frame();
-        foreach (var key in code) Find<Button>(key.ToString()).Click();
-        Find<Button>("PasswordField").Click();
-        foreach (var key in password) Find<Button>(key.ToString()).Click();
-        Engine.Frame();
-        Assert.Equal(code, Find<TMP_InputField>("Passcode").text);
-        Assert.True(Find<GameObject>("Next").activeSelf);
-        Find<Button>("Next").Click();
-    }
-
     static string Status => Find<Text>("ConnectingStatus").text;
 
     [Fact]

@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using Sfs2X;
+using TMPro;
+using UnityEngine.UI;
+using static SceneBuilder;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -39,5 +43,70 @@ public abstract class StartTest : IDisposable
     {
         Engine.Reset();
         if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+    }
+}
+
+/// <summary>A start with the REST backend stand-in as the private server, the terms accepted and the game server stand-in reset.</summary>
+public abstract class SignedInTest : StartTest
+{
+    protected readonly string data;
+    protected readonly BackendServer backend;
+
+    protected SignedInTest()
+    {
+        data = Path.Combine(dataPath, "backend");
+        Directory.CreateDirectory(data);
+        foreach (var f in Directory.GetFiles(BackendServer.DefaultDataFolder())) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
+        backend = BackendServer.Start(0, data);
+        GameServer.Reset();
+        // The private-server choice, as the settings popup saves it, and the terms already accepted.
+        PlayerPrefs.SetInt("prs_selected", 1);
+        PlayerPrefs.SetString("serverip", "127.0.0.1:" + backend.Port);
+        PlayerPrefs.SetInt("pv", 1);
+        PlayerPrefs.Save();
+    }
+
+    public override void Dispose() { backend.Dispose(); base.Dispose(); }
+
+    /// <summary>Changes the passcode reply the backend gives, e.g. "\"result\": 1" to "\"result\": 0".</summary>
+    protected void Reply(string from, string to)
+    {
+        var file = Path.Combine(data, "checkpasscodewithpassword.json");
+        File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
+    }
+
+    protected void ReachCodeEntry()
+    {
+        Launch();
+        RunUntilScene("Loading2d");
+        Engine.Frames(2);
+        Find<Button>("Close").Click();
+        RunUntilScene("MenuPC");
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
+        Find<Button>("Done").Click();
+        Find<Button>("EnterCodeButton").Click();
+        Assert.False(Find<GameObject>("Keypad").activeSelf);
+    }
+
+    /// <summary>Types the code on the on-screen keys and the password in its field, then presses next.</summary>
+    protected static void Submit(string code, string password)
+    {
+        Find<GameObject>("Keypad").SetActive(true);
+        Engine.Frame();
+        foreach (var key in code) Find<Button>(key.ToString()).Click();
+        Find<Button>("PasswordField").Click();
+        foreach (var key in password) Find<Button>(key.ToString()).Click();
+        Engine.Frame();
+        Assert.Equal(code, Find<TMP_InputField>("Passcode").text);
+        Assert.True(Find<GameObject>("Next").activeSelf);
+        Find<Button>("Next").Click();
+    }
+
+    /// <summary>Signs in with the stand-ins' good session code and runs on to the mission room.</summary>
+    protected void SignIn()
+    {
+        ReachCodeEntry();
+        Submit("123456", "pw");
+        RunUntilScene("mission2d");
     }
 }
