@@ -1,13 +1,386 @@
+using System.Linq;
+using System.Reflection;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using static SceneBuilder;
 
+/// <summary>
+/// The scenes after sign-in: the briefing rooms ("mission2d", "mission", "BriefingRoomAR"), the cockpit, the control
+/// room and the AR menu. Each scene is built under inactive roots and woken at the end, as Unity wakes a loaded scene.
+/// </summary>
 public static partial class Scenes
 {
-    /// <summary>The scenes after sign-in: the mission rooms, the cockpit, the control room and the AR menu.</summary>
     static void RegisterLater()
     {
-        foreach (var name in new[] { "mission2d", "mission", "BriefingRoomAR", "cockpit", "ControlRoom", "MenuAR" })
-            SceneManager.Register(name, () => { Add<CameraController>("CameraRig"); Add<AvatarManager>("AvatarManager").Fill(); });
+        SceneManager.Register("mission2d", Briefing);
+        SceneManager.Register("mission", Briefing);
+        SceneManager.Register("BriefingRoomAR", Briefing);
+        SceneManager.Register("cockpit", Cockpit);
+        SceneManager.Register("ControlRoom", ControlRoom);
+        SceneManager.Register("MenuAR", MenuAR);
+    }
+
+    /// <summary>
+    /// What every later scene holds: the camera rig with the main camera, the avatar manager with its avatar prefabs
+    /// and the AR marker manager (the persistent managers call their Instance), and an event system.
+    /// </summary>
+    static GameObject[] SceneManagers()
+    {
+        var rig = Child("CameraRig", null, false);
+        rig.AddComponent<CameraController>();
+        Child("Main Camera", rig.transform).AddComponent<Camera>().tag = "MainCamera";
+
+        var avatars = Child("AvatarManager", null, false);
+        var avatarPrefab = AvatarPrefab();
+        avatars.AddComponent<AvatarManager>().Set("avatarRoot", Child("AvatarRoot", avatars.transform))
+            .Set("remoteCustomAvatarPrefab", avatarPrefab).Set("remoteCustomAvatarPrefab2", avatarPrefab)
+            .Set("remoteCustomAvatarPrefab3", avatarPrefab);
+
+        var markers = Child("ARMarkerManager", null, false);
+        markers.AddComponent<ARMarkerManager>();
+        var events = Child("EventSystem", null, false);
+        events.AddComponent<UnityEngine.EventSystems.EventSystem>();
+        return new[] { rig, avatars, markers, events };
+    }
+
+    /// <summary>A crew member's avatar: head, hands, model and the two pointer lines.</summary>
+    static CustomAvatar AvatarPrefab()
+    {
+        var avatar = Engine.NewPrefab("CustomAvatar", typeof(CustomAvatar)).GetComponent<CustomAvatar>();
+        avatar.Set("leftLine", Engine.NewPrefab("LeftLine", avatar.transform, typeof(LineRenderer)))
+            .Set("rightLine", Engine.NewPrefab("RightLine", avatar.transform, typeof(LineRenderer)));
+        return avatar.Wire();
+    }
+
+    /// <summary>Wakes the scene's roots, as Unity does once every object of a loaded scene exists.</summary>
+    static void Wake(params GameObject[] roots)
+    {
+        foreach (var r in roots) r.SetActive(true);
+    }
+
+    // ---------------------------------------------------------------------------------------------------------
+    // Briefing rooms
+
+    /// <summary>
+    /// A briefing room: the mission briefing (MissionMenu: mission, pilots, mode header, crew-ready and exit), the
+    /// mission map (MapControl) that the briefing shows, the scan-mission picker (MissionSelection with its four
+    /// scan-mode tabs) and the AR marker map. "mission2d" is the 2D room, "mission" the 3D one, "BriefingRoomAR"
+    /// the AR one; the three hold the same components.
+    /// </summary>
+    static void Briefing()
+    {
+        var managers = SceneManagers();
+        var canvas = Child("Canvas", null, false);
+        canvas.AddComponent<Canvas>();
+        var c = canvas.transform;
+
+        // The mission map, shown when the briefing configuration lists "map".
+        var map = Ui<RectTransform>("Map", c).gameObject;
+        var mapControl = map.AddComponent<MapControl>()
+            .Set("mapImage", Ui<RawImage>("MapImage", map.transform))
+            .Set("droneArrow", Ui<Image>("DroneArrow", map.transform).rectTransform)
+            .Set("objectsParent", Ui<RectTransform>("Objects", map.transform))
+            .Set("takeoffIcon", UiPrefab<Image>("TakeoffIcon").gameObject)
+            .Set("mapDotPrefab", UiPrefab<Image>("MapDot").gameObject)
+            .Set("portalIconPrefab", UiPrefab<Image>("PortalIcon").gameObject)
+            .Set("defenseIconPrefab", UiPrefab<Image>("DefenseIcon").gameObject)
+            .Set("diskIconPrefab", UiPrefab<Image>("DiskIcon").gameObject)
+            .Set("ringIconPrefab", UiPrefab<Image>("RingIcon").gameObject)
+            .Set("tourismButtonPrefab", UiPrefab<MapTourishItem>("TourismButton").gameObject);
+        mapControl.Wire();
+
+        var briefing = Ui<RectTransform>("MissionMenu", c).gameObject.AddComponent<MissionMenu>();
+        var ready = Button("ReadyButton", briefing.transform, briefing, nameof(MissionMenu.OnReadyClick)).gameObject;
+        Button("ExitButton", briefing.transform, briefing, nameof(MissionMenu.OnExitClicked));
+        briefing.Set("avatarSprites", Sprites(3)).Set("map", map).Set("readyButton", ready)
+            .Set("root", briefing.transform).Set("placeListObject", UiPrefab<PlaceList>("PlaceList").gameObject)
+            .Set("LeftPilotImage", Ui<Image>("LeftPilotImage", briefing.transform))
+            .Set("rightPilotImage", Ui<Image>("RightPilotImage", briefing.transform))
+            .Wire();
+
+        // Scan missions: a tab per scan mode, a list under each, and the ground cameras of the chosen mission.
+        var picker = Ui<RectTransform>("MissionSelection", c).gameObject;
+        var tabs = Ui<TabControl>("ScanModeTabs", picker.transform);
+        var lists = new Transform[4];
+        string[] modes = { "CIRCLE", "PANORAMA", "WAYPOINT", "AREA" };
+        for (int i = 0; i < modes.Length; i++)
+        {
+            var page = Ui<RectTransform>(modes[i] + "List", picker.transform);
+            page.gameObject.SetActive(i == 0);
+            Ui<Image>(modes[i], tabs.transform).gameObject.AddComponent<Tab>().Set("pageObject", page.gameObject);
+            lists[i] = page;
+        }
+        var selection = picker.AddComponent<MissionSelection>()
+            .Set("tabControlScanMode", tabs)
+            .Set("missionItemPrefab", MissionItemPrefab()).Set("missionItemNonePrefab", MissionItemPrefab())
+            .Set("circleParent", lists[0]).Set("panoParent", lists[1]).Set("waypointParent", lists[2]).Set("areaParent", lists[3])
+            .Set("groundCameraTab", Ui<RectTransform>("GroundCameraTab", picker.transform).gameObject);
+        Button("SelectButton", picker.transform, selection, nameof(MissionSelection.SelectMission));
+        selection.Set("selectButton", picker.transform.Find("SelectButton").GetComponent<Button>()).Wire();
+
+        // The AR markers on the map: one item per marker, placed around the map centre.
+        var markerMap = Ui<RectTransform>("ARMarkerMap", c).gameObject.AddComponent<ARMarkerMap>()
+            .Set("ARMakerMapItemLPrefab", MarkerMapItemPrefab())
+            .Set("objectsParent", Ui<RectTransform>("Markers", c.Find("ARMarkerMap")))
+            .Set("referencePoint", Ui<Image>("ReferencePoint", c.Find("ARMarkerMap")).rectTransform);
+        markerMap.Wire();
+
+        Wake(managers);
+        Wake(canvas);
+    }
+
+    static GameObject MissionItemPrefab()
+    {
+        var item = UiPrefab<MissionItem>("MissionItem");
+        item.gameObject.AddComponent<Image>();
+        item.gameObject.AddComponent<Button>();
+        item.Set("buttonImage", item.GetComponent<Image>());
+        return item.Wire().gameObject;
+    }
+
+    static GameObject MarkerMapItemPrefab()
+    {
+        var item = UiPrefab<Image>("ARMarkerMapItem");
+        item.gameObject.AddComponent<Button>();
+        item.gameObject.AddComponent<ARMarkerMapItem>().Wire();
+        return item.gameObject;
+    }
+
+    // ---------------------------------------------------------------------------------------------------------
+    // Cockpit
+
+    /// <summary>
+    /// The cockpit HUD: flight instruments (DroneUIManager with its ladders and radar, altitude, battery and signal,
+    /// mission clock), alert icons, written and spoken warnings with their banner, the pilot's cockpit UI (power-ups,
+    /// weapons, presets, race results) and the on-screen flight disk (InputCommands).
+    /// </summary>
+    static void Cockpit()
+    {
+        var managers = SceneManagers();
+        var canvas = Child("Canvas", null, false);
+        canvas.AddComponent<Canvas>();
+        var c = canvas.transform;
+
+        var warnings = Ui<RectTransform>("WarningMessages", c).gameObject.AddComponent<WarningMessages>();
+        Ui<Image>("MessageDisplay", c).gameObject.AddComponent<MessageDisplay>().Wire();
+
+        // The instruments: attitude, radar, altitude and speed ladders, battery and signal.
+        var hud = Ui<RectTransform>("DroneUI", c).gameObject.AddComponent<DroneUIManager>();
+        foreach (var f in new[] { "altitudeLader", "speedLader", "altitudeLader2", "speedLader2" })
+            hud.Set(f, Ladder(f, hud.transform));
+        foreach (var f in new[] { "radarDiplay", "radarDiplay2" })
+        {
+            var radar = Ui<RadarDisplay>(f, hud.transform);
+            radar.rightValues = Enumerable.Range(0, 4).Select(i => (TMP_Text)Ui<TextMeshProUGUI>("Right" + i, radar.transform)).ToArray();
+            radar.leftValues = Enumerable.Range(0, 4).Select(i => (TMP_Text)Ui<TextMeshProUGUI>("Left" + i, radar.transform)).ToArray();
+            hud.Set(f, radar);
+        }
+        var battery = Ui<RectTransform>("Battery", hud.transform).gameObject.AddComponent<Battery>();
+        battery.fill = Enumerable.Range(0, 5).Select(i => Ui<Image>("Fill" + i, battery.transform).gameObject).ToArray();
+        var wifi = Ui<SpriteRenderer>("Wifi", hud.transform).gameObject.AddComponent<WifiDisplay>();
+        wifi.wifiSprites = Sprites(3);
+        hud.Set("battery", battery.Wire()).Set("wifiDisplay", wifi.Wire()).Wire();
+
+        Ui<RectTransform>("AltitudeDisplay", c).gameObject.AddComponent<AltitudeDisplay>().Wire();
+        Ui<RectTransform>("BatteryWifi", c).gameObject.AddComponent<BatteryWifi>().Set("wifiSprites", Sprites(5)).Wire();
+        Ui<Text>("TimeDisplay", c).gameObject.AddComponent<TimeDisplay>().Wire();
+        Ui<RectTransform>("AlertIcons", c).gameObject.AddComponent<AlertIcons>().Wire();
+
+        var pilot = Ui<RectTransform>("PilotCockpitUI", c).gameObject.AddComponent<PilotCockpitUI>();
+        foreach (var f in new[] { "sheildFrontCollect", "sheildBackCollect", "sheildLeftCollect", "sheildRightCollect", "scanCollect",
+                                  "powerCollect", "healthCollect", "ammoCollect", "powerCollect360", "healthCollect360", "ammoCollect360" })
+        {
+            var p = Ui<Image>(f, pilot.transform);
+            Ui<Text>("Progress", p.transform);
+            pilot.Set(f, p.gameObject.AddComponent<PowerUpCollect>().Wire());
+        }
+        var results = Ui<RectTransform>("RaceEndResults", pilot.transform).gameObject.AddComponent<RaceEndResults>().Wire();
+        pilot.Set("warnigMessages", warnings).Set("raceEndResults", results).Wire();
+
+        // Flying: the on-screen disk and keys (InputCommands), take-off and landing (InputCotrol).
+        var disk = Ui<RectTransform>("InputCommands", c).gameObject.AddComponent<InputCommands>();
+        var joystick = Ui<VRDraggable>("Joystick", disk.transform).Set("parentRectTrans", disk.transform);
+        disk.Set("joystick", joystick.transform).Set("thumbPos", Ui<Image>("Thumb", Ui<RectTransform>("ThumbArea", disk.transform)).rectTransform).Wire();
+        Ui<RectTransform>("InputCotrol", c).gameObject.AddComponent<InputCotrol>().Wire();
+
+        Wake(managers);
+        Wake(canvas);
+    }
+
+    /// <summary>A HUD ladder with its value text and the items that scroll past it.</summary>
+    static Lader Ladder(string name, Transform parent)
+    {
+        var ladder = Ui<Lader>(name, parent);
+        for (int i = 0; i < 5; i++) Ui<TextMeshPro>("Item" + i, ladder.transform).gameObject.AddComponent<LaderItem>();
+        return ladder.Wire();
+    }
+
+    // ---------------------------------------------------------------------------------------------------------
+    // Control room
+
+    /// <summary>
+    /// The control room of a sector: the Mapbox map with the drone and camera markers and mission lines
+    /// (MapMarkersMapbox), the list of cameras and drones (ControlRoomManager), the left window with the selected
+    /// drone's or camera's data and video (SectorRoomLeftWindow), and the 3D view of the selected drone (ARSystem).
+    /// </summary>
+    static void ControlRoom()
+    {
+        var managers = SceneManagers();
+
+        var world = Child("Map", null, false);
+        var map = world.AddComponent<Mapbox.Unity.Map.AbstractMap>();
+        var markers = Child("Markers", world.transform).AddComponent<MapMarkersMapbox>()
+            .Set("map", map)
+            .Set("droneMarkerPrefab", MarkerPrefab<DroneMarker>("DroneMarker"))
+            .Set("cameraMarkerPrefab", MarkerPrefab<CameraMarker>("CameraMarker"))
+            .Set("mapLinePrefab", Engine.NewPrefab("MapLine", typeof(LineRenderer)));
+
+        var ar = Child("ARSystem", world.transform).AddComponent<ARSystem>()
+            .Set("ARObjects3DListPrefab", Engine.NewPrefab("ARObjects3DList", typeof(ARObjects3DList)))
+            .Set("droneMaker3Dprefab", Prefab<DroneMarker3D>("DroneMarker3D").gameObject)
+            .Set("markersParentTrans", Child("Markers3D", world.transform).transform);
+        ar.droneCameraTranform = Child("DroneCamera", ar.transform).transform;
+
+        var canvas = Child("Canvas", null, false);
+        canvas.AddComponent<Canvas>();
+        var c = canvas.transform;
+        Ui<RectTransform>("ControlRoomManager", c).gameObject.AddComponent<ControlRoomManager>()
+            .Set("_mapManager", map).Set("markerManager", markers)
+            .Set("controlListRoot", Ui<RectTransform>("ControlList", c.Find("ControlRoomManager")))
+            .Set("listItemPrefab", ListItemPrefab())
+            .Wire();
+
+        var left = Ui<RectTransform>("SectorRoomLeftWindow", c).gameObject.AddComponent<SectorRoomLeftWindow>()
+            .Set("videoPlayerPrefab", Engine.NewPrefab("VideoPlayer", typeof(MediaPlayerCtrl)))
+            .Set("cameraTypeSprite", Sprites(2));
+        // The texts of the drone panel sit in rows that hide as a whole for a gimbal.
+        foreach (var f in new[] { "speedText", "signalText", "altitudeText", "observerCodeText" })
+            left.Set(f, Ui<TextMeshProUGUI>(f, Ui<RectTransform>(f + "Row", left.transform)));
+        left.Wire();
+
+        Wake(managers);
+        Wake(world, canvas);
+    }
+
+    static GameObject ListItemPrefab()
+    {
+        var item = UiPrefab<ControlListItem>("ControlListItem");
+        item.Set("bg", new[] { item.gameObject.AddComponent<Image>() });
+        item.gameObject.AddComponent<Button>();
+        return item.Wire().gameObject;
+    }
+
+    static GameObject MarkerPrefab<T>(string name) where T : MapMarker => Prefab<T>(name).gameObject;
+
+    // ---------------------------------------------------------------------------------------------------------
+    // AR menu
+
+    /// <summary>
+    /// The AR menu: the sign-in of the PC menu (main menu, code entry, and the persistent managers that sign in and
+    /// change scenes), with what the persistent managers need to take an AR pilot on into the cockpit.
+    /// </summary>
+    static void MenuAR()
+    {
+        MenuPC();
+        PersistentPieces(SoundManager.instance, GameStateManager.instace);
+    }
+
+    /// <summary>
+    /// What the persistent managers use later in the session and keep across scenes: the explosion sound sources
+    /// (SoundManager plays and stops them), and what GameStateManager and its CockpitLoader use when they go into
+    /// the cockpit.
+    /// </summary>
+    static void PersistentPieces(SoundManager sounds, GameStateManager states)
+    {
+        sounds.efxExplosionSource = Enumerable.Range(0, 3).Select(i => Child("Explosion" + i, sounds.transform).AddComponent<AudioSource>()).ToArray();
+        CockpitPieces(states);
+    }
+
+    /// <summary>
+    /// What GameStateManager and its CockpitLoader use when they go into the cockpit, kept with them across scenes:
+    /// the AR objects of the mission (ClientARObjectManager), the camera that renders the cockpit over the video,
+    /// and the prefabs of the live video player, the flat and 360 cockpit screens, the ground-camera player and
+    /// the simulator.
+    /// </summary>
+    static void CockpitPieces(GameStateManager states)
+    {
+        var keep = states.transform;
+        var objects = Child("ClientARObjectManager", keep, false).AddComponent<ClientARObjectManager>();
+        objects.arParent = Child("ARParent", objects.transform).transform;
+        states.arObjectManager = objects.Fill();
+        objects.gameObject.SetActive(true);
+
+        var loader = states.cockpitLoader;
+        loader.virtualCamera = Child("VirtualCamera", loader.transform);
+        loader.virtualCamera.AddComponent<Camera>();
+        loader.virtualCameraRight = Child("VirtualCameraRight", loader.transform);
+        loader.virtualCameraRight.AddComponent<Camera>();
+        loader.webRTCPlayerPrefab = VideoPlayerPrefab<WebRTCPlayer>("WebRTCPlayer");
+        loader.webRTCPlayerStereoPrefab = VideoPlayerPrefab<WebRTCPlayer>("WebRTCPlayerStereo");
+        loader.videoObject = VideoPlayerPrefab<MediaPlayerCtrl>("GroundCameraPlayer");
+        loader.simulatorPrefab = Prefab<SimulationManager>("Simulator").gameObject;
+        var flat = Engine.NewPrefab("ScreenFlat2d");
+        Engine.NewPrefab("CockpitObjectLoader", flat.transform, typeof(CockpitObjectLoader)).GetComponent<CockpitObjectLoader>().Wire();
+        var crew = Engine.NewPrefab("Cockpit2dCrew");
+        Engine.NewPrefab("CockpitObjectLoader", crew.transform, typeof(CockpitObjectLoader)).GetComponent<CockpitObjectLoader>().Wire();
+        loader.Set("screenFlat2dPrefab", flat).Set("cockpit2dCrewPrefab", crew)
+            .Set("screen360Prefab", Prefab<GunnerData>("Screen360").gameObject);
+    }
+
+    /// <summary>A video player prefab: the player, its screens and the camera that shows them.</summary>
+    static GameObject VideoPlayerPrefab<T>(string name) where T : Component
+    {
+        var player = Engine.NewPrefab(name, typeof(T), typeof(LiveVideoScreens));
+        var camera = Engine.NewPrefab("Camera", player.transform, typeof(Camera)).GetComponent<Camera>();
+        var screen = Engine.NewPrefab("Screen", player.transform);
+        player.GetComponent<T>().Set("m_TargetMaterial", new[] { screen }).Wire();
+        player.GetComponent<LiveVideoScreens>().Set("leftCamera", camera).Set("cameraObject", camera.gameObject).Wire();
+        return player;
+    }
+
+    // ---------------------------------------------------------------------------------------------------------
+    // Helpers
+
+    /// <summary>A UI object (with a RectTransform) holding T under parent.</summary>
+    static T Ui<T>(string name, Transform parent) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        return typeof(T) == typeof(RectTransform) ? (T)(Component)go.transform : go.AddComponent<T>();
+    }
+
+    /// <summary>A prefab holding T, its references wired.</summary>
+    static T Prefab<T>(string name) where T : Component => Engine.NewPrefab(name, typeof(T)).GetComponent<T>().Wire();
+
+    /// <summary>A UI prefab (with a RectTransform) holding T, its references wired.</summary>
+    static T UiPrefab<T>(string name) where T : Component =>
+        Engine.NewPrefab(name, typeof(RectTransform), typeof(T)).GetComponent<T>().Wire();
+
+    static Sprite[] Sprites(int count) =>
+        Enumerable.Range(0, count).Select(i => Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero)).ToArray();
+
+    /// <summary>
+    /// Fills the empty serialized references that Fill leaves to the set-up: transforms as real children (UI ones
+    /// under a UI parent), TMP texts as TextMeshProUGUI children; then the rest with Fill.
+    /// </summary>
+    static T Wire<T>(this T target) where T : Component
+    {
+        const BindingFlags fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        bool ui = target.transform is RectTransform;
+        for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (var f in t.GetFields(fields))
+            {
+                if (f.IsStatic || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                if (f.GetValue(target) is UnityEngine.Object o && o != null) continue;
+                if (f.FieldType == typeof(RectTransform) || (f.FieldType == typeof(Transform) && ui))
+                    f.SetValue(target, Ui<RectTransform>(f.Name, target.transform));
+                else if (f.FieldType == typeof(Transform))
+                    f.SetValue(target, Child(f.Name, target.transform).transform);
+                else if (f.FieldType == typeof(TMP_Text))
+                    f.SetValue(target, Ui<TextMeshProUGUI>(f.Name, target.transform));
+            }
+        return target.Fill();
     }
 }

@@ -25,6 +25,8 @@ public static partial class Scenes
         states.loadingText = Child("LoadingText", managers).AddComponent<Text>();
         states.twitchTrans2d = Child("TwitchChat2d", managers).AddComponent<Image>().rectTransform;
         states.cockpitLoader = Child("CockpitLoader", managers).AddComponent<CockpitLoader>().Fill();
+        states.Set("twitchChatClient", Child("TwitchChat", managers).AddComponent<TwitchChat.TwitchChatManager>().Fill())
+            .Set("twitchChatClient2d", Child("TwitchChat2dClient", managers).AddComponent<TwitchChat.TwitchChatManager>().Fill());
         states.Fill().gameObject.SetActive(true);
         Add<CameraController>("CameraRig");
         Add<AvatarManager>("AvatarManager").Fill();

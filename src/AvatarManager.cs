@@ -37,6 +37,7 @@ public class AvatarManager : MonoBehaviour
 
         Network.MessageDispatcher.Instance.AddMessageListener("crewseatupdate", OnSeatChanged);
     }
+    void OnDestroy() => Network.MessageDispatcher.Instance.RemoveMessageListener("crewseatupdate", OnSeatChanged);
 
     /// <summary>
     /// Seat "0" means the user left their seat; "LEFT" and "RIGHT" assign a seat. Other values are

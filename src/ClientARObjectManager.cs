@@ -282,7 +282,7 @@ public class ClientARObjectManager : MonoBehaviour
    
     public void LoadRacingObjects()
     {
-        JSONObject sFS = GameManager.curMission.mapData;
+        JSONObject sFS = GameManager.realMissionData?["objects"];
         if (sFS == null)
             return;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// First-run help: each screen with an id at or below the stored progress value is shown once.
+/// First-run help: the screen whose id is the stored progress value is shown, so each is shown once, in order.
 /// </summary>
 public class CrewHelpScreen : MonoBehaviour
 {
@@ -15,9 +15,9 @@ public class CrewHelpScreen : MonoBehaviour
 
     void Start()
     {
-        // The default of 1 means a fresh install shows the screen with id 1 and any lower ids.
+        // The default of 1 means a fresh install shows the screen with id 1.
         int pref = PlayerPrefs.GetInt("crewhelp", 1);
-        if (helpId <= pref)
+        if (helpId == pref)
         {
             helpScreen.SetActive(true);
         }

@@ -393,6 +393,7 @@ public class MainMenu : MonoBehaviour
         GameManager.playerType = CrewRole.PILOT;
         GameManager.isPilotActiveType = true;
         GameManager.isObserver = false;
+        LoadConfig(data);
     }
 	/// <summary>
 	/// Copies the sign-in reply into global state; it is shared by code sign-in, crew join and the
@@ -666,9 +667,15 @@ public class MainMenu : MonoBehaviour
             GameManager.client_longitude = data["info"]["longitude"].n;
             GameManager.client_latitude = data["info"]["latitude"].n;
         }
+        LoadConfig(data);
+    }
 
-        // The config URLs are set before Load so that the first load uses them; once the config is
-        // loaded it is not loaded again.
+    /// <summary>
+    /// The config URLs are set before Load so that the first load uses them; once the config is
+    /// loaded it is not loaded again. Every sign-in needs it: gotoCockpit reads its start mode.
+    /// </summary>
+    void LoadConfig(JSONObject data)
+    {
         if (data["info"].HasField("uiconf"))
         {
             ConfigLoader.configurl = data["info"]["uiconf"].str;

@@ -170,6 +170,7 @@ public class RacingController : MonoBehaviour
         sheildBackCollect.UpdateFill(DroneMission.backSheild);
         sheildLeftCollect.UpdateFill(DroneMission.leftSheild);
         sheildRightCollect.UpdateFill(DroneMission.rightSheild);
+        OnDroneStateChange();
     }
 
     /// <summary>

@@ -313,6 +313,7 @@ public class ScanSettings : MonoBehaviour
             if (panoModes[i].Equals(scansettings_pmode))
             {
                 prevPanoValue = i;
+                panoramaMode = panoModes[i];
                 panoDropdown.value = i;
             }
         }

@@ -307,14 +307,14 @@ public class XRManager : MonoBehaviour
     {
         Debug.Log(device.characteristics.ToString() + " device disconnected ");
 
-        if (device.characteristics == InputDeviceCharacteristics.Left)
+        if ((device.characteristics & InputDeviceCharacteristics.Left) != 0)
         {
             leftControllerLoaded = false;
 
             leftControllerLoader.Clear();
             leftControllerLoader.gameObject.SetActive(false);
         }
-        else if (device.characteristics == InputDeviceCharacteristics.Right)
+        else if ((device.characteristics & InputDeviceCharacteristics.Right) != 0)
         {
             rightControllerLoaded = false;
 

@@ -62,7 +62,7 @@ public class XRScreen
         obj.PutFloat("s", scale);
 
 
-        Network.MessageDispatcher.Instance.SendPublicMessageWithData("", obj);
+        Network.MessageDispatcher.Instance.SendPublicMessageWithData("xrscreen", obj);
     }
 
     public void Received(BaseEvent evt)

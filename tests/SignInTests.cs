@@ -52,6 +52,20 @@ public class SignInTests : SignedInTest
     }
 
     [Fact]
+    public void ASectorCodeGoesToTheControlRoom()
+    {
+        Reply("\"isSector\": 0", "\"isSector\": 1");
+        Reply("\"info\": {", "\"info\": { \"sectorInfo\": { \"sector_name\": \"North\", \"center_lng\": \"0.005\", \"center_lat\": \"0.005\", " +
+            "\"top_left_lng\": \"0\", \"top_left_lat\": \"0.01\", \"bottom_right_lng\": \"0.01\", \"bottom_right_lat\": \"0\", \"zoom_level\": \"12\" }, \"cameraInfo\": [],");
+        ReachCodeEntry();
+        Submit("123456", "pw");
+        RunUntilScene("ControlRoom");
+        Assert.True(GameManager.isControlRoomMode);
+        Assert.Equal("North", ControlRoomManager.sectorName);
+        Assert.NotNull(SmartfoxManager.instance.myRoom);
+    }
+
+    [Fact]
     public void AnUnreachableBackendShowsTheErrorAndBringsTheKeypadBack()
     {
         ReachCodeEntry();

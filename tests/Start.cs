@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Sfs2X;
 using TMPro;
 using UnityEngine.UI;
@@ -18,9 +19,23 @@ public abstract class StartTest : IDisposable
     protected StartTest()
     {
         Engine.Reset();
+        ResetProgramStatics();
         Application.persistentDataPath = dataPath;
         Debug.Lines.Clear();
         Scenes.Register();
+    }
+
+    /// <summary>The program's static fields as the process started with them, taken before the first test runs.</summary>
+    static readonly (System.Reflection.FieldInfo field, object value)[] freshStatics = typeof(GameManager).Assembly.GetTypes()
+        .Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains('<'))
+        .SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+        .Where(f => !f.IsLiteral && !f.IsInitOnly)
+        .Select(f => (f, f.GetValue(null))).ToArray();
+
+    /// <summary>The program's static state as a new process has it.</summary>
+    static void ResetProgramStatics()
+    {
+        foreach (var (field, value) in freshStatics) field.SetValue(null, value);
     }
 
     /// <summary>Starts the program as the player does: the first scene, then frames.</summary>
@@ -82,7 +97,7 @@ public abstract class SignedInTest : StartTest
         Engine.Frames(2);
         Find<Button>("Close").Click();
         RunUntilScene("MenuPC");
-        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true), string.Join("\n", Debug.Lines.TakeLast(15)));
         Find<Button>("Done").Click();
         Find<Button>("EnterCodeButton").Click();
         Assert.False(Find<GameObject>("Keypad").activeSelf);

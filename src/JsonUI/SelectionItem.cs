@@ -60,9 +60,9 @@ namespace JsonUI
             optionToggle.GetComponentInChildren<TMP_Text>().text = option;
             optionToggle.onValueChanged.AddListener(CheckBoxSelected);
             var trigger = optionToggle.gameObject.AddComponent<EventTrigger>();  //// check pointer detail for click
-            // A pointer click marks the next value change as user-made. Changes from
-            // SetCurrentOption come without a click and are not reported back.
-            trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerClick, () => { OnClicked(); }));
+            // A pointer press marks the value change of the click that follows as user-made. Changes
+            // from SetCurrentOption come without a press and are not reported back.
+            trigger.triggers.Add(SfsHelpers.CreateTriggerEntry(EventTriggerType.PointerDown, () => { OnClicked(); }));
         }
 
         void OnClicked()

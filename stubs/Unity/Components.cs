@@ -212,9 +212,20 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] mats = { new Material((Shader)null) };
+        bool instanced;
         public bool enabled = true;
-        public Material material { get => mats.Length > 0 ? mats[0] : null; set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; } }
-        public Material sharedMaterial { get => material; set => material = value; }
+        /// <summary>As in Unity, the first use gives this renderer its own copy of the shared material.</summary>
+        public Material material
+        {
+            get
+            {
+                if (mats.Length == 0) return null;
+                if (!instanced && mats[0] != null) { mats[0] = new Material(mats[0]); instanced = true; }
+                return mats[0];
+            }
+            set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; instanced = true; }
+        }
+        public Material sharedMaterial { get => mats.Length > 0 ? mats[0] : null; set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; instanced = false; } }
         public Material[] materials { get => mats; set => mats = value ?? new Material[0]; }
         public Material[] sharedMaterials { get => mats; set => mats = value ?? new Material[0]; }
         public Bounds bounds => new Bounds(transform.position, Vector3.one);

@@ -146,7 +146,8 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
-            if (NeedsRect(type) && !(transform is RectTransform)) transform.BecomeRect(this);
+            if ((NeedsRect(type) || type == typeof(RectTransform)) && !(transform is RectTransform)) transform.BecomeRect(this);
+            if (typeof(Transform).IsAssignableFrom(type)) return transform;
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             components.Add(c);

@@ -1,0 +1,1674 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Entities.Data;
+using Sfs2X.Entities.Variables;
+using Sfs2X.Requests;
+using Sfs2X.Util;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using static SceneBuilder;
+
+/// <summary>
+/// Signed in as the pilot, with a second game-server client in the room that plays the drone, the other seat or
+/// the server: it sends public messages and extension requests and keeps what the program sends to the room.
+/// The static settings these jobs read start as a fresh program has them and are put back after each test.
+/// </summary>
+public abstract class JobsFGTest : SignedInTest
+{
+    protected SmartFox peer;
+    /// <summary>Public messages and extension requests the program sent to the room, as the other side received them.</summary>
+    protected readonly List<(string name, ISFSObject data)> heard = new List<(string, ISFSObject)>();
+    protected readonly List<(string cmd, ISFSObject data)> commands = new List<(string, ISFSObject)>();
+
+    /// <summary>
+    /// The configuration is loaded once a run; each test here signs in with its own (FreshStart forgets the loaded
+    /// one), whose briefing shows the mission map and the crew-ready button.
+    /// </summary>
+    protected JobsFGTest()
+    {
+        FreshStart();
+        if (!File.ReadAllText(Path.Combine(data, "uiconf.json")).Contains("\"briefing\""))
+            Config("\"briefing\": [{\"key\": \"map\"}, {\"key\": \"crewready\"}]");
+    }
+
+    /// <summary>Adds entries to the configuration the backend serves.</summary>
+    protected void Config(string entries)
+    {
+        var file = Path.Combine(data, "uiconf.json");
+        File.WriteAllText(file, File.ReadAllText(file).Replace("\"presets\": true", "\"presets\": true, " + entries));
+    }
+
+    /// <summary>Signs in with the sign-in reply naming the session mode ("Race", "Tour", ...).</summary>
+    protected void SignInIn(string mode)
+    {
+        Reply("\"pilotType\": \"pilot\"", "\"Mode\": \"" + mode + "\",\n    \"pilotType\": \"pilot\"");
+        SignIn();
+    }
+
+    /// <summary>The other side: a second client joined to the program's room.</summary>
+    protected SmartFox Peer()
+    {
+        peer = new SmartFox();
+        peer.Connect(new ConfigData { Host = "127.0.0.1", Port = 9933, Zone = "Drone" });
+        peer.Send(new LoginRequest("Drone", "", "Drone", new SFSObject()));
+        peer.Send(new JoinRoomRequest(1));
+        peer.AddEventListener(SFSEvent.PUBLIC_MESSAGE, e =>
+        {
+            if (((Sfs2X.Entities.User)e.Params["sender"]).IsItMe) return;
+            heard.Add(((string)e.Params["message"], e.Params.ContainsKey("data") ? (ISFSObject)e.Params["data"] : null));
+        });
+        peer.AddEventListener(SFSEvent.EXTENSION_RESPONSE, e => commands.Add(((string)e.Params["cmd"], (ISFSObject)e.Params["params"])));
+        Engine.Frames(2);
+        return peer;
+    }
+
+    protected void Say(string message, ISFSObject data = null) { peer.Send(new PublicMessageRequest(message, data)); Engine.Frames(2); }
+
+    protected void Command(string cmd, ISFSObject data) { peer.Send(new ExtensionRequest(cmd, data)); Engine.Frames(2); }
+
+    protected static SFSObject Data(params (string key, object value)[] values)
+    {
+        var o = new SFSObject();
+        foreach (var (key, value) in values)
+            switch (value)
+            {
+                case int i: o.PutInt(key, i); break;
+                case double d: o.PutDouble(key, d); break;
+                case float f: o.PutFloat(key, f); break;
+                case bool b: o.PutBool(key, b); break;
+                case string s: o.PutUtfString(key, s); break;
+                case ISFSArray a: o.PutSFSArray(key, a); break;
+                case ISFSObject so: o.PutSFSObject(key, so); break;
+            }
+        return o;
+    }
+
+    protected ISFSObject Heard(string name) => heard.LastOrDefault(h => h.name == name).data;
+
+    /// <summary>A backend reply for action X, as the test's own copy of the data folder serves it.</summary>
+    protected void Serve(string action, string json) => File.WriteAllText(Path.Combine(data, action + ".json"), json);
+
+    protected static Sprite NewSprite() => Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+
+    /// <summary>A UI object holding T under parent.</summary>
+    protected static T Ui<T>(string name, Transform parent) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        return typeof(T) == typeof(RectTransform) ? (T)(Component)go.transform : go.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// Fills a component's empty references as a scene holds them: UI transforms and TMP texts as children, then
+    /// engine components and objects (SceneBuilder.Fill).
+    /// </summary>
+    protected static T Wire<T>(T target) where T : Component
+    {
+        const System.Reflection.BindingFlags fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public |
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+        for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (var f in t.GetFields(fields))
+            {
+                if (f.IsStatic || f.IsInitOnly || (!f.IsPublic && !Attribute.IsDefined(f, typeof(SerializeField)))) continue;
+                if (f.GetValue(target) is UnityEngine.Object o && o != null) continue;
+                if (f.FieldType == typeof(RectTransform) || f.FieldType == typeof(Transform)) f.SetValue(target, Ui<RectTransform>(f.Name, target.transform));
+                else if (f.FieldType == typeof(TMP_Text)) f.SetValue(target, Ui<TextMeshProUGUI>(f.Name, target.transform));
+            }
+        return target.Fill();
+    }
+
+    /// <summary>A prefab holding the given components, its references wired.</summary>
+    protected static GameObject Prefab(string name, params Type[] components)
+    {
+        var p = Engine.NewPrefab(name, new[] { typeof(RectTransform) }.Concat(components).ToArray());
+        foreach (var c in p.GetComponents<MonoBehaviour>()) Wire(c);
+        return p;
+    }
+
+    /// <summary>The cockpit's warning banner: the written warnings and the box that shows the current one.</summary>
+    protected static TMP_Text Banner()
+    {
+        var canvas = Find<Canvas>().transform;
+        Ui<RectTransform>("WarningMessages", canvas).gameObject.AddComponent<WarningMessages>();
+        var display = Wire(Ui<Image>("MessageDisplay", canvas).gameObject.AddComponent<MessageDisplay>());
+        return display.boxText;
+    }
+
+    /// <summary>The room's seat variable that makes this client the left pilot, the race master.</summary>
+    protected void MakeMaster()
+    {
+        peer.Send(new SetRoomVariablesRequest(new RoomVariable[] { new SFSRoomVariable("left_seat_pilot_type", "pilot") }));
+        Engine.Frames(2);
+        Assert.True(GameManager.iAmLeft);
+    }
+
+    /// <summary>
+    /// The static settings these jobs read, as a fresh start of the program has them: set before each test (other
+    /// runs in this process may have changed them) and put back after it.
+    /// </summary>
+    static void FreshStart()
+    {
+        GameStateManager.gameMode = "1";
+        GameStateManager.isFlightPreview = false;
+        GameManager.CenterLatitude = GameManager.CenterLongitude = GameManager.CenterScaleX = GameManager.CenterScaleY = 0;
+        GameManager.isMissionOn = false;
+        GameStateManager.enabbleStaticObjects = false;
+        GameManager.isControlRoomMode = false;
+        GameManager.isReplay = GameManager.isPilotView = GameManager.isVRMode = false;
+        GameStateManager.IsRvr = GameStateManager.iSSiteIgnited = false;
+        GameManager.BuildingData = null;
+        DroneManager.dronePos = DroneManager.totalDrones = 0;
+        GameManager.userType = 0;
+        SimulatorMenu.locationResource = null;
+        GameManager.iAmLeft = false;
+        GameManager.shareAllCommands = false;
+        GameStateManager.currentGeoFenceState = 0;
+        GameStateManager.previousGeoFenceState = 0;
+        RacingController.isSheildDamaged = false;
+        ControlRoomManager.selectedDrone = -1;
+        MissionSelection.selectedObject = null;
+        MissionSelection.missionData = null;
+        GameManager.activeMarkerMissionId = 0;
+        ConfigLoader.Reset();
+        // The chosen mouse tool is kept in a static until a tool bar starts again.
+        typeof(MouseFuntionSelection).GetField("selection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
+    }
+
+    public override void Dispose()
+    {
+        peer?.Disconnect();
+        FreshStart();
+        base.Dispose();
+    }
+}
+
+/// <summary>F. AR view, markers and maps: markers placed, listed, selected and removed in step with the room.</summary>
+public class JobsFGMarkerTests : JobsFGTest
+{
+    static Sprite selected = NewSprite();
+
+    /// <summary>The map origin of the AR scene and the centre and scale of the 2D map (10°E, 50°N; 10000 units a degree).</summary>
+    static MapLocationOptions Origin()
+    {
+        GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
+        GameManager.CenterScaleX = GameManager.CenterScaleY = 10000;
+        var o = Add<MapLocationOptions>("MapLocationOptions");
+        o.longitude = 10; o.latitude = 50; o.altitude = 3; o.roomName = "Room 1"; o.courseId = 4;
+        // The map's marker icon shows a highlight sprite when selected.
+        ((GameObject)Find<ARMarkerMap>().Get("ARMakerMapItemLPrefab")).GetComponent<ARMarkerMapItem>().Set("_buttonSelected", selected);
+        return o;
+    }
+
+    /// <summary>The mouse tool bar with its tools; the one named is chosen with a click.</summary>
+    static void ChooseTool(string tool)
+    {
+        var bar = Add<MouseFuntionSelection>("MouseTools", Find<Canvas>().transform);
+        foreach (var f in new[] { "noneButton", "drawingButton", "locationButton", "addmarkerButton", "removeMarkerButton", "videoFocusButton" })
+        {
+            var b = Child(f, bar.transform);
+            b.AddComponent<Image>(); b.AddComponent<Button>();
+            bar.Set(f, b.AddComponent<ToggleButtonImage>());
+        }
+        bar.Fill();
+        Engine.Frame();
+        ((ToggleButtonImage)bar.Get(tool)).GetComponent<Button>().Click();
+    }
+
+    static GameObject RowPrefab(string name)
+    {
+        var p = Engine.NewPrefab(name, typeof(RectTransform), typeof(Image), typeof(Button), typeof(ARMarkerMenuItem));
+        p.GetComponent<ARMarkerMenuItem>().Set("selectSprite", selected).Fill();
+        return p;
+    }
+
+    /// <summary>The marker list beside the map: rows six to a page, paging buttons, the page counter and the auto-fly box.</summary>
+    static ARMakerListMenu MarkerList()
+    {
+        var menu = Ui<RectTransform>("MarkerList", Find<Canvas>().transform).gameObject;
+        menu.SetActive(false);
+        var fly = Child("FlyButton", Child("AutoFly", menu.transform).transform);
+        fly.AddComponent<Image>(); fly.AddComponent<Button>();
+        var list = menu.AddComponent<ARMakerListMenu>()
+            .Set("placeListParent", Ui<RectTransform>("Rows", menu.transform))
+            .Set("ARMakerMenuItemLPrefab", RowPrefab("MarkerRow")).Set("ARMakerMenuItemGroundPrefab", RowPrefab("GroundRow"))
+            .Set("AdminItemPrefab", RowPrefab("AdminRow"))
+            .Set("NextButton", Ui<Button>("Next", menu.transform).gameObject).Set("PrevButton", Ui<Button>("Prev", menu.transform).gameObject)
+            .Set("pageText", Ui<Text>("Page", menu.transform));
+        menu.SetActive(true);
+        Engine.Frame();
+        return list;
+    }
+
+    static ARMarkerMenuItem[] Rows => Find<ARMakerListMenu>().transform.Find("Rows").GetComponentsInChildren<ARMarkerMenuItem>();
+    static string RowName(ARMarkerMenuItem row) => ((Text)row.Get("placeName")).text;
+    static bool RowSelected(ARMarkerMenuItem row) => ((Image)row.Get("buttonImage")).sprite == selected;
+    static ARMarkerMapItem MapItem(string number) => UnityEngine.Object.FindObjectsOfType<ARMarkerMapItem>().FirstOrDefault(i => i.numberText.text == number);
+    static string Page => ((Text)Find<ARMakerListMenu>().Get("pageText")).text;
+
+    static void ClickMap(Vector2 at) =>
+        Find<ARMarkerMap>().OnPointerClick(new PointerEventData(null) { position = at });
+
+    /// <summary>A marker another crew member placed, as the room passes it on.</summary>
+    void RemoteMarker(int id, string name, int type = ARMarkerManager.TYPE_NORMAL) =>
+        Say("AddMarker", Data(("id", id), ("name", name), ("lon", 10.0 + id / 1000.0), ("lat", 50.0), ("type", type), ("sid", 0)));
+
+    [Fact]
+    public void ClickingTheMapWithTheMarkerToolAddsANumberedMarkerThereAndTellsTheRoom()
+    {
+        SignInIn("Race");
+        Peer();
+        Origin();
+        ChooseTool("addmarkerButton");
+
+        ClickMap(new Vector2(-100, 50));
+
+        var item = MapItem("1");
+        Assert.NotNull(item);
+        Assert.Equal(new Vector2(-100, 50), item.GetComponent<RectTransform>().anchoredPosition);
+        var sent = Heard("AddMarker");
+        Assert.Equal(1, sent.GetInt("id"));
+        Assert.Equal(10.01, sent.GetDouble("lon"), 6);
+        Assert.Equal(49.995, sent.GetDouble("lat"), 6);
+        Assert.Equal("Room 1", sent.GetUtfString("name"));
+    }
+
+    [Fact]
+    public void OutsideAMissionOrFlightPreviewAMapClickAddsNothing()
+    {
+        SignIn();
+        Peer();
+        Origin();
+        ChooseTool("addmarkerButton");
+
+        ClickMap(new Vector2(-100, 50));
+
+        Assert.Null(Find<ARMarkerMapItem>());
+        Assert.Null(Heard("AddMarker"));
+    }
+
+    [Fact]
+    public void ClickingAListRowSelectsTheMarkerOnListAndMapAndTellsTheRoom()
+    {
+        SignInIn("Race");
+        Peer();
+        Origin();
+        MarkerList();
+        RemoteMarker(1, "North gate");
+        RemoteMarker(2, "Tower");
+
+        var tower = Rows.Single(r => RowName(r) == "Tower");
+        tower.GetComponent<Button>().Click();
+
+        Assert.True(RowSelected(tower));
+        Assert.False(RowSelected(Rows.Single(r => RowName(r) == "North gate")));
+        Assert.Equal(selected, MapItem("2").GetComponent<Image>().sprite);
+        Assert.NotEqual(selected, MapItem("1").GetComponent<Image>().sprite);
+        var sent = Heard("MarkerSelect");
+        Assert.Equal(2, sent.GetInt("id"));
+        Assert.False(sent.GetBool("isFixed"));
+    }
+
+    [Fact]
+    public void SevenMarkersMakeTwoPagesAndARemoteSelectionJumpsToTheSecond()
+    {
+        SignInIn("Race");
+        Peer();
+        Origin();
+        var list = MarkerList();
+        for (int id = 1; id <= 7; id++) RemoteMarker(id, "M" + id);
+        Assert.Equal("1/2", Page);
+        var next = (GameObject)list.Get("NextButton");
+        var prev = (GameObject)list.Get("PrevButton");
+        Assert.True(next.activeSelf);
+        Assert.False(prev.activeSelf);
+
+        Say("MarkerSelect", Data(("id", 7), ("isFixed", false)));
+
+        Assert.Equal("2/2", Page);
+        Assert.Equal(new Vector2(-463, 0), ((RectTransform)list.Get("placeListParent")).anchoredPosition);
+        Assert.True(RowSelected(Rows.Single(r => RowName(r) == "M7")));
+        Assert.Equal(selected, MapItem("7").GetComponent<Image>().sprite);
+        Assert.False(next.activeSelf);
+        prev.GetComponent<Button>().Click();
+        Assert.Equal("1/2", Page);
+        Assert.Null(Heard("MarkerSelect"));
+    }
+
+    [Fact]
+    public void TheRemoveToolTakesAClickedMarkerOffMapAndListAndTellsTheRoom()
+    {
+        SignInIn("Race");
+        Peer();
+        Origin();
+        MarkerList();
+        RemoteMarker(1, "North gate");
+        RemoteMarker(2, "Tower");
+        ChooseTool("removeMarkerButton");
+
+        MapItem("2").GetComponent<Button>().Click();
+        Engine.Frame();
+
+        Assert.Null(MapItem("2"));
+        Assert.Equal(new[] { "North gate" }, Rows.Select(RowName));
+        Assert.Equal(2, Heard("RemoveMarker").GetInt("id"));
+        Assert.Null(Heard("MarkerSelect"));
+    }
+
+    [Fact]
+    public void ARemovalFromTheRoomIsNotSentBackAndTheLastOneHidesAutoFly()
+    {
+        Config("\"autoflight\": true");
+        SignInIn("Race");
+        Peer();
+        Origin();
+        var list = MarkerList();
+        RemoteMarker(1, "North gate");
+        var autoFly = list.transform.Find("AutoFly").gameObject;
+        Assert.True(autoFly.activeSelf);
+
+        Say("RemoveMarker", Data(("id", 1)));
+        Engine.Frame();
+
+        Assert.Null(MapItem("1"));
+        Assert.Empty(Rows);
+        Assert.False(autoFly.activeSelf);
+        Assert.Null(Heard("RemoveMarker"));
+    }
+
+    [Fact]
+    public void TheMissionsFixedMarkersLoadWhenTheRoomNamesTheActiveMission()
+    {
+        SignInIn("Race");
+        Peer();
+        Origin();
+        MarkerList();
+        Serve("getMissionMarker", "{\"success\": 1, \"info\": {\"objects\": [" +
+            "{\"id\": 5, \"place_name\": \"Bridge\", \"longitude\": \"10.001\", \"latitude\": \"50.001\", \"type\": \"0\", \"place_image\": \"\"}," +
+            "{\"id\": 6, \"place_name\": \"Camera 1\", \"longitude\": \"9.999\", \"latitude\": \"50.002\", \"type\": \"1\", \"place_image\": \"" + backend.BaseUrl + "/cam.png\"}]}}");
+
+        peer.Send(new SetRoomVariablesRequest(new RoomVariable[] { new SFSRoomVariable("activeMarkerMissionId", 7) }));
+        Assert.True(Engine.RunUntil(() => MapItem("6") != null, 200));
+
+        Assert.Equal(new Vector2(-10, -10), MapItem("5").GetComponent<RectTransform>().anchoredPosition);
+        Assert.Equal(new Vector2(10, -20), MapItem("6").GetComponent<RectTransform>().anchoredPosition);
+        Assert.Equal(new[] { "Bridge", "Camera 1" }, Rows.Select(RowName));
+        var fixedMarkers = ARMarkerManager.Instance.fixedMarkers;
+        Assert.Equal(ARMarkerManager.TYPE_STATIC, fixedMarkers[5].type);
+        Assert.Equal(ARMarkerManager.TYPE_STATIC_IMAGE, fixedMarkers[6].type);
+        Assert.Equal(backend.BaseUrl + "/cam.png", fixedMarkers[6].image);
+        Assert.Equal(364.173f * Mathf.Cos(50 * Mathf.Deg2Rad), fixedMarkers[5].pos.x, 2);
+        Assert.Equal(364.173f, fixedMarkers[5].pos.z, 2);
+        Assert.Equal(3f, fixedMarkers[5].pos.y);
+    }
+
+    [Fact]
+    public void AnOnsiteUsersGpsShowsAsTheirMarkerFollowsThemAndGoesAfterFiveSilentSeconds()
+    {
+        SignInIn("Race");
+        Peer();
+        Origin();
+        MarkerList();
+        var gps = Data(("lat", 50.001), ("lng", 10.0), ("alt", 12.0), ("uId", 2), ("type", 1), ("name", "Admin"));
+
+        Say("gps_lla", gps);
+        Assert.Equal(new[] { "Onsite" }, Rows.Select(RowName));
+        var marker = ARMarkerManager.Instance.GetGPSMarkers.Values.Single();
+        Assert.Equal(364.173f, marker.pos.z, 2);
+        Assert.Equal(12f, marker.pos.y);
+        Assert.Equal(1, Heard("AddMarker").GetInt("id"));
+
+        Engine.Seconds(3);
+        gps.PutDouble("lat", 50.002);
+        Say("gps_lla_hh", gps);
+        Assert.Single(ARMarkerManager.Instance.GetGPSMarkers);
+        Assert.Equal(728.346f, marker.pos.z, 2);
+        Engine.Seconds(4);
+        Assert.Single(Rows);
+
+        Engine.Seconds(1.5f);
+        Assert.Empty(Rows);
+        Assert.Null(MapItem("1"));
+        Assert.Equal(1, Heard("RemoveMarker").GetInt("id"));
+    }
+
+    [Fact]
+    public void AutoFlyRequestsAFlightToTheSelectedMarkerAndASecondClickCancelsIt()
+    {
+        Config("\"autoflight\": true");
+        SignInIn("Race");
+        Peer();
+        Origin();
+        var list = MarkerList();
+        RemoteMarker(1, "North gate");
+        RemoteMarker(2, "Tower");
+        var fly = list.transform.Find("AutoFly/FlyButton").GetComponent<Button>();
+        Assert.False(fly.interactable);
+
+        Rows.Single(r => RowName(r) == "Tower").GetComponent<Button>().Click();
+        fly.Click();
+
+        var dest = Heard("dest_points");
+        Assert.Equal(10.002, dest.GetDouble("lng"), 6);
+        Assert.Equal(50.0, dest.GetDouble("lat"), 6);
+        Assert.Equal(0, dest.GetInt("type"));
+        Assert.True(fly.GetComponent<ToggleButton>().IsOn);
+
+        fly.Click();
+        Assert.Contains(heard, h => h.name == "dest_cancel");
+        Assert.False(fly.GetComponent<ToggleButton>().IsOn);
+    }
+}
+
+/// <summary>F. The minimap, its imagery and size, and the 3D drone at the real drone's pose.</summary>
+public class JobsFGMapTests : JobsFGTest
+{
+    // The stand-in's map (getmaps.json) spans 0..0.01° both ways over 3641.73 map units: 364173 units a degree,
+    // measured from the top-left corner (0°E, 0.01°N), x growing east and y growing north.
+    const float UnitsPerDegree = 364173f;
+
+    void ServeMissionObjects() => Serve("missionobjects", "{\"objects\": [" +
+        "{\"id\": 11, \"objectID\": 7, \"sequence\": \"1\", \"latitude\": \"0.008\", \"longitude\": \"0.002\", \"altitude\": \"10\", \"rotation\": \"0\"}," +
+        "{\"id\": 12, \"objectID\": 5, \"latitude\": \"0.005\", \"longitude\": \"0.005\", \"altitude\": \"0\", \"rotation\": \"0\"}," +
+        "{\"id\": 13, \"objectID\": 0, \"latitude\": \"0.001\", \"longitude\": \"0.001\", \"altitude\": \"0\", \"rotation\": \"0\"}]}");
+
+    static Transform MapObjects => ((Transform)Find<MapControl>().Get("objectsRoot"));
+    static RectTransform Icon(string prefabName) =>
+        MapObjects.Cast<Transform>().Select(t => (RectTransform)t).FirstOrDefault(t => t.name.StartsWith(prefabName));
+
+    [Fact]
+    public void TheMinimapShowsTheMissionObjectsAndFollowsTheDroneWithAnArrowAndATrail()
+    {
+        ServeMissionObjects();
+        SignInIn("Race");
+        Peer();
+
+        var ring = Icon("RingIcon");
+        var defence = Icon("DefenseIcon");
+        Assert.Equal(-0.002f * -UnitsPerDegree, ring.anchoredPosition.x, 1);
+        Assert.Equal(0.002f * -UnitsPerDegree, ring.anchoredPosition.y, 1);
+        Assert.Equal(-0.005f * -UnitsPerDegree, defence.anchoredPosition.x, 1);
+        Assert.Equal(3, MapObjects.childCount);   // ring, defence and the take-off spot; object 0 has no icon
+
+        Command("xy", Data(("lng", 0.005), ("lat", 0.005), ("alt", 30.0), ("rId", 1)));
+        var arrow = (RectTransform)Find<MapControl>().Get("droneArrow");
+        Engine.Frames(60);
+
+        Assert.Equal(1820.865f, arrow.anchoredPosition.x, 0);
+        Assert.Equal(-1820.865f, arrow.anchoredPosition.y, 0);
+        var dot = Icon("MapDot");
+        Assert.NotNull(dot);
+        Assert.Equal(arrow.anchoredPosition.x, dot.anchoredPosition.x, 0);
+    }
+
+    [Fact]
+    public void AnotherDronesPositionAndASmallMoveLeaveNoTrailDot()
+    {
+        SignInIn("Race");
+        Peer();
+        var arrow = (RectTransform)Find<MapControl>().Get("droneArrow");
+
+        Command("xy", Data(("lng", 0.005), ("lat", 0.005), ("alt", 30.0), ("rId", 2)));
+        Engine.Frames(30);
+        Assert.Equal(Vector2.zero, arrow.anchoredPosition);
+
+        Command("xy", Data(("lng", 0.00001), ("lat", 0.01), ("alt", 30.0), ("rId", 1)));
+        Engine.Frames(30);
+        Assert.NotEqual(Vector2.zero, arrow.anchoredPosition);
+        Assert.Null(Icon("MapDot"));
+    }
+
+    [Fact]
+    public void ThePilotArrowTurnsWithTheDronesHeading()
+    {
+        SignInIn("Race");
+        Peer();
+        Say("pt_cur", Data(("p", 90.0), ("t", 0.0), ("r", 0.0)));
+        var arrow = (RectTransform)Find<MapControl>().Get("droneArrow");
+        Assert.Equal(0f, Mathf.DeltaAngle(0, arrow.localEulerAngles.z), 3);
+
+        Say("pt_cur", Data(("p", 0.0), ("t", 0.0), ("r", 0.0)));
+        Assert.Equal(90f, arrow.localEulerAngles.z, 3);
+    }
+
+    [Fact]
+    public void TheMapSizeButtonDoublesTheMapHalvesItsIconsAndTellsTheRoom()
+    {
+        ServeMissionObjects();
+        SignInIn("Race");
+        Peer();
+        var map = Find<MapControl>().transform;
+        var size = Ui<Image>("MapSizeButton", map.parent).gameObject.AddComponent<Button>().gameObject
+            .AddComponent<MapSizeController>().Set("mapTransform", map).Set("buttonImage", map.parent.Find("MapSizeButton").GetComponent<Image>());
+        Engine.Frame();
+
+        size.GetComponent<Button>().Click();
+
+        Assert.Equal(0.586f, map.localScale.x, 4);
+        Assert.Equal(0.5f, Icon("RingIcon").localScale.x);
+        Assert.Equal(1, Heard("changeMapSize").GetInt("bs"));
+
+        Say("changeMapSize", Data(("bs", 0)));
+        Assert.Equal(0.293f, map.localScale.x, 4);
+        Assert.Equal(1f, Icon("RingIcon").localScale.x);
+        Assert.Single(heard, h => h.name == "changeMapSize");
+    }
+
+    [Fact]
+    public void AnotherSeatsMapSwitchToTheIslandMapHidesTheIconsAndTheSecondSwitchBringsThemBack()
+    {
+        ServeMissionObjects();
+        SignInIn("Race");
+        Peer();
+        var sky = new Texture2D(4, 4);
+        GameManager.curMission.img_sky = sky;
+
+        Say("changeMap", Data(("mapid", 0)));
+        Assert.False(MapObjects.gameObject.activeSelf);
+        Assert.Same(sky, ((RawImage)Find<MapControl>().Get("mapImage")).texture);
+
+        Find<MapControl>().ChangeMap();
+        Assert.True(MapObjects.gameObject.activeSelf);
+        Assert.Equal(1, Heard("changeMap").GetInt("mapid"));
+    }
+
+    [Fact]
+    public void TheDroneModelEasesToEachFixOneGpsIntervalBehind()
+    {
+        SignInIn("Race");
+        Peer();
+        GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
+        var drone = Add<MainDrone>("MainDrone").Fill();
+        Engine.Frame();
+        float east = 0.001f * Mathf.Cos(50 * Mathf.Deg2Rad) * UnitsPerDegree;
+
+        Command("xy", Data(("lng", 10.001), ("lat", 50.0), ("alt", 30.48), ("rId", 1)));
+        Engine.Seconds(1.1f);
+        Assert.Equal(Vector3.zero, drone.transform.localPosition);
+        Assert.Equal(100f, GameManager.droneCurrentHeight, 2);
+
+        Command("xy", Data(("lng", 10.002), ("lat", 50.0), ("alt", 30.48), ("rId", 1)));
+        Engine.Seconds(0.5f);
+        Assert.InRange(drone.transform.localPosition.x, 0.4f * east, 0.6f * east);
+        Assert.InRange(drone.transform.localPosition.y, 40f, 60f);
+        Engine.Seconds(0.6f);
+        Assert.Equal(east, drone.transform.localPosition.x, 1);
+        Assert.Equal(100f, drone.transform.localPosition.y, 1);
+        Assert.Equal(0f, drone.transform.localPosition.z, 1);
+    }
+
+    [Fact]
+    public void TheDroneModelTurnsToTheReportedAttitudeOverOneGpsInterval()
+    {
+        SignInIn("Race");
+        Peer();
+        var drone = Add<MainDrone>("MainDrone").Fill();
+        Engine.Frame();
+
+        Say("pt_cur", Data(("p", 90.0), ("t", 10.0), ("r", 0.0)));
+        Engine.Seconds(1.1f);
+        Assert.Equal(90f, drone.transform.eulerAngles.y, 1);
+        Assert.Equal(350f, drone.transform.eulerAngles.x, 1);
+    }
+}
+
+/// <summary>G. Race, weapons and power-ups.</summary>
+public class JobsFGRaceTests : JobsFGTest
+{
+    const string RaceObjects = "[" +
+        "{\"id\": 20, \"objectID\": 7, \"sequence\": \"2\", \"latitude\": \"50.002\", \"longitude\": \"10\", \"altitude\": \"20\", \"rotation\": \"0\", \"detection_distance\": \"0\", \"fire_rate\": \"0\"}," +
+        "{\"id\": 21, \"objectID\": 7, \"sequence\": \"1\", \"latitude\": \"50.001\", \"longitude\": \"10\", \"altitude\": \"20\", \"rotation\": \"90\", \"detection_distance\": \"0\", \"fire_rate\": \"0\"}," +
+        "{\"id\": 30, \"objectID\": 5, \"latitude\": \"50\", \"longitude\": \"10.001\", \"altitude\": \"0\", \"rotation\": \"0\", \"detection_distance\": \"150\", \"fire_rate\": \"2\"}]";
+
+    const string WeaponSettings = "{\"info\": [" +
+        "{\"name\": \"Missile\", \"levels\": [{\"weapon_setting_id\": 1, \"weapons_id\": 2, \"levels_id\": 1, \"launch_force\": 40, \"lifetime_seconds\": 3, \"max_damage_points\": 30, \"initial_health_level_points\": 100, \"max_damage_distance\": 10, \"no_of_shots_per_salvo\": 3, \"salvo_loading_time\": 2, \"level_name\": 1, \"gravity_on_off\": 0, \"object_mass\": 1.5, \"drag_force\": 0.25}]}," +
+        "{\"name\": \"Flare\", \"levels\": [{\"weapon_setting_id\": 2, \"weapons_id\": 3, \"levels_id\": 1, \"launch_force\": 20, \"lifetime_seconds\": 2, \"max_damage_points\": 0, \"initial_health_level_points\": 100, \"max_damage_distance\": 0, \"no_of_shots_per_salvo\": 2, \"salvo_loading_time\": 2, \"level_name\": 1, \"gravity_on_off\": 1, \"object_mass\": 0.5, \"drag_force\": 0.5}]}," +
+        "{\"name\": \"Lazer\", \"levels\": [{\"weapon_setting_id\": 3, \"weapons_id\": 1, \"levels_id\": 1, \"launch_force\": 90, \"lifetime_seconds\": 1, \"max_damage_points\": 5, \"initial_health_level_points\": 100, \"max_damage_distance\": 50, \"no_of_shots_per_salvo\": 0, \"salvo_loading_time\": 0, \"level_name\": 1, \"gravity_on_off\": 0, \"object_mass\": 0.1, \"drag_force\": 0}]}]}";
+
+    static readonly Color[] Bands = Enumerable.Range(0, 10).Select(i => new Color(i / 10f, 0, 0)).ToArray();
+
+    static void Origin()
+    {
+        GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
+        var o = Add<MapLocationOptions>("MapLocationOptions");
+        o.longitude = 10; o.latitude = 50;
+    }
+
+    static GameObject Defence()
+    {
+        var p = Engine.NewPrefab("Defence", typeof(ARObject));
+        var target = Engine.NewPrefab("Target", p.transform, typeof(MeshRenderer));
+        target.GetComponent<MeshRenderer>().material = new Material((Shader)null);
+        p.GetComponent<ARObject>().targetObject = target;
+        return p;
+    }
+
+    static GameObject Missile(string name) => Engine.NewPrefab(name, typeof(Rigidbody), typeof(MissileBehaviours.Controller.MissileController), typeof(MissileBehaviours.Misc.DestroyAfterTime));
+
+    /// <summary>The AR objects of the mission, kept with GameStateManager, with the race's prefabs.</summary>
+    static ClientARObjectManager ARObjects()
+    {
+        var m = GameStateManager.instace.arObjectManager ?? Add<ClientARObjectManager>("ClientARObjectManager");
+        var ring = Engine.NewPrefab("Ring", typeof(SphereCollider), typeof(Collectable));
+        ring.GetComponent<Collectable>().type = 1;   // a ring; 0 is a disk
+        m.Set("ringPrefab", ring)
+            .Set("defensePrefab", Defence()).Set("skyDefensePrefab", Defence())
+            .Set("diskPrefab", Engine.NewPrefab("Disk", typeof(Collectable))).Set("portalPrefab", Engine.NewPrefab("Portal"))
+            .Set("bunkerPrefab", Engine.NewPrefab("Bunker"))
+            .Set("missilePrefab", Missile("Missile")).Set("flarePrefab", Missile("Flare")).Set("laserPrefab", Missile("Laser"));
+        m.colors = Bands;
+        if (m.arParent == null) m.arParent = Child("AR", m.transform).transform;
+        m.missileClip = new AudioClip(); m.flareClip = new AudioClip(); m.laserClip = new AudioClip();
+        return m.Fill();
+    }
+
+    /// <summary>Signs in to a race and loads its AR objects around 10°E, 50°N, as the way to the cockpit does.</summary>
+    ClientARObjectManager Race(bool weapons = false)
+    {
+        if (weapons) Serve("weaponslevelsettings", WeaponSettings);
+        Serve("missionobjects", "{\"objects\": " + RaceObjects + "}");
+        SignInIn("Race");
+        Peer();
+        Origin();
+        var m = ARObjects();
+        Engine.Frame();
+        GameManager.curMission.mapData = new JSONObject(RaceObjects);   // the race's objects, where LoadRacingObjects reads them
+        m.Load();
+        return m;
+    }
+
+    /// <summary>The four shield bars ("NN%") and the race controller that fills them.</summary>
+    static RacingController Shields()
+    {
+        var go = Ui<RectTransform>("Shields", Find<Canvas>().transform).gameObject;
+        go.SetActive(false);
+        var rc = go.AddComponent<RacingController>();
+        foreach (var f in new[] { "sheildFrontCollect", "sheildBackCollect", "sheildLeftCollect", "sheildRightCollect" })
+        {
+            var bar = Ui<Image>(f, go.transform);
+            Ui<Text>("Progress", bar.transform);
+            rc.Set(f, Wire(bar.gameObject.AddComponent<PowerUpCollect>()));
+        }
+        go.SetActive(true);
+        Engine.Frame();
+        return rc;
+    }
+
+    static Image MinimapIcon(string prefab)
+    {
+        var root = (Transform)Find<MapControl>().Get("objectsRoot");
+        return root.Cast<Transform>().Last(t => t.name.StartsWith(prefab)).GetComponent<Image>();
+    }
+
+    static string Bar(RacingController rc, string side) => ((PowerUpCollect)rc.Get("sheild" + side + "Collect")).GetComponentInChildren<Text>().text;
+
+    void TakeOff() => Say("takeoffstatus", Data(("s", 1), ("t", 1)));
+
+    [Fact]
+    public void TheRaceObjectsStandAtTheirGpsSpotsAndTheRingsCountOnlyInOrder()
+    {
+        var m = Race();
+        GameStateManager.currentGeoFenceState = 1;
+        Engine.Frame();
+
+        Assert.True(m.arParent.gameObject.activeSelf);
+        Assert.Equal(new[] { 1, 2 }, m.ringCollection.Select(r => r.sequence));
+        Assert.Equal((2, 1), (m.totalRingCount, m.totalDefenceCount));
+        var first = m.ringCollection[0].transform;
+        Assert.Equal(new Vector3(0, 20, 364.173f), first.localPosition);
+        Assert.Equal(90f, first.localEulerAngles.y, 3);
+        var defence = m.arParent.GetComponentInChildren<ARObject>(true);
+        Assert.Equal(0.001f * Mathf.Cos(50 * Mathf.Deg2Rad) * 364173f, defence.transform.localPosition.x, 1);
+        Assert.Equal(150f, defence.detection_distance);
+        Assert.Equal(1, GameStateManager.previousGeoFenceState);
+
+        var collected = NewSprite();
+        Find<MapControl>().Set("ringCollectedSprite", collected);
+        var player = new GameObject("Drone") { tag = "Player" }.AddComponent<SphereCollider>();
+        m.ringCollection[1].SendMessage("OnTriggerEnter", player);
+        Assert.True(m.ringCollection[1].gameObject.activeSelf);
+        m.ringCollection[0].SendMessage("OnTriggerEnter", player);
+        Assert.False(m.ringCollection[0].gameObject.activeSelf);
+        Assert.Equal(2, GameStateManager.previousGeoFenceState);
+        Assert.Same(collected, MinimapIcon("RingIcon").sprite);
+        m.ringCollection[1].SendMessage("OnTriggerEnter", player);
+        Assert.False(m.ringCollection[1].gameObject.activeSelf);
+        Assert.Equal(3, GameStateManager.previousGeoFenceState);
+    }
+
+    [Fact]
+    public void TheOtherSeatsRingPassHidesTheRingsPassedAndCountsThem()
+    {
+        var m = Race();
+        Shields();
+
+        Say("ring_pass", Data(("rNum", 1), ("rId", 1), ("tm", 30)));
+
+        Assert.False(m.ringCollection[0].gameObject.activeSelf);
+        Assert.True(m.ringCollection[1].gameObject.activeSelf);
+        Assert.Equal(2, GameStateManager.previousGeoFenceState);
+        Assert.Equal(1, GameStateManager.instace.droneMissionState.ringsCollected);
+    }
+
+    [Fact]
+    public void ADefenceTakesTheHealthTheRoomReportsAndGoesBelowZero()
+    {
+        var m = Race();
+        GameStateManager.currentGeoFenceState = 1;
+        Engine.Frames(2);
+        var destroyed = NewSprite();
+        Find<MapControl>().Set("defenseDestroyedSprite", destroyed);
+        var defence = m.arParent.GetComponentInChildren<ARObject>(true);
+        var glow = defence.targetObject.GetComponent<Renderer>().material;
+
+        Say("ARHealth", Data(("health", 45), ("objectID", 30)));
+        Assert.Equal(45, defence.health);
+        Assert.Equal(Bands[4], glow.GetColor("_EmissionColor"));
+
+        Say("ARHealth", Data(("health", 0), ("objectID", 30)));
+        Assert.True(defence != null);
+        Assert.Equal(Bands[0], glow.GetColor("_EmissionColor"));
+
+        Say("ARHealth", Data(("health", -1), ("objectID", 30)));
+        Engine.Frame();
+        Assert.True(defence == null);
+        Assert.Equal(1, m.defenceObjectsDestroyed);
+        Assert.Same(destroyed, MinimapIcon("DefenseIcon").sprite);
+        Assert.Null(Heard("ARHealth"));
+    }
+
+    [Fact]
+    public void AnotherPilotsMissileFliesWithTheDownloadedSettingsAndSound()
+    {
+        var m = Race(weapons: true);
+        Engine.Frames(3);
+
+        Say("shoot", Data(("px", 1f), ("py", 2f), ("pz", 3f), ("vx", 0f), ("vy", 0f), ("vz", 5f), ("targetobjectId", -1), ("weaponType", (int)WeaponType.Missile)));
+
+        var missile = UnityEngine.Object.FindObjectsOfType<MissileBehaviours.Controller.MissileController>().Single();
+        Assert.StartsWith("Missile", missile.name);
+        Assert.Equal(40f, missile.Thrust);
+        Assert.Equal(3f, missile.GetComponent<MissileBehaviours.Misc.DestroyAfterTime>().time);
+        Assert.Equal(1.5f, missile.GetComponent<Rigidbody>().mass);
+        Assert.Equal(0.25f, missile.GetComponent<Rigidbody>().drag);
+        Assert.Equal(new Vector3(1, 2, 3), missile.transform.position - Vector3.Project(missile.transform.position - new Vector3(1, 2, 3), Vector3.forward));
+        Assert.Equal(Vector3.forward, missile.transform.forward);
+        var shot = (AudioSource)SoundManager.instance.Get("efxShootSource");
+        Assert.Same(m.missileClip, shot.clip);
+    }
+
+    [Fact]
+    public void TheMasterRefillsTheShieldsOnePercentASecondAndSharesThem()
+    {
+        SignInIn("Race");
+        Peer();
+        MakeMaster();
+        var rc = Shields();
+
+        Say("DroneState", Data(("fs", 0.5), ("bs", 1.0), ("ls", 1.0), ("rs", 0.25)));
+        Assert.Equal("50%", Bar(rc, "Front"));
+        Assert.Equal("25%", Bar(rc, "Right"));
+        heard.Clear();
+
+        Engine.Seconds(1.05f);
+
+        Assert.Equal("51%", Bar(rc, "Front"));
+        Assert.Equal("100%", Bar(rc, "Back"));
+        var shared = Heard("DroneState");
+        Assert.Equal(0.51, shared.GetDouble("fs"), 3);
+        Assert.Equal(0.26, shared.GetDouble("rs"), 3);
+    }
+
+    [Fact]
+    public void ALowShieldInFlightWarnsAndLocksTheSticksUntilTheShieldsAreRestored()
+    {
+        Race();
+        Engine.RunUntil(() => Time.time > 5);   // the shield alarm sounds at most once in 5 s of the run
+        var banner = Banner();
+        var rc = Shields();
+        bool? controls = null;
+        Action<IEvent> sticks = e => controls = ((BoolEvent)e).flag;
+        EventBus.Instance.Subscribe<BoolEvent>(sticks);
+        try
+        {
+            TakeOff();
+
+            Say("DroneState", Data(("fs", 1.0), ("bs", 0.05), ("ls", 1.0), ("rs", 1.0)));
+            Engine.Frame();
+
+            Assert.True(RacingController.isSheildDamaged);
+            Assert.False(controls);
+            Assert.Equal("Check Shields", banner.text);
+
+            rc.SheildDamaged("left", 0.3f);
+            Assert.Equal("70%", Bar(rc, "Left"));
+            Assert.Null(Heard("DroneState"));
+
+            Say("shieldsrestore");
+            Assert.False(RacingController.isSheildDamaged);
+            Assert.Equal(SmartfoxManager.instance.isControlsEnabled, controls);
+            Assert.Equal("100%", Bar(rc, "Back"));
+        }
+        finally { EventBus.Instance.Unsubscribe<BoolEvent>(sticks); }
+    }
+
+    /// <summary>The race results panel, active in the cockpit when it loads so that it registers itself, then hidden.</summary>
+    static RaceEndResults ResultsPanel() => Wire(Ui<RectTransform>("RaceEndResults", Find<Canvas>().transform).gameObject.AddComponent<RaceEndResults>());
+
+    static string[] Results(RaceEndResults r) => new[] { r.status.text, r.time.text, r.shieldScore.text, r.attackScore.text };
+
+    [Fact]
+    public void PassingTheLastRingEndsTheRaceWithTheResultsForEveryoneAndTheServer()
+    {
+        Race();
+        MakeMaster();
+        var banner = Banner();
+        var results = ResultsPanel();
+        Shields();
+        GameStateManager.instace.droneManager = Drones();
+        TakeOff();
+        Assert.False(results.gameObject.activeSelf);
+
+        Say("ring_pass", Data(("rNum", 2), ("rId", 1), ("tm", 80)));
+        Engine.Frame();
+
+        Assert.True(results.gameObject.activeSelf);
+        Assert.Equal(new[] { "COMPLETED", "0:00", "400", "0/1" }, Results(results));
+        Assert.Equal("Race Completed", banner.text);
+        Assert.True(GameStateManager.instace.isMissionCompleted);
+        var emission = Heard("emission");
+        Assert.Equal((1, 400, 1), (emission.GetInt("status"), emission.GetInt("shieldScore"), emission.GetInt("defenceCount")));
+        var report = commands.Single(c => c.cmd == "$Unity.endofmission").data;
+        Assert.Equal((1, 1, 400), (report.GetInt("mID"), report.GetInt("mSc"), report.GetInt("sco")));
+        Assert.Equal(1, report.GetSFSArray("pilots").Size());
+        Engine.Frames(5);
+        Assert.Single(commands, c => c.cmd == "$Unity.endofmission");
+    }
+
+    [Fact]
+    public void TheOtherSeatShowsTheMastersResults()
+    {
+        Race();
+        var results = ResultsPanel();
+        Shields();
+        Engine.Frame();
+
+        Say("emission", Data(("status", 2), ("missionTime", 125), ("shieldScore", 275), ("defenceDes", 1), ("defenceCount", 3)));
+
+        Assert.True(results.gameObject.activeSelf);
+        Assert.Equal(new[] { "FAILED - TIMEOUT", "2:05", "275", "1/3" }, Results(results));
+        Assert.True(GameStateManager.instace.isMissionCompleted);
+        Assert.Null(Heard("emission"));
+    }
+
+    /// <summary>The audience power-ups: icon prefabs, the curve they fly along and the viewer cards.</summary>
+    static EffectManager Effects()
+    {
+        var canvas = Find<Canvas>().transform;
+        var go = Ui<RectTransform>("Effects", canvas).gameObject;
+        go.SetActive(false);
+        var curve = Child("Curve", go.transform).AddComponent<BansheeGz.BGSpline.Curve.BGCurve>();
+        curve.AddPoint(new BansheeGz.BGSpline.Curve.BGCurvePoint(curve, Vector3.zero));
+        curve.AddPoint(new BansheeGz.BGSpline.Curve.BGCurvePoint(curve, new Vector3(300, 0, 0)));
+        var math = curve.gameObject.AddComponent<BansheeGz.BGSpline.Components.BGCcMath>();
+        var fx = go.AddComponent<EffectManager>();
+        foreach (var (f, type) in new[] { ("iconSheildFront", HudIndicator.SheildFront), ("iconSheildBack", HudIndicator.SheildBack),
+                                          ("iconSheildLeft", HudIndicator.SheildLeft), ("iconSheildRight", HudIndicator.SheildRight) })
+        {
+            var icon = Prefab(f, typeof(PowerUp));
+            icon.GetComponent<PowerUp>().powerUpType = type;
+            fx.Set(f, icon);
+        }
+        fx.Set("twitchItemPrefab", Prefab("ViewerCard", typeof(TwitchItem))).Set("math", math).Set("scocialMath", math)
+            .Set("iconSprites", Enumerable.Range(0, 7).Select(_ => NewSprite()).ToArray());
+        fx.emojiparent = Ui<RectTransform>("Icons", go.transform);
+        Wire(fx);
+        go.SetActive(true);
+        Engine.Frame();
+        return fx;
+    }
+
+    [Fact]
+    public void AViewersShieldPowerUpFliesInWithTheirCardAndFillsThatShield()
+    {
+        SignInIn("Race");
+        Peer();
+        var rc = Shields();
+        Effects();
+        Say("DroneState", Data(("fs", 0.5), ("bs", 0.5), ("ls", 0.5), ("rs", 0.5)));
+
+        Command("TRET", Data(("sl", 1), ("nn", "Ann"), ("av", "PublicObserver")));
+
+        var card = Find<TwitchItem>();
+        Assert.Equal("Ann", card.nameText.text);
+        Assert.NotNull(Find<PowerUp>());
+        Engine.Seconds(2.5f);
+        Assert.Equal("50%", Bar(rc, "Left"));
+        Engine.Seconds(0.6f);
+        Assert.Equal("55%", Bar(rc, "Left"));
+        Assert.Equal("50%", Bar(rc, "Front"));
+        Assert.Null(Find<PowerUp>());
+        Assert.True(card == null);
+    }
+
+    [Fact]
+    public void ABatchOfPowerUpsShowsEachAndMessagesAfterTheMissionEndAreDropped()
+    {
+        SignInIn("Race");
+        Peer();
+        Shields();
+        Effects();
+        var batch = new SFSArray();
+        batch.AddSFSObject(Data(("sf", 1), ("nn", "Ann"), ("av", "PublicObserver")));
+        batch.AddSFSObject(Data(("sb", 1), ("nn", "Bo"), ("av", "PublicObserver")));
+
+        Command("TRET", Data(("BATCH", batch)));
+        Assert.Equal(new[] { "Ann", "Bo" }, UnityEngine.Object.FindObjectsOfType<TwitchItem>().Select(c => c.nameText.text).OrderBy(n => n));
+        Engine.Seconds(3.1f);
+
+        GameStateManager.instace.missionComplete();
+        Command("TRET", Data(("sf", 1), ("nn", "Cy"), ("av", "PublicObserver")));
+        Assert.Null(Find<TwitchItem>());
+    }
+
+    /// <summary>The weapon panel: the three weapon toggles, the two seat dots and the salvo counters.</summary>
+    static WeaponSelection Weapons()
+    {
+        var go = Ui<RectTransform>("Weapons", Find<Canvas>().transform).gameObject;
+        go.SetActive(false);
+        var w = Wire(go.AddComponent<WeaponSelection>());
+        go.SetActive(true);
+        Engine.Frame();
+        return w;
+    }
+
+    static Toggle WeaponToggle(WeaponSelection w, string name) => (Toggle)w.Get(name);
+
+    [Fact]
+    public void PressingAWeaponChoosesItForThisSeatAndTheOtherSeatsChoiceShowsBesideIt()
+    {
+        SignInIn("Race");
+        Peer();
+        var w = Weapons();
+
+        ExecuteEvents.Execute(WeaponToggle(w, "missileSelect").gameObject, new PointerEventData(null), ExecuteEvents.pointerDownHandler);
+
+        var sent = Heard("SelectedWeapon");
+        Assert.Equal((int)WeaponType.Missile, sent.GetInt("Selected"));
+        Assert.False(sent.GetBool("isLeft"));
+        Assert.True(WeaponToggle(w, "missileSelect").isOn);
+        Assert.Equal(new Vector2(37, 19), w.rightDot.anchoredPosition);
+
+        Say("SelectedWeapon", Data(("Selected", (int)WeaponType.Flare), ("isLeft", true)));
+        Assert.Equal(new Vector2(-37, -67), w.leftDot.anchoredPosition);
+        Assert.True(WeaponToggle(w, "flareSelect").isOn);
+        Assert.True(WeaponToggle(w, "missileSelect").isOn);
+        Assert.False(WeaponToggle(w, "laserSelect").isOn);
+        Assert.Single(heard, h => h.name == "SelectedWeapon");
+    }
+
+    [Fact]
+    public void GamepadButtonEightFiresALoadedMissileAndTellsTheRoomUntilTheSalvoIsSpent()
+    {
+        Race(weapons: true);
+        var w = Weapons();
+        Add<CockpitController>("CockpitController").Fill();
+        Add<ShootTargets>("ShootTargets").Set("bulletPrefab", Missile("Missile")).Set("flarePrefab", Missile("Flare")).Set("lazer", Missile("Laser")).Fill();
+        var pad = Add<RalveLixInputManager>("Gamepad");
+        TakeOff();
+        Engine.Seconds(2.1f);
+        Assert.Equal("3", ((Text)w.Get("missileSalvoText")).text);
+        void Press() { pad.input.Drone.ButtonEight.Set(1f); pad.input.Drone.ButtonEight.Set(0f); Engine.Frames(2); }
+
+        Press();
+
+        var shot = Heard("shoot");
+        Assert.Equal((int)WeaponType.Missile, shot.GetInt("weaponType"));
+        Assert.Equal(-1, shot.GetInt("targetobjectId"));
+        Assert.Equal(GameStateManager.instace.mainDrone.forward.z, shot.GetFloat("vz"));
+        Assert.Equal((int)WeaponType.Missile, Heard("SelectedWeapon").GetInt("Selected"));
+        var missile = UnityEngine.Object.FindObjectsOfType<MissileBehaviours.Controller.MissileController>().Single();
+        Assert.Equal(40f, missile.Speed);
+        Assert.Equal(3f, missile.GetComponent<MissileBehaviours.Misc.DestroyAfterTime>().time);
+        Assert.Equal("2", ((Text)w.Get("missileSalvoText")).text);
+
+        Press(); Press();
+        Assert.Equal("0", ((Text)w.Get("missileSalvoText")).text);
+        heard.Clear();
+        Press();
+        Assert.Null(Heard("shoot"));
+        Engine.Seconds(2.1f);
+        Assert.Equal("3", ((Text)w.Get("missileSalvoText")).text);
+    }
+
+    [Fact]
+    public void BeforeTakeOffTheGamepadFiresNothing()
+    {
+        Race(weapons: true);
+        Weapons();
+        Add<CockpitController>("CockpitController").Fill();
+        Add<ShootTargets>("ShootTargets").Set("bulletPrefab", Missile("Missile")).Fill();
+        var pad = Add<RalveLixInputManager>("Gamepad");
+        Engine.Seconds(2.1f);
+
+        pad.input.Drone.ButtonEight.Set(1f);
+        Engine.Frames(2);
+
+        Assert.Null(Heard("shoot"));
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<MissileBehaviours.Controller.MissileController>());
+    }
+
+    /// <summary>The other racers' labels: one per drone, the local one included.</summary>
+    static DroneManager Drones()
+    {
+        var go = new GameObject("Drones");
+        go.SetActive(false);
+        var drones = go.AddComponent<DroneManager>();
+        drones.dronePrefab = Prefab("RacerLabel", typeof(VirtualDroneControl));
+        drones.droneLocalPrefab = Prefab("LocalLabel", typeof(VirtualDroneControl));
+        go.SetActive(true);
+        return drones;
+    }
+
+    static ISFSObject Racer(string nn, int id, int seq)
+    {
+        var list = new SFSArray();
+        list.AddSFSObject(Data(("nn", nn), ("id", id), ("lng", 10.0), ("lat", 50.0005), ("alt", 20.0), ("rot", 0.0), ("seq", seq)));
+        return Data(("pilot_xy", list));
+    }
+
+    [Fact]
+    public void AnotherRacerAppearsWithTheirNameAndPassingRanksThemAhead()
+    {
+        Race();
+        GameManager.isMissionOn = true;
+        var banner = Banner();
+        var place = Ui<Text>("Place", Find<Canvas>().transform);
+        place.gameObject.AddComponent<PositionUI>().positionText = place;
+        var drones = Drones();
+        Engine.Frame();
+
+        Command("p_xy", Racer("Bob", 5, 0));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<VirtualDroneControl>(true), v => v.droneNameText.text == "Bob");
+        Assert.Equal(2, DroneManager.totalDrones);
+
+        Command("p_xy", Racer("Bob", 5, 1));
+        Engine.Frame();
+
+        Assert.Equal("2/<size=30>2</size>", place.text);
+        Assert.Equal(2, DroneManager.dronePos);
+        Assert.Equal("Bob Passed You", banner.text);
+        Assert.Equal(1, drones.drones[5].sequence);
+    }
+
+    /// <summary>The leaderboard panel with its three boards, their all/recent lists and the row prefabs.</summary>
+    static LoadLeaderBoard Leaderboard()
+    {
+        var go = Ui<RectTransform>("LeaderBoard", Find<Canvas>().transform).gameObject;
+        go.SetActive(false);
+        var board = go.AddComponent<LoadLeaderBoard>();
+        board.leaderBoardItemPrefab = Prefab("LeaderBoardItem", typeof(LeaderBoardItem));
+        board.leaderBoardItemCollectionPrefab = Prefab("LeaderBoardCollectionItem", typeof(LeaderBoardItem));
+        board.leaderBoardPilotItemPrefab = Prefab("LeaderBoardPilotItem", typeof(LeaderBoardPilotItem));
+        board.AvatarSprites = Enumerable.Range(0, 3).Select(_ => NewSprite()).ToArray();
+        Wire(board);
+        go.SetActive(true);
+        return board;
+    }
+
+    [Fact]
+    public void TheRaceLeaderboardAndThePilotsHistoryLoadAfterASecond()
+    {
+        Serve("getleftpilotsraceleaderboard", "{\"success\": 1, \"info\": [" +
+            "{\"date\": \"2024-05-01\", \"rank\": 1, \"nickName\": \"Ann\", \"avatar\": 2, \"duration\": 125, \"shield_score\": 380}," +
+            "{\"date\": \"2024-05-02\", \"rank\": 2, \"nickName\": \"Bob\", \"avatar\": 0, \"duration\": 61, \"shield_score\": 200}]}");
+        Serve("getleftpilotsracehistory", "{\"success\": 1, \"info\": [" +
+            "{\"date\": \"2024-05-01\", \"duration\": 125, \"raceSuccess\": 1, \"raceName\": \"Harbour\", \"shieldScore\": 380}," +
+            "{\"date\": \"2024-04-30\", \"duration\": 0, \"raceSuccess\": 2, \"raceName\": \"Harbour\", \"shieldScore\": 0}]}");
+        SignInIn("Race");
+        var board = Leaderboard();
+        Engine.Seconds(0.9f);
+        Assert.Equal(0, board.leaderBoardParent.childCount);
+
+        Assert.True(Engine.RunUntil(() => board.leaderBoardParent.childCount == 2 && board.leaderBoardPilotParent.childCount == 2, 100));
+        var first = board.leaderBoardParent.GetChild(0).GetComponent<LeaderBoardItem>();
+        Assert.Equal(("1", "Ann", "2:05", "380"), (first.rank.text, first.nickName.text, first.time.text, first.score.text));
+        Assert.Same(board.AvatarSprites[2], first.avatar.sprite);
+        Assert.True(board.headerLeaderboard.activeSelf);
+        var history = board.leaderBoardPilotParent.Cast<Transform>().Select(t => t.GetComponent<LeaderBoardPilotItem>()).ToList();
+        Assert.Equal(new[] { "2:05", "-:--" }, history.Select(h => h.time.text));
+        Assert.Equal("Harbour", history[0].race.text);
+        Assert.True(board.lastRaceToggle.isOn);
+    }
+
+    [Fact]
+    public void TheBoardChosenOnOneScreenIsShownOnTheOthers()
+    {
+        SignInIn("Race");
+        Peer();
+        var board = Leaderboard();
+        Engine.Frame();
+
+        Say("LeaderState", Data(("state", 3)));
+        Assert.True(board.leaderBoardPilot.activeSelf);
+        Assert.False(board.leaderBoard.activeSelf);
+        Assert.False(board.LastRaceObject.activeSelf);
+        Assert.True(board.leaderBoardPilotRecentParent.gameObject.activeSelf);
+        Assert.False(board.leaderBoardPilotParent.gameObject.activeSelf);
+
+        // The race-board tab chosen here: the tab group switches the toggles, then calls the change handler.
+        board.lastRaceToggle.isOn = false;
+        board.leaderBoardToggle.isOn = true;
+        board.leaderBoardAll.isOn = true;
+        board.OnBoardChange();
+        Assert.Equal(0, Heard("LeaderState").GetInt("state"));
+        Assert.True(board.leaderBoard.activeSelf);
+    }
+}
+
+/// <summary>N. The control room of a sector: its cameras and drones on the list and the map, one inspected at a time.</summary>
+public class JobsFGControlRoomTests : JobsFGTest
+{
+    const string Sector = "\"sectorInfo\": {\"sector_name\": \"North\", \"center_lat\": \"50\", \"center_lng\": \"10\", \"zoom_level\": \"14\", " +
+        "\"top_left_lat\": \"50.01\", \"top_left_lng\": \"9.99\", \"bottom_right_lat\": \"49.99\", \"bottom_right_lng\": \"10.01\"},\n" +
+        "    \"cameraInfo\": [{\"camerea_name\": \"Gate cam\", \"camera_lat\": \"50.001\", \"camera_lng\": \"10.001\", \"camera_degrees\": \"90\", " +
+        "\"camera_type\": \"1\", \"vfov\": \"40\", \"hfov\": \"70\", \"tilt\": \"10\", \"publish_url\": \"rtmp://127.0.0.1/live/gate\"}],\n    ";
+
+    /// <summary>Signs in with a sector code: the control room of the sector opens.</summary>
+    void SignInToSector()
+    {
+        Reply("\"isSector\": 0", "\"isSector\": 1");
+        Reply("\"pilotInfo\": {", Sector + "\"pilotInfo\": {");
+        ReachCodeEntry();
+        Submit("123456", "pw");
+        RunUntilScene("ControlRoom");
+        Assert.True(Engine.RunUntil(() => SmartfoxManager.instance.myRoom != null));
+        Peer();
+    }
+
+    static ControlListItem Row(string name) =>
+        UnityEngine.Object.FindObjectsOfType<ControlListItem>().FirstOrDefault(r => r.itemName.text == name);
+
+    void Connect(int roomId, string name) => Say("droneconnect", Data(("roomId", roomId), ("roomName", name),
+        ("streamurl", "rtmp://127.0.0.1/live/" + roomId), ("lcode", 111), ("ocode", 222), ("uId", 3), ("t", 0)));
+
+    static DroneMarker MapMarker(string name) =>
+        UnityEngine.Object.FindObjectsOfType<DroneMarker>(true).FirstOrDefault(m => m.markerName.text == name);
+
+    [Fact]
+    public void TheSectorsCamerasAndConnectingDronesAreListedAndMappedWithTheirState()
+    {
+        SignInToSector();
+        var sprites = Enumerable.Range(0, 3).Select(_ => NewSprite()).ToArray();
+        Find<ControlRoomManager>().Set("droneInFlight", sprites[0]).Set("droneInWaiting", sprites[1]).Set("droneOnGround", sprites[2]);
+
+        var camera = Row("Gate cam");
+        Assert.Equal("1", camera.snText.text);
+        Assert.Equal("North", ((TMP_Text)Find<ControlRoomManager>().Get("sectorNameText")).text);
+        Assert.Equal("Gate cam", Find<CameraMarker>().markerName.text);
+
+        Connect(7, "Drone 7");
+        var drone = Row("Drone 7");
+        Assert.Equal("2", drone.snText.text);
+        Assert.False(MapMarker("Drone 7").gameObject.activeSelf);
+
+        Command("xy", Data(("lng", 10.002), ("lat", 50.002), ("alt", 10.0), ("rId", 7)));
+        Assert.True(MapMarker("Drone 7").gameObject.activeSelf);
+        Assert.Equal(new Mapbox.Utils.Vector2d(50.002, 10.002), MapMarker("Drone 7").geoLoaction);
+
+        Say("bc", Data(("p", 25), ("roomId", 7)));
+        Assert.Equal(Color.red, drone.status3.color);
+        Assert.Equal("25%", MapMarker("Drone 7").batteryText.text);
+        Say("multi_dronestatus", Data(("s", 0), ("roomId", 7)));
+        Assert.Same(sprites[0], drone.status1.sprite);
+        Say("multi_missionstatus", Data(("s", 1), ("roomId", 7)));
+        Assert.Equal(Color.yellow, drone.status2.color);
+
+        Say("droneconnect", Data(("roomId", 7), ("s", 0)));
+        Engine.Frame();
+        Assert.Null(Row("Drone 7"));
+        Assert.Null(MapMarker("Drone 7"));
+        Assert.NotNull(Row("Gate cam"));
+    }
+
+    [Fact]
+    public void ADronesBatteryColourFollowsItsLevelAndOtherRoomsAreIgnored()
+    {
+        SignInToSector();
+        Connect(7, "Drone 7");
+        var drone = Row("Drone 7");
+
+        Say("bc", Data(("p", 71), ("roomId", 7)));
+        Assert.Equal(Color.green, drone.status3.color);
+        Say("bc", Data(("p", 70), ("roomId", 7)));
+        Assert.Equal(Color.yellow, drone.status3.color);
+        Say("bc", Data(("p", 30), ("roomId", 7)));
+        Assert.Equal(Color.red, drone.status3.color);
+        Say("bc", Data(("p", 90), ("roomId", 8)));
+        Assert.Equal("30%", MapMarker("Drone 7").batteryText.text);
+    }
+
+    [Fact]
+    public void ClickingADroneShowsItsTelemetryAndStreamAndACameraShowsItsDetails()
+    {
+        SignInToSector();
+        Connect(7, "Drone 7");
+        Say("bc", Data(("p", 64), ("roomId", 7)));
+        var window = Find<SectorRoomLeftWindow>();
+
+        Row("Drone 7").GetComponent<Button>().Click();
+
+        string Text(string f) => ((TMP_Text)window.Get(f)).text;
+        Assert.True(((GameObject)window.Get("dronePanel")).activeSelf);
+        Assert.Equal(("64%", "Drone 7", "111", "222"), (Text("battaryText"), Text("userText"), Text("leftCodeText"), Text("observerCodeText")));
+        Assert.Equal("rtmp://127.0.0.1/live/7", ((MediaPlayerCtrl)window.Get("_mediaPlayerClient1")).m_strFileName);
+
+        Command("xy", Data(("lng", 10.002), ("lat", 50.002), ("alt", 30.48), ("rId", 7)));
+        Say("rssi", Data(("v", 80), ("roomId", 7)));
+        Assert.Equal(("100 ft", "80%"), (Text("altitudeText"), Text("signalText")));
+
+        Row("Gate cam").GetComponent<Button>().Click();
+        Assert.False(((GameObject)window.Get("dronePanel")).activeSelf);
+        Assert.True(((GameObject)window.Get("cameraPanel")).activeSelf);
+        Assert.Equal(("Gate cam", "70", "40", "10", "90"), (Text("cameraNameText"), Text("hFOVText"), Text("vFOVText"), Text("cameraTiltText"), Text("cameraAngleText")));
+        Assert.Equal("rtmp://127.0.0.1/live/gate", ((MediaPlayerCtrl)window.Get("_mediaPlayerClient1")).m_strFileName);
+    }
+
+    [Fact]
+    public void TheSelectedDronesMissionRouteIsDrawnOnTheMapAndIn3D()
+    {
+        Serve("getScanMissionList", "{\"success\": 1, \"info\": {\"CIRCLE\": [{\"missionId\": \"5\", \"mission_name\": \"Tower\", " +
+            "\"sequence_points\": [{\"latitude\": \"50.001\", \"longitude\": \"10\"}, {\"latitude\": \"50.002\", \"longitude\": \"10.001\"}], " +
+            "\"markers\": [{\"latitude\": \"50.001\", \"longitude\": \"10\", \"short_name\": \"T1\", \"sequence_number\": \"1\"}]}]}}");
+        SignInToSector();
+        var marker3D = Prefab("Marker3D", typeof(ARMarker3DItem));
+        marker3D.GetComponent<ARMarker3DItem>().descriptionText = new TMP_Text[] { Ui<TextMeshProUGUI>("Label", marker3D.transform) };
+        ((GameObject)Find<ARSystem>().Get("ARObjects3DListPrefab")).GetComponent<ARObjects3DList>().Set("arMakerPrefab", marker3D);
+        Connect(7, "Drone 7");
+        Row("Drone 7").GetComponent<Button>().Click();
+        var model = ControlRoomManager.instance.roomMarkers[7].vps;
+        Assert.False(model.gameObject.activeSelf);
+
+        Say("scanmission", Data(("scanMode", "CIRCLE"), ("mId", 5), ("roomId", 7)));
+        Assert.True(Engine.RunUntil(() => Find<ARObjects3DList>() != null, 100));
+
+        Assert.Equal("5", Row("Drone 7").id.text);
+        var line = Find<MapMarkersMapbox>().GetComponentInChildren<LineRenderer>();
+        Assert.Equal(2, line.positionCount);
+        var waypoint = Find<ARObjects3DList>().GetComponentInChildren<ARMarker3DItem>();
+        Assert.Equal("<size=200>1</size>\nT1", waypoint.descriptionText[0].text);
+    }
+}
+
+/// <summary>O. Tourism: the places of a tour on the map, in the list and in AR, picked by anyone in the room.</summary>
+public class JobsFGTourTests : JobsFGTest
+{
+    static readonly Sprite picked = NewSprite();
+
+    void ServePlaces() => Serve("missionobjects", "{\"audienceCountDown\": 60, \"objects\": [" +
+        "{\"id\": 1, \"objectID\": 3, \"place_name\": \"Castle\", \"place_description\": \"Old castle\", \"place_image\": \"{{backend}}/castle.png\", \"latitude\": \"0.008\", \"longitude\": \"0.002\", \"altitude\": \"5\", \"rotation\": \"45\"}," +
+        "{\"id\": 2, \"objectID\": 3, \"place_name\": \"Harbour\", \"place_description\": \"The old harbour\", \"place_image\": \"{{backend}}/harbour.png\", \"latitude\": \"0.002\", \"longitude\": \"0.005\", \"altitude\": \"0\", \"rotation\": \"0\"}," +
+        "{\"id\": 3, \"objectID\": 0, \"place_name\": \"Hidden\", \"place_description\": \"\", \"place_image\": \"\", \"latitude\": \"0\", \"longitude\": \"0\", \"altitude\": \"0\", \"rotation\": \"0\"}]}");
+
+    /// <summary>
+    /// Signs in to a tour. The briefing room is set up as it is shown: the map's place icons and the place list's
+    /// rows (their prefabs and sprites) before the room starts, the tour's places as the list's data.
+    /// </summary>
+    void SignInToTour()
+    {
+        ServePlaces();
+        SignInIn("Tour");
+        var map = Find<MapControl>();
+        map.Set("icons", new Texture[] { new Texture2D(2, 2) });
+        ((GameObject)map.Get("tourismButtonPrefab")).GetComponent<MapTourishItem>().Set("_buttonSelected", picked);
+        var row = Prefab("PlaceRow", typeof(Image), typeof(Button), typeof(PlaceListItem));
+        row.GetComponent<PlaceListItem>().Set("selectSprite", picked);
+        ((GameObject)Find<MissionMenu>().Get("placeListObject")).GetComponent<PlaceList>().Set("placeListItemPrefab", row);
+        GameManager.BuildingData = GameManager.realMissionData;
+        Peer();
+    }
+
+    static PlaceListItem Row(string name) =>
+        UnityEngine.Object.FindObjectsOfType<PlaceListItem>().FirstOrDefault(r => ((Text)r.Get("placeName")).text == name);
+    static bool Picked(PlaceListItem row) => ((Image)row.Get("buttonImage")).sprite == picked;
+    static MapTourishItem MapButton(string number) => ((Transform)Find<MapControl>().Get("objectsRoot")).Cast<Transform>()
+        .Select(t => t.GetComponent<MapTourishItem>()).FirstOrDefault(i => i != null && i.numberText.text == number);
+    static string Panel(string field) => ((Text)Find<MapControl>().Get(field)).text;
+    static GameObject PanelObject => (GameObject)Find<MapControl>().Get("displayObject");
+
+    [Fact]
+    public void PickingAPlaceFromTheListFliesTheMapToItShowsItsDetailsAndTellsTheRoom()
+    {
+        SignInToTour();
+        Assert.Equal("TOUR", ((Text)Find<MissionMenu>().Get("headerText")).text);
+        Assert.NotNull(Row("Castle"));
+        Assert.Null(Row("Hidden"));
+
+        Row("Harbour").GetComponent<Button>().Click();
+
+        Assert.True(PanelObject.activeSelf);
+        Assert.Equal(("Harbour", "The old harbour", "2"), (Panel("displayHeaderText"), Panel("displayText"), Panel("displayNumText")));
+        Assert.True(Picked(Row("Harbour")));
+        Assert.False(Picked(Row("Castle")));
+        Assert.Same(picked, ((Image)MapButton("2").Get("_image")).sprite);
+        Assert.Equal(2, Heard("tmap").GetInt("bId"));
+    }
+
+    [Fact]
+    public void APlacePickedOrClosedByAnotherScreenIsShownAndClosedHereWithoutEcho()
+    {
+        SignInToTour();
+
+        Say("tmap", Data(("bId", 2)));
+        Assert.Equal("Harbour", Panel("displayHeaderText"));
+        Assert.True(Picked(Row("Harbour")));
+
+        Say("placeClose");
+        Assert.False(PanelObject.activeSelf);
+
+        MapButton("1").mapButton.Click();
+        Assert.Equal("Castle", Panel("displayHeaderText"));
+        Assert.False(Picked(Row("Harbour")));
+        Find<MapControl>().CloseDiplayImage();
+        Assert.False(PanelObject.activeSelf);
+        Assert.Equal(new[] { "tmap", "placeClose" }, heard.Select(h => h.name));
+    }
+
+    [Fact]
+    public void TheTourPlacesStandInARWithTheirDescriptionAndThePickedOneGlows()
+    {
+        SignInToTour();
+        GameManager.CenterLongitude = 0; GameManager.CenterLatitude = 0;
+        Add<MapLocationOptions>("MapLocationOptions");
+        var m = GameStateManager.instace.arObjectManager ?? Add<ClientARObjectManager>("ClientARObjectManager");
+        var item = Prefab("TourItem", typeof(TourismARItem));
+        var tour = item.GetComponent<TourismARItem>();
+        tour.descriptionText = new TMP_Text[] { Ui<TextMeshProUGUI>("Title", item.transform) };
+        tour.objectRender = Engine.NewPrefab("Body", item.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+        tour.objectRender.material = new Material((Shader)null);
+        tour.imageRenderer = Engine.NewPrefab("Picture", item.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+        tour.imageRenderer.material = new Material((Shader)null);
+        tour.emisiveColor = Color.yellow;
+        m.Set("tourismObjectPrefab", item);
+        if (m.arParent == null) m.arParent = Child("AR", m.transform).transform;
+        GameStateManager.currentGeoFenceState = 1;
+        Engine.Frame();
+
+        m.Load();
+
+        var places = m.arParent.GetComponentsInChildren<TourismARItem>(true);
+        Assert.Equal(new[] { "Old castle", "The old harbour" }, places.Select(p => p.descriptionText[0].text));
+        var castle = places[0].transform;
+        Assert.Equal(new Vector3(0.002f * 364173f, 5, 0.008f * 364173f), castle.localPosition);
+        Assert.Equal(45f, castle.localEulerAngles.y, 3);
+        Engine.Frames(2);
+        foreach (var p in places) p.objectRender.material = new Material((Shader)null);   // Unity's .material: each its own copy
+
+        Say("tmap", Data(("bId", 2)));
+        Assert.Equal(Color.yellow, places[1].objectRender.material.GetColor("_EmissionColor"));
+        Assert.Equal(Color.black, places[0].objectRender.material.GetColor("_EmissionColor"));
+    }
+}
+
+/// <summary>P. Simulator and missions: the simulator menu, the briefing, scan missions and their auto-flight steps.</summary>
+public class JobsFGMissionTests : JobsFGTest
+{
+    [Fact]
+    public void ChoosingALocationCourseAndMissionStartsTheSimulatorSession()
+    {
+        Serve("start_simulator", "{\"status\": 1, \"info\": [{\"locationName\": \"Harbour\", \"locationCity\": \"Kiel\", \"locationState\": \"SH\", " +
+            "\"locationResource\": \"\", \"courses\": [{\"courseName\": \"Loop\", \"missions\": [" +
+            "{\"missionName\": \"Rings\", \"missionId\": 9, \"roomDBId\": 4}, {\"missionName\": \"Gates\", \"missionId\": 10, \"roomDBId\": 4}]}]}]}");
+        var reply = File.ReadAllText(Path.Combine(data, "checkpasscodewithpassword.json")).Replace("\"passcode\": \"123456\",", "\"passcode\": \"123456\",\n    \"rid\": \"77\",");
+        Serve("simulator_code", reply);
+        Launch();
+        RunUntilScene("Loading2d");
+        Engine.Frames(2);
+        Find<Button>("Close").Click();
+        RunUntilScene("MenuPC");
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
+        Find<Button>("Done").Click();
+        var menu = Find<MainMenu>();
+        var sim = menu.simulatorMenuObject.AddComponent<SimulatorMenu>();
+        sim.mainMenu = menu;
+        sim.loadingObject = Child("SimLoading", menu.simulatorMenuObject.transform, false);
+        sim.Set("locationButtonPrefab", Prefab("LocationButton", typeof(Image), typeof(Button), typeof(LocationButton)))
+           .Set("courseButtonPrefab", Prefab("CourseButton", typeof(Image), typeof(Button), typeof(CourseButton)))
+           .Set("missionButtonPrefab", Prefab("MissionButton", typeof(Image), typeof(Button), typeof(MissionButton)));
+        sim.locationMenuTrans = Child("Locations", menu.simulatorMenuObject.transform).transform;
+        sim.courseMenuTrans = Child("Courses", menu.simulatorMenuObject.transform, false).transform;
+        sim.missionMenuTrans = Child("Missions", menu.simulatorMenuObject.transform, false).transform;
+        var next = Button("Next", menu.simulatorMenuObject.transform, sim, nameof(SimulatorMenu.NextButtonClicked));
+        Button("Simulator", menu.mainmenuObject.transform, menu, nameof(MainMenu.SimulatorStartClicked)).Click();
+
+        Assert.True(Engine.RunUntil(() => sim.locationMenuTrans.childCount == 1, 100));
+        var location = sim.locationMenuTrans.GetComponentInChildren<LocationButton>();
+        Assert.Equal(("Harbour", "Kiel , SH"), (location.locationText.text, location.cityandStateText.text));
+        next.Click();
+        Assert.Equal("Loop", sim.courseMenuTrans.GetComponentInChildren<CourseButton>().courseNameText.text);
+        next.Click();
+        var missions = sim.missionMenuTrans.GetComponentsInChildren<MissionButton>();
+        Assert.Equal(new[] { "Rings", "Gates" }, missions.Select(b => b.missionNameText.text));
+        missions[1].GetComponent<Button>().Click();
+        next.Click();
+
+        RunUntilScene("mission2d");
+        Assert.Equal(3, GameManager.userType);
+        Assert.Equal("77", SimulatorMenu.leftCodeRID);
+        Assert.True(Engine.RunUntil(() => SmartfoxManager.instance.myRoom != null));
+    }
+
+    [Fact]
+    public void TheSimulatorLoadsItsEnvironmentAndTakeOffIsAnnouncedToTheRoom()
+    {
+        SignIn();
+        Peer();
+        SimulatorMenu.locationResource = "Harbour_environment.prefab";
+        var sim = Add<SimulationManager>("Simulation");
+        Engine.Frames(3);
+        Assert.NotNull(sim.environmentObject);
+        Assert.StartsWith("Harbour_environment", sim.environmentObject.name);
+
+        sim.StartButtonClicked();
+
+        var takeoff = Heard("takeoffstatus");
+        Assert.Equal((1, 1), (takeoff.GetInt("s"), takeoff.GetInt("t")));
+    }
+
+    [Fact]
+    public void TheBriefingShowsTheMissionAndTheLeftPilotsReadyTellsTheServerAndTheCrew()
+    {
+        Reply("\"is_single_player\": \"1\"", "\"is_single_player\": \"0\"");
+        SignIn();
+        Peer();
+        var briefing = Find<MissionMenu>();
+        Assert.Equal("Free flight", ((Text)briefing.Get("missionName")).text);
+        Assert.Equal("FLIGHT", ((Text)briefing.Get("headerText")).text);
+        var ready = Find<Button>("ReadyButton");
+        Assert.True(ready.gameObject.activeSelf);
+
+        ready.Click();
+
+        var mset = commands.Single(c => c.cmd == "$Unity.mset").data;
+        Assert.Equal((1, 1, 1), (mset.GetInt("mId"), mset.GetInt("lId"), mset.GetInt("rId")));
+        Assert.Contains(heard, h => h.name == "CrewReady");
+        Assert.False(ready.gameObject.activeSelf);
+        ready.Click();
+        Assert.Single(commands, c => c.cmd == "$Unity.mset");
+    }
+
+    [Fact]
+    public void OutsideFlyingTogetherTheReadyButtonCannotBePressed()
+    {
+        SignIn();
+        Peer();
+        var ready = Find<Button>("ReadyButton");
+        Assert.True(ready.gameObject.activeSelf);
+        Assert.False(ready.interactable);
+
+        ready.Click();
+
+        Assert.DoesNotContain(commands, c => c.cmd == "$Unity.mset");
+    }
+
+    const string ScanMissions = "{\"success\": 1, \"info\": {" +
+        "\"CIRCLE\": [{\"missionId\": \"5\", \"mission_name\": \"Tower\", \"markers\": [], \"cameraInfo\": []}, {\"missionId\": \"6\", \"mission_name\": \"Mast\", \"markers\": [], \"cameraInfo\": []}]," +
+        "\"PANORAMA\": [{\"missionId\": \"8\", \"mission_name\": \"Bay\", \"markers\": [], \"cameraInfo\": []}], \"WAYPOINT\": [], \"AREA\": []}}";
+
+    static MissionItem[] Missions(string mode) => Find<MissionSelection>().transform.Find(mode + "List").GetComponentsInChildren<MissionItem>(true);
+
+    [Fact]
+    public void ChoosingAScanMissionListsItByModeAndSendsTheChoiceToTheRoom()
+    {
+        Serve("getScanMissionList", ScanMissions);
+        SignIn();
+        Peer();
+        int chosen = -1;
+        MissionSelection.MissionIndexChanged += Chosen;
+        void Chosen(int mode, int index) => chosen = mode * 10 + index;
+        try
+        {
+            Assert.True(Engine.RunUntil(() => Missions("CIRCLE").Length == 2, 100));
+            Assert.Equal(new[] { "Tower", "Mast" }, Missions("CIRCLE").Select(m => m.missionNameText.text));
+            Assert.Equal("Bay", Missions("PANORAMA").Single().missionNameText.text);
+            var select = Find<Button>("SelectButton");
+            Assert.False(select.interactable);
+
+            Missions("CIRCLE")[1].GetComponent<Button>().Click();
+            var sync = Heard("scanmissionsync");
+            Assert.Equal((0, 1), (sync.GetInt("scanMode"), sync.GetInt("mId")));
+            select.Click();
+
+            var request = Heard("scanmission");
+            Assert.Equal(("CIRCLE", 6), (request.GetUtfString("scanMode"), request.GetInt("mId")));
+            Assert.Equal("Mast", MissionSelection.missionData["mission_name"].str);
+            Assert.Equal(1, chosen);
+        }
+        finally { MissionSelection.MissionIndexChanged -= Chosen; }
+    }
+
+    [Fact]
+    public void AMissionChosenOnAnotherScreenIsSelectedHereByItsId()
+    {
+        Serve("getScanMissionList", ScanMissions);
+        SignIn();
+        Peer();
+        Assert.True(Engine.RunUntil(() => Missions("CIRCLE").Length == 2, 100));
+
+        Say("scanmission", Data(("scanMode", "PANORAMA"), ("mId", 8)));
+        Assert.Equal("Bay", MissionSelection.missionData["mission_name"].str);
+        Say("scanmission", Data(("scanMode", "CIRCLE"), ("mId", 99)));
+        Assert.Equal("Tower", MissionSelection.missionData["mission_name"].str);
+    }
+
+    const string Steps = "{\"success\": 1, \"info\": [" +
+        "{\"id\": 31, \"scan_step_name\": \"Approach\", \"scan_step_description\": \"Climb and face the tower\", \"scan_step_status\": 0, \"steps\": [" +
+        "{\"id\": 301, \"sub_key\": \"ALT\", \"sub_value\": 120, \"sub_description\": \"Climb\", \"sub_isauto\": 1}," +
+        "{\"id\": 302, \"sub_key\": \"TILT\", \"sub_value\": -30, \"sub_description\": \"Camera down\", \"sub_isauto\": 0}]}," +
+        "{\"id\": 32, \"scan_step_name\": \"Orbit\", \"scan_step_description\": \"Circle it\", \"scan_step_status\": 0, \"steps\": [" +
+        "{\"id\": 303, \"sub_key\": \"RAD\", \"sub_value\": 50, \"sub_description\": \"Radius\", \"sub_isauto\": 1}]}]}";
+
+    /// <summary>The server's state of the auto-flight mission, as the room variable "missionsteps" holds it.</summary>
+    void MissionSteps(int on, int group, int groupState, int stepPosition, int stepsShown, int stepId = -1)
+    {
+        var state = Data(("is", on), ("gp", group), ("gs", groupState), ("ss", 0), ("sp", stepPosition), ("mi", on), ("sd", stepsShown), ("gd", 0));
+        if (stepId != -1) state.PutInt("stepid", stepId);
+        peer.Send(new SetRoomVariablesRequest(new RoomVariable[] { new SFSRoomVariable("missionsteps", state) }));
+        Engine.Frames(2);
+    }
+
+    /// <summary>The auto-flight controls of the cockpit: fly and list buttons, the group list, the group dialog and the step panel.</summary>
+    static AutoFlight AutoFlightPanel()
+    {
+        var canvas = Find<Canvas>().transform;
+        var root = Ui<RectTransform>("AutoFlight", canvas).gameObject;
+        root.SetActive(false);
+        var buttons = root.AddComponent<AutoFlightButtons>();
+        buttons.Set("startButtonObject", Ui<Button>("FlyButton", root.transform).gameObject).Set("listButtonObject", Ui<Button>("ListButton", root.transform).gameObject);
+        ((GameObject)buttons.Get("startButtonObject")).AddComponent<Image>();
+        Wire(buttons);
+        var item = Prefab("GroupItem", typeof(StepGroupMenuItem)).GetComponent<StepGroupMenuItem>();
+        item.Set("startButton", Ui<Button>("Start", item.transform));
+        var groups = Ui<RectTransform>("Groups", root.transform).gameObject.AddComponent<ScanGroups>().Set("itemPrefab", item);
+        groups.groupItems = new System.Collections.Generic.List<StepGroupMenuItem>();
+        groups.Set("closeButton", Ui<Button>("Close", groups.transform).gameObject);
+        Wire(groups);
+        var dialog = Wire(Ui<RectTransform>("GroupDialog", root.transform).gameObject.AddComponent<ScanGroupDialog>());
+        var steps = Ui<RectTransform>("Steps", root.transform).gameObject.AddComponent<ScanSteps>();
+        foreach (var f in new[] { "closeButton", "confirmButton", "nextButton", "prevButton", "upButton", "downButton" })
+            steps.Set(f, Ui<Button>(f, steps.transform).gameObject);
+        Wire(steps);
+        var flight = Wire(root.AddComponent<AutoFlight>().Set("scanGroups", groups).Set("scanGroupDialog", dialog).Set("steps", steps));
+        root.SetActive(true);
+        Engine.Frame();
+        return flight;
+    }
+
+    /// <summary>Signs in, opens the auto-flight controls and has the room choose scan mission 5, whose groups load.</summary>
+    ScanGroups ScanMissionWithGroups()
+    {
+        Serve("getScanMissionList", ScanMissions);
+        Serve("getScanMissionGroupAndStepsInfo", Steps);
+        SignIn();
+        Peer();
+        Assert.True(Engine.RunUntil(() => Missions("CIRCLE").Length == 2, 100));
+        MissionSteps(0, -1, 0, 0, 0);
+        var groups = (ScanGroups)AutoFlightPanel().Get("scanGroups");
+        Say("scanmission", Data(("scanMode", "CIRCLE"), ("mId", 5)));
+        Assert.True(Engine.RunUntil(() => groups.groupItems.Count == 2, 100));
+        return groups;
+    }
+
+    static string Label(Component c, string field) => ((TMP_Text)c.Get(field)).text;
+
+    [Fact]
+    public void AScanMissionsGroupsAreListedAndStartingOneTellsTheRoom()
+    {
+        var groups = ScanMissionWithGroups();
+        Assert.Equal(new[] { "Approach", "Orbit" }, groups.groupItems.Select(g => Label(g, "itemText")));
+        Assert.Equal("2", Label(groups.groupItems[1], "serialNoText"));
+
+        ((Button)groups.groupItems[1].Get("startButton")).Click();
+
+        Assert.Equal("STOP", Label(groups.groupItems[1], "buttonText"));
+        Assert.False(groups.gameObject.activeSelf);
+        var sent = Heard("mission_steps");
+        Assert.Equal((1, 1), (sent.GetInt("gp"), sent.GetInt("gs")));
+
+        Find<AutoFlightButtons>().FlyClicked();
+        Assert.Equal(0, Heard("mission_steps").GetInt("is"));
+    }
+
+    [Fact]
+    public void TheRoomsStepStateOpensTheStepPanelAndItsValueFollowsTheServer()
+    {
+        var groups = ScanMissionWithGroups();
+
+        MissionSteps(1, 0, 1, 1, 1, 302);
+
+        Assert.Equal("STOP", Label(groups.groupItems[0], "buttonText"));
+        Assert.True(AutoFlightButtons.flyButtonToggle.IsOn);
+        var steps = Find<ScanSteps>();
+        Assert.True(steps.gameObject.activeSelf);
+        Assert.Equal(("Approach", "STEP 2/2", "TILT", "-30 deg", "Camera down"),
+            (Label(steps, "headerText"), Label(steps, "scanCountText"), Label(steps, "stepNameText"), Label(steps, "valueText"), Label(steps, "descriptionText")));
+        Assert.Equal("ALT", Label(steps, "previousStepText"));
+        Assert.False(((GameObject)steps.Get("nextButton")).activeSelf);
+        Assert.Equal("TILT-30 deg", Label(Find<AutoFlightButtons>(), "currentStepText"));
+        Engine.Frame();
+
+        Say("mission_step_value", Data(("val", -45)));
+        Assert.Equal("-45 deg", Label(steps, "valueText"));
+
+        ((GameObject)steps.Get("confirmButton")).GetComponent<Button>().Click();
+        var sent = Heard("mission_steps");
+        Assert.Equal((1, 302), (sent.GetInt("ss"), sent.GetInt("stepid")));
+        Assert.False(steps.gameObject.activeSelf);
+    }
+}
