@@ -199,7 +199,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public RequireComponent(Type t) { } public RequireComponent(Type t, Type t2) { } public RequireComponent(Type t, Type t2, Type t3) { }
+        internal readonly Type[] types;
+        public RequireComponent(Type t) { types = new[] { t }; }
+        public RequireComponent(Type t, Type t2) { types = new[] { t, t2 }; }
+        public RequireComponent(Type t, Type t2, Type t3) { types = new[] { t, t2, t3 }; }
     }
     public class PropertyAttribute : Attribute { }
 

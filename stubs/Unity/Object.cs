@@ -148,6 +148,9 @@ namespace UnityEngine
         {
             if ((NeedsRect(type) || type == typeof(RectTransform)) && !(transform is RectTransform)) transform.BecomeRect(this);
             if (typeof(Transform).IsAssignableFrom(type)) return transform;
+            // As in Unity, the components a type requires are added first.
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var t in r.types) if (t != null && GetComponent(t) == null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             components.Add(c);

@@ -115,7 +115,7 @@ namespace UnityEngine.XR
             deviceDisconnected?.Invoke(new InputDevice(s));
         }
 
-        internal static void Reset() { foreach (var s in devices) s.connected = false; devices.Clear(); }
+        internal static void Reset() { foreach (var s in devices) s.connected = false; devices.Clear(); deviceConnected = null; deviceDisconnected = null; }
 
         public static void GetDevices(List<InputDevice> inputDevices)
         {
