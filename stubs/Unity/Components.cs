@@ -212,7 +212,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] mats = { new Material((Shader)null) };
-        bool instanced;
+        [NonSerialized] bool instanced;
         public bool enabled = true;
         /// <summary>As in Unity, the first use gives this renderer its own copy of the shared material.</summary>
         public Material material

@@ -398,7 +398,7 @@ namespace UnityEngine
         {
             for (var type = src.GetType(); type != null && type != typeof(Object); type = type.BaseType)
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Serialized(f) || (type.Assembly == typeof(Object).Assembly && !f.IsStatic && !f.IsInitOnly
+                    if (Serialized(f) || (type.Assembly == typeof(Object).Assembly && !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized
                         && type != typeof(Component) && type != typeof(MonoBehaviour)))
                         f.SetValue(dst, Map(f.GetValue(src), map));
         }
