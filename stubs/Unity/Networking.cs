@@ -22,7 +22,8 @@ namespace UnityEngine.Networking
 
         const int MaxWaitMs = 10000;
         const string NoHost = "Cannot resolve destination host", NoConnection = "Cannot connect to destination host";
-        static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false, ConnectCallback = ConnectLocal })
+        // A fresh connection for each request: a server stopped between requests is never waited on through an old one.
+        static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false, ConnectCallback = ConnectLocal, PooledConnectionLifetime = TimeSpan.Zero })
         { Timeout = Timeout.InfiniteTimeSpan };
         static readonly List<UnityWebRequest> inFlight = new List<UnityWebRequest>();
 
