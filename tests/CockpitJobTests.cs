@@ -122,24 +122,6 @@ public abstract class JobsCDETest : SignedInTest
 
     protected ISFSObject Heard(string name) => heard.LastOrDefault(h => h.name == name).data;
 
-    protected static SFSObject Obj(params (string key, object value)[] pairs)
-    {
-        var o = new SFSObject();
-        foreach (var (k, v) in pairs)
-            switch (v)
-            {
-                case int i: o.PutInt(k, i); break;
-                case double d: o.PutDouble(k, d); break;
-                case float f: o.PutFloat(k, f); break;
-                case bool b: o.PutBool(k, b); break;
-                case string s: o.PutUtfString(k, s); break;
-                case ISFSArray a: o.PutSFSArray(k, a); break;
-                case ISFSObject so: o.PutSFSObject(k, so); break;
-                default: throw new ArgumentException(k);
-            }
-        return o;
-    }
-
     protected static Sprite NewSprite(string name) => Sprite.Create(new Texture2D(2, 2) { name = name }, new Rect(0, 0, 2, 2), Vector2.zero);
 
     /// <summary>A UI object (RectTransform) holding component T.</summary>

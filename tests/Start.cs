@@ -38,6 +38,27 @@ public abstract class StartTest : IDisposable
         foreach (var (field, value) in freshStatics) field.SetValue(null, value);
     }
 
+    /// <summary>An SFSObject of the given keys and values, each put with the type it has.</summary>
+    protected static Sfs2X.Entities.Data.SFSObject Obj(params (string key, object value)[] items)
+    {
+        var o = new Sfs2X.Entities.Data.SFSObject();
+        foreach (var (key, value) in items)
+            switch (value)
+            {
+                case int i: o.PutInt(key, i); break;
+                case float f: o.PutFloat(key, f); break;
+                case double d: o.PutDouble(key, d); break;
+                case bool b: o.PutBool(key, b); break;
+                case string s: o.PutUtfString(key, s); break;
+                case int[] a: o.PutIntArray(key, a); break;
+                case Sfs2X.Entities.Data.ISFSObject so: o.PutSFSObject(key, so); break;
+                case Sfs2X.Entities.Data.ISFSArray sa: o.PutSFSArray(key, sa); break;
+                case Sfs2X.Util.ByteArray ba: o.PutByteArray(key, ba); break;
+                default: throw new ArgumentException(key);
+            }
+        return o;
+    }
+
     /// <summary>Starts the program as the player does: the first scene, then frames.</summary>
     protected static void Launch() => SceneManager.LoadNow(Scenes.First);
 

@@ -92,25 +92,6 @@ public abstract class JobsABRoomTest : JobsABSignedInTest
 
     protected ISFSObject Heard(string name) => heard.LastOrDefault(h => h.name == name).data;
 
-    protected static ISFSObject Obj(params (string key, object value)[] items)
-    {
-        var o = new SFSObject();
-        foreach (var (key, value) in items)
-            switch (value)
-            {
-                case int i: o.PutInt(key, i); break;
-                case float f: o.PutFloat(key, f); break;
-                case double d: o.PutDouble(key, d); break;
-                case bool b: o.PutBool(key, b); break;
-                case string s: o.PutUtfString(key, s); break;
-                case int[] a: o.PutIntArray(key, a); break;
-                case ISFSObject so: o.PutSFSObject(key, so); break;
-                case ISFSArray sa: o.PutSFSArray(key, sa); break;
-                default: throw new ArgumentException(key);
-            }
-        return o;
-    }
-
     protected static ISFSArray Arr(params object[] items)
     {
         var a = new SFSArray();
