@@ -17,28 +17,8 @@ public class SceneTests : SignedInTest
 {
     public SceneTests()
     {
-        ResetPath();
         // The briefing lists its crew-ready button and map (MissionMenu reads "briefing").
         Config("\"presets\": true,", "\"presets\": true,\n  \"briefing\": [ { \"key\": \"crewready\" }, { \"key\": \"map\" } ],");
-    }
-
-    public override void Dispose()
-    {
-        ResetPath();
-        base.Dispose();
-    }
-
-    /// <summary>
-    /// The static state that picks the next scene and outlives a run in this process: the XR type, the control-room
-    /// mode, the direct-cockpit flag and the loaded configuration (loaded once per run, so a sign-in reads this
-    /// test's uiconf only after a reset).
-    /// </summary>
-    static void ResetPath()
-    {
-        XRManager.xrType = XRType.None;
-        GameManager.isControlRoomMode = false;
-        MainMenu.directCockpitflag = false;
-        ConfigLoader.Reset();
     }
 
     void Config(string from, string to)

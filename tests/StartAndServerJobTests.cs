@@ -1246,23 +1246,6 @@ public class JobsABAdminStatusTests : JobsABRoomTest
 /// <summary>The server's box warnings in the cockpit (job B4): "warningzone", "outofbox", "moveintobox".</summary>
 public class JobsABBoxWarningTests : JobsABRoomTest
 {
-    public JobsABBoxWarningTests() => ResetPath();
-
-    public override void Dispose()
-    {
-        ResetPath();
-        base.Dispose();
-    }
-
-    /// <summary>The static state that picks the scene after sign-in, as at a fresh start.</summary>
-    static void ResetPath()
-    {
-        XRManager.xrType = XRType.None;
-        GameManager.isControlRoomMode = false;
-        MainMenu.directCockpitflag = false;
-        ConfigLoader.Reset();
-    }
-
     [Fact]
     public void InTheCockpitTheServersBoxWarningsAreShown()
     {
