@@ -278,13 +278,12 @@ public static partial class Scenes
     // AR menu
 
     /// <summary>
-    /// The AR menu: the sign-in of the PC menu (main menu, code entry, and the persistent managers that sign in and
-    /// change scenes), with what the persistent managers need to take an AR pilot on into the cockpit.
+    /// The AR menu: the sign-in of the PC menu (main menu, code entry, and the persistent managers that sign in,
+    /// change scenes and take the pilot on into the cockpit).
     /// </summary>
     static void MenuAR()
     {
         MenuPC();
-        PersistentPieces(SoundManager.instance, GameStateManager.instace);
     }
 
     /// <summary>
@@ -321,18 +320,20 @@ public static partial class Scenes
         loader.webRTCPlayerStereoPrefab = VideoPlayerPrefab<WebRTCPlayer>("WebRTCPlayerStereo");
         loader.videoObject = VideoPlayerPrefab<MediaPlayerCtrl>("GroundCameraPlayer");
         loader.simulatorPrefab = Prefab<SimulationManager>("Simulator").gameObject;
-        var flat = Engine.NewPrefab("ScreenFlat2d");
+        // What the loader makes before it loads the cockpit scene outlives that load (DontDestroyOnLoad on the prefab);
+        // the simulator is made under the persistent managers.
+        var flat = Engine.NewPrefab("ScreenFlat2d", typeof(DontDestroyOnLoad));
         Engine.NewPrefab("CockpitObjectLoader", flat.transform, typeof(CockpitObjectLoader)).GetComponent<CockpitObjectLoader>().Wire();
-        var crew = Engine.NewPrefab("Cockpit2dCrew");
+        var crew = Engine.NewPrefab("Cockpit2dCrew", typeof(DontDestroyOnLoad));
         Engine.NewPrefab("CockpitObjectLoader", crew.transform, typeof(CockpitObjectLoader)).GetComponent<CockpitObjectLoader>().Wire();
         loader.Set("screenFlat2dPrefab", flat).Set("cockpit2dCrewPrefab", crew)
-            .Set("screen360Prefab", Prefab<GunnerData>("Screen360").gameObject);
+            .Set("screen360Prefab", Engine.NewPrefab("Screen360", typeof(GunnerData), typeof(DontDestroyOnLoad)).GetComponent<GunnerData>().Wire().gameObject);
     }
 
-    /// <summary>A video player prefab: the player, its screens and the camera that shows them.</summary>
+    /// <summary>A video player prefab: the player, its screens and the camera that shows them, kept across scene loads.</summary>
     static GameObject VideoPlayerPrefab<T>(string name) where T : Component
     {
-        var player = Engine.NewPrefab(name, typeof(T), typeof(LiveVideoScreens));
+        var player = Engine.NewPrefab(name, typeof(T), typeof(LiveVideoScreens), typeof(DontDestroyOnLoad));
         var camera = Engine.NewPrefab("Camera", player.transform, typeof(Camera)).GetComponent<Camera>();
         var screen = Engine.NewPrefab("Screen", player.transform);
         player.GetComponent<T>().Set("m_TargetMaterial", new[] { screen }).Wire();

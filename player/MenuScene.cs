@@ -7,7 +7,8 @@ public static partial class Scenes
 {
     /// <summary>
     /// The PC menu: version check, resource check, main menu, code entry with its keypad, and the managers that
-    /// sign in (SmartfoxManager), change scenes (GameStateManager with LoadingFade) and play sounds.
+    /// sign in (SmartfoxManager), change scenes (GameStateManager with LoadingFade) and play sounds, with what they
+    /// keep for later scenes (PersistentPieces).
     /// </summary>
     static void MenuPC()
     {
@@ -82,5 +83,6 @@ public static partial class Scenes
         Button("Backspace", menu.passcodeKeyboard.transform, input, nameof(CodeEntryInputManager.OnBackSpacePressed));
         Button("CapsLockKey", menu.passcodeKeyboard.transform, input, nameof(CodeEntryInputManager.OnCapslockPressed));
         menu.gameObject.SetActive(true);
+        PersistentPieces(SoundManager.instance, states);
     }
 }

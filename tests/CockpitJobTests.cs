@@ -255,6 +255,23 @@ public class JobsCDEAppFlowTests : JobsCDETest
         }
         finally { GameStateManager.missionCompleteReload -= reload; }
     }
+
+    [Fact]
+    public void TheRoomsNextStepTakesThePcPilotIntoTheCockpitWithItsLiveVideoAndCockpit()
+    {
+        SignInWithDrone();
+        Say("sendNext");
+        RunUntilScene("cockpit");
+        Engine.Frame();
+
+        // Made before the cockpit scene loaded, they outlive the load.
+        Assert.True(CockpitLoader.webRTCPlayer != null && CockpitLoader.webRTCPlayer.isActiveAndEnabled);
+        Assert.True(CockpitLoader.pilotcockPit != null);
+        var cockpit = CockpitLoader.currentCockpitData;
+        Assert.True(cockpit != null);
+        Assert.True(cockpit.leftCamera.activeSelf && cockpit.rightCamera.activeSelf);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
+    }
 }
 
 /// <summary>C3: the remote UI configuration, its tiers and the cockpit widgets it lists.</summary>

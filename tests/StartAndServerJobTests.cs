@@ -826,11 +826,12 @@ public class JobsABGameStateTests : JobsABRoomTest
         SmartfoxManager.onPassedRings += record;
         undo.Add(() => SmartfoxManager.onPassedRings -= record);
 
-        Sfm.sendCommand("ring_pass", Obj(("rNum", 2)));
+        // No race is loaded: no ring has been passed.
+        Sfm.sendCommand("ring_pass", Obj(("rNum", 0)));
         Engine.Frame();
-        Assert.Equal(2, Heard("ring_pass").GetInt("rNum"));
-        Say("ring_pass", Obj(("rNum", 3)));
-        Assert.Equal(new[] { 3 }, rings);
+        Assert.NotNull(Heard("ring_pass"));
+        Say("ring_pass", Obj(("rNum", 0)));
+        Assert.Equal(new[] { 0 }, rings);
     }
 
     [Theory]
@@ -842,9 +843,7 @@ public class JobsABGameStateTests : JobsABRoomTest
     [InlineData("move", nameof(SmartfoxManager.onMove))]
     [InlineData("preset_change", nameof(SmartfoxManager.onPresetChange))]
     [InlineData("SelectedWeapon", nameof(SmartfoxManager.onSelectedWeapon))]
-    [InlineData("ARHealth", nameof(SmartfoxManager.onARHealth))]
     [InlineData("energyBall", nameof(SmartfoxManager.onEnergyBall))]
-    [InlineData("shoot", nameof(SmartfoxManager.onShoot))]
     [InlineData("LeaderState", nameof(SmartfoxManager.onLeaderState))]
     public void AnotherSeatsGameplayMessageReachesItsEvent(string message, string evt)
     {

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Debug (to standard output), PlayerPrefs (kept in a file under
-// Application.persistentDataPath), Application, Screen, SystemInfo, attributes and Resources (blank placeholders).
+// Application.persistentDataPath), Application, Screen, SystemInfo, attributes and Resources (the project's resource
+// prefabs as described in Resources/<path>.json beside the program, else blank placeholders).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -208,18 +209,51 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>No asset files are here: a load gives a blank placeholder of the asked type.</summary>
+        /// <summary>
+        /// A prefab that the project ships (src/Resources/PATH.json, copied beside the program) is built from its
+        /// description; any other load gives a blank placeholder of the asked type.
+        /// </summary>
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             Object o;
-            if (type == typeof(GameObject) || type == typeof(Object)) o = Engine.NewPrefab(path);
+            var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+            if ((type == typeof(GameObject) || type == typeof(Object)) && File.Exists(file))
+                o = Prefab(System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)).RootElement, path, null);
+            else if (type == typeof(GameObject) || type == typeof(Object)) o = Engine.NewPrefab(path);
             else if (typeof(Component).IsAssignableFrom(type)) o = Engine.NewPrefab(path).AddComponent(type);
             else if (type == typeof(Texture2D) || type == typeof(Texture)) o = new Texture2D(2, 2);
             else o = (Object)Activator.CreateInstance(type, true);
             o.name = System.IO.Path.GetFileName(path);
             return o;
+        }
+        /// <summary>
+        /// A prefab object from its description: "active" (false for an inactive object), "components" (type name to
+        /// its references, each a field name to the path of an object under this one: the object, its transform or
+        /// its component of the field's type) and "children" (name to description).
+        /// </summary>
+        static GameObject Prefab(System.Text.Json.JsonElement d, string name, Transform parent)
+        {
+            var go = Engine.NewPrefab(name, parent);
+            if (d.TryGetProperty("active", out var active)) go.SetActive(active.GetBoolean());
+            if (d.TryGetProperty("children", out var children))
+                foreach (var c in children.EnumerateObject()) Prefab(c.Value, c.Name, go.transform);
+            if (!d.TryGetProperty("components", out var components)) return go;
+            foreach (var c in components.EnumerateObject())
+            {
+                var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c.Name) ?? a.GetType("UnityEngine." + c.Name)).First(t => t != null);
+                var component = go.AddComponent(type);
+                foreach (var r in c.Value.EnumerateObject())
+                {
+                    System.Reflection.FieldInfo f = null;
+                    for (var t = type; f == null; t = t.BaseType)
+                        f = t.GetField(r.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                    var target = go.transform.Find(r.Value.GetString());
+                    f.SetValue(component, f.FieldType == typeof(GameObject) ? target.gameObject : f.FieldType == typeof(Transform) ? target : (object)target.GetComponent(f.FieldType));
+                }
+            }
+            return go;
         }
         public static T[] LoadAll<T>(string path) where T : Object => new T[0];
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { var r = new ResourceRequest { asset = Load<T>(path) }; r.Complete(); return r; }
