@@ -24,7 +24,8 @@ public static partial class Scenes
 
     /// <summary>
     /// What every later scene holds: the camera rig with the main camera, the avatar manager with its avatar prefabs
-    /// and the AR marker manager (the persistent managers call their Instance), and an event system.
+    /// and the AR marker manager (the persistent managers call their Instance), the scene's map origin
+    /// (MapLocationOptions, which the markers and the mission's AR objects place themselves by), and an event system.
     /// </summary>
     static GameObject[] SceneManagers()
     {
@@ -38,11 +39,13 @@ public static partial class Scenes
             .Set("remoteCustomAvatarPrefab", avatarPrefab).Set("remoteCustomAvatarPrefab2", avatarPrefab)
             .Set("remoteCustomAvatarPrefab3", avatarPrefab);
 
+        var origin = Child("MapLocationOptions", null, false);
+        origin.AddComponent<MapLocationOptions>();
         var markers = Child("ARMarkerManager", null, false);
         markers.AddComponent<ARMarkerManager>();
         var events = Child("EventSystem", null, false);
         events.AddComponent<UnityEngine.EventSystems.EventSystem>();
-        return new[] { rig, avatars, markers, events };
+        return new[] { rig, avatars, origin, markers, events };
     }
 
     /// <summary>A crew member's avatar: head, hands, model and the two pointer lines.</summary>
@@ -88,14 +91,15 @@ public static partial class Scenes
             .Set("defenseIconPrefab", UiPrefab<Image>("DefenseIcon").gameObject)
             .Set("diskIconPrefab", UiPrefab<Image>("DiskIcon").gameObject)
             .Set("ringIconPrefab", UiPrefab<Image>("RingIcon").gameObject)
-            .Set("tourismButtonPrefab", UiPrefab<MapTourishItem>("TourismButton").gameObject);
+            .Set("tourismButtonPrefab", UiPrefab<MapTourishItem>("TourismButton").gameObject)
+            .Set("icons", new Texture[] { new Texture2D(2, 2) });
         mapControl.Wire();
 
         var briefing = Ui<RectTransform>("MissionMenu", c).gameObject.AddComponent<MissionMenu>();
         var ready = Button("ReadyButton", briefing.transform, briefing, nameof(MissionMenu.OnReadyClick)).gameObject;
         Button("ExitButton", briefing.transform, briefing, nameof(MissionMenu.OnExitClicked));
         briefing.Set("avatarSprites", Sprites(3)).Set("map", map).Set("readyButton", ready)
-            .Set("root", briefing.transform).Set("placeListObject", UiPrefab<PlaceList>("PlaceList").gameObject)
+            .Set("root", briefing.transform).Set("placeListObject", PlaceListPrefab())
             .Set("LeftPilotImage", Ui<Image>("LeftPilotImage", briefing.transform))
             .Set("rightPilotImage", Ui<Image>("RightPilotImage", briefing.transform))
             .Wire();
@@ -138,6 +142,14 @@ public static partial class Scenes
         item.gameObject.AddComponent<Button>();
         item.Set("buttonImage", item.GetComponent<Image>());
         return item.Wire().gameObject;
+    }
+
+    /// <summary>The tour's place list, with its row prefab: a button with the place's number and name.</summary>
+    static GameObject PlaceListPrefab()
+    {
+        var row = Engine.NewPrefab("PlaceRow", typeof(RectTransform), typeof(Image), typeof(Button), typeof(PlaceListItem));
+        row.GetComponent<PlaceListItem>().Wire();
+        return UiPrefab<PlaceList>("PlaceList").Set("placeListItemPrefab", row).gameObject;
     }
 
     static GameObject MarkerMapItemPrefab()
@@ -203,10 +215,16 @@ public static partial class Scenes
         var disk = Ui<RectTransform>("InputCommands", c).gameObject.AddComponent<InputCommands>();
         var joystick = Ui<VRDraggable>("Joystick", disk.transform).Set("parentRectTrans", disk.transform);
         disk.Set("joystick", joystick.transform).Set("thumbPos", Ui<Image>("Thumb", Ui<RectTransform>("ThumbArea", disk.transform)).rectTransform).Wire();
-        Ui<RectTransform>("InputCotrol", c).gameObject.AddComponent<InputCotrol>().Wire();
+        var control = Ui<RectTransform>("InputCotrol", c).gameObject;
+        control.AddComponent<InputCotrol>().Wire();
+        control.AddComponent<OVRInputDrone>().Wire();
+
+        // The gamepad's haptics, which the sound manager's button sounds also pulse.
+        var haptics = Child("HapticsManager", null, false);
+        haptics.AddComponent<HapticsManager>();
 
         Wake(managers);
-        Wake(canvas);
+        Wake(haptics, canvas);
     }
 
     /// <summary>A HUD ladder with its value text and the items that scroll past it.</summary>
@@ -299,17 +317,25 @@ public static partial class Scenes
 
     /// <summary>
     /// What GameStateManager and its CockpitLoader use when they go into the cockpit, kept with them across scenes:
-    /// the AR objects of the mission (ClientARObjectManager), the camera that renders the cockpit over the video,
-    /// and the prefabs of the live video player, the flat and 360 cockpit screens, the ground-camera player and
-    /// the simulator.
+    /// the AR objects of the mission (ClientARObjectManager), the racers' labels (DroneManager), the camera that
+    /// renders the cockpit over the video, and the prefabs of the live video player, the flat and 360 cockpit
+    /// screens, the ground-camera player and the simulator.
     /// </summary>
     static void CockpitPieces(GameStateManager states)
     {
         var keep = states.transform;
         var objects = Child("ClientARObjectManager", keep, false).AddComponent<ClientARObjectManager>();
         objects.arParent = Child("ARParent", objects.transform).transform;
+        objects.Set("tourismObjectPrefab", TourismObjectPrefab());
         states.arObjectManager = objects.Fill();
         objects.gameObject.SetActive(true);
+
+        // The racers' labels, which the race cockpit ranks.
+        var drones = Child("DroneManager", keep, false).AddComponent<DroneManager>();
+        drones.dronePrefab = Prefab<VirtualDroneControl>("RacerLabel").gameObject;
+        drones.droneLocalPrefab = Prefab<VirtualDroneControl>("LocalLabel").gameObject;
+        states.droneManager = drones.Fill();
+        drones.gameObject.SetActive(true);
 
         var loader = states.cockpitLoader;
         loader.virtualCamera = Child("VirtualCamera", loader.transform);
@@ -328,6 +354,17 @@ public static partial class Scenes
         Engine.NewPrefab("CockpitObjectLoader", crew.transform, typeof(CockpitObjectLoader)).GetComponent<CockpitObjectLoader>().Wire();
         loader.Set("screenFlat2dPrefab", flat).Set("cockpit2dCrewPrefab", crew)
             .Set("screen360Prefab", Engine.NewPrefab("Screen360", typeof(GunnerData), typeof(DontDestroyOnLoad)).GetComponent<GunnerData>().Wire().gameObject);
+    }
+
+    /// <summary>A tour place in AR: its title, its picture and the body that glows when the place is picked.</summary>
+    static GameObject TourismObjectPrefab()
+    {
+        var place = Engine.NewPrefab("TourismObject", typeof(TourismARItem)).GetComponent<TourismARItem>();
+        place.descriptionText = new TMP_Text[] { Engine.NewPrefab("Title", place.transform, typeof(TextMeshPro)).GetComponent<TextMeshPro>() };
+        place.imageRenderer = Engine.NewPrefab("Picture", place.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+        place.objectRender = Engine.NewPrefab("Body", place.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+        place.emisiveColor = Color.white;
+        return place.gameObject;
     }
 
     /// <summary>A video player prefab: the player, its screens and the camera that shows them, kept across scene loads.</summary>

@@ -26,8 +26,10 @@ public static partial class Scenes
         states.loadingText = Child("LoadingText", managers).AddComponent<Text>();
         states.twitchTrans2d = Child("TwitchChat2d", managers).AddComponent<Image>().rectTransform;
         states.cockpitLoader = Child("CockpitLoader", managers).AddComponent<CockpitLoader>().Fill();
-        states.Set("twitchChatClient", Child("TwitchChat", managers).AddComponent<TwitchChat.TwitchChatManager>().Fill())
-            .Set("twitchChatClient2d", Child("TwitchChat2dClient", managers).AddComponent<TwitchChat.TwitchChatManager>().Fill());
+        // The chat panels make a line from their text prefab for each chat message.
+        var chatLine = Engine.NewPrefab("ChatLine", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        states.Set("twitchChatClient", Child("TwitchChat", managers).AddComponent<TwitchChat.TwitchChatManager>().Set("textPrefab", chatLine).Fill())
+            .Set("twitchChatClient2d", Child("TwitchChat2dClient", managers).AddComponent<TwitchChat.TwitchChatManager>().Set("textPrefab", chatLine).Fill());
         states.Fill().gameObject.SetActive(true);
         Add<CameraController>("CameraRig");
         Add<AvatarManager>("AvatarManager").Fill();
@@ -47,7 +49,7 @@ public static partial class Scenes
         menu.connectingStatus = Child("ConnectingStatus", canvas).AddComponent<Text>();
         menu.settings = ScriptableObject.CreateInstance<RalveLixSettings>();
         menu.resourceCheck = resources;
-        menu.JoinCrew = Child("JoinCrew", menu.mainmenuObject.transform).AddComponent<Button>();
+        menu.JoinCrew = Button("JoinCrew", menu.mainmenuObject.transform, menu, nameof(MainMenu.JoinCrewClicked));
         menu.replayButton = Child("Replay", menu.mainmenuObject.transform);
         menu.cheatDot = Child("CheatDot", canvas, false);
         menu.crewWelocme = Child("CrewWelcome", canvas, false);

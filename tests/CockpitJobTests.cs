@@ -991,13 +991,17 @@ public class JobsCDETakeoffTests : JobsCDEPilotTest
     public void TheServersLandingStepsCancelOrConfirmTheLanding()
     {
         SignInWithDrone();
+        Say("sendNext");
+        RunUntilScene("cockpit");
         AddButton();
         Say("takeoffstatus", Obj(("s", 1), ("t", 1)));
         Say("cmdstatus", Obj(("s", 1)));
 
+        // In the cockpit the return's sound also pulses the gamepad.
         Say("returnhome", Obj(("s", 1)));
         Assert.Equal("cancelLandSprite", Look());
         Assert.False(SmartfoxManager.instance.isControlsEnabled);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
         Press();
         Assert.Contains(heard, h => h.name == "cancelReturnHome");
 

@@ -199,7 +199,7 @@ public class JobsFGMarkerTests : JobsFGTest
     {
         GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
         GameManager.CenterScaleX = GameManager.CenterScaleY = 10000;
-        var o = Add<MapLocationOptions>("MapLocationOptions");
+        var o = MapLocationOptions.Instance;
         o.longitude = 10; o.latitude = 50; o.altitude = 3; o.roomName = "Room 1"; o.courseId = 4;
         // The map's marker icon shows a highlight sprite when selected.
         ((GameObject)Find<ARMarkerMap>().Get("ARMakerMapItemLPrefab")).GetComponent<ARMarkerMapItem>().Set("_buttonSelected", selected);
@@ -636,7 +636,7 @@ public class JobsFGRaceTests : JobsFGTest
     static void Origin()
     {
         GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
-        var o = Add<MapLocationOptions>("MapLocationOptions");
+        var o = MapLocationOptions.Instance;
         o.longitude = 10; o.latitude = 50;
     }
 
@@ -654,7 +654,7 @@ public class JobsFGRaceTests : JobsFGTest
     /// <summary>The AR objects of the mission, kept with GameStateManager, with the race's prefabs.</summary>
     static ClientARObjectManager ARObjects()
     {
-        var m = GameStateManager.instace.arObjectManager ?? Add<ClientARObjectManager>("ClientARObjectManager");
+        var m = GameStateManager.instace.arObjectManager;
         var ring = Engine.NewPrefab("Ring", typeof(SphereCollider), typeof(Collectable));
         ring.GetComponent<Collectable>().type = 1;   // a ring; 0 is a disk
         m.Set("ringPrefab", ring)
@@ -663,7 +663,6 @@ public class JobsFGRaceTests : JobsFGTest
             .Set("bunkerPrefab", Engine.NewPrefab("Bunker"))
             .Set("missilePrefab", Missile("Missile")).Set("flarePrefab", Missile("Flare")).Set("laserPrefab", Missile("Laser"));
         m.colors = Bands;
-        if (m.arParent == null) m.arParent = Child("AR", m.transform).transform;
         m.missileClip = new AudioClip(); m.flareClip = new AudioClip(); m.laserClip = new AudioClip();
         return m.Fill();
     }
@@ -871,7 +870,6 @@ public class JobsFGRaceTests : JobsFGTest
         var banner = Banner();
         var results = ResultsPanel();
         Shields();
-        GameStateManager.instace.droneManager = Drones();
         TakeOff();
         Assert.False(results.gameObject.activeSelf);
 
@@ -1065,16 +1063,7 @@ public class JobsFGRaceTests : JobsFGTest
     }
 
     /// <summary>The other racers' labels: one per drone, the local one included.</summary>
-    static DroneManager Drones()
-    {
-        var go = new GameObject("Drones");
-        go.SetActive(false);
-        var drones = go.AddComponent<DroneManager>();
-        drones.dronePrefab = Prefab("RacerLabel", typeof(VirtualDroneControl));
-        drones.droneLocalPrefab = Prefab("LocalLabel", typeof(VirtualDroneControl));
-        go.SetActive(true);
-        return drones;
-    }
+    static DroneManager Drones() => GameStateManager.instace.droneManager;
 
     static ISFSObject Racer(string nn, int id, int seq)
     {
@@ -1324,12 +1313,9 @@ public class JobsFGTourTests : JobsFGTest
     {
         ServePlaces();
         SignInIn("Tour");
-        var map = Find<MapControl>();
-        map.Set("icons", new Texture[] { new Texture2D(2, 2) });
-        ((GameObject)map.Get("tourismButtonPrefab")).GetComponent<MapTourishItem>().Set("_buttonSelected", picked);
-        var row = Prefab("PlaceRow", typeof(Image), typeof(Button), typeof(PlaceListItem));
-        row.GetComponent<PlaceListItem>().Set("selectSprite", picked);
-        ((GameObject)Find<MissionMenu>().Get("placeListObject")).GetComponent<PlaceList>().Set("placeListItemPrefab", row);
+        ((GameObject)Find<MapControl>().Get("tourismButtonPrefab")).GetComponent<MapTourishItem>().Set("_buttonSelected", picked);
+        var list = ((GameObject)Find<MissionMenu>().Get("placeListObject")).GetComponent<PlaceList>();
+        ((GameObject)list.Get("placeListItemPrefab")).GetComponent<PlaceListItem>().Set("selectSprite", picked);
         GameManager.BuildingData = GameManager.realMissionData;
         Peer();
     }
@@ -1385,18 +1371,7 @@ public class JobsFGTourTests : JobsFGTest
     {
         SignInToTour();
         GameManager.CenterLongitude = 0; GameManager.CenterLatitude = 0;
-        Add<MapLocationOptions>("MapLocationOptions");
-        var m = GameStateManager.instace.arObjectManager ?? Add<ClientARObjectManager>("ClientARObjectManager");
-        var item = Prefab("TourItem", typeof(TourismARItem));
-        var tour = item.GetComponent<TourismARItem>();
-        tour.descriptionText = new TMP_Text[] { Ui<TextMeshProUGUI>("Title", item.transform) };
-        tour.objectRender = Engine.NewPrefab("Body", item.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
-        tour.objectRender.material = new Material((Shader)null);
-        tour.imageRenderer = Engine.NewPrefab("Picture", item.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
-        tour.imageRenderer.material = new Material((Shader)null);
-        tour.emisiveColor = Color.yellow;
-        m.Set("tourismObjectPrefab", item);
-        if (m.arParent == null) m.arParent = Child("AR", m.transform).transform;
+        var m = GameStateManager.instace.arObjectManager;
         GameStateManager.currentGeoFenceState = 1;
         Engine.Frame();
 
@@ -1408,10 +1383,9 @@ public class JobsFGTourTests : JobsFGTest
         Assert.Equal(new Vector3(0.002f * 364173f, 5, 0.008f * 364173f), castle.localPosition);
         Assert.Equal(45f, castle.localEulerAngles.y, 3);
         Engine.Frames(2);
-        foreach (var p in places) p.objectRender.material = new Material((Shader)null);   // Unity's .material: each its own copy
 
         Say("tmap", Data(("bId", 2)));
-        Assert.Equal(Color.yellow, places[1].objectRender.material.GetColor("_EmissionColor"));
+        Assert.Equal(Color.white, places[1].objectRender.material.GetColor("_EmissionColor"));
         Assert.Equal(Color.black, places[0].objectRender.material.GetColor("_EmissionColor"));
     }
 }

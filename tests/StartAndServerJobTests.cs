@@ -168,6 +168,38 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
     }
 }
 
+/// <summary>Join a crew from the main menu (job A4): the first time the crew welcome shows; after that the backend is asked.</summary>
+public class JobsABJoinCrewTests : JobsABSignedInTest
+{
+    static void ToMainMenu()
+    {
+        RunUntilScene("Loading2d");
+        Engine.Frames(2);
+        Find<Button>("Close").Click();
+        RunUntilScene("MenuPC");
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
+        Find<Button>("Done").Click();
+    }
+
+    [Fact]
+    public void JoinCrewWelcomesOnceThenAsksTheBackendAndShowsAFullSession()
+    {
+        File.WriteAllText(Path.Combine(data, "join_crew.json"), "{\"result\": 4}");
+        Launch();
+        ToMainMenu();
+        Find<Button>("JoinCrew").Click();
+        Assert.True(Find<GameObject>("CrewWelcome2D").activeSelf);
+        Assert.False(Find<GameObject>("MainMenuPanel").activeSelf);
+
+        Restart();
+        ToMainMenu();
+        Find<Button>("JoinCrew").Click();
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("LoadingMenu").activeSelf, 200));
+        Assert.Equal("Session is full, please try again later. ", Find<Text>("ConnectingStatus").text);
+        Assert.False(Find<GameObject>("CrewWelcome2D").activeSelf);
+    }
+}
+
 /// <summary>Type the code and password on the on-screen keys (job A5).</summary>
 public class JobsABKeypadTests : JobsABSignedInTest
 {
