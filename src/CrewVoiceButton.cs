@@ -71,7 +71,7 @@ public class CrewVoiceButton : MonoBehaviour
         UpdateButtonUI();
         ISFSObject sfs = new SFSObject();
         sfs.PutUtfString("code", "");
-        sfs.PutBool("enabled", isMuted);
+        sfs.PutBool("enabled", !isMuted);
         Network.MessageDispatcher.Instance.SendPublicMessageWithData("CrewVoice", sfs);
     }
     private void UpdateButtonUI()

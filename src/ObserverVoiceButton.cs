@@ -42,8 +42,6 @@ public class ObserverVoiceButton : MonoBehaviour
     public void OnClick()
     {
         // The icon changes through the OnObserverVoiceChange event, not here.
-        SmartfoxManager.observerVoice = !SmartfoxManager.observerVoice;
-
-        SmartfoxManager.instance.SetPilotSettings();
+        SmartfoxManager.instance.SetPilotSettings(!SmartfoxManager.observerVoice);
     }
 }

@@ -169,9 +169,9 @@ public class PresetControls : MonoBehaviour
         {
             ISFSObject req = new SFSObject();
             req.PutUtfString("pilot_preset_name", preset["info"][index]["pilot_preset_name"].str);
-            req.PutInt("left_right_speed", (int)preset["info"][index]["forward_backward_speed"].n);
+            req.PutInt("left_right_speed", (int)preset["info"][index]["left_right_speed"].n);
             req.PutInt("up_down_speed", (int)preset["info"][index]["up_down_speed"].n);
-            req.PutInt("forward_backward_speed", (int)preset["info"][index]["left_right_speed"].n);
+            req.PutInt("forward_backward_speed", (int)preset["info"][index]["forward_backward_speed"].n);
             req.PutInt("minimum_threshold", (int)preset["info"][index]["minimum_threshold"].n);
             req.PutInt("rotation_speed", (int)preset["info"][index]["rotation_speed"].n);
             req.PutInt("drone_max_speeds", (int)preset["info"][index]["drone_max_speeds"].n);

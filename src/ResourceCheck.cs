@@ -262,7 +262,7 @@ public class ResourceCheck : MonoBehaviour
                  bandwidthLoading.SetActive(false);
 
                  
-                 PlayerPrefs.SetInt("videoQuality", VideoQuality.instance.value);
+                 PlayerPrefs.SetInt("VideoQuality", VideoQuality.instance.value);
                  PlayerPrefs.Save();
              }
         }

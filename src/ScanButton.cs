@@ -23,7 +23,7 @@ public class ScanButton : MonoBehaviour
         TSfsManager.OnRefPointChange += OnReferenceUpdated;
         TSfsManager.OnScanStartStop += OnScanningEvent;
         MissionSelection.MissionIndexChanged += onObserverScanEvent;
-        TSfsManager.OnScanStartStop += OnScanningEventState;
+        TSfsManager.OnRefPointSetChange += OnScanningEventState;
     }
 
     void OnDestroy()
@@ -31,7 +31,7 @@ public class ScanButton : MonoBehaviour
         TSfsManager.OnRefPointChange -= OnReferenceUpdated;
         TSfsManager.OnScanStartStop -= OnScanningEvent;
         MissionSelection.MissionIndexChanged -= onObserverScanEvent;
-        TSfsManager.OnScanStartStop -= OnScanningEventState;
+        TSfsManager.OnRefPointSetChange -= OnScanningEventState;
     }
    
     public void OnScanClicked()

@@ -22,7 +22,7 @@ public class SmartfoxDissonanace : MonoBehaviour
     // Default connection settings
 
     [Tooltip("IP address or domain name of the SmartFoxServer 2X instance")]
-    string host = "203.0.113.10";
+    public string host = "203.0.113.10";
 
     [Tooltip("TCP port listened by the SmartFoxServer 2X instance; used for regular socket connection in all builds except WebGL")]
     int tcpPort = 9933;

@@ -439,10 +439,10 @@ public class SmartfoxManager : MonoBehaviour
             observerVoiceChange();
         }
     }
-    public void SetPilotSettings()
+    public void SetPilotSettings(bool ov)
     {
         var sfsObject = new SFSObject();
-        sfsObject.PutBool("ov", observerVoice);
+        sfsObject.PutBool("ov", ov);
         var roomVar = new SFSRoomVariable("psettings", sfsObject);
         sfs.Send(new SetRoomVariablesRequest(new[] { roomVar }));
     }

@@ -91,16 +91,16 @@ public class UIGunner : MonoBehaviour
 
     public void UpdateWifi(int signal, int ID)
     {
-        // Signal is compared against decibel steps: above -50 uses sprite 0, above -60 sprite 1,
-        // above -70 sprite 2, else sprite 3. wifiSprites needs at least four entries.
-        if(signal > - 50)
+        // Signal is a percent, with the tiers BatteryWifi uses: above 80 uses sprite 0, above 40
+        // sprite 1, above 10 sprite 2, else sprite 3. wifiSprites needs at least four entries.
+        if(signal > 80)
         {
             wifiSignal.sprite = wifiSprites[0];
-        }else if(signal > - 60)
+        }else if(signal > 40)
         {
             wifiSignal.sprite = wifiSprites[1];
         }
-        else if (signal > -70)
+        else if (signal > 10)
         {
             wifiSignal.sprite = wifiSprites[2];
         }

@@ -474,6 +474,24 @@ public class JobsCDEAltitudeTests : JobsCDETest
         Ext("xy", Obj(("lng", 0.005), ("lat", 0.005), ("alt", 30.5), ("rId", 1)));
         Assert.Equal("30", Value());
     }
+
+    // D2: the gunner's Wi-Fi icon follows the drone's signal percent in the battery panel's tiers.
+    [Fact]
+    public void TheGunnersSignalIconFollowsTheSignalPercent()
+    {
+        SignInWithDrone();
+        var gunner = Held<UIGunner>("UIGunner").Set("wifiSprites", Enumerable.Range(0, 4).Select(i => NewSprite("wifiSprites" + i)).ToArray());
+        Wake(Wire(gunner));
+        Engine.Frame();
+        string Icon() => ((Image)gunner.Get("wifiSignal")).sprite.name;
+
+        Say("rssi", Obj(("v", 95)));
+        Assert.Equal("wifiSprites0", Icon());
+        Say("rssi", Obj(("v", 60)));
+        Assert.Equal("wifiSprites1", Icon());
+        Say("rssi", Obj(("v", 5)));
+        Assert.Equal("wifiSprites3", Icon());
+    }
 }
 
 /// <summary>D4: the drone's alert icons.</summary>
@@ -810,6 +828,23 @@ public class JobsCDESoundTests : JobsCDETest
         Assert.Equal("move_upClip", SoundManager.instance.efxSource.clip.name);
         Engine.Seconds(0.5f);
         Assert.All(rotors, r => Assert.True(r.pitch > idlePitch + 0.1f, "rotor pitch " + r.pitch));
+    }
+
+    // D8: a gimbal cue does not cut into the one still being spoken, and plays once that one has ended.
+    [Fact]
+    public void AGimbalCueWaitsForThePreviousOneToEnd()
+    {
+        SignInWithDrone();
+        SoundOn();
+        Wake(Wire(Held<VoiceCommandsManager>("VoiceCommands")));
+        Engine.Frame();
+
+        Say("pt_vset", Obj(("tilt", 10), ("pan", 0)));
+        Say("pt_vset", Obj(("tilt", -10), ("pan", 0)));
+        Assert.Equal("tiltUpClip", SoundManager.instance.efxSource.clip.name);
+        Engine.Seconds(0.1f);
+        Say("pt_vset", Obj(("tilt", -10), ("pan", 0)));
+        Assert.Equal("tiltDownClip", SoundManager.instance.efxSource.clip.name);
     }
 }
 

@@ -244,7 +244,7 @@ namespace UnityEngine
     public class TrailRenderer : Renderer { public float time; public bool emitting = true; public void Clear() { } }
     public class LineRenderer : Renderer
     {
-        Vector3[] points = new Vector3[0];
+        Vector3[] points = { Vector3.zero, new Vector3(0f, 0f, 1f) };
         public float startWidth, endWidth, widthMultiplier = 1f;
         public Color startColor, endColor;
         public bool useWorldSpace = true, loop;
@@ -400,16 +400,18 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         bool playing;
+        float started;
         public AudioClip clip;
         public float volume = 1f, pitch = 1f, time, spatialBlend, panStereo, minDistance = 1f, maxDistance = 500f, dopplerLevel = 1f;
         public bool loop, mute, playOnAwake = true, spatialize, bypassEffects;
         public int priority = 128, timeSamples;
         public AudioRolloffMode rolloffMode;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
-        public bool isPlaying => playing && enabled && gameObject.activeInHierarchy;
+        /// <summary>Playing until Stop or Pause, or until the clip's length has passed since Play unless it loops.</summary>
+        public bool isPlaying => playing && enabled && gameObject.activeInHierarchy && clip != null && (loop || Time.time - started < clip.length);
         /// <summary>The clips played through PlayOneShot, oldest first: what a run or test can check.</summary>
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
-        public void Play() { playing = clip != null; time = 0f; }
+        public void Play() { playing = clip != null; time = 0f; started = Time.time; }
         public void Play(ulong delay) => Play();
         public void PlayDelayed(float d) => Play();
         public void PlayOneShot(AudioClip c) { if (c != null) oneShots.Add(c); }

@@ -232,10 +232,34 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    /// <summary>Stand-in for Unity's JsonUtility: public fields to and from JSON (System.Text.Json).</summary>
+    /// <summary>Stand-in for Unity's JsonUtility: serialized fields to and from JSON (System.Text.Json).</summary>
     public static class JsonUtility
     {
-        static readonly System.Text.Json.JsonSerializerOptions options = new System.Text.Json.JsonSerializerOptions { IncludeFields = true };
+        static readonly System.Text.Json.JsonSerializerOptions options = new System.Text.Json.JsonSerializerOptions
+        {
+            TypeInfoResolver = new System.Text.Json.Serialization.Metadata.DefaultJsonTypeInfoResolver { Modifiers = { SerializedFields } }
+        };
+
+        /// <summary>
+        /// As Unity: an object's public and [SerializeField] fields, none readonly or [NonSerialized], no properties, and
+        /// for an engine object only the fields of the script's own classes.
+        /// </summary>
+        static void SerializedFields(System.Text.Json.Serialization.Metadata.JsonTypeInfo info)
+        {
+            if (info.Kind != System.Text.Json.Serialization.Metadata.JsonTypeInfoKind.Object) return;
+            info.Properties.Clear();
+            const System.Reflection.BindingFlags declared = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+            for (var t = info.Type; t != null && !(typeof(Object).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly); t = t.BaseType)
+                foreach (var f in t.GetFields(declared))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsInitOnly && !f.IsNotSerialized)
+                    {
+                        var p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
+                        p.Get = f.GetValue;
+                        p.Set = f.SetValue;
+                        info.Properties.Add(p);
+                    }
+        }
         public static string ToJson(object obj) => obj == null ? "" : System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), options);
         public static string ToJson(object obj, bool prettyPrint) =>
             obj == null ? "" : System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), new System.Text.Json.JsonSerializerOptions(options) { WriteIndented = prettyPrint });

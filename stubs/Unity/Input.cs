@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly Dictionary<KeyCode, int> down = new Dictionary<KeyCode, int>(), up = new Dictionary<KeyCode, int>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static readonly Dictionary<string, int> buttonDown = new Dictionary<string, int>(), buttonUp = new Dictionary<string, int>();
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
         public static string inputString { get; set; } = "";
@@ -39,8 +40,13 @@ namespace UnityEngine
         /// <summary>Presses a key for the next frame: GetKeyDown is true during that frame, GetKey until Release.</summary>
         public static void Press(KeyCode key) { held.Add(key); down[key] = Time.frameCount + 1; }
         public static void Release(KeyCode key) { held.Remove(key); up[key] = Time.frameCount + 1; }
-        public static void SetAxis(string name, float value) => axes[name] = value;
-        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); touches = new Touch[0]; }
+        /// <summary>Sets an axis or a button (non-zero is held): a button going to held is down for the next frame, to zero up.</summary>
+        public static void SetAxis(string name, float value)
+        {
+            if ((GetAxis(name) != 0f) != (value != 0f)) (value != 0f ? buttonDown : buttonUp)[name] = Time.frameCount + 1;
+            axes[name] = value;
+        }
+        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); buttonDown.Clear(); buttonUp.Clear(); touches = new Touch[0]; }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.TryGetValue(key, out var f) && f == Time.frameCount;
@@ -54,8 +60,8 @@ namespace UnityEngine
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
         public static float GetAxisRaw(string name) => GetAxis(name);
         public static bool GetButton(string name) => GetAxis(name) != 0f;
-        public static bool GetButtonDown(string name) => false;
-        public static bool GetButtonUp(string name) => false;
+        public static bool GetButtonDown(string name) => buttonDown.TryGetValue(name, out var f) && f == Time.frameCount;
+        public static bool GetButtonUp(string name) => buttonUp.TryGetValue(name, out var f) && f == Time.frameCount;
         public static Touch GetTouch(int i) => touches[i];
         public static string[] GetJoystickNames() => new string[0];
     }
