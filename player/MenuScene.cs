@@ -34,6 +34,7 @@ public static partial class Scenes
         var check = Child("ResourceCheck", canvas, false);
         Child("ResourceCanvas", check.transform, false);
         var resources = check.AddComponent<ResourceCheck>().Fill();
+        resources.bandwidthText = Child("BandwidthText", check.transform).AddComponent<TextMeshProUGUI>();
         check.SetActive(true);
         var menu = Child("MainMenu", canvas, false).AddComponent<MainMenu>();
         menu.mainmenuObject = Child("MainMenuPanel", canvas);

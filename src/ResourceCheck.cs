@@ -48,6 +48,9 @@ public class ResourceCheck : MonoBehaviour
     {
         
         ResourceTestCanvas.SetActive(true);
+        UIDisable();
+        bandwidthLoading.SetActive(true);
+        StartCoroutine(BandwidthTest());
     }
     public void CloseCanvas()
     {
@@ -163,7 +166,7 @@ public class ResourceCheck : MonoBehaviour
         if (!serverConnected)
         {
             
-            string assetUrl = "https://portal.example/admin/apisessions.php?action=download_assets";
+            string assetUrl = GameManager.baseServerUrl + "admin/apisessions.php?action=download_assets";
             using (UnityWebRequest w = UnityWebRequestTexture.GetTexture(assetUrl))
             {
                 yield return w.SendWebRequest();

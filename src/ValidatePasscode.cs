@@ -34,7 +34,7 @@ public class ValidatePasscode : MonoBehaviour
     {
         GameManager.currentPasscode = passcode;
 
-        string url = "http://drone.zenbemex.example/admin/api.php?action=passcode&code=" + UnityWebRequest.EscapeURL(passcode ?? string.Empty);
+        string url = GameManager.GetApiUrl("Passcode", UnityWebRequest.EscapeURL(passcode ?? string.Empty));
 
         WWW www = new WWW(url);
 

@@ -147,6 +147,7 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
     [Fact]
     public void TheMenuRatesThisPcAndDoneClosesTheCheck()
     {
+        File.WriteAllText(Path.Combine(data, "download_assets.json"), @"{ ""asset_filename"": ""image_10mb.png"", ""asset_url"": ""{{backend}}/data/image_10mb.png"", ""asset_size"": ""10000"" }");
         Launch();
         RunUntilScene("Loading2d");
         Engine.Frames(2);
@@ -161,6 +162,11 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
         Assert.Equal(check.green, check.memoryCheckImage.color);
         Assert.Equal(check.gray, check.bandwidthCheckImage.color);
         Assert.False(Find<GameObject>("MainMenuPanel").activeSelf);
+        // The bandwidth test asked the private server for the asset; the stand-in has no image to give: download failed.
+        Assert.True(Engine.RunUntil(() => check.bandwidthCheckImage.color != check.gray));
+        Assert.Equal(check.red, check.bandwidthCheckImage.color);
+        Assert.Equal(3, PlayerPrefs.GetInt("videoQuality", -1));
+        Assert.False(check.bandwidthLoading.activeSelf);
 
         Find<Button>("Done").Click();
         Assert.False(canvas.activeSelf);
@@ -380,12 +386,17 @@ public class JobsABScheduleTests : JobsABSignedInTest
 public class JobsABResumeTests : JobsABSignedInTest
 {
     [Fact]
-    public void ResumingWithoutReachingThePasscodeServiceLogsOut()
+    public void ResumingKeepsAValidSessionAndLogsOutOneTheServerNoLongerKnows()
     {
         SignIn();
         Child("ValidatePasscode", null).AddComponent<ValidatePasscode>();
-        // The check's address is fixed to an outside host, which the stand-in never reaches: the network-error path.
         Engine.Broadcast("OnApplicationFocus", true);
+        Assert.True(Engine.RunUntil(() => Debug.Lines.Any(l => l.Contains("result  1")), 50));
+        Engine.Frames(5);
+        Assert.Equal("mission2d", Scene);
+
+        Reply("\"result\": 1", "\"result\": 0");
+        Engine.Broadcast("OnApplicationPause", true);
         RunUntilScene("LoadingScene", 50);
     }
 }
