@@ -1290,6 +1290,19 @@ public class SmartfoxManager : MonoBehaviour
     }
     void HandlePublicMessage(User sender, String text)
     {
+        if (text.StartsWith("video"))
+        {
+            int part = 0;
+            Int32.TryParse(text.Split(':')[1], out part);
+            if (!GameManager.isObserver || ((UserVariable)sender.GetVariable("us")).GetSFSObjectValue().GetBool("isLeft") == false)
+            {
+                DroneModelManager.instance.SetScreen2Part(part);
+            }
+            else
+            {
+                DroneModelManager.instance.SetScreen1Part(part);
+            }
+        }
     }
     /// <summary>
     /// Dissconnected from server
@@ -1845,6 +1858,11 @@ public class SmartfoxManager : MonoBehaviour
                 onBasestationLocal(current_longitude, current_latitude, current_altitude,roomID);
             }
             altitudeUpdateEvent(current_altitude, roomID);
+            if (DroneUIManager.instance != null)
+            {
+                DroneUIManager.instance.UpdateDronePosition((float)data.GetDouble("x"), (float)data.GetDouble("y"));
+                DroneUIManager.instance.UpdateCurrentAltitude(current_altitude);
+            }
             if (!GameStateManager.IsRobot && onDroneAltitude != null)
            {
                 onDroneAltitude((float)current_altitude);
@@ -1878,6 +1896,10 @@ public class SmartfoxManager : MonoBehaviour
                 onDroneCommandLocal(distaWithBasestation,roomId);
             }
             speedUpdateEvent((int)distaWithBasestation, roomId);
+            if (DroneUIManager.instance != null)
+            {
+                DroneUIManager.instance.UpdateCurrentSpeed((float)data.GetDouble("speed"));
+            }
         }
         if (cmd == "timer")
         {
@@ -2361,6 +2383,10 @@ public class SmartfoxManager : MonoBehaviour
         {
             ARMarkerManager.Instance.AddPlayerMarker(evt);
         }
+        else if (message == "t1" && DroneSoundManager.instace != null)
+        {
+            DroneSoundManager.instace.PlayLifeLog(message);
+        }
         if (sender.IsItMe && !GameManager.isReplay)
         {
             return;
@@ -2721,6 +2747,15 @@ public class SmartfoxManager : MonoBehaviour
         {
             var data = (SFSObject)evt.Params["data"];
             ButtonManager.instance.OnButtonNotify(data.GetInt("id"), data.GetInt("op"));
+            return;
+        }
+        if (message == "rpy")
+        {
+            ISFSObject data = (SFSObject)evt.Params["data"];
+            if (DroneUIManager.instance != null)
+            {
+                DroneUIManager.instance.UpdateRollPitch((float)data.GetDouble("pitch") * Mathf.Rad2Deg, (float)data.GetDouble("roll") * Mathf.Rad2Deg, (float)data.GetDouble("yaw") * Mathf.Rad2Deg);
+            }
             return;
         }
         if (message == "fc")

@@ -385,6 +385,30 @@ public class JobsCDEButtonTests : JobsCDETest
     }
 }
 
+/// <summary>C7: the other seat chooses what this cockpit's second screen shows.</summary>
+public class JobsCDEScreenPartTests : JobsCDETest
+{
+    [Fact]
+    public void TheOtherSeatsVideoPartSwitchesTheSecondScreenBetweenVideoAndComments()
+    {
+        SignInWithDrone();
+        var models = Held<DroneModelManager>("DroneModels");
+        models.screen2Trans = Child("Screen2", models.transform).transform;
+        models.screen2Trans.gameObject.AddComponent<MeshRenderer>();
+        Wake(Wire(models));
+
+        drone.Send(new PrivateMessageRequest("video:1", SmartfoxManager.instance.sfs.MySelf.Id));
+        Engine.Frames(2);
+        Assert.False(models.screen2Trans.gameObject.activeSelf);
+        Assert.True(models.liveCommnentsLeft.activeSelf);
+
+        drone.Send(new PrivateMessageRequest("video:0", SmartfoxManager.instance.sfs.MySelf.Id));
+        Engine.Frames(2);
+        Assert.True(models.screen2Trans.gameObject.activeSelf);
+        Assert.False(models.liveCommnentsLeft.activeSelf);
+    }
+}
+
 /// <summary>C12: parts of the cockpit that a game mode does not use.</summary>
 public class JobsCDEGameModeTests : JobsCDETest
 {
@@ -742,9 +766,9 @@ public class JobsCDETitleTests : JobsCDETest
 public class JobsCDELadderTests : JobsCDETest
 {
     [Fact]
-    public void TheRadarAndAltitudeButtonsChangeTheScales()
+    public void TheRadarAndAltitudeButtonsChangeTheScalesAndTheDronesTelemetryMovesTheInstruments()
     {
-        SignIn();
+        SignInWithDrone();
         var hud = Held<DroneUIManager>("DroneUI");
         var radar = Held<RadarDisplay>("Radar", hud.transform);
         radar.rightValues = Enumerable.Range(0, 4).Select(i => (TMP_Text)AddUI<TextMeshProUGUI>("Right" + i, radar.transform)).ToArray();
@@ -758,12 +782,16 @@ public class JobsCDELadderTests : JobsCDETest
             item.AddComponent<LaderItem>();
         }
         ladder.m_ValueText = AddUI<TextMeshProUGUI>("AltitudeValue", ladder.transform);
+        var speed = Held<Lader>("SpeedLadder", hud.transform);
+        speed.m_ValueText = AddUI<TextMeshProUGUI>("SpeedValue", speed.transform);
         hud.radarDiplay = radar;
         hud.altitudeLader = ladder;
+        hud.speedLader = speed;
         Wire(hud);
         var distButton = Button("DistMode", hud.transform, hud, nameof(DroneUIManager.SwitchDistMode));
         var altButton = Button("AltMode", hud.transform, hud, nameof(DroneUIManager.SwitchAltMode));
         Wake(ladder);
+        Wake(speed);
         Wake(radar);
         Wake(hud);
         Engine.Frame();
@@ -778,6 +806,17 @@ public class JobsCDELadderTests : JobsCDETest
 
         distButton.Click();
         Assert.Equal(new[] { "5", "10", "15", "20" }, radar.rightValues.Select(t => t.text));
+
+        // The drone's telemetry: 30 m out on the radar (zoomed out to 25 per step), 30.48 m up, 7.5 speed, yawed 90 degrees.
+        Ext("xy", Obj(("lng", 0.005), ("lat", 0.005), ("alt", 30.48), ("rId", 1), ("x", 30.0), ("y", 0.0)));
+        Ext("s_xyz", Obj(("sD", 12.0), ("speed", 7.5)));
+        Say("rpy", Obj(("pitch", 0.0), ("roll", 0.0), ("yaw", Math.PI / 2)));
+        Engine.Seconds(1);
+        Assert.Equal(new[] { "25", "50", "75", "100" }, radar.rightValues.Select(t => t.text));
+        Assert.Equal(0.6f, hud.radarDroneTrans.localPosition.x, 2);
+        Assert.Equal(100f, ladder.targetValue, 1);
+        Assert.Equal("7", speed.m_ValueText.text);
+        Assert.Equal(270f, hud.yawTrans.localEulerAngles.z, 0);
     }
 }
 
@@ -808,6 +847,14 @@ public class JobsCDESoundTests : JobsCDETest
 
         Say("multi", Obj(("yaw", 0), ("roll", 0), ("pitch", 0), ("gaz", -60), ("ut", (int)CrewRole.PILOT)));
         Assert.Equal("move_upClip", SoundManager.instance.efxSource.clip.name);
+        Engine.Seconds(0.5f);
+        Assert.All(rotors, r => Assert.True(r.pitch > idlePitch + 0.1f, "rotor pitch " + r.pitch));
+
+        // The rotors settle; the take-off command spins them up with the take-off sound.
+        Engine.Seconds(3);
+        Assert.All(rotors, r => Assert.True(r.pitch < idlePitch + 0.1f, "rotor pitch " + r.pitch));
+        Say("t1");
+        Assert.Equal("takeoffClip", SoundManager.instance.efxSource.clip.name);
         Engine.Seconds(0.5f);
         Assert.All(rotors, r => Assert.True(r.pitch > idlePitch + 0.1f, "rotor pitch " + r.pitch));
     }
