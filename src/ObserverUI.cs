@@ -78,6 +78,9 @@ public class ObserverUI : MonoBehaviour
 
     void Start()
     {
+        SmartfoxManager.instance.onTimerUpdation += UpdateMissionTime;
+        SmartfoxManager.instance.onStopTime += OnStopTimeCallback;
+        SmartfoxManager.onBasestationCommand += OnHeadsetTrackingEvent;
     }
 
     public void OnMapClicked()
@@ -92,9 +95,10 @@ public class ObserverUI : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Unsubscribes from a handler that this class never subscribes to itself, and it needs the
-        // SmartfoxManager instance to exist.
+        // It needs the SmartfoxManager instance to exist.
         SmartfoxManager.instance.onTimerUpdation -= UpdateMissionTime;
+        SmartfoxManager.instance.onStopTime -= OnStopTimeCallback;
+        SmartfoxManager.onBasestationCommand -= OnHeadsetTrackingEvent;
     }
 
     public void OnStopTimeCallback(ISFSObject data)

@@ -59,6 +59,7 @@ public class SmartfoxManager : MonoBehaviour
     public event SFSDelegate onfilterEvent;
     public event SFSDelegate ontourcocktimer;
     public event SFSDelegate onVoteEnded;
+    public event SFSDelegate onStopTime;
     public static event SFSDelegate onChangeMapSize;
 
     public event DroneDelegate onSendNext;
@@ -1824,6 +1825,7 @@ public class SmartfoxManager : MonoBehaviour
             Debug.Log("AUDFB facebook");
             SFSObject data = (SFSObject)evt.Params["params"];
             onfilterEvent?.Invoke(data);
+            onVoteEnded?.Invoke(data);
         }
         else if (cmd == "tourcocktimer")
         {
@@ -2230,6 +2232,7 @@ public class SmartfoxManager : MonoBehaviour
         var data = (SFSObject)evt.Params["data"];
         var status = data.GetInt("status");
         RacingController.instance?.OnAddMissionComplete(data);
+        onStopTime?.Invoke(data);
         User finisher = (User)evt.Params["sender"];
         SoMissionFinish(finisher.Id, getUserName(finisher.Id), data.ContainsKey("missionTime") ? data.GetInt("missionTime") : 0, status);
         if(GameManager.isReplay)
