@@ -30,6 +30,7 @@ public class MouseIcons : MonoBehaviour
     void Start()
     {
         SmartfoxManager.instance.onMouse += SpawnUIMouseIcon;
+        SmartfoxManager.instance.onCrosshair2d += UpdateCrosshair;
         UnityEngine.Cursor.visible = false;
         VRDraggable.DraggingChanged += ActivatePointerPanel;
     }
