@@ -2755,9 +2755,16 @@ public class SmartfoxManager : MonoBehaviour
         if (message == "rpy")
         {
             ISFSObject data = (SFSObject)evt.Params["data"];
+            float pitch = (float)data.GetDouble("pitch") * Mathf.Rad2Deg;
+            float roll = (float)data.GetDouble("roll") * Mathf.Rad2Deg;
+            float yaw = (float)data.GetDouble("yaw") * Mathf.Rad2Deg;
             if (DroneUIManager.instance != null)
             {
-                DroneUIManager.instance.UpdateRollPitch((float)data.GetDouble("pitch") * Mathf.Rad2Deg, (float)data.GetDouble("roll") * Mathf.Rad2Deg, (float)data.GetDouble("yaw") * Mathf.Rad2Deg);
+                DroneUIManager.instance.UpdateRollPitch(pitch, roll, yaw);
+            }
+            if (onDroneRotation != null)
+            {
+                onDroneRotation(pitch, yaw, roll);
             }
             return;
         }

@@ -76,7 +76,12 @@ public class WebRTCPlayer : MonoBehaviour {
                 continue;
             initialScales[i] = m_TargetMaterial[i].transform.localScale;
         }
+        VideoReload.OnReloadVideo += ResetWatch;
+    }
 
+    private void OnDestroy()
+    {
+        VideoReload.OnReloadVideo -= ResetWatch;
     }
 
     private void Update()
