@@ -99,6 +99,7 @@ namespace Network
                 {
                     RemoteObjectEvents.RaiseJointUpdate("rightArm", null);
                 }
+                ConfigReceived(dtmp);
             }
             
             if (objRes.ContainsKey("robotState"))
