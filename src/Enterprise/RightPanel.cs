@@ -26,6 +26,12 @@ namespace Enterprise
         ToggleButton photoMultiButton;
         TMP_Text distanceMText;
         TMP_Text mediaCountText;
+
+        void Start()
+        {
+            Load();
+        }
+
         /// <summary>
         /// Looks up each child by name and skips any that is missing. It subscribes to the server
         /// events once at the end, and OnDestroy removes exactly the same set.
