@@ -43,7 +43,7 @@ public class PlayData : MonoBehaviour
          if (playTime  > data.dronePositions[positionDataPoint].time)
          {
             Vector3 pos = data.dronePositions[positionDataPoint].pos;
-            SmartfoxManager.instance.SetBasestationPosition(pos, GameManager.GS_room_Id);
+            SmartfoxManager.instance.SendUtfCommand(pos);
             positionDataPoint++;
          }
         
@@ -54,7 +54,7 @@ public class PlayData : MonoBehaviour
          if (playTime  > data.droneRotations[rotDataPoint].time)
          {
             Vector3 rot =  data.droneRotations[rotDataPoint].pos;
-            SmartfoxManager.instance.SetBasestationRotation(rot);
+            SmartfoxManager.instance.SendRotUtfCommand(rot);
             rotDataPoint++;
          }
          

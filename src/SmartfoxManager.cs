@@ -3038,6 +3038,29 @@ public class SmartfoxManager : MonoBehaviour
         sfs.Send(new PrivateMessageRequest("audiop", recipientId, d));
     }
 
+    /// <summary>
+    /// Sends a recorded position (longitude, latitude, altitude in feet) to the room as the drone's "xy", in metres.
+    /// </summary>
+    public void SendUtfCommand(Vector3 position)
+    {
+        ISFSObject data = new SFSObject();
+        data.PutDouble("lng", position.x);
+        data.PutDouble("lat", position.y);
+        data.PutDouble("alt", position.z / 3.28084f);
+        data.PutInt("rId", GameManager.GS_room_Id);
+        sendExtensionCommand("xy", data, false);
+    }
+    /// <summary>
+    /// Sends a recorded rotation (tilt, heading, roll) to the room as the drone's "pt_cur".
+    /// </summary>
+    public void SendRotUtfCommand(Vector3 rotation)
+    {
+        ISFSObject data = new SFSObject();
+        data.PutDouble("t", rotation.x);
+        data.PutDouble("p", rotation.y);
+        data.PutDouble("r", rotation.z);
+        sendCommand("pt_cur", data);
+    }
     public void SetBasestationPosition(Vector3 position, int roomId)
     {
         if (onBasestationLocal != null)
