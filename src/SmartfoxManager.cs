@@ -59,6 +59,7 @@ public class SmartfoxManager : MonoBehaviour
     public event SFSDelegate onfilterEvent;
     public event SFSDelegate ontourcocktimer;
     public event SFSDelegate onVoteEnded;
+    public event SFSDelegate onStopTime;
     public static event SFSDelegate onChangeMapSize;
 
     public event DroneDelegate onSendNext;
@@ -1290,6 +1291,19 @@ public class SmartfoxManager : MonoBehaviour
     }
     void HandlePublicMessage(User sender, String text)
     {
+        if (text.StartsWith("video"))
+        {
+            int part = 0;
+            Int32.TryParse(text.Split(':')[1], out part);
+            if (!GameManager.isObserver || ((UserVariable)sender.GetVariable("us")).GetSFSObjectValue().GetBool("isLeft") == false)
+            {
+                DroneModelManager.instance.SetScreen2Part(part);
+            }
+            else
+            {
+                DroneModelManager.instance.SetScreen1Part(part);
+            }
+        }
     }
     /// <summary>
     /// Dissconnected from server
@@ -1811,6 +1825,7 @@ public class SmartfoxManager : MonoBehaviour
             Debug.Log("AUDFB facebook");
             SFSObject data = (SFSObject)evt.Params["params"];
             onfilterEvent?.Invoke(data);
+            onVoteEnded?.Invoke(data);
         }
         else if (cmd == "tourcocktimer")
         {
@@ -1845,6 +1860,11 @@ public class SmartfoxManager : MonoBehaviour
                 onBasestationLocal(current_longitude, current_latitude, current_altitude,roomID);
             }
             altitudeUpdateEvent(current_altitude, roomID);
+            if (DroneUIManager.instance != null)
+            {
+                DroneUIManager.instance.UpdateDronePosition((float)data.GetDouble("x"), (float)data.GetDouble("y"));
+                DroneUIManager.instance.UpdateCurrentAltitude(current_altitude);
+            }
             if (!GameStateManager.IsRobot && onDroneAltitude != null)
            {
                 onDroneAltitude((float)current_altitude);
@@ -1878,6 +1898,10 @@ public class SmartfoxManager : MonoBehaviour
                 onDroneCommandLocal(distaWithBasestation,roomId);
             }
             speedUpdateEvent((int)distaWithBasestation, roomId);
+            if (DroneUIManager.instance != null)
+            {
+                DroneUIManager.instance.UpdateCurrentSpeed((float)data.GetDouble("speed"));
+            }
         }
         if (cmd == "timer")
         {
@@ -2208,6 +2232,7 @@ public class SmartfoxManager : MonoBehaviour
         var data = (SFSObject)evt.Params["data"];
         var status = data.GetInt("status");
         RacingController.instance?.OnAddMissionComplete(data);
+        onStopTime?.Invoke(data);
         User finisher = (User)evt.Params["sender"];
         SoMissionFinish(finisher.Id, getUserName(finisher.Id), data.ContainsKey("missionTime") ? data.GetInt("missionTime") : 0, status);
         if(GameManager.isReplay)
@@ -2360,6 +2385,10 @@ public class SmartfoxManager : MonoBehaviour
         else if (message == "gps_lla" || message == "gps_lla_hh")
         {
             ARMarkerManager.Instance.AddPlayerMarker(evt);
+        }
+        else if (message == "t1" && DroneSoundManager.instace != null)
+        {
+            DroneSoundManager.instace.PlayLifeLog(message);
         }
         if (sender.IsItMe && !GameManager.isReplay)
         {
@@ -2723,6 +2752,22 @@ public class SmartfoxManager : MonoBehaviour
             ButtonManager.instance.OnButtonNotify(data.GetInt("id"), data.GetInt("op"));
             return;
         }
+        if (message == "rpy")
+        {
+            ISFSObject data = (SFSObject)evt.Params["data"];
+            float pitch = (float)data.GetDouble("pitch") * Mathf.Rad2Deg;
+            float roll = (float)data.GetDouble("roll") * Mathf.Rad2Deg;
+            float yaw = (float)data.GetDouble("yaw") * Mathf.Rad2Deg;
+            if (DroneUIManager.instance != null)
+            {
+                DroneUIManager.instance.UpdateRollPitch(pitch, roll, yaw);
+            }
+            if (onDroneRotation != null)
+            {
+                onDroneRotation(pitch, yaw, roll);
+            }
+            return;
+        }
         if (message == "fc")
         {
             if (DroneModelManager.instance != null)
@@ -2993,6 +3038,29 @@ public class SmartfoxManager : MonoBehaviour
         sfs.Send(new PrivateMessageRequest("audiop", recipientId, d));
     }
 
+    /// <summary>
+    /// Sends a recorded position (longitude, latitude, altitude in feet) to the room as the drone's "xy", in metres.
+    /// </summary>
+    public void SendUtfCommand(Vector3 position)
+    {
+        ISFSObject data = new SFSObject();
+        data.PutDouble("lng", position.x);
+        data.PutDouble("lat", position.y);
+        data.PutDouble("alt", position.z / 3.28084f);
+        data.PutInt("rId", GameManager.GS_room_Id);
+        sendExtensionCommand("xy", data, false);
+    }
+    /// <summary>
+    /// Sends a recorded rotation (tilt, heading, roll) to the room as the drone's "pt_cur".
+    /// </summary>
+    public void SendRotUtfCommand(Vector3 rotation)
+    {
+        ISFSObject data = new SFSObject();
+        data.PutDouble("t", rotation.x);
+        data.PutDouble("p", rotation.y);
+        data.PutDouble("r", rotation.z);
+        sendCommand("pt_cur", data);
+    }
     public void SetBasestationPosition(Vector3 position, int roomId)
     {
         if (onBasestationLocal != null)
