@@ -165,7 +165,7 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
         // The bandwidth test asked the private server for the asset; the stand-in has no image to give: download failed.
         Assert.True(Engine.RunUntil(() => check.bandwidthCheckImage.color != check.gray));
         Assert.Equal(check.red, check.bandwidthCheckImage.color);
-        Assert.Equal(3, PlayerPrefs.GetInt("videoQuality", -1));
+        Assert.Equal(3, PlayerPrefs.GetInt("VideoQuality", -1));
         Assert.False(check.bandwidthLoading.activeSelf);
 
         Find<Button>("Done").Click();
