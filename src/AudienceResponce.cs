@@ -53,7 +53,7 @@ public class AudienceResponce : MonoBehaviour
     {
         timerObject.SetActive(true);
         // This starts from the configured response time; server ticks then overwrite the value.
-        countDown = GameManager.AssessmentResonceTime;
+        countDown = GameManager.audienceTimeCountDown;
         timerText.text = ((int)countDown).ToString();
         playButton.SetActive(false);
         audiencePercent.SetActive(false);

@@ -57,7 +57,7 @@ public class DeviceCameraSettings : MonoBehaviour
         // The first child is taken as the settings menu, so it must stay first in the hierarchy.
         settingsMenu  = transform.GetChild(0).gameObject;
 
-        if (GameManager.isFreelyFloats == true)
+        if (GameManager.isObserver == true)
         {
             settingsButtonObject.SetActive(false);
         }

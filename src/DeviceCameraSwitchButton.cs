@@ -23,7 +23,7 @@ public class DeviceCameraSwitchButton : MonoBehaviour, ISelectHandler, IDeselect
     private void Awake()
     {
         image = GetComponent<Image>();
-        if (GameManager.isFreelyFloats == true)
+        if (GameManager.isObserver == true)
         {
             gameObject.SetActive(false); // disable this for observer view
         }

@@ -365,11 +365,9 @@ public partial class GameManager
     public static int maxMarkerCount;
     public static int menuListViewCount;
     public static bool IsApplicationRunning = true;
-    public static string apiParameters = "";
     public static float allUpdateDelay = 1f;
     public static int selectedDrone;
     public static bool networkState;
-    public static bool isFreelyFloats;
     public static bool isForeground;
     public static float hapticManagerTimeOut;
     public static float VERTICLE;
@@ -387,7 +385,6 @@ public partial class GameManager
     public static bool isMirror;
     public static bool useJalneliaVideo;
     public static float miniDelayTime;
-    public static float AssessmentResonceTime;
     public static bool isUserDrone;
     public static bool isFlightScene;
     public static bool enableGamePlay;

@@ -201,8 +201,6 @@ public class GameStateManager : MonoBehaviour
     public static bool isResource;
     public static bool isVlog;
     public static bool isRestrictedMovement;
-    public static bool isSupportObserver;
-    public static bool isSupportTeacher;
     /// <summary>
     /// When true, a reset of the connection also starts a fresh DroneMissionState.
     /// </summary>

@@ -18,6 +18,8 @@ public class LoadingScreen : MonoBehaviour
     { 
         // The short wait lets this screen render before the synchronous load blocks.
         yield return new WaitForSeconds(0.1f);
+        // A headset (any XR type other than none and AR) runs in VR mode.
+        GameManager.isVRMode = XRManager.xrType != XRType.None && XRManager.xrType != XRType.AR;
         if(XRManager.xrType == XRType.AR)
         {
               // Any XR type other than AR loads the PC menu.

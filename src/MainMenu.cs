@@ -430,6 +430,15 @@ public class MainMenu : MonoBehaviour
             GameManager.isReplay = data["info"]["is_replay_room"].str == "1";
             Debug.Log("is replay room " + GameManager.isReplay.ToString());
         }
+        // The flight a replay room plays; a replay started from the menu has set it already.
+        if (data["info"].HasField("flightID"))
+        {
+            int.TryParse(data["info"]["flightID"].str, out GameManager.flightId);
+        }
+        if (data["info"].HasField("is_super_user"))
+        {
+            GameManager.isSuperUser = data["info"]["is_super_user"].str == "1";
+        }
         
         // These defaults come before the role switch, which may change them for each pilot type.
         GameManager.showGetHelp = true;

@@ -47,7 +47,7 @@ public class MediaPreviewControl : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        if (!GameStateManager.isSupportTeacher && !GameStateManager.isSupportObserver)
+        if (!GameManager.iAmLeft && !GameManager.isObserver)
         {
             gameObject.SetActive(false);
             return;

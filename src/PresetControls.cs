@@ -42,9 +42,9 @@ public class PresetControls : MonoBehaviour
         SmartfoxManager.instance.onPresetChange += OnPresetChanged;
         RalveLixInputManager.onChangePreset += onLeftControllerTriggerButtonPressed;
         
-        // The mission id is appended to the shared API parameters, so GameManager.selectedMission
+        // The mission id is appended to the session code, so GameManager.selectedMission
         // must be set before this object starts.
-        StartCoroutine(GetMisstion(GameManager.GetApiUrl("Presets", GameManager.apiParameters + "&missionId=" + GameManager.selectedMission.missionId.ToString())));
+        StartCoroutine(GetMisstion(GameManager.GetApiUrl("Presets", GameManager.currentPasscode + "&missionId=" + GameManager.selectedMission.missionId.ToString())));
         p1Rect.GetComponent<Button>().onClick.AddListener(OnPreset1Clicked);
         p2Rect.GetComponent<Button>().onClick.AddListener(OnPreset2Clicked);
         p3Rect.GetComponent<Button>().onClick.AddListener(OnPreset3Clicked);

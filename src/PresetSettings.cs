@@ -133,7 +133,7 @@ public class PresetSettings : MonoBehaviour
         // values stay at zero while defaults still load.
         if(!GameManager.isInDemoMode && !GameManager.isObserver)
         {
-            StartCoroutine(GetPresets(GameManager.GetApiUrl("Presets", GameManager.apiParameters + "&missionId=" + GameManager.selectedMission.missionId.ToString())));
+            StartCoroutine(GetPresets(GameManager.GetApiUrl("Presets", GameManager.currentPasscode + "&missionId=" + GameManager.selectedMission.missionId.ToString())));
         }
         StartCoroutine(GetDefaultPresets(GameManager.GetApiUrl("PresetsDefaults", "")));
 

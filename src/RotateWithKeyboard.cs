@@ -3,7 +3,7 @@ using ixdebex_connect.Communication.Models.VR.Config;
 using UnityEngine;
 
 /// <summary>
-/// Rotates the camera with the mouse, only in mode and for public observers or jackpot. Right-drag
+/// Rotates the camera with the mouse, only in the observer view and for public observers or jackpot. Right-drag
 /// gives a smoothed look, and left-drag orbits the target.
 /// </summary>
 public class RotateWithKeyboard : MonoBehaviour
@@ -33,7 +33,7 @@ public class RotateWithKeyboard : MonoBehaviour
     /// </summary>
     void RotateControls()
     {
-        if (GameManager.isFreelyFloats)
+        if (GameManager.isObserver)
         {
 
             if (GameManager.playerType == CrewRole.PUBLIC_OBSERVER || GameManager.jackpot)
@@ -81,7 +81,7 @@ public class RotateWithKeyboard : MonoBehaviour
     }
     void LateUpdate()
     {
-        if (GameManager.isFreelyFloats)
+        if (GameManager.isObserver)
         {
             if (GameManager.playerType == CrewRole.PUBLIC_OBSERVER || GameManager.jackpot)
             {
