@@ -9,5 +9,6 @@ public class AvatarBase : MonoBehaviour
     private void Awake()
     {
         Instance = this;
+        PerformenceTest.avatarsBase = gameObject;
     }
 }

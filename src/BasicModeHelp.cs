@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shows its help screen once per helpId, on the first plain scan-mode start.
+/// Shows its help screen once per helpId, on the first plain start in the enterprise basic mode.
 /// </summary>
 public class BasicModeHelp : MonoBehaviour
 {
@@ -14,7 +14,7 @@ public class BasicModeHelp : MonoBehaviour
 
     void Start()
     {
-        if(!GameManager.isScanMode) {
+        if(!GameManager.isEnterpriseBasicMode) {
             return;
         }
 

@@ -110,7 +110,7 @@ public class CockpitLoader : MonoBehaviour
         // the switched player's.
         if (GroundCameraSwitchButton.isEnable)
         {
-            GameManager.videoMediaPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
+            webRTCPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
         } else
             groundCameraPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
     }
@@ -119,14 +119,14 @@ public class CockpitLoader : MonoBehaviour
     {
         if (groundCameraPlayer != null)
             groundCameraPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(true);
-        GameManager.videoMediaPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
+        webRTCPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
     }
 
     public void ShowSwitchedPlayer()
     {
         if (groundCameraPlayer != null)
             groundCameraPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(false);
-        GameManager.videoMediaPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(true);
+        webRTCPlayer.GetComponent<LiveVideoScreens>().cameraObject.SetActive(true);
     }
 
     /// <summary>
@@ -265,6 +265,7 @@ public class CockpitLoader : MonoBehaviour
         {
             pilotcockPit = Instantiate(screenFlat2dPrefab, new Vector3(0.354f, 0.165f, -0.197f), Quaternion.Euler(0, -180, 0));
         }
+        PerformenceTest.screenFlat = pilotcockPit;
         pilotcockPit.GetComponentInChildren<CockpitObjectLoader>().Load();
     }
 }

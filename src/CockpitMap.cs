@@ -13,6 +13,7 @@ public class CockpitMap : MonoBehaviour
     void Start()
     {
         cockpitmapRect = GetComponent<RectTransform>();
+        PerformenceTest.map = gameObject;
     }
 
     public void OnMapMaximize()

@@ -42,7 +42,7 @@ public class EffectManager : MonoBehaviour
 
             SmartfoxManager.instance.onTwitchPowerUp += OnPowerUp;
         }
-        
+        PerformenceTest.effectManger = gameObject;
     }
 
     void OnDestroy()

@@ -406,7 +406,6 @@ public partial class GameManager
     public static bool jcActive;
     public static bool userGameMode;
     public static bool jackpot;
-    public static bool isScanMode;
     public static bool editScan;
     public static bool copyScan;
     public static bool gimbalTour;

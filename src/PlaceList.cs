@@ -26,7 +26,7 @@ public class PlaceList : MonoBehaviour
        
 
         // Entries whose objectID is 0 get no list item.
-        var cities = GameManager.BuildingData["objects"];
+        var cities = GameManager.realMissionData["objects"];
 
         if (cities == null)
             return;

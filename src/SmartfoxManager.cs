@@ -741,6 +741,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             levelId = levelvar.GetIntValue();
         }
+        GameManager.isMissionOn = levelId > 0 && missionvar > 0;
         if(levelId >0 &&missionvar >0)
         {
             SFSObject sendObject = new SFSObject();

@@ -4,8 +4,12 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// Holds no behaviour of its own.
+/// The right cockpit panel; it registers itself for the performance toggles.
 /// </summary>
 public class UIRightPanel : MonoBehaviour
 {
+    void Start()
+    {
+        PerformenceTest.rightPanel = gameObject;
+    }
 }

@@ -61,10 +61,8 @@ public class WeaponSelection : MonoBehaviour
         if (missileIsLoading)
         {
             missileTimer += Time.deltaTime;
-            // Missile reload also uses flareLoadingTime, so both weapons reload over the same
-            // time.
-            missileSalvoSlider.value = missileTimer / ClientARObjectManager.instance.flareLoadingTime;
-            if (missileTimer >= ClientARObjectManager.instance.flareLoadingTime)
+            missileSalvoSlider.value = missileTimer / ClientARObjectManager.instance.missileLoadingTime;
+            if (missileTimer >= ClientARObjectManager.instance.missileLoadingTime)
             {
                 missileIsLoading = false;
                 // A finished reload refills to the full configured salvo, not an increment.

@@ -627,8 +627,8 @@ public class JobsFGRaceTests : JobsFGTest
         "{\"id\": 30, \"objectID\": 5, \"latitude\": \"50\", \"longitude\": \"10.001\", \"altitude\": \"0\", \"rotation\": \"0\", \"detection_distance\": \"150\", \"fire_rate\": \"2\"}]";
 
     const string WeaponSettings = "{\"info\": [" +
-        "{\"name\": \"Missile\", \"levels\": [{\"weapon_setting_id\": 1, \"weapons_id\": 2, \"levels_id\": 1, \"launch_force\": 40, \"lifetime_seconds\": 3, \"max_damage_points\": 30, \"initial_health_level_points\": 100, \"max_damage_distance\": 10, \"no_of_shots_per_salvo\": 3, \"salvo_loading_time\": 2, \"level_name\": 1, \"gravity_on_off\": 0, \"object_mass\": 1.5, \"drag_force\": 0.25}]}," +
-        "{\"name\": \"Flare\", \"levels\": [{\"weapon_setting_id\": 2, \"weapons_id\": 3, \"levels_id\": 1, \"launch_force\": 20, \"lifetime_seconds\": 2, \"max_damage_points\": 0, \"initial_health_level_points\": 100, \"max_damage_distance\": 0, \"no_of_shots_per_salvo\": 2, \"salvo_loading_time\": 2, \"level_name\": 1, \"gravity_on_off\": 1, \"object_mass\": 0.5, \"drag_force\": 0.5}]}," +
+        "{\"name\": \"Missile\", \"levels\": [{\"weapon_setting_id\": 1, \"weapons_id\": 2, \"levels_id\": 1, \"launch_force\": 40, \"lifetime_seconds\": 3, \"max_damage_points\": 30, \"initial_health_level_points\": 100, \"max_damage_distance\": 10, \"no_of_shots_per_salvo\": 3, \"salvo_loading_time\": 3, \"level_name\": 1, \"gravity_on_off\": 0, \"object_mass\": 1.5, \"drag_force\": 0.25}]}," +
+        "{\"name\": \"Flare\", \"levels\": [{\"weapon_setting_id\": 2, \"weapons_id\": 3, \"levels_id\": 1, \"launch_force\": 20, \"lifetime_seconds\": 2, \"max_damage_points\": 0, \"initial_health_level_points\": 100, \"max_damage_distance\": 0, \"no_of_shots_per_salvo\": 2, \"salvo_loading_time\": 1, \"level_name\": 1, \"gravity_on_off\": 1, \"object_mass\": 0.5, \"drag_force\": 0.5}]}," +
         "{\"name\": \"Lazer\", \"levels\": [{\"weapon_setting_id\": 3, \"weapons_id\": 1, \"levels_id\": 1, \"launch_force\": 90, \"lifetime_seconds\": 1, \"max_damage_points\": 5, \"initial_health_level_points\": 100, \"max_damage_distance\": 50, \"no_of_shots_per_salvo\": 0, \"salvo_loading_time\": 0, \"level_name\": 1, \"gravity_on_off\": 0, \"object_mass\": 0.1, \"drag_force\": 0}]}]}";
 
     static readonly Color[] Bands = Enumerable.Range(0, 10).Select(i => new Color(i / 10f, 0, 0)).ToArray();
@@ -1022,7 +1022,7 @@ public class JobsFGRaceTests : JobsFGTest
         Add<ShootTargets>("ShootTargets").Set("bulletPrefab", Missile("Missile")).Set("flarePrefab", Missile("Flare")).Set("lazer", Missile("Laser")).Fill();
         var pad = Add<RalveLixInputManager>("Gamepad");
         TakeOff();
-        Engine.Seconds(2.1f);
+        Engine.Seconds(3.1f);
         Assert.Equal("3", ((Text)w.Get("missileSalvoText")).text);
         void Press() { pad.input.Drone.ButtonEight.Set(1f); pad.input.Drone.ButtonEight.Set(0f); Engine.Frames(2); }
 
@@ -1043,7 +1043,9 @@ public class JobsFGRaceTests : JobsFGTest
         heard.Clear();
         Press();
         Assert.Null(Heard("shoot"));
-        Engine.Seconds(2.1f);
+        Engine.Seconds(1.1f);
+        Assert.Equal("0", ((Text)w.Get("missileSalvoText")).text);
+        Engine.Seconds(2f);
         Assert.Equal("3", ((Text)w.Get("missileSalvoText")).text);
     }
 
@@ -1055,7 +1057,7 @@ public class JobsFGRaceTests : JobsFGTest
         Add<CockpitController>("CockpitController").Fill();
         Add<ShootTargets>("ShootTargets").Set("bulletPrefab", Missile("Missile")).Fill();
         var pad = Add<RalveLixInputManager>("Gamepad");
-        Engine.Seconds(2.1f);
+        Engine.Seconds(3.1f);
 
         pad.input.Drone.ButtonEight.Set(1f);
         Engine.Frames(2);
@@ -1087,7 +1089,7 @@ public class JobsFGRaceTests : JobsFGTest
     public void AnotherRacerAppearsWithTheirNameAndPassingRanksThemAhead()
     {
         Race();
-        GameManager.isMissionOn = true;
+        peer.Send(new SetRoomVariablesRequest(new RoomVariable[] { new SFSRoomVariable("missionId", 1), new SFSRoomVariable("levelId", 1) }));
         var banner = Banner();
         var place = Ui<Text>("Place", Find<Canvas>().transform);
         place.gameObject.AddComponent<PositionUI>().positionText = place;
@@ -1330,7 +1332,6 @@ public class JobsFGTourTests : JobsFGTest
         var row = Prefab("PlaceRow", typeof(Image), typeof(Button), typeof(PlaceListItem));
         row.GetComponent<PlaceListItem>().Set("selectSprite", picked);
         ((GameObject)Find<MissionMenu>().Get("placeListObject")).GetComponent<PlaceList>().Set("placeListItemPrefab", row);
-        GameManager.BuildingData = GameManager.realMissionData;
         Peer();
     }
 

@@ -62,6 +62,7 @@ namespace TwitchChat
         {
             TSfsManager.OnTextChat += OnChatRobotMessage;
             CockpitChangeButton.CockpitModeChange += OnCockpitPanelChange;
+            PerformenceTest.twitchPanel = gameObject;
         }
 
         private void OnDestroy()
