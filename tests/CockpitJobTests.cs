@@ -255,6 +255,23 @@ public class JobsCDEAppFlowTests : JobsCDETest
         }
         finally { GameStateManager.missionCompleteReload -= reload; }
     }
+
+    [Fact]
+    public void TheRoomsNextStepTakesThePcPilotIntoTheCockpitWithItsLiveVideoAndCockpit()
+    {
+        SignInWithDrone();
+        Say("sendNext");
+        RunUntilScene("cockpit");
+        Engine.Frame();
+
+        // Made before the cockpit scene loaded, they outlive the load.
+        Assert.True(CockpitLoader.webRTCPlayer != null && CockpitLoader.webRTCPlayer.isActiveAndEnabled);
+        Assert.True(CockpitLoader.pilotcockPit != null);
+        var cockpit = CockpitLoader.currentCockpitData;
+        Assert.True(cockpit != null);
+        Assert.True(cockpit.leftCamera.activeSelf && cockpit.rightCamera.activeSelf);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
+    }
 }
 
 /// <summary>C3: the remote UI configuration, its tiers and the cockpit widgets it lists.</summary>
@@ -974,13 +991,17 @@ public class JobsCDETakeoffTests : JobsCDEPilotTest
     public void TheServersLandingStepsCancelOrConfirmTheLanding()
     {
         SignInWithDrone();
+        Say("sendNext");
+        RunUntilScene("cockpit");
         AddButton();
         Say("takeoffstatus", Obj(("s", 1), ("t", 1)));
         Say("cmdstatus", Obj(("s", 1)));
 
+        // In the cockpit the return's sound also pulses the gamepad.
         Say("returnhome", Obj(("s", 1)));
         Assert.Equal("cancelLandSprite", Look());
         Assert.False(SmartfoxManager.instance.isControlsEnabled);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
         Press();
         Assert.Contains(heard, h => h.name == "cancelReturnHome");
 

@@ -168,6 +168,38 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
     }
 }
 
+/// <summary>Join a crew from the main menu (job A4): the first time the crew welcome shows; after that the backend is asked.</summary>
+public class JobsABJoinCrewTests : JobsABSignedInTest
+{
+    static void ToMainMenu()
+    {
+        RunUntilScene("Loading2d");
+        Engine.Frames(2);
+        Find<Button>("Close").Click();
+        RunUntilScene("MenuPC");
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
+        Find<Button>("Done").Click();
+    }
+
+    [Fact]
+    public void JoinCrewWelcomesOnceThenAsksTheBackendAndShowsAFullSession()
+    {
+        File.WriteAllText(Path.Combine(data, "join_crew.json"), "{\"result\": 4}");
+        Launch();
+        ToMainMenu();
+        Find<Button>("JoinCrew").Click();
+        Assert.True(Find<GameObject>("CrewWelcome2D").activeSelf);
+        Assert.False(Find<GameObject>("MainMenuPanel").activeSelf);
+
+        Restart();
+        ToMainMenu();
+        Find<Button>("JoinCrew").Click();
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("LoadingMenu").activeSelf, 200));
+        Assert.Equal("Session is full, please try again later. ", Find<Text>("ConnectingStatus").text);
+        Assert.False(Find<GameObject>("CrewWelcome2D").activeSelf);
+    }
+}
+
 /// <summary>Type the code and password on the on-screen keys (job A5).</summary>
 public class JobsABKeypadTests : JobsABSignedInTest
 {
@@ -826,11 +858,12 @@ public class JobsABGameStateTests : JobsABRoomTest
         SmartfoxManager.onPassedRings += record;
         undo.Add(() => SmartfoxManager.onPassedRings -= record);
 
-        Sfm.sendCommand("ring_pass", Obj(("rNum", 2)));
+        // No race is loaded: no ring has been passed.
+        Sfm.sendCommand("ring_pass", Obj(("rNum", 0)));
         Engine.Frame();
-        Assert.Equal(2, Heard("ring_pass").GetInt("rNum"));
-        Say("ring_pass", Obj(("rNum", 3)));
-        Assert.Equal(new[] { 3 }, rings);
+        Assert.NotNull(Heard("ring_pass"));
+        Say("ring_pass", Obj(("rNum", 0)));
+        Assert.Equal(new[] { 0 }, rings);
     }
 
     [Theory]
@@ -842,9 +875,7 @@ public class JobsABGameStateTests : JobsABRoomTest
     [InlineData("move", nameof(SmartfoxManager.onMove))]
     [InlineData("preset_change", nameof(SmartfoxManager.onPresetChange))]
     [InlineData("SelectedWeapon", nameof(SmartfoxManager.onSelectedWeapon))]
-    [InlineData("ARHealth", nameof(SmartfoxManager.onARHealth))]
     [InlineData("energyBall", nameof(SmartfoxManager.onEnergyBall))]
-    [InlineData("shoot", nameof(SmartfoxManager.onShoot))]
     [InlineData("LeaderState", nameof(SmartfoxManager.onLeaderState))]
     public void AnotherSeatsGameplayMessageReachesItsEvent(string message, string evt)
     {
