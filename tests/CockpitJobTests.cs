@@ -1391,6 +1391,27 @@ public class JobsCDEHelpTests : JobsCDETest
         Assert.False(panel.activeSelf);
         Assert.Equal(0, Heard("help").GetInt("active"));
     }
+
+    [Fact]
+    public void TheBasicModesHelpScreenShowsOnTheFirstStartInTheEnterpriseBasicMode()
+    {
+        EditData("checkpasscodewithpassword.json", "\"pilotType\": \"pilot\"", "\"Mode\": \"Enterprise\", \"enterprise_mode\": \"BASIC\", \"pilotType\": \"pilot\"");
+        ReachCodeEntry();
+        Submit("123456", "pw");
+        var menu = Find<MainMenu>();
+        Assert.True(Engine.RunUntil(() => menu.basicWelocme.activeSelf));
+        Button("Next", menu.basicWelocme.transform, menu, nameof(MainMenu.OnBasicNextClicked)).Click();
+        RunUntilScene("mission2d");
+        var help = Held<BasicModeHelp>("BasicModeHelp");
+        var screen = Child("HelpScreen", help.transform, false);
+        help.Set("helpId", "basicHelp").Set("helpScreen", screen);
+
+        Wake(help);
+        Engine.Frame();
+
+        Assert.True(screen.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("basicHelp"));
+    }
 }
 
 /// <summary>C11, C13: a confirmation popup for the scan button; the record button's toggle look.</summary>
