@@ -180,7 +180,7 @@ public class GameStateManager : MonoBehaviour
     }
 
     // Session flags that callers test; the sign-in and configuration of this edition set none of
-    // them, so they keep these values.
+    // them, so they keep these values, except droneConfig, set when the room carries extra_settings.
     public static bool IsQuest;
     public static bool IsBeThere;
     public static bool IsPerformanceTracking;

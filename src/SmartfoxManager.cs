@@ -528,6 +528,7 @@ public class SmartfoxManager : MonoBehaviour
         if (extra != null)
         {
             extraSettingsSFSO = extra.GetSFSObjectValue();
+            GameStateManager.droneConfig = true;
             onExtraSettings();
             Debug.Log("boundary_settings " + extraSettingsSFSO.ToJson());
         }
