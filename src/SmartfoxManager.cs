@@ -59,6 +59,7 @@ public class SmartfoxManager : MonoBehaviour
     public event SFSDelegate onfilterEvent;
     public event SFSDelegate ontourcocktimer;
     public event SFSDelegate onVoteEnded;
+    public event SFSDelegate onStopTime;
     public static event SFSDelegate onChangeMapSize;
 
     public event DroneDelegate onSendNext;
@@ -439,10 +440,10 @@ public class SmartfoxManager : MonoBehaviour
             observerVoiceChange();
         }
     }
-    public void SetPilotSettings()
+    public void SetPilotSettings(bool ov)
     {
         var sfsObject = new SFSObject();
-        sfsObject.PutBool("ov", observerVoice);
+        sfsObject.PutBool("ov", ov);
         var roomVar = new SFSRoomVariable("psettings", sfsObject);
         sfs.Send(new SetRoomVariablesRequest(new[] { roomVar }));
     }
@@ -1292,6 +1293,19 @@ public class SmartfoxManager : MonoBehaviour
     }
     void HandlePublicMessage(User sender, String text)
     {
+        if (text.StartsWith("video"))
+        {
+            int part = 0;
+            Int32.TryParse(text.Split(':')[1], out part);
+            if (!GameManager.isObserver || ((UserVariable)sender.GetVariable("us")).GetSFSObjectValue().GetBool("isLeft") == false)
+            {
+                DroneModelManager.instance.SetScreen2Part(part);
+            }
+            else
+            {
+                DroneModelManager.instance.SetScreen1Part(part);
+            }
+        }
     }
     /// <summary>
     /// Dissconnected from server
@@ -1813,6 +1827,7 @@ public class SmartfoxManager : MonoBehaviour
             Debug.Log("AUDFB facebook");
             SFSObject data = (SFSObject)evt.Params["params"];
             onfilterEvent?.Invoke(data);
+            onVoteEnded?.Invoke(data);
         }
         else if (cmd == "tourcocktimer")
         {
@@ -1847,6 +1862,11 @@ public class SmartfoxManager : MonoBehaviour
                 onBasestationLocal(current_longitude, current_latitude, current_altitude,roomID);
             }
             altitudeUpdateEvent(current_altitude, roomID);
+            if (DroneUIManager.instance != null)
+            {
+                DroneUIManager.instance.UpdateDronePosition((float)data.GetDouble("x"), (float)data.GetDouble("y"));
+                DroneUIManager.instance.UpdateCurrentAltitude(current_altitude);
+            }
             if (!GameStateManager.IsRobot && onDroneAltitude != null)
            {
                 onDroneAltitude((float)current_altitude);
@@ -1880,6 +1900,10 @@ public class SmartfoxManager : MonoBehaviour
                 onDroneCommandLocal(distaWithBasestation,roomId);
             }
             speedUpdateEvent((int)distaWithBasestation, roomId);
+            if (DroneUIManager.instance != null)
+            {
+                DroneUIManager.instance.UpdateCurrentSpeed((float)data.GetDouble("speed"));
+            }
         }
         if (cmd == "timer")
         {
@@ -2210,6 +2234,7 @@ public class SmartfoxManager : MonoBehaviour
         var data = (SFSObject)evt.Params["data"];
         var status = data.GetInt("status");
         RacingController.instance?.OnAddMissionComplete(data);
+        onStopTime?.Invoke(data);
         User finisher = (User)evt.Params["sender"];
         SoMissionFinish(finisher.Id, getUserName(finisher.Id), data.ContainsKey("missionTime") ? data.GetInt("missionTime") : 0, status);
         if(GameManager.isReplay)
@@ -2362,6 +2387,10 @@ public class SmartfoxManager : MonoBehaviour
         else if (message == "gps_lla" || message == "gps_lla_hh")
         {
             ARMarkerManager.Instance.AddPlayerMarker(evt);
+        }
+        else if (message == "t1" && DroneSoundManager.instace != null)
+        {
+            DroneSoundManager.instace.PlayLifeLog(message);
         }
         if (sender.IsItMe && !GameManager.isReplay)
         {
@@ -2725,6 +2754,22 @@ public class SmartfoxManager : MonoBehaviour
             ButtonManager.instance.OnButtonNotify(data.GetInt("id"), data.GetInt("op"));
             return;
         }
+        if (message == "rpy")
+        {
+            ISFSObject data = (SFSObject)evt.Params["data"];
+            float pitch = (float)data.GetDouble("pitch") * Mathf.Rad2Deg;
+            float roll = (float)data.GetDouble("roll") * Mathf.Rad2Deg;
+            float yaw = (float)data.GetDouble("yaw") * Mathf.Rad2Deg;
+            if (DroneUIManager.instance != null)
+            {
+                DroneUIManager.instance.UpdateRollPitch(pitch, roll, yaw);
+            }
+            if (onDroneRotation != null)
+            {
+                onDroneRotation(pitch, yaw, roll);
+            }
+            return;
+        }
         if (message == "fc")
         {
             if (DroneModelManager.instance != null)
@@ -2995,6 +3040,29 @@ public class SmartfoxManager : MonoBehaviour
         sfs.Send(new PrivateMessageRequest("audiop", recipientId, d));
     }
 
+    /// <summary>
+    /// Sends a recorded position (longitude, latitude, altitude in feet) to the room as the drone's "xy", in metres.
+    /// </summary>
+    public void SendUtfCommand(Vector3 position)
+    {
+        ISFSObject data = new SFSObject();
+        data.PutDouble("lng", position.x);
+        data.PutDouble("lat", position.y);
+        data.PutDouble("alt", position.z / 3.28084f);
+        data.PutInt("rId", GameManager.GS_room_Id);
+        sendExtensionCommand("xy", data, false);
+    }
+    /// <summary>
+    /// Sends a recorded rotation (tilt, heading, roll) to the room as the drone's "pt_cur".
+    /// </summary>
+    public void SendRotUtfCommand(Vector3 rotation)
+    {
+        ISFSObject data = new SFSObject();
+        data.PutDouble("t", rotation.x);
+        data.PutDouble("p", rotation.y);
+        data.PutDouble("r", rotation.z);
+        sendCommand("pt_cur", data);
+    }
     public void SetBasestationPosition(Vector3 position, int roomId)
     {
         if (onBasestationLocal != null)
