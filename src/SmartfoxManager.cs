@@ -529,6 +529,7 @@ public class SmartfoxManager : MonoBehaviour
         if (extra != null)
         {
             extraSettingsSFSO = extra.GetSFSObjectValue();
+            GameStateManager.droneConfig = true;
             onExtraSettings();
             Debug.Log("boundary_settings " + extraSettingsSFSO.ToJson());
         }
@@ -742,6 +743,7 @@ public class SmartfoxManager : MonoBehaviour
         {
             levelId = levelvar.GetIntValue();
         }
+        GameManager.isMissionOn = levelId > 0 && missionvar > 0;
         if(levelId >0 &&missionvar >0)
         {
             SFSObject sendObject = new SFSObject();
