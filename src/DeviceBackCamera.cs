@@ -2,7 +2,7 @@ using Mapbox.Json;
 using UnityEngine;
 
 /// <summary>
-/// Listens for the device camera switch; SetDeviceCam only logs the requested state.
+/// Listens for the device camera switch and shows the device camera or the drone's video.
 /// </summary>
 public class DeviceBackCamera : MonoBehaviour
 {
@@ -28,8 +28,14 @@ public class DeviceBackCamera : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// The device camera's output shows in place of the drone's video while it is on.
+    /// </summary>
     public void SetDeviceCam(bool enable)
     {
         Debug.Log("SetDeviceCam" + enable.ToString());
+        enableDeviceCamera = enable;
+        deviceCamOutput.SetActive(enable);
+        droneOutput.SetActive(!enable);
     }
 }

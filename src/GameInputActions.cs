@@ -3,8 +3,8 @@ using UnityEngine.InputSystem;
 
 /// <summary>
 /// The project's input actions, in the form Unity generates from the .inputactions asset: one
-/// "Drone" map with the gamepad's sticks, the D-pad left and the numbered buttons. Nothing is
-/// active until Enable is called.
+/// "Drone" map with the gamepad's sticks, the D-pad left, the numbered buttons and the buttons of
+/// the preset, exit-menu, map-size and mission-ready jobs. Nothing is active until Enable is called.
 /// </summary>
 public partial class @GameInputActions : IDisposable
 {
@@ -30,7 +30,15 @@ public partial class @GameInputActions : IDisposable
                 { ""name"": ""ButtonTwelve"" },
                 { ""name"": ""ButtonThirteen"" },
                 { ""name"": ""ButtonFourteen"" },
-                { ""name"": ""ButtonFifteen"" }
+                { ""name"": ""ButtonFifteen"" },
+                { ""name"": ""ButtonOne"" },
+                { ""name"": ""ButtonTwo"" },
+                { ""name"": ""ButtonThree"" },
+                { ""name"": ""ButtonFour"" },
+                { ""name"": ""ChangePreset"" },
+                { ""name"": ""TouchpadTap"" },
+                { ""name"": ""MapSizeToggle"" },
+                { ""name"": ""MissionReady"" }
             ]
         }
     ]
@@ -51,6 +59,14 @@ public partial class @GameInputActions : IDisposable
         m_Drone_ButtonThirteen = m_Drone.FindAction("ButtonThirteen", throwIfNotFound: true);
         m_Drone_ButtonFourteen = m_Drone.FindAction("ButtonFourteen", throwIfNotFound: true);
         m_Drone_ButtonFifteen = m_Drone.FindAction("ButtonFifteen", throwIfNotFound: true);
+        m_Drone_ButtonOne = m_Drone.FindAction("ButtonOne", throwIfNotFound: true);
+        m_Drone_ButtonTwo = m_Drone.FindAction("ButtonTwo", throwIfNotFound: true);
+        m_Drone_ButtonThree = m_Drone.FindAction("ButtonThree", throwIfNotFound: true);
+        m_Drone_ButtonFour = m_Drone.FindAction("ButtonFour", throwIfNotFound: true);
+        m_Drone_ChangePreset = m_Drone.FindAction("ChangePreset", throwIfNotFound: true);
+        m_Drone_TouchpadTap = m_Drone.FindAction("TouchpadTap", throwIfNotFound: true);
+        m_Drone_MapSizeToggle = m_Drone.FindAction("MapSizeToggle", throwIfNotFound: true);
+        m_Drone_MissionReady = m_Drone.FindAction("MissionReady", throwIfNotFound: true);
     }
 
     public void Dispose()
@@ -84,6 +100,14 @@ public partial class @GameInputActions : IDisposable
     private readonly InputAction m_Drone_ButtonThirteen;
     private readonly InputAction m_Drone_ButtonFourteen;
     private readonly InputAction m_Drone_ButtonFifteen;
+    private readonly InputAction m_Drone_ButtonOne;
+    private readonly InputAction m_Drone_ButtonTwo;
+    private readonly InputAction m_Drone_ButtonThree;
+    private readonly InputAction m_Drone_ButtonFour;
+    private readonly InputAction m_Drone_ChangePreset;
+    private readonly InputAction m_Drone_TouchpadTap;
+    private readonly InputAction m_Drone_MapSizeToggle;
+    private readonly InputAction m_Drone_MissionReady;
     public struct DroneActions
     {
         private @GameInputActions m_Wrapper;
@@ -102,6 +126,14 @@ public partial class @GameInputActions : IDisposable
         public InputAction @ButtonThirteen => m_Wrapper.m_Drone_ButtonThirteen;
         public InputAction @ButtonFourteen => m_Wrapper.m_Drone_ButtonFourteen;
         public InputAction @ButtonFifteen => m_Wrapper.m_Drone_ButtonFifteen;
+        public InputAction @ButtonOne => m_Wrapper.m_Drone_ButtonOne;
+        public InputAction @ButtonTwo => m_Wrapper.m_Drone_ButtonTwo;
+        public InputAction @ButtonThree => m_Wrapper.m_Drone_ButtonThree;
+        public InputAction @ButtonFour => m_Wrapper.m_Drone_ButtonFour;
+        public InputAction @ChangePreset => m_Wrapper.m_Drone_ChangePreset;
+        public InputAction @TouchpadTap => m_Wrapper.m_Drone_TouchpadTap;
+        public InputAction @MapSizeToggle => m_Wrapper.m_Drone_MapSizeToggle;
+        public InputAction @MissionReady => m_Wrapper.m_Drone_MissionReady;
         public InputActionMap Get() { return m_Wrapper.m_Drone; }
         public void Enable() { Get().Enable(); }
         public void Disable() { Get().Disable(); }

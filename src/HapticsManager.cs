@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.XR;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
 
@@ -55,6 +56,16 @@ public class HapticsManager : MonoBehaviour
     private void OnDestroy()
     {
         be_loop = false;
+    }
+
+    void Update()
+    {
+        // A connected gamepad plays the pulses here, frame by frame; the coroutines play them on
+        // the controllers otherwise.
+        if (Gamepad.current != null)
+        {
+            DoHaptics();
+        }
     }
     /// <summary>
     /// Frame-driven player: a side only takes its next pulse once its remaining time drops below
@@ -166,7 +177,7 @@ public class HapticsManager : MonoBehaviour
         {
             if (HapticsManager.isInsideCockpit)
             {
-                if (leftData.Count > 0)
+                if (leftData.Count > 0 && Gamepad.current == null)
                 {
                     HapticData data = leftData.Peek();
                     if (Time.time - data.timeStamp < GameManager.hapticManagerTimeOut)
@@ -207,7 +218,7 @@ public class HapticsManager : MonoBehaviour
                 {
                     isRightCoroutuineRunning = true;
                 }
-                if (rightData.Count > 0)
+                if (rightData.Count > 0 && Gamepad.current == null)
                 {
                     HapticData data = rightData.Peek();
             
@@ -342,12 +353,29 @@ public class HapticsManager : MonoBehaviour
         }
     }
     
+    /// <summary>
+    /// Left pulse on the left XR controllers: amplitude 0..255 as 0..1, duration in ms.
+    /// </summary>
     public void Vibrate(int amplitude, int duration)
     {
+        List<UnityEngine.XR.InputDevice> devices = new List<UnityEngine.XR.InputDevice>();
+        InputDevices.GetDevicesWithCharacteristics(InputDeviceCharacteristics.Left, devices);
+        foreach (var device in devices)
+        {
+            device.SendHapticImpulse(0, amplitude / 255f, duration * 0.001f);
+        }
     }
 
+    /// <summary>
+    /// Right pulse on the right XR controllers; an impulse has no sharpness, so it is not used.
+    /// </summary>
     public void Vibrate(int amplitude, int duration, int sharpness = 128)
     {
-        
+        List<UnityEngine.XR.InputDevice> devices = new List<UnityEngine.XR.InputDevice>();
+        InputDevices.GetDevicesWithCharacteristics(InputDeviceCharacteristics.Right, devices);
+        foreach (var device in devices)
+        {
+            device.SendHapticImpulse(0, amplitude / 255f, duration * 0.001f);
+        }
     }
 }

@@ -158,6 +158,42 @@ public class InputCotrol : MonoBehaviour
 
         isInputActive = true;
         tempcount = 0;
+
+        // The gamepad sticks drive the cockpit sticks only while this component is enabled.
+        RalveLixInputManager.LeftStickMovement += LeftStick;
+        RalveLixInputManager.RightStickMovement += RightStick;
+    }
+
+    private void OnDisable()
+    {
+        RalveLixInputManager.LeftStickMovement -= LeftStick;
+        RalveLixInputManager.RightStickMovement -= RightStick;
+    }
+
+    /// <summary>
+    /// Each stick event tilts the cockpit stick model and sends its commands, unless input is held
+    /// after a take-off or landing.
+    /// </summary>
+    void LeftStick(Vector2 direction)
+    {
+        movement = direction;
+        if (!isInputActive || !enableJoySticks)
+        {
+            return;
+        }
+        LeftStickInput(movement.x, movement.y);
+        SendLeftDroneData(movement.x, movement.y);
+    }
+
+    void RightStick(Vector2 direction)
+    {
+        movement2 = direction;
+        if (!isInputActive || !enableJoySticks)
+        {
+            return;
+        }
+        RightStickInput(movement2.x, movement2.y);
+        SendRightDroneData(movement2.x, movement2.y);
     }
 
     /// <summary>
@@ -588,8 +624,8 @@ public class InputCotrol : MonoBehaviour
             }
 
             SoundManager.instance.PlayEffect(takeoffClip, true);
-            // After take-off input stays off here; nothing in this method turns it back on.
-            isInputActive = false;
+            // Input stays off for five seconds after take-off.
+            StartCoroutine(disableInput());
         }
         else
         {

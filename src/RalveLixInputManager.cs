@@ -33,6 +33,14 @@ public class RalveLixInputManager : MonoBehaviour
         input.Drone.ButtonFourteen.performed += ctx => ButtonFourteenPressed();
         input.Drone.ButtonFifteen.performed += ctx => ButtonFifteenPressed();
         input.Drone.ButtonThirteen.performed += ctx => ButtonThirteenPressed();
+        input.Drone.ButtonOne.performed += ctx => ButtonOnePressed();
+        input.Drone.ButtonTwo.performed += ctx => ButtonTwoPressed();
+        input.Drone.ButtonThree.performed += ctx => ButtonThreePressed();
+        input.Drone.ButtonFour.performed += ctx => ButtonFourPressed();
+        input.Drone.ChangePreset.performed += ctx => onChangePreset();
+        input.Drone.TouchpadTap.performed += ctx => TouchpadTapped();
+        input.Drone.MapSizeToggle.performed += ctx => OnMapSizeToggle();
+        input.Drone.MissionReady.performed += ctx => missionReadyButtonEvent();
     }
 
     /// <summary>
@@ -67,8 +75,7 @@ public class RalveLixInputManager : MonoBehaviour
     public static event Action camStickRelease = () => { };
 
     // Jobs that listeners bind to a gamepad control: cycle the preset, show the exit menu, toggle
-    // the map size, report ready in the mission room. No action of the "Drone" map is bound to
-    // them yet, so nothing raises them.
+    // the map size, report ready in the mission room.
     public static event Action onChangePreset = () => { };
     public static event Action TouchpadTapped = () => { };
     public static event Action OnMapSizeToggle = () => { };

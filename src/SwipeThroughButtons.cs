@@ -18,6 +18,7 @@ public class SwipeThroughButtons : MonoBehaviour
     Vector2 pointB = Vector2.zero;
 
     //joystick
+    Vector2 joystick;
     float joystickDelay;
     /// <summary>
     /// Time of the last move, used for the 0.5 s cooldown in PerformSwipe.
@@ -28,11 +29,24 @@ public class SwipeThroughButtons : MonoBehaviour
     void Start()
     {
         UpdateSelectionTransform();
+        RalveLixInputManager.LeftStickMovement += OnLeftStick;
+    }
+
+    void OnDestroy()
+    {
+        RalveLixInputManager.LeftStickMovement -= OnLeftStick;
+    }
+
+    void OnLeftStick(Vector2 direction)
+    {
+        joystick = direction;
     }
 
     // Update is called once per frame
     void Update()
     {
+        // A held stick steps again each time the 0.5 s cooldown has passed.
+        PerformSwipe(joystick, 0.5f);
     }
 
 

@@ -55,6 +55,15 @@ public class ViveTrackerManager : MonoBehaviour
         Instance = this;
     }
 
+    void Start()
+    {
+        // The session's configuration lists which trackers are worn.
+        if (ConfigLoader.configData.HasField("xrtrackers"))
+        {
+            ApplyTrackerStates(ConfigLoader.configData["xrtrackers"]);
+        }
+    }
+
     /// <summary>
     /// Adds one entry per connected tracker, keyed by its name; with none connected the object is
     /// empty. ApplyTrackerStates must run first, since it creates the transforms read here.

@@ -118,6 +118,7 @@ public class XRManager : MonoBehaviour
 
         triggerRightHand.action.started += TriggerRightHand_started;
         triggerRightHand.action.canceled += TriggerRightHand_canceled;
+        RecenterAction.action.started += RecenterAction_started;
 
         DisableBothHands();
     }
@@ -126,6 +127,7 @@ public class XRManager : MonoBehaviour
     {
         triggerRightHand.action.started -= TriggerRightHand_started;
         triggerRightHand.action.canceled -= TriggerRightHand_canceled;
+        RecenterAction.action.started -= RecenterAction_started;
     }
 
     private void RecenterAction_started(InputAction.CallbackContext obj)
@@ -213,7 +215,7 @@ public class XRManager : MonoBehaviour
             }
         }
 
-
+        VibeCanvasRaycasting();
     }
     public void DisableBothHands()
     {
@@ -373,8 +375,24 @@ public class XRManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The controller model follows the device name: Valve Index (Knuckles) or HTC Vive; any other
+    /// name loads no model.
+    /// </summary>
     void UpdateControllerType(string deviceName, bool isLeft)
     {
+        if (deviceName.Contains("Index") || deviceName.Contains("Knuckles"))
+        {
+            controllerType = HeadsetModel.ViveIndex;
+        }
+        else if (deviceName.ToLower().Contains("vive"))
+        {
+            controllerType = HeadsetModel.Vive;
+        }
+        else
+        {
+            controllerType = HeadsetModel.None;
+        }
     }
 
     public Vector2 GetLeftThumbstick()
