@@ -931,6 +931,41 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
         Engine.Seconds(0.3f);
         Assert.Equal(0, Multi().Last().GetInt("yaw"));
     }
+
+    [Fact]
+    public void TheGamepadsStickMovesTheHighlightAndButtonOneZoomsOnTheFocusedZoomButton()
+    {
+        SignInWithDrone();
+        var projection = Held<CameraProjection>("VirtualCamera");
+        projection.gameObject.AddComponent<Camera>();
+        Wake(projection);
+        var zoom = Held<ZoomControl>("Zoom");
+        var slider = AddUI<Slider>("ZoomSlider", zoom.transform);
+        slider.maxValue = 100;
+        slider.onValueChanged.AddPersistentListener(zoom, nameof(ZoomControl.OnSliderValueChange));
+        zoom.Set("zoomSlider", slider);
+        zoom.zoomParent = Child("ZoomButtons", zoom.transform, false);
+        foreach (var f in new[] { "zoomInObject", "zoomOutObject", "resetObject" })
+            zoom.Set(f, AddUI<Button>(f, zoom.zoomParent.transform).gameObject);
+        Wake(Wire(zoom));
+        var menu = Held<SwipeThroughButtons>("Menu");
+        var first = AddUI<Button>("First", menu.transform).gameObject.AddComponent<SelectableCustom>();
+        var second = AddUI<Button>("Second", menu.transform).gameObject.AddComponent<SelectableCustom>();
+        second.transform.position = new Vector3(100, 0, 0);
+        first.selectOnRight = second;
+        var frame = AddUI<RectTransform>("Frame", menu.transform);
+        Wake(menu.Set("selectionTransform", frame).Set("currentSelectable", first));
+        var gamepad = Wake(Held<RalveLixInputManager>("RalveLixInputManager"));
+        Engine.Frame();
+
+        gamepad.input.Drone.LeftStick.Set(new Vector2(0.9f, 0.2f));
+        Engine.Frame();
+        Assert.Equal(second.transform.position, frame.position);
+
+        ExecuteEvents.Execute(zoom.zoomInObject, new BaseEventData(null), ExecuteEvents.selectHandler);
+        gamepad.input.Drone.ButtonOne.Set(1f);
+        Assert.Equal(10, Heard("zoom")?.GetInt("val"));
+    }
 }
 
 /// <summary>E2: take off, return home and land with the one button, and with the pilot panel's take-off button.</summary>
@@ -1072,6 +1107,48 @@ public class JobsCDELiveCameraTests : JobsCDETest
         Assert.Same(control.virtualTexture, control.targetRenderer.material.mainTexture);
         live.Click();
         Assert.False(control.virtualCamera.gameObject.activeSelf);
+    }
+}
+
+/// <summary>E3: the gamepad's sticks move the cockpit's stick models and send the stick commands.</summary>
+public class JobsCDECockpitStickTests : JobsCDEPilotTest
+{
+    [Fact]
+    public void AfterTheTakeOffHoldTheSticksTiltTheModelsAndSendTheirCommands()
+    {
+        SignInWithDrone();
+        SetRoomVar("left_seat_pilot_type", "pilot");
+        SoundOn();
+        var control = Wake(Wire(Held<InputCotrol>("InputControl")));
+        var seat = Held<DroneSeat>("Seat");
+        seat.joystick1Glow = Child("Glow1", seat.transform);
+        seat.joystick1Glow.AddComponent<MeshRenderer>();
+        seat.joystick2Glow = Child("Glow2", seat.transform);
+        seat.joystick2Glow.AddComponent<MeshRenderer>();
+        seat.joystick1Trans = Child("Stick1", seat.transform).transform;
+        seat.joystick2Trans = Child("Stick2", seat.transform).transform;
+        var models = Held<DroneModelManager>("DroneModels");
+        models.currentSeat = Wake(seat);
+        Wake(models);
+        AddPilotPanel();
+        var gamepad = Wake(Held<RalveLixInputManager>("RalveLixInputManager"));
+        Engine.Frame();
+
+        Button("TakeOff", pilot.transform, pilot, nameof(PilotCockpitUI.OnTakeOffClick)).Click();
+        gamepad.input.Drone.LeftStick.Set(new Vector2(-1f, 0f));
+        Assert.DoesNotContain(heard, h => h.name == "er1");
+
+        Assert.True(Engine.RunUntil(() => control.isInputActive));
+        gamepad.input.Drone.LeftStick.Set(new Vector2(-0.9f, 0f));
+        Assert.Equal(360f - 45f * 0.9f, seat.joystick1Trans.localEulerAngles.z, 1);
+        gamepad.input.Drone.RightStick.Set(new Vector2(0.1f, 0.8f));
+        Engine.Frames(2);
+        Assert.Contains(heard, h => h.name == "er1");
+        Assert.Contains(heard, h => h.name == "em1");
+
+        gamepad.input.Drone.LeftStick.Set(new Vector2(0.1f, 0f));
+        Engine.Frames(2);
+        Assert.Equal("er0", heard.Last().name);
     }
 }
 
