@@ -561,6 +561,23 @@ public class JobsFGMapTests : JobsFGTest
     }
 
     [Fact]
+    public void TheGamepadsMapSizeButtonTogglesTheMapForTheRoom()
+    {
+        SignInIn("Race");
+        Peer();
+        var map = Find<MapControl>().transform;
+        Ui<Image>("MapSizeButton", map.parent).gameObject.AddComponent<Button>().gameObject
+            .AddComponent<MapSizeController>().Set("mapTransform", map).Set("buttonImage", map.parent.Find("MapSizeButton").GetComponent<Image>());
+        var pad = Add<RalveLixInputManager>("Gamepad");
+        Engine.Frame();
+
+        pad.input.Drone.MapSizeToggle.Set(1f);
+
+        Assert.Equal(0.586f, map.localScale.x, 4);
+        Assert.Equal(1, Heard("changeMapSize")?.GetInt("bs"));
+    }
+
+    [Fact]
     public void AnotherSeatsMapSwitchToTheIslandMapHidesTheIconsAndTheSecondSwitchBringsThemBack()
     {
         ServeMissionObjects();
