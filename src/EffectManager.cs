@@ -225,8 +225,8 @@ public class EffectManager : MonoBehaviour
     }
     
     /// <summary>
-    /// Called by PowerUp when its flight ends. Nothing happens when no RacingController instance
-    /// exists.
+    /// Called by PowerUp when its flight ends. A shield goes to the RacingController, when there
+    /// is one; the scene's GameManager flashes the glow and fills the power, health or ammo bar.
     /// </summary>
     public void OnPowerUpAcheved(HudIndicator powerUpType)
     {
@@ -234,6 +234,7 @@ public class EffectManager : MonoBehaviour
         {
             RacingController.instance.AddPowerUps(powerUpType);
         }
+        FindObjectOfType<GameManager>().OnPowerUpAcheved(powerUpType);
     }
 
 }

@@ -155,8 +155,8 @@ public class GameStateManager : MonoBehaviour
     /// Raised once the cockpit has been reached and its loading screen has faded out.
     /// </summary>
     public static event Action GameStartedEvent = delegate { };
-    // Listeners redraw when the map centre or scale changes, and leave the AR view state; no code
-    // of this edition changes either yet, so nothing raises them.
+    // Listeners redraw when the map centre or scale changes (raised when the server's map-update
+    // notice reloads the map), and leave the AR view state (nothing of this edition raises it).
     public static event Action GeoCoordinateUpdated = delegate { };
     public static event Action OnGoToARViewState = delegate { };
 
@@ -183,7 +183,7 @@ public class GameStateManager : MonoBehaviour
     // them, so they keep these values.
     public static bool IsQuest;
     public static bool IsBeThere;
-    public static bool IsPerformanceTracking;
+    public static bool IsPerformanceTracking;   // set by a race sign-in (MainMenu)
     public static bool isFlightPreview;
     public static bool isFreeMode;
     public static bool isFreemodeTour;
@@ -906,15 +906,15 @@ public class GameStateManager : MonoBehaviour
 
                 // The centre is the midpoint of the top-left and bottom-right corners. Example:
                 // longitudes 10 and 12 give 11.
-                missionData.center_lon = (float)((t_b_lon + tl) / 2); // longitude
-                missionData.center_lat = (float)((t_b_lat + bl) / 2); // latitude
+                GameManager.CenterLongitude = missionData.center_lon = (float)((t_b_lon + tl) / 2); // longitude
+                GameManager.CenterLatitude = missionData.center_lat = (float)((t_b_lat + bl) / 2); // latitude
 
                 UnityEngine.Debug.Log("center lat" + missionData.center_lat.ToString() + " lon " + missionData.center_lon.ToString());
 
-                missionData.topLeftLon = tl;
-                missionData.topLeftLat = bl;
-                missionData.bottomRightLon = t_b_lon;
-                missionData.bottomRightLat = t_b_lat;
+                GameManager.minLongitude = missionData.topLeftLon = tl;
+                GameManager.maxLatitude = missionData.topLeftLat = bl;
+                GameManager.maxLongitude = missionData.bottomRightLon = t_b_lon;
+                GameManager.minLatitude = missionData.bottomRightLat = t_b_lat;
 
                 double.TryParse(newMap["info"][0]["takeoff_lat"].str, out missionData.takeoff_lat);
                 double.TryParse(newMap["info"][0]["takeoff_lng"].str, out missionData.takeoff_lon);
@@ -925,8 +925,8 @@ public class GameStateManager : MonoBehaviour
                 // Map units per degree of longitude, negated to flip the X direction. Example: a
                 // width of 2000 over a span of 0.02 degrees gives -100000. Equal corner longitudes
                 // make this a division by zero.
-                missionData.exchangeRate_X_TL = (float)-(mapWidth / (t_b_lon - tl));
-                missionData.exchangeRate_Y_TL = (float)(mapHeight / (t_b_lat - bl));
+                GameManager.CenterScaleX = missionData.exchangeRate_X_TL = (float)-(mapWidth / (t_b_lon - tl));
+                GameManager.CenterScaleY = missionData.exchangeRate_Y_TL = (float)(mapHeight / (t_b_lat - bl));
 
                 // The same ratio, but using the fixed MissionData.mapWidth and mapHeight instead
                 // of the distances measured from the corners.
@@ -979,6 +979,9 @@ public class GameStateManager : MonoBehaviour
                 yield return LoadGroundNode(newMap["info"][0]["map_download_link"].str);
 
                 isMapLoaded = true;
+                // The map's corners fence the flight area; once they are known, the drone is inside
+                // it and the mission's AR objects pass their activation state (0).
+                currentGeoFenceState = 1;
 
                 // Future map-update notices from the server trigger _Reload_MapInfo.
                 SmartfoxManager.onMapReloadSetting += ReloadMapInfo;
@@ -1057,13 +1060,13 @@ public class GameStateManager : MonoBehaviour
                 double.TryParse(newMap["info"][0]["bottom_right"]["longitude"].str, out t_b_lon);
                 double.TryParse(newMap["info"][0]["bottom_right"]["latitude"].str, out t_b_lat);
 
-                missionData.center_lon = (float)((t_b_lon + tl) / 2); // longitude
-                missionData.center_lat = (float)((t_b_lat + bl) / 2); // latitude
+                GameManager.CenterLongitude = missionData.center_lon = (float)((t_b_lon + tl) / 2); // longitude
+                GameManager.CenterLatitude = missionData.center_lat = (float)((t_b_lat + bl) / 2); // latitude
 
-                missionData.topLeftLon = tl;
-                missionData.topLeftLat = bl;
-                missionData.bottomRightLon = t_b_lon;
-                missionData.bottomRightLat = t_b_lat;
+                GameManager.minLongitude = missionData.topLeftLon = tl;
+                GameManager.maxLatitude = missionData.topLeftLat = bl;
+                GameManager.maxLongitude = missionData.bottomRightLon = t_b_lon;
+                GameManager.minLatitude = missionData.bottomRightLat = t_b_lat;
 
                 double.TryParse(newMap["info"][0]["takeoff_lat"].str, out missionData.takeoff_lat);
                 double.TryParse(newMap["info"][0]["takeoff_lng"].str, out missionData.takeoff_lon);
@@ -1071,12 +1074,13 @@ public class GameStateManager : MonoBehaviour
                 float mapWidth = exchangeRatePopUp((float)tl, (float)bl, (float)tr, (float)br);
                 float mapHeight = exchangeRatePopUp((float)tr, (float)br, (float)t_b_lon, (float)t_b_lat);
 
-                missionData.exchangeRate_X_TL = (float)-(mapWidth / (t_b_lon - tl));
-                missionData.exchangeRate_Y_TL = (float)(mapHeight / (t_b_lat - bl));
+                GameManager.CenterScaleX = missionData.exchangeRate_X_TL = (float)-(mapWidth / (t_b_lon - tl));
+                GameManager.CenterScaleY = missionData.exchangeRate_Y_TL = (float)(mapHeight / (t_b_lat - bl));
 
                 missionData.exchangeRate_X_BR = (float)-(MissionData.mapWidth / (missionData.bottomRightLon - missionData.topLeftLon));
                 missionData.exchangeRate_Y_BR = (float)(MissionData.mapHeight / (missionData.bottomRightLat - missionData.topLeftLat));
 
+                GeoCoordinateUpdated();
                 loadMap();
             }
         }

@@ -235,9 +235,8 @@ public class VirtualCameraControl : MonoBehaviour
             return;
         }
 
-        // Altitude is multiplied by FeetPerMeter, so the value below is compared in feet: 10 in
-        // gives 32.8, above the threshold of 30.
-        alt = alt * FeetPerMeter;
+        // onBasestationLocal already passes the altitude in feet (SmartfoxManager converts the
+        // server's metres), so it is compared in feet here: 10 m arrives as 32.8, above 30.
 
         // The AR content is hidden while the aircraft is below the minimum height, for example on
         // the ground before take-off.

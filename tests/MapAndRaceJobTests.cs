@@ -95,6 +95,20 @@ public abstract class JobsFGTest : SignedInTest
     /// <summary>A backend reply for action X, as the test's own copy of the data folder serves it.</summary>
     protected void Serve(string action, string json) => File.WriteAllText(Path.Combine(data, action + ".json"), json);
 
+    /// <summary>The backend's mission map moved to span 9.99..10.01°E and 49.99..50.01°N: its centre is 10°E, 50°N.</summary>
+    protected void MapAround10E50N()
+    {
+        var map = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(data, "getmaps.json")));
+        var info = map["info"][0];
+        info["top_left"] = new System.Text.Json.Nodes.JsonObject { ["longitude"] = "9.99", ["latitude"] = "50.01" };
+        info["top_right"] = new System.Text.Json.Nodes.JsonObject { ["longitude"] = "10.01", ["latitude"] = "50.01" };
+        info["bottom_right"] = new System.Text.Json.Nodes.JsonObject { ["longitude"] = "10.01", ["latitude"] = "49.99" };
+        Serve("getmaps", map.ToJsonString());
+    }
+
+    /// <summary>Map units a degree east at 50.01°N, as the map load measures the map above (a degree north is 364173).</summary>
+    protected static readonly double EastUnits = Math.Cos(50.01 * Math.PI / 180) * 364173;
+
     protected static Sprite NewSprite() => Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
 
     /// <summary>A UI object holding T under parent.</summary>
@@ -194,11 +208,9 @@ public class JobsFGMarkerTests : JobsFGTest
 {
     static Sprite selected = NewSprite();
 
-    /// <summary>The map origin of the AR scene and the centre and scale of the 2D map (10°E, 50°N; 10000 units a degree).</summary>
+    /// <summary>The map origin of the AR scene (10°E, 50°N, the centre of the map the sign-in loads).</summary>
     static MapLocationOptions Origin()
     {
-        GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
-        GameManager.CenterScaleX = GameManager.CenterScaleY = 10000;
         var o = Add<MapLocationOptions>("MapLocationOptions");
         o.longitude = 10; o.latitude = 50; o.altitude = 3; o.roomName = "Room 1"; o.courseId = 4;
         // The map's marker icon shows a highlight sprite when selected.
@@ -262,20 +274,22 @@ public class JobsFGMarkerTests : JobsFGTest
     [Fact]
     public void ClickingTheMapWithTheMarkerToolAddsANumberedMarkerThereAndTellsTheRoom()
     {
+        MapAround10E50N();
         SignInIn("Race");
         Peer();
         Origin();
         ChooseTool("addmarkerButton");
 
-        ClickMap(new Vector2(-100, 50));
+        ClickMap(new Vector2(-100, 50));   // left of and above the map's centre: west and north of it
 
         var item = MapItem("1");
         Assert.NotNull(item);
-        Assert.Equal(new Vector2(-100, 50), item.GetComponent<RectTransform>().anchoredPosition);
+        Assert.Equal(-100f, item.GetComponent<RectTransform>().anchoredPosition.x, 2);
+        Assert.Equal(50f, item.GetComponent<RectTransform>().anchoredPosition.y, 2);
         var sent = Heard("AddMarker");
         Assert.Equal(1, sent.GetInt("id"));
-        Assert.Equal(10.01, sent.GetDouble("lon"), 6);
-        Assert.Equal(49.995, sent.GetDouble("lat"), 6);
+        Assert.Equal(10 - 100 / EastUnits, sent.GetDouble("lon"), 6);
+        Assert.Equal(50 + 50 / 364173.0, sent.GetDouble("lat"), 6);
         Assert.Equal("Room 1", sent.GetUtfString("name"));
     }
 
@@ -385,6 +399,7 @@ public class JobsFGMarkerTests : JobsFGTest
     [Fact]
     public void TheMissionsFixedMarkersLoadWhenTheRoomNamesTheActiveMission()
     {
+        MapAround10E50N();
         SignInIn("Race");
         Peer();
         Origin();
@@ -396,8 +411,10 @@ public class JobsFGMarkerTests : JobsFGTest
         peer.Send(new SetRoomVariablesRequest(new RoomVariable[] { new SFSRoomVariable("activeMarkerMissionId", 7) }));
         Assert.True(Engine.RunUntil(() => MapItem("6") != null, 200));
 
-        Assert.Equal(new Vector2(-10, -10), MapItem("5").GetComponent<RectTransform>().anchoredPosition);
-        Assert.Equal(new Vector2(10, -20), MapItem("6").GetComponent<RectTransform>().anchoredPosition);
+        Assert.Equal((float)(0.001 * EastUnits), MapItem("5").GetComponent<RectTransform>().anchoredPosition.x, 0);
+        Assert.Equal(364.173f, MapItem("5").GetComponent<RectTransform>().anchoredPosition.y, 0);
+        Assert.Equal((float)(-0.001 * EastUnits), MapItem("6").GetComponent<RectTransform>().anchoredPosition.x, 0);
+        Assert.Equal(728.346f, MapItem("6").GetComponent<RectTransform>().anchoredPosition.y, 0);
         Assert.Equal(new[] { "Bridge", "Camera 1" }, Rows.Select(RowName));
         var fixedMarkers = ARMarkerManager.Instance.fixedMarkers;
         Assert.Equal(ARMarkerManager.TYPE_STATIC, fixedMarkers[5].type);
@@ -581,9 +598,9 @@ public class JobsFGMapTests : JobsFGTest
     [Fact]
     public void TheDroneModelEasesToEachFixOneGpsIntervalBehind()
     {
+        MapAround10E50N();
         SignInIn("Race");
         Peer();
-        GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
         var drone = Add<MainDrone>("MainDrone").Fill();
         Engine.Frame();
         float east = 0.001f * Mathf.Cos(50 * Mathf.Deg2Rad) * UnitsPerDegree;
@@ -635,7 +652,6 @@ public class JobsFGRaceTests : JobsFGTest
 
     static void Origin()
     {
-        GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
         var o = Add<MapLocationOptions>("MapLocationOptions");
         o.longitude = 10; o.latitude = 50;
     }
@@ -678,7 +694,6 @@ public class JobsFGRaceTests : JobsFGTest
         Origin();
         var m = ARObjects();
         Engine.Frame();
-        GameManager.curMission.mapData = new JSONObject(RaceObjects);   // the race's objects, where LoadRacingObjects reads them
         m.Load();
         return m;
     }
