@@ -729,7 +729,8 @@ public class JobsFGRaceTests : JobsFGTest
     public void TheRaceObjectsStandAtTheirGpsSpotsAndTheRingsCountOnlyInOrder()
     {
         var m = Race();
-        GameStateManager.currentGeoFenceState = 1;
+        MakeMaster();
+        Shields();
         Engine.Frame();
 
         Assert.True(m.arParent.gameObject.activeSelf);
@@ -751,6 +752,8 @@ public class JobsFGRaceTests : JobsFGTest
         m.ringCollection[0].SendMessage("OnTriggerEnter", player);
         Assert.False(m.ringCollection[0].gameObject.activeSelf);
         Assert.Equal(2, GameStateManager.previousGeoFenceState);
+        Assert.Equal(1, GameStateManager.instace.droneMissionState.ringsCollected);
+        Assert.Equal(1, Heard("ring_pass").GetInt("rNum"));
         Assert.Same(collected, MinimapIcon("RingIcon").sprite);
         m.ringCollection[1].SendMessage("OnTriggerEnter", player);
         Assert.False(m.ringCollection[1].gameObject.activeSelf);
@@ -775,7 +778,6 @@ public class JobsFGRaceTests : JobsFGTest
     public void ADefenceTakesTheHealthTheRoomReportsAndGoesBelowZero()
     {
         var m = Race();
-        GameStateManager.currentGeoFenceState = 1;
         Engine.Frames(2);
         var destroyed = NewSprite();
         Find<MapControl>().Set("defenseDestroyedSprite", destroyed);
@@ -934,7 +936,7 @@ public class JobsFGRaceTests : JobsFGTest
         var math = curve.gameObject.AddComponent<BansheeGz.BGSpline.Components.BGCcMath>();
         var fx = go.AddComponent<EffectManager>();
         foreach (var (f, type) in new[] { ("iconSheildFront", HudIndicator.SheildFront), ("iconSheildBack", HudIndicator.SheildBack),
-                                          ("iconSheildLeft", HudIndicator.SheildLeft), ("iconSheildRight", HudIndicator.SheildRight) })
+                                          ("iconSheildLeft", HudIndicator.SheildLeft), ("iconSheildRight", HudIndicator.SheildRight), ("iconPower", HudIndicator.Power) })
         {
             var icon = Prefab(f, typeof(PowerUp));
             icon.GetComponent<PowerUp>().powerUpType = type;
@@ -944,6 +946,15 @@ public class JobsFGRaceTests : JobsFGTest
             .Set("iconSprites", Enumerable.Range(0, 7).Select(_ => NewSprite()).ToArray());
         fx.emojiparent = Ui<RectTransform>("Icons", go.transform);
         Wire(fx);
+        // The screen's power, health and ammo bars and its side glows, held by the scene's GameManager.
+        var bars = Ui<RectTransform>("PowerUpBars", go.transform).gameObject.AddComponent<GameManager>();
+        foreach (var f in new[] { "powerCollect", "healthCollect", "ammoCollect" })
+        {
+            var bar = Ui<Image>(f, bars.transform);
+            Ui<Text>("Progress", bar.transform);
+            bars.Set(f, Wire(bar.gameObject.AddComponent<PowerUpCollect>()));
+        }
+        Wire(bars.Set("colorPower", Color.red));
         go.SetActive(true);
         Engine.Frame();
         return fx;
@@ -970,6 +981,22 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Equal("50%", Bar(rc, "Front"));
         Assert.Null(Find<PowerUp>());
         Assert.True(card == null);
+    }
+
+    [Fact]
+    public void AViewersPowerUpFillsThePowerBarAndLightsTheGlow()
+    {
+        SignInIn("Race");
+        Peer();
+        Effects();
+        var bars = Find<GameManager>();
+
+        Command("TRET", Data(("po", 1), ("nn", "Ann"), ("av", "PublicObserver")));
+        Engine.Seconds(3.1f);
+
+        Assert.Equal("5%", ((PowerUpCollect)bars.Get("powerCollect")).GetComponentInChildren<Text>().text);
+        Assert.Equal(Color.red, ((SpriteRenderer)bars.Get("recGlowRight")).color);
+        Assert.Null(Find<PowerUp>());
     }
 
     [Fact]
@@ -1399,7 +1426,6 @@ public class JobsFGTourTests : JobsFGTest
     public void TheTourPlacesStandInARWithTheirDescriptionAndThePickedOneGlows()
     {
         SignInToTour();
-        GameManager.CenterLongitude = 0; GameManager.CenterLatitude = 0;
         Add<MapLocationOptions>("MapLocationOptions");
         var m = GameStateManager.instace.arObjectManager ?? Add<ClientARObjectManager>("ClientARObjectManager");
         var item = Prefab("TourItem", typeof(TourismARItem));
@@ -1412,7 +1438,6 @@ public class JobsFGTourTests : JobsFGTest
         tour.emisiveColor = Color.yellow;
         m.Set("tourismObjectPrefab", item);
         if (m.arParent == null) m.arParent = Child("AR", m.transform).transform;
-        GameStateManager.currentGeoFenceState = 1;
         Engine.Frame();
 
         m.Load();
@@ -1423,6 +1448,7 @@ public class JobsFGTourTests : JobsFGTest
         Assert.Equal(new Vector3(0.002f * 364173f, 5, 0.008f * 364173f), castle.localPosition);
         Assert.Equal(45f, castle.localEulerAngles.y, 3);
         Engine.Frames(2);
+        Assert.True(m.arParent.gameObject.activeSelf);
         foreach (var p in places) p.objectRender.material = new Material((Shader)null);   // Unity's .material: each its own copy
 
         Say("tmap", Data(("bId", 2)));
