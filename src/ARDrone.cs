@@ -75,11 +75,11 @@ public class ARDrone : DroneTransform
         
         // Longitude degrees shrink by cos(latitude); at 60 degrees one degree east counts for half
         // as much.
-        var longitudeShift = Mathf.Cos ((float)GameManager.CenterLatitude * Mathf.Deg2Rad) ;
+        var longitudeShift = Mathf.Cos ((float)ControlRoomManager.centerLat * Mathf.Deg2Rad) ;
         
         // 364173 is applied to both axes as the world units per degree.
-        float x = (float)( ( lon - GameManager.CenterLongitude) * longitudeShift) * 364173f;
-        float z = (float)( lat - GameManager.CenterLatitude) * 364173f;
+        float x = (float)( ( lon - ControlRoomManager.centerLon) * longitudeShift) * 364173f;
+        float z = (float)( lat - ControlRoomManager.centerLat) * 364173f;
 
         transform.localPosition = new Vector3(x,0,z);
 

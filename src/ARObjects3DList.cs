@@ -31,14 +31,14 @@ public class ARObjects3DList : MonoBehaviour
             // Mock mode uses centre-minus-point with separate scales, which is the opposite sign
             // to the real path below.
             if(GameManager.isMock){
-                x = (float)((GameManager.CenterLongitude - lng) * GameManager.mockLon);
-                z = (float)((GameManager.CenterLatitude - lat) * GameManager.mockLat);
+                x = (float)((ControlRoomManager.centerLon - lng) * GameManager.mockLon);
+                z = (float)((ControlRoomManager.centerLat - lat) * GameManager.mockLat);
             }else{
                 
-                var longitudeShift = Mathf.Cos ((float)GameManager.CenterLatitude * Mathf.Deg2Rad) ;
+                var longitudeShift = Mathf.Cos ((float)ControlRoomManager.centerLat * Mathf.Deg2Rad) ;
         
-                x = (float)( ( lng - GameManager.CenterLongitude) * longitudeShift) * 364173f;
-                z = (float)( lat - GameManager.CenterLatitude) * 364173f;
+                x = (float)( ( lng - ControlRoomManager.centerLon) * longitudeShift) * 364173f;
+                z = (float)( lat - ControlRoomManager.centerLat) * 364173f;
             }
             
 

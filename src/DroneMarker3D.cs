@@ -48,8 +48,8 @@ public class DroneMarker3D : MonoBehaviour
         float x;
         float z;
 
-        // Uses the ControlRoomManager centre, not GameManager's, so it lines up with markers only while
-        // both centres agree.
+        // Uses the ControlRoomManager centre (the sector's), as the 3D drone and the flight-plan
+        // markers do.
         var longitudeShift = Mathf.Cos ((float)ControlRoomManager.centerLat * Mathf.Deg2Rad) ;
       
         x = (float)( ( lon - ControlRoomManager.centerLon) * longitudeShift) * 364173f;

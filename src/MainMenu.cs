@@ -383,8 +383,6 @@ public class MainMenu : MonoBehaviour
         ControlRoomManager.sectorName = data["info"]["sectorInfo"]["sector_name"].str;
         double.TryParse(data["info"]["sectorInfo"]["center_lng"].str, out ControlRoomManager.centerLon);
         double.TryParse(data["info"]["sectorInfo"]["center_lat"].str, out ControlRoomManager.centerLat);
-        GameManager.CenterLongitude = ControlRoomManager.centerLon;
-        GameManager.CenterLatitude = ControlRoomManager.centerLat;
         double.TryParse(data["info"]["sectorInfo"]["top_left_lng"].str, out ControlRoomManager.topleftLon);
         double.TryParse(data["info"]["sectorInfo"]["top_left_lat"].str, out ControlRoomManager.topleftLat);
         double.TryParse(data["info"]["sectorInfo"]["bottom_right_lng"].str, out ControlRoomManager.bottomrightLon);

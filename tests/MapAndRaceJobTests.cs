@@ -1345,6 +1345,7 @@ public class JobsFGControlRoomTests : JobsFGTest
         Assert.Equal(2, line.positionCount);
         var waypoint = Find<ARObjects3DList>().GetComponentInChildren<ARMarker3DItem>();
         Assert.Equal("<size=200>1</size>\nT1", waypoint.descriptionText[0].text);
+        Assert.Equal(new Vector3(0, 0, 364.173f), waypoint.transform.localPosition);   // 0.001° north of the sector's centre
     }
 }
 
