@@ -633,6 +633,25 @@ public class JobsFGMapTests : JobsFGTest
         Assert.Equal(90f, drone.transform.eulerAngles.y, 1);
         Assert.Equal(350f, drone.transform.eulerAngles.x, 1);
     }
+
+    [Fact]
+    public void TheARCameraRisesToTheDronesHeightInFeet()
+    {
+        SignInIn("Race");
+        Peer();
+        var objects = Add<ClientARObjectManager>("ClientARObjectManager");   // the AR content the camera shows or hides
+        objects.arParent = Child("AR", objects.transform).transform;
+        var camera = Add<VirtualCameraControl>("VirtualCamera").Fill();
+        Engine.Frame();
+
+        for (int i = 0; i < 3; i++)   // a fix a second at 12 m; the camera plays them one interval behind
+        {
+            Command("xy", Data(("lng", 0.005), ("lat", 0.005), ("alt", 12.0), ("rId", 1)));
+            Engine.Seconds(1);
+        }
+
+        Assert.Equal(12 * 3.28084f, camera.transform.localPosition.y, 1);
+    }
 }
 
 /// <summary>G. Race, weapons and power-ups.</summary>
