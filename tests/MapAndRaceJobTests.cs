@@ -525,6 +525,32 @@ public class JobsFGMapTests : JobsFGTest
     }
 
     [Fact]
+    public void TheCockpitMinimapPlacesTheMissionObjectsAndTheArrowWithinTheMapsBounds()
+    {
+        ServeMissionObjects();
+        SignInIn("Race");
+        Peer();
+        Add<ButtonManager>("ButtonManager");
+        var map = Add<MeshRenderer>("DroneMap");
+        map.material = new Material((Shader)null);
+        var dots = Add<ParticleSystem>("MapDots", map.transform).gameObject.AddComponent<MapParticlePool>();
+        var minimap = map.gameObject.AddComponent<DroneMapGoogle>().Set("mapDotPool", dots)
+            .Set("ringIconPrefab", Engine.NewPrefab("RingIcon", typeof(SpriteRenderer))).Fill();
+        Engine.Frame();
+
+        // The map's 0.01° span is 2.47 units wide (east to -x) and 1.68487 deep, measured from its centre (0.005°, 0.005°).
+        var ring = ((Transform)minimap.Get("iconParent")).GetChild(0);
+        Assert.Equal(-0.741f, ring.localPosition.x, 3);
+        Assert.Equal(-0.505f, ring.localPosition.y, 3);
+        Assert.True(Engine.RunUntil(() => DroneMapGoogle.centerLongitude != 0, 100));   // its own request for the map
+        Command("xy", Data(("lng", 0.0075), ("lat", 0.0025), ("alt", 30.0), ("rId", 1)));
+        Engine.Frames(60);
+        var arrow = ((Transform)minimap.Get("droneArrow")).localPosition;
+        Assert.Equal(0.6175f, arrow.x, 2);
+        Assert.Equal(0.4212f, arrow.z, 2);
+    }
+
+    [Fact]
     public void AnotherDronesPositionAndASmallMoveLeaveNoTrailDot()
     {
         SignInIn("Race");
