@@ -26,6 +26,21 @@ public class ShareGPSButton : MonoBehaviour, ISelectHandler, IDeselectHandler
     {
         GameManager.fcLocationShared = (PlayerPrefs.GetInt("location",0) == 1);
         UpdateColor();
+        MobileGroundUnits.GpsLocationChanged += SendLocation;
+    }
+
+    void OnDestroy()
+    {
+        MobileGroundUnits.GpsLocationChanged -= SendLocation;
+    }
+
+    /// <summary>
+    /// While sharing is on, each fix of this device's GPS goes to the room as "gps_lla".
+    /// </summary>
+    void SendLocation(double longitude, double latitude, float heading)
+    {
+        if (GameManager.fcLocationShared)
+            SmartfoxManager.instance.sfsPublicMessages.gps_lla(latitude, longitude, 0, heading);
     }
 
     public void Toggle()
