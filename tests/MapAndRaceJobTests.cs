@@ -307,13 +307,30 @@ public class JobsFGMarkerTests : JobsFGTest
         Assert.Null(Heard("AddMarker"));
     }
 
+    /// <summary>The spinning 3D markers in the AR content: one per marker, with a selection ring.</summary>
+    static void Markers3D()
+    {
+        var objects = Add<ClientARObjectManager>("ClientARObjectManager");
+        objects.arParent = Child("AR", objects.transform).transform;
+        var marker = Engine.NewPrefab("Marker3D", typeof(ARMarker3DItem)).GetComponent<ARMarker3DItem>();
+        marker.descriptionText = new TMP_Text[] { Engine.NewPrefab("Label", marker.transform, typeof(TextMeshPro)).GetComponent<TMP_Text>() };
+        marker.selectObject = Engine.NewPrefab("Selected", marker.transform);
+        Add<ARMakerList3DObjects>("Markers3D").Set("arMakerPrefab", marker.gameObject);
+        Engine.Frame();
+    }
+
+    static ARMarker3DItem Marker3D(string number) =>
+        UnityEngine.Object.FindObjectsOfType<ARMarker3DItem>().FirstOrDefault(m => m.descriptionText[0].text.StartsWith("<size=200>" + number + "<"));
+
     [Fact]
     public void ClickingAListRowSelectsTheMarkerOnListAndMapAndTellsTheRoom()
     {
+        MapAround10E50N();
         SignInIn("Race");
         Peer();
         Origin();
         MarkerList();
+        Markers3D();
         RemoteMarker(1, "North gate");
         RemoteMarker(2, "Tower");
 
@@ -324,6 +341,10 @@ public class JobsFGMarkerTests : JobsFGTest
         Assert.False(RowSelected(Rows.Single(r => RowName(r) == "North gate")));
         Assert.Equal(selected, MapItem("2").GetComponent<Image>().sprite);
         Assert.NotEqual(selected, MapItem("1").GetComponent<Image>().sprite);
+        Assert.True(Marker3D("2").selectObject.activeSelf);
+        Assert.False(Marker3D("1").selectObject.activeSelf);
+        Assert.Equal(0.002f * Mathf.Cos(50 * Mathf.Deg2Rad) * 364173f, Marker3D("2").transform.localPosition.x, 1);   // 0.002° east of the map's centre
+        Assert.Equal(0f, Marker3D("2").transform.localPosition.z, 1);
         var sent = Heard("MarkerSelect");
         Assert.Equal(2, sent.GetInt("id"));
         Assert.False(sent.GetBool("isFixed"));
