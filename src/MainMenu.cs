@@ -451,6 +451,7 @@ public class MainMenu : MonoBehaviour
             {
                 case "Race":
                     GameStateManager.gameMode = "0";
+                    GameStateManager.IsPerformanceTracking = true;
                     break;
                 case "Tour":
                     GameStateManager.gameMode = "3";

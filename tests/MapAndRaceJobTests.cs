@@ -95,6 +95,20 @@ public abstract class JobsFGTest : SignedInTest
     /// <summary>A backend reply for action X, as the test's own copy of the data folder serves it.</summary>
     protected void Serve(string action, string json) => File.WriteAllText(Path.Combine(data, action + ".json"), json);
 
+    /// <summary>The backend's mission map moved to span 9.99..10.01°E and 49.99..50.01°N: its centre is 10°E, 50°N.</summary>
+    protected void MapAround10E50N()
+    {
+        var map = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(data, "getmaps.json")));
+        var info = map["info"][0];
+        info["top_left"] = new System.Text.Json.Nodes.JsonObject { ["longitude"] = "9.99", ["latitude"] = "50.01" };
+        info["top_right"] = new System.Text.Json.Nodes.JsonObject { ["longitude"] = "10.01", ["latitude"] = "50.01" };
+        info["bottom_right"] = new System.Text.Json.Nodes.JsonObject { ["longitude"] = "10.01", ["latitude"] = "49.99" };
+        Serve("getmaps", map.ToJsonString());
+    }
+
+    /// <summary>Map units a degree east at 50.01°N, as the map load measures the map above (a degree north is 364173).</summary>
+    protected static readonly double EastUnits = Math.Cos(50.01 * Math.PI / 180) * 364173;
+
     protected static Sprite NewSprite() => Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
 
     /// <summary>A UI object holding T under parent.</summary>
@@ -194,11 +208,9 @@ public class JobsFGMarkerTests : JobsFGTest
 {
     static Sprite selected = NewSprite();
 
-    /// <summary>The map origin of the AR scene and the centre and scale of the 2D map (10°E, 50°N; 10000 units a degree).</summary>
+    /// <summary>The map origin of the AR scene (10°E, 50°N, the centre of the map the sign-in loads).</summary>
     static MapLocationOptions Origin()
     {
-        GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
-        GameManager.CenterScaleX = GameManager.CenterScaleY = 10000;
         var o = MapLocationOptions.Instance;
         o.longitude = 10; o.latitude = 50; o.altitude = 3; o.roomName = "Room 1"; o.courseId = 4;
         // The map's marker icon shows a highlight sprite when selected.
@@ -262,20 +274,22 @@ public class JobsFGMarkerTests : JobsFGTest
     [Fact]
     public void ClickingTheMapWithTheMarkerToolAddsANumberedMarkerThereAndTellsTheRoom()
     {
+        MapAround10E50N();
         SignInIn("Race");
         Peer();
         Origin();
         ChooseTool("addmarkerButton");
 
-        ClickMap(new Vector2(-100, 50));
+        ClickMap(new Vector2(-100, 50));   // left of and above the map's centre: west and north of it
 
         var item = MapItem("1");
         Assert.NotNull(item);
-        Assert.Equal(new Vector2(-100, 50), item.GetComponent<RectTransform>().anchoredPosition);
+        Assert.Equal(-100f, item.GetComponent<RectTransform>().anchoredPosition.x, 2);
+        Assert.Equal(50f, item.GetComponent<RectTransform>().anchoredPosition.y, 2);
         var sent = Heard("AddMarker");
         Assert.Equal(1, sent.GetInt("id"));
-        Assert.Equal(10.01, sent.GetDouble("lon"), 6);
-        Assert.Equal(49.995, sent.GetDouble("lat"), 6);
+        Assert.Equal(10 - 100 / EastUnits, sent.GetDouble("lon"), 6);
+        Assert.Equal(50 + 50 / 364173.0, sent.GetDouble("lat"), 6);
         Assert.Equal("Room 1", sent.GetUtfString("name"));
     }
 
@@ -293,13 +307,30 @@ public class JobsFGMarkerTests : JobsFGTest
         Assert.Null(Heard("AddMarker"));
     }
 
+    /// <summary>The spinning 3D markers in the AR content: one per marker, with a selection ring.</summary>
+    static void Markers3D()
+    {
+        var objects = Add<ClientARObjectManager>("ClientARObjectManager");
+        objects.arParent = Child("AR", objects.transform).transform;
+        var marker = Engine.NewPrefab("Marker3D", typeof(ARMarker3DItem)).GetComponent<ARMarker3DItem>();
+        marker.descriptionText = new TMP_Text[] { Engine.NewPrefab("Label", marker.transform, typeof(TextMeshPro)).GetComponent<TMP_Text>() };
+        marker.selectObject = Engine.NewPrefab("Selected", marker.transform);
+        Add<ARMakerList3DObjects>("Markers3D").Set("arMakerPrefab", marker.gameObject);
+        Engine.Frame();
+    }
+
+    static ARMarker3DItem Marker3D(string number) =>
+        UnityEngine.Object.FindObjectsOfType<ARMarker3DItem>().FirstOrDefault(m => m.descriptionText[0].text.StartsWith("<size=200>" + number + "<"));
+
     [Fact]
     public void ClickingAListRowSelectsTheMarkerOnListAndMapAndTellsTheRoom()
     {
+        MapAround10E50N();
         SignInIn("Race");
         Peer();
         Origin();
         MarkerList();
+        Markers3D();
         RemoteMarker(1, "North gate");
         RemoteMarker(2, "Tower");
 
@@ -310,6 +341,10 @@ public class JobsFGMarkerTests : JobsFGTest
         Assert.False(RowSelected(Rows.Single(r => RowName(r) == "North gate")));
         Assert.Equal(selected, MapItem("2").GetComponent<Image>().sprite);
         Assert.NotEqual(selected, MapItem("1").GetComponent<Image>().sprite);
+        Assert.True(Marker3D("2").selectObject.activeSelf);
+        Assert.False(Marker3D("1").selectObject.activeSelf);
+        Assert.Equal(0.002f * Mathf.Cos(50 * Mathf.Deg2Rad) * 364173f, Marker3D("2").transform.localPosition.x, 1);   // 0.002° east of the map's centre
+        Assert.Equal(0f, Marker3D("2").transform.localPosition.z, 1);
         var sent = Heard("MarkerSelect");
         Assert.Equal(2, sent.GetInt("id"));
         Assert.False(sent.GetBool("isFixed"));
@@ -385,6 +420,7 @@ public class JobsFGMarkerTests : JobsFGTest
     [Fact]
     public void TheMissionsFixedMarkersLoadWhenTheRoomNamesTheActiveMission()
     {
+        MapAround10E50N();
         SignInIn("Race");
         Peer();
         Origin();
@@ -396,8 +432,10 @@ public class JobsFGMarkerTests : JobsFGTest
         peer.Send(new SetRoomVariablesRequest(new RoomVariable[] { new SFSRoomVariable("activeMarkerMissionId", 7) }));
         Assert.True(Engine.RunUntil(() => MapItem("6") != null, 200));
 
-        Assert.Equal(new Vector2(-10, -10), MapItem("5").GetComponent<RectTransform>().anchoredPosition);
-        Assert.Equal(new Vector2(10, -20), MapItem("6").GetComponent<RectTransform>().anchoredPosition);
+        Assert.Equal((float)(0.001 * EastUnits), MapItem("5").GetComponent<RectTransform>().anchoredPosition.x, 0);
+        Assert.Equal(364.173f, MapItem("5").GetComponent<RectTransform>().anchoredPosition.y, 0);
+        Assert.Equal((float)(-0.001 * EastUnits), MapItem("6").GetComponent<RectTransform>().anchoredPosition.x, 0);
+        Assert.Equal(728.346f, MapItem("6").GetComponent<RectTransform>().anchoredPosition.y, 0);
         Assert.Equal(new[] { "Bridge", "Camera 1" }, Rows.Select(RowName));
         var fixedMarkers = ARMarkerManager.Instance.fixedMarkers;
         Assert.Equal(ARMarkerManager.TYPE_STATIC, fixedMarkers[5].type);
@@ -508,6 +546,32 @@ public class JobsFGMapTests : JobsFGTest
     }
 
     [Fact]
+    public void TheCockpitMinimapPlacesTheMissionObjectsAndTheArrowWithinTheMapsBounds()
+    {
+        ServeMissionObjects();
+        SignInIn("Race");
+        Peer();
+        Add<ButtonManager>("ButtonManager");
+        var map = Add<MeshRenderer>("DroneMap");
+        map.material = new Material((Shader)null);
+        var dots = Add<ParticleSystem>("MapDots", map.transform).gameObject.AddComponent<MapParticlePool>();
+        var minimap = map.gameObject.AddComponent<DroneMapGoogle>().Set("mapDotPool", dots)
+            .Set("ringIconPrefab", Engine.NewPrefab("RingIcon", typeof(SpriteRenderer))).Fill();
+        Engine.Frame();
+
+        // The map's 0.01° span is 2.47 units wide (east to -x) and 1.68487 deep, measured from its centre (0.005°, 0.005°).
+        var ring = ((Transform)minimap.Get("iconParent")).GetChild(0);
+        Assert.Equal(-0.741f, ring.localPosition.x, 3);
+        Assert.Equal(-0.505f, ring.localPosition.y, 3);
+        Assert.True(Engine.RunUntil(() => DroneMapGoogle.centerLongitude != 0, 100));   // its own request for the map
+        Command("xy", Data(("lng", 0.0075), ("lat", 0.0025), ("alt", 30.0), ("rId", 1)));
+        Engine.Frames(60);
+        var arrow = ((Transform)minimap.Get("droneArrow")).localPosition;
+        Assert.Equal(0.6175f, arrow.x, 2);
+        Assert.Equal(0.4212f, arrow.z, 2);
+    }
+
+    [Fact]
     public void AnotherDronesPositionAndASmallMoveLeaveNoTrailDot()
     {
         SignInIn("Race");
@@ -598,9 +662,9 @@ public class JobsFGMapTests : JobsFGTest
     [Fact]
     public void TheDroneModelEasesToEachFixOneGpsIntervalBehind()
     {
+        MapAround10E50N();
         SignInIn("Race");
         Peer();
-        GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
         var drone = Add<MainDrone>("MainDrone").Fill();
         Engine.Frame();
         float east = 0.001f * Mathf.Cos(50 * Mathf.Deg2Rad) * UnitsPerDegree;
@@ -633,6 +697,25 @@ public class JobsFGMapTests : JobsFGTest
         Assert.Equal(90f, drone.transform.eulerAngles.y, 1);
         Assert.Equal(350f, drone.transform.eulerAngles.x, 1);
     }
+
+    [Fact]
+    public void TheARCameraRisesToTheDronesHeightInFeet()
+    {
+        SignInIn("Race");
+        Peer();
+        var objects = Add<ClientARObjectManager>("ClientARObjectManager");   // the AR content the camera shows or hides
+        objects.arParent = Child("AR", objects.transform).transform;
+        var camera = Add<VirtualCameraControl>("VirtualCamera").Fill();
+        Engine.Frame();
+
+        for (int i = 0; i < 3; i++)   // a fix a second at 12 m; the camera plays them one interval behind
+        {
+            Command("xy", Data(("lng", 0.005), ("lat", 0.005), ("alt", 12.0), ("rId", 1)));
+            Engine.Seconds(1);
+        }
+
+        Assert.Equal(12 * 3.28084f, camera.transform.localPosition.y, 1);
+    }
 }
 
 /// <summary>G. Race, weapons and power-ups.</summary>
@@ -652,7 +735,6 @@ public class JobsFGRaceTests : JobsFGTest
 
     static void Origin()
     {
-        GameManager.CenterLongitude = 10; GameManager.CenterLatitude = 50;
         var o = MapLocationOptions.Instance;
         o.longitude = 10; o.latitude = 50;
     }
@@ -694,7 +776,6 @@ public class JobsFGRaceTests : JobsFGTest
         Origin();
         var m = ARObjects();
         Engine.Frame();
-        GameManager.curMission.mapData = new JSONObject(RaceObjects);   // the race's objects, where LoadRacingObjects reads them
         m.Load();
         return m;
     }
@@ -730,7 +811,8 @@ public class JobsFGRaceTests : JobsFGTest
     public void TheRaceObjectsStandAtTheirGpsSpotsAndTheRingsCountOnlyInOrder()
     {
         var m = Race();
-        GameStateManager.currentGeoFenceState = 1;
+        MakeMaster();
+        Shields();
         Engine.Frame();
 
         Assert.True(m.arParent.gameObject.activeSelf);
@@ -752,6 +834,8 @@ public class JobsFGRaceTests : JobsFGTest
         m.ringCollection[0].SendMessage("OnTriggerEnter", player);
         Assert.False(m.ringCollection[0].gameObject.activeSelf);
         Assert.Equal(2, GameStateManager.previousGeoFenceState);
+        Assert.Equal(1, GameStateManager.instace.droneMissionState.ringsCollected);
+        Assert.Equal(1, Heard("ring_pass").GetInt("rNum"));
         Assert.Same(collected, MinimapIcon("RingIcon").sprite);
         m.ringCollection[1].SendMessage("OnTriggerEnter", player);
         Assert.False(m.ringCollection[1].gameObject.activeSelf);
@@ -776,7 +860,6 @@ public class JobsFGRaceTests : JobsFGTest
     public void ADefenceTakesTheHealthTheRoomReportsAndGoesBelowZero()
     {
         var m = Race();
-        GameStateManager.currentGeoFenceState = 1;
         Engine.Frames(2);
         var destroyed = NewSprite();
         Find<MapControl>().Set("defenseDestroyedSprite", destroyed);
@@ -934,7 +1017,7 @@ public class JobsFGRaceTests : JobsFGTest
         var math = curve.gameObject.AddComponent<BansheeGz.BGSpline.Components.BGCcMath>();
         var fx = go.AddComponent<EffectManager>();
         foreach (var (f, type) in new[] { ("iconSheildFront", HudIndicator.SheildFront), ("iconSheildBack", HudIndicator.SheildBack),
-                                          ("iconSheildLeft", HudIndicator.SheildLeft), ("iconSheildRight", HudIndicator.SheildRight) })
+                                          ("iconSheildLeft", HudIndicator.SheildLeft), ("iconSheildRight", HudIndicator.SheildRight), ("iconPower", HudIndicator.Power) })
         {
             var icon = Prefab(f, typeof(PowerUp));
             icon.GetComponent<PowerUp>().powerUpType = type;
@@ -944,6 +1027,15 @@ public class JobsFGRaceTests : JobsFGTest
             .Set("iconSprites", Enumerable.Range(0, 7).Select(_ => NewSprite()).ToArray());
         fx.emojiparent = Ui<RectTransform>("Icons", go.transform);
         Wire(fx);
+        // The screen's power, health and ammo bars and its side glows, held by the scene's GameManager.
+        var bars = Ui<RectTransform>("PowerUpBars", go.transform).gameObject.AddComponent<GameManager>();
+        foreach (var f in new[] { "powerCollect", "healthCollect", "ammoCollect" })
+        {
+            var bar = Ui<Image>(f, bars.transform);
+            Ui<Text>("Progress", bar.transform);
+            bars.Set(f, Wire(bar.gameObject.AddComponent<PowerUpCollect>()));
+        }
+        Wire(bars.Set("colorPower", Color.red));
         go.SetActive(true);
         Engine.Frame();
         return fx;
@@ -970,6 +1062,22 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Equal("50%", Bar(rc, "Front"));
         Assert.Null(Find<PowerUp>());
         Assert.True(card == null);
+    }
+
+    [Fact]
+    public void AViewersPowerUpFillsThePowerBarAndLightsTheGlow()
+    {
+        SignInIn("Race");
+        Peer();
+        Effects();
+        var bars = Find<GameManager>();
+
+        Command("TRET", Data(("po", 1), ("nn", "Ann"), ("av", "PublicObserver")));
+        Engine.Seconds(3.1f);
+
+        Assert.Equal("5%", ((PowerUpCollect)bars.Get("powerCollect")).GetComponentInChildren<Text>().text);
+        Assert.Equal(Color.red, ((SpriteRenderer)bars.Get("recGlowRight")).color);
+        Assert.Null(Find<PowerUp>());
     }
 
     [Fact]
@@ -1311,6 +1419,7 @@ public class JobsFGControlRoomTests : JobsFGTest
         Assert.Equal(2, line.positionCount);
         var waypoint = Find<ARObjects3DList>().GetComponentInChildren<ARMarker3DItem>();
         Assert.Equal("<size=200>1</size>\nT1", waypoint.descriptionText[0].text);
+        Assert.Equal(new Vector3(0, 0, 364.173f), waypoint.transform.localPosition);   // 0.001° north of the sector's centre
     }
 }
 
@@ -1388,9 +1497,7 @@ public class JobsFGTourTests : JobsFGTest
     public void TheTourPlacesStandInARWithTheirDescriptionAndThePickedOneGlows()
     {
         SignInToTour();
-        GameManager.CenterLongitude = 0; GameManager.CenterLatitude = 0;
         var m = GameStateManager.instace.arObjectManager;
-        GameStateManager.currentGeoFenceState = 1;
         Engine.Frame();
 
         m.Load();
@@ -1401,6 +1508,7 @@ public class JobsFGTourTests : JobsFGTest
         Assert.Equal(new Vector3(0.002f * 364173f, 5, 0.008f * 364173f), castle.localPosition);
         Assert.Equal(45f, castle.localEulerAngles.y, 3);
         Engine.Frames(2);
+        Assert.True(m.arParent.gameObject.activeSelf);
 
         Say("tmap", Data(("bId", 2)));
         Assert.Equal(Color.white, places[1].objectRender.material.GetColor("_EmissionColor"));
