@@ -46,7 +46,7 @@ public static partial class Scenes
         menu.connectingStatus = Child("ConnectingStatus", canvas).AddComponent<Text>();
         menu.settings = ScriptableObject.CreateInstance<RalveLixSettings>();
         menu.resourceCheck = resources;
-        menu.JoinCrew = Child("JoinCrew", menu.mainmenuObject.transform).AddComponent<Button>();
+        menu.JoinCrew = Button("JoinCrew", menu.mainmenuObject.transform, menu, nameof(MainMenu.JoinCrewClicked));
         menu.replayButton = Child("Replay", menu.mainmenuObject.transform);
         menu.cheatDot = Child("CheatDot", canvas, false);
         menu.crewWelocme = Child("CrewWelcome", canvas, false);

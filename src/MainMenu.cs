@@ -481,6 +481,8 @@ public class MainMenu : MonoBehaviour
             GameManager.isObserver = false;
             GameManager.isVoiceOn = true;
             GameManager.seatSide = Side.LEFT;
+            GameManager.iAmLeft = true;
+            GameManager.shareAllCommands = true;
                 break;
             case "copilot":
 			GameManager.playerType = CrewRole.COPILOT;
@@ -554,8 +556,10 @@ public class MainMenu : MonoBehaviour
         int.TryParse(data["info"]["passcode"].str, out GameManager.actualPasscode);
         isSingle = 0;
         GameManager.requredAppVersion = data["info"]["apk_version"].str;
-        // An observer with a "can_speak" field has its own voice turned off and can speak only
-        // through the conference; isVoiceOn is read just below for voiceType.
+        // Everyone but an observer can speak. An observer with a "can_speak" field has its own voice
+        // turned off and can speak only through the conference; isVoiceOn is read just below for
+        // voiceType.
+        GameManager.canSpeak = !GameManager.isObserver;
         if (GameManager.isObserver && data["info"].HasField("can_speak"))
         {
             GameManager.isVoiceOn = false;
@@ -790,6 +794,7 @@ public class MainMenu : MonoBehaviour
                 // This is set before PasscodeSuccess, which may turn it on again but never turns
                 // it off.
                 GameManager.isObserverAudioConferenceOn = true;
+                GameManager.isCrewMember = true;
                 PasscodeSuccess(data);
                 goToControlRoom();
             }

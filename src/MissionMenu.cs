@@ -199,6 +199,7 @@ public class MissionMenu : MonoBehaviour
         {
             SoundManager.instance.PlayButtonClick();
             isReadyOn = true;
+            GameManager.isPilotReady = true;
             readyButton.SetActive(false);
             // Only the left pilot sends the mission set request and the CrewReady message, so the
             // room gets one request per crew.

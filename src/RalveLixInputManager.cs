@@ -116,7 +116,7 @@ public class RalveLixInputManager : MonoBehaviour
     {
         // Only drone users can switch modes, but StickModeToggled is still raised for everyone
         // else.
-        if (GameManager.isUserDrone) 
+        if (GameManager.isPilotActiveType) 
         {
             // Sends zero on the active event before flipping, so its listeners see a centred stick
             // and do not keep the last value.

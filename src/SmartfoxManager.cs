@@ -270,6 +270,7 @@ public class SmartfoxManager : MonoBehaviour
     {
         Debug.Log("property count  " + sfs.MySelf.Properties.Count);
         GameManager.staticMyUserId = sfs.MySelf.Id;
+        GameManager.logintype = true;
         myID= sfs.MySelf.Id;
         Debug.Log("OnLogin ");
         StartCoroutine(loadstream());

@@ -36,42 +36,6 @@ public abstract class JobsCDETest : SignedInTest
     {
         // The remote UI configuration as the server gives it, with the message settings the program reads unguarded.
         EditData("uiconf.json", "\"presets\": true,", "\"presets\": true,\n  \"messages\": { \"startmessage\": \"takeoff\", \"inputvertical\": \"motion\" },");
-        // Settings the program keeps in statics from an earlier run in this process, back to a fresh start's values.
-        ConfigLoader.Reset();
-        ConfigLoader.init = false;
-        GameManager.isMetric = false;
-        GameManager.iAmLeft = false;
-        GameManager.shareAllCommands = false;
-        GameManager.crewIndex = 0;
-        GameManager.soundEnabled = false;
-        GameStateManager.gameMode = GameStateManager.FreeFlightMode;
-        ConfigLoader.standardMode = false;
-        SmartfoxManager.adminUser = false;
-        SmartfoxManager.alertSFSO = null;
-        TSfsManager.WeatherReportData = null;
-        TSfsManager.WindWarningData = null;
-        RalveLixInputManager.leftStickMovementEnable = true;
-    }
-
-    public override void Dispose()
-    {
-        // What these tests changed in the program's statics, back to a fresh start's values for the tests that follow.
-        GameStateManager.gameMode = GameStateManager.FreeFlightMode;
-        GameManager.isMetric = false;
-        GameManager.iAmLeft = false;
-        GameManager.shareAllCommands = false;
-        GameManager.crewIndex = 0;
-        GameManager.soundEnabled = false;
-        ConfigLoader.standardMode = false;
-        ConfigLoader.currentConfig = ConfigLoader.CONFIG_BASIC;
-        CockpitObjectLoader.isTiltEnabled = false;
-        JsonUI.Menu.menuEnabled = false;
-        JsonUI.Menu.menuSFSO = null;
-        SmartfoxManager.adminUser = false;
-        SmartfoxManager.alertSFSO = null;
-        TSfsManager.WeatherReportData = null;
-        TSfsManager.WindWarningData = null;
-        base.Dispose();
     }
 
     /// <summary>Signs in, then a second client (the drone) joins the same room.</summary>
@@ -930,6 +894,25 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
         gamepad.input.Drone.LeftStick.Set(new Vector2(-0.1f, 0f));
         Engine.Seconds(0.3f);
         Assert.Equal(0, Multi().Last().GetInt("yaw"));
+    }
+
+    [Fact]
+    public void ThePilotsSelectButtonTurnsTheSticksToTheCameraAndBack()
+    {
+        SignInWithDrone();
+        var gamepad = Wake(Held<RalveLixInputManager>("RalveLixInputManager"));
+        Engine.Frame();
+        var toCamera = new List<Vector2>();
+        RalveLixInputManager.RightStickFallback += toCamera.Add;
+
+        gamepad.input.Drone.Select.Set(1f);
+        gamepad.input.Drone.Select.Set(0f);
+        gamepad.input.Drone.RightStick.Set(new Vector2(0.5f, 0f));
+        Assert.Equal(new[] { new Vector2(0.5f, 0f) }, toCamera);
+
+        gamepad.input.Drone.Select.Set(1f);
+        gamepad.input.Drone.RightStick.Set(new Vector2(0f, 0.5f));
+        Assert.Single(toCamera);
     }
 }
 

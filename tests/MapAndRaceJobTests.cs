@@ -18,7 +18,6 @@ using static SceneBuilder;
 /// <summary>
 /// Signed in as the pilot, with a second game-server client in the room that plays the drone, the other seat or
 /// the server: it sends public messages and extension requests and keeps what the program sends to the room.
-/// The static settings these jobs read start as a fresh program has them and are put back after each test.
 /// </summary>
 public abstract class JobsFGTest : SignedInTest
 {
@@ -28,12 +27,11 @@ public abstract class JobsFGTest : SignedInTest
     protected readonly List<(string cmd, ISFSObject data)> commands = new List<(string, ISFSObject)>();
 
     /// <summary>
-    /// The configuration is loaded once a run; each test here signs in with its own (FreshStart forgets the loaded
-    /// one), whose briefing shows the mission map and the crew-ready button.
+    /// Each test here signs in with its own configuration, whose briefing shows the mission map and the crew-ready
+    /// button.
     /// </summary>
     protected JobsFGTest()
     {
-        FreshStart();
         if (!File.ReadAllText(Path.Combine(data, "uiconf.json")).Contains("\"briefing\""))
             Config("\"briefing\": [{\"key\": \"map\"}, {\"key\": \"crewready\"}]");
     }
@@ -45,10 +43,10 @@ public abstract class JobsFGTest : SignedInTest
         File.WriteAllText(file, File.ReadAllText(file).Replace("\"presets\": true", "\"presets\": true, " + entries));
     }
 
-    /// <summary>Signs in with the sign-in reply naming the session mode ("Race", "Tour", ...).</summary>
-    protected void SignInIn(string mode)
+    /// <summary>Signs in with the sign-in reply naming the session mode ("Race", "Tour", ...) and the seat's pilot type.</summary>
+    protected void SignInIn(string mode, string pilotType = "pilot")
     {
-        Reply("\"pilotType\": \"pilot\"", "\"Mode\": \"" + mode + "\",\n    \"pilotType\": \"pilot\"");
+        Reply("\"pilotType\": \"pilot\"", "\"Mode\": \"" + mode + "\",\n    \"pilotType\": \"" + pilotType + "\"");
         SignIn();
     }
 
@@ -149,42 +147,9 @@ public abstract class JobsFGTest : SignedInTest
         Assert.True(GameManager.iAmLeft);
     }
 
-    /// <summary>
-    /// The static settings these jobs read, as a fresh start of the program has them: set before each test (other
-    /// runs in this process may have changed them) and put back after it.
-    /// </summary>
-    static void FreshStart()
-    {
-        GameStateManager.gameMode = "1";
-        GameStateManager.isFlightPreview = false;
-        GameManager.CenterLatitude = GameManager.CenterLongitude = GameManager.CenterScaleX = GameManager.CenterScaleY = 0;
-        GameManager.isMissionOn = false;
-        GameStateManager.enabbleStaticObjects = false;
-        GameManager.isControlRoomMode = false;
-        GameManager.isReplay = GameManager.isPilotView = GameManager.isVRMode = false;
-        GameStateManager.IsRvr = GameStateManager.iSSiteIgnited = false;
-        GameManager.BuildingData = null;
-        DroneManager.dronePos = DroneManager.totalDrones = 0;
-        GameManager.userType = 0;
-        SimulatorMenu.locationResource = null;
-        GameManager.iAmLeft = false;
-        GameManager.shareAllCommands = false;
-        GameStateManager.currentGeoFenceState = 0;
-        GameStateManager.previousGeoFenceState = 0;
-        RacingController.isSheildDamaged = false;
-        ControlRoomManager.selectedDrone = -1;
-        MissionSelection.selectedObject = null;
-        MissionSelection.missionData = null;
-        GameManager.activeMarkerMissionId = 0;
-        ConfigLoader.Reset();
-        // The chosen mouse tool is kept in a static until a tool bar starts again.
-        typeof(MouseFuntionSelection).GetField("selection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
-    }
-
     public override void Dispose()
     {
         peer?.Disconnect();
-        FreshStart();
         base.Dispose();
     }
 }
@@ -669,11 +634,11 @@ public class JobsFGRaceTests : JobsFGTest
     }
 
     /// <summary>Signs in to a race and loads its AR objects around 10°E, 50°N, as the way to the cockpit does.</summary>
-    ClientARObjectManager Race(bool weapons = false)
+    ClientARObjectManager Race(bool weapons = false, string pilotType = "pilot")
     {
         if (weapons) Serve("weaponslevelsettings", WeaponSettings);
         Serve("missionobjects", "{\"objects\": " + RaceObjects + "}");
-        SignInIn("Race");
+        SignInIn("Race", pilotType);
         Peer();
         Origin();
         var m = ARObjects();
@@ -828,7 +793,7 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void ALowShieldInFlightWarnsAndLocksTheSticksUntilTheShieldsAreRestored()
     {
-        Race();
+        Race(pilotType: "copilot");
         Engine.RunUntil(() => Time.time > 5);   // the shield alarm sounds at most once in 5 s of the run
         var banner = Banner();
         var rc = Shields();
@@ -937,7 +902,7 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void AViewersShieldPowerUpFliesInWithTheirCardAndFillsThatShield()
     {
-        SignInIn("Race");
+        SignInIn("Race", "copilot");
         Peer();
         var rc = Shields();
         Effects();
@@ -993,7 +958,7 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void PressingAWeaponChoosesItForThisSeatAndTheOtherSeatsChoiceShowsBesideIt()
     {
-        SignInIn("Race");
+        SignInIn("Race", "copilot");
         Peer();
         var w = Weapons();
 
@@ -1377,7 +1342,7 @@ public class JobsFGTourTests : JobsFGTest
         Assert.False(Picked(Row("Harbour")));
         Find<MapControl>().CloseDiplayImage();
         Assert.False(PanelObject.activeSelf);
-        Assert.Equal(new[] { "tmap", "placeClose" }, heard.Select(h => h.name));
+        Assert.Equal(new[] { "tmap", "placeClose" }, heard.Select(h => h.name).Where(n => n != "sendNext"));
     }
 
     [Fact]

@@ -17,30 +17,9 @@ using static SceneBuilder;
 // Jobs of areas A (start-up and sign-in: A2, A3, A5-A8) and B (server connection, REST and room state: B2-B9).
 // A1 and A4 are in StartUpTests and SignInTests.
 
-/// <summary>
-/// A signed-in test that leaves the session's static state (settings, room state caches) as it found it, so that the
-/// values these tests set do not reach other tests of the same run.
-/// </summary>
+/// <summary>A signed-in test of areas A and B.</summary>
 public abstract class JobsABSignedInTest : SignedInTest
 {
-    static readonly Type[] holders = { typeof(GameManager), typeof(ScanSettings), typeof(MissionSelection), typeof(SmartfoxManager),
-        typeof(TSfsManager), typeof(ServerSelection), typeof(GameStateManager), typeof(JsonUI.Menu) };
-    readonly List<(System.Reflection.FieldInfo field, object value)> saved = new List<(System.Reflection.FieldInfo, object)>();
-
-    protected JobsABSignedInTest()
-    {
-        foreach (var type in holders)
-            foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-                if (!f.IsInitOnly && !f.IsLiteral && (f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string)
-                    || f.FieldType == typeof(ISFSObject) || f.FieldType == typeof(JSONObject)))
-                    saved.Add((f, f.GetValue(null)));
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        foreach (var (field, value) in saved) field.SetValue(null, value);
-    }
 }
 
 /// <summary>
@@ -595,6 +574,21 @@ public class JobsABRoomStateTests : JobsABRoomTest
         Assert.Equal(1, raised);
         var kept = (ISFSObject)typeof(SmartfoxManager).GetField(field).GetValue(null);
         Assert.Equal(7, kept.GetInt("mark"));
+    }
+
+    // B1: the pilot's sign-in logs in as the left seat; on joining it sets the room's control and its seat's status and
+    // tells the room to move on.
+    [Fact]
+    public void ThePilotJoinsAsTheLeftSeatAndSetsTheControlAndItsStatus()
+    {
+        JoinOther();
+        SignIn();
+        Engine.Frame();
+
+        Assert.True(GameManager.iAmLeft);
+        Assert.Equal(0, Sfm.myRoom.GetVariable("control").GetIntValue());
+        Assert.Equal(1, Sfm.myRoom.GetVariable("leftpilotstatus").GetIntValue());
+        Assert.Contains(heard, h => h.name == "sendNext");
     }
 
     [Fact]
@@ -1230,9 +1224,10 @@ public class JobsABAdminStatusTests : JobsABRoomTest
     [Fact]
     public void TheAdminsStatusQueryIsAnsweredToTheRoom()
     {
+        // The left pilot of a fly-together session, ready in the briefing.
+        Reply("\"is_single_player\": \"1\"", "\"is_single_player\": \"0\"");
         SignIn();
-        GameManager.iAmLeft = true;       // the left seat, as the seat type "pilot" sets it
-        GameManager.isPilotReady = true;  // after the ready button
+        Find<Button>("ReadyButton").Click();
         JoinOther(Obj(("name", "admin"), ("ob", true)));
         Say("$Admin.clientStatus");
 
