@@ -271,6 +271,7 @@ public class SmartfoxManager : MonoBehaviour
     {
         Debug.Log("property count  " + sfs.MySelf.Properties.Count);
         GameManager.staticMyUserId = sfs.MySelf.Id;
+        GameManager.logintype = true;
         myID= sfs.MySelf.Id;
         Debug.Log("OnLogin ");
         StartCoroutine(loadstream());
@@ -2928,7 +2929,8 @@ public class SmartfoxManager : MonoBehaviour
         if (GameManager.iAmLeft)
         {
             sfsPublicMessages.sendNext();
-            PilotCockpitUI.instance.SendState();
+            // The shield state lives on the cockpit's pilot panel; before the cockpit there is none to resend.
+            PilotCockpitUI.instance?.SendState();
         }
         Debug.Log("User " + user.Name + " entered the room");
     }
