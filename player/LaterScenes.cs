@@ -340,6 +340,7 @@ public static partial class Scenes
         var loader = states.cockpitLoader;
         loader.virtualCamera = Child("VirtualCamera", loader.transform);
         loader.virtualCamera.AddComponent<Camera>();
+        states.virtualCamera = loader.virtualCamera;
         loader.virtualCameraRight = Child("VirtualCameraRight", loader.transform);
         loader.virtualCameraRight.AddComponent<Camera>();
         loader.webRTCPlayerPrefab = VideoPlayerPrefab<WebRTCPlayer>("WebRTCPlayer");

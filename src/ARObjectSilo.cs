@@ -25,10 +25,10 @@ public class ARObjectSilo : MonoBehaviour
         if (GameManager.IS_ONBOARDING_COMPLETED && !GameStateManager.instace.isMissionCompleted)
         {
             currentTime -= Time.deltaTime;
-            // The silo fires when the player is within detection_distance, or for
-            // HIT_RESPONSE_TIME after the silo takes damage.
+            // The silo fires when the player is within detection_distance, or for the room's
+            // attack_cooldown_time after the silo takes damage.
             if ((Vector3.Distance(transform.position, CockpitLoader.instance.virtualCamera.transform.position) < arObject.detection_distance)
-                || (arObject.health < 100 && Time.time - arObject.hitTimeStamp < GameManager.HIT_RESPONSE_TIME))
+                || (arObject.health < 100 && Time.time - arObject.hitTimeStamp < GameManager.attack_cooldown))
             {
                 if (SmartfoxManager.instance.isTakeOff && currentTime < 0)
                 {

@@ -87,6 +87,8 @@ public class ClientARObjectManager : MonoBehaviour
             // appends to this list.
             ringCollection.Clear();
             LoadRacingObjects();
+            // The race's static AR objects are the targets ShootTargets fires at with the mouse.
+            GameStateManager.enabbleStaticObjects = true;
             StartCoroutine(DownloadWeaponSettings(GameManager.GetApiUrl("WeaponSettings", "")));
         }
     }

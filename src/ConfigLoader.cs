@@ -192,6 +192,11 @@ public class ConfigLoader : MonoBehaviour
             presetsEnable = configData["presets"].b;
         }
 
+        if (configData.HasField("is_mgi"))
+        {
+            is_mgi = configData["is_mgi"].b;
+        }
+
         // "cockpit" has no presence check, so every tier's configuration needs it. The last
         // "controls" entry wins if there are several.
         for (int i = 0; i < configData["cockpit"].Count; i++)
@@ -203,6 +208,11 @@ public class ConfigLoader : MonoBehaviour
                 rightStick = settings["rightstick"].b;
                 xrController = settings["xrcontroller"].b;
                 xrHead = settings["xrhead"].b;
+            }
+            // A "markers" entry shows the scan missions' markers and ground cameras.
+            if (configData["cockpit"][i]["key"].str == "markers")
+            {
+                GameManager.showMissionMarkers = true;
             }
         }
 

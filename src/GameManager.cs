@@ -373,7 +373,6 @@ public partial class GameManager
     public static float VERTICLE;
     public static float HORIZONTAL;
     public static bool IS_ONBOARDING_COMPLETED;
-    public static float HIT_RESPONSE_TIME;
     public static bool mainPanelHasFocus;
     public static bool enableUnility;
     public static float drawMultiplier = 1f;

@@ -180,7 +180,9 @@ public class GameStateManager : MonoBehaviour
     }
 
     // Session flags that callers test; the sign-in and configuration of this edition set none of
-    // them, so they keep these values, except droneConfig, set when the room carries extra_settings.
+    // them, so they keep these values, except droneConfig, set when the room carries extra_settings,
+    // isConnectedToDrone, set by the drone's first position ("xy"), and enabbleStaticObjects, set
+    // when a race loads its AR objects.
     public static bool IsQuest;
     public static bool IsBeThere;
     public static bool IsPerformanceTracking;
@@ -458,6 +460,8 @@ public class GameStateManager : MonoBehaviour
                         droneSound.SetActive(true);
 
                         isMissionCompleted = false;
+                        // The way into the cockpit is done: the race's silos may fire from now on.
+                        GameManager.IS_ONBOARDING_COMPLETED = true;
 
                         // The mission room host's avatar seat is left unchanged. Any seat other
                         // than LEFT is treated as RIGHT.

@@ -77,6 +77,8 @@ public class MainMenu : MonoBehaviour
                 {
                     if (i + 1 < args.Length)
                     {
+                        // The dashboard starts the app with the session's code.
+                        GameManager.fromDashboard = true;
                         passcodeKeyboard.SetActive(false);
                         loadingObject.SetActive(true);
                         
@@ -451,6 +453,7 @@ public class MainMenu : MonoBehaviour
             {
                 case "Race":
                     GameStateManager.gameMode = "0";
+                    GameManager.enableGamePlay = true;
                     break;
                 case "Tour":
                     GameStateManager.gameMode = "3";

@@ -1021,13 +1021,13 @@ public class PilotCockpitUI : MonoBehaviour
 
         }
 
-        // The missile reload uses flareLoadingTime, the same timer as the flares. Once it fills,
-        // the salvo is refilled from missileSalvo.
+        // The missile reload runs on missileLoadingTime. Once it fills, the salvo is refilled from
+        // missileSalvo.
         if (isMissileLoading)
         {
             missilestopwatch += Time.deltaTime;
-            missileSalvoSlider.value = missilestopwatch / ClientARObjectManager.instance.flareLoadingTime;
-            if (missilestopwatch >= ClientARObjectManager.instance.flareLoadingTime)
+            missileSalvoSlider.value = missilestopwatch / ClientARObjectManager.instance.missileLoadingTime;
+            if (missilestopwatch >= ClientARObjectManager.instance.missileLoadingTime)
             {
                 isMissileLoading = false;
                 missileSolvo = ClientARObjectManager.instance.missileSalvo;

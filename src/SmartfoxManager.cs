@@ -1855,6 +1855,8 @@ public class SmartfoxManager : MonoBehaviour
             {
                 return;
             }
+            // The drone's position has reached this client.
+            GameStateManager.isConnectedToDrone = true;
 
             current_altitude = (float)cur_feet * 3.28084f;//meter to feet
             if (onBasestationLocal != null)

@@ -159,7 +159,6 @@ public abstract class JobsFGTest : SignedInTest
         GameStateManager.isFlightPreview = false;
         GameManager.CenterLatitude = GameManager.CenterLongitude = GameManager.CenterScaleX = GameManager.CenterScaleY = 0;
         GameManager.isMissionOn = false;
-        GameStateManager.enabbleStaticObjects = false;
         GameManager.isControlRoomMode = false;
         GameManager.isReplay = GameManager.isPilotView = GameManager.isVRMode = false;
         GameStateManager.IsRvr = GameStateManager.iSSiteIgnited = false;
@@ -1079,6 +1078,33 @@ public class JobsFGRaceTests : JobsFGTest
 
         Assert.Null(Heard("shoot"));
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<MissileBehaviours.Controller.MissileController>());
+    }
+
+    [Fact]
+    public void AfterTakeOffAClickOnTheVideoFiresTheChosenMissileAlongTheClickedRay()
+    {
+        Race(weapons: true);
+        var w = Weapons();
+        var screen = Add<VideoScreenRect>("VideoScreen").Fill();
+        screen.videoScreen.sizeDelta = new Vector2(800, 450);
+        Add<ShootTargets>("ShootTargets").Set("bulletPrefab", Missile("Missile")).Set("flarePrefab", Missile("Flare")).Set("lazer", Missile("Laser")).Fill();
+        TakeOff();
+        Engine.Seconds(3.1f);
+        ExecuteEvents.Execute(WeaponToggle(w, "missileSelect").gameObject, new PointerEventData(null), ExecuteEvents.pointerDownHandler);
+        Assert.True(Find<ShootTargets>().isActiveAndEnabled);
+
+        ExecuteEvents.Execute(screen.gameObject, new PointerEventData(null), ExecuteEvents.pointerDownHandler);
+        Input.mousePosition = new Vector3(100, 50, 0);
+        Input.Press(KeyCode.Mouse0);
+        Engine.Frames(2);
+        Input.Release(KeyCode.Mouse0);
+
+        var shot = Heard("shoot");
+        Assert.Equal((int)WeaponType.Missile, shot.GetInt("weaponType"));
+        var ray = GameStateManager.instace.virtualCamera.GetComponent<Camera>().ScreenPointToRay(new Vector3(100, 50, 0)).direction;
+        Assert.Equal(ray.x, shot.GetFloat("vx"), 3);
+        Assert.Equal(40f, UnityEngine.Object.FindObjectsOfType<MissileBehaviours.Controller.MissileController>().Single().Speed);
+        Assert.Equal("2", ((Text)w.Get("missileSalvoText")).text);
     }
 
     /// <summary>The other racers' labels: one per drone, the local one included.</summary>
