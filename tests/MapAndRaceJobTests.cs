@@ -1585,6 +1585,29 @@ public class JobsFGMissionTests : JobsFGTest
         Assert.Equal("Tower", MissionSelection.missionData["mission_name"].str);
     }
 
+    [Fact]
+    public void WithTheConfigsMarkersTheChosenScanMissionsMarkersAndGroundCamerasShow()
+    {
+        var config = Path.Combine(data, "uiconf.json");
+        File.WriteAllText(config, File.ReadAllText(config).Replace("\"cockpit\": [", "\"cockpit\": [{\"key\": \"markers\"}, "));
+        Serve("getScanMissionList", "{\"success\": 1, \"info\": {\"CIRCLE\": [{\"missionId\": \"5\", \"mission_name\": \"Tower\", " +
+            "\"markers\": [{\"latitude\": \"0.006\", \"longitude\": \"0.005\", \"short_name\": \"T1\"}, {\"latitude\": \"0.007\", \"longitude\": \"0.005\", \"short_name\": \"T2\"}], " +
+            "\"cameraInfo\": [{\"camerea_name\": \"Gate\", \"publish_url\": \"rtsp://127.0.0.1:8554/gate\", \"hfov\": \"60\", \"vfov\": \"40\"}]}], " +
+            "\"PANORAMA\": [], \"WAYPOINT\": [], \"AREA\": []}}");
+        SignIn();
+        Peer();
+        Assert.True(Engine.RunUntil(() => Missions("CIRCLE").Length == 1, 100));
+
+        Missions("CIRCLE")[0].GetComponent<Button>().Click();
+        Find<Button>("SelectButton").Click();
+        Engine.Seconds(0.6f);
+
+        Assert.Equal(new[] { "T1", "T2" }, heard.Where(h => h.name == "AddMarker").Select(h => h.data.GetUtfString("name")));
+        var selection = Find<MissionSelection>();
+        Assert.True(selection.groundCameraTab.activeSelf);
+        Assert.Equal("Gate", selection.groundCamerasParent.GetComponentInChildren<MissionItem>().missionNameText.text);
+    }
+
     const string Steps = "{\"success\": 1, \"info\": [" +
         "{\"id\": 31, \"scan_step_name\": \"Approach\", \"scan_step_description\": \"Climb and face the tower\", \"scan_step_status\": 0, \"steps\": [" +
         "{\"id\": 301, \"sub_key\": \"ALT\", \"sub_value\": 120, \"sub_description\": \"Climb\", \"sub_isauto\": 1}," +
