@@ -632,6 +632,26 @@ public class JobsFGMapTests : JobsFGTest
         Assert.Equal(90f, drone.transform.eulerAngles.y, 1);
         Assert.Equal(350f, drone.transform.eulerAngles.x, 1);
     }
+
+    [Fact]
+    public void OnceTheDroneReportsItsPositionAnMgiConfigurationShowsAnotherSeatsAddressForFiveSeconds()
+    {
+        Config("\"is_mgi\": true");
+        SignIn();
+        Peer();
+        Command("xy", Data(("lng", 0.005), ("lat", 0.005), ("alt", 30.5), ("rId", 1)));
+        var label = Ui<RectTransform>("AddressLabel", Find<Canvas>().transform).gameObject.AddComponent<AddressLabel>();
+        label.addressText = Ui<TextMeshProUGUI>("Address", label.transform);
+        Add<LocationAddress>("LocationAddress").addressLabel = label;
+        Engine.Frame();
+
+        Say("locAdres", Data(("x", 1f), ("y", 2f), ("z", 3f), ("add", "1 Main St")));
+
+        Assert.Equal("1 Main St", label.addressText.text);
+        Assert.Equal(new Vector3(1, 2, 3), label.transform.localPosition);
+        Engine.Seconds(5.1f);
+        Assert.False(label.gameObject.activeSelf);
+    }
 }
 
 /// <summary>G. Race, weapons and power-ups.</summary>
