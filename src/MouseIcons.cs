@@ -99,6 +99,13 @@ public class MouseIcons : MonoBehaviour
             msg.PutFloat("y",Input.mousePosition.y / Screen.height);
             msg.PutInt("isLeft", (GameManager.iAmLeft)?1:0);
             SmartfoxManager.instance.sendCommand("mouse", msg);
+            // While the right stick aims the gamepad cursor, that cursor is this seat's 2D
+            // crosshair, sent in the video screen's space that UpdateCrosshair reads.
+            if (!RalveLixInputManager.leftStickMovementEnable)
+            {
+                Vector2 crosshair = CockpitController.instance.videoScreen.InverseTransformPoint(GamePadCursor.CursorPosition);
+                SendUpdateCrosshair(crosshair.x, crosshair.y);
+            }
         }
     }
 
