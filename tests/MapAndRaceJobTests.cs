@@ -893,6 +893,23 @@ public class JobsFGRaceTests : JobsFGTest
         finally { EventBus.Instance.Unsubscribe<BoolEvent>(sticks); }
     }
 
+    [Fact]
+    public void AnotherSilosEnergyBallThatHitsTheDronesFrontShieldTakesAFifthOfIt()
+    {
+        var m = Race();
+        var ball = Engine.NewPrefab("EnergyBall", typeof(SphereCollider), typeof(OnCollisionEnergyBall));
+        ball.GetComponent<OnCollisionEnergyBall>().CollisionLayers = 1 << 8;
+        m.Set("energyBallPrefab", ball);
+        var rc = Shields();
+
+        Say("energyBall", Data(("x", 0.0), ("y", 20.0), ("z", 50.0), ("qx", 0.0), ("qy", 0.0), ("qz", 0.0), ("qw", 1.0)));
+        var front = new GameObject("front") { layer = 8 }.AddComponent<BoxCollider>();
+        m.arParent.GetComponentInChildren<OnCollisionEnergyBall>(true).SendMessage("OnCollisionEnter", new Collision { gameObject = front.gameObject, collider = front });
+
+        Assert.Equal("80%", Bar(rc, "Front"));
+        Assert.Equal("100%", Bar(rc, "Back"));
+    }
+
     /// <summary>The race results panel, active in the cockpit when it loads so that it registers itself, then hidden.</summary>
     static RaceEndResults ResultsPanel() => Wire(Ui<RectTransform>("RaceEndResults", Find<Canvas>().transform).gameObject.AddComponent<RaceEndResults>());
 
