@@ -681,6 +681,26 @@ public class JobsFGMapTests : JobsFGTest
 
         Assert.Equal(12 * 3.28084f, camera.transform.localPosition.y, 1);
     }
+
+    [Fact]
+    public void OnceTheDroneReportsItsPositionAnMgiConfigurationShowsAnotherSeatsAddressForFiveSeconds()
+    {
+        Config("\"is_mgi\": true");
+        SignIn();
+        Peer();
+        Command("xy", Data(("lng", 0.005), ("lat", 0.005), ("alt", 30.5), ("rId", 1)));
+        var label = Ui<RectTransform>("AddressLabel", Find<Canvas>().transform).gameObject.AddComponent<AddressLabel>();
+        label.addressText = Ui<TextMeshProUGUI>("Address", label.transform);
+        Add<LocationAddress>("LocationAddress").addressLabel = label;
+        Engine.Frame();
+
+        Say("locAdres", Data(("x", 1f), ("y", 2f), ("z", 3f), ("add", "1 Main St")));
+
+        Assert.Equal("1 Main St", label.addressText.text);
+        Assert.Equal(new Vector3(1, 2, 3), label.transform.localPosition);
+        Engine.Seconds(5.1f);
+        Assert.False(label.gameObject.activeSelf);
+    }
 }
 
 /// <summary>G. Race, weapons and power-ups.</summary>
@@ -922,6 +942,23 @@ public class JobsFGRaceTests : JobsFGTest
         finally { EventBus.Instance.Unsubscribe<BoolEvent>(sticks); }
     }
 
+    [Fact]
+    public void AnotherSilosEnergyBallThatHitsTheDronesFrontShieldTakesAFifthOfIt()
+    {
+        var m = Race();
+        var ball = Engine.NewPrefab("EnergyBall", typeof(SphereCollider), typeof(OnCollisionEnergyBall));
+        ball.GetComponent<OnCollisionEnergyBall>().CollisionLayers = 1 << 8;
+        m.Set("energyBallPrefab", ball);
+        var rc = Shields();
+
+        Say("energyBall", Data(("x", 0.0), ("y", 20.0), ("z", 50.0), ("qx", 0.0), ("qy", 0.0), ("qz", 0.0), ("qw", 1.0)));
+        var front = new GameObject("front") { layer = 8 }.AddComponent<BoxCollider>();
+        m.arParent.GetComponentInChildren<OnCollisionEnergyBall>(true).SendMessage("OnCollisionEnter", new Collision { gameObject = front.gameObject, collider = front });
+
+        Assert.Equal("80%", Bar(rc, "Front"));
+        Assert.Equal("100%", Bar(rc, "Back"));
+    }
+
     /// <summary>The race results panel, active in the cockpit when it loads so that it registers itself, then hidden.</summary>
     static RaceEndResults ResultsPanel() => Wire(Ui<RectTransform>("RaceEndResults", Find<Canvas>().transform).gameObject.AddComponent<RaceEndResults>());
 
@@ -1152,6 +1189,33 @@ public class JobsFGRaceTests : JobsFGTest
 
         Assert.Null(Heard("shoot"));
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<MissileBehaviours.Controller.MissileController>());
+    }
+
+    [Fact]
+    public void AfterTakeOffAClickOnTheVideoFiresTheChosenMissileAlongTheClickedRay()
+    {
+        Race(weapons: true);
+        var w = Weapons();
+        var screen = Add<VideoScreenRect>("VideoScreen").Fill();
+        screen.videoScreen.sizeDelta = new Vector2(800, 450);
+        Add<ShootTargets>("ShootTargets").Set("bulletPrefab", Missile("Missile")).Set("flarePrefab", Missile("Flare")).Set("lazer", Missile("Laser")).Fill();
+        TakeOff();
+        Engine.Seconds(3.1f);
+        ExecuteEvents.Execute(WeaponToggle(w, "missileSelect").gameObject, new PointerEventData(null), ExecuteEvents.pointerDownHandler);
+        Assert.True(Find<ShootTargets>().isActiveAndEnabled);
+
+        ExecuteEvents.Execute(screen.gameObject, new PointerEventData(null), ExecuteEvents.pointerDownHandler);
+        Input.mousePosition = new Vector3(100, 50, 0);
+        Input.Press(KeyCode.Mouse0);
+        Engine.Frames(2);
+        Input.Release(KeyCode.Mouse0);
+
+        var shot = Heard("shoot");
+        Assert.Equal((int)WeaponType.Missile, shot.GetInt("weaponType"));
+        var ray = GameStateManager.instace.virtualCamera.GetComponent<Camera>().ScreenPointToRay(new Vector3(100, 50, 0)).direction;
+        Assert.Equal(ray.x, shot.GetFloat("vx"), 3);
+        Assert.Equal(40f, UnityEngine.Object.FindObjectsOfType<MissileBehaviours.Controller.MissileController>().Single().Speed);
+        Assert.Equal("2", ((Text)w.Get("missileSalvoText")).text);
     }
 
     /// <summary>The other racers' labels: one per drone, the local one included.</summary>
@@ -1630,6 +1694,29 @@ public class JobsFGMissionTests : JobsFGTest
         Assert.Equal("Bay", MissionSelection.missionData["mission_name"].str);
         Say("scanmission", Data(("scanMode", "CIRCLE"), ("mId", 99)));
         Assert.Equal("Tower", MissionSelection.missionData["mission_name"].str);
+    }
+
+    [Fact]
+    public void WithTheConfigsMarkersTheChosenScanMissionsMarkersAndGroundCamerasShow()
+    {
+        var config = Path.Combine(data, "uiconf.json");
+        File.WriteAllText(config, File.ReadAllText(config).Replace("\"cockpit\": [", "\"cockpit\": [{\"key\": \"markers\"}, "));
+        Serve("getScanMissionList", "{\"success\": 1, \"info\": {\"CIRCLE\": [{\"missionId\": \"5\", \"mission_name\": \"Tower\", " +
+            "\"markers\": [{\"latitude\": \"0.006\", \"longitude\": \"0.005\", \"short_name\": \"T1\"}, {\"latitude\": \"0.007\", \"longitude\": \"0.005\", \"short_name\": \"T2\"}], " +
+            "\"cameraInfo\": [{\"camerea_name\": \"Gate\", \"publish_url\": \"rtsp://127.0.0.1:8554/gate\", \"hfov\": \"60\", \"vfov\": \"40\"}]}], " +
+            "\"PANORAMA\": [], \"WAYPOINT\": [], \"AREA\": []}}");
+        SignIn();
+        Peer();
+        Assert.True(Engine.RunUntil(() => Missions("CIRCLE").Length == 1, 100));
+
+        Missions("CIRCLE")[0].GetComponent<Button>().Click();
+        Find<Button>("SelectButton").Click();
+        Engine.Seconds(0.6f);
+
+        Assert.Equal(new[] { "T1", "T2" }, heard.Where(h => h.name == "AddMarker").Select(h => h.data.GetUtfString("name")));
+        var selection = Find<MissionSelection>();
+        Assert.True(selection.groundCameraTab.activeSelf);
+        Assert.Equal("Gate", selection.groundCamerasParent.GetComponentInChildren<MissionItem>().missionNameText.text);
     }
 
     const string Steps = "{\"success\": 1, \"info\": [" +
