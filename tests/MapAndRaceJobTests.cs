@@ -442,6 +442,30 @@ public class JobsFGMarkerTests : JobsFGTest
     }
 
     [Fact]
+    public void WithSharingClickedOnEachNewFixOfTheDevicesGpsGoesToTheRoom()
+    {
+        SignInIn("Race");
+        Peer();
+        var share = Add<ShareGPSButton>("ShareGPS", Find<Canvas>().transform).Fill();
+        var button = Button("Share", share.transform, share, nameof(ShareGPSButton.Toggle));
+        Add<MobileGroundUnits>("MobileGroundUnits").Fill();
+        Input.location.status = LocationServiceStatus.Running;   // the device's location service, with a first fix
+        Input.location.lastData = new LocationInfo { latitude = 50.001f, longitude = 10.002f, timestamp = 1 };
+        Engine.Frames(3);
+        Assert.Null(Heard("gps_lla"));
+
+        button.Click();
+        Input.location.lastData = new LocationInfo { latitude = 50.003f, longitude = 10.004f, timestamp = 2 };
+
+        Assert.True(Engine.RunUntil(() => Heard("gps_lla") != null, 100));
+        var sent = Heard("gps_lla");
+        Assert.Equal(50.003, sent.GetDouble("lat"), 4);
+        Assert.Equal(10.004, sent.GetDouble("lng"), 4);
+        Assert.Equal(1, sent.GetInt("type"));
+        Assert.Equal(1, PlayerPrefs.GetInt("location"));
+    }
+
+    [Fact]
     public void AutoFlyRequestsAFlightToTheSelectedMarkerAndASecondClickCancelsIt()
     {
         Config("\"autoflight\": true");

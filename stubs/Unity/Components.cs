@@ -683,7 +683,6 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text; }
     }
 
-    public class LocationInfo { }
     public class GUIStyle { public int fontSize; public Color normalTextColor; public GUIStyleState normal = new GUIStyleState(); public GUIStyle() { } public GUIStyle(GUIStyle o) { } }
     public class GUIStyleState { public Color textColor; }
     public class GUIContent { public string text; public GUIContent(string t) { text = t; } }

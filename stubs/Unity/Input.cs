@@ -12,7 +12,9 @@ namespace UnityEngine
 
     public class Gyroscope { public bool enabled; public Quaternion attitude = Quaternion.identity; public Vector3 rotationRate, gravity, userAcceleration; }
     public class Compass { public bool enabled; public float trueHeading, magneticHeading, headingAccuracy; }
-    public class LocationService { public bool isEnabledByUser; public void Start() { } public void Stop() { } }
+    public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
+    public struct LocationInfo { public float latitude, longitude; public double timestamp; }
+    public class LocationService { public bool isEnabledByUser; public LocationServiceStatus status; public LocationInfo lastData; public void Start() { } public void Stop() { } }
 
     public static class Input
     {
@@ -46,7 +48,7 @@ namespace UnityEngine
             if ((GetAxis(name) != 0f) != (value != 0f)) (value != 0f ? buttonDown : buttonUp)[name] = Time.frameCount + 1;
             axes[name] = value;
         }
-        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); buttonDown.Clear(); buttonUp.Clear(); touches = new Touch[0]; }
+        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); buttonDown.Clear(); buttonUp.Clear(); touches = new Touch[0]; location.status = LocationServiceStatus.Stopped; location.lastData = default; }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.TryGetValue(key, out var f) && f == Time.frameCount;
