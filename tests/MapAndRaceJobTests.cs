@@ -959,6 +959,30 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Equal("100%", Bar(rc, "Back"));
     }
 
+    // A silo within its detection distance of the drone's camera fires energy balls at it once the cockpit has
+    // started and the drone has taken off, one each fire_rate (plus up to a second), and tells the room. A ring not yet
+    // passed keeps the race from ending at the take-off.
+    [Fact]
+    public void ASiloNearTheDroneFiresEnergyBallsOnceItHasTakenOff()
+    {
+        Serve("missionobjects", "{\"objects\": [{\"id\": 40, \"objectID\": 5, \"latitude\": \"0\", \"longitude\": \"0\", \"altitude\": \"0\", \"rotation\": \"0\", \"detection_distance\": \"100\", \"fire_rate\": \"1\"}," +
+            "{\"id\": 41, \"objectID\": 7, \"sequence\": \"1\", \"latitude\": \"0.01\", \"longitude\": \"0\", \"altitude\": \"20\", \"rotation\": \"0\", \"detection_distance\": \"0\", \"fire_rate\": \"0\"}]}");
+        SignInIn("Race");
+        Peer();
+        var silo = Engine.NewPrefab("Silo", typeof(ARObject), typeof(ARObjectSilo));
+        silo.GetComponent<ARObjectSilo>().Set("startPosition", Engine.NewPrefab("Muzzle", silo.transform).transform);
+        ARObjects().Set("defensePrefab", silo);
+        Say("sendNext");
+        RunUntilScene("cockpit");
+        Assert.True(Engine.RunUntil(() => GameManager.IS_ONBOARDING_COMPLETED));
+        Engine.Seconds(1);
+        Assert.Null(Heard("energyBall"));
+
+        TakeOff();
+        Engine.Seconds(4);
+        Assert.InRange(heard.Count(h => h.name == "energyBall"), 3, 5);
+    }
+
     /// <summary>The race results panel, active in the cockpit when it loads so that it registers itself, then hidden.</summary>
     static RaceEndResults ResultsPanel() => Wire(Ui<RectTransform>("RaceEndResults", Find<Canvas>().transform).gameObject.AddComponent<RaceEndResults>());
 
