@@ -50,12 +50,12 @@ public abstract class JobsFGTest : SignedInTest
         SignIn();
     }
 
-    /// <summary>The other side: a second client joined to the program's room.</summary>
-    protected SmartFox Peer()
+    /// <summary>The other side: a second client joined to the program's room (in the zone the program logs in to).</summary>
+    protected SmartFox Peer(string zone = "Drone")
     {
         peer = new SmartFox();
-        peer.Connect(new ConfigData { Host = "127.0.0.1", Port = 9933, Zone = "Drone" });
-        peer.Send(new LoginRequest("Drone", "", "Drone", new SFSObject()));
+        peer.Connect(new ConfigData { Host = "127.0.0.1", Port = 9933, Zone = zone });
+        peer.Send(new LoginRequest("Drone", "", zone, new SFSObject()));
         peer.Send(new JoinRoomRequest(1));
         peer.AddEventListener(SFSEvent.PUBLIC_MESSAGE, e =>
         {
@@ -610,14 +610,15 @@ public class JobsFGMapTests : JobsFGTest
     public void AnotherSeatsMapSwitchToTheIslandMapHidesTheIconsAndTheSecondSwitchBringsThemBack()
     {
         ServeMissionObjects();
+        Serve("sky", "");
+        Serve("getmaps", File.ReadAllText(Path.Combine(data, "getmaps.json")).Replace("{{backend}}/maps/sky.png", "{{backend}}/?action=sky"));
         SignInIn("Race");
         Peer();
-        var sky = new Texture2D(4, 4);
-        GameManager.curMission.img_sky = sky;
 
         Say("changeMap", Data(("mapid", 0)));
         Assert.False(MapObjects.gameObject.activeSelf);
-        Assert.Same(sky, ((RawImage)Find<MapControl>().Get("mapImage")).texture);
+        Assert.NotNull(GameManager.curMission.img_sky);
+        Assert.Same(GameManager.curMission.img_sky, ((RawImage)Find<MapControl>().Get("mapImage")).texture);
 
         Find<MapControl>().ChangeMap();
         Assert.True(MapObjects.gameObject.activeSelf);
@@ -1484,11 +1485,11 @@ public class JobsFGTourTests : JobsFGTest
 /// <summary>P. Simulator and missions: the simulator menu, the briefing, scan missions and their auto-flight steps.</summary>
 public class JobsFGMissionTests : JobsFGTest
 {
-    [Fact]
-    public void ChoosingALocationCourseAndMissionStartsTheSimulatorSession()
+    /// <summary>Picks the one location (with the given environment), its course and the second mission in the simulator menu, and runs on to the mission room.</summary>
+    void StartSimulatorSession(string locationResource)
     {
         Serve("start_simulator", "{\"status\": 1, \"info\": [{\"locationName\": \"Harbour\", \"locationCity\": \"Kiel\", \"locationState\": \"SH\", " +
-            "\"locationResource\": \"\", \"courses\": [{\"courseName\": \"Loop\", \"missions\": [" +
+            "\"locationResource\": \"" + locationResource + "\", \"courses\": [{\"courseName\": \"Loop\", \"missions\": [" +
             "{\"missionName\": \"Rings\", \"missionId\": 9, \"roomDBId\": 4}, {\"missionName\": \"Gates\", \"missionId\": 10, \"roomDBId\": 4}]}]}]}");
         var reply = File.ReadAllText(Path.Combine(data, "checkpasscodewithpassword.json")).Replace("\"passcode\": \"123456\",", "\"passcode\": \"123456\",\n    \"rid\": \"77\",");
         Serve("simulator_code", reply);
@@ -1522,8 +1523,13 @@ public class JobsFGMissionTests : JobsFGTest
         Assert.Equal(new[] { "Rings", "Gates" }, missions.Select(b => b.missionNameText.text));
         missions[1].GetComponent<Button>().Click();
         next.Click();
-
         RunUntilScene("mission2d");
+    }
+
+    [Fact]
+    public void ChoosingALocationCourseAndMissionStartsTheSimulatorSession()
+    {
+        StartSimulatorSession("");
         Assert.Equal(3, GameManager.userType);
         Assert.Equal("77", SimulatorMenu.leftCodeRID);
         Assert.True(Engine.RunUntil(() => SmartfoxManager.instance.myRoom != null));
@@ -1532,9 +1538,8 @@ public class JobsFGMissionTests : JobsFGTest
     [Fact]
     public void TheSimulatorLoadsItsEnvironmentAndTakeOffIsAnnouncedToTheRoom()
     {
-        SignIn();
-        Peer();
-        SimulatorMenu.locationResource = "Harbour_environment.prefab";
+        StartSimulatorSession("Harbour_environment.prefab");
+        Peer("Simulator");
         var sim = Add<SimulationManager>("Simulation");
         Engine.Frames(3);
         Assert.NotNull(sim.environmentObject);
