@@ -66,13 +66,6 @@ public class SceneTests : SignedInTest
               "\"top_left_lng\": \"0.00\", \"top_left_lat\": \"0.01\", \"bottom_right_lng\": \"0.01\", \"bottom_right_lat\": \"0.00\", \"zoom_level\": \"15\" },\n" +
               "    \"cameraInfo\": [ { \"camerea_name\": \"Gate\", \"camera_lat\": \"0.004\", \"camera_lng\": \"0.006\", \"camera_degrees\": \"90\", " +
               "\"camera_type\": \"0\", \"vfov\": \"60\", \"hfov\": \"90\", \"tilt\": \"10\", \"publish_url\": \"\" } ],");
-        // The sector reply names no configuration, and MainMenu waits for one before it goes on: a sector sign-in
-        // goes on with the configuration an earlier sign-in of the run has loaded. This run loads it first.
-        Engine.Frame();
-        ConfigLoader.configurl = ConfigLoader.configurlPro = ConfigLoader.configurlEnterprise =
-            "http://127.0.0.1:" + backend.Port + "/admin/apisessions.php?action=uiconf";
-        ConfigLoader.Load();
-        Assert.True(Engine.RunUntil(() => ConfigLoader.bcxy, 100));
 
         ReachCodeEntry();
         Submit("123456", "pw");

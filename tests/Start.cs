@@ -32,10 +32,20 @@ public abstract class StartTest : IDisposable
         .Where(f => !f.IsLiteral && !f.IsInitOnly)
         .Select(f => (f, f.GetValue(null))).ToArray();
 
+    /// <summary>The fields of the program's plain singletons (held in static readonly fields), as the process started with them.</summary>
+    static readonly (object owner, System.Reflection.FieldInfo field, object value)[] freshSingletons = typeof(GameManager).Assembly.GetTypes()
+        .Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains('<'))
+        .SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+        .Where(f => f.IsInitOnly && f.FieldType == f.DeclaringType && f.FieldType.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
+        .Select(f => f.GetValue(null)).Where(o => o != null)
+        .SelectMany(o => o.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+            .Where(f => !f.IsInitOnly).Select(f => (o, f, f.GetValue(o)))).ToArray();
+
     /// <summary>The program's static state as a new process has it.</summary>
     static void ResetProgramStatics()
     {
         foreach (var (field, value) in freshStatics) field.SetValue(null, value);
+        foreach (var (owner, field, value) in freshSingletons) field.SetValue(owner, value);
     }
 
     /// <summary>An SFSObject of the given keys and values, each put with the type it has.</summary>
@@ -66,6 +76,7 @@ public abstract class StartTest : IDisposable
     protected void Restart()
     {
         Engine.Reset();
+        ResetProgramStatics();
         PlayerPrefs.Reload();
         Launch();
     }

@@ -96,12 +96,11 @@ public class JobsABServerSelectionTests : JobsABSignedInTest
         File.WriteAllText(Path.Combine(data, "getServersLocation.json"), @"{ ""success"": 1, ""info"": { ""video_servers"": [
             { ""domain"": ""127.0.0.1:8085"", ""location"": ""Near"", ""threshold"": { ""normal"": 12, ""low"": 6 } },
             { ""domain"": ""127.0.0.1:8086"", ""location"": ""Far"", ""threshold"": { ""normal"": 8, ""low"": 3 } } ] } }");
-        ServerInfo.Instance.servBalanceInfo = null; // as in a new process: the list is kept on a singleton
+        // The IP check (ipcheck.php) names this client's video server.
+        File.WriteAllText(Path.Combine(data, "ipcheck.json"), @"{ ""success"": 1, ""ip"": ""127.0.0.1:8086"" }");
         ReachCodeEntry();
         // Leaving the loading screen asked the private server for the list.
-        Assert.True(Engine.RunUntil(() => ServerInfo.Instance.servBalanceInfo != null));
-        // The IP check names this client's video server; its page (ipcheck.php) has no action the stand-in serves.
-        GameManager.serverName = "127.0.0.1:8086";
+        Assert.True(Engine.RunUntil(() => ServerInfo.Instance.servBalanceInfo != null && GameManager.serverName != ""));
 
         var dropdown = Child("ServerDropdown", Find<Canvas>("Canvas").transform).AddComponent<TMP_Dropdown>();
         var selection = dropdown.gameObject.AddComponent<ServerSelection>();
@@ -311,7 +310,6 @@ public class JobsABLogoTests : JobsABSignedInTest
     [Fact]
     public void WithoutALogoTheLogoObjectsHide()
     {
-        GameStateManager.logoStr = null; // as in a new process: the text is kept in a static field
         SignIn();
         var (image, mesh, text) = AddLogos();
         Assert.False(image.gameObject.activeSelf);

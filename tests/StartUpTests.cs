@@ -86,7 +86,6 @@ public class ServerSettingsTests : StartTest
         PlayerPrefs.SetInt("pv", 1);
         PlayerPrefs.Save();
         Restart();
-        ServerSettingsPopup.privateServerSelected = 0;
         RunUntilScene("Loading2d");
         Engine.Frames(2);
         settings = Find<ServerSettingsPopup>();

@@ -1,6 +1,7 @@
 // Stand-in for the project's REST backend (the game/admin server, which is not here): a small HTTP server on 127.0.0.1.
 // For any request (any method, any path) whose query has action=X it answers 200 with the file X.json of its data
-// folder (application/json); otherwise, or when that file is missing, 404. In a served file the text {{backend}} is
+// folder (application/json); a request without action for a page NAME.php (e.g. ipcheck.php) answers with NAME.json;
+// otherwise, or when that file is missing, 404. In a served file the text {{backend}} is
 // replaced by this server's base address (http://127.0.0.1:<port>), so replies can hold URLs back to it.
 // Start: dotnet run --project stubs/Backend -- [port] [datafolder]   (defaults: 8085 and the data folder beside the project)
 using System;
@@ -89,6 +90,8 @@ public sealed class BackendServer : IDisposable
     private void Answer(HttpListenerContext ctx)
     {
         string action = ctx.Request.QueryString["action"];
+        if (string.IsNullOrEmpty(action) && ctx.Request.Url.AbsolutePath.EndsWith(".php"))
+            action = Path.GetFileNameWithoutExtension(ctx.Request.Url.AbsolutePath);
         string file = null;
         // Only a plain file name: no path separators or "..".
         if (!string.IsNullOrEmpty(action) && action.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && action != "." && action != "..")
