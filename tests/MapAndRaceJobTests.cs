@@ -1606,12 +1606,7 @@ public class JobsFGMissionTests : JobsFGTest
         var reply = File.ReadAllText(Path.Combine(data, "checkpasscodewithpassword.json")).Replace("\"passcode\": \"123456\",", "\"passcode\": \"123456\",\n    \"rid\": \"77\",");
         Serve("simulator_code", reply);
         Launch();
-        RunUntilScene("Loading2d");
-        Engine.Frames(2);
-        Find<Button>("Close").Click();
-        RunUntilScene("MenuPC");
-        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
-        Find<Button>("Done").Click();
+        ToMenu();
         var menu = Find<MainMenu>();
         var sim = menu.simulatorMenuObject.AddComponent<SimulatorMenu>();
         sim.mainMenu = menu;

@@ -88,12 +88,7 @@ public class SceneTests : SignedInTest
     {
         XRManager.xrType = XRType.AR;
         Launch();
-        RunUntilScene("Loading2d");
-        Engine.Frames(2);
-        Find<Button>("Close").Click();
-        RunUntilScene("MenuAR");
-        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
-        Find<Button>("Done").Click();
+        ToMenu("MenuAR");
         Find<Button>("EnterCodeButton").Click();
     }
 

@@ -122,17 +122,33 @@ public abstract class SignedInTest : StartTest
         File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
     }
 
-    protected void ReachCodeEntry()
+    /// <summary>From the start: the server popup closed, on to the given menu, its resource check closed with Done.</summary>
+    protected static void ToMenu(string menu = "MenuPC")
     {
-        Launch();
         RunUntilScene("Loading2d");
         Engine.Frames(2);
         Find<Button>("Close").Click();
-        RunUntilScene("MenuPC");
+        RunUntilScene(menu);
         Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true), string.Join("\n", Debug.Lines.TakeLast(15)));
         Find<Button>("Done").Click();
+    }
+
+    protected void ReachCodeEntry()
+    {
+        Launch();
+        ToMenu();
         Find<Button>("EnterCodeButton").Click();
         Assert.False(Find<GameObject>("Keypad").activeSelf);
+    }
+
+    /// <summary>Signs in with a configuration that starts in the cockpit, and runs on into the cockpit.</summary>
+    protected void SignInToCockpit()
+    {
+        var config = Path.Combine(data, "uiconf.json");
+        File.WriteAllText(config, File.ReadAllText(config).Replace("\"startmode\": \"briefing\"", "\"startmode\": \"cockpit\""));
+        ReachCodeEntry();
+        Submit("123456", "pw");
+        RunUntilScene("cockpit");
     }
 
     /// <summary>Types the code on the on-screen keys and the password in its field, then presses next.</summary>

@@ -155,28 +155,18 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
 /// <summary>Join a crew from the main menu (job A4): the first time the crew welcome shows; after that the backend is asked.</summary>
 public class JobsABJoinCrewTests : JobsABSignedInTest
 {
-    static void ToMainMenu()
-    {
-        RunUntilScene("Loading2d");
-        Engine.Frames(2);
-        Find<Button>("Close").Click();
-        RunUntilScene("MenuPC");
-        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
-        Find<Button>("Done").Click();
-    }
-
     [Fact]
     public void JoinCrewWelcomesOnceThenAsksTheBackendAndShowsAFullSession()
     {
         File.WriteAllText(Path.Combine(data, "join_crew.json"), "{\"result\": 4}");
         Launch();
-        ToMainMenu();
+        ToMenu();
         Find<Button>("JoinCrew").Click();
         Assert.True(Find<GameObject>("CrewWelcome2D").activeSelf);
         Assert.False(Find<GameObject>("MainMenuPanel").activeSelf);
 
         Restart();
-        ToMainMenu();
+        ToMenu();
         Find<Button>("JoinCrew").Click();
         Assert.True(Engine.RunUntil(() => Find<GameObject>("LoadingMenu").activeSelf, 200));
         Assert.Equal("Session is full, please try again later. ", Find<Text>("ConnectingStatus").text);
@@ -1284,20 +1274,8 @@ public class JobsABBoxWarningTests : JobsABRoomTest
     [Fact]
     public void InTheCockpitTheServersBoxWarningsAreShown()
     {
-        // An AR pilot whose configuration starts in the cockpit goes there straight from the sign-in.
-        var config = Path.Combine(data, "uiconf.json");
-        File.WriteAllText(config, File.ReadAllText(config).Replace("\"startmode\": \"briefing\"", "\"startmode\": \"cockpit\""));
-        XRManager.xrType = XRType.AR;
-        Launch();
-        RunUntilScene("Loading2d");
-        Engine.Frames(2);
-        Find<Button>("Close").Click();
-        RunUntilScene("MenuAR");
-        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true));
-        Find<Button>("Done").Click();
-        Find<Button>("EnterCodeButton").Click();
-        Submit("123456", "pw");
-        RunUntilScene("cockpit");
+        // A pilot whose configuration starts in the cockpit goes there straight from the sign-in.
+        SignInToCockpit();
         Assert.True(Engine.RunUntil(() => GameStateManager.instace.IsCockpit()));
         JoinOther();
         var shown = new List<string>();
