@@ -147,6 +147,27 @@ public abstract class JobsCDETest : SignedInTest
         return c;
     }
 
+    /// <summary>The cockpit's zoom control (slider, zoom-in, zoom-out and reset buttons) over the virtual camera.</summary>
+    protected static ZoomControl AddZoom()
+    {
+        var projection = Held<CameraProjection>("VirtualCamera");
+        projection.gameObject.AddComponent<Camera>();
+        Wake(projection);
+        var zoom = Held<ZoomControl>("Zoom");
+        var slider = AddUI<Slider>("ZoomSlider", zoom.transform);
+        slider.maxValue = 100;
+        slider.onValueChanged.AddPersistentListener(zoom, nameof(ZoomControl.OnSliderValueChange));
+        zoom.Set("zoomSlider", slider);
+        zoom.zoomParent = Child("ZoomButtons", zoom.transform, false);
+        foreach (var f in new[] { "zoomInObject", "zoomOutObject", "resetObject" })
+        {
+            var b = AddUI<Image>(f, zoom.zoomParent.transform).gameObject;
+            b.AddComponent<Button>();
+            zoom.Set(f, b);
+        }
+        return Wake(Wire(zoom));
+    }
+
     /// <summary>The cockpit's sound toggle, on: its look sets the sound setting that every effect checks.</summary>
     protected static void SoundOn()
     {
@@ -999,18 +1020,7 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
     public void TheGamepadsStickMovesTheHighlightAndButtonOneZoomsOnTheFocusedZoomButton()
     {
         SignInWithDrone();
-        var projection = Held<CameraProjection>("VirtualCamera");
-        projection.gameObject.AddComponent<Camera>();
-        Wake(projection);
-        var zoom = Held<ZoomControl>("Zoom");
-        var slider = AddUI<Slider>("ZoomSlider", zoom.transform);
-        slider.maxValue = 100;
-        slider.onValueChanged.AddPersistentListener(zoom, nameof(ZoomControl.OnSliderValueChange));
-        zoom.Set("zoomSlider", slider);
-        zoom.zoomParent = Child("ZoomButtons", zoom.transform, false);
-        foreach (var f in new[] { "zoomInObject", "zoomOutObject", "resetObject" })
-            zoom.Set(f, AddUI<Button>(f, zoom.zoomParent.transform).gameObject);
-        Wake(Wire(zoom));
+        var zoom = AddZoom();
         var menu = Held<SwipeThroughButtons>("Menu");
         var first = AddUI<Button>("First", menu.transform).gameObject.AddComponent<SelectableCustom>();
         var second = AddUI<Button>("Second", menu.transform).gameObject.AddComponent<SelectableCustom>();
@@ -1315,22 +1325,8 @@ public class JobsCDEZoomTests : JobsCDETest
     public void ZoomingInIsSharedAndTheOtherSeatsZoomMovesTheSliderAndTheCamera()
     {
         SignInWithDrone();
-        var projection = Held<CameraProjection>("VirtualCamera");
-        projection.gameObject.AddComponent<Camera>();
-        Wake(projection);
-        var zoom = Held<ZoomControl>("Zoom");
-        var slider = AddUI<Slider>("ZoomSlider", zoom.transform);
-        slider.maxValue = 100;
-        slider.onValueChanged.AddPersistentListener(zoom, nameof(ZoomControl.OnSliderValueChange));
-        zoom.Set("zoomSlider", slider);
-        zoom.zoomParent = Child("ZoomButtons", zoom.transform, false);
-        foreach (var f in new[] { "zoomInObject", "zoomOutObject", "resetObject" })
-        {
-            var b = AddUI<Image>(f, zoom.zoomParent.transform).gameObject;
-            b.AddComponent<Button>();
-            zoom.Set(f, b);
-        }
-        Wake(Wire(zoom));
+        var zoom = AddZoom();
+        var slider = (Slider)zoom.Get("zoomSlider");
         Engine.Frame();
         Assert.True(zoom.zoomParent.activeSelf);
 
@@ -1347,7 +1343,7 @@ public class JobsCDEZoomTests : JobsCDETest
 
         Engine.Seconds(1.2f);
         float fovH = Mathf.Lerp(GameManager.fieldOfViewX, GameManager.zoomFieldOfViewX, 0.4f);
-        Assert.Equal(Camera.HorizontalToVerticalFieldOfView(fovH, 16f / 9f), projection.GetComponent<Camera>().fieldOfView, 2);
+        Assert.Equal(Camera.HorizontalToVerticalFieldOfView(fovH, 16f / 9f), Find<CameraProjection>("VirtualCamera").GetComponent<Camera>().fieldOfView, 2);
     }
 }
 
