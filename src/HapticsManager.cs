@@ -354,16 +354,11 @@ public class HapticsManager : MonoBehaviour
     }
     
     /// <summary>
-    /// Left pulse on the left XR controllers: amplitude 0..255 as 0..1, duration in ms.
+    /// Left pulse on the left XR controllers.
     /// </summary>
     public void Vibrate(int amplitude, int duration)
     {
-        List<UnityEngine.XR.InputDevice> devices = new List<UnityEngine.XR.InputDevice>();
-        InputDevices.GetDevicesWithCharacteristics(InputDeviceCharacteristics.Left, devices);
-        foreach (var device in devices)
-        {
-            device.SendHapticImpulse(0, amplitude / 255f, duration * 0.001f);
-        }
+        Impulse(InputDeviceCharacteristics.Left, amplitude, duration);
     }
 
     /// <summary>
@@ -371,8 +366,16 @@ public class HapticsManager : MonoBehaviour
     /// </summary>
     public void Vibrate(int amplitude, int duration, int sharpness = 128)
     {
+        Impulse(InputDeviceCharacteristics.Right, amplitude, duration);
+    }
+
+    /// <summary>
+    /// One impulse on every XR controller of the given side: amplitude 0..255 as 0..1, duration in ms.
+    /// </summary>
+    void Impulse(InputDeviceCharacteristics side, int amplitude, int duration)
+    {
         List<UnityEngine.XR.InputDevice> devices = new List<UnityEngine.XR.InputDevice>();
-        InputDevices.GetDevicesWithCharacteristics(InputDeviceCharacteristics.Right, devices);
+        InputDevices.GetDevicesWithCharacteristics(side, devices);
         foreach (var device in devices)
         {
             device.SendHapticImpulse(0, amplitude / 255f, duration * 0.001f);

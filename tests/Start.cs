@@ -25,17 +25,19 @@ public abstract class StartTest : IDisposable
         Scenes.Register();
     }
 
-    /// <summary>The program's static fields as the process started with them, taken before the first test runs.</summary>
-    static readonly (System.Reflection.FieldInfo field, object value)[] freshStatics = typeof(GameManager).Assembly.GetTypes()
+    /// <summary>The program's own static fields.</summary>
+    static readonly System.Reflection.FieldInfo[] programStatics = typeof(GameManager).Assembly.GetTypes()
         .Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains('<'))
         .SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+        .ToArray();
+
+    /// <summary>The program's static fields as the process started with them, taken before the first test runs.</summary>
+    static readonly (System.Reflection.FieldInfo field, object value)[] freshStatics = programStatics
         .Where(f => !f.IsLiteral && !f.IsInitOnly)
         .Select(f => (f, f.GetValue(null))).ToArray();
 
     /// <summary>The fields of the program's plain singletons (held in static readonly fields), as the process started with them.</summary>
-    static readonly (object owner, System.Reflection.FieldInfo field, object value)[] freshSingletons = typeof(GameManager).Assembly.GetTypes()
-        .Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains('<'))
-        .SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+    static readonly (object owner, System.Reflection.FieldInfo field, object value)[] freshSingletons = programStatics
         .Where(f => f.IsInitOnly && f.FieldType == f.DeclaringType && f.FieldType.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
         .Select(f => f.GetValue(null)).Where(o => o != null)
         .SelectMany(o => o.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
