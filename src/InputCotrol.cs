@@ -381,10 +381,11 @@ public class InputCotrol : MonoBehaviour
         tempcount = 0;
     }
     /// <summary>
-    /// Only moves the cockpit stick model; sends nothing.
+    /// Only moves the 3D cockpit's stick model, where there is one; sends nothing.
     /// </summary>
     public void LeftStickInput(float x, float y)
     {
+        if (DroneModelManager.instance == null) return;
         // Clamped to -1..1 so the model tilts at most 45 degrees.
         if (x > 1)
         {
@@ -485,6 +486,7 @@ public class InputCotrol : MonoBehaviour
 
     public void RightStickInput(float x, float y)
     {
+        if (DroneModelManager.instance == null) return;
         if (x > 1)
         {
             x = 1;

@@ -2193,6 +2193,11 @@ public class SmartfoxManager : MonoBehaviour
         {
             DroneSoundManager.instace.PlayLog(data);
         }
+        // The 3D cockpit's stick models: own packets to this seat, the other pilot's to the opponent seat.
+        if (DroneModelManager.instance != null)
+        {
+            DroneModelManager.instance.SetControllerDataLive(data, ((User)evt.Params["sender"]).IsItMe);
+        }
     }
 
     public static event Action<ISFSArray, float> ffbLeftEvent = delegate { };

@@ -1058,6 +1058,26 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
         gamepad.input.Drone.RightStick.Set(new Vector2(0f, 0.5f));
         Assert.Single(toCamera);
     }
+
+    [Fact]
+    public void InTheFlatCockpitTheGamepadFliesAndSelectTurnsTheSticksToTheCamera()
+    {
+        SignInToCockpit();
+        JoinDrone();
+        var gamepad = Wake(Held<RalveLixInputManager>("RalveLixInputManager"));
+        Engine.Frame();
+        TakeOffAndEnableControls();
+
+        gamepad.input.Drone.LeftStick.Set(new Vector2(-1f, 0f));
+        Engine.Seconds(0.3f);
+        Assert.Equal(-100, Multi().Last().GetInt("yaw"));
+
+        var toCamera = new List<Vector2>();
+        RalveLixInputManager.RightStickFallback += toCamera.Add;
+        gamepad.input.Drone.Select.Set(1f);
+        gamepad.input.Drone.RightStick.Set(new Vector2(0.5f, 0f));
+        Assert.Equal(new[] { new Vector2(0.5f, 0f) }, toCamera);
+    }
 }
 
 /// <summary>E2: take off, return home and land with the one button, and with the pilot panel's take-off button.</summary>
@@ -1245,6 +1265,29 @@ public class JobsCDECockpitStickTests : JobsCDEPilotTest
         gamepad.input.Drone.LeftStick.Set(new Vector2(0.1f, 0f));
         Engine.Frames(2);
         Assert.Equal("er0", heard.Last().name);
+    }
+
+    [Fact]
+    public void InThe3DCockpitTheRoomsMultiPacketsMoveThisSeatsAndTheOtherPilotsStickModels()
+    {
+        XRManager.xrType = XRType.FirstPerson;
+        SignInToCockpit();
+        JoinDrone();
+        var thisSeat = Find<DroneSeat>("SeatLeft");
+        var otherSeat = Find<DroneSeat>("SeatRight");
+        var models = Held<DroneModelManager>("DroneModels");
+        models.drone1Seat1 = thisSeat;
+        Wake(models);
+        TakeOffAndEnableControls();
+
+        Say("multi", Obj(("yaw", 100), ("pitch", 0), ("roll", 0), ("gaz", 0), ("ut", (int)CrewRole.PILOT)));
+        Engine.Seconds(0.5f);
+        Assert.Equal(40f, otherSeat.joystick1Trans.localEulerAngles.z, 0);
+        Assert.Equal(0f, thisSeat.joystick1Trans.localEulerAngles.z, 0);
+
+        Input.Press(KeyCode.W);
+        Engine.Seconds(0.5f);
+        Assert.Equal(360f - 40f, thisSeat.joystick1Trans.localEulerAngles.x, 0);
     }
 }
 
