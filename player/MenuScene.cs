@@ -33,13 +33,19 @@ public static partial class Scenes
         states.Fill().gameObject.SetActive(true);
         Add<CameraController>("CameraRig");
         Add<AvatarManager>("AvatarManager").Fill();
+        // The map origin that the AR objects place themselves by when a session starts in the cockpit from here.
+        Add<MapLocationOptions>("MapLocationOptions");
         var canvas = Add<Canvas>("Canvas").transform;
-        var check = Child("ResourceCheck", canvas, false);
-        Child("ResourceCanvas", check.transform, false);
-        var resources = check.AddComponent<ResourceCheck>().Fill();
-        resources.bandwidthText = Child("BandwidthText", check.transform).AddComponent<TextMeshProUGUI>();
-        check.SetActive(true);
         var menu = Child("MainMenu", canvas, false).AddComponent<MainMenu>();
+        // The resource check shows and hides its own Done, Start and Cancel buttons on its canvas.
+        var check = Child("ResourceCheck", canvas, false);
+        var resourceCanvas = Child("ResourceCanvas", check.transform, false).transform;
+        var resources = check.AddComponent<ResourceCheck>();
+        resources.DoneButton = Button("Done", resourceCanvas, menu, nameof(MainMenu.ResourceTestDoneClicked)).gameObject;
+        resources.startButton = Button("Start", resourceCanvas, resources, nameof(ResourceCheck.CheckResource)).gameObject;
+        resources.cancelButton = Button("Cancel", resourceCanvas, resources, nameof(ResourceCheck.CancelTest)).gameObject;
+        resources.Fill().bandwidthText = Child("BandwidthText", check.transform).AddComponent<TextMeshProUGUI>();
+        check.SetActive(true);
         menu.mainmenuObject = Child("MainMenuPanel", canvas);
         menu.EnterCodeObject = Child("EnterCode", canvas, false);
         menu.versionCheckObject = Child("VersionCheck", canvas);
@@ -56,7 +62,7 @@ public static partial class Scenes
         menu.crewWelocme = Child("CrewWelcome", canvas, false);
         menu.crewWelocme2D = Child("CrewWelcome2D", canvas, false);
         menu.basicWelocme = Child("BasicWelcome", canvas, false);
-        Button("Done", resources.transform.Find("ResourceCanvas"), menu, nameof(MainMenu.ResourceTestDoneClicked));
+        Button("BasicNext", menu.basicWelocme.transform, menu, nameof(MainMenu.OnBasicNextClicked));
         Button("EnterCodeButton", menu.mainmenuObject.transform, menu, nameof(MainMenu.EnterCodeClicked));
         Button("Exit", menu.mainmenuObject.transform, menu, nameof(MainMenu.OnExitClicked));
 

@@ -1538,7 +1538,7 @@ public class JobsCDEHelpTests : JobsCDETest
         Submit("123456", "pw");
         var menu = Find<MainMenu>();
         Assert.True(Engine.RunUntil(() => menu.basicWelocme.activeSelf));
-        Button("Next", menu.basicWelocme.transform, menu, nameof(MainMenu.OnBasicNextClicked)).Click();
+        Find<Button>("BasicNext").Click();
         RunUntilScene("mission2d");
         var help = Held<BasicModeHelp>("BasicModeHelp");
         var screen = Child("HelpScreen", help.transform, false);

@@ -1592,6 +1592,15 @@ public class JobsFGTourTests : JobsFGTest
         Assert.Equal(Color.white, places[1].objectRender.material.GetColor("_EmissionColor"));
         Assert.Equal(Color.black, places[0].objectRender.material.GetColor("_EmissionColor"));
     }
+
+    [Fact]
+    public void ATourWhoseConfigurationStartsInTheCockpitReachesItWithItsPlaces()
+    {
+        ServePlaces();
+        Reply("\"pilotType\": \"pilot\"", "\"Mode\": \"Tour\",\n    \"pilotType\": \"pilot\"");
+        SignInToCockpit();
+        Assert.Equal(2, GameStateManager.instace.arObjectManager.arParent.GetComponentsInChildren<TourismARItem>(true).Length);
+    }
 }
 
 /// <summary>P. Simulator and missions: the simulator menu, the briefing, scan missions and their auto-flight steps.</summary>

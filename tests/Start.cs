@@ -124,7 +124,7 @@ public abstract class SignedInTest : StartTest
         File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
     }
 
-    /// <summary>From the start: the server popup closed, on to the given menu, its resource check closed with Done.</summary>
+    /// <summary>From the start: the server popup closed, on to the given menu, its resource check cancelled and closed with Done.</summary>
     protected static void ToMenu(string menu = "MenuPC")
     {
         RunUntilScene("Loading2d");
@@ -132,6 +132,7 @@ public abstract class SignedInTest : StartTest
         Find<Button>("Close").Click();
         RunUntilScene(menu);
         Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true), string.Join("\n", Debug.Lines.TakeLast(15)));
+        Find<Button>("Cancel").Click();
         Find<Button>("Done").Click();
     }
 

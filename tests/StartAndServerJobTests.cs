@@ -150,6 +150,27 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
         Assert.False(canvas.activeSelf);
         Assert.True(Find<GameObject>("MainMenuPanel").activeSelf);
     }
+
+    [Fact]
+    public void WhileTheBandwidthTestRunsOnlyCancelShowsAndStartRunsItAgain()
+    {
+        Launch();
+        RunUntilScene("Loading2d");
+        Engine.Frames(2);
+        Find<Button>("Close").Click();
+        RunUntilScene("MenuPC");
+        var check = Find<ResourceCheck>();
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas").activeSelf));
+        Assert.False(Find<GameObject>("Done").activeSelf);
+        Find<Button>("Cancel").Click();
+        Assert.False(check.bandwidthLoading.activeSelf);
+        Assert.True(Find<GameObject>("Done").activeSelf);
+
+        Find<Button>("Start").Click();
+        Assert.True(check.bandwidthLoading.activeSelf);
+        Assert.False(Find<GameObject>("Done").activeSelf);
+        Assert.True(Find<GameObject>("Cancel").activeSelf);
+    }
 }
 
 /// <summary>Join a crew from the main menu (job A4): the first time the crew welcome shows; after that the backend is asked.</summary>
@@ -171,6 +192,21 @@ public class JobsABJoinCrewTests : JobsABSignedInTest
         Assert.True(Engine.RunUntil(() => Find<GameObject>("LoadingMenu").activeSelf, 200));
         Assert.Equal("Session is full, please try again later. ", Find<Text>("ConnectingStatus").text);
         Assert.False(Find<GameObject>("CrewWelcome2D").activeSelf);
+    }
+}
+
+/// <summary>The first sign-in in the enterprise BASIC mode (job A4) waits at the welcome panel; its next button goes on.</summary>
+public class JobsABBasicWelcomeTests : JobsABSignedInTest
+{
+    [Fact]
+    public void TheFirstBasicSignInGoesOnFromTheWelcomePanel()
+    {
+        Reply("\"pilotType\": \"pilot\"", "\"Mode\": \"Enterprise\", \"enterprise_mode\": \"BASIC\", \"pilotType\": \"pilot\"");
+        ReachCodeEntry();
+        Submit("123456", "pw");
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("BasicWelcome").activeSelf));
+        Find<Button>("BasicNext").Click();
+        RunUntilScene("mission2d");
     }
 }
 
