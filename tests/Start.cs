@@ -124,15 +124,14 @@ public abstract class SignedInTest : StartTest
         File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
     }
 
-    /// <summary>From the start: the server popup closed, on to the given menu, its resource check cancelled and closed with Done.</summary>
+    /// <summary>From the start: the server popup closed, on to the given menu, its resource check closed with Done once it has run.</summary>
     protected static void ToMenu(string menu = "MenuPC")
     {
         RunUntilScene("Loading2d");
         Engine.Frames(2);
         Find<Button>("Close").Click();
         RunUntilScene(menu);
-        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas")?.activeSelf == true), string.Join("\n", Debug.Lines.TakeLast(15)));
-        Find<Button>("Cancel").Click();
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("Done")?.activeInHierarchy == true), string.Join("\n", Debug.Lines.TakeLast(15)));
         Find<Button>("Done").Click();
     }
 

@@ -125,7 +125,6 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
     [Fact]
     public void TheMenuRatesThisPcAndDoneClosesTheCheck()
     {
-        File.WriteAllText(Path.Combine(data, "download_assets.json"), @"{ ""asset_filename"": ""image_10mb.png"", ""asset_url"": ""{{backend}}/data/image_10mb.png"", ""asset_size"": ""10000"" }");
         Launch();
         RunUntilScene("Loading2d");
         Engine.Frames(2);
@@ -152,24 +151,23 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
     }
 
     [Fact]
-    public void WhileTheBandwidthTestRunsOnlyCancelShowsAndStartRunsItAgain()
+    public void StartRunsTheBandwidthTestAgainWithOnlyCancelShowingAndCancelStopsIt()
     {
         Launch();
         RunUntilScene("Loading2d");
         Engine.Frames(2);
         Find<Button>("Close").Click();
         RunUntilScene("MenuPC");
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("Done").activeInHierarchy));
         var check = Find<ResourceCheck>();
-        Assert.True(Engine.RunUntil(() => Find<GameObject>("ResourceCanvas").activeSelf));
-        Assert.False(Find<GameObject>("Done").activeSelf);
-        Find<Button>("Cancel").Click();
-        Assert.False(check.bandwidthLoading.activeSelf);
-        Assert.True(Find<GameObject>("Done").activeSelf);
-
         Find<Button>("Start").Click();
         Assert.True(check.bandwidthLoading.activeSelf);
         Assert.False(Find<GameObject>("Done").activeSelf);
-        Assert.True(Find<GameObject>("Cancel").activeSelf);
+        Assert.False(Find<GameObject>("Start").activeSelf);
+        Find<Button>("Cancel").Click();
+        Assert.False(check.bandwidthLoading.activeSelf);
+        Assert.True(Find<GameObject>("Done").activeSelf);
+        Assert.False(Find<GameObject>("Cancel").activeSelf);
     }
 }
 
