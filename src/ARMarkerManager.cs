@@ -77,7 +77,7 @@ public class ARMarkerManager : MonoBehaviour
     private void Update()
     {
         //remove unresponsive sfs users
-        if (SmartfoxManager.instance.sfs.IsConnected)
+        if (SmartfoxManager.instance.IsConneted)
         {
             // At most one stale user is removed per frame, which also avoids changing uIdToMarker
             // while it is being enumerated.
@@ -101,7 +101,7 @@ public class ARMarkerManager : MonoBehaviour
 
     public void RemoveMarkerBySfsId(int sfsId)
     {
-        if (SmartfoxManager.instance.sfs.IsConnected && uIdToMarker.ContainsKey(sfsId))
+        if (SmartfoxManager.instance.IsConneted && uIdToMarker.ContainsKey(sfsId))
         {
             // The ID is read before the entry is removed, since the remove event and server
             // message both need it.
@@ -165,7 +165,7 @@ public class ARMarkerManager : MonoBehaviour
         {
             // New users are added only while connected, so updates arriving offline are dropped,
             // not queued.
-            if (SmartfoxManager.instance.sfs.IsConnected)
+            if (SmartfoxManager.instance.IsConneted)
             {
                 if (name == "Admin")
                 {
@@ -334,7 +334,7 @@ public class ARMarkerManager : MonoBehaviour
             }
             else
             {
-                if (SmartfoxManager.instance.sfs.IsConnected)
+                if (SmartfoxManager.instance.IsConneted)
                     AddMarker(pos, long_italuge, lat_itatuge, markType, screenId);
             }
         }
@@ -432,7 +432,7 @@ public class ARMarkerManager : MonoBehaviour
         marker.sfsId = sfsId;
         marker.placeName = makererName;
 
-        if (SmartfoxManager.instance.sfs.IsConnected)
+        if (SmartfoxManager.instance.IsConneted)
         {
             markerId++;
             marker.ID = markerId;
@@ -466,7 +466,7 @@ public class ARMarkerManager : MonoBehaviour
         marker.sfsId = sfsId;
         marker.placeName = userName;
 
-        if (SmartfoxManager.instance.sfs.IsConnected)
+        if (SmartfoxManager.instance.IsConneted)
         {
             markerId++;
             marker.ID = markerId;
@@ -495,7 +495,7 @@ public class ARMarkerManager : MonoBehaviour
         // Default label is the room name; for user-bound types it is replaced below.
         marker.placeName = MapLocationOptions.Instance.roomName;
 
-        if (SmartfoxManager.instance.sfs.IsConnected)
+        if (SmartfoxManager.instance.IsConneted)
         {
             markerId++;
             marker.ID = markerId;
@@ -539,7 +539,7 @@ public class ARMarkerManager : MonoBehaviour
     /// </summary>
     public void AddLocalMakerUdp(MarkerInfo markerInfo)
     {
-        if (SmartfoxManager.instance.sfs.IsConnected)
+        if (SmartfoxManager.instance.IsConneted)
         {
             markerId++;
             markerInfo.ID = markerId;
@@ -570,7 +570,7 @@ public class ARMarkerManager : MonoBehaviour
         if (markerList.ContainsKey(removeId))
         {
             Debug.Log("remove marker " + removeId);
-            if (SmartfoxManager.instance.sfs.IsConnected)
+            if (SmartfoxManager.instance.IsConneted)
             {
                 removeMarkerEvent(removeId);
                 if (markerList[removeId].type != TYPE_NORMAL)

@@ -67,7 +67,7 @@ public class BeepAlerts : MonoBehaviour
     {
         // Must be removed in OnDestroy, otherwise the static event keeps calling into a destroyed
         // object.
-        Network.RobotTelemetryHandler.DataReceived += RenderCloudPointsUltraSensors;
+        Network.RobotTelemetryHandler.OnUltrasonicSensorValues += RenderCloudPointsUltraSensors;
         // Order matters: index i here must match sensor index i and the direction checks below (0
         // front, 1 right, 2 left, 3 back).
         sources = new List<AudioSource>();
@@ -79,7 +79,7 @@ public class BeepAlerts : MonoBehaviour
 
     void OnDestroy()
     {
-        Network.RobotTelemetryHandler.DataReceived -= RenderCloudPointsUltraSensors;
+        Network.RobotTelemetryHandler.OnUltrasonicSensorValues -= RenderCloudPointsUltraSensors;
     }
 
     // Update is called once per frame

@@ -296,6 +296,7 @@ public class SmartfoxManager : MonoBehaviour
     }
 
     public SmartFox sfs;
+    public bool IsConneted => sfs != null && sfs.IsConnected;
     private bool disconnectByuser;
     public Room myRoom;
     public int myID;

@@ -54,6 +54,8 @@ namespace Network
 
         public static event Action<ISFSObject> DataReceived = delegate { };
 
+        public static event Action<ISFSObject> OnUltrasonicSensorValues = delegate { };
+
         public static event Action<ISFSObject> StatusReceived = delegate { };
 
         public static event Action<ISFSObject> PerceptionReceived = delegate { };
@@ -139,6 +141,7 @@ namespace Network
                     {
                         // Ultrasonic entries may be null, so a nullable array is passed on.
                         RemoteObjectEvents.RaiseSensorUpdate(SfsHelpers.GetNullableFloatArray(values));
+                        OnUltrasonicSensorValues(objRes);
                     }
                 }
 
