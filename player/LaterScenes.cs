@@ -210,6 +210,11 @@ public static partial class Scenes
         }
         var results = Ui<RectTransform>("RaceEndResults", pilot.transform).gameObject.AddComponent<RaceEndResults>().Wire();
         pilot.Set("warnigMessages", warnings).Set("raceEndResults", results).Wire();
+        // The same bars and side glows, which a finished power-up fills and flashes (GameManager, found by EffectManager).
+        var glows = pilot.gameObject.AddComponent<GameManager>();
+        foreach (var f in new[] { "powerCollect", "healthCollect", "ammoCollect", "recGlowLeft", "recGlowRight",
+                                  "powerCollect360", "healthCollect360", "ammoCollect360", "recGlowLeft360", "recGlowRight360" })
+            glows.Set(f, pilot.Get(f));
 
         // Flying: the on-screen disk and keys (InputCommands), take-off and landing (InputCotrol).
         var disk = Ui<RectTransform>("InputCommands", c).gameObject.AddComponent<InputCommands>();

@@ -14,6 +14,8 @@ public class ARDrone : DroneTransform
     public bool cameraSelected;
 
     private bool isGimbal;
+    protected override double CenterLongitude => ControlRoomManager.centerLon;
+    protected override double CenterLatitude => ControlRoomManager.centerLat;
     // Start is called before the first frame update
     void Start()
     {

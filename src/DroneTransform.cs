@@ -305,11 +305,11 @@ public class DroneTransform : MonoBehaviour
                 }
                 else
                 {
-                    // The longitude offset is scaled by the cosine of the landmark latitude; at 45
+                    // The longitude offset is scaled by the cosine of the centre's latitude; at 45
                     // degrees that factor is about 0.707.
-                    float kklat = Mathf.Cos((float)GameManager.CenterLatitude * Mathf.PI / 180);
-                    float kklong = (float)((longitude - GameManager.CenterLongitude) * kklat) * 364173f;
-                    float kkdist = (float)(latitude - GameManager.CenterLatitude) * 364173f;
+                    float kklat = Mathf.Cos((float)CenterLatitude * Mathf.PI / 180);
+                    float kklong = (float)((longitude - CenterLongitude) * kklat) * 364173f;
+                    float kkdist = (float)(latitude - CenterLatitude) * 364173f;
                     // The last values are already stored, so an identical fix that yields NaN is
                     // not tried again.
                     if (float.IsNaN(kklong) || float.IsNaN(kkdist))
@@ -391,4 +391,7 @@ public class DroneTransform : MonoBehaviour
     #endregion
     private bool m_takeOff = false;
     protected double lastLongitude = 0, lastLatitude = 0, lastAltitude = 0;
+    // The centre the fixes are measured from: the mission map's; the control room's drone measures from the sector's.
+    protected virtual double CenterLongitude => GameManager.CenterLongitude;
+    protected virtual double CenterLatitude => GameManager.CenterLatitude;
 }

@@ -1078,25 +1078,24 @@ public class JobsFGRaceTests : JobsFGTest
             .Set("iconSprites", Enumerable.Range(0, 7).Select(_ => NewSprite()).ToArray());
         fx.emojiparent = Ui<RectTransform>("Icons", go.transform);
         Wire(fx);
-        // The screen's power, health and ammo bars and its side glows, held by the scene's GameManager.
-        var bars = Ui<RectTransform>("PowerUpBars", go.transform).gameObject.AddComponent<GameManager>();
-        foreach (var f in new[] { "powerCollect", "healthCollect", "ammoCollect" })
-        {
-            var bar = Ui<Image>(f, bars.transform);
-            Ui<Text>("Progress", bar.transform);
-            bars.Set(f, Wire(bar.gameObject.AddComponent<PowerUpCollect>()));
-        }
-        Wire(bars.Set("colorPower", Color.red));
         go.SetActive(true);
         Engine.Frame();
         return fx;
     }
 
+    /// <summary>Signs in to a race and runs on into its cockpit, where the audience power-ups fly.</summary>
+    void RaceCockpit(string pilotType = "pilot")
+    {
+        SignInIn("Race", pilotType);
+        Peer();
+        Say("sendNext");
+        RunUntilScene("cockpit");
+    }
+
     [Fact]
     public void AViewersShieldPowerUpFliesInWithTheirCardAndFillsThatShield()
     {
-        SignInIn("Race", "copilot");
-        Peer();
+        RaceCockpit("copilot");
         var rc = Shields();
         Effects();
         Say("DroneState", Data(("fs", 0.5), ("bs", 0.5), ("ls", 0.5), ("rs", 0.5)));
@@ -1115,13 +1114,29 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.True(card == null);
     }
 
+    // A finished power-up is applied once: its icon is gone and the frames after it run without errors.
+    [Fact]
+    public void AShieldPowerUpInTheRaceCockpitEndsOnce()
+    {
+        RaceCockpit("copilot");
+        var rc = Shields();
+        Effects();
+        Say("DroneState", Data(("fs", 0.7), ("bs", 0.7), ("ls", 0.7), ("rs", 0.7)));
+
+        Command("TRET", Data(("sb", 1), ("nn", "Ann"), ("av", "PublicObserver")));
+        Engine.Seconds(4);
+
+        Assert.Equal("75%", Bar(rc, "Back"));
+        Assert.Null(Find<PowerUp>());
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
+    }
+
     [Fact]
     public void AViewersPowerUpFillsThePowerBarAndLightsTheGlow()
     {
-        SignInIn("Race");
-        Peer();
+        RaceCockpit();
         Effects();
-        var bars = Find<GameManager>();
+        var bars = Find<GameManager>().Set("colorPower", Color.red);
 
         Command("TRET", Data(("po", 1), ("nn", "Ann"), ("av", "PublicObserver")));
         Engine.Seconds(3.1f);
@@ -1134,8 +1149,7 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void ABatchOfPowerUpsShowsEachAndMessagesAfterTheMissionEndAreDropped()
     {
-        SignInIn("Race");
-        Peer();
+        RaceCockpit();
         Shields();
         Effects();
         var batch = new SFSArray();
@@ -1498,6 +1512,23 @@ public class JobsFGControlRoomTests : JobsFGTest
         var waypoint = Find<ARObjects3DList>().GetComponentInChildren<ARMarker3DItem>();
         Assert.Equal("<size=200>1</size>\nT1", waypoint.descriptionText[0].text);
         Assert.Equal(new Vector3(0, 0, 364.173f), waypoint.transform.localPosition);   // 0.001° north of the sector's centre
+    }
+
+    // The 3D view's drone model plays the selected drone's fixes back one fix behind, placed around the sector's centre.
+    [Fact]
+    public void TheSelectedDronesModelIn3DStandsAtItsFixAroundTheSectorsCentre()
+    {
+        SignInToSector();
+        var model = Child("ARDrone", Find<ARSystem>().transform).AddComponent<ARDrone>();
+        Connect(7, "Drone 7");
+        Row("Drone 7").GetComponent<Button>().Click();
+
+        Command("xy", Data(("lng", 10.002), ("lat", 50.002), ("alt", 40.0), ("rId", 7)));
+        Engine.Seconds(1.1f);
+        Command("xy", Data(("lng", 10.002), ("lat", 50.002), ("alt", 41.0), ("rId", 7)));
+        Engine.Seconds(1.1f);
+
+        Assert.True(Vector3.Distance(new Vector3(468.2f, 131.2f, 728.3f), model.transform.localPosition) < 0.5f, model.transform.localPosition.ToString());
     }
 }
 
