@@ -246,7 +246,7 @@ public static partial class Scenes
     /// <summary>
     /// The control room of a sector: the Mapbox map with the drone and camera markers and mission lines
     /// (MapMarkersMapbox), the list of cameras and drones (ControlRoomManager), the left window with the selected
-    /// drone's or camera's data and video (SectorRoomLeftWindow), and the 3D view of the selected drone (ARSystem).
+    /// drone's or camera's data and video (SectorRoomLeftWindow), and the 3D view of the selected drone (ARSystem, with the drone model ARDrone).
     /// </summary>
     static void ControlRoom()
     {
@@ -265,6 +265,7 @@ public static partial class Scenes
             .Set("droneMaker3Dprefab", Prefab<DroneMarker3D>("DroneMarker3D").gameObject)
             .Set("markersParentTrans", Child("Markers3D", world.transform).transform);
         ar.droneCameraTranform = Child("DroneCamera", ar.transform).transform;
+        Child("ARDrone", ar.transform).AddComponent<ARDrone>();
 
         var canvas = Child("Canvas", null, false);
         canvas.AddComponent<Canvas>();

@@ -1519,7 +1519,7 @@ public class JobsFGControlRoomTests : JobsFGTest
     public void TheSelectedDronesModelIn3DStandsAtItsFixAroundTheSectorsCentre()
     {
         SignInToSector();
-        var model = Child("ARDrone", Find<ARSystem>().transform).AddComponent<ARDrone>();
+        var model = Find<ARDrone>();
         Connect(7, "Drone 7");
         Row("Drone 7").GetComponent<Button>().Click();
 
