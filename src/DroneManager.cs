@@ -59,6 +59,7 @@ public class DroneManager : MonoBehaviour
     }
     void OnConnectSuccessEnable()
     {
+        playerDrone.name = playerDrone.virtualDrone.droneNameText.text = GameManager.pilotName;
         SwitchLabels();
     }
     void SetDeviceCam(bool enabled)

@@ -55,7 +55,6 @@ public class MouseIcons3D : MonoBehaviour
                 // The local pointer position here is always zero, so this branch always hides the
                 // local role's pointer.
                 Vector2 data = Vector2.zero;
-                SendUpdateCrosshair(data.x, data.y);
 
                 if (GameManager.iAmLeft)
                 {

@@ -115,15 +115,12 @@ public class VirtualCameraControl : MonoBehaviour
             {
                 currentLocation = locationQueue.Dequeue();
             }
-            else
+            // Progress can pass 1 when no new sample arrives; Vector3.Lerp clamps, so the
+            // position holds at toPosition.
+            transform.localPosition = Vector3.Lerp(fromPosition, toPosition, positionTime / GameManager.gpsTime);
+            if (debugPosCurrent != null)
             {
-                // Progress can pass 1 when no new sample arrives; Vector3.Lerp clamps, so the
-                // position holds at toPosition.
-                transform.localPosition = Vector3.Lerp(fromPosition, toPosition, positionTime / GameManager.gpsTime);
-                if (debugPosCurrent != null)
-                {
-                    debugPosCurrent.text = "QPosition Current " + transform.localPosition.ToString() + "          time" + (positionTime / GameManager.gpsTime).ToString();
-                }
+                debugPosCurrent.text = "QPosition Current " + transform.localPosition.ToString() + "          time" + (positionTime / GameManager.gpsTime).ToString();
             }
 
             // Playback runs one update interval behind arrival, which gives time for the next

@@ -688,22 +688,37 @@ public class JobsFGMapTests : JobsFGTest
         Assert.Equal(350f, drone.transform.eulerAngles.x, 1);
     }
 
-    [Fact]
-    public void TheARCameraRisesToTheDronesHeightInFeet()
+    /// <summary>Signed in for a race with the drone's side in the room: the AR camera, with the AR content it shows or hides.</summary>
+    VirtualCameraControl ARCamera()
     {
         SignInIn("Race");
         Peer();
-        var objects = Add<ClientARObjectManager>("ClientARObjectManager");   // the AR content the camera shows or hides
+        var objects = Add<ClientARObjectManager>("ClientARObjectManager");
         objects.arParent = Child("AR", objects.transform).transform;
         var camera = Add<VirtualCameraControl>("VirtualCamera").Fill();
         Engine.Frame();
+        return camera;
+    }
 
+    [Fact]
+    public void TheARCameraRisesToTheDronesHeightInFeet()
+    {
+        var camera = ARCamera();
         for (int i = 0; i < 3; i++)   // a fix a second at 12 m; the camera plays them one interval behind
         {
             Command("xy", Data(("lng", 0.005), ("lat", 0.005), ("alt", 12.0), ("rId", 1)));
             Engine.Seconds(1);
         }
 
+        Assert.Equal(12 * 3.28084f, camera.transform.localPosition.y, 1);
+    }
+
+    [Fact]
+    public void WhenFixesPauseTheARCameraEasesOnToTheLastFix()
+    {
+        var camera = ARCamera();
+        Command("xy", Data(("lng", 0.005), ("lat", 0.005), ("alt", 12.0), ("rId", 1)));
+        Engine.Seconds(3);
         Assert.Equal(12 * 3.28084f, camera.transform.localPosition.y, 1);
     }
 
@@ -1299,6 +1314,13 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Equal(2, DroneManager.dronePos);
         Assert.Equal("Bob Passed You", banner.text);
         Assert.Equal(1, drones.drones[5].sequence);
+    }
+
+    [Fact]
+    public void TheOwnRacerCarriesThePilotsName()
+    {
+        Race();
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<VirtualDroneControl>(true), v => v.droneNameText.text == "Pilot");
     }
 
     /// <summary>The leaderboard panel with its three boards, their all/recent lists and the row prefabs.</summary>
