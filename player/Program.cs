@@ -8,6 +8,7 @@ using UnityEngine.UI;
 /// (or, with --seconds N, for N seconds of game time).
 /// --backend starts the REST backend stand-in on this machine and saves it as the private server, as the
 /// settings popup does, then closes the popup when it shows; --agree accepts the terms when they show.
+/// --xr NAME (one of the XRType names) is the device's kind of display, set before the first scene.
 /// MainMenu itself reads --passcode CODE PASSWORD and --mute.
 /// </summary>
 public static class Program
@@ -26,6 +27,8 @@ public static class Program
             PlayerPrefs.SetString("serverip", "127.0.0.1:" + backend.Port);
             PlayerPrefs.Save();
         }
+        int xr = Array.IndexOf(args, "--xr");
+        if (xr >= 0 && xr + 1 < args.Length) XRManager.xrType = Enum.Parse<XRType>(args[xr + 1]);
         Scenes.Register();
         SceneManager.LoadNow(Scenes.First);
         while (!Engine.QuitRequested && Time.time < seconds)

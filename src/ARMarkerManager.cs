@@ -178,8 +178,8 @@ public class ARMarkerManager : MonoBehaviour
 
     private System.Collections.IEnumerator LoadMarkersFromAPI()
     {
-        // These markers come from the web service keyed by course id.
-        using (UnityWebRequest req = UnityWebRequest.Get(GameManager.GetApiUrl("MissionMarkers", MapLocationOptions.Instance.courseId.ToString() ?? "")))
+        // These markers come from the web service keyed by the mission the room names.
+        using (UnityWebRequest req = UnityWebRequest.Get(GameManager.GetApiUrl("MissionMarkers", GameManager.activeMarkerMissionId.ToString())))
         {
             yield return req.SendWebRequest();
             if (req.result == UnityWebRequest.Result.Success)

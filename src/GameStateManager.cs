@@ -913,10 +913,10 @@ public class GameStateManager : MonoBehaviour
 
                 UnityEngine.Debug.Log("center lat" + missionData.center_lat.ToString() + " lon " + missionData.center_lon.ToString());
 
-                GameManager.minLongitude = missionData.topLeftLon = tl;
+                GameManager.minLongitude = GameManager.southWestLongitude = missionData.topLeftLon = tl;
                 GameManager.maxLatitude = missionData.topLeftLat = bl;
                 GameManager.maxLongitude = missionData.bottomRightLon = t_b_lon;
-                GameManager.minLatitude = missionData.bottomRightLat = t_b_lat;
+                GameManager.minLatitude = GameManager.southWestLatitude = missionData.bottomRightLat = t_b_lat;
 
                 double.TryParse(newMap["info"][0]["takeoff_lat"].str, out missionData.takeoff_lat);
                 double.TryParse(newMap["info"][0]["takeoff_lng"].str, out missionData.takeoff_lon);
@@ -927,8 +927,8 @@ public class GameStateManager : MonoBehaviour
                 // Map units per degree of longitude, negated to flip the X direction. Example: a
                 // width of 2000 over a span of 0.02 degrees gives -100000. Equal corner longitudes
                 // make this a division by zero.
-                GameManager.CenterScaleX = missionData.exchangeRate_X_TL = (float)-(mapWidth / (t_b_lon - tl));
-                GameManager.CenterScaleY = missionData.exchangeRate_Y_TL = (float)(mapHeight / (t_b_lat - bl));
+                GameManager.CenterScaleX = GameManager.longitudeToPixel = missionData.exchangeRate_X_TL = (float)-(mapWidth / (t_b_lon - tl));
+                GameManager.CenterScaleY = GameManager.latitudeToPixel = missionData.exchangeRate_Y_TL = (float)(mapHeight / (t_b_lat - bl));
 
                 // The same ratio, but using the fixed MissionData.mapWidth and mapHeight instead
                 // of the distances measured from the corners.
@@ -1065,10 +1065,10 @@ public class GameStateManager : MonoBehaviour
                 GameManager.CenterLongitude = missionData.center_lon = (float)((t_b_lon + tl) / 2); // longitude
                 GameManager.CenterLatitude = missionData.center_lat = (float)((t_b_lat + bl) / 2); // latitude
 
-                GameManager.minLongitude = missionData.topLeftLon = tl;
+                GameManager.minLongitude = GameManager.southWestLongitude = missionData.topLeftLon = tl;
                 GameManager.maxLatitude = missionData.topLeftLat = bl;
                 GameManager.maxLongitude = missionData.bottomRightLon = t_b_lon;
-                GameManager.minLatitude = missionData.bottomRightLat = t_b_lat;
+                GameManager.minLatitude = GameManager.southWestLatitude = missionData.bottomRightLat = t_b_lat;
 
                 double.TryParse(newMap["info"][0]["takeoff_lat"].str, out missionData.takeoff_lat);
                 double.TryParse(newMap["info"][0]["takeoff_lng"].str, out missionData.takeoff_lon);
@@ -1076,8 +1076,8 @@ public class GameStateManager : MonoBehaviour
                 float mapWidth = exchangeRatePopUp((float)tl, (float)bl, (float)tr, (float)br);
                 float mapHeight = exchangeRatePopUp((float)tr, (float)br, (float)t_b_lon, (float)t_b_lat);
 
-                GameManager.CenterScaleX = missionData.exchangeRate_X_TL = (float)-(mapWidth / (t_b_lon - tl));
-                GameManager.CenterScaleY = missionData.exchangeRate_Y_TL = (float)(mapHeight / (t_b_lat - bl));
+                GameManager.CenterScaleX = GameManager.longitudeToPixel = missionData.exchangeRate_X_TL = (float)-(mapWidth / (t_b_lon - tl));
+                GameManager.CenterScaleY = GameManager.latitudeToPixel = missionData.exchangeRate_Y_TL = (float)(mapHeight / (t_b_lat - bl));
 
                 missionData.exchangeRate_X_BR = (float)-(MissionData.mapWidth / (missionData.bottomRightLon - missionData.topLeftLon));
                 missionData.exchangeRate_Y_BR = (float)(MissionData.mapHeight / (missionData.bottomRightLat - missionData.topLeftLat));

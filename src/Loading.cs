@@ -27,6 +27,7 @@ public class Loading : MonoBehaviour
 		timeStamp = Time.time; 
 		VideoQuality.instance.Load();
 		TC_PrivacypolicyWindow.SetActive(false);
+		if (SplashScreen.serverPopupOpen) settingsPopup.SetActive(true);
 		agreement = PlayerPrefs.GetInt(agreementKey, 0);
 		xrAgreement = PlayerPrefs.GetInt(otherKey, 0);
         // The stored XR choice is overridden, so the XR selection window never opens from

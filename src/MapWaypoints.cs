@@ -58,7 +58,7 @@ public class MapWaypoints : MonoBehaviour
                 double.TryParse(MissionSelection.missionData["sequence_points"][i]["latitude"].str, out lat);
                 double.TryParse(MissionSelection.missionData["sequence_points"][i]["longitude"].str, out lon);
                 GameObject wayPoint = Instantiate(wayPointPrefab, _root);
-                // Pixel offset from the south-west corner scaled by the config's per-degree
+                // Pixel offset from the south-west corner scaled by the loaded map's per-degree
                 // factor.
                 float x = (float)((GameManager.southWestLongitude - lon) * GameManager.longitudeToPixel);
                 float y = (float)((GameManager.southWestLatitude - lat) * GameManager.latitudeToPixel);

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 public class SplashScreen : MonoBehaviour
 {
     /// <summary>
-    /// Static, so the flag outlives this scene; it is only ever set here.
+    /// Static, so the flag outlives this scene; Loading opens the server settings popup when it is set.
     /// </summary>
     public static bool serverPopupOpen;
     float startTime;

@@ -412,6 +412,16 @@ public class JobsFGMarkerTests : JobsFGTest
     }
 
     [Fact]
+    public void TheMarkerRequestAsksForTheMissionTheRoomNames()
+    {
+        SignIn();
+        Peer();
+        peer.Send(new SetRoomVariablesRequest(new RoomVariable[] { new SFSRoomVariable("activeMarkerMissionId", 14) }));
+        Assert.True(Engine.RunUntil(() => backend.Requests.Any(r => r.Contains("getMissionMarker")), 200));
+        Assert.Contains(backend.Requests, r => r.Contains("action=getMissionMarker&mission_id=14&"));
+    }
+
+    [Fact]
     public void AnOnsiteUsersGpsShowsAsTheirMarkerFollowsThemAndGoesAfterFiveSilentSeconds()
     {
         SignInIn("Race");
@@ -1728,6 +1738,24 @@ public class JobsFGMissionTests : JobsFGTest
             Assert.Equal(1, chosen);
         }
         finally { MissionSelection.MissionIndexChanged -= Chosen; }
+    }
+
+    [Fact]
+    public void TheChosenScanMissionsWaypointsArePlacedOnTheMap()
+    {
+        MapAround10E50N();
+        Serve("getScanMissionList", ScanMissions.Replace("\"Tower\", ", "\"Tower\", \"sequence_points\": [{\"latitude\": \"50\", \"longitude\": \"10\"}, {\"latitude\": \"50.001\", \"longitude\": \"10\"}], "));
+        SignIn();
+        Peer();
+        var waypoints = Ui<MapWaypoints>("Waypoints", Find<Canvas>().transform).Set("wayPointPrefab", Prefab("Dot", typeof(Image))).Set("LinePrefab", Prefab("Bar", typeof(Image)));
+        Assert.True(Engine.RunUntil(() => Missions("CIRCLE").Length == 2, 100));
+
+        Say("scanmission", Data(("scanMode", "CIRCLE"), ("mId", 5)));
+
+        var dots = waypoints.GetComponentsInChildren<RectTransform>().Where(t => t.name.StartsWith("Dot")).Select(t => t.anchoredPosition).ToArray();
+        Assert.Equal(0.01 * EastUnits, dots[0].x, 1.0);
+        Assert.Equal(3641.73, dots[0].y, 1.0);
+        Assert.Equal(364.173, dots[1].y - dots[0].y, 1.0);
     }
 
     [Fact]

@@ -61,6 +61,13 @@ public class StartUpTests : StartTest
         Launch();
         Assert.True(Engine.RunUntil(() => Debug.Lines.Any(l => l.Contains("'MenuPC'") || l.Contains("Scene loaded: MenuPC"))));
     }
+
+    [Fact]
+    public void TheStartsXrOptionLeadsToTheArMenu()
+    {
+        typeof(Scenes).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "--agree", "--xr", "AR", "--seconds", "5" } });
+        Assert.Equal("MenuAR", Scene);
+    }
 }
 
 /// <summary>Use a private server (job A2): the settings popup opens with the I key and keeps the choice.</summary>
@@ -101,6 +108,17 @@ public class ServerSettingsTests : StartTest
         RunUntilScene("LoadingScene");
         Assert.Equal("http://127.0.0.1:8085/", GameManager.baseServerUrl);
         Assert.Equal("127.0.0.1:8085", GameManager.serverLoc);
+    }
+
+    [Fact]
+    public void IOnTheSplashOpensThePopupOnTheLoadingScreen()
+    {
+        Launch();
+        Engine.Frame();
+        Input.Press(KeyCode.I);
+        RunUntilScene("Loading2d");
+        Engine.Frame();
+        Assert.True(((GameObject)Find<ServerSettingsPopup>().Get("popupObject")).activeSelf);
     }
 
     [Fact]

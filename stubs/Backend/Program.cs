@@ -2,7 +2,7 @@
 // For any request (any method, any path) whose query has action=X it answers 200 with the file X.json of its data
 // folder (application/json); a request without action for a page NAME.php (e.g. ipcheck.php) answers with NAME.json;
 // otherwise, or when that file is missing, 404. In a served file the text {{backend}} is
-// replaced by this server's base address (http://127.0.0.1:<port>), so replies can hold URLs back to it.
+// replaced by this server's base address (http://127.0.0.1:<port>), so replies can hold URLs back to it. Requests keeps the asked URLs.
 // Start: dotnet run --project stubs/Backend -- [port] [datafolder]   (defaults: 8085 and the data folder beside the project)
 using System;
 using System.IO;
@@ -25,6 +25,8 @@ public sealed class BackendServer : IDisposable
     public string DataFolder { get; }
     /// <summary>"http://127.0.0.1:port" without a trailing slash.</summary>
     public string BaseUrl => "http://127.0.0.1:" + Port;
+    /// <summary>The path and query of each request answered so far, oldest first.</summary>
+    public readonly System.Collections.Concurrent.ConcurrentQueue<string> Requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
     private BackendServer(int port, string dataFolder)
     {
@@ -97,6 +99,7 @@ public sealed class BackendServer : IDisposable
         if (!string.IsNullOrEmpty(action) && action.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && action != "." && action != "..")
             file = Path.Combine(DataFolder, action + ".json");
 
+        Requests.Enqueue(ctx.Request.RawUrl);
         var response = ctx.Response;
         if (file != null && File.Exists(file))
         {
