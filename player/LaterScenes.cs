@@ -25,7 +25,8 @@ public static partial class Scenes
     /// <summary>
     /// What every later scene holds: the camera rig with the main camera, the avatar manager with its avatar prefabs
     /// and the AR marker manager (the persistent managers call their Instance), the scene's map origin
-    /// (MapLocationOptions, which the markers and the mission's AR objects place themselves by), and an event system.
+    /// (MapLocationOptions, which the markers and the mission's AR objects place themselves by), and an event system with
+    /// the gamepad's input (RalveLixInputManager).
     /// </summary>
     static GameObject[] SceneManagers()
     {
@@ -45,6 +46,7 @@ public static partial class Scenes
         markers.AddComponent<ARMarkerManager>();
         var events = Child("EventSystem", null, false);
         events.AddComponent<UnityEngine.EventSystems.EventSystem>();
+        events.AddComponent<RalveLixInputManager>();
         return new[] { rig, avatars, origin, markers, events };
     }
 

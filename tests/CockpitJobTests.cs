@@ -1003,7 +1003,7 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
         SignInWithDrone();
         SetRoomVar("left_seat_pilot_type", "pilot");
         AddPilotPanel();
-        var gamepad = Wake(Held<RalveLixInputManager>("RalveLixInputManager"));
+        var gamepad = Find<RalveLixInputManager>();
         Engine.Frame();
         TakeOffAndEnableControls();
 
@@ -1028,7 +1028,7 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
         first.selectOnRight = second;
         var frame = AddUI<RectTransform>("Frame", menu.transform);
         Wake(menu.Set("selectionTransform", frame).Set("currentSelectable", first));
-        var gamepad = Wake(Held<RalveLixInputManager>("RalveLixInputManager"));
+        var gamepad = Find<RalveLixInputManager>();
         Engine.Frame();
 
         gamepad.input.Drone.LeftStick.Set(new Vector2(0.9f, 0.2f));
@@ -1044,7 +1044,7 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
     public void ThePilotsSelectButtonTurnsTheSticksToTheCameraAndBack()
     {
         SignInWithDrone();
-        var gamepad = Wake(Held<RalveLixInputManager>("RalveLixInputManager"));
+        var gamepad = Find<RalveLixInputManager>();
         Engine.Frame();
         var toCamera = new List<Vector2>();
         RalveLixInputManager.RightStickFallback += toCamera.Add;
@@ -1064,7 +1064,7 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
     {
         SignInToCockpit();
         JoinDrone();
-        var gamepad = Wake(Held<RalveLixInputManager>("RalveLixInputManager"));
+        var gamepad = Find<RalveLixInputManager>();
         Engine.Frame();
         TakeOffAndEnableControls();
 
@@ -1247,7 +1247,7 @@ public class JobsCDECockpitStickTests : JobsCDEPilotTest
         models.currentSeat = Wake(seat);
         Wake(models);
         AddPilotPanel();
-        var gamepad = Wake(Held<RalveLixInputManager>("RalveLixInputManager"));
+        var gamepad = Find<RalveLixInputManager>();
         Engine.Frame();
 
         Button("TakeOff", pilot.transform, pilot, nameof(PilotCockpitUI.OnTakeOffClick)).Click();

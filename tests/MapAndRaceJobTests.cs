@@ -631,7 +631,7 @@ public class JobsFGMapTests : JobsFGTest
         var map = Find<MapControl>().transform;
         Ui<Image>("MapSizeButton", map.parent).gameObject.AddComponent<Button>().gameObject
             .AddComponent<MapSizeController>().Set("mapTransform", map).Set("buttonImage", map.parent.Find("MapSizeButton").GetComponent<Image>());
-        var pad = Add<RalveLixInputManager>("Gamepad");
+        var pad = Find<RalveLixInputManager>();
         Engine.Frame();
 
         pad.input.Drone.MapSizeToggle.Set(1f);
@@ -1233,7 +1233,7 @@ public class JobsFGRaceTests : JobsFGTest
         var w = Weapons();
         Add<CockpitController>("CockpitController").Fill();
         Add<ShootTargets>("ShootTargets").Set("bulletPrefab", Missile("Missile")).Set("flarePrefab", Missile("Flare")).Set("lazer", Missile("Laser")).Fill();
-        var pad = Add<RalveLixInputManager>("Gamepad");
+        var pad = Find<RalveLixInputManager>();
         TakeOff();
         Engine.Seconds(3.1f);
         Assert.Equal("3", ((Text)w.Get("missileSalvoText")).text);
@@ -1269,7 +1269,7 @@ public class JobsFGRaceTests : JobsFGTest
         Weapons();
         Add<CockpitController>("CockpitController").Fill();
         Add<ShootTargets>("ShootTargets").Set("bulletPrefab", Missile("Missile")).Fill();
-        var pad = Add<RalveLixInputManager>("Gamepad");
+        var pad = Find<RalveLixInputManager>();
         Engine.Seconds(3.1f);
 
         pad.input.Drone.ButtonEight.Set(1f);
