@@ -168,7 +168,8 @@ public static partial class Scenes
     /// <summary>
     /// The cockpit HUD: flight instruments (DroneUIManager with its ladders and radar, altitude, battery and signal,
     /// mission clock), alert icons, written and spoken warnings with their banner, the pilot's cockpit UI (power-ups,
-    /// weapons, presets, race results) and the on-screen flight disk (InputCommands).
+    /// weapons, presets, race results), the on-screen flight disk (InputCommands) and, for the first-person cockpit,
+    /// the 3D drone model (DroneModelManager).
     /// </summary>
     static void Cockpit()
     {
@@ -226,12 +227,19 @@ public static partial class Scenes
         control.AddComponent<InputCotrol>().Wire();
         control.AddComponent<OVRInputDrone>().Wire();
 
+        // The 3D cockpit's drone model (on in the first-person cockpit only; its seats come with the cockpit data): the
+        // two video screens, the comment panels and the end message.
+        var models = Child("DroneModels", null, false).AddComponent<DroneModelManager>();
+        models.screenTrans = Child("Screen", models.transform).AddComponent<MeshRenderer>().transform;
+        models.screen2Trans = Child("Screen2", models.transform).AddComponent<MeshRenderer>().transform;
+        models.Wire();
+
         // The gamepad's haptics, which the sound manager's button sounds also pulse.
         var haptics = Child("HapticsManager", null, false);
         haptics.AddComponent<HapticsManager>();
 
         Wake(managers);
-        Wake(haptics, canvas);
+        Wake(haptics, canvas, models.gameObject);
     }
 
     /// <summary>A HUD ladder with its value text and the items that scroll past it.</summary>

@@ -385,7 +385,7 @@ public class InputCotrol : MonoBehaviour
     /// </summary>
     public void LeftStickInput(float x, float y)
     {
-        if (DroneModelManager.instance == null) return;
+        if (DroneModelManager.instance == null || DroneModelManager.instance.currentSeat == null) return;
         // Clamped to -1..1 so the model tilts at most 45 degrees.
         if (x > 1)
         {
@@ -486,7 +486,7 @@ public class InputCotrol : MonoBehaviour
 
     public void RightStickInput(float x, float y)
     {
-        if (DroneModelManager.instance == null) return;
+        if (DroneModelManager.instance == null || DroneModelManager.instance.currentSeat == null) return;
         if (x > 1)
         {
             x = 1;

@@ -2195,7 +2195,7 @@ public class SmartfoxManager : MonoBehaviour
             DroneSoundManager.instace.PlayLog(data);
         }
         // The 3D cockpit's stick models: own packets to this seat, the other pilot's to the opponent seat.
-        if (DroneModelManager.instance != null)
+        if (DroneModelManager.instance != null && DroneModelManager.instance.enabled)
         {
             DroneModelManager.instance.SetControllerDataLive(data, ((User)evt.Params["sender"]).IsItMe);
         }

@@ -1077,6 +1077,7 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
         gamepad.input.Drone.Select.Set(1f);
         gamepad.input.Drone.RightStick.Set(new Vector2(0.5f, 0f));
         Assert.Equal(new[] { new Vector2(0.5f, 0f) }, toCamera);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
     }
 }
 
@@ -1275,9 +1276,6 @@ public class JobsCDECockpitStickTests : JobsCDEPilotTest
         JoinDrone();
         var thisSeat = Find<DroneSeat>("SeatLeft");
         var otherSeat = Find<DroneSeat>("SeatRight");
-        var models = Held<DroneModelManager>("DroneModels");
-        models.drone1Seat1 = thisSeat;
-        Wake(models);
         TakeOffAndEnableControls();
 
         Say("multi", Obj(("yaw", 100), ("pitch", 0), ("roll", 0), ("gaz", 0), ("ut", (int)CrewRole.PILOT)));
