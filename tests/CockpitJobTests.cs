@@ -998,25 +998,6 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
     }
 
     [Fact]
-    public void TheGamepadsLeftStickYawsTheDroneAndSmallDriftIsIgnored()
-    {
-        SignInWithDrone();
-        SetRoomVar("left_seat_pilot_type", "pilot");
-        AddPilotPanel();
-        var gamepad = Find<RalveLixInputManager>();
-        Engine.Frame();
-        TakeOffAndEnableControls();
-
-        gamepad.input.Drone.LeftStick.Set(new Vector2(-1f, 0f));
-        Engine.Seconds(0.3f);
-        Assert.Equal(-100, Multi().Last().GetInt("yaw"));
-
-        gamepad.input.Drone.LeftStick.Set(new Vector2(-0.1f, 0f));
-        Engine.Seconds(0.3f);
-        Assert.Equal(0, Multi().Last().GetInt("yaw"));
-    }
-
-    [Fact]
     public void TheGamepadsStickMovesTheHighlightAndButtonOneZoomsOnTheFocusedZoomButton()
     {
         SignInWithDrone();
@@ -1060,17 +1041,19 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
     }
 
     [Fact]
-    public void InTheFlatCockpitTheGamepadFliesAndSelectTurnsTheSticksToTheCamera()
+    public void InTheFlatCockpitTheGamepadFliesIgnoringSmallDriftAndSelectTurnsTheSticksToTheCamera()
     {
         SignInToCockpit();
         JoinDrone();
         var gamepad = Find<RalveLixInputManager>();
-        Engine.Frame();
         TakeOffAndEnableControls();
 
         gamepad.input.Drone.LeftStick.Set(new Vector2(-1f, 0f));
         Engine.Seconds(0.3f);
         Assert.Equal(-100, Multi().Last().GetInt("yaw"));
+        gamepad.input.Drone.LeftStick.Set(new Vector2(-0.1f, 0f));
+        Engine.Seconds(0.3f);
+        Assert.Equal(0, Multi().Last().GetInt("yaw"));
 
         var toCamera = new List<Vector2>();
         RalveLixInputManager.RightStickFallback += toCamera.Add;
