@@ -63,6 +63,8 @@ public static partial class Scenes
         menu.crewWelocme2D = Child("CrewWelcome2D", canvas, false);
         menu.basicWelocme = Child("BasicWelcome", canvas, false);
         Button("BasicNext", menu.basicWelocme.transform, menu, nameof(MainMenu.OnBasicNextClicked));
+        // The crew welcome shows once in place of the main menu; its button is the next click that joins.
+        Button("CrewNext", menu.crewWelocme2D.transform, menu, nameof(MainMenu.JoinCrewClicked));
         Button("EnterCodeButton", menu.mainmenuObject.transform, menu, nameof(MainMenu.EnterCodeClicked));
         Button("Exit", menu.mainmenuObject.transform, menu, nameof(MainMenu.OnExitClicked));
 

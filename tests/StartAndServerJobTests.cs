@@ -171,7 +171,7 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
     }
 }
 
-/// <summary>Join a crew from the main menu (job A4): the first time the crew welcome shows; after that the backend is asked.</summary>
+/// <summary>Join a crew from the main menu (job A4): the first time the crew welcome shows, and its button asks the backend.</summary>
 public class JobsABJoinCrewTests : JobsABSignedInTest
 {
     [Fact]
@@ -184,9 +184,7 @@ public class JobsABJoinCrewTests : JobsABSignedInTest
         Assert.True(Find<GameObject>("CrewWelcome2D").activeSelf);
         Assert.False(Find<GameObject>("MainMenuPanel").activeSelf);
 
-        Restart();
-        ToMenu();
-        Find<Button>("JoinCrew").Click();
+        Find<Button>("CrewNext").Click();
         Assert.True(Engine.RunUntil(() => Find<GameObject>("LoadingMenu").activeSelf, 200));
         Assert.Equal("Session is full, please try again later. ", Find<Text>("ConnectingStatus").text);
         Assert.False(Find<GameObject>("CrewWelcome2D").activeSelf);
