@@ -168,8 +168,8 @@ public static partial class Scenes
     /// <summary>
     /// The cockpit HUD: flight instruments (DroneUIManager with its ladders and radar, altitude, battery and signal,
     /// mission clock), alert icons, written and spoken warnings with their banner, the pilot's cockpit UI (power-ups,
-    /// weapons, presets, race results), the on-screen flight disk (InputCommands) and, for the first-person cockpit,
-    /// the 3D drone model (DroneModelManager).
+    /// weapons, presets, race results), the audience's power-ups that fly to it (EffectManager), the on-screen flight
+    /// disk (InputCommands) and, for the first-person cockpit, the 3D drone model (DroneModelManager).
     /// </summary>
     static void Cockpit()
     {
@@ -218,6 +218,21 @@ public static partial class Scenes
         foreach (var f in new[] { "powerCollect", "healthCollect", "ammoCollect", "recGlowLeft", "recGlowRight",
                                   "powerCollect360", "healthCollect360", "ammoCollect360", "recGlowLeft360", "recGlowRight360" })
             glows.Set(f, pilot.Get(f));
+
+        // The audience's power-ups (EffectManager): an icon flies along a curve to its bar, with a card of the viewer.
+        var effects = Ui<RectTransform>("Effects", c).gameObject.AddComponent<EffectManager>();
+        var curve = Child("Curve", effects.transform).AddComponent<BansheeGz.BGSpline.Curve.BGCurve>();
+        curve.AddPoint(new BansheeGz.BGSpline.Curve.BGCurvePoint(curve, Vector3.zero));
+        curve.AddPoint(new BansheeGz.BGSpline.Curve.BGCurvePoint(curve, new Vector3(300, 0, 0)));
+        var math = curve.gameObject.AddComponent<BansheeGz.BGSpline.Components.BGCcMath>();
+        foreach (var (f, type) in new[] { ("iconSheildFront", HudIndicator.SheildFront), ("iconSheildBack", HudIndicator.SheildBack),
+                                          ("iconSheildLeft", HudIndicator.SheildLeft), ("iconSheildRight", HudIndicator.SheildRight),
+                                          ("iconScan", HudIndicator.Scan), ("iconAmmo", HudIndicator.Ammo), ("iconPower", HudIndicator.Power),
+                                          ("iconHealth", HudIndicator.Health), ("iconSmile", HudIndicator.Scocial),
+                                          ("iconLike", HudIndicator.Scocial), ("iconHand", HudIndicator.Scocial) })
+            effects.Set(f, Prefab<PowerUp>(f).Set("powerUpType", type).gameObject);
+        effects.Set("twitchItemPrefab", Prefab<TwitchItem>("ViewerCard").gameObject).Set("math", math).Set("scocialMath", math)
+            .Set("iconSprites", Sprites(7)).Wire();
 
         // Flying: the on-screen disk and keys (InputCommands), take-off and landing (InputCotrol).
         var disk = Ui<RectTransform>("InputCommands", c).gameObject.AddComponent<InputCommands>();

@@ -1081,33 +1081,6 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Null(Heard("emission"));
     }
 
-    /// <summary>The audience power-ups: icon prefabs, the curve they fly along and the viewer cards.</summary>
-    static EffectManager Effects()
-    {
-        var canvas = Find<Canvas>().transform;
-        var go = Ui<RectTransform>("Effects", canvas).gameObject;
-        go.SetActive(false);
-        var curve = Child("Curve", go.transform).AddComponent<BansheeGz.BGSpline.Curve.BGCurve>();
-        curve.AddPoint(new BansheeGz.BGSpline.Curve.BGCurvePoint(curve, Vector3.zero));
-        curve.AddPoint(new BansheeGz.BGSpline.Curve.BGCurvePoint(curve, new Vector3(300, 0, 0)));
-        var math = curve.gameObject.AddComponent<BansheeGz.BGSpline.Components.BGCcMath>();
-        var fx = go.AddComponent<EffectManager>();
-        foreach (var (f, type) in new[] { ("iconSheildFront", HudIndicator.SheildFront), ("iconSheildBack", HudIndicator.SheildBack),
-                                          ("iconSheildLeft", HudIndicator.SheildLeft), ("iconSheildRight", HudIndicator.SheildRight), ("iconPower", HudIndicator.Power) })
-        {
-            var icon = Prefab(f, typeof(PowerUp));
-            icon.GetComponent<PowerUp>().powerUpType = type;
-            fx.Set(f, icon);
-        }
-        fx.Set("twitchItemPrefab", Prefab("ViewerCard", typeof(TwitchItem))).Set("math", math).Set("scocialMath", math)
-            .Set("iconSprites", Enumerable.Range(0, 7).Select(_ => NewSprite()).ToArray());
-        fx.emojiparent = Ui<RectTransform>("Icons", go.transform);
-        Wire(fx);
-        go.SetActive(true);
-        Engine.Frame();
-        return fx;
-    }
-
     /// <summary>Signs in to a race and runs on into its cockpit, where the audience power-ups fly.</summary>
     void RaceCockpit(string pilotType = "pilot")
     {
@@ -1122,7 +1095,6 @@ public class JobsFGRaceTests : JobsFGTest
     {
         RaceCockpit("copilot");
         var rc = Shields();
-        Effects();
         Say("DroneState", Data(("fs", 0.5), ("bs", 0.5), ("ls", 0.5), ("rs", 0.5)));
 
         Command("TRET", Data(("sl", 1), ("nn", "Ann"), ("av", "PublicObserver")));
@@ -1137,22 +1109,6 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Equal("50%", Bar(rc, "Front"));
         Assert.Null(Find<PowerUp>());
         Assert.True(card == null);
-    }
-
-    // A finished power-up is applied once: its icon is gone and the frames after it run without errors.
-    [Fact]
-    public void AShieldPowerUpInTheRaceCockpitEndsOnce()
-    {
-        RaceCockpit("copilot");
-        var rc = Shields();
-        Effects();
-        Say("DroneState", Data(("fs", 0.7), ("bs", 0.7), ("ls", 0.7), ("rs", 0.7)));
-
-        Command("TRET", Data(("sb", 1), ("nn", "Ann"), ("av", "PublicObserver")));
-        Engine.Seconds(4);
-
-        Assert.Equal("75%", Bar(rc, "Back"));
-        Assert.Null(Find<PowerUp>());
         Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
     }
 
@@ -1160,7 +1116,6 @@ public class JobsFGRaceTests : JobsFGTest
     public void AViewersPowerUpFillsThePowerBarAndLightsTheGlow()
     {
         RaceCockpit();
-        Effects();
         var bars = Find<GameManager>().Set("colorPower", Color.red);
 
         Command("TRET", Data(("po", 1), ("nn", "Ann"), ("av", "PublicObserver")));
@@ -1176,7 +1131,6 @@ public class JobsFGRaceTests : JobsFGTest
     {
         RaceCockpit();
         Shields();
-        Effects();
         var batch = new SFSArray();
         batch.AddSFSObject(Data(("sf", 1), ("nn", "Ann"), ("av", "PublicObserver")));
         batch.AddSFSObject(Data(("sb", 1), ("nn", "Bo"), ("av", "PublicObserver")));
