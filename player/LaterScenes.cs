@@ -271,7 +271,8 @@ public static partial class Scenes
     /// <summary>
     /// The control room of a sector: the Mapbox map with the drone and camera markers and mission lines
     /// (MapMarkersMapbox), the list of cameras and drones (ControlRoomManager), the left window with the selected
-    /// drone's or camera's data and video (SectorRoomLeftWindow), and the 3D view of the selected drone (ARSystem, with the drone model ARDrone).
+    /// drone's or camera's data and video (SectorRoomLeftWindow), and the 3D view of the selected drone (ARSystem, with the drone model ARDrone
+    /// and the flight plan's numbered markers).
     /// </summary>
     static void ControlRoom()
     {
@@ -285,8 +286,12 @@ public static partial class Scenes
             .Set("cameraMarkerPrefab", MarkerPrefab<CameraMarker>("CameraMarker"))
             .Set("mapLinePrefab", Engine.NewPrefab("MapLine", typeof(LineRenderer)));
 
+        // The flight plan's markers: one ARMarker3DItem with its text per marker.
+        var marker3D = Prefab<ARMarker3DItem>("ARMarker3D");
+        marker3D.descriptionText = new TMP_Text[] { Engine.NewPrefab("Label", marker3D.transform, typeof(TextMeshPro)).GetComponent<TextMeshPro>() };
+        var plan = Engine.NewPrefab("ARObjects3DList", typeof(ARObjects3DList)).GetComponent<ARObjects3DList>().Set("arMakerPrefab", marker3D.gameObject);
         var ar = Child("ARSystem", world.transform).AddComponent<ARSystem>()
-            .Set("ARObjects3DListPrefab", Engine.NewPrefab("ARObjects3DList", typeof(ARObjects3DList)))
+            .Set("ARObjects3DListPrefab", plan.gameObject)
             .Set("droneMaker3Dprefab", Prefab<DroneMarker3D>("DroneMarker3D").gameObject)
             .Set("markersParentTrans", Child("Markers3D", world.transform).transform);
         ar.droneCameraTranform = Child("DroneCamera", ar.transform).transform;

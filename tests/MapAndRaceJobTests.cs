@@ -1481,9 +1481,6 @@ public class JobsFGControlRoomTests : JobsFGTest
             "\"sequence_points\": [{\"latitude\": \"50.001\", \"longitude\": \"10\"}, {\"latitude\": \"50.002\", \"longitude\": \"10.001\"}], " +
             "\"markers\": [{\"latitude\": \"50.001\", \"longitude\": \"10\", \"short_name\": \"T1\", \"sequence_number\": \"1\"}]}]}}");
         SignInToSector();
-        var marker3D = Prefab("Marker3D", typeof(ARMarker3DItem));
-        marker3D.GetComponent<ARMarker3DItem>().descriptionText = new TMP_Text[] { Ui<TextMeshProUGUI>("Label", marker3D.transform) };
-        ((GameObject)Find<ARSystem>().Get("ARObjects3DListPrefab")).GetComponent<ARObjects3DList>().Set("arMakerPrefab", marker3D);
         Connect(7, "Drone 7");
         Row("Drone 7").GetComponent<Button>().Click();
         var model = ControlRoomManager.instance.roomMarkers[7].vps;
