@@ -243,10 +243,12 @@ public static partial class Scenes
         control.AddComponent<OVRInputDrone>().Wire();
 
         // The 3D cockpit's drone model (on in the first-person cockpit only; its seats come with the cockpit data): the
-        // two video screens, the comment panels and the end message.
+        // two video screens, the comment panels and the end message (hidden until the code shows them).
         var models = Child("DroneModels", null, false).AddComponent<DroneModelManager>();
         models.screenTrans = Child("Screen", models.transform).AddComponent<MeshRenderer>().transform;
         models.screen2Trans = Child("Screen2", models.transform).AddComponent<MeshRenderer>().transform;
+        foreach (var f in new[] { "endMessageObject", "liveCommnentsLeft", "liveCommnentsRight" })
+            models.Set(f, Child(f, models.transform, false));
         models.Wire();
 
         // The gamepad's haptics, which the sound manager's button sounds also pulse.

@@ -241,6 +241,21 @@ public class JobsCDEAppFlowTests : JobsCDETest
         finally { GameStateManager.missionCompleteReload -= reload; }
     }
 
+    // C8: the 3D cockpit starts without the end message; the drone's flight-complete shows it with its countdown.
+    [Fact]
+    public void The3DCockpitShowsTheEndMessageOnlyOnceTheFlightCompletes()
+    {
+        XRManager.xrType = XRType.FirstPerson;
+        SignInToCockpit();
+        JoinDrone();
+        var models = DroneModelManager.instance;
+        Assert.False(models.endMessageObject.activeInHierarchy);
+
+        Say("fc");
+        Assert.True(models.endMessageObject.activeInHierarchy);
+        Assert.Equal("Flight Completed \n Session will end in 9 seconds.", models.messageTextLeft.text);
+    }
+
     [Fact]
     public void TheRoomsNextStepTakesThePcPilotIntoTheCockpitWithItsLiveVideoAndCockpit()
     {
