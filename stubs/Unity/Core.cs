@@ -231,7 +231,8 @@ namespace UnityEngine
         /// <summary>
         /// A prefab object from its description: "active" (false for an inactive object), "components" (type name to
         /// its references, each a field name to the path of an object under this one: the object, its transform or
-        /// its component of the field's type) and "children" (name to description).
+        /// its component of the field's type; for an asset field, such as an input action reference, the name of a new
+        /// asset of that type) and "children" (name to description).
         /// </summary>
         static GameObject Prefab(System.Text.Json.JsonElement d, string name, Transform parent)
         {
@@ -249,6 +250,13 @@ namespace UnityEngine
                     System.Reflection.FieldInfo f = null;
                     for (var t = type; f == null; t = t.BaseType)
                         f = t.GetField(r.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                    if (typeof(ScriptableObject).IsAssignableFrom(f.FieldType))
+                    {
+                        var asset = ScriptableObject.CreateInstance(f.FieldType);
+                        asset.name = r.Value.GetString();
+                        f.SetValue(component, asset);
+                        continue;
+                    }
                     var target = go.transform.Find(r.Value.GetString());
                     f.SetValue(component, f.FieldType == typeof(GameObject) ? target.gameObject : f.FieldType == typeof(Transform) ? target : (object)target.GetComponent(f.FieldType));
                 }
