@@ -71,8 +71,13 @@ public abstract class StartTest : IDisposable
         return o;
     }
 
-    /// <summary>Starts the program as the player does: the first scene, then frames.</summary>
-    protected static void Launch() => SceneManager.LoadNow(Scenes.First);
+    /// <summary>Starts the program as the player does: the first scene, then frames. VideoQuality reads the saved choice anew, as a
+    /// new process does on its first use.</summary>
+    protected static void Launch()
+    {
+        typeof(VideoQuality).GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, Type.EmptyTypes).Invoke(VideoQuality.instance, null);
+        SceneManager.LoadNow(Scenes.First);
+    }
 
     /// <summary>Ends this run and starts the program again on the same PlayerPrefs file.</summary>
     protected void Restart()
@@ -105,7 +110,9 @@ public abstract class SignedInTest : StartTest
     {
         data = Path.Combine(dataPath, "backend");
         Directory.CreateDirectory(data);
-        foreach (var f in Directory.GetFiles(BackendServer.DefaultDataFolder())) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
+        string from = BackendServer.DefaultDataFolder();
+        foreach (var d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories)) Directory.CreateDirectory(d.Replace(from, data));
+        foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) File.Copy(f, f.Replace(from, data));
         backend = BackendServer.Start(0, data);
         GameServer.Reset();
         // The private-server choice, as the settings popup saves it, and the terms already accepted.

@@ -139,15 +139,26 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
         Assert.Equal(check.green, check.memoryCheckImage.color);
         Assert.Equal(check.gray, check.bandwidthCheckImage.color);
         Assert.False(Find<GameObject>("MainMenuPanel").activeSelf);
-        // The bandwidth test asked the private server for the asset; the stand-in has no image to give: download failed.
         Assert.True(Engine.RunUntil(() => check.bandwidthCheckImage.color != check.gray));
-        Assert.Equal(check.red, check.bandwidthCheckImage.color);
-        Assert.Equal(3, PlayerPrefs.GetInt("VideoQuality", -1));
         Assert.False(check.bandwidthLoading.activeSelf);
 
         Find<Button>("Done").Click();
         Assert.False(canvas.activeSelf);
         Assert.True(Find<GameObject>("MainMenuPanel").activeSelf);
+    }
+
+    [Fact]
+    public void TheBandwidthTestTimesThePrivateServersImageAndKeepsTheSavedVideoQuality()
+    {
+        PlayerPrefs.SetInt("VideoQuality", 1);
+        PlayerPrefs.Save();
+        Launch();
+        ToMenu();
+        var check = Find<ResourceCheck>();
+        // The image's 125 KB give the code's figure 125 * 8 / 1000 = 1, downloaded in one frame (0.02 s): 50.
+        Assert.Equal("50Mbps", check.bandwidthText.text);
+        Assert.Equal(check.green, check.bandwidthCheckImage.color);
+        Assert.Equal(1, PlayerPrefs.GetInt("VideoQuality", -1));
     }
 
     [Fact]

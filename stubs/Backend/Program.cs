@@ -1,7 +1,8 @@
 // Stand-in for the project's REST backend (the game/admin server, which is not here): a small HTTP server on 127.0.0.1.
 // For any request (any method, any path) whose query has action=X it answers 200 with the file X.json of its data
 // folder (application/json); a request without action for a page NAME.php (e.g. ipcheck.php) answers with NAME.json;
-// otherwise, or when that file is missing, 404. In a served file the text {{backend}} is
+// another request without action answers with the file its path names in the data folder, as it is (e.g.
+// /data/image_10mb.png, the bandwidth test's download); otherwise, or when that file is missing, 404. In a served file the text {{backend}} is
 // replaced by this server's base address (http://127.0.0.1:<port>), so replies can hold URLs back to it. Requests keeps the asked URLs.
 // Start: dotnet run --project stubs/Backend -- [port] [datafolder]   (defaults: 8085 and the data folder beside the project)
 using System;
@@ -98,14 +99,17 @@ public sealed class BackendServer : IDisposable
         // Only a plain file name: no path separators or "..".
         if (!string.IsNullOrEmpty(action) && action.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && action != "." && action != "..")
             file = Path.Combine(DataFolder, action + ".json");
+        // Without action: the data folder's file under the asked path (only inside that folder).
+        string asIs = Path.GetFullPath(Path.Combine(DataFolder, Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).TrimStart('/')));
+        if (!string.IsNullOrEmpty(action) || !asIs.StartsWith(DataFolder + Path.DirectorySeparatorChar)) asIs = null;
 
         Requests.Enqueue(ctx.Request.RawUrl);
         var response = ctx.Response;
-        if (file != null && File.Exists(file))
+        if (file != null && File.Exists(file) || asIs != null && File.Exists(asIs))
         {
-            byte[] body = Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{{backend}}", BaseUrl));
+            byte[] body = file != null ? Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{{backend}}", BaseUrl)) : File.ReadAllBytes(asIs);
             response.StatusCode = 200;
-            response.ContentType = "application/json";
+            response.ContentType = file != null ? "application/json" : "application/octet-stream";
             response.ContentLength64 = body.Length;
             response.OutputStream.Write(body, 0, body.Length);
         }
