@@ -3,7 +3,7 @@ using UnityEngine.InputSystem;
 
 /// <summary>
 /// The project's input actions, in the form Unity generates from the .inputactions asset: one
-/// "Drone" map with the gamepad's sticks, the D-pad left, the numbered buttons and the buttons of
+/// "Drone" map with the gamepad's sticks (pass-through: each change is performed, the return to the centre too), the D-pad left, the numbered buttons and the buttons of
 /// the preset, exit-menu, map-size and mission-ready jobs. Nothing is active until Enable is called.
 /// </summary>
 public partial class @GameInputActions : IDisposable
@@ -17,8 +17,8 @@ public partial class @GameInputActions : IDisposable
         {
             ""name"": ""Drone"",
             ""actions"": [
-                { ""name"": ""LeftStick"" },
-                { ""name"": ""RightStick"" },
+                { ""name"": ""LeftStick"", ""type"": ""PassThrough"" },
+                { ""name"": ""RightStick"", ""type"": ""PassThrough"" },
                 { ""name"": ""DPadLeft"" },
                 { ""name"": ""Select"" },
                 { ""name"": ""ButtonFive"" },

@@ -1062,6 +1062,22 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
         Assert.Equal(new[] { new Vector2(0.5f, 0f) }, toCamera);
         Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
     }
+
+    [Fact]
+    public void InTheFlatCockpitLettingGoOfTheGamepadsStickStopsTheDrone()
+    {
+        SignInToCockpit();
+        JoinDrone();
+        var gamepad = Find<RalveLixInputManager>();
+        TakeOffAndEnableControls();
+
+        gamepad.input.Drone.LeftStick.Set(new Vector2(-1f, 0f));
+        Engine.Seconds(0.3f);
+        Assert.Equal(-100, Multi().Last().GetInt("yaw"));
+        gamepad.input.Drone.LeftStick.Set(Vector2.zero);
+        Engine.Seconds(0.3f);
+        Assert.Equal(0, Multi().Last().GetInt("yaw"));
+    }
 }
 
 /// <summary>E2: take off, return home and land with the one button, and with the pilot panel's take-off button.</summary>

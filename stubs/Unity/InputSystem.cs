@@ -1,7 +1,8 @@
 // Stand-in for Unity's Input System package: the gamepad as a device that a run adds, and input actions
 // (asset, action maps, action references) whose values a run sets. Nothing is read from real hardware.
 // A run drives an action with InputAction.Set(value): a non-zero value starts and performs it, a zero value
-// cancels it; callbacks fire at once while the action is enabled.
+// cancels it; a pass-through action (type "PassThrough") performs on every value, zero included, and never starts;
+// callbacks fire at once while the action is enabled.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,6 +32,7 @@ namespace UnityEngine.InputSystem
     {
         object value;
         bool actuated;
+        internal bool passThrough;
 
         public InputAction(string name = null) { this.name = name; }
         public string name { get; }
@@ -41,7 +43,7 @@ namespace UnityEngine.InputSystem
         public void Enable() => enabled = true;
         public void Disable()
         {
-            if (actuated) Set(null);
+            if (actuated) { actuated = false; value = null; canceled?.Invoke(new CallbackContext(this)); }
             enabled = false;
         }
 
@@ -53,6 +55,7 @@ namespace UnityEngine.InputSystem
             value = isZero ? null : newValue;
             if (!enabled) { actuated = false; return; }
             var ctx = new CallbackContext(this);
+            if (passThrough) { actuated = !isZero; performed?.Invoke(ctx); return; }
             if (isZero)
             {
                 if (!actuated) return;
@@ -100,7 +103,7 @@ namespace UnityEngine.InputSystem
         public IReadOnlyList<InputActionMap> actionMaps => maps;
         public bool enabled => maps.Count > 0 && maps.All(m => m.enabled);
 
-        /// <summary>Reads the maps and actions of an .inputactions JSON text ({"name", "maps": [{"name", "actions": [{"name"}]}]}).</summary>
+        /// <summary>Reads the maps and actions of an .inputactions JSON text ({"name", "maps": [{"name", "actions": [{"name", "type"}]}]}).</summary>
         public static InputActionAsset FromJson(string json)
         {
             var asset = CreateInstance<InputActionAsset>();
@@ -111,7 +114,8 @@ namespace UnityEngine.InputSystem
                 {
                     var map = asset.AddActionMap(m.GetProperty("name").GetString());
                     if (m.TryGetProperty("actions", out var actions))
-                        foreach (var a in actions.EnumerateArray()) map.AddAction(a.GetProperty("name").GetString());
+                        foreach (var a in actions.EnumerateArray())
+                            map.AddAction(a.GetProperty("name").GetString()).passThrough = a.TryGetProperty("type", out var t) && t.GetString() == "PassThrough";
                 }
             return asset;
         }
