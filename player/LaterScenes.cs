@@ -24,7 +24,7 @@ public static partial class Scenes
 
     /// <summary>
     /// What every later scene holds: the camera rig with the main camera, the avatar manager with its avatar prefabs
-    /// and the AR marker manager (the persistent managers call their Instance), the scene's map origin
+    /// (the persistent managers call its Instance), the scene's map origin
     /// (MapLocationOptions, which the markers and the mission's AR objects place themselves by), and an event system with
     /// the gamepad's input (RalveLixInputManager).
     /// </summary>
@@ -42,12 +42,10 @@ public static partial class Scenes
 
         var origin = Child("MapLocationOptions", null, false);
         origin.AddComponent<MapLocationOptions>();
-        var markers = Child("ARMarkerManager", null, false);
-        markers.AddComponent<ARMarkerManager>();
         var events = Child("EventSystem", null, false);
         events.AddComponent<UnityEngine.EventSystems.EventSystem>();
         events.AddComponent<RalveLixInputManager>();
-        return new[] { rig, avatars, origin, markers, events };
+        return new[] { rig, avatars, origin, events };
     }
 
     /// <summary>A crew member's avatar: head, hands, model and the two pointer lines.</summary>

@@ -7,8 +7,8 @@ public static partial class Scenes
 {
     /// <summary>
     /// The PC menu: version check, resource check, main menu, code entry with its keypad, and the managers that
-    /// sign in (SmartfoxManager), change scenes (GameStateManager with LoadingFade) and play sounds, with what they
-    /// keep for later scenes (PersistentPieces).
+    /// sign in (SmartfoxManager), change scenes (GameStateManager with LoadingFade), keep the AR markers
+    /// (ARMarkerManager) and play sounds, with what they keep for later scenes (PersistentPieces).
     /// </summary>
     static void MenuPC()
     {
@@ -30,6 +30,9 @@ public static partial class Scenes
         var chatLine = Engine.NewPrefab("ChatLine", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
         states.Set("twitchChatClient", Child("TwitchChat", managers).AddComponent<TwitchChat.TwitchChatManager>().Set("textPrefab", chatLine).Fill())
             .Set("twitchChatClient2d", Child("TwitchChat2dClient", managers).AddComponent<TwitchChat.TwitchChatManager>().Set("textPrefab", chatLine).Fill());
+        // The AR markers, which the room's join and messages reach while still in the menu; the later scenes' maps
+        // draw the markers it has loaded. One for the session: a return to the menu keeps the first.
+        if (ARMarkerManager.Instance == null) Child("ARMarkerManager", managers).AddComponent<ARMarkerManager>();
         states.Fill().gameObject.SetActive(true);
         Add<CameraController>("CameraRig");
         Add<AvatarManager>("AvatarManager").Fill();

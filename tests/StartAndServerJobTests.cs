@@ -750,6 +750,23 @@ public class JobsABRoomStateTests : JobsABRoomTest
         Assert.True(voiceChanged);
     }
 
+    // F4: a marker mission already active at the join has its markers asked for from the menu; the mission room's
+    // marker map shows them when it starts.
+    [Fact]
+    public void TheMarkerMissionActiveAtTheJoinShowsItsMarkersInTheMissionRoom()
+    {
+        File.WriteAllText(Path.Combine(data, "getMissionMarker.json"), "{\"success\": 1, \"info\": {\"objects\": [" +
+            "{\"id\": 5, \"place_name\": \"Bridge\", \"longitude\": \"0.001\", \"latitude\": \"0.001\", \"type\": \"0\", \"place_image\": \"\"}]}}");
+        JoinOther();
+        SetVars(("activeMarkerMissionId", 7));
+
+        SignIn();
+        Engine.Frame();
+
+        Assert.Contains(backend.Requests, r => r.Contains("action=getMissionMarker&mission_id=7&"));
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ARMarkerMapItem>(), i => i.marker.placeName == "Bridge");
+    }
+
     [Fact]
     public void ACockpitOpeningElsewhereMakesThisClientReady()
     {
