@@ -8,7 +8,8 @@ public static partial class Scenes
     /// <summary>
     /// The PC menu: version check, resource check, main menu, code entry with its keypad, and the managers that
     /// sign in (SmartfoxManager), change scenes (GameStateManager with LoadingFade), keep the AR markers
-    /// (ARMarkerManager) and play sounds, with what they keep for later scenes (PersistentPieces).
+    /// (ARMarkerManager) and the shared buttons (ButtonManager) and play sounds, with what they keep for later scenes
+    /// (PersistentPieces).
     /// </summary>
     static void MenuPC()
     {
@@ -33,6 +34,8 @@ public static partial class Scenes
         // The AR markers, which the room's join and messages reach while still in the menu; the later scenes' maps
         // draw the markers it has loaded. One for the session: a return to the menu keeps the first.
         if (ARMarkerManager.Instance == null) Child("ARMarkerManager", managers).AddComponent<ARMarkerManager>();
+        // The shared buttons' registry, to which the room's "button" presses go.
+        Child("ButtonManager", managers).AddComponent<ButtonManager>();
         states.Fill().gameObject.SetActive(true);
         Add<CameraController>("CameraRig");
         Add<AvatarManager>("AvatarManager").Fill();

@@ -171,7 +171,6 @@ public abstract class JobsCDETest : SignedInTest
     /// <summary>The cockpit's sound toggle, on: its look sets the sound setting that every effect checks.</summary>
     protected static void SoundOn()
     {
-        if (ButtonManager.instance == null) Add<ButtonManager>("ButtonManager");
         var toggle = Held<SoundToggle>("SoundToggle");
         toggle.isOn = true;
         toggle.onObject = Child("On", toggle.transform);
@@ -339,7 +338,6 @@ public class JobsCDEButtonTests : JobsCDETest
     public void PressingA3DButtonRunsItsActionAndTellsTheOtherSeats()
     {
         SignInWithDrone();
-        Add<ButtonManager>("ButtonManager");
         var button = Held<Button3D>("LightsButton");
         button.gameObject.AddComponent<MeshRenderer>();
         var audio = button.gameObject.AddComponent<AudioSource>();
@@ -366,7 +364,6 @@ public class JobsCDEButtonTests : JobsCDETest
     public void TheOtherSeatsPressIsReplayedWithoutBeingSentBack()
     {
         SignInWithDrone();
-        Add<ButtonManager>("ButtonManager");
         var toggle = Held<ButtonToggle>("SoundButton");
         toggle.gameObject.AddComponent<AudioSource>();
         toggle.onObject = Child("On", toggle.transform, false);

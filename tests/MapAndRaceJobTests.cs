@@ -550,7 +550,6 @@ public class JobsFGMapTests : JobsFGTest
         ServeMissionObjects();
         SignInIn("Race");
         Peer();
-        Add<ButtonManager>("ButtonManager");
         var map = Add<MeshRenderer>("DroneMap");
         map.material = new Material((Shader)null);
         var dots = Add<ParticleSystem>("MapDots", map.transform).gameObject.AddComponent<MapParticlePool>();
