@@ -1,3 +1,5 @@
+using Dissonance;
+using Dissonance.Integrations.Smartfox;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,8 +10,8 @@ public static partial class Scenes
     /// <summary>
     /// The PC menu: version check, resource check, main menu, code entry with its keypad, and the managers that
     /// sign in (SmartfoxManager), change scenes (GameStateManager with LoadingFade), keep the AR markers
-    /// (ARMarkerManager) and the shared buttons (ButtonManager) and play sounds, with what they keep for later scenes
-    /// (PersistentPieces).
+    /// (ARMarkerManager) and the shared buttons (ButtonManager), carry the voice (DissonanceComms) and play sounds, with
+    /// what they keep for later scenes (PersistentPieces).
     /// </summary>
     static void MenuPC()
     {
@@ -36,6 +38,10 @@ public static partial class Scenes
         if (ARMarkerManager.Instance == null) Child("ARMarkerManager", managers).AddComponent<ARMarkerManager>();
         // The shared buttons' registry, to which the room's "button" presses go.
         Child("ButtonManager", managers).AddComponent<ButtonManager>();
+        // Voice: the comms object over its network, through which SmartfoxManager sends and hands on the voice frames.
+        var voice = Child("DissonanceSetup", managers);
+        managers.GetComponent<SmartfoxManager>().Set("voipNetwork", voice.AddComponent<SmartfoxDissonanceNetwork>());
+        voice.AddComponent<DissonanceComms>();
         states.Fill().gameObject.SetActive(true);
         Add<CameraController>("CameraRig");
         Add<AvatarManager>("AvatarManager").Fill();
