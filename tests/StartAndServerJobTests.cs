@@ -761,6 +761,23 @@ public class JobsABRoomStateTests : JobsABRoomTest
         Assert.True(voiceChanged);
     }
 
+    // F4: a marker mission already active at the join has its markers asked for from the menu; the mission room's
+    // marker map shows them when it starts.
+    [Fact]
+    public void TheMarkerMissionActiveAtTheJoinShowsItsMarkersInTheMissionRoom()
+    {
+        File.WriteAllText(Path.Combine(data, "getMissionMarker.json"), "{\"success\": 1, \"info\": {\"objects\": [" +
+            "{\"id\": 5, \"place_name\": \"Bridge\", \"longitude\": \"0.001\", \"latitude\": \"0.001\", \"type\": \"0\", \"place_image\": \"\"}]}}");
+        JoinOther();
+        SetVars(("activeMarkerMissionId", 7));
+
+        SignIn();
+        Engine.Frame();
+
+        Assert.Contains(backend.Requests, r => r.Contains("action=getMissionMarker&mission_id=7&"));
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ARMarkerMapItem>(), i => i.marker.placeName == "Bridge");
+    }
+
     [Fact]
     public void ACockpitOpeningElsewhereMakesThisClientReady()
     {
@@ -1091,6 +1108,24 @@ public class JobsABPublicMessageTests : JobsABRoomTest
         Messages.SendWeatherReport("windy");
         Assert.Equal("hi", Heard("TCHAT").GetUtfString("msg"));
         Assert.Equal("windy", Heard("WeatherReport").GetUtfString("report"));
+    }
+
+    // C5: another seat's "button" press reaches the toggle of that id here and switches its image.
+    [Fact]
+    public void AnotherSeatsButtonPressSwitchesTheToggleOfItsId()
+    {
+        SignIn();
+        JoinOther();
+        var off = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+        var image = Child("ImageToggle", null).AddComponent<Image>();
+        var toggle = image.gameObject.AddComponent<ToggleImage>().Set("imageOff", off);
+        toggle.buttonID = 4;
+        Engine.Frame();
+
+        Say("button", Obj(("id", 4), ("op", 0)));
+
+        Assert.False(toggle.isOn);
+        Assert.Same(off, image.sprite);
     }
 
     [Fact]
