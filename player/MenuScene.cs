@@ -6,9 +6,9 @@ using static SceneBuilder;
 public static partial class Scenes
 {
     /// <summary>
-    /// The PC menu: version check, resource check, main menu, code entry with its keypad, and the managers that
-    /// sign in (SmartfoxManager), change scenes (GameStateManager with LoadingFade) and play sounds, with what they
-    /// keep for later scenes (PersistentPieces).
+    /// The PC menu: version check, resource check, main menu, code entry with its keypad, the simulator menu, and the
+    /// managers that sign in (SmartfoxManager), change scenes (GameStateManager with LoadingFade, and the seats' mouse
+    /// pointers it turns on) and play sounds, with what they keep for later scenes (PersistentPieces).
     /// </summary>
     static void MenuPC()
     {
@@ -22,7 +22,11 @@ public static partial class Scenes
         fade.loading2dText = Child("Loading2dText", managers).AddComponent<Text>();
         managers.gameObject.AddComponent<SmartfoxManager>().Set("exitScreen", Child("ExitScreen", managers, false));
         var states = managers.gameObject.AddComponent<GameStateManager>();
-        states.mouseIcons = Child("MouseIcons", managers);
+        // The two seats' pointers and this seat's own: the other seat's follow its "mouse" and "crosshair2d" messages.
+        var icons = Child("MouseIcons", managers).AddComponent<MouseIcons>().Set("crosshair", Sprites(1)[0]);
+        icons.leftPointer = Ui<Image>("LeftPointer", icons.transform).rectTransform;
+        icons.rightPointer = Ui<Image>("RightPointer", icons.transform).rectTransform;
+        states.mouseIcons = icons.Set("localMousePointer", Ui<Image>("LocalPointer", icons.transform).rectTransform).gameObject;
         states.loadingText = Child("LoadingText", managers).AddComponent<Text>();
         states.twitchTrans2d = Child("TwitchChat2d", managers).AddComponent<Image>().rectTransform;
         states.cockpitLoader = Child("CockpitLoader", managers).AddComponent<CockpitLoader>().Fill();
@@ -49,7 +53,19 @@ public static partial class Scenes
         menu.mainmenuObject = Child("MainMenuPanel", canvas);
         menu.EnterCodeObject = Child("EnterCode", canvas, false);
         menu.versionCheckObject = Child("VersionCheck", canvas);
-        menu.simulatorMenuObject = Child("SimulatorMenu", canvas, false);
+        // The simulator menu lists the backend's locations, then (Next) a location's courses and a course's missions, as
+        // buttons made from its prefabs; the selected one gets the selected sprite.
+        var simulator = Child("SimulatorMenu", canvas, false).AddComponent<SimulatorMenu>();
+        simulator.courseMenuTrans = Child("Courses", simulator.transform, false).transform;
+        simulator.missionMenuTrans = Child("Missions", simulator.transform, false).transform;
+        var sprites = Sprites(6);
+        simulator.Set("locationButtonPrefab", SimulatorButton<LocationButton>("LocationButton")).Set("courseButtonPrefab", SimulatorButton<CourseButton>("CourseButton"))
+            .Set("missionButtonPrefab", SimulatorButton<MissionButton>("MissionButton")).Set("locationSpriteNormal", sprites[0])
+            .Set("locationSpriteSelected", sprites[1]).Set("courseSpriteNormal", sprites[2]).Set("courseSpriteSelected", sprites[3])
+            .Set("missionSpriteNormal", sprites[4]).Set("missionSpriteSelected", sprites[5]).Set("mainMenu", menu).Wire();
+        Button("Back", simulator.transform, simulator, nameof(SimulatorMenu.BackButtonClicked));
+        Button("Next", simulator.transform, simulator, nameof(SimulatorMenu.NextButtonClicked));
+        menu.simulatorMenuObject = simulator.gameObject;
         menu.loadingMenuObject = Child("LoadingMenu", canvas, false);
         menu.loadingObject = Child("Loading", canvas, false);
         menu.loadingText = Child("LoadingText", menu.loadingObject.transform).AddComponent<Text>();
@@ -66,6 +82,7 @@ public static partial class Scenes
         // The crew welcome shows once in place of the main menu; its button is the next click that joins.
         Button("CrewNext", menu.crewWelocme2D.transform, menu, nameof(MainMenu.JoinCrewClicked));
         Button("EnterCodeButton", menu.mainmenuObject.transform, menu, nameof(MainMenu.EnterCodeClicked));
+        Button("Simulator", menu.mainmenuObject.transform, menu, nameof(MainMenu.SimulatorStartClicked));
         Button("Exit", menu.mainmenuObject.transform, menu, nameof(MainMenu.OnExitClicked));
 
         // Code entry: the two fields and the next button; the on-screen keypad shows again after a failed sign-in.
@@ -96,4 +113,8 @@ public static partial class Scenes
         menu.gameObject.SetActive(true);
         PersistentPieces(SoundManager.instance, states);
     }
+
+    /// <summary>A simulator menu row: the button with its image and the texts that T names.</summary>
+    static GameObject SimulatorButton<T>(string name) where T : Component =>
+        Engine.NewPrefab(name, typeof(RectTransform), typeof(Image), typeof(Button), typeof(T)).GetComponent<T>().Wire().gameObject;
 }

@@ -1248,7 +1248,7 @@ public class JobsCDECockpitStickTests : JobsCDEPilotTest
 
         gamepad.input.Drone.LeftStick.Set(new Vector2(0.1f, 0f));
         Engine.Frames(2);
-        Assert.Equal("er0", heard.Last().name);
+        Assert.Equal("er0", heard.Last(h => h.name != "mouse").name);
     }
 
     [Fact]

@@ -1585,7 +1585,7 @@ public class JobsFGTourTests : JobsFGTest
         Assert.False(Picked(Row("Harbour")));
         Find<MapControl>().CloseDiplayImage();
         Assert.False(PanelObject.activeSelf);
-        Assert.Equal(new[] { "tmap", "placeClose" }, heard.Select(h => h.name).Where(n => n != "sendNext"));
+        Assert.Equal(new[] { "tmap", "placeClose" }, heard.Select(h => h.name).Where(n => n != "sendNext" && n != "mouse"));
     }
 
     [Fact]
@@ -1633,18 +1633,9 @@ public class JobsFGMissionTests : JobsFGTest
         Serve("simulator_code", reply);
         Launch();
         ToMenu();
-        var menu = Find<MainMenu>();
-        var sim = menu.simulatorMenuObject.AddComponent<SimulatorMenu>();
-        sim.mainMenu = menu;
-        sim.loadingObject = Child("SimLoading", menu.simulatorMenuObject.transform, false);
-        sim.Set("locationButtonPrefab", Prefab("LocationButton", typeof(Image), typeof(Button), typeof(LocationButton)))
-           .Set("courseButtonPrefab", Prefab("CourseButton", typeof(Image), typeof(Button), typeof(CourseButton)))
-           .Set("missionButtonPrefab", Prefab("MissionButton", typeof(Image), typeof(Button), typeof(MissionButton)));
-        sim.locationMenuTrans = Child("Locations", menu.simulatorMenuObject.transform).transform;
-        sim.courseMenuTrans = Child("Courses", menu.simulatorMenuObject.transform, false).transform;
-        sim.missionMenuTrans = Child("Missions", menu.simulatorMenuObject.transform, false).transform;
-        var next = Button("Next", menu.simulatorMenuObject.transform, sim, nameof(SimulatorMenu.NextButtonClicked));
-        Button("Simulator", menu.mainmenuObject.transform, menu, nameof(MainMenu.SimulatorStartClicked)).Click();
+        var sim = Find<SimulatorMenu>();
+        var next = sim.transform.Find("Next").GetComponent<Button>();
+        Find<Button>("Simulator").Click();
 
         Assert.True(Engine.RunUntil(() => sim.locationMenuTrans.childCount == 1, 100));
         var location = sim.locationMenuTrans.GetComponentInChildren<LocationButton>();
