@@ -1581,7 +1581,7 @@ public class JobsFGTourTests : JobsFGTest
         Assert.False(Picked(Row("Harbour")));
         Find<MapControl>().CloseDiplayImage();
         Assert.False(PanelObject.activeSelf);
-        Assert.Equal(new[] { "tmap", "placeClose" }, heard.Select(h => h.name).Where(n => n != "sendNext"));
+        Assert.Equal(new[] { "tmap", "placeClose" }, heard.Select(h => h.name).Where(n => n != "sendNext" && n != "mouse"));
     }
 
     [Fact]
@@ -1629,18 +1629,12 @@ public class JobsFGMissionTests : JobsFGTest
         Serve("simulator_code", reply);
         Launch();
         ToMenu();
-        var menu = Find<MainMenu>();
-        var sim = menu.simulatorMenuObject.AddComponent<SimulatorMenu>();
-        sim.mainMenu = menu;
-        sim.loadingObject = Child("SimLoading", menu.simulatorMenuObject.transform, false);
-        sim.Set("locationButtonPrefab", Prefab("LocationButton", typeof(Image), typeof(Button), typeof(LocationButton)))
-           .Set("courseButtonPrefab", Prefab("CourseButton", typeof(Image), typeof(Button), typeof(CourseButton)))
-           .Set("missionButtonPrefab", Prefab("MissionButton", typeof(Image), typeof(Button), typeof(MissionButton)));
-        sim.locationMenuTrans = Child("Locations", menu.simulatorMenuObject.transform).transform;
-        sim.courseMenuTrans = Child("Courses", menu.simulatorMenuObject.transform, false).transform;
-        sim.missionMenuTrans = Child("Missions", menu.simulatorMenuObject.transform, false).transform;
-        var next = Button("Next", menu.simulatorMenuObject.transform, sim, nameof(SimulatorMenu.NextButtonClicked));
-        Button("Simulator", menu.mainmenuObject.transform, menu, nameof(MainMenu.SimulatorStartClicked)).Click();
+        var sim = Find<SimulatorMenu>();
+        var next = Find<Button>("SimulatorNext");
+        Assert.False(Find<GameObject>("Simulator").activeSelf);
+        for (int i = 0; i < 7; i++) { Find<Button>("Cheat").Click(); Engine.Frame(); }
+        Assert.True(Find<GameObject>("CheatDot").activeSelf);
+        Find<Button>("Simulator").Click();
 
         Assert.True(Engine.RunUntil(() => sim.locationMenuTrans.childCount == 1, 100));
         var location = sim.locationMenuTrans.GetComponentInChildren<LocationButton>();
