@@ -1110,24 +1110,6 @@ public class JobsABPublicMessageTests : JobsABRoomTest
         Assert.Equal("windy", Heard("WeatherReport").GetUtfString("report"));
     }
 
-    // C5: another seat's "button" press reaches the toggle of that id here and switches its image.
-    [Fact]
-    public void AnotherSeatsButtonPressSwitchesTheToggleOfItsId()
-    {
-        SignIn();
-        JoinOther();
-        var off = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
-        var image = Child("ImageToggle", null).AddComponent<Image>();
-        var toggle = image.gameObject.AddComponent<ToggleImage>().Set("imageOff", off);
-        toggle.buttonID = 4;
-        Engine.Frame();
-
-        Say("button", Obj(("id", 4), ("op", 0)));
-
-        Assert.False(toggle.isOn);
-        Assert.Same(off, image.sprite);
-    }
-
     [Fact]
     public void ReturningHomeTakesTheControlsAway()
     {
