@@ -168,7 +168,7 @@ public static partial class Scenes
     /// <summary>
     /// The cockpit HUD: flight instruments (DroneUIManager with its ladders and radar, altitude, battery and signal,
     /// mission clock), alert icons, written and spoken warnings with their banner, the pilot's cockpit UI (power-ups,
-    /// weapons, presets, race results), the audience's power-ups that fly to it (EffectManager), the on-screen flight
+    /// weapons, presets, race results; the race's shields, RacingController), the audience's power-ups (EffectManager), the on-screen flight
     /// disk (InputCommands) and, for the first-person cockpit, the 3D drone model (DroneModelManager).
     /// </summary>
     static void Cockpit()
@@ -218,6 +218,10 @@ public static partial class Scenes
         foreach (var f in new[] { "powerCollect", "healthCollect", "ammoCollect", "recGlowLeft", "recGlowRight",
                                   "powerCollect360", "healthCollect360", "ammoCollect360", "recGlowLeft360", "recGlowRight360" })
             glows.Set(f, pilot.Get(f));
+        // The race's shields (RacingController), shown on the panel's four shield bars.
+        var race = pilot.gameObject.AddComponent<RacingController>();
+        foreach (var f in new[] { "sheildFrontCollect", "sheildBackCollect", "sheildLeftCollect", "sheildRightCollect" })
+            race.Set(f, pilot.Get(f));
 
         // The audience's power-ups (EffectManager): an icon flies along a curve to its bar, with a card of the viewer.
         var effects = Ui<RectTransform>("Effects", c).gameObject.AddComponent<EffectManager>();
@@ -348,9 +352,9 @@ public static partial class Scenes
 
     /// <summary>
     /// What GameStateManager and its CockpitLoader use when they go into the cockpit, kept with them across scenes:
-    /// the AR objects of the mission (ClientARObjectManager), the racers' labels (DroneManager), the camera that
-    /// renders the cockpit over the video, and the prefabs of the live video player, the flat and 360 cockpit
-    /// screens, the ground-camera player and the simulator.
+    /// the AR objects of the mission (ClientARObjectManager: the tour's places, the race's objects and shots), the racers'
+    /// labels (DroneManager), the camera that renders the cockpit over the video, and the prefabs of the live video
+    /// player, the flat and 360 cockpit screens, the ground-camera player and the simulator.
     /// </summary>
     static void CockpitPieces(GameStateManager states)
     {
@@ -358,6 +362,16 @@ public static partial class Scenes
         var objects = Child("ClientARObjectManager", keep, false).AddComponent<ClientARObjectManager>();
         objects.arParent = Child("ARParent", objects.transform).transform;
         objects.Set("tourismObjectPrefab", TourismObjectPrefab());
+        // The race's objects: rings (type 1, counted) and disks to fly through, defences, portals and bunkers, the
+        // defences' energy balls (on any layer they hit) and the shots fired at them.
+        var ring = Engine.NewPrefab("Ring", typeof(Collectable));
+        ring.GetComponent<Collectable>().type = 1;
+        var ball = Engine.NewPrefab("EnergyBall", typeof(Weapon), typeof(OnCollisionEnergyBall));
+        ball.GetComponent<OnCollisionEnergyBall>().CollisionLayers = ~0;
+        objects.Set("ringPrefab", ring).Set("diskPrefab", Engine.NewPrefab("Disk", typeof(Collectable)))
+            .Set("defensePrefab", DefencePrefab()).Set("skyDefensePrefab", DefencePrefab())
+            .Set("portalPrefab", Engine.NewPrefab("Portal")).Set("bunkerPrefab", Engine.NewPrefab("Bunker")).Set("energyBallPrefab", ball)
+            .Set("missilePrefab", ShotPrefab("Missile")).Set("laserPrefab", ShotPrefab("Laser")).Set("flarePrefab", ShotPrefab("Flare"));
         states.arObjectManager = objects.Fill();
         objects.gameObject.SetActive(true);
 
@@ -398,6 +412,19 @@ public static partial class Scenes
         place.emisiveColor = Color.white;
         return place.gameObject;
     }
+
+    /// <summary>A defence: a silo that fires energy balls from its muzzle, its body glowing by its health.</summary>
+    static GameObject DefencePrefab()
+    {
+        var defence = Engine.NewPrefab("Defence", typeof(ARObject), typeof(ARObjectSilo));
+        defence.GetComponent<ARObject>().targetObject = Engine.NewPrefab("Body", defence.transform, typeof(MeshRenderer));
+        defence.GetComponent<ARObjectSilo>().Set("startPosition", Engine.NewPrefab("Muzzle", defence.transform).transform);
+        return defence;
+    }
+
+    /// <summary>A missile, laser or flare: it flies (MissileController) with its body's mass and drag, for a lifetime.</summary>
+    static GameObject ShotPrefab(string name) =>
+        Engine.NewPrefab(name, typeof(Rigidbody), typeof(MissileBehaviours.Controller.MissileController), typeof(MissileBehaviours.Misc.DestroyAfterTime));
 
     /// <summary>A video player prefab: the player, its screens and the camera that shows them, kept across scene loads.</summary>
     static GameObject VideoPlayerPrefab<T>(string name) where T : Component

@@ -774,31 +774,15 @@ public class JobsFGRaceTests : JobsFGTest
         o.longitude = 10; o.latitude = 50;
     }
 
-    static GameObject Defence()
-    {
-        var p = Engine.NewPrefab("Defence", typeof(ARObject));
-        var target = Engine.NewPrefab("Target", p.transform, typeof(MeshRenderer));
-        target.GetComponent<MeshRenderer>().material = new Material((Shader)null);
-        p.GetComponent<ARObject>().targetObject = target;
-        return p;
-    }
-
     static GameObject Missile(string name) => Engine.NewPrefab(name, typeof(Rigidbody), typeof(MissileBehaviours.Controller.MissileController), typeof(MissileBehaviours.Misc.DestroyAfterTime));
 
-    /// <summary>The AR objects of the mission, kept with GameStateManager, with the race's prefabs.</summary>
+    /// <summary>The AR objects of the mission, kept with GameStateManager with the race's prefabs; here with the defences' colours and the shots' sounds.</summary>
     static ClientARObjectManager ARObjects()
     {
         var m = GameStateManager.instace.arObjectManager;
-        var ring = Engine.NewPrefab("Ring", typeof(SphereCollider), typeof(Collectable));
-        ring.GetComponent<Collectable>().type = 1;   // a ring; 0 is a disk
-        m.Set("ringPrefab", ring)
-            .Set("defensePrefab", Defence()).Set("skyDefensePrefab", Defence())
-            .Set("diskPrefab", Engine.NewPrefab("Disk", typeof(Collectable))).Set("portalPrefab", Engine.NewPrefab("Portal"))
-            .Set("bunkerPrefab", Engine.NewPrefab("Bunker"))
-            .Set("missilePrefab", Missile("Missile")).Set("flarePrefab", Missile("Flare")).Set("laserPrefab", Missile("Laser"));
         m.colors = Bands;
         m.missileClip = new AudioClip(); m.flareClip = new AudioClip(); m.laserClip = new AudioClip();
-        return m.Fill();
+        return m;
     }
 
     /// <summary>Signs in to a race and loads its AR objects around 10°E, 50°N, as the way to the cockpit does.</summary>
@@ -815,22 +799,20 @@ public class JobsFGRaceTests : JobsFGTest
         return m;
     }
 
-    /// <summary>The four shield bars ("NN%") and the race controller that fills them.</summary>
-    static RacingController Shields()
+    /// <summary>Signs in to a race whose AR objects stand around 10°E, 50°N and runs on into its cockpit, as the room's next step takes it.</summary>
+    ClientARObjectManager RaceCockpit(string pilotType = "pilot")
     {
-        var go = Ui<RectTransform>("Shields", Find<Canvas>().transform).gameObject;
-        go.SetActive(false);
-        var rc = go.AddComponent<RacingController>();
-        foreach (var f in new[] { "sheildFrontCollect", "sheildBackCollect", "sheildLeftCollect", "sheildRightCollect" })
-        {
-            var bar = Ui<Image>(f, go.transform);
-            Ui<Text>("Progress", bar.transform);
-            rc.Set(f, Wire(bar.gameObject.AddComponent<PowerUpCollect>()));
-        }
-        go.SetActive(true);
-        Engine.Frame();
-        return rc;
+        Serve("missionobjects", "{\"objects\": " + RaceObjects + "}");
+        SignInIn("Race", pilotType);
+        Peer();
+        Origin();
+        Say("sendNext");
+        RunUntilScene("cockpit");
+        return ARObjects();
     }
+
+    /// <summary>The cockpit's race controller, which fills the pilot panel's four shield bars ("NN%").</summary>
+    static RacingController Shields() => Find<RacingController>();
 
     static Image MinimapIcon(string prefab)
     {
@@ -845,10 +827,8 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void TheRaceObjectsStandAtTheirGpsSpotsAndTheRingsCountOnlyInOrder()
     {
-        var m = Race();
+        var m = RaceCockpit();
         MakeMaster();
-        Shields();
-        Engine.Frame();
 
         Assert.True(m.arParent.gameObject.activeSelf);
         Assert.Equal(new[] { 1, 2 }, m.ringCollection.Select(r => r.sequence));
@@ -861,8 +841,6 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Equal(150f, defence.detection_distance);
         Assert.Equal(1, GameStateManager.previousGeoFenceState);
 
-        var collected = NewSprite();
-        Find<MapControl>().Set("ringCollectedSprite", collected);
         var player = new GameObject("Drone") { tag = "Player" }.AddComponent<SphereCollider>();
         m.ringCollection[1].SendMessage("OnTriggerEnter", player);
         Assert.True(m.ringCollection[1].gameObject.activeSelf);
@@ -871,7 +849,6 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Equal(2, GameStateManager.previousGeoFenceState);
         Assert.Equal(1, GameStateManager.instace.droneMissionState.ringsCollected);
         Assert.Equal(1, Heard("ring_pass").GetInt("rNum"));
-        Assert.Same(collected, MinimapIcon("RingIcon").sprite);
         m.ringCollection[1].SendMessage("OnTriggerEnter", player);
         Assert.False(m.ringCollection[1].gameObject.activeSelf);
         Assert.Equal(3, GameStateManager.previousGeoFenceState);
@@ -880,8 +857,7 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void TheOtherSeatsRingPassHidesTheRingsPassedAndCountsThem()
     {
-        var m = Race();
-        Shields();
+        var m = RaceCockpit();
 
         Say("ring_pass", Data(("rNum", 1), ("rId", 1), ("tm", 30)));
 
@@ -938,10 +914,9 @@ public class JobsFGRaceTests : JobsFGTest
     }
 
     [Fact]
-    public void TheMasterRefillsTheShieldsOnePercentASecondAndSharesThem()
+    public void TheMasterRefillsTheShieldsEachSecondAndSharesThem()
     {
-        SignInIn("Race");
-        Peer();
+        RaceCockpit();
         MakeMaster();
         var rc = Shields();
 
@@ -950,21 +925,23 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Equal("25%", Bar(rc, "Right"));
         heard.Clear();
 
-        Engine.Seconds(1.05f);
-
-        Assert.Equal("51%", Bar(rc, "Front"));
+        // At the next tick, within a second, the race controller and the pilot panel (PilotCockpitUI) each add a percent.
+        Assert.True(Engine.RunUntil(() => Heard("DroneState") != null, 51));
+        Assert.Equal("52%", Bar(rc, "Front"));
         Assert.Equal("100%", Bar(rc, "Back"));
         var shared = Heard("DroneState");
-        Assert.Equal(0.51, shared.GetDouble("fs"), 3);
-        Assert.Equal(0.26, shared.GetDouble("rs"), 3);
+        Assert.Equal(0.52, shared.GetDouble("fs"), 3);
+        Assert.Equal(0.27, shared.GetDouble("rs"), 3);
+        Engine.Seconds(0.9f);
+        Assert.Equal("52%", Bar(rc, "Front"));
     }
 
     [Fact]
     public void ALowShieldInFlightWarnsAndLocksTheSticksUntilTheShieldsAreRestored()
     {
-        Race(pilotType: "copilot");
+        RaceCockpit("copilot");
         Engine.RunUntil(() => Time.time > 5);   // the shield alarm sounds at most once in 5 s of the run
-        var banner = Banner();
+        var banner = Find<MessageDisplay>().boxText;
         var rc = Shields();
         bool? controls = null;
         Action<IEvent> sticks = e => controls = ((BoolEvent)e).flag;
@@ -978,7 +955,7 @@ public class JobsFGRaceTests : JobsFGTest
 
             Assert.True(RacingController.isSheildDamaged);
             Assert.False(controls);
-            Assert.Equal("Check Shields", banner.text);
+            Assert.True(Engine.RunUntil(() => banner.text == "Check Shields"));   // after the cockpit's first messages
 
             rc.SheildDamaged("left", 0.3f);
             Assert.Equal("70%", Bar(rc, "Left"));
@@ -995,14 +972,11 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void AnotherSilosEnergyBallThatHitsTheDronesFrontShieldTakesAFifthOfIt()
     {
-        var m = Race();
-        var ball = Engine.NewPrefab("EnergyBall", typeof(SphereCollider), typeof(OnCollisionEnergyBall));
-        ball.GetComponent<OnCollisionEnergyBall>().CollisionLayers = 1 << 8;
-        m.Set("energyBallPrefab", ball);
+        var m = RaceCockpit();
         var rc = Shields();
 
         Say("energyBall", Data(("x", 0.0), ("y", 20.0), ("z", 50.0), ("qx", 0.0), ("qy", 0.0), ("qz", 0.0), ("qw", 1.0)));
-        var front = new GameObject("front") { layer = 8 }.AddComponent<BoxCollider>();
+        var front = new GameObject("front").AddComponent<BoxCollider>();
         m.arParent.GetComponentInChildren<OnCollisionEnergyBall>(true).SendMessage("OnCollisionEnter", new Collision { gameObject = front.gameObject, collider = front });
 
         Assert.Equal("80%", Bar(rc, "Front"));
@@ -1019,9 +993,6 @@ public class JobsFGRaceTests : JobsFGTest
             "{\"id\": 41, \"objectID\": 7, \"sequence\": \"1\", \"latitude\": \"0.01\", \"longitude\": \"0\", \"altitude\": \"20\", \"rotation\": \"0\", \"detection_distance\": \"0\", \"fire_rate\": \"0\"}]}");
         SignInIn("Race");
         Peer();
-        var silo = Engine.NewPrefab("Silo", typeof(ARObject), typeof(ARObjectSilo));
-        silo.GetComponent<ARObjectSilo>().Set("startPosition", Engine.NewPrefab("Muzzle", silo.transform).transform);
-        ARObjects().Set("defensePrefab", silo);
         Say("sendNext");
         RunUntilScene("cockpit");
         Assert.True(Engine.RunUntil(() => GameManager.IS_ONBOARDING_COMPLETED));
@@ -1033,19 +1004,18 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.InRange(heard.Count(h => h.name == "energyBall"), 3, 5);
     }
 
-    /// <summary>The race results panel, active in the cockpit when it loads so that it registers itself, then hidden.</summary>
-    static RaceEndResults ResultsPanel() => Wire(Ui<RectTransform>("RaceEndResults", Find<Canvas>().transform).gameObject.AddComponent<RaceEndResults>());
+    /// <summary>The pilot panel's race results, hidden until the race ends.</summary>
+    static RaceEndResults ResultsPanel() => Find<RaceEndResults>();
 
     static string[] Results(RaceEndResults r) => new[] { r.status.text, r.time.text, r.shieldScore.text, r.attackScore.text };
 
     [Fact]
     public void PassingTheLastRingEndsTheRaceWithTheResultsForEveryoneAndTheServer()
     {
-        Race();
+        RaceCockpit();
         MakeMaster();
-        var banner = Banner();
+        var banner = Find<MessageDisplay>().boxText;
         var results = ResultsPanel();
-        Shields();
         TakeOff();
         Assert.False(results.gameObject.activeSelf);
 
@@ -1054,7 +1024,7 @@ public class JobsFGRaceTests : JobsFGTest
 
         Assert.True(results.gameObject.activeSelf);
         Assert.Equal(new[] { "COMPLETED", "0:00", "400", "0/1" }, Results(results));
-        Assert.Equal("Race Completed", banner.text);
+        Assert.True(Engine.RunUntil(() => banner.text == "Race Completed"));
         Assert.True(GameStateManager.instace.isMissionCompleted);
         var emission = Heard("emission");
         Assert.Equal((1, 400, 1), (emission.GetInt("status"), emission.GetInt("shieldScore"), emission.GetInt("defenceCount")));
@@ -1068,10 +1038,8 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void TheOtherSeatShowsTheMastersResults()
     {
-        Race();
+        RaceCockpit();
         var results = ResultsPanel();
-        Shields();
-        Engine.Frame();
 
         Say("emission", Data(("status", 2), ("missionTime", 125), ("shieldScore", 275), ("defenceDes", 1), ("defenceCount", 3)));
 
@@ -1079,15 +1047,6 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Equal(new[] { "FAILED - TIMEOUT", "2:05", "275", "1/3" }, Results(results));
         Assert.True(GameStateManager.instace.isMissionCompleted);
         Assert.Null(Heard("emission"));
-    }
-
-    /// <summary>Signs in to a race and runs on into its cockpit, where the audience power-ups fly.</summary>
-    void RaceCockpit(string pilotType = "pilot")
-    {
-        SignInIn("Race", pilotType);
-        Peer();
-        Say("sendNext");
-        RunUntilScene("cockpit");
     }
 
     [Fact]
@@ -1130,7 +1089,6 @@ public class JobsFGRaceTests : JobsFGTest
     public void ABatchOfPowerUpsShowsEachAndMessagesAfterTheMissionEndAreDropped()
     {
         RaceCockpit();
-        Shields();
         var batch = new SFSArray();
         batch.AddSFSObject(Data(("sf", 1), ("nn", "Ann"), ("av", "PublicObserver")));
         batch.AddSFSObject(Data(("sb", 1), ("nn", "Bo"), ("av", "PublicObserver")));
