@@ -354,7 +354,8 @@ public static partial class Scenes
     /// What GameStateManager and its CockpitLoader use when they go into the cockpit, kept with them across scenes:
     /// the AR objects of the mission (ClientARObjectManager: the tour's places, the race's objects and shots), the racers'
     /// labels (DroneManager), the camera that renders the cockpit over the video, and the prefabs of the live video
-    /// player, the flat and 360 cockpit screens, the ground-camera player and the simulator.
+    /// player, the flat and 360 cockpit screens (the flat ones with their configured panel), the ground-camera player and
+    /// the simulator.
     /// </summary>
     static void CockpitPieces(GameStateManager states)
     {
@@ -395,11 +396,33 @@ public static partial class Scenes
         // What the loader makes before it loads the cockpit scene outlives that load (DontDestroyOnLoad on the prefab);
         // the simulator is made under the persistent managers.
         var flat = Engine.NewPrefab("ScreenFlat2d", typeof(DontDestroyOnLoad));
-        Engine.NewPrefab("CockpitObjectLoader", flat.transform, typeof(CockpitObjectLoader)).GetComponent<CockpitObjectLoader>().Wire();
+        PanelLoader(flat.transform);
         var crew = Engine.NewPrefab("Cockpit2dCrew", typeof(DontDestroyOnLoad));
-        Engine.NewPrefab("CockpitObjectLoader", crew.transform, typeof(CockpitObjectLoader)).GetComponent<CockpitObjectLoader>().Wire();
+        PanelLoader(crew.transform);
         loader.Set("screenFlat2dPrefab", flat).Set("cockpit2dCrewPrefab", crew)
             .Set("screen360Prefab", Engine.NewPrefab("Screen360", typeof(GunnerData), typeof(DontDestroyOnLoad)).GetComponent<GunnerData>().Wire().gameObject);
+    }
+
+    /// <summary>
+    /// The flat cockpit's panel that the configuration fills (CockpitObjectLoader): a button for each menu item it names,
+    /// and the compass, speed, altitude, reference-point, scan and photo pieces that its left and right lists name.
+    /// </summary>
+    static void PanelLoader(Transform cockpit)
+    {
+        var button = Engine.NewPrefab("MenuButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(JsonUI.ButtonItem)).GetComponent<JsonUI.ButtonItem>();
+        button.GetComponent<Button>().onClick.AddPersistentListener(button, nameof(JsonUI.ButtonItem.OnClicked));
+        var reference = Engine.NewPrefab("ReferencePoint", typeof(RectTransform), typeof(Image), typeof(Button), typeof(ReferencePointSet));
+        Engine.NewPrefab("RadiusfText", reference.transform, typeof(RectTransform), typeof(TextMeshProUGUI));
+        var scan = Engine.NewPrefab("Scan", typeof(RectTransform), typeof(Image), typeof(Button), typeof(ToggleButtonColor), typeof(ScanButton));
+        scan.GetComponent<ToggleButtonColor>().Wire();
+        var photo = Engine.NewPrefab("Photo", typeof(RectTransform), typeof(PhotoButton));
+        foreach (var b in new[] { "TakePhoto", "TakePhotoMulti" }) Engine.NewPrefab(b, photo.transform, typeof(RectTransform), typeof(Image), typeof(Button));
+        Engine.NewPrefab("MediaCountText", photo.transform, typeof(RectTransform), typeof(TextMeshProUGUI));
+        Engine.NewPrefab("CockpitObjectLoader", cockpit, typeof(CockpitObjectLoader)).GetComponent<CockpitObjectLoader>()
+            .Set("buttonPrefab", button.Set("buttonImage", button.GetComponent<Image>()).Wire())
+            .Set("compassPrefab", UiPrefab<CompassDisplay>("Compass").gameObject).Set("speedPrefab", UiPrefab<SpeedDisplay>("Speed").gameObject)
+            .Set("altitudePrefab", UiPrefab<AltitudeDisplay>("Altitude").gameObject).Set("referencePointPrefab", reference)
+            .Set("scanButtonPrefab", scan).Set("photoButtonPrefab", photo).Wire();
     }
 
     /// <summary>A tour place in AR: its title, its picture and the body that glows when the place is picked.</summary>

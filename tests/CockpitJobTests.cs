@@ -298,37 +298,32 @@ public class JobsCDEConfigTests : JobsCDETest
     }
 
     [Fact]
-    public void TheCockpitShowsTheConfiguredButtonsAndAMenuButtonThatTellsTheRoom()
+    public void TheCockpitShowsTheConfiguredButtonsInstrumentsAndAMenuButtonThatTellsTheRoom()
     {
-        EditData("uiconf.json", "\"cockpit\": [", "\"cockpit\": [\n    { \"key\": \"buttons\", \"elements\": [ { \"key\": \"takeoffland\" }, { \"key\": \"cameratilt\" } ] },\n    { \"key\": \"left\", \"elements\": [ { \"key\": \"dynamic\", \"subkey\": \"lights\" } ] },");
+        EditData("uiconf.json", "\"cockpit\": [", "\"cockpit\": [\n    { \"key\": \"buttons\", \"elements\": [ { \"key\": \"cameratilt\" } ] },\n" +
+            "    { \"key\": \"left\", \"elements\": [ { \"key\": \"dynamic\", \"subkey\": \"lights\" }, { \"key\": \"compass\" }, { \"key\": \"speed\" }, { \"key\": \"altitude\" } ] },\n" +
+            "    { \"key\": \"right\", \"elements\": [ { \"key\": \"refpoint\" }, { \"key\": \"scan\" }, { \"key\": \"photo\" } ] },");
         SignInWithDrone();
-        Assert.True(Engine.RunUntil(() => ConfigLoader.init));
         var items = new SFSArray();
         items.AddSFSObject(Obj(("id", "lights"), ("type", "button"), ("text", "Lights")));
         SetRoomVar("jsonMenu", Obj(("title", "Drone"), ("items", items)));
+        Say("sendNext");
+        RunUntilScene("cockpit");
 
-        var loader = Held<CockpitObjectLoader>("CockpitObjectLoader");
-        var prefab = Engine.NewPrefab("MenuButton", typeof(RectTransform), typeof(Image), typeof(Button), typeof(JsonUI.ButtonItem)).GetComponent<JsonUI.ButtonItem>();
-        prefab.Set("buttonImage", prefab.GetComponent<Image>())
-            .Set("buttonText", Engine.NewPrefab("Label", prefab.transform, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
-        prefab.GetComponent<Button>().onClick.AddPersistentListener(prefab, nameof(JsonUI.ButtonItem.OnClicked));
-        loader.Set("buttonPrefab", prefab).Set("leftParent", AddUI<RectTransform>("Left", loader.transform)).Set("rightParent", AddUI<RectTransform>("Right", loader.transform));
-        foreach (var b in new[] { "settingsButton", "takeofflandButton", "cameratiltButton", "camerazoomButton", "changecontrolButton" })
-            loader.Set(b, Child(b, loader.transform, false));
-        Wake(Wire(loader));
-        loader.Load();
-
-        Assert.True(((GameObject)loader.Get("takeofflandButton")).activeSelf);
-        Assert.True(((GameObject)loader.Get("cameratiltButton")).activeSelf);
-        Assert.False(((GameObject)loader.Get("settingsButton")).activeSelf);
+        var loader = CockpitLoader.pilotcockPit.GetComponentInChildren<CockpitObjectLoader>();
         Assert.True(CockpitObjectLoader.isTiltEnabled);
-        var button = ((Transform)loader.Get("leftParent")).GetComponentInChildren<JsonUI.ButtonItem>();
+        var left = (Transform)loader.Get("leftParent");
+        var right = (Transform)loader.Get("rightParent");
+        Assert.True(left.GetComponentInChildren<CompassDisplay>() && left.GetComponentInChildren<SpeedDisplay>() && left.GetComponentInChildren<AltitudeDisplay>());
+        Assert.True(right.GetComponentInChildren<ReferencePointSet>() && right.GetComponentInChildren<ScanButton>() && right.GetComponentInChildren<PhotoButton>());
+        var button = left.GetComponentInChildren<JsonUI.ButtonItem>();
         Assert.Equal("Lights", ((TMP_Text)button.Get("buttonText")).text);
 
         button.GetComponent<Button>().Click();
         Engine.Frame();
         var menu = varsHeard.Last(v => v.name == "jsonMenu").room.GetVariable("jsonMenu").GetSFSObjectValue();
         Assert.Equal("Clicked", menu.GetSFSArray("items").GetSFSObject(0).GetUtfString("state"));
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
     }
 }
 
