@@ -368,8 +368,8 @@ public static partial class Scenes
         var objects = Child("ClientARObjectManager", keep, false).AddComponent<ClientARObjectManager>();
         objects.arParent = Child("ARParent", objects.transform).transform;
         objects.Set("tourismObjectPrefab", TourismObjectPrefab());
-        // The race's objects: rings (type 1, counted) and disks to fly through, defences, portals and bunkers, the
-        // defences' energy balls (on any layer they hit) and the shots fired at them.
+        // The race's objects: rings (type 1, counted) and disks to fly through, defences (glowing in a colour per tenth of
+        // health), portals and bunkers, the defences' energy balls (on any layer they hit) and the shots fired at them, with their sounds.
         var ring = Engine.NewPrefab("Ring", typeof(Collectable));
         ring.GetComponent<Collectable>().type = 1;
         var ball = Engine.NewPrefab("EnergyBall", typeof(Weapon), typeof(OnCollisionEnergyBall));
@@ -378,6 +378,8 @@ public static partial class Scenes
             .Set("defensePrefab", DefencePrefab()).Set("skyDefensePrefab", DefencePrefab())
             .Set("portalPrefab", Engine.NewPrefab("Portal")).Set("bunkerPrefab", Engine.NewPrefab("Bunker")).Set("energyBallPrefab", ball)
             .Set("missilePrefab", ShotPrefab("Missile")).Set("laserPrefab", ShotPrefab("Laser")).Set("flarePrefab", ShotPrefab("Flare"));
+        objects.colors = Enumerable.Range(0, 10).Select(i => new Color(1 - i / 10f, i / 10f, 0)).ToArray();
+        objects.missileClip = new AudioClip(); objects.laserClip = new AudioClip(); objects.flareClip = new AudioClip();
         states.arObjectManager = objects.Fill();
         objects.gameObject.SetActive(true);
 

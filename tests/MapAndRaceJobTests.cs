@@ -765,8 +765,6 @@ public class JobsFGRaceTests : JobsFGTest
         "{\"name\": \"Flare\", \"levels\": [{\"weapon_setting_id\": 2, \"weapons_id\": 3, \"levels_id\": 1, \"launch_force\": 20, \"lifetime_seconds\": 2, \"max_damage_points\": 0, \"initial_health_level_points\": 100, \"max_damage_distance\": 0, \"no_of_shots_per_salvo\": 2, \"salvo_loading_time\": 1, \"level_name\": 1, \"gravity_on_off\": 1, \"object_mass\": 0.5, \"drag_force\": 0.5}]}," +
         "{\"name\": \"Lazer\", \"levels\": [{\"weapon_setting_id\": 3, \"weapons_id\": 1, \"levels_id\": 1, \"launch_force\": 90, \"lifetime_seconds\": 1, \"max_damage_points\": 5, \"initial_health_level_points\": 100, \"max_damage_distance\": 50, \"no_of_shots_per_salvo\": 0, \"salvo_loading_time\": 0, \"level_name\": 1, \"gravity_on_off\": 0, \"object_mass\": 0.1, \"drag_force\": 0}]}]}";
 
-    static readonly Color[] Bands = Enumerable.Range(0, 10).Select(i => new Color(i / 10f, 0, 0)).ToArray();
-
     static void Origin()
     {
         var o = MapLocationOptions.Instance;
@@ -775,14 +773,8 @@ public class JobsFGRaceTests : JobsFGTest
 
     static GameObject Missile(string name) => Engine.NewPrefab(name, typeof(Rigidbody), typeof(MissileBehaviours.Controller.MissileController), typeof(MissileBehaviours.Misc.DestroyAfterTime));
 
-    /// <summary>The AR objects of the mission, kept with GameStateManager with the race's prefabs; here with the defences' colours and the shots' sounds.</summary>
-    static ClientARObjectManager ARObjects()
-    {
-        var m = GameStateManager.instace.arObjectManager;
-        m.colors = Bands;
-        m.missileClip = new AudioClip(); m.flareClip = new AudioClip(); m.laserClip = new AudioClip();
-        return m;
-    }
+    /// <summary>The AR objects of the mission, kept with GameStateManager with the race's prefabs, the defences' colours and the shots' sounds.</summary>
+    static ClientARObjectManager ARObjects() => GameStateManager.instace.arObjectManager;
 
     /// <summary>Signs in to a race and loads its AR objects around 10°E, 50°N, as the way to the cockpit does.</summary>
     ClientARObjectManager Race(bool weapons = false, string pilotType = "pilot")
@@ -878,11 +870,11 @@ public class JobsFGRaceTests : JobsFGTest
 
         Say("ARHealth", Data(("health", 45), ("objectID", 30)));
         Assert.Equal(45, defence.health);
-        Assert.Equal(Bands[4], glow.GetColor("_EmissionColor"));
+        Assert.Equal(ARObjects().colors[4], glow.GetColor("_EmissionColor"));
 
         Say("ARHealth", Data(("health", 0), ("objectID", 30)));
         Assert.True(defence != null);
-        Assert.Equal(Bands[0], glow.GetColor("_EmissionColor"));
+        Assert.Equal(ARObjects().colors[0], glow.GetColor("_EmissionColor"));
 
         Say("ARHealth", Data(("health", -1), ("objectID", 30)));
         Engine.Frame();
