@@ -1048,30 +1048,7 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
     }
 
     [Fact]
-    public void InTheFlatCockpitTheGamepadFliesIgnoringSmallDriftAndSelectTurnsTheSticksToTheCamera()
-    {
-        SignInToCockpit();
-        JoinDrone();
-        var gamepad = Find<RalveLixInputManager>();
-        TakeOffAndEnableControls();
-
-        gamepad.input.Drone.LeftStick.Set(new Vector2(-1f, 0f));
-        Engine.Seconds(0.3f);
-        Assert.Equal(-100, Multi().Last().GetInt("yaw"));
-        gamepad.input.Drone.LeftStick.Set(new Vector2(-0.1f, 0f));
-        Engine.Seconds(0.3f);
-        Assert.Equal(0, Multi().Last().GetInt("yaw"));
-
-        var toCamera = new List<Vector2>();
-        RalveLixInputManager.RightStickFallback += toCamera.Add;
-        gamepad.input.Drone.Select.Set(1f);
-        gamepad.input.Drone.RightStick.Set(new Vector2(0.5f, 0f));
-        Assert.Equal(new[] { new Vector2(0.5f, 0f) }, toCamera);
-        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
-    }
-
-    [Fact]
-    public void InTheFlatCockpitLettingGoOfTheGamepadsStickStopsTheDrone()
+    public void InTheFlatCockpitTheGamepadFliesStopsOnReleaseIgnoresSmallDriftAndSelectTurnsTheSticksToTheCamera()
     {
         SignInToCockpit();
         JoinDrone();
@@ -1084,6 +1061,16 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
         gamepad.input.Drone.LeftStick.Set(Vector2.zero);
         Engine.Seconds(0.3f);
         Assert.Equal(0, Multi().Last().GetInt("yaw"));
+        gamepad.input.Drone.LeftStick.Set(new Vector2(-0.1f, 0f));
+        Engine.Seconds(0.3f);
+        Assert.Equal(0, Multi().Last().GetInt("yaw"));
+
+        var toCamera = new List<Vector2>();
+        RalveLixInputManager.RightStickFallback += toCamera.Add;
+        gamepad.input.Drone.Select.Set(1f);
+        gamepad.input.Drone.RightStick.Set(new Vector2(0.5f, 0f));
+        Assert.Equal(new[] { new Vector2(0.5f, 0f) }, toCamera);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
     }
 }
 
