@@ -96,20 +96,24 @@ public sealed class BackendServer : IDisposable
         if (string.IsNullOrEmpty(action) && ctx.Request.Url.AbsolutePath.EndsWith(".php"))
             action = Path.GetFileNameWithoutExtension(ctx.Request.Url.AbsolutePath);
         string file = null;
+        bool json = !string.IsNullOrEmpty(action);
         // Only a plain file name: no path separators or "..".
-        if (!string.IsNullOrEmpty(action) && action.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && action != "." && action != "..")
+        if (json && action.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && action != "." && action != "..")
             file = Path.Combine(DataFolder, action + ".json");
-        // Without action: the data folder's file under the asked path (only inside that folder).
-        string asIs = Path.GetFullPath(Path.Combine(DataFolder, Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).TrimStart('/')));
-        if (!string.IsNullOrEmpty(action) || !asIs.StartsWith(DataFolder + Path.DirectorySeparatorChar)) asIs = null;
+        else if (!json)
+        {
+            // Without action: the data folder's file under the asked path (only inside that folder).
+            file = Path.GetFullPath(Path.Combine(DataFolder, Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).TrimStart('/')));
+            if (!file.StartsWith(DataFolder + Path.DirectorySeparatorChar)) file = null;
+        }
 
         Requests.Enqueue(ctx.Request.RawUrl);
         var response = ctx.Response;
-        if (file != null && File.Exists(file) || asIs != null && File.Exists(asIs))
+        if (file != null && File.Exists(file))
         {
-            byte[] body = file != null ? Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{{backend}}", BaseUrl)) : File.ReadAllBytes(asIs);
+            byte[] body = json ? Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{{backend}}", BaseUrl)) : File.ReadAllBytes(file);
             response.StatusCode = 200;
-            response.ContentType = file != null ? "application/json" : "application/octet-stream";
+            response.ContentType = json ? "application/json" : "application/octet-stream";
             response.ContentLength64 = body.Length;
             response.OutputStream.Write(body, 0, body.Length);
         }
