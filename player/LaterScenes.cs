@@ -166,8 +166,10 @@ public static partial class Scenes
     /// <summary>
     /// The cockpit HUD: flight instruments (DroneUIManager with its ladders and radar, altitude, battery and signal,
     /// mission clock), alert icons, written and spoken warnings with their banner, the pilot's cockpit UI (power-ups,
-    /// weapons, presets, race results; the race's shields, RacingController), the audience's power-ups (EffectManager), the on-screen flight
-    /// disk (InputCommands) and, for the first-person cockpit, the 3D drone model (DroneModelManager).
+    /// weapons, presets, race results; the race's shields, RacingController; the video screen with the seats' crosshairs
+    /// and the gamepad cursor), the confirmation popups (PopupWindowManager), the race's weapon panel (WeaponSelection), the
+    /// audience's power-ups (EffectManager), the on-screen flight disk (InputCommands) and, for the first-person cockpit,
+    /// the 3D drone model (DroneModelManager).
     /// </summary>
     static void Cockpit()
     {
@@ -211,6 +213,10 @@ public static partial class Scenes
         }
         var results = Ui<RectTransform>("RaceEndResults", pilot.transform).gameObject.AddComponent<RaceEndResults>().Wire();
         pilot.Set("warnigMessages", warnings).Set("raceEndResults", results).Wire();
+        // The panel's video screen, over which the seats' 2D crosshairs show (CockpitController) and the right stick
+        // moves the gamepad cursor once Select turns the sticks to it (GamePadCursor).
+        pilot.gameObject.AddComponent<CockpitController>().videoScreen = pilot.videoScreen;
+        pilot.videoScreen.gameObject.AddComponent<GamePadCursor>().Set("cursor", Ui<Image>("GamePadCursor", pilot.videoScreen).rectTransform);
         // The same bars and side glows, which a finished power-up fills and flashes (GameManager, found by EffectManager).
         var glows = pilot.gameObject.AddComponent<GameManager>();
         foreach (var f in new[] { "powerCollect", "healthCollect", "ammoCollect", "recGlowLeft", "recGlowRight",
@@ -220,6 +226,15 @@ public static partial class Scenes
         var race = pilot.gameObject.AddComponent<RacingController>();
         foreach (var f in new[] { "sheildFrontCollect", "sheildBackCollect", "sheildLeftCollect", "sheildRightCollect" })
             race.Set(f, pilot.Get(f));
+
+        // The confirmation popups (PopupWindowManager): a window with its message, Yes and Cancel, made from the 2D or the
+        // 3D prefab by the panel's kind.
+        Ui<RectTransform>("Popups", c).gameObject.AddComponent<PopupWindowManager>()
+            .Set("popup2d", UiPrefab<PopupWindow>("Popup2d")).Set("popup3d", UiPrefab<PopupWindow>("Popup3d"));
+
+        // The race's weapon panel (WeaponSelection): the laser, missile and flare toggles, the two salvo sliders and counters,
+        // and the two seats' dots.
+        Ui<RectTransform>("Weapons", c).gameObject.AddComponent<WeaponSelection>().Wire();
 
         // The audience's power-ups (EffectManager): an icon flies along a curve to its bar, with a card of the viewer.
         var effects = Ui<RectTransform>("Effects", c).gameObject.AddComponent<EffectManager>();

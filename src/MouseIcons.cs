@@ -100,8 +100,9 @@ public class MouseIcons : MonoBehaviour
             msg.PutInt("isLeft", (GameManager.iAmLeft)?1:0);
             SmartfoxManager.instance.sendCommand("mouse", msg);
             // While the right stick aims the gamepad cursor, that cursor is this seat's 2D
-            // crosshair, sent in the video screen's space that UpdateCrosshair reads.
-            if (!RalveLixInputManager.leftStickMovementEnable)
+            // crosshair, sent in the video screen's space that UpdateCrosshair reads, where a
+            // cockpit has that screen.
+            if (!RalveLixInputManager.leftStickMovementEnable && CockpitController.instance != null)
             {
                 Vector2 crosshair = CockpitController.instance.videoScreen.InverseTransformPoint(GamePadCursor.CursorPosition);
                 SendUpdateCrosshair(crosshair.x, crosshair.y);

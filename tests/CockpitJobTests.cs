@@ -1589,23 +1589,19 @@ public class JobsCDEHelpTests : JobsCDETest
 /// <summary>C11, C13: a confirmation popup for the scan button; the record button's toggle look.</summary>
 public class JobsCDEPopupAndToggleTests : JobsCDETest
 {
+    // C11, Q6: the configured scan button in the cockpit asks first, through the cockpit's confirmation popup; only Yes
+    // starts the scan.
     [Fact]
     public void StartingAScanAsksFirstAndOnlyYesStartsIt()
     {
+        EditData("uiconf.json", "\"cockpit\": [", "\"cockpit\": [\n    { \"key\": \"right\", \"elements\": [ { \"key\": \"scan\" } ] },");
         SignInWithDrone();
-        var popup = Engine.NewPrefab("Popup", typeof(RectTransform), typeof(PopupWindow)).GetComponent<PopupWindow>();
-        popup.Set("messageText", Engine.NewPrefab("Message", popup.transform, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>())
-            .Set("yesButton", Engine.NewPrefab("Yes", popup.transform, typeof(RectTransform), typeof(Button)).GetComponent<Button>())
-            .Set("cancelButton", Engine.NewPrefab("Cancel", popup.transform, typeof(RectTransform), typeof(Button)).GetComponent<Button>());
-        var popups = Held<PopupWindowManager>("Popups").Set("popup2d", popup).Set("popup3d", popup);
-        Wake(popups);
-        var scan = Held<ScanButton>("ScanButton");
-        scan.gameObject.AddComponent<Image>();
-        var button = scan.gameObject.AddComponent<Button>();
-        var look = scan.gameObject.AddComponent<ToggleButtonColor>();
-        look.Set("iconImage", AddUI<Image>("Icon", scan.transform));
-        Wake(scan);
-        Engine.Frame();
+        Say("sendNext");
+        RunUntilScene("cockpit");
+        var scan = CockpitLoader.pilotcockPit.GetComponentInChildren<ScanButton>();
+        var button = scan.GetComponent<Button>();
+        var look = scan.GetComponent<ToggleButtonColor>();
+        var popups = Find<PopupWindowManager>();
         Assert.False(button.interactable);
 
         Say("refPoint", Obj(("lng", 0.005), ("lat", 0.005)));

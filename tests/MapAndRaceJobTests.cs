@@ -777,9 +777,8 @@ public class JobsFGRaceTests : JobsFGTest
     static ClientARObjectManager ARObjects() => GameStateManager.instace.arObjectManager;
 
     /// <summary>Signs in to a race and loads its AR objects around 10°E, 50°N, as the way to the cockpit does.</summary>
-    ClientARObjectManager Race(bool weapons = false, string pilotType = "pilot")
+    ClientARObjectManager Race(string pilotType = "pilot")
     {
-        if (weapons) Serve("weaponslevelsettings", WeaponSettings);
         Serve("missionobjects", "{\"objects\": " + RaceObjects + "}");
         SignInIn("Race", pilotType);
         Peer();
@@ -790,9 +789,13 @@ public class JobsFGRaceTests : JobsFGTest
         return m;
     }
 
-    /// <summary>Signs in to a race whose AR objects stand around 10°E, 50°N and runs on into its cockpit, as the room's next step takes it.</summary>
-    ClientARObjectManager RaceCockpit(string pilotType = "pilot")
+    /// <summary>
+    /// Signs in to a race whose AR objects stand around 10°E, 50°N (and, with weapons, whose weapon settings the backend
+    /// gives) and runs on into its cockpit, as the room's next step takes it.
+    /// </summary>
+    ClientARObjectManager RaceCockpit(string pilotType = "pilot", bool weapons = false)
     {
+        if (weapons) Serve("weaponslevelsettings", WeaponSettings);
         Serve("missionobjects", "{\"objects\": " + RaceObjects + "}");
         SignInIn("Race", pilotType);
         Peer();
@@ -887,7 +890,7 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void AnotherPilotsMissileFliesWithTheDownloadedSettingsAndSound()
     {
-        var m = Race(weapons: true);
+        var m = RaceCockpit(weapons: true);
         Engine.Frames(3);
 
         Say("shoot", Data(("px", 1f), ("py", 2f), ("pz", 3f), ("vx", 0f), ("vy", 0f), ("vz", 5f), ("targetobjectId", -1), ("weaponType", (int)WeaponType.Missile)));
@@ -1093,25 +1096,21 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.Null(Find<TwitchItem>());
     }
 
-    /// <summary>The weapon panel: the three weapon toggles, the two seat dots and the salvo counters.</summary>
-    static WeaponSelection Weapons()
-    {
-        var go = Ui<RectTransform>("Weapons", Find<Canvas>().transform).gameObject;
-        go.SetActive(false);
-        var w = Wire(go.AddComponent<WeaponSelection>());
-        go.SetActive(true);
-        Engine.Frame();
-        return w;
-    }
+    /// <summary>The race cockpit's weapon panel: the three weapon toggles, the two seat dots and the salvo counters.</summary>
+    static WeaponSelection Weapons() => Find<WeaponSelection>();
 
     static Toggle WeaponToggle(WeaponSelection w, string name) => (Toggle)w.Get(name);
 
+    // G3, G4: the weapons-settings reply at the race cockpit's start loads the panel's salvos; a press on a weapon chooses it
+    // for this seat and tells the room, and the other seat's choice shows beside it.
     [Fact]
     public void PressingAWeaponChoosesItForThisSeatAndTheOtherSeatsChoiceShowsBesideIt()
     {
-        SignInIn("Race", "copilot");
-        Peer();
+        RaceCockpit("copilot", weapons: true);
         var w = Weapons();
+        Engine.Seconds(3.1f);
+        Assert.Equal("3", ((Text)w.Get("missileSalvoText")).text);
+        Assert.Equal("2", ((Text)w.Get("flareSalvoText")).text);
 
         ExecuteEvents.Execute(WeaponToggle(w, "missileSelect").gameObject, new PointerEventData(null), ExecuteEvents.pointerDownHandler);
 
@@ -1127,14 +1126,14 @@ public class JobsFGRaceTests : JobsFGTest
         Assert.True(WeaponToggle(w, "missileSelect").isOn);
         Assert.False(WeaponToggle(w, "laserSelect").isOn);
         Assert.Single(heard, h => h.name == "SelectedWeapon");
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
     }
 
     [Fact]
     public void GamepadButtonEightFiresALoadedMissileAndTellsTheRoomUntilTheSalvoIsSpent()
     {
-        Race(weapons: true);
+        RaceCockpit(weapons: true);
         var w = Weapons();
-        Add<CockpitController>("CockpitController").Fill();
         Add<ShootTargets>("ShootTargets").Set("bulletPrefab", Missile("Missile")).Set("flarePrefab", Missile("Flare")).Set("lazer", Missile("Laser")).Fill();
         var pad = Find<RalveLixInputManager>();
         TakeOff();
@@ -1168,9 +1167,7 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void BeforeTakeOffTheGamepadFiresNothing()
     {
-        Race(weapons: true);
-        Weapons();
-        Add<CockpitController>("CockpitController").Fill();
+        RaceCockpit(weapons: true);
         Add<ShootTargets>("ShootTargets").Set("bulletPrefab", Missile("Missile")).Fill();
         var pad = Find<RalveLixInputManager>();
         Engine.Seconds(3.1f);
@@ -1185,7 +1182,7 @@ public class JobsFGRaceTests : JobsFGTest
     [Fact]
     public void AfterTakeOffAClickOnTheVideoFiresTheChosenMissileAlongTheClickedRay()
     {
-        Race(weapons: true);
+        RaceCockpit(weapons: true);
         var w = Weapons();
         var screen = Add<VideoScreenRect>("VideoScreen").Fill();
         screen.videoScreen.sizeDelta = new Vector2(800, 450);
