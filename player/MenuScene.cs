@@ -10,8 +10,9 @@ public static partial class Scenes
     /// <summary>
     /// The PC menu: version check, resource check, main menu, code entry with its keypad, the simulator menu, and the
     /// managers that sign in (SmartfoxManager), change scenes (GameStateManager with LoadingFade, and the seats' mouse
-    /// pointers it turns on), keep the AR markers (ARMarkerManager) and the shared buttons (ButtonManager), carry the
-    /// voice (DissonanceComms) and play sounds, with what they keep for later scenes (PersistentPieces).
+    /// pointers it turns on), keep the AR markers (ARMarkerManager, one for the session) and the shared buttons
+    /// (ButtonManager), carry the voice (DissonanceComms) and play sounds, with what they keep for later scenes
+    /// (PersistentPieces).
     /// </summary>
     static void MenuPC()
     {
@@ -38,8 +39,8 @@ public static partial class Scenes
         states.Set("twitchChatClient", Child("TwitchChat", managers).AddComponent<TwitchChat.TwitchChatManager>().Set("textPrefab", chatLine).Fill())
             .Set("twitchChatClient2d", Child("TwitchChat2dClient", managers).AddComponent<TwitchChat.TwitchChatManager>().Set("textPrefab", chatLine).Fill());
         // The AR markers, which the room's join and messages reach while still in the menu; the later scenes' maps
-        // draw the markers it has loaded.
-        Child("ARMarkerManager", managers).AddComponent<ARMarkerManager>();
+        // draw the markers it has loaded. One for the session: a return to the menu keeps the first.
+        if (ARMarkerManager.Instance == null) Child("ARMarkerManager", managers).AddComponent<ARMarkerManager>();
         // The shared buttons' registry, to which the room's "button" presses go.
         Child("ButtonManager", managers).AddComponent<ButtonManager>();
         // Voice: the comms object over its network, through which SmartfoxManager sends and hands on the voice frames.

@@ -778,6 +778,28 @@ public class JobsABRoomStateTests : JobsABRoomTest
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<ARMarkerMapItem>(), i => i.marker.placeName == "Bridge");
     }
 
+    // C9, F5: a return to the menu keeps the session's one marker manager, so after a second sign-in each user's
+    // gps_lla gives one marker on the mission room's map.
+    [Fact]
+    public void AfterAReturnToTheMenuAndASecondSignInEachUsersGpsGivesOneMarker()
+    {
+        SignIn();
+        GameStateManager.instace.toTwitchChat();   // as MenuExit's exit does
+        RunUntilScene("MenuPC");
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("Done")?.activeInHierarchy == true));
+        Find<Button>("Done").Click();
+        Find<Button>("EnterCodeButton").Click();
+        Submit("123456", "pw");
+        RunUntilScene("mission2d");
+        JoinOther();
+
+        Say("gps_lla", Obj(("lat", 0.001), ("lng", 0.0), ("alt", 0.0), ("uId", 2), ("type", 1), ("name", "A")));
+        Say("gps_lla", Obj(("lat", 0.002), ("lng", 0.0), ("alt", 0.0), ("uId", 3), ("type", 1), ("name", "B")));
+
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<ARMarkerMapItem>().Length);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
+    }
+
     [Fact]
     public void ACockpitOpeningElsewhereMakesThisClientReady()
     {
