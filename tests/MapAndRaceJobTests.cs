@@ -643,8 +643,6 @@ public class JobsFGMapTests : JobsFGTest
     public void AnotherSeatsMapSwitchToTheIslandMapHidesTheIconsAndTheSecondSwitchBringsThemBack()
     {
         ServeMissionObjects();
-        Serve("sky", "");
-        Serve("getmaps", File.ReadAllText(Path.Combine(data, "getmaps.json")).Replace("{{backend}}/maps/sky.png", "{{backend}}/?action=sky"));
         SignInIn("Race");
         Peer();
 
@@ -1665,6 +1663,18 @@ public class JobsFGMissionTests : JobsFGTest
         "\"PANORAMA\": [{\"missionId\": \"8\", \"mission_name\": \"Bay\", \"markers\": [], \"cameraInfo\": []}], \"WAYPOINT\": [], \"AREA\": []}}";
 
     static MissionItem[] Missions(string mode) => Find<MissionSelection>().transform.Find(mode + "List").GetComponentsInChildren<MissionItem>(true);
+
+    // On the shipped data alone, the picker lists its scan missions and the briefing's map has the map's pictures.
+    [Fact]
+    public void TheShippedDataListsItsScanMissionsAndLoadsTheMapsPictures()
+    {
+        SignIn();
+        Assert.True(Engine.RunUntil(() => Missions("AREA").Length == 1, 100));
+        Assert.Equal(("Bridge scan", "Field survey"), (Missions("CIRCLE").Single().missionNameText.text, Missions("AREA")[0].missionNameText.text));
+        Assert.NotNull(GameManager.curMission.img_sky);
+        Assert.NotNull(GameManager.curMission.img_ground);
+        Assert.Same(GameManager.curMission.img_ground, ((RawImage)Find<MapControl>().Get("mapImage")).texture);
+    }
 
     [Fact]
     public void ChoosingAScanMissionListsItByModeAndSendsTheChoiceToTheRoom()
