@@ -412,7 +412,9 @@ public static partial class Scenes
 
     /// <summary>
     /// The flat cockpit's panel that the configuration fills (CockpitObjectLoader): a button for each menu item it names,
-    /// and the compass, speed, altitude, reference-point, scan and photo pieces that its left and right lists name.
+    /// the compass, speed, altitude, reference-point, scan and photo pieces that its left and right lists name, and the
+    /// fixed buttons, off until its button list names them: settings, take-off and landing, the camera's tilt (up, down,
+    /// reset and the elevation) and zoom (slider, in, out, reset and the percentage); the others are empty.
     /// </summary>
     static void PanelLoader(Transform cockpit)
     {
@@ -425,8 +427,38 @@ public static partial class Scenes
         var photo = Engine.NewPrefab("Photo", typeof(RectTransform), typeof(PhotoButton));
         foreach (var b in new[] { "TakePhoto", "TakePhotoMulti" }) Engine.NewPrefab(b, photo.transform, typeof(RectTransform), typeof(Image), typeof(Button));
         Engine.NewPrefab("MediaCountText", photo.transform, typeof(RectTransform), typeof(TextMeshProUGUI));
-        Engine.NewPrefab("CockpitObjectLoader", cockpit, typeof(CockpitObjectLoader)).GetComponent<CockpitObjectLoader>()
-            .Set("buttonPrefab", button.Set("buttonImage", button.GetComponent<Image>()).Wire())
+        var loader = Engine.NewPrefab("CockpitObjectLoader", cockpit, typeof(CockpitObjectLoader)).GetComponent<CockpitObjectLoader>();
+        GameObject Off(string name, params System.Type[] components)
+        {
+            var b = Engine.NewPrefab(name, loader.transform, components);
+            b.SetActive(false);
+            return b;
+        }
+        T Looks<T>(T c, params string[] sprites) where T : Component
+        {
+            foreach (var f in sprites) c.Set(f, Sprites(1)[0]);
+            return c;
+        }
+        foreach (var f in new[] { "fpvcockpitButton", "changecontrolButton", "mobilecameraButton", "mobilecamerafovsettingButton" })
+            loader.Set(f, Off(f));
+        loader.Set("settingsButton", Off("Settings", typeof(Button), typeof(SettingsButton)));
+        var takeoff = Off("TakeoffLanding", typeof(Image), typeof(Button), typeof(TakeoffLanding)).GetComponent<TakeoffLanding>();
+        takeoff.GetComponent<Button>().onClick.AddPersistentListener(takeoff, nameof(TakeoffLanding.OnClicked));
+        loader.Set("takeofflandButton", Looks(takeoff, "takeoffSprite", "homeSprite", "landSprite", "cancelLandSprite").Set("landClip", new AudioClip())
+            .Set("takeoffClip", new AudioClip()).Set("normalColor", Color.white).Set("highLightColor", Color.cyan).Set("disableColor", Color.gray).gameObject);
+        var tilt = Off("CameraTilt", typeof(RectTransform), typeof(CameraTiltControl)).GetComponent<CameraTiltControl>();
+        foreach (var f in new[] { "tiltUp", "tiltDown", "tiltReset" }) tilt.Set(f, Engine.NewPrefab(f, tilt.transform, typeof(Image), typeof(Button)));
+        loader.Set("cameratiltButton", Looks(tilt, "tiltUpSprite", "tiltUpGamepadSprite", "tiltDownSprite", "tiltDownGamepadSprite",
+            "tiltResetSprite", "tiltResetGamepadSprite").Wire().gameObject);
+        var zoom = Off("CameraZoom", typeof(RectTransform), typeof(ZoomControl)).GetComponent<ZoomControl>();
+        var slider = Engine.NewPrefab("ZoomSlider", zoom.transform, typeof(Slider)).GetComponent<Slider>();
+        slider.maxValue = 100;
+        slider.onValueChanged.AddPersistentListener(zoom, nameof(ZoomControl.OnSliderValueChange));
+        zoom.zoomParent = Engine.NewPrefab("ZoomButtons", zoom.transform, typeof(RectTransform));
+        foreach (var f in new[] { "zoomInObject", "zoomOutObject", "resetObject" }) zoom.Set(f, Engine.NewPrefab(f, zoom.zoomParent.transform, typeof(Image), typeof(Button)));
+        loader.Set("camerazoomButton", Looks(zoom.Set("zoomSlider", slider), "ZoomInSprite", "ZoomInGamepadSprite", "ZoomOutSprite", "ZoomOutGamepadSprite",
+            "ZoomResetSprite", "ZoomResetGamepadSprite").Wire().gameObject);
+        loader.Set("buttonPrefab", button.Set("buttonImage", button.GetComponent<Image>()).Wire())
             .Set("compassPrefab", UiPrefab<CompassDisplay>("Compass").gameObject).Set("speedPrefab", UiPrefab<SpeedDisplay>("Speed").gameObject)
             .Set("altitudePrefab", UiPrefab<AltitudeDisplay>("Altitude").gameObject).Set("referencePointPrefab", reference)
             .Set("scanButtonPrefab", scan).Set("photoButtonPrefab", photo).Wire();
