@@ -1318,21 +1318,24 @@ public class JobsCDEControlHandoverTests : JobsCDETest
     }
 }
 
-/// <summary>E5: aiming the camera gimbal.</summary>
+/// <summary>E5, C3: aiming the camera gimbal with the tilt buttons that the configuration lists.</summary>
 public class JobsCDEGimbalTests : JobsCDETest
 {
     [Fact]
-    public void HoldingTiltUpTiltsTheGimbalUntilReleasedAndTheElevationShows()
+    public void TheListedTiltButtonShowsAndHoldingTiltUpTiltsTheGimbalUntilReleasedAndTheElevationShows()
     {
+        EditData("uiconf.json", "\"cockpit\": [", "\"cockpit\": [\n    { \"key\": \"buttons\", \"elements\": [ { \"key\": \"cameratilt\" }, { \"key\": \"camerazoom\" } ] },");
         SignInWithDrone();
-        var tilt = Held<CameraTiltControl>("CameraTilt");
-        foreach (var f in new[] { "tiltUp", "tiltDown" }) tilt.Set(f, AddUI<Image>(f, tilt.transform).gameObject);
-        var reset = AddUI<Image>("tiltReset", tilt.transform).gameObject;
-        reset.AddComponent<Button>();
-        tilt.Set("tiltReset", reset);
-        Wake(Wire(tilt));
+        Say("sendNext");
+        RunUntilScene("cockpit");
         Engine.Frame();
+        var loader = CockpitLoader.pilotcockPit.GetComponentInChildren<CockpitObjectLoader>();
+        var shown = new[] { "settingsButton", "takeofflandButton", "cameratiltButton", "camerazoomButton", "fpvcockpitButton",
+            "changecontrolButton", "mobilecameraButton", "mobilecamerafovsettingButton" }.Where(f => ((GameObject)loader.Get(f)).activeSelf);
+        Assert.Equal(new[] { "cameratiltButton", "camerazoomButton" }, shown);
+        var tilt = ((GameObject)loader.Get("cameratiltButton")).GetComponent<CameraTiltControl>();
         var up = (GameObject)tilt.Get("tiltUp");
+        var reset = (GameObject)tilt.Get("tiltReset");
         List<int> Tilts() => heard.Where(h => h.name == "pt_vset").Select(h => h.data.GetInt("tilt")).ToList();
 
         ExecuteEvents.Execute(up, new PointerEventData(null), ExecuteEvents.pointerDownHandler);
