@@ -373,9 +373,9 @@ public static partial class Scenes
     /// <summary>
     /// What GameStateManager and its CockpitLoader use when they go into the cockpit, kept with them across scenes:
     /// the AR objects of the mission (ClientARObjectManager: the tour's places, the race's objects and shots), the racers'
-    /// labels (DroneManager), the camera that renders the cockpit over the video, and the prefabs of the live video
-    /// player, the flat and 360 cockpit screens (the flat ones with their configured panel), the ground-camera player and
-    /// the simulator.
+    /// labels (DroneManager), the camera that renders the cockpit over the video (its field of view following the zoom,
+    /// CameraProjection), and the prefabs of the live video player, the flat and 360 cockpit screens (the flat ones with
+    /// their configured panel), the ground-camera player and the simulator.
     /// </summary>
     static void CockpitPieces(GameStateManager states)
     {
@@ -407,7 +407,7 @@ public static partial class Scenes
 
         var loader = states.cockpitLoader;
         loader.virtualCamera = Child("VirtualCamera", loader.transform);
-        loader.virtualCamera.AddComponent<Camera>();
+        loader.virtualCamera.AddComponent<Camera>().gameObject.AddComponent<CameraProjection>();
         states.virtualCamera = loader.virtualCamera;
         loader.virtualCameraRight = Child("VirtualCameraRight", loader.transform);
         loader.virtualCameraRight.AddComponent<Camera>();

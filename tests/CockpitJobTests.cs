@@ -64,6 +64,19 @@ public abstract class JobsCDETest : SignedInTest
         Engine.Frames(2);
     }
 
+    /// <summary>
+    /// Signs in with a configuration whose cockpit lists the given entries, the drone joins, and the room's next step takes
+    /// the program into the cockpit; its configured panel.
+    /// </summary>
+    protected CockpitObjectLoader ConfiguredCockpit(string entries)
+    {
+        EditData("uiconf.json", "\"cockpit\": [", "\"cockpit\": [\n    " + entries + ",");
+        SignInWithDrone();
+        Say("sendNext");
+        RunUntilScene("cockpit");
+        return CockpitLoader.pilotcockPit.GetComponentInChildren<CockpitObjectLoader>();
+    }
+
     /// <summary>A public message from the drone to the room; the program takes it on its next frames.</summary>
     protected void Say(string message, ISFSObject data = null)
     {
@@ -1324,12 +1337,8 @@ public class JobsCDEGimbalTests : JobsCDETest
     [Fact]
     public void TheListedTiltButtonShowsAndHoldingTiltUpTiltsTheGimbalUntilReleasedAndTheElevationShows()
     {
-        EditData("uiconf.json", "\"cockpit\": [", "\"cockpit\": [\n    { \"key\": \"buttons\", \"elements\": [ { \"key\": \"cameratilt\" }, { \"key\": \"camerazoom\" } ] },");
-        SignInWithDrone();
-        Say("sendNext");
-        RunUntilScene("cockpit");
+        var loader = ConfiguredCockpit("{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"cameratilt\" }, { \"key\": \"camerazoom\" } ] }");
         Engine.Frame();
-        var loader = CockpitLoader.pilotcockPit.GetComponentInChildren<CockpitObjectLoader>();
         var shown = new[] { "settingsButton", "takeofflandButton", "cameratiltButton", "camerazoomButton", "fpvcockpitButton",
             "changecontrolButton", "mobilecameraButton", "mobilecamerafovsettingButton" }.Where(f => ((GameObject)loader.Get(f)).activeSelf);
         Assert.Equal(new[] { "cameratiltButton", "camerazoomButton" }, shown);
@@ -1355,14 +1364,14 @@ public class JobsCDEGimbalTests : JobsCDETest
     }
 }
 
-/// <summary>E6: camera zoom shared with the room.</summary>
+/// <summary>E6: camera zoom shared with the room, from the zoom button that the cockpit's configuration lists.</summary>
 public class JobsCDEZoomTests : JobsCDETest
 {
     [Fact]
     public void ZoomingInIsSharedAndTheOtherSeatsZoomMovesTheSliderAndTheCamera()
     {
-        SignInWithDrone();
-        var zoom = AddZoom();
+        var loader = ConfiguredCockpit("{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"camerazoom\" } ] }");
+        var zoom = ((GameObject)loader.Get("camerazoomButton")).GetComponent<ZoomControl>();
         var slider = (Slider)zoom.Get("zoomSlider");
         Engine.Frame();
         Assert.True(zoom.zoomParent.activeSelf);
@@ -1597,11 +1606,7 @@ public class JobsCDEPopupAndToggleTests : JobsCDETest
     [Fact]
     public void StartingAScanAsksFirstAndOnlyYesStartsIt()
     {
-        EditData("uiconf.json", "\"cockpit\": [", "\"cockpit\": [\n    { \"key\": \"right\", \"elements\": [ { \"key\": \"scan\" } ] },");
-        SignInWithDrone();
-        Say("sendNext");
-        RunUntilScene("cockpit");
-        var scan = CockpitLoader.pilotcockPit.GetComponentInChildren<ScanButton>();
+        var scan = ConfiguredCockpit("{ \"key\": \"right\", \"elements\": [ { \"key\": \"scan\" } ] }").GetComponentInChildren<ScanButton>();
         var button = scan.GetComponent<Button>();
         var look = scan.GetComponent<ToggleButtonColor>();
         var popups = Find<PopupWindowManager>();
