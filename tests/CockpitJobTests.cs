@@ -160,26 +160,8 @@ public abstract class JobsCDETest : SignedInTest
         return c;
     }
 
-    /// <summary>The cockpit's zoom control (slider, zoom-in, zoom-out and reset buttons) over the virtual camera.</summary>
-    protected static ZoomControl AddZoom()
-    {
-        var projection = Held<CameraProjection>("VirtualCamera");
-        projection.gameObject.AddComponent<Camera>();
-        Wake(projection);
-        var zoom = Held<ZoomControl>("Zoom");
-        var slider = AddUI<Slider>("ZoomSlider", zoom.transform);
-        slider.maxValue = 100;
-        slider.onValueChanged.AddPersistentListener(zoom, nameof(ZoomControl.OnSliderValueChange));
-        zoom.Set("zoomSlider", slider);
-        zoom.zoomParent = Child("ZoomButtons", zoom.transform, false);
-        foreach (var f in new[] { "zoomInObject", "zoomOutObject", "resetObject" })
-        {
-            var b = AddUI<Image>(f, zoom.zoomParent.transform).gameObject;
-            b.AddComponent<Button>();
-            zoom.Set(f, b);
-        }
-        return Wake(Wire(zoom));
-    }
+    /// <summary>The configuration entry that lists the zoom control (slider, zoom-in, zoom-out and reset buttons) on the cockpit's panel.</summary>
+    protected const string Zoom = "{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"camerazoom\" } ] }";
 
     /// <summary>The cockpit's sound toggle, on: its look sets the sound setting that every effect checks.</summary>
     protected static void SoundOn()
@@ -1020,8 +1002,7 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
     [Fact]
     public void TheGamepadsStickMovesTheHighlightAndButtonOneZoomsOnTheFocusedZoomButton()
     {
-        SignInWithDrone();
-        var zoom = AddZoom();
+        var zoom = ((GameObject)ConfiguredCockpit(Zoom).Get("camerazoomButton")).GetComponent<ZoomControl>();
         var menu = Held<SwipeThroughButtons>("Menu");
         var first = AddUI<Button>("First", menu.transform).gameObject.AddComponent<SelectableCustom>();
         var second = AddUI<Button>("Second", menu.transform).gameObject.AddComponent<SelectableCustom>();
@@ -1370,8 +1351,7 @@ public class JobsCDEZoomTests : JobsCDETest
     [Fact]
     public void ZoomingInIsSharedAndTheOtherSeatsZoomMovesTheSliderAndTheCamera()
     {
-        var loader = ConfiguredCockpit("{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"camerazoom\" } ] }");
-        var zoom = ((GameObject)loader.Get("camerazoomButton")).GetComponent<ZoomControl>();
+        var zoom = ((GameObject)ConfiguredCockpit(Zoom).Get("camerazoomButton")).GetComponent<ZoomControl>();
         var slider = (Slider)zoom.Get("zoomSlider");
         Engine.Frame();
         Assert.True(zoom.zoomParent.activeSelf);
