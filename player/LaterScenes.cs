@@ -166,8 +166,8 @@ public static partial class Scenes
     /// <summary>
     /// The cockpit HUD: flight instruments (DroneUIManager with its ladders and radar, altitude, battery and signal,
     /// mission clock), alert icons, written and spoken warnings with their banner, the pilot's cockpit UI (power-ups,
-    /// weapons, presets, race results; the race's shields, RacingController; the video screen with the seats' crosshairs
-    /// and the gamepad cursor), the confirmation popups (PopupWindowManager), the race's weapon panel (WeaponSelection), the
+    /// weapons, presets, race results; in a race, the race's shields, RacingController; the video screen with the seats' crosshairs
+    /// and the gamepad cursor), the presets' settings (PresetSettings), the confirmation popups (PopupWindowManager), the race's weapon panel (WeaponSelection), the
     /// audience's power-ups (EffectManager), the on-screen flight disk (InputCommands) and, for the first-person cockpit,
     /// the 3D drone model (DroneModelManager).
     /// </summary>
@@ -212,6 +212,15 @@ public static partial class Scenes
             pilot.Set(f, p.gameObject.AddComponent<PowerUpCollect>().Wire());
         }
         var results = Ui<RectTransform>("RaceEndResults", pilot.transform).gameObject.AddComponent<RaceEndResults>().Wire();
+        // The three preset buttons (keys 1, 2 and 3 too), the chosen one lit with the selected sprite.
+        for (int i = 1; i <= 3; i++)
+        {
+            var preset = Ui<Image>("Preset" + i, pilot.transform);
+            preset.gameObject.AddComponent<Button>().onClick.AddPersistentListener(pilot, "OnPreset" + i + "Clicked");
+            pilot.Set("p" + i + "Rect", preset.rectTransform);
+        }
+        var presetSprites = Sprites(2);
+        pilot.Set("presetNormal", presetSprites[0]).Set("presetSelected", presetSprites[1]);
         pilot.Set("warnigMessages", warnings).Set("raceEndResults", results).Wire();
         // The panel's video screen, over which the seats' 2D crosshairs show (CockpitController) and the right stick
         // moves the gamepad cursor once Select turns the sticks to it (GamePadCursor).
@@ -222,15 +231,44 @@ public static partial class Scenes
         foreach (var f in new[] { "powerCollect", "healthCollect", "ammoCollect", "recGlowLeft", "recGlowRight",
                                   "powerCollect360", "healthCollect360", "ammoCollect360", "recGlowLeft360", "recGlowRight360" })
             glows.Set(f, pilot.Get(f));
-        // The race's shields (RacingController), shown on the panel's four shield bars.
-        var race = pilot.gameObject.AddComponent<RacingController>();
-        foreach (var f in new[] { "sheildFrontCollect", "sheildBackCollect", "sheildLeftCollect", "sheildRightCollect" })
-            race.Set(f, pilot.Get(f));
+        // The race's shields (RacingController), shown on the panel's four shield bars: in the race's cockpit only (game mode
+        // "0", in which the mission's race is loaded).
+        if (GameStateManager.gameMode == "0")
+        {
+            var race = pilot.gameObject.AddComponent<RacingController>();
+            foreach (var f in new[] { "sheildFrontCollect", "sheildBackCollect", "sheildLeftCollect", "sheildRightCollect" })
+                race.Set(f, pilot.Get(f));
+        }
 
         // The confirmation popups (PopupWindowManager): a window with its message, Yes and Cancel, made from the 2D or the
         // 3D prefab by the panel's kind.
         Ui<RectTransform>("Popups", c).gameObject.AddComponent<PopupWindowManager>()
             .Set("popup2d", UiPrefab<PopupWindow>("Popup2d")).Set("popup3d", UiPrefab<PopupWindow>("Popup3d"));
+
+        // The pilot presets' settings (PresetSettings), opened by the configured panel's settings button: the presets panel (off
+        // until then) with its tab, the four speeds and their defaults, the three presets, Save, Reset and Close, and the
+        // warning that closing drops unsaved changes.
+        var presets = Ui<RectTransform>("PresetSettings", c).gameObject.AddComponent<PresetSettings>();
+        var panel = Child("Presets", presets.transform, false);
+        var tabs = Ui<TabControl>("Tabs", panel.transform);
+        var page = Ui<RectTransform>("PresetsPage", panel.transform);
+        Ui<Image>("PresetsTab", tabs.transform).gameObject.AddComponent<Tab>().Set("pageObject", page.gameObject);
+        foreach (var f in new[] { "rotationSpeedText", "leftRightSpeedText", "upDownSpeedText", "forwardBackSpeedText" })
+            presets.Set(f, Ui<Text>(f, page)).Set(f + "Default", Ui<Text>(f + "Default", page));
+        for (int i = 1; i <= 3; i++)
+        {
+            var preset = Ui<Image>("P" + i, page);
+            preset.gameObject.AddComponent<Button>().onClick.AddPersistentListener(presets, "P" + i + "Clicked");
+            presets.Set("p" + i + "Image", preset);
+        }
+        var warning = Child("CloseWarning", presets.transform, false);
+        Button("Cancel", warning.transform, presets, nameof(PresetSettings.ClosePopupCancel));
+        Button("CloseAnyway", warning.transform, presets, nameof(PresetSettings.ClosePopupCloseAnyWay));
+        presets.Set("presetsObject", panel).Set("tabControl", tabs).Set("presetNormal", presetSprites[0]).Set("presetHighlight", presetSprites[1])
+            .Set("saveButton", Button("Save", panel.transform, presets, nameof(PresetSettings.SaveSelectPresets)))
+            .Set("resetButton", Button("Reset", panel.transform, presets, nameof(PresetSettings.ResetSelectPreset)))
+            .Set("closeButton", Button("Close", panel.transform, presets, nameof(PresetSettings.ClosePresetPopup)))
+            .Set("closeWarningPopup", warning).Set("savePopup", Child("SavePopup", presets.transform, false)).Wire();
 
         // The race's weapon panel (WeaponSelection): the laser, missile and flare toggles, the two salvo sliders and counters,
         // and the two seats' dots.

@@ -1149,6 +1149,21 @@ public class JobsCDETakeoffTests : JobsCDEPilotTest
         finally { WarningMessages.UpdateMessageUI -= onShown; }
     }
 
+    // Outside a race the cockpit holds no race controller: Home sends the return alone (the race's own path, with its figures,
+    // is the race cockpit's: see the race tests).
+    [Fact]
+    public void InFreeFlightTheConfiguredButtonsHomeSendsTheReturnAlone()
+    {
+        var loader = ConfiguredCockpit("{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"takeoffland\" } ] }");
+        button = ((GameObject)loader.Get("takeofflandButton")).GetComponent<TakeoffLanding>();
+        Engine.Frame();
+        Press();
+        Say("takeoffstatus", Obj(("s", 1), ("t", 1)));
+        Press();
+        Assert.Equal(Obj(("status", 2)).ToJson(), Heard("emission").ToJson());
+        Assert.False(GameStateManager.instace.isMissionCompleted);
+    }
+
     [Fact]
     public void InARaceTheButtonDoesNothing()
     {
@@ -1189,6 +1204,54 @@ public class JobsCDETakeoffTests : JobsCDEPilotTest
         Assert.False(SmartfoxManager.instance.isTakeOff);
         takeOff.Click();
         Assert.Equal(2, heard.Count(h => h.name == "t1"));
+    }
+}
+
+/// <summary>Q3, Q4: the pilot panel's presets and the presets' settings that the configured settings button opens, in the cockpit.</summary>
+public class JobsCDEPresetTests : JobsCDETest
+{
+    // Q3: with the shipped presets, key 2 sends the second preset (its sideways and forward speeds crossed) and lights it;
+    // the other seat's choice moves the light.
+    [Fact]
+    public void Key2SendsTheSecondPresetAndTheOtherSeatsChoiceMovesTheHighlight()
+    {
+        SignInWithDrone();
+        Say("sendNext");
+        RunUntilScene("cockpit");
+        var pilot = Find<PilotCockpitUI>();
+        string Lit() => string.Concat(new[] { "p1Rect", "p2Rect", "p3Rect" }.Select(f => ((RectTransform)pilot.Get(f)).GetComponent<Image>().sprite == pilot.Get("presetSelected") ? "x" : "."));
+        Assert.True(Engine.RunUntil(() => Heard("preset_change") != null, 300));
+        Assert.Equal("x..", Lit());
+
+        Input.Press(KeyCode.Alpha2);
+        Engine.Frame();
+        Input.Release(KeyCode.Alpha2);
+        var sent = Heard("preset_change");
+        Assert.Equal(("Normal", 1, 50, 45, 40, 55, 10), (sent.GetUtfString("pilot_preset_name"), sent.GetInt("index"), sent.GetInt("left_right_speed"),
+            sent.GetInt("forward_backward_speed"), sent.GetInt("up_down_speed"), sent.GetInt("rotation_speed"), sent.GetInt("drone_max_speeds")));
+        Assert.Equal(".x.", Lit());
+
+        Say("preset_change", Obj(("index", 2)));
+        Assert.Equal("..x", Lit());
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
+    }
+
+    // Q4, C3: the listed settings button opens the presets' settings with the shipped presets and sends the panel's state.
+    [Fact]
+    public void TheListedSettingsButtonOpensThePresetsAndSendsTheirState()
+    {
+        var loader = ConfiguredCockpit("{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"settings\" } ] }");
+        var presets = Find<PresetSettings>();
+        var panel = (GameObject)presets.Get("presetsObject");
+        Assert.True(Engine.RunUntil(() => ((Text)presets.Get("rotationSpeedText")).text == "35", 300));
+        Assert.False(panel.activeSelf);
+
+        ((GameObject)loader.Get("settingsButton")).GetComponent<Button>().Click();
+        Engine.Frames(2);
+        Assert.True(panel.activeSelf);
+        var state = extHeard.Last(e => e.cmd == "presetTab").data;
+        Assert.True(state.GetBool("state"));
+        Assert.Equal((byte)55, state.GetByte("pr1"));
     }
 }
 
