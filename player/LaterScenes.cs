@@ -214,11 +214,7 @@ public static partial class Scenes
         var results = Ui<RectTransform>("RaceEndResults", pilot.transform).gameObject.AddComponent<RaceEndResults>().Wire();
         // The three preset buttons (keys 1, 2 and 3 too), the chosen one lit with the selected sprite.
         for (int i = 1; i <= 3; i++)
-        {
-            var preset = Ui<Image>("Preset" + i, pilot.transform);
-            preset.gameObject.AddComponent<Button>().onClick.AddPersistentListener(pilot, "OnPreset" + i + "Clicked");
-            pilot.Set("p" + i + "Rect", preset.rectTransform);
-        }
+            pilot.Set("p" + i + "Rect", ImageButton("Preset" + i, pilot.transform, pilot, "OnPreset" + i + "Clicked").rectTransform);
         var presetSprites = Sprites(2);
         pilot.Set("presetNormal", presetSprites[0]).Set("presetSelected", presetSprites[1]);
         pilot.Set("warnigMessages", warnings).Set("raceEndResults", results).Wire();
@@ -256,11 +252,7 @@ public static partial class Scenes
         foreach (var f in new[] { "rotationSpeedText", "leftRightSpeedText", "upDownSpeedText", "forwardBackSpeedText" })
             presets.Set(f, Ui<Text>(f, page)).Set(f + "Default", Ui<Text>(f + "Default", page));
         for (int i = 1; i <= 3; i++)
-        {
-            var preset = Ui<Image>("P" + i, page);
-            preset.gameObject.AddComponent<Button>().onClick.AddPersistentListener(presets, "P" + i + "Clicked");
-            presets.Set("p" + i + "Image", preset);
-        }
+            presets.Set("p" + i + "Image", ImageButton("P" + i, page, presets, "P" + i + "Clicked"));
         var warning = Child("CloseWarning", presets.transform, false);
         Button("Cancel", warning.transform, presets, nameof(PresetSettings.ClosePopupCancel));
         Button("CloseAnyway", warning.transform, presets, nameof(PresetSettings.ClosePopupCloseAnyWay));
@@ -561,6 +553,14 @@ public static partial class Scenes
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent, false);
         return typeof(T) == typeof(RectTransform) ? (T)(Component)go.transform : go.AddComponent<T>();
+    }
+
+    /// <summary>A UI button with its Image under parent, whose click calls the given method of a component.</summary>
+    static Image ImageButton(string name, Transform parent, Component target, string method)
+    {
+        var image = Ui<Image>(name, parent);
+        image.gameObject.AddComponent<Button>().onClick.AddPersistentListener(target, method);
+        return image;
     }
 
     /// <summary>A prefab holding T, its references wired.</summary>
