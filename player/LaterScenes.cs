@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static SceneBuilder;
@@ -249,8 +250,15 @@ public static partial class Scenes
         var tabs = Ui<TabControl>("Tabs", panel.transform);
         var page = Ui<RectTransform>("PresetsPage", panel.transform);
         Ui<Image>("PresetsTab", tabs.transform).gameObject.AddComponent<Tab>().Set("pageObject", page.gameObject);
-        foreach (var f in new[] { "rotationSpeedText", "leftRightSpeedText", "upDownSpeedText", "forwardBackSpeedText" })
+        // Beside each value its held "+" and "-": pointer-down starts the step that PresetSettings.Update repeats every
+        // 0.2 s, pointer-up stops it.
+        foreach (var (f, speed) in new[] { ("rotationSpeedText", "RotationSpeed"), ("leftRightSpeedText", "LeftRightSpeed"),
+                                           ("upDownSpeedText", "UpDownSpeed"), ("forwardBackSpeedText", "ForwardBackSpeed") })
+        {
             presets.Set(f, Ui<Text>(f, page)).Set(f + "Default", Ui<Text>(f + "Default", page));
+            HeldButton(speed + "Plus", page, presets, speed + "IncresePressed", speed + "IncreseRelease");
+            HeldButton(speed + "Minus", page, presets, speed + "DecreasePressed", speed + (speed == "ForwardBackSpeed" ? "DecreaseRlease" : "DecreaseRelease"));
+        }
         for (int i = 1; i <= 3; i++)
             presets.Set("p" + i + "Image", ImageButton("P" + i, page, presets, "P" + i + "Clicked"));
         var warning = Child("CloseWarning", presets.transform, false);
@@ -561,6 +569,19 @@ public static partial class Scenes
         var image = Ui<Image>(name, parent);
         image.gameObject.AddComponent<Button>().onClick.AddPersistentListener(target, method);
         return image;
+    }
+
+    /// <summary>A held UI button with its Image under parent: its EventTrigger calls one method of a component on pointer-down
+    /// and another on pointer-up.</summary>
+    static void HeldButton(string name, Transform parent, Component target, string pressed, string released)
+    {
+        var trigger = Ui<Image>(name, parent).gameObject.AddComponent<EventTrigger>();
+        foreach (var (type, method) in new[] { (EventTriggerType.PointerDown, pressed), (EventTriggerType.PointerUp, released) })
+        {
+            var entry = new EventTrigger.Entry { eventID = type };
+            entry.callback.AddPersistentListener(target, method);
+            trigger.triggers.Add(entry);
+        }
     }
 
     /// <summary>A prefab holding T, its references wired.</summary>

@@ -1253,6 +1253,44 @@ public class JobsCDEPresetTests : JobsCDETest
         Assert.True(state.GetBool("state"));
         Assert.Equal((byte)55, state.GetByte("pr1"));
     }
+
+    // Q4: on the shipped presets, the panel's held forward/back "+" raises the value by one, sends it and turns Save on;
+    // Close then warns and keeps the panel open until the warning's Cancel, and after Save posts the value the next Close
+    // closes the panel and sends that state.
+    [Fact]
+    public void TheHeldPlusRaisesAValueThatCloseWarnsOfUntilSavePostsIt()
+    {
+        var loader = ConfiguredCockpit("{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"settings\" } ] }");
+        var presets = Find<PresetSettings>();
+        var panel = (GameObject)presets.Get("presetsObject");
+        var value = (Text)presets.Get("forwardBackSpeedText");
+        var (save, close) = ((Button)presets.Get("saveButton"), (Button)presets.Get("closeButton"));
+        Assert.True(Engine.RunUntil(() => value.text == "30", 300));
+        ((GameObject)loader.Get("settingsButton")).GetComponent<Button>().Click();
+
+        var plus = Find<EventTrigger>("ForwardBackSpeedPlus");
+        plus.OnPointerDown(new PointerEventData(null));
+        Engine.Frame();
+        plus.OnPointerUp(new PointerEventData(null));
+        Engine.Seconds(0.5f);
+        Assert.Equal("31", value.text);
+        Assert.Equal((byte)31, extHeard.Last(e => e.cmd == "presetTab").data.GetByte("pfb0"));
+        Assert.True(save.interactable);
+
+        close.Click();
+        Assert.True(panel.activeSelf);
+        var warning = (GameObject)presets.Get("closeWarningPopup");
+        Assert.True(warning.activeSelf);
+        warning.GetComponentInChildren<Button>().Click();
+        Assert.False(warning.activeSelf);
+        save.Click();
+        Assert.False(save.interactable);
+        Assert.True(Engine.RunUntil(() => backend.Requests.Any(r => r.Contains("action=clientupdateallpilotpresets")), 300));
+        Assert.Contains(Debug.Lines, l => l.Contains("\"forward_backward_speed\":31"));
+        close.Click();
+        Assert.False(panel.activeSelf);
+        Assert.False(extHeard.Last(e => e.cmd == "presetTab").data.GetBool("state"));
+    }
 }
 
 /// <summary>E3: the virtual live camera of the cockpit.</summary>
