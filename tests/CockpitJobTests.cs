@@ -1210,6 +1210,9 @@ public class JobsCDETakeoffTests : JobsCDEPilotTest
 /// <summary>Q3, Q4: the pilot panel's presets and the presets' settings that the configured settings button opens, in the cockpit.</summary>
 public class JobsCDEPresetTests : JobsCDETest
 {
+    /// <summary>A cockpit configuration listing the settings button, which opens the presets' settings.</summary>
+    const string Settings = "{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"settings\" } ] }";
+
     // Q3: with the shipped presets, key 2 sends the second preset (its sideways and forward speeds crossed) and lights it;
     // the other seat's choice moves the light.
     [Fact]
@@ -1240,7 +1243,7 @@ public class JobsCDEPresetTests : JobsCDETest
     [Fact]
     public void TheListedSettingsButtonOpensThePresetsAndSendsTheirState()
     {
-        var loader = ConfiguredCockpit("{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"settings\" } ] }");
+        var loader = ConfiguredCockpit(Settings);
         var presets = Find<PresetSettings>();
         var panel = (GameObject)presets.Get("presetsObject");
         Assert.True(Engine.RunUntil(() => ((Text)presets.Get("rotationSpeedText")).text == "35", 300));
@@ -1260,7 +1263,7 @@ public class JobsCDEPresetTests : JobsCDETest
     [Fact]
     public void TheHeldPlusRaisesAValueThatCloseWarnsOfUntilSavePostsIt()
     {
-        var loader = ConfiguredCockpit("{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"settings\" } ] }");
+        var loader = ConfiguredCockpit(Settings);
         var presets = Find<PresetSettings>();
         var panel = (GameObject)presets.Get("presetsObject");
         var value = (Text)presets.Get("forwardBackSpeedText");
