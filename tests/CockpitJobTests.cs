@@ -1288,7 +1288,8 @@ public class JobsCDEPresetTests : JobsCDETest
         Assert.False(warning.activeSelf);
         save.Click();
         Assert.False(save.interactable);
-        Assert.True(Engine.RunUntil(() => backend.Requests.Any(r => r.Contains("action=clientupdateallpilotpresets")), 300));
+        Assert.True(Engine.RunUntil(() => Debug.Lines.Any(l => l.Contains("Status Code: 200")), 300));
+        Assert.Contains(backend.Requests, r => r.Contains("action=clientupdateallpilotpresets"));
         Assert.Contains(Debug.Lines, l => l.Contains("\"forward_backward_speed\":31"));
         close.Click();
         Assert.False(panel.activeSelf);
