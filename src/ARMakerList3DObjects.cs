@@ -51,6 +51,13 @@ public class ARMakerList3DObjects : MonoBehaviour
 				Object.Destroy(item.gameObject);
 			}
 		}
+		foreach (ARMarker3DItem item in handMarkers3D.Values)
+		{
+			if (!(item == null) && !(item.gameObject == null))
+			{
+				Object.Destroy(item.gameObject);
+			}
+		}
 	}
 
 	private void CreateARMarkerObjects()
