@@ -524,6 +524,8 @@ public class ARMarkerManager : MonoBehaviour
         if (!markerList.ContainsKey(marker.ID))
         {
             markerList.Add(marker.ID, marker);
+            if (marker.ID > markerId)
+                markerId = marker.ID;
             if (marker.type != TYPE_NORMAL)
             {
                 marker.refreshTime = Time.time;
