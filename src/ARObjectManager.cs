@@ -52,9 +52,12 @@ public class ARObjectManager : MonoBehaviour
     public void OnCreateARGameObjects(ISFSObject obj)
     {
         ISFSArray objects = obj.GetSFSArray("objects");
-        // This reads the first element before the loop, so an empty list throws here.
-        ISFSObject obj1 = objects.GetSFSObject(0);
-        Debug.Log(" sa  " + obj1.GetUtfString("latitude"));
+        // This reads the first element before the loop, only when the list is not empty.
+        if (objects.Size() > 0)
+        {
+            ISFSObject obj1 = objects.GetSFSObject(0);
+            Debug.Log(" sa  " + obj1.GetUtfString("latitude"));
+        }
         for (int i = 0; i < objects.Size(); i++)
         {
             ISFSObject install_objects = objects.GetSFSObject(i);
