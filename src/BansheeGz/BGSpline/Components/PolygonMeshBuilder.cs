@@ -73,10 +73,10 @@ namespace BansheeGz.BGSpline.Components {
 				Triangulate(flatPoints, triangles);
 				// This needs Camera.main and at least one triangle. The first triangle's normal is
 				// compared with the camera's view direction.
-				if(arg.AutoWinding){
+				if(arg.AutoWinding && triangles.Count > 2){
 					
-					Vector3 left = (Vector3)(flatPoints[triangles[1]] - flatPoints[triangles[0]]);
-					Vector3 right = (Vector3)(flatPoints[triangles[2]] - flatPoints[triangles[0]]);
+					Vector3 left = vertices[triangles[1]] - vertices[triangles[0]];
+					Vector3 right = vertices[triangles[2]] - vertices[triangles[0]];
 					
 					if (Vector3.Dot(Vector3.Cross(left, right), Camera.main.transform.forward) > 0) {
 						// Reversing the whole list also reverses each index triple, which flips
