@@ -133,9 +133,9 @@ namespace BansheeGz.BGSpline.Components {
 			// than UseMathData must set them negative or this throws.
 			if (arg.MinDistance >= 0 || arg.MaxDistance >= 0){
 				if (mode!=BGCcSplitterPolyline.SplitMode.UseMathData){throw new Exception("DistanceMin and DistanceMax supported by SplitModeEnum.UseMathData mode only");}
-				splitterRef.MinDistance = arg.MinDistance;
-				splitterRef.MaxDistance = arg.MaxDistance;
 			}
+			splitterRef.MinDistance = arg.MinDistance;
+			splitterRef.MaxDistance = arg.MaxDistance;
 
 			return splitterRef;
 		}
@@ -300,7 +300,7 @@ namespace BansheeGz.BGSpline.Components {
 				// section.
 				if (sqrMagnitude1 > sqrMagnitude2){
 					//add last point
-					var num2 = (distanceTo - MaxDistance) / (point.DistanceToSectionStart - previousPoint.DistanceToSectionStart);
+					var num2 = 1f - (distanceTo - MaxDistance) / (point.DistanceToSectionStart - previousPoint.DistanceToSectionStart);
 					result.Add(Vector3.Lerp(previousPoint.Position, point.Position, num2));
 
 					//cut path
