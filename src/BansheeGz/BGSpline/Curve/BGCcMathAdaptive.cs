@@ -197,7 +197,7 @@ namespace BansheeGz.BGSpline.Curve
             // Since (|v|+|u|)² = v²+u²+2|v||u|, comparing 4v²u² with vvv² tests whether the handle
             // path v+u is within the constant's factor of the chord w. When it is, the piece
             // counts as flat and subdivision stops.
-            var vvv = wNorm * recursionConstSquared - vNorm - uNorm;
+            var vvv = System.Math.Max(0d, wNorm * recursionConstSquared - vNorm - uNorm);
 
             // The second test also stops on tiny spans whose squared lengths sum below MIN_LENGTH.
             // This bounds the work on degenerate or very short sections.
