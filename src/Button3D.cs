@@ -130,7 +130,7 @@ public class Button3D : MonoBehaviour, IPointerClickHandler, IPointerEnterHandle
 
     private void OnDisable()
     {
-
+        isClicked = false;
     }
 
     // Update is called once per frame
