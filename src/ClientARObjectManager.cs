@@ -233,13 +233,12 @@ public class ClientARObjectManager : MonoBehaviour
             if (sFS[i].HasField("source"))
             {
                 string source = sFS[i]["source"].str;
-                // An empty source skips remote loading but leaves going null, so the position
-                // lines that follow run on null.
+                // An empty source skips remote loading and the entry is not placed.
                 if (source != "")
                 {
                     StartCoroutine(LoadRemoteObject(sFS[i], source, new Vector3(x, (float)alt, z), Quaternion.Euler((float)rotx, (float)roty, (float)rotz)));
-                    continue;
                 }
+                continue;
                     
             }
             else
