@@ -153,6 +153,13 @@ public class CockpitObjectsController : MonoBehaviour
 
             yield return load;
 
+            // another load for the same id may have finished while waiting
+            if (objectMap.ContainsKey(id))
+            {
+                UpdateObject(objectMap[id], arObject);
+                yield break;
+            }
+
             if (load.Status == UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationStatus.Succeeded)
             {
                 Debug.Log("loading address done" + objType);
