@@ -49,5 +49,6 @@ public class CommandBuffeTrest : MonoBehaviour
         commandBuffer.DrawRenderer(renderer, renderer.sharedMaterial);
         // Execute the command buffer
         Graphics.ExecuteCommandBuffer(commandBuffer);
+        commandBuffer.Release();
     }
 }
