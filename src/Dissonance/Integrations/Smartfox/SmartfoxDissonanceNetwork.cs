@@ -246,7 +246,7 @@ namespace Dissonance.Integrations.Smartfox
 
         List<MyPacket> packetBuffer = new List<MyPacket>();
 
-        bool beenSpeaking = false;
+        HashSet<int> speakingAvatars = new HashSet<int>();
 
 
         public void ReceiveVoiceData(int userID, byte[] value, int avatarID)
@@ -287,17 +287,17 @@ namespace Dissonance.Integrations.Smartfox
 
 
             // A new message id ends the current speech before a new one starts, so SpeakerStopped
-            // fires before SpeakerStarted. beenSpeaking is a single flag for this instance, not
-            // one per avatar.
-            if(beenSpeaking && inputMessageID != userDeserializer.messageId)
+            // fires before SpeakerStarted. The speaking state is tracked separately for each
+            // avatar.
+            if(speakingAvatars.Contains(avatarID) && inputMessageID != userDeserializer.messageId)
             {
                 SpeakerStopped(id);
-                beenSpeaking = false;
+                speakingAvatars.Remove(avatarID);
             }
 
-            if (!beenSpeaking)
+            if (!speakingAvatars.Contains(avatarID))
             {
-                beenSpeaking = true;
+                speakingAvatars.Add(avatarID);
                 userDeserializer.messageId = inputMessageID;
                 SpeakerStarted(id);
             }
