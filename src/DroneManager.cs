@@ -163,14 +163,15 @@ public class DroneManager : MonoBehaviour
                         dronesList[j] = dronesList[j + 1];
                         dronesList[j + 1] = temp;
                     }
-                    // pos is written during the passes. The last slot is never reached by j, so it
-                    // gets its pos after the loop.
-                    dronesList[j].pos = j + 1;
                 }
             }
         }
 
-        dronesList[dronesList.Count - 1].pos = dronesList.Count;
+        // pos is written once the passes are done, since racers keep moving between slots until then.
+        for (var k = 0; k < n; k++)
+        {
+            dronesList[k].pos = k + 1;
+        }
 
         PositionUpdateEvent?.Invoke(playerDrone.pos, dronesList.Count);
         
@@ -467,6 +468,7 @@ public class DroneManager : MonoBehaviour
         vDrone.droneNameText.text =  nn;
         RemoteDroneData droneControler = new RemoteDroneData(nn, 0,0,0,0);
         droneControler.id = id;
+        droneControler.sequence = seq;
         droneControler.virtualDrone = vDrone;
         drones.Add(id, droneControler);
         vDrone.droneData = droneControler;
