@@ -27,6 +27,11 @@ public class DroneMap : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        SmartfoxManager.onBasestationRotation -= OnTelemetryUpdated;
+    }
+
     // Update is called once per frame
     void Update()
     {
