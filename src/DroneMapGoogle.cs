@@ -264,9 +264,8 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
 
     public void RingCollected(int id)
     {
-        // The indexer throws KeyNotFoundException for an id that never got an icon, before the
-        // null check runs.
-        if(iconDict[id] != null)
+        // An id that never got an icon is skipped.
+        if(iconDict.ContainsKey(id) && iconDict[id] != null)
         {
             iconDict[id].sprite = ringCollectedSprite;
         }
@@ -274,7 +273,7 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
 
     public void DiskCollected(int id)
     {
-        if(iconDict[id] != null)
+        if(iconDict.ContainsKey(id) && iconDict[id] != null)
         {
             iconDict[id].sprite = diskCollectedSprite;
         }
@@ -285,7 +284,7 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
     {
         // The count rises even when no icon exists for the id.
         defenceObjectsDestroyed += 1;
-        if (iconDict[id] != null)
+        if (iconDict.ContainsKey(id) && iconDict[id] != null)
         {
             iconDict[id].sprite = defenseDestroyedSprite;
         }
