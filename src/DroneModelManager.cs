@@ -120,7 +120,7 @@ public class DroneModelManager : MonoBehaviour {
     }
     /// <summary>
     /// Like loadVideoScreen1 for the second screen. The video branch is skipped when screen2Trans
-    /// is unassigned, and the right comment panel is only ever switched on here.
+    /// is unassigned, and the right comment panel is switched off when a video part is shown.
     /// </summary>
     public void loadVideoScreen2(int part)
     {
@@ -131,6 +131,7 @@ public class DroneModelManager : MonoBehaviour {
         }
         else if (screen2Trans != null) {
             screen2Trans.gameObject.SetActive(true);
+            liveCommnentsRight.SetActive(false);
             setScreenPosition(part, screen2Trans);
         }
     }
