@@ -327,8 +327,9 @@ public class DroneTransform : MonoBehaviour
             }
             else
             {
-                // Only the end point changes here; the start point, targetTrans, keeps its earlier
-                // value.
+                // The current position becomes the start point, targetTrans, and the fix the end
+                // point.
+                targetTrans = transform.localPosition;
                 initialTrans = targetPosition;
                 timerPosition = 0f;
 
