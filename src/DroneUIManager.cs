@@ -168,7 +168,7 @@ public class DroneUIManager : MonoBehaviour
         }
         else if (distMode > 1 && newPos.magnitude < (distMode * 20) / 5)
         {
-            distMode = distMode / 5;
+            distMode = Mathf.Max(1, distMode / 5);
             radarDiplay.SetScale(distMode);
             if (GameManager.isObserver)
             {
