@@ -64,7 +64,7 @@ namespace Enterprise
                 }
             }
 
-            main = transform.Find("Scan").gameObject;
+            main = transform.Find("Scan")?.gameObject;
             if (main != null)
             {
                 scanButton = main.GetComponent<ToggleButtonColor>();
