@@ -56,6 +56,7 @@ public class HapticsManager : MonoBehaviour
     private void OnDestroy()
     {
         be_loop = false;
+        Network.MessageDispatcher.Instance.RemoveMessageListener("haptics", OnClientEvent);
     }
 
     void Update()
