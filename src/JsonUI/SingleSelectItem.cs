@@ -86,7 +86,7 @@ namespace JsonUI
         }
 
         /// <summary>
-        /// Returns the last user-picked option. It is null until the user picks one.
+        /// Returns the currently selected option. It is null until one is picked or set from the server.
         /// </summary>
         public string GetCurrentOption()
         {
@@ -98,6 +98,7 @@ namespace JsonUI
             // Without clearing, a click flag left from an earlier tap would make the server-driven
             // isOn change below look like a user choice.
             needToCheck = false;//// make sure already filtered by option selection
+            selectedOption = null;
             for (int i = 0; i < toggleList.Count;i++)
             {
                 toggleList[i].isOn = false;
@@ -109,6 +110,7 @@ namespace JsonUI
                 if (pos != -1)
                 {
                     toggleList[pos].isOn = true;
+                    selectedOption = optionin;
                 }
             }
         }
