@@ -43,6 +43,7 @@ public class MainDrone : DroneTransform
         DeviceCameraSwitchButton.OnSwitch -= SetDeviceCam;
         GroundCameraSwitchButton.OnGroundCameraSwitch -= OnGroundCamSwitch;
         MissionSelection.GroundCameraChanged -= OnMissionCameraData;
+        MobileGroundUnits.GpsLocationChanged -= UpdateDevicePosition;
     }
 
     // Update is called once per frame
