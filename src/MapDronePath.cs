@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -47,14 +48,38 @@ public class MapDronePath : MonoBehaviour
     float xScale = 1;
     float zScale = 1;
 
+    bool iconHidden;
+    readonly List<Graphic> hiddenGraphics = new List<Graphic>();
+
     // Update is called once per frame
     void Update()
     {
-        // Hides the icon after 7 seconds without an update; Update keeps running and does not show
-        // it again.
-        if (Time.time - droneData.timeStamp > 7)
+        // Hides the icon after 7 seconds without an update; Update keeps running and shows it
+        // again once updates resume.
+        bool stale = Time.time - droneData.timeStamp > 7;
+        if (stale != iconHidden)
         {
-            gameObject.SetActive(false);
+            iconHidden = stale;
+            if (stale)
+            {
+                foreach (var g in GetComponentsInChildren<Graphic>())
+                {
+                    if (g.enabled)
+                    {
+                        g.enabled = false;
+                        hiddenGraphics.Add(g);
+                    }
+                }
+            }
+            else
+            {
+                foreach (var g in hiddenGraphics)
+                {
+                    if (g != null)
+                        g.enabled = true;
+                }
+                hiddenGraphics.Clear();
+            }
         }
 
         // The lerp factor is seconds since the last update, so the icon reaches the target after
