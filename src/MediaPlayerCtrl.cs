@@ -248,6 +248,7 @@ public partial class MediaPlayerCtrl : MonoBehaviour
         isUnloading = true;
         UnityEngine.Debug.Log("Player unload start" + decoded.ToString());
 
+        State stateBeforeUnload = m_State;
         m_State = State.NOT_READY;
         yuvFlag = false;
         if (_playThread0 != null)
@@ -281,6 +282,7 @@ public partial class MediaPlayerCtrl : MonoBehaviour
             _decodingThread = null;
         }
         UnityEngine.Debug.Log("Player unload2 ");
+        m_State = stateBeforeUnload;
         ResourceRelease();
         // The whole GameObject is destroyed after release, so UnLoad ends this player for good.
         Destroy(gameObject);   
@@ -1299,6 +1301,11 @@ public partial class MediaPlayerCtrl : MonoBehaviour
 
         m_bStop = true;
         yuvFlag = false;
+        if (_playThread0 != null)
+        {
+            _playThread0.Join();
+            _playThread0 = null;
+        }
 
         if (listData != null)
         {
@@ -1686,7 +1693,7 @@ public partial class MediaPlayerCtrl : MonoBehaviour
         while (!bEnd)
         {
             if (m_bStop)
-                return;
+                break;
             // The reader stops pulling packets once 256 video packets are waiting, which bounds
             // memory for long or fast sources.
             if (queueData != null && m_vpktDecode.Count < iQueueSize)
@@ -2021,7 +2028,7 @@ public partial class MediaPlayerCtrl : MonoBehaviour
             Array.Copy(listData[0], listData[0].Length - channels, pms, 0, channels);
             if (pms.Length - channels > listData[1].Length)
             {
-                Array.Copy(listData[1], 0, pms, 0, listData[1].Length);
+                Array.Copy(listData[1], 0, pms, channels, listData[1].Length);
                 Array.Copy(listData[2], 0, pms, channels + listData[1].Length, pms.Length - channels - listData[1].Length);
                 channels = listData[2].Length - (pms.Length - channels - listData[1].Length);
                 listData.RemoveAt(0);
@@ -2097,8 +2104,9 @@ public partial class MediaPlayerCtrl : MonoBehaviour
         // While the audio timestamp is more than 0.2 s ahead of the clock, decoded audio is
         // written into the clip and no video frame is uploaded. For example, with pts 5.0 and
         // time_start 4.7, this branch runs.
-        if (pts > time_start - 0.2f)
+        if (pts > time_start + 0.2f)
         { 
+            lock (listData)
             for (int i = 0; i < listData.Count; i++)
             {
                 // The AudioSource is added lazily, only once a positive sample position can be
@@ -2127,9 +2135,12 @@ public partial class MediaPlayerCtrl : MonoBehaviour
             // written again next frame.
             if(m_audioPlayer != null && m_audioPlayer.isPlaying && GetDuration_Plugin()>=0)
             {
-                listData.Clear();
-                listLength.Clear();
-                listLengeth2.Clear();
+                lock (listData)
+                {
+                    listData.Clear();
+                    listLength.Clear();
+                    listLengeth2.Clear();
+                }
                 return;
             }
         }
