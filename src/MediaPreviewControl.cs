@@ -41,6 +41,7 @@ public class MediaPreviewControl : MonoBehaviour
     private int currentImageIndex;
     private int storageSpaceTotal;
     private int selectedStorageId;
+    private Texture2D downloadedTexture;
     /// <summary>
     /// Anyone other than a support teacher or observer gets the panel disabled before any handlers
     /// are subscribed, so OnDestroy's unsubscribes are harmless no-ops then.
@@ -281,6 +282,11 @@ public class MediaPreviewControl : MonoBehaviour
             else
             {
                 Texture2D texture = DownloadHandlerTexture.GetContent(request);
+                if (downloadedTexture != null)
+                {
+                    Destroy(downloadedTexture);
+                }
+                downloadedTexture = texture;
                 loadingObject.SetActive(false);
                 ShowImageOnPreview(index, texture);
 
