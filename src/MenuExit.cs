@@ -48,7 +48,7 @@ public class MenuExit : MonoBehaviour
         }
         if (Input.GetKeyUp(KeyCode.Escape))
         {
-            exitObject.SetActive(!exitObject.activeSelf);
+            ShowExit(!exitObject.activeSelf);
         }
         
     }
