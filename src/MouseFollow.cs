@@ -17,6 +17,7 @@ public class MouseFollow : MonoBehaviour
     private void Start()
     {
         m_Euler = transform.localRotation.eulerAngles;
+        m_Euler.x = Mathf.DeltaAngle(0f, m_Euler.x);
 
         Cursor.visible = false;
         Cursor.lockState = CursorLockMode.Locked;
