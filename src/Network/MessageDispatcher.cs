@@ -191,7 +191,7 @@ namespace Network
             string ext_command = (string)evt.Params["cmd"];
             if (messenger_extension.ContainsKey(ext_command))
             {
-                messenger_extension[ext_command](evt);
+                messenger_extension[ext_command]?.Invoke(evt);
                 return;
             }
             else
