@@ -125,15 +125,17 @@ public class RalveLixInputManager : MonoBehaviour
         // else.
         if (GameManager.isPilotActiveType) 
         {
-            // Sends zero on the active event before flipping, so its listeners see a centred stick
+            // Sends zero on the active events before flipping, so their listeners see centred sticks
             // and do not keep the last value.
             if (leftStickMovementEnable)
             {
                 LeftStickMovement(Vector2.zero);
+                RightStickMovement(Vector2.zero);
             }
             else
             {
                 LeftStickFallback(Vector2.zero);
+                RightStickFallback(Vector2.zero);
             }
             leftStickMovementEnable = !leftStickMovementEnable;
         } 

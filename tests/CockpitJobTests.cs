@@ -1038,7 +1038,7 @@ public class JobsCDEFlyTests : JobsCDEPilotTest
 
         gamepad.input.Drone.Select.Set(1f);
         gamepad.input.Drone.RightStick.Set(new Vector2(0f, 0.5f));
-        Assert.Single(toCamera);
+        Assert.Equal(new[] { new Vector2(0.5f, 0f), Vector2.zero }, toCamera);
     }
 
     [Fact]
