@@ -26,14 +26,14 @@ public class RecordingVideoControl : MonoBehaviour
 
     public string GetRecordingPath()
     {
-        return movieCapture.GetDefaultOutputFolder();
+        return movieCapture.OutputFolderPath;
     }
 
     public void SetRecordingPath(string path)
     {
         movieCapture.OutputFolderType = CaptureBase.FolderType.Custom;
         movieCapture.OutputFolderPath = path;
-        PlayerPrefs.SetString("path", movieCapture.GetDefaultOutputFolder());
+        PlayerPrefs.SetString("path", path);
         PlayerPrefs.Save();
     }
 
