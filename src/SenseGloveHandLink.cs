@@ -123,13 +123,13 @@ public class SenseGloveHandLink : MonoBehaviour {
     }
 
     /// <summary>
-    /// buzz values go into integer division, so any value below 100 glows as 0.
+    /// buzz values are divided by 100 to give the glow value.
     /// </summary>
     public void onReceivedHapticsBuzz(ISFSArray buzzs, float footprint) {
         int[] buzz_intensity = new int[buzzs.Size()];
         for (int i = 0; i < buzzs.Size(); i++) {
             buzz_intensity[i] = buzzs.GetInt(i);
-            fingerGlowValue[i] = buzz_intensity[i] / 100;
+            fingerGlowValue[i] = buzz_intensity[i] / 100f;
         }
 
         glowTimer = footprint;
