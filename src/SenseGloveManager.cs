@@ -26,7 +26,7 @@ public class SenseGloveManager : MonoBehaviour {
     public float[] flexionRight;
 
     /// <summary>
-    /// Only the right glove is fetched here; leftSenseGlove stays as assigned in the inspector.
+    /// Only the right glove is fetched here; Update fetches a glove that is still missing once it is connected.
     /// </summary>
     private void Awake()
     {
@@ -44,8 +44,8 @@ public class SenseGloveManager : MonoBehaviour {
     private SenseGlove getSenseglove(bool isRightHand)
     {
         SenseGlove glove;
-        // Ignores the hand argument and returns whatever glove the library yields first.
-        if (SenseGlove.GetSenseGlove(out glove))
+        // Returns the glove the library yields for the requested hand.
+        if (SenseGlove.GetSenseGlove(isRightHand, out glove))
         {
             return glove;
         }
@@ -90,8 +90,11 @@ public class SenseGloveManager : MonoBehaviour {
             if (isConnected)
             {
                 SG_SensorData sensordata;
-                // Assumes leftSenseGlove is set whenever a left glove is present.
-                if (leftSenseGlove.GetSensorData(out sensordata))
+                if (leftSenseGlove == null)
+                {
+                    leftSenseGlove = getSenseglove(false);
+                }
+                if (leftSenseGlove != null && leftSenseGlove.GetSensorData(out sensordata))
                 {
                     this.encoderReadingsLeft = sensordata.SensorAngles;
                 }
@@ -107,7 +110,11 @@ public class SenseGloveManager : MonoBehaviour {
             if (isConnected)
             {
                 SG_SensorData sensordata;
-                if (rightSenseGlove.GetSensorData(out sensordata))
+                if (rightSenseGlove == null)
+                {
+                    rightSenseGlove = getSenseglove(true);
+                }
+                if (rightSenseGlove != null && rightSenseGlove.GetSensorData(out sensordata))
                 {
                     this.encoderReadingsRight = sensordata.SensorAngles;
                 }
