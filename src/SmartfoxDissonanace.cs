@@ -1089,7 +1089,7 @@ public class SmartfoxDissonanace : MonoBehaviour
         dataObj.PutByteArray("da", bytes);
         dataObj.PutInt("code", op);
         dataObj.PutInt("sfsUserId", sfs.MySelf.Id);
-        sfs.Send(new ExtensionRequest("$Udp.au", dataObj, null, !udp));
+        sfs.Send(new ExtensionRequest("$Udp.au", dataObj, null, udp));
     }
 
     public void SendPriAudioMessage(int sfsUserId, int op, byte[] data, bool udp)
