@@ -93,6 +93,7 @@ public class SoundManager : MonoBehaviour
         bgmusicSource.mute = true;
         efxShootSource.mute = true;        
         efx2Source.mute = true;
+        _effectsSource.mute = true;
         foreach(AudioSource source in efxExplosionSource)
         {
             source.mute = true;
