@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
+using System.Text;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -39,9 +40,12 @@ namespace TwitchChat
     public class TwitchChatManager : MonoBehaviour
     {
         TcpClient twitchClient;
-        StreamReader reader;
         StreamWriter writer;
         NetworkStream networkStream;
+        byte[] readBuffer = new byte[4096];
+        char[] charBuffer = new char[Encoding.UTF8.GetMaxCharCount(4096)];
+        Decoder textDecoder = Encoding.UTF8.GetDecoder();
+        StringBuilder pendingText = new StringBuilder();
         Dictionary<string, Texture> emotDir = new Dictionary<string, Texture>();
         Queue<ChatLists> chatList = new Queue<ChatLists>();
         string text = "@badge-info=;badges=broadcaster/1;client-nonce=649202830686c1f2c731719afa66e8f5;color=;display-name=meltadex;emotes=88:3-10/41:16-23;flags=;id=31f5976a-0c7f-4921-8e62-9e538defe130;mod=0;room-id=247069247;subscriber=0;tmi-sent-ts=1597070536126;turbo=0;user-id=247069247;user-type= :meltadex!meltadex@meltadex.tmi.twitch.tv PRIVMSG #meltadex :Hi PogChamp hey Kreygasm";
@@ -74,7 +78,6 @@ namespace TwitchChat
                 twitchClient.Close();
                 networkStream.Close();
                 writer.Close();
-                reader.Close();
             }
         }
 
@@ -85,8 +88,8 @@ namespace TwitchChat
         // Update is called once per frame
         void Update()
         {
-            // At most one line is read per frame. Both checks keep ReadLine from blocking the main
-            // thread when no data has arrived.
+            // Only bytes that have already arrived are read, and only complete lines are processed,
+            // so the main thread never waits for data.
             if ((twitchClient != null && twitchClient.Available > 0 && networkStream.DataAvailable))
             {
                 ReadMessage();
@@ -116,13 +119,13 @@ namespace TwitchChat
                 twitchClient.Close();
                 networkStream.Close();
                 writer.Close();
-                reader.Close();
             }
     
             twitchClient = new TcpClient("irc.chat.twitch.tv", 6667);
             networkStream = twitchClient.GetStream();
-            reader = new StreamReader(networkStream);
             writer = new StreamWriter(networkStream);
+            pendingText.Length = 0;
+            textDecoder.Reset();
 
             // A justinfan nick logs in anonymously with read-only access, so no token is needed.
             // Requesting tags adds the display-name and emotes fields that the parser relies on.
@@ -172,11 +175,22 @@ namespace TwitchChat
         {
             float time1 = Time.time;
 
-            string message = reader.ReadLine();
-            float time2 = Time.time;
-            SendSfsMessage(message);
-            
-            print("readTime  " + (time2-time1).ToString() + " process "+ (Time.time - time2).ToString() + "total    "+( Time.time - time1).ToString()+" "+ message);
+            int byteCount = networkStream.Read(readBuffer, 0, readBuffer.Length);
+            int charCount = textDecoder.GetChars(readBuffer, 0, byteCount, charBuffer, 0);
+            pendingText.Append(charBuffer, 0, charCount);
+            string buffered = pendingText.ToString();
+            int lineStart = 0;
+            int lineEnd;
+            while ((lineEnd = buffered.IndexOf('\n', lineStart)) >= 0)
+            {
+                string message = buffered.Substring(lineStart, lineEnd - lineStart).TrimEnd('\r');
+                lineStart = lineEnd + 1;
+                float time2 = Time.time;
+                SendSfsMessage(message);
+
+                print("readTime  " + (time2-time1).ToString() + " process "+ (Time.time - time2).ToString() + "total    "+( Time.time - time1).ToString()+" "+ message);
+            }
+            pendingText.Remove(0, lineStart);
         }
 
         void SendSfsMessage(string message)
