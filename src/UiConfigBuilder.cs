@@ -107,6 +107,8 @@ public class UiConfigBuilder
 
         customracetour = true;
         File.WriteAllText(path + "/customracetour.json", json_config());
+        customracetour = false;
+        pro = false;
     }
 
     /// <summary>
