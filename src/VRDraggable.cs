@@ -48,6 +48,7 @@ public class VRDraggable : MonoBehaviour, IBeginDragHandler,IEndDragHandler,IDra
     {
         isDragging = false;
         myRect.localPosition =  Vector2.zero;
+        DraggingChanged(isDragging);
     }
 
     void OnDisable()
