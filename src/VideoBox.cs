@@ -42,6 +42,8 @@ public class VideoBox : MonoBehaviour
         media.m_strFileName = "";
         videoRenderObject.SetActive(false);
         media.UnLoadVideo();
+        isLoading = false;
+        isLoaded = false;
     }
 
     void OnVideoLoaded()
