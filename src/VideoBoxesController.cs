@@ -68,6 +68,13 @@ public class VideoBoxesController : MonoBehaviour
         {
             loadingVideobox = videoboxQueue.Dequeue();
 
+            // A box disabled while waiting in the queue is skipped.
+            if (!loadingVideobox.isEnabled)
+            {
+                loadingVideobox = null;
+                return;
+            }
+
             loadingVideobox.Load();
 
             Debug.Log("VideoLoading" + loadingVideobox.streamId);
