@@ -34,7 +34,7 @@ public class VideoScreenRect : MonoBehaviour
             // size.
             panelScale = panel.localScale;
 
-            // Subscribed without a matching unsubscribe, since OnDestroy is empty.
+            // Unsubscribed in OnDestroy.
             CockpitLoader.webRTCPlayer.OnScreenSizeChange += ChangeFromPlayer;
             // Ratios above 0.57 keep the height and derive the width. Otherwise the width is kept
             // and the height derived. For example, with height 1 and fRatio 0.75, width is 1.33.
@@ -51,7 +51,10 @@ public class VideoScreenRect : MonoBehaviour
 
     void OnDestroy()
     {
-
+        if (CockpitLoader.webRTCPlayer != null)
+        {
+            CockpitLoader.webRTCPlayer.OnScreenSizeChange -= ChangeFromPlayer;
+        }
     }
 
     void ChangeFromPlayer()
