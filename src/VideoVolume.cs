@@ -34,6 +34,11 @@ public class VideoVolume : MonoBehaviour
         Network.MessageDispatcher.Instance.AddMessageListener("video_volume", OnVolumeSettingsUpdated);
     }
 
+    void OnDestroy()
+    {
+        Network.MessageDispatcher.Instance.RemoveMessageListener("video_volume", OnVolumeSettingsUpdated);
+    }
+
     public void OnClicked()
     {
         isMouseDown = true;
