@@ -65,6 +65,16 @@ public class VirtualCameraControl : MonoBehaviour
             SmartfoxManager.instance.onTakeOff += OnTakeOff;
         }
     }
+
+    void OnDestroy()
+    {
+        SmartfoxManager.onBasestationRotation -= OnOrientationUpdate;
+        if (SmartfoxManager.instance != null)
+        {
+            SmartfoxManager.instance.onBasestationLocal -= OnPositionUpdate;
+            SmartfoxManager.instance.onTakeOff -= OnTakeOff;
+        }
+    }
     // Haversine distance 
     private float HaversineDistance(float lon1, float lat1, float lon2, float lat2) 
     {
@@ -140,11 +150,6 @@ public class VirtualCameraControl : MonoBehaviour
                 if (currentRotation == null)
                 {
                     currentRotation = rotationQueue.Dequeue();
-                    if (currentRotation != null)
-                    {
-                        toRotation = currentRotation.Rotation;
-                        rotationTime = 0;
-                    }
                 }
                 else
                 {
@@ -202,6 +207,10 @@ public class VirtualCameraControl : MonoBehaviour
 
     public void OnOrientationUpdate(float roll, float pitch, float yaw, int uid)
     {
+        if (GameManager.GS_room_Id != uid)
+        {
+            return;
+        }
         if (!GameManager.slerpEnabled)
         {
             if (useQueue)
@@ -280,6 +289,7 @@ public class VirtualCameraControl : MonoBehaviour
         }
         else
         {
+            fromPosition = transform.localPosition;
             toPosition = newPos;
             positionTime = 0;
         }
