@@ -165,27 +165,23 @@ public class WebRTCPlayer : MonoBehaviour {
         var hub =
             $"wss://video.example:5443/WebRTCAppEE/websocket";
         
-        antPlayer =
+        var player =
             new AntPlayer(streamingId, this, hub, null);
-        antPlayer.handleNotification(OnNotification);
+        antPlayer = player;
+        player.handleNotification(OnNotification);
 
         mediaStream = new MediaStream();
 
         Debug.Log("Waiting for websocket connection...");
-        yield return new WaitUntil(WebSocketIsConnected);
+        yield return new WaitUntil(() => antPlayer != player || player.WebSocketIsConnected());
+        if (antPlayer != player)
+            yield break;
 
-        antPlayer.Play();
-        antPlayer.Receive(OnTrack);
+        player.Play();
+        player.Receive(OnTrack);
         
     }
     
-    private bool WebSocketIsConnected()
-    {
-        return antPlayer.WebSocketIsConnected();
-    }
-
-   
-
     /// <summary>
     /// Fits each screen to the video aspect, keeping height or width fixed from its initial scale.
     /// </summary>
