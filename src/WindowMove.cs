@@ -75,6 +75,9 @@ public class WindowMove : MonoBehaviour
                 }
             }
 
+            if (sourceTransform == null)
+                return;
+
             Vector3 directionVector = ((sourceTransform.position - pointerAncker) * scaleFactor);
 
             directionVector.x = 0; //lock X axis movement
