@@ -18,6 +18,17 @@ public class RecordData : MonoBehaviour
         data = new DroneData();
     }
 
+    void OnDestroy()
+    {
+        SmartfoxManager.onBasestationRotation -= OnRot;
+        SmartfoxManager.onDroneRotationLocal -= OnRotfr;
+        if (SmartfoxManager.instance != null)
+        {
+            SmartfoxManager.instance.onBasestationLocal -= UpdateMapPosition;
+            SmartfoxManager.instance.onDroneLocal -= UpdateMapPositionfr;
+        }
+    }
+
     // Update is called once per frame
     void Update()
     {

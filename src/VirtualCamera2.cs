@@ -22,6 +22,11 @@ public class VirtualCamera2 : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        SmartfoxManager.onBasestationRotation -= ApplyRemoteRotation;
+    }
+
     public void ApplyRemoteRotation(float angleX, float angleY, float angleZ, int seqNum)
     {
         timer = 0f;
