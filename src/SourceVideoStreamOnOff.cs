@@ -30,6 +30,11 @@ public class SourceVideoStreamOnOff : MonoBehaviour
         Network.MessageDispatcher.Instance.AddMessageListener("start_stop_stream", OnStreamChange);
     }
 
+    void OnDestroy()
+    {
+        Network.MessageDispatcher.Instance.RemoveMessageListener("start_stop_stream", OnStreamChange);
+    }
+
     
 
     void OnClick()

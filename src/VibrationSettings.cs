@@ -38,6 +38,11 @@ public class VibrationSettings : MonoBehaviour
 
     }
 
+    void OnDestroy()
+    {
+        Network.MessageDispatcher.Instance.RemoveMessageListener("vibration_setting", OnVibrateSettingsUpdate);
+    }
+
     public void OnClicked()
     {
         isMouseDown = true;
