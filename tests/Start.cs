@@ -48,6 +48,8 @@ public abstract class StartTest : IDisposable
     {
         foreach (var (field, value) in freshStatics) field.SetValue(null, value);
         foreach (var (owner, field, value) in freshSingletons) field.SetValue(owner, value);
+        // The room-variable handlers hold the last room state they saw; a new process builds them anew.
+        typeof(Network.RoomVariableRouter).GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, Type.EmptyTypes).Invoke(Network.RoomVariableRouter.Instance, null);
     }
 
     /// <summary>An SFSObject of the given keys and values, each put with the type it has.</summary>
