@@ -1239,6 +1239,20 @@ public class JobsFGRaceTests : JobsFGTest
     }
 
     [Fact]
+    public void ARacerInTheServersSnapshotStartsWithTheRingsTheyHavePassed()
+    {
+        Race();
+        var racers = new SFSArray();
+        racers.AddSFSObject(Data(("id", 7), ("seq", 2), ("nn", "Cy")));
+        Command("gameState", Data(("drones", racers)));
+        peer.Send(new SetRoomVariablesRequest(new RoomVariable[] { new SFSRoomVariable("missionId", 1), new SFSRoomVariable("levelId", 1) }));
+        Engine.Frames(2);
+
+        Assert.Equal(2, Drones().drones[7].sequence);
+        Assert.Equal(2, DroneManager.dronePos);
+    }
+
+    [Fact]
     public void TheOwnRacerCarriesThePilotsName()
     {
         Race();
