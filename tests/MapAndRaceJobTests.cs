@@ -1566,6 +1566,21 @@ public class JobsFGTourTests : JobsFGTest
     }
 
     [Fact]
+    public void APlaceWithAnEmptySourceIsLeftOutOfARAndTheNextStillStands()
+    {
+        Serve("missionobjects", "{\"objects\": [" +
+            "{\"id\": 1, \"objectID\": 3, \"source\": \"\", \"place_name\": \"Castle\", \"place_description\": \"Old castle\", \"place_image\": \"\", \"latitude\": \"0.008\", \"longitude\": \"0.002\", \"altitude\": \"5\", \"rotation\": \"45\"}," +
+            "{\"id\": 2, \"objectID\": 3, \"place_name\": \"Harbour\", \"place_description\": \"The old harbour\", \"place_image\": \"\", \"latitude\": \"0.002\", \"longitude\": \"0.005\", \"altitude\": \"0\", \"rotation\": \"0\"}]}");
+        SignInIn("Tour");
+        var m = GameStateManager.instace.arObjectManager;
+        Engine.Frame();
+
+        m.Load();
+
+        Assert.Equal(new[] { "The old harbour" }, m.arParent.GetComponentsInChildren<TourismARItem>(true).Select(p => p.descriptionText[0].text));
+    }
+
+    [Fact]
     public void ATourWhoseConfigurationStartsInTheCockpitReachesItWithItsPlaces()
     {
         ServePlaces();
