@@ -1618,6 +1618,7 @@ public class JobsCDEExitMenuTests : JobsCDETest
         GameStateManager.instace.Set("twitchChatClient2d", chat);
         var exit = Held<MenuExit>("MenuExit");
         exit.exitObject = Child("ExitMenu", exit.transform);
+        exit.cockpitCollider = Child("Cockpit", exit.transform).AddComponent<BoxCollider>();
         var leave = Button("Exit", exit.exitObject.transform, exit, nameof(MenuExit.OnExitClick));
         Wake(exit);
         Engine.Frame();
@@ -1628,6 +1629,7 @@ public class JobsCDEExitMenuTests : JobsCDETest
         Input.Release(KeyCode.Escape);
         Engine.Frames(2);
         Assert.True(exit.exitObject.activeSelf);
+        Assert.False(exit.cockpitCollider.enabled);
 
         leave.Click();
         Assert.False(exit.exitObject.activeSelf);
