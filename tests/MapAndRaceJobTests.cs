@@ -422,6 +422,21 @@ public class JobsFGMarkerTests : JobsFGTest
     }
 
     [Fact]
+    public void AnOnsiteUsersMarkerTakesAnIdAfterTheOnesTheRoomAnnounced()
+    {
+        SignInIn("Race");
+        Peer();
+        Origin();
+        Say("AddMarker", Data(("id", 1), ("name", "Tower"), ("lon", 10.0), ("lat", 50.0), ("px", 0f), ("py", 0f), ("pz", 0f),
+            ("type", ARMarkerManager.TYPE_NORMAL), ("sid", 0)));
+
+        Say("gps_lla", Data(("lat", 50.001), ("lng", 10.0), ("alt", 12.0), ("uId", 2), ("type", 1), ("name", "Admin")));
+
+        Assert.Equal(new[] { 1, 2 }, ARMarkerManager.Instance.GetGPSMarkers.Keys.OrderBy(k => k));
+        Assert.Equal(2, Heard("AddMarker").GetInt("id"));
+    }
+
+    [Fact]
     public void AnOnsiteUsersGpsShowsAsTheirMarkerFollowsThemAndGoesAfterFiveSilentSeconds()
     {
         SignInIn("Race");
