@@ -839,6 +839,13 @@ public class JobsCDELadderTests : JobsCDETest
         Assert.Equal(100f, ladder.targetValue, 1);
         Assert.Equal("7", speed.m_ValueText.text);
         Assert.Equal(270f, hud.yawTrans.localEulerAngles.z, 0);
+
+        // Set to 10 by hand with the drone back near the origin, the radar zooms in by fifths and stops at 1.
+        distButton.Click();
+        distButton.Click();
+        for (int step = 0; step < 2; step++)
+            Ext("xy", Obj(("lng", 0.005), ("lat", 0.005), ("alt", 30.48), ("rId", 1), ("x", 1.0), ("y", 0.0)));
+        Assert.Equal(new[] { "5", "10", "15", "20" }, radar.rightValues.Select(t => t.text));
     }
 }
 
