@@ -24,10 +24,9 @@ public class CompassDisplay : MonoBehaviour
         yawCircle.localRotation = Quaternion.Slerp(yawCircle.localRotation, moveTowards, 0.2f);
     }
 
-    public void OnDroneHeading(float yaw, float pitch, float roll, int direction)
+    public void OnDroneHeading(float tilt, float heading, float roll, int roomId)
     {
-        // Only pitch is used, applied as Z rotation of the dial. Yaw, roll and direction are
-        // ignored.
-        moveTowards = Quaternion.Euler(0, 0, pitch);
+        // Only the heading is used, applied as Z rotation of the dial.
+        moveTowards = Quaternion.Euler(0, 0, heading);
     }
 }

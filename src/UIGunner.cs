@@ -67,10 +67,10 @@ public class UIGunner : MonoBehaviour
         }
     }
 
-    public void UpdatePosition(float yaw, float pitch, float roll, int ID)
+    public void UpdatePosition(float tilt, float heading, float roll, int ID)
     {
-        // The dial turns on its Z axis by the pitch value, not by yaw.
-        yawCircle.localRotation = Quaternion.Euler(0, 0, pitch);
+        // The dial turns on its Z axis by the heading.
+        yawCircle.localRotation = Quaternion.Euler(0, 0, heading);
     }
 
     public void UpdateSpeed(float speed, int ID)
