@@ -638,7 +638,8 @@ public class InputCotrol : MonoBehaviour
 
             isInputActive = false;
 
-            // Landing re-enables input after two seconds; takeOff stays true here.
+            // Landing re-enables input after two seconds; takeOff stays true until the drone's "t0"
+            // landing notice clears it through OntakeOffToggle.
             StartCoroutine(ReActivateInput());
 
             SoundManager.instance.PlayEffect(landClip, true);
