@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -44,14 +45,7 @@ public class ARMakerList3DObjects : MonoBehaviour
 		ARMarkerManager.selectEvent -= SelectMarker;
 		ARMarkerManager.markerMovedEvent -= UpdateARMarker;
 		ARMarkerManager.markerListLoaded -= RemoveHandMarkerObjects;
-		foreach (ARMarker3DItem item in markers3D.Values)
-		{
-			if (!(item == null) && !(item.gameObject == null))
-			{
-				Object.Destroy(item.gameObject);
-			}
-		}
-		foreach (ARMarker3DItem item in handMarkers3D.Values)
+		foreach (ARMarker3DItem item in markers3D.Values.Concat(handMarkers3D.Values))
 		{
 			if (!(item == null) && !(item.gameObject == null))
 			{
