@@ -279,7 +279,7 @@ public class MainMenu : MonoBehaviour
     {
         GameManager.currentPasscode = passcode;
         string apique = "Passcode"; //rest api string
-        string url = GameManager.GetApiUrl(apique, passcode + "&pwd="+password);
+        string url = GameManager.GetApiUrl(apique, UnityWebRequest.EscapeURL(passcode) + "&pwd="+UnityWebRequest.EscapeURL(password));
         Debug.Log("passcodeapi " + passcode);
         UnityWebRequest uwr = UnityWebRequest.Get(url);
         yield return uwr.SendWebRequest();

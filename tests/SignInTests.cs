@@ -28,6 +28,19 @@ public class SignInTests : SignedInTest
         Assert.NotNull(SmartfoxManager.instance.myRoom);
     }
 
+    // A password typed on a hardware keyboard may hold the query's own characters; the backend still reads it whole.
+    [Fact]
+    public void ThePasswordReachesTheBackendAsTypedEvenWithTheQuerysOwnCharacters()
+    {
+        ReachCodeEntry();
+        Find<TMP_InputField>("Password").text = "p&w=1 +#";
+        Submit("123456", "");
+        Assert.True(Engine.RunUntil(() => backend.Requests.Any(r => r.Contains("checkpasscodewithpassword"))));
+        var query = System.Web.HttpUtility.ParseQueryString(new System.Uri("http://host" + backend.Requests.First(r => r.Contains("checkpasscodewithpassword"))).Query);
+        Assert.Equal("123456", query["code"]);
+        Assert.Equal("p&w=1 +#", query["pwd"]);
+    }
+
     [Fact]
     public void ARejectedCodeShowsTheServersMessageAndBringsTheKeypadBack()
     {
