@@ -19,10 +19,8 @@ public class AvatarBox : MonoBehaviour
 
     void Awake()
     {
-        // The handler names are crossed over: onRightFound calls the left handler and
-        // onLeftFound calls the right handler.
-        AvatarManager.Instance.onRightFound += OnLeftCustomAvatarJoined;
-        AvatarManager.Instance.onLeftFound += OnRightCustomAvatarJoined;
+        AvatarManager.Instance.onRightFound += OnRightCustomAvatarJoined;
+        AvatarManager.Instance.onLeftFound += OnLeftCustomAvatarJoined;
         if (!GameManager.isTrial)
         {
             // The local avatar is added first and put in a seat slot, so the join calls below
@@ -64,9 +62,7 @@ public class AvatarBox : MonoBehaviour
         {
             if (remoteLeftAvatar != null)
             {
-                // Only the component is destroyed here, so the old avatar's GameObject stays in
-                // the scene.
-                Object.Destroy(remoteLeftAvatar);
+                Object.Destroy(remoteLeftAvatar.gameObject);
             }
             UserData leftPilot = AvatarManager.Instance.leftUser;
             remoteLeftAvatar = Object.Instantiate(setCustomAvatarPrefab(leftPilot.avatarType));
@@ -103,7 +99,7 @@ public class AvatarBox : MonoBehaviour
         {
             if (remoteRightAvatar != null)
             {
-                Object.Destroy(remoteRightAvatar);
+                Object.Destroy(remoteRightAvatar.gameObject);
             }
             UserData rightPilot = AvatarManager.Instance.rightUser;
             remoteRightAvatar = Object.Instantiate(setCustomAvatarPrefab(rightPilot.avatarType));
