@@ -25,7 +25,6 @@ public class UILeftPanel : MonoBehaviour
             SmartfoxManager.onDroneCommandLocal += OnSpeedUpdated;
             SmartfoxManager.instance.onDroneAltitude += OnDroneAltitude;
         }
-        // Subscribed even without a SmartfoxManager instance and never removed in OnDestroy.
         SmartfoxManager.unitChangeCompleteEvent += OnUnitAction;
         PerformenceTest.leftPanel = gameObject;
     }
@@ -38,6 +37,7 @@ public class UILeftPanel : MonoBehaviour
             SmartfoxManager.onDroneCommandLocal -= OnSpeedUpdated;
             SmartfoxManager.instance.onDroneAltitude -= OnDroneAltitude;
         }
+        SmartfoxManager.unitChangeCompleteEvent -= OnUnitAction;
     }
 
     void OnUnitAction()
