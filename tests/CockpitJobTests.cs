@@ -1611,6 +1611,33 @@ public class JobsCDEJsonMenuTests : JobsCDETest
         Assert.True(high.isOn);
         Assert.Equal(updates + 1, varsHeard.Count(v => v.name == "jsonMenu"));
     }
+
+    // C6: the room drops the lights from the same menu; its button stays until the title changes, and a click on it
+    // leaves the listed entries as they are.
+    [Fact]
+    public void AClickOnAButtonTheRoomNoLongerListsChangesNoListedItem()
+    {
+        SignInWithDrone();
+        AddMenu();
+        ShareMenu();
+        var lights = (JsonUI.ButtonItem)menu.GetMenuItem("lights");
+        var options = new SFSArray();
+        foreach (var o in new[] { "Low", "Mid", "High" }) options.AddUtfString(o);
+        var state = new SFSArray();
+        state.AddUtfString("Mid");
+        var items = new SFSArray();
+        items.AddSFSObject(Obj(("id", "speed"), ("type", "select"), ("text", "Speed"), ("options", options), ("state", state)));
+        SetRoomVar("jsonMenu", Obj(("title", "Drone"), ("items", items)));
+        Assert.Same(lights, menu.GetMenuItem("lights"));
+        int updates = varsHeard.Count(v => v.name == "jsonMenu");
+
+        lights.GetComponent<Button>().Click();
+        Engine.Frame();
+        Assert.Equal(updates + 1, varsHeard.Count(v => v.name == "jsonMenu"));
+        Assert.Null(SharedItem("lights"));
+        var shared = SharedItem("speed").GetSFSArray("state");
+        Assert.Equal(new[] { "Mid" }, Enumerable.Range(0, shared.Count).Select(i => shared.GetUtfString(i)));
+    }
 }
 
 /// <summary>C9: leaving the cockpit through the exit menu.</summary>

@@ -212,7 +212,10 @@ namespace JsonUI
             var state = ((ButtonItem)item).isClicked ? "Clicked" : "";
 
             // The shared menuSFSO is edited in place and then sent as a whole.
-            itemSFSO.PutUtfString("state", state);
+            if (itemSFSO != null)
+            {
+                itemSFSO.PutUtfString("state", state);
+            }
             menuHandler.SendRoomVariable();
         }
 
@@ -258,11 +261,11 @@ namespace JsonUI
                 itemSFSO = items.GetSFSObject(i);
                 if (itemSFSO.GetUtfString("id") == key)
                 {
-                    break;
+                    return itemSFSO;
                 }
 
             }
-            return itemSFSO;
+            return null;
         }
 
         private void SelectionItemOnAction(MenuItem item)
