@@ -84,7 +84,10 @@ public class PhotoButton : MonoBehaviour
 
     void OnResetPhotoCounter()
     {
-        takePhotoButton.PressButton();
+        if (takePhotoButton != null)
+        {
+            takePhotoButton.PressButton();
+        }
     }
 
     public void OnPhotoMultiClicked()
@@ -104,7 +107,10 @@ public class PhotoButton : MonoBehaviour
     private void OnTakePhoto(bool state)
     {
        
-        takePhotoMultiButton.IsOn = state;
+        if (takePhotoMultiButton != null)
+        {
+            takePhotoMultiButton.IsOn = state;
+        }
         GameManager.isTakeMultiplePhoto = state;
     }
 

@@ -1773,6 +1773,25 @@ public class JobsCDEPopupAndToggleTests : JobsCDETest
         Say("recording_status", Obj(("s", 1)));
         Assert.Equal("stop_recording_button.png", image.sprite.name);
     }
+
+    // K8: a photo panel with only its media counter (both photo buttons are optional) still follows the drone's
+    // interval shooting and photos.
+    [Fact]
+    public void APhotoPanelWithoutItsPhotoButtonsFollowsTheDronesIntervalShooting()
+    {
+        SignInWithDrone();
+        var photo = Held<PhotoButton>("Photo");
+        AddUI<TextMeshProUGUI>("MediaCountText", photo.transform);
+        Wake(photo);
+        Engine.Frame();
+
+        Say("camera_interval", Obj(("s", 1)));
+        Assert.True(GameManager.isTakeMultiplePhoto);
+        Say("shoot_photo");
+        Say("camera_interval", Obj(("s", 0)));
+        Assert.False(GameManager.isTakeMultiplePhoto);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
+    }
 }
 
 /// <summary>E8: the video-focus tool: a click on the video tells the drone where to focus.</summary>
