@@ -95,12 +95,12 @@ public class ZoomControl : MonoBehaviour
 
 	void OnDestroy()
     {
-        // Unsubscribing checks modes 1 and 3 and non-AR only, which is not the same as the
-        // subscribe condition in Start.
+        // Unsubscribes under the same condition as Start subscribes.
         if (GameStateManager.gameMode == "1" ||
-           GameStateManager.gameMode == "3")
+           GameStateManager.gameMode == "3" ||
+           GameStateManager.gameMode == "6")
         {
-			if(!GameManager.isARMode)
+			if(GameManager.playerType == CrewRole.CAMERA_OBSERVER || !GameManager.isARMode)
 			{
                 RalveLixInputManager.StickModeToggled -= OnToggleMovementEvent;
                 RalveLixInputManager.ButtonOnePressed -= OnAction1;

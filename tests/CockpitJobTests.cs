@@ -1483,6 +1483,29 @@ public class JobsCDEZoomTests : JobsCDETest
         float fovH = Mathf.Lerp(GameManager.fieldOfViewX, GameManager.zoomFieldOfViewX, 0.4f);
         Assert.Equal(Camera.HorizontalToVerticalFieldOfView(fovH, 16f / 9f), Find<CameraProjection>("VirtualCamera").GetComponent<Camera>().fieldOfView, 2);
     }
+
+    // E6: in the gimbal mode (game mode 6) the zoom control takes the gamepad; once the cockpit is left for the menu,
+    // the gamepad's select and button one no longer reach it.
+    [Fact]
+    public void AfterTheGimbalCockpitIsLeftTheGamepadNoLongerReachesTheZoom()
+    {
+        Reply("\"pilotType\": \"pilot\"", "\"Mode\": \"Gimbal\",\n    \"pilotType\": \"pilot\"");
+        var zoom = ((GameObject)ConfiguredCockpit(Zoom).Get("camerazoomButton")).GetComponent<ZoomControl>();
+        Engine.Frame();
+        Assert.Equal("6", GameStateManager.gameMode);
+        Assert.True(zoom.zoomParent.activeSelf);
+        var gamepad = Find<RalveLixInputManager>();
+
+        GameStateManager.instace.toTwitchChat();   // as MenuExit's exit does
+        RunUntilScene("MenuPC");
+        Engine.Frame();
+        Assert.True(zoom == null);
+
+        gamepad.input.Drone.Select.Set(1f);
+        gamepad.input.Drone.ButtonOne.Set(1f);
+        Engine.Frame();
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
+    }
 }
 
 /// <summary>E7: the drone camera's torch level.</summary>
