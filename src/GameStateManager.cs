@@ -570,9 +570,9 @@ public class GameStateManager : MonoBehaviour
     {
         Debug.Log("Change State" + tg.ToString());
 
-        // Compares against nextState, not gameState. A second request for a transition already
-        // under way is ignored, including its sound, camera and loading-screen changes.
-        if (tg == nextState) return; // avoid change to same state
+        // A second request for a transition already under way is ignored, including its sound,
+        // camera and loading-screen changes. Once it is done, the same state is loaded again.
+        if (tg == nextState && Loading()) return; // already on the way there
 
         debug.SetActive(GameManager.debugMode);
 

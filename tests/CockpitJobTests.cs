@@ -266,6 +266,28 @@ public class JobsCDEAppFlowTests : JobsCDETest
         Assert.True(cockpit.leftCamera.activeSelf && cockpit.rightCamera.activeSelf);
         Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
     }
+
+    // C1: once the way into the cockpit is done, a restart (a cockpit button wired to restartCockpit) loads the cockpit
+    // again behind the loading screen.
+    [Fact]
+    public void ARestartInTheReachedCockpitLoadsItAgain()
+    {
+        SignInWithDrone();
+        Say("sendNext");
+        RunUntilScene("cockpit");
+        Assert.True(Engine.RunUntil(() => !GameStateManager.instace.Loading()));
+        int loads = Debug.Lines.Count(l => l == "Scene loaded: cockpit");
+        Assert.True(loads > 0);
+        var restart = Button("Restart", new GameObject("Panel").transform, GameStateManager.instace, nameof(GameStateManager.restartCockpit));
+
+        restart.Click();
+        Assert.True(GameStateManager.instace.Loading());
+        Assert.Equal(1f, GameStateManager.instace.loadingGroup.alpha);
+        Assert.True(Engine.RunUntil(() => !GameStateManager.instace.Loading()));
+        Assert.Equal(loads + 1, Debug.Lines.Count(l => l == "Scene loaded: cockpit"));
+        Assert.Equal("cockpit", Scene);
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
+    }
 }
 
 /// <summary>C3: the remote UI configuration, its tiers and the cockpit widgets it lists.</summary>
