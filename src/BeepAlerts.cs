@@ -157,7 +157,7 @@ public class BeepAlerts : MonoBehaviour
     /// <summary>
     /// Same volume and pitch mapping as RenderCloudPointsUltraSensors, but fed from inspector
     /// fields. Note that left reads baseVel.z here, while the network path reads velocity component
-    /// 0.
+    /// 1.
     /// </summary>
     void UpdateBeepBasedAlerts()
     {
@@ -217,7 +217,7 @@ public class BeepAlerts : MonoBehaviour
     /// <summary>
     /// Handles a network sensor frame. It expects sensors.ultrasonic as an array in source index
     /// order, and robotState.Velocity.base as an array whose component 0 is forward (+) / backward
-    /// (-) and component 1 is right (-) / back (+).
+    /// (-) and component 1 is right (-) / left (+).
     /// </summary>
     void RenderCloudPointsUltraSensors(ISFSObject so)
     {
@@ -248,12 +248,12 @@ public class BeepAlerts : MonoBehaviour
             else if (i == 2)
             {
                 //'2' is left
-                moving = SfsHelpers.GetFloat(baseVel, 0) < -baseVelMovingThresh;
+                moving = SfsHelpers.GetFloat(baseVel, 1) > baseVelMovingThresh;
             }
             else
             {
                 //'3' is back
-                moving = SfsHelpers.GetFloat(baseVel, 1) > baseVelMovingThresh;
+                moving = SfsHelpers.GetFloat(baseVel, 0) < -baseVelMovingThresh;
             }
             if (!moving)
             {
