@@ -26,6 +26,8 @@ public class CockpitObjectsController : MonoBehaviour
 
     // map of objs in scene by object id
     Dictionary<string, GameObject> objectMap = new Dictionary<string, GameObject>();
+    // the last obtaining coroutine started for each object id
+    Dictionary<string, Coroutine> obtaining = new Dictionary<string, Coroutine>();
 
     // Start is called before the first frame update
     void Start()
@@ -80,7 +82,7 @@ public class CockpitObjectsController : MonoBehaviour
             }
             else
             {
-                StartCoroutine(ObtainObject(id, arObject));
+                obtaining[id] = StartCoroutine(ObtainObject(id, arObject));
             }
         }
     }
@@ -91,7 +93,12 @@ public class CockpitObjectsController : MonoBehaviour
         string parentId = arObject.GetUtfString("parentId");
 
         Transform parent = this.transform;
-        // "HeadCamera" is a reserved parent id for followCamTrans. Any other parent must already
+        // A parent sent earlier (e.g. in the same update) may still be loading: wait until it ends.
+        if (!string.IsNullOrEmpty(parentId) && obtaining.ContainsKey(parentId))
+        {
+            yield return obtaining[parentId];
+        }
+        // "HeadCamera" is a reserved parent id for followCamTrans. Any other parent must by now
         // be in objectMap, so parents have to be sent before their children.
         if (!string.IsNullOrEmpty(parentId))
         {
