@@ -220,14 +220,17 @@ public class ExtraSettings : MonoBehaviour
     }
 
     /// <summary>
-    /// Sends 0 as the category when the id string is not an integer.
+    /// Sends 0 as the category when the category list is not loaded or the id string is not an integer.
     /// </summary>
     ISFSObject MakeExtraSettingsObject()
     {
         SFSObject sfo = new SFSObject();
 
         int imageCategoryOption = 0;
-        int.TryParse(categoryData["info"][imageCategoryDropdown.Value]["id"].str, out imageCategoryOption);
+        if (categoryData != null && categoryData["info"] != null)
+        {
+            int.TryParse(categoryData["info"][imageCategoryDropdown.Value]["id"].str, out imageCategoryOption);
+        }
 
         sfo.PutInt("cat", imageCategoryOption);
         sfo.PutInt("dh", returnHomeTimeOptions[hoverTimeDropdown.Value]);
