@@ -72,6 +72,8 @@ public class HandRaiseController : MonoBehaviour
 
     private void Start()
     {
+        // Closed until the room's current open state (below) says otherwise.
+        panel.SetActive(false);
         Network.MessageDispatcher.Instance.AddMessageListener("seatpromote", OnSeatPromoted);
         Network.MessageDispatcher.Instance.AddMessageListener("CrewVoice", OnCrewVoice);
         // The room variable keeps every client's panel open state in step with the lead's toggle.
@@ -92,7 +94,6 @@ public class HandRaiseController : MonoBehaviour
 
         leftButton.onClick.AddListener(OnLeftButtonClicked);
         rightButton.onClick.AddListener(OnRightButtonClicked);
-        panel.SetActive(false);
 
         UserPanelButton.OnButtonClicked += OnButtonClicked;
 
