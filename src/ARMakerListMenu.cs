@@ -282,7 +282,7 @@ public class ARMakerListMenu : MonoBehaviour
 			pageSelected = numberofPages;
 		}
 		displayPage();
-		autoFlyButton.SetInteractable(_isOn: false);
+		autoFlyButton?.SetInteractable(_isOn: false);
 	}
 
 	private void SelectMarker(int id, bool isHandMarker)
@@ -308,7 +308,7 @@ public class ARMakerListMenu : MonoBehaviour
 			items[id].SetSelect(isSelect: true);
 		}
 		currentARMarker = id;
-		autoFlyButton.SetInteractable(_isOn: true);
+		autoFlyButton?.SetInteractable(_isOn: true);
 		// The page comes from the sibling position: index 13 with 6 per page gives page 3.
 		int siblingIndex = ((!isHandMarker) ? items[id].transform.GetSiblingIndex() : handMarkerItems[id].transform.GetSiblingIndex());
 		int page = 1 + siblingIndex / itemsPerPage;

@@ -205,13 +205,16 @@ public class JobsFGMarkerTests : JobsFGTest
         return p;
     }
 
-    /// <summary>The marker list beside the map: rows six to a page, paging buttons, the page counter and the auto-fly box.</summary>
-    static ARMakerListMenu MarkerList()
+    /// <summary>The marker list beside the map: rows six to a page, paging buttons, the page counter and (unless left out) the auto-fly box.</summary>
+    static ARMakerListMenu MarkerList(bool autoFly = true)
     {
         var menu = Ui<RectTransform>("MarkerList", Find<Canvas>().transform).gameObject;
         menu.SetActive(false);
-        var fly = Child("FlyButton", Child("AutoFly", menu.transform).transform);
-        fly.AddComponent<Image>(); fly.AddComponent<Button>();
+        if (autoFly)
+        {
+            var fly = Child("FlyButton", Child("AutoFly", menu.transform).transform);
+            fly.AddComponent<Image>(); fly.AddComponent<Button>();
+        }
         var list = menu.AddComponent<ARMakerListMenu>()
             .Set("placeListParent", Ui<RectTransform>("Rows", menu.transform))
             .Set("ARMakerMenuItemLPrefab", RowPrefab("MarkerRow")).Set("ARMakerMenuItemGroundPrefab", RowPrefab("GroundRow"))
@@ -380,6 +383,26 @@ public class JobsFGMarkerTests : JobsFGTest
         Assert.Empty(Rows);
         Assert.False(autoFly.activeSelf);
         Assert.Null(Heard("RemoveMarker"));
+    }
+
+    [Fact]
+    public void AListWithoutTheAutoFlyBoxStillFollowsSelectionsAndRemovals()
+    {
+        SignInIn("Race");
+        Peer();
+        Origin();
+        MarkerList(autoFly: false);
+        for (int id = 1; id <= 7; id++) RemoteMarker(id, "M" + id);
+
+        Say("MarkerSelect", Data(("id", 7), ("isFixed", false)));
+        Assert.Equal("2/2", Page);
+        Assert.True(RowSelected(Rows.Single(r => RowName(r) == "M7")));
+
+        Say("RemoveMarker", Data(("id", 7)));
+        Engine.Frame();
+        Assert.Equal("1/1", Page);
+        Assert.Null(MapItem("7"));
+        Assert.False(ARMarkerManager.Instance.GetGPSMarkers.ContainsKey(7));
     }
 
     [Fact]
