@@ -247,13 +247,14 @@ public class AutoFlight : MonoBehaviour
         {
             Debug.Log("mission data" + uww.downloadHandler.text);
 
-            scanSteps = new JSONObject(uww.downloadHandler.text);
-            // A failed request or a response without success == 1 keeps the old group list,
-            // although scanSteps has already been replaced.
-            bool success = scanSteps["success"].i == 1;
+            JSONObject data = new JSONObject(uww.downloadHandler.text);
+            // A response without success == 1 or without an "info" array keeps the old steps and
+            // group list.
+            bool success = data["success"].i == 1 && data["info"]?.type == JSONObject.Type.ARRAY;
 
             if (success)
             {
+                scanSteps = data;
                 // create menu items for groups
                 scanGroups.Clear();
 

@@ -1904,6 +1904,23 @@ public class JobsFGMissionTests : JobsFGTest
     }
 
     [Fact]
+    public void AFailedStepsReplyKeepsTheLoadedGroupsAndTheRoomsStepStateStillShows()
+    {
+        var groups = ScanMissionWithGroups();
+        Serve("getScanMissionGroupAndStepsInfo", "{\"success\": 0}");
+
+        Say("scanmission", Data(("scanMode", "CIRCLE"), ("mId", 6)));
+        Assert.True(Engine.RunUntil(() => backend.Requests.Any(r => r.Contains("scan_mission_id=6&")), 100));
+        Engine.Frames(10);
+        MissionSteps(1, 0, 1, 1, 1, 302);
+
+        Assert.Equal("STOP", Label(groups.groupItems[0], "buttonText"));
+        var steps = Find<ScanSteps>();
+        Assert.True(steps.gameObject.activeSelf);
+        Assert.Equal(("Approach", "STEP 2/2"), (Label(steps, "headerText"), Label(steps, "scanCountText")));
+    }
+
+    [Fact]
     public void TheRoomsStepStateOpensTheStepPanelAndItsValueFollowsTheServer()
     {
         var groups = ScanMissionWithGroups();
