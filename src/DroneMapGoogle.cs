@@ -511,8 +511,12 @@ public class DroneMapGoogle : MonoBehaviour, IRemoteButton
 
     public void TrackHeadset(float pitch, float yaw, float roll, int userID)
     {
-        // The arrow lies flat on the map, and the 90° yaw offset lines it up with the map's axes.
-        droneArrow.localRotation = Quaternion.Euler(90 , yaw - 90 , 0);
+        // Only the pilot's own drone (the arena id, as in MoveObject) turns the arrow. It lies flat
+        // on the map, and the 90° yaw offset lines it up with the map's axes.
+        if (userID == GameManager.GS_room_Id)
+        {
+            droneArrow.localRotation = Quaternion.Euler(90 , yaw - 90 , 0);
+        }
     }
 
     public void OnTakeOff()

@@ -132,9 +132,13 @@ public class MapControl : MonoBehaviour
 
     public void onTmapPositionChange(float _x, float _y, float _z ,int id)
     {
+        // Only the pilot's own drone (the arena id, as in OnMapPositionUpdate) turns the arrow.
         // Turns a heading into a UI rotation of 90 - heading degrees: heading 0 gives 90, heading
         // 90 gives 0.
-        droneArrow.localRotation = Quaternion.Euler(0, 0, 180 - (_y + 90));
+        if (id == GameManager.GS_room_Id)
+        {
+            droneArrow.localRotation = Quaternion.Euler(0, 0, 180 - (_y + 90));
+        }
     }
 
     public void OnMapPositionUpdate(double _lon, double _lat, double _z ,int pid)

@@ -638,6 +638,27 @@ public class JobsFGMapTests : JobsFGTest
     }
 
     [Fact]
+    public void AnotherDronesHeadingLeavesThePilotsArrowsOnBothMaps()
+    {
+        SignInIn("Race");
+        Peer();
+        var map = Add<MeshRenderer>("DroneMap");
+        map.material = new Material((Shader)null);
+        var dots = Add<ParticleSystem>("MapDots", map.transform).gameObject.AddComponent<MapParticlePool>();
+        var minimap = map.gameObject.AddComponent<DroneMapGoogle>().Set("mapDotPool", dots).Fill();
+        Engine.Frame();
+        var cockpitArrow = (Transform)minimap.Get("droneArrow");
+        var arrow = (RectTransform)Find<MapControl>().Get("droneArrow");
+
+        Say("pt_cur", Data(("p", 90.0), ("t", 0.0), ("r", 0.0)));
+        var pilots = (cockpitArrow.localRotation, arrow.localRotation);
+        Say("pt_cur", Data(("p", 0.0), ("t", 0.0), ("r", 0.0), ("roomId", 2)));
+
+        Assert.Equal(0f, Quaternion.Angle(pilots.Item1, cockpitArrow.localRotation), 3);
+        Assert.Equal(0f, Quaternion.Angle(pilots.Item2, arrow.localRotation), 3);
+    }
+
+    [Fact]
     public void TheMapSizeButtonDoublesTheMapHalvesItsIconsAndTellsTheRoom()
     {
         ServeMissionObjects();
