@@ -392,7 +392,7 @@ public class MapControl : MonoBehaviour
                     gameObject = Instantiate(defenseIconPrefab, objectsRoot, false);
                     // Restores mission progress, so objects already destroyed or collected show
                     // their done sprite after a reload.
-                    if(ms.destroyedARObjectIds.Contains((int)jSONArray[i]["objectID"].n))
+                    if(ms.destroyedARObjectIds.Contains((int)jSONArray[i]["id"].n))
                     {
                         gameObject.GetComponent<Image>().sprite = defenseDestroyedSprite;
                     }
