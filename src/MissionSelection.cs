@@ -354,8 +354,9 @@ public class MissionSelection : MonoBehaviour
 
         var horizontalFOV = 75;
         var verticalFOV = 42;
-        int.TryParse(groundCameraData["hfov"].str, out horizontalFOV);
-        int.TryParse(groundCameraData["vfov"].str, out verticalFOV);
+        // A missing or non-integer value keeps the default.
+        if (int.TryParse(groundCameraData["hfov"]?.str, out int hfov)) horizontalFOV = hfov;
+        if (int.TryParse(groundCameraData["vfov"]?.str, out int vfov)) verticalFOV = vfov;
         GameManager.groundCameraHFOV = horizontalFOV;
         GameManager.groundCameraVFOV = verticalFOV;
         // The highlight moves before GroundCameraChanged fires. currentCameraIndex is updated

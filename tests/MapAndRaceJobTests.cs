@@ -1846,6 +1846,25 @@ public class JobsFGMissionTests : JobsFGTest
         Assert.Equal("Gate", selection.groundCamerasParent.GetComponentInChildren<MissionItem>().missionNameText.text);
     }
 
+    [Fact]
+    public void AGroundCameraWithoutAFieldOfViewKeepsTheDefaultOne()
+    {
+        var config = Path.Combine(data, "uiconf.json");
+        File.WriteAllText(config, File.ReadAllText(config).Replace("\"cockpit\": [", "\"cockpit\": [{\"key\": \"markers\"}, "));
+        Serve("getScanMissionList", "{\"success\": 1, \"info\": {\"CIRCLE\": [{\"missionId\": \"5\", \"mission_name\": \"Tower\", \"markers\": [], " +
+            "\"cameraInfo\": [{\"camerea_name\": \"Gate\", \"publish_url\": \"rtsp://127.0.0.1:8554/gate\", \"hfov\": \"\", \"vfov\": \"40\"}]}], " +
+            "\"PANORAMA\": [], \"WAYPOINT\": [], \"AREA\": []}}");
+        SignIn();
+        Peer();
+        Assert.True(Engine.RunUntil(() => Missions("CIRCLE").Length == 1, 100));
+        Missions("CIRCLE")[0].GetComponent<Button>().Click();
+        Find<Button>("SelectButton").Click();
+
+        Find<MissionSelection>().groundCamerasParent.GetComponentInChildren<MissionItem>().GetComponent<Button>().Click();
+
+        Assert.Equal((75f, 40f), (GameManager.groundCameraHFOV, GameManager.groundCameraVFOV));
+    }
+
     const string Steps = "{\"success\": 1, \"info\": [" +
         "{\"id\": 31, \"scan_step_name\": \"Approach\", \"scan_step_description\": \"Climb and face the tower\", \"scan_step_status\": 0, \"steps\": [" +
         "{\"id\": 301, \"sub_key\": \"ALT\", \"sub_value\": 120, \"sub_description\": \"Climb\", \"sub_isauto\": 1}," +
