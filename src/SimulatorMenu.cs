@@ -199,6 +199,7 @@ public class SimulatorMenu : MonoBehaviour
         if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log("Error");
+            loadingObject.SetActive(false);
 
         }
         else

@@ -1692,6 +1692,24 @@ public class JobsFGMissionTests : JobsFGTest
     }
 
     [Fact]
+    public void AFailedLocationRequestTakesTheLoadingOverlayAwayAgain()
+    {
+        File.Delete(Path.Combine(data, "start_simulator.json"));   // the backend answers 404
+        Launch();
+        ToMenu();
+        var sim = Find<SimulatorMenu>();
+        for (int i = 0; i < 7; i++) { Find<Button>("Cheat").Click(); Engine.Frame(); }
+        Find<Button>("Simulator").Click();
+        Assert.True(sim.loadingObject.activeSelf);
+
+        Assert.True(Engine.RunUntil(() => backend.Requests.Any(r => r.Contains("action=start_simulator")), 100));
+        Engine.Frames(10);
+
+        Assert.False(sim.loadingObject.activeSelf);
+        Assert.Equal(0, sim.locationMenuTrans.childCount);
+    }
+
+    [Fact]
     public void TheSimulatorLoadsItsEnvironmentAndTakeOffIsAnnouncedToTheRoom()
     {
         StartSimulatorSession("Harbour_environment.prefab");
