@@ -140,8 +140,10 @@ public class PresetSettings : MonoBehaviour
         if (!GameManager.isObserver)
         {
             tabControl.tabChanged += DilogIsOpen;
+        }
+        else
+        {
             SmartfoxManager.onWindowUpdate += ReceiveState;
-
         }
         
         presetsObject.SetActive(false);
@@ -165,7 +167,7 @@ public class PresetSettings : MonoBehaviour
         {
             SettingsButton.SettingsModeChange -= OpenPresetsPopup;
         }   
-        if (!GameManager.isObserver)
+        if (GameManager.isObserver)
         {
             SmartfoxManager.onWindowUpdate -= ReceiveState;
         }
