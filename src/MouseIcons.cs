@@ -35,6 +35,13 @@ public class MouseIcons : MonoBehaviour
         VRDraggable.DraggingChanged += ActivatePointerPanel;
     }
 
+    private void OnDestroy()
+    {
+        SmartfoxManager.instance.onMouse -= SpawnUIMouseIcon;
+        SmartfoxManager.instance.onCrosshair2d -= UpdateCrosshair;
+        VRDraggable.DraggingChanged -= ActivatePointerPanel;
+    }
+
     /// <summary>
     /// While dragging, the controller's left pointer is made fully transparent. Otherwise it is
     /// opaque white. The other role keeps the green right pointer either way.
