@@ -1517,8 +1517,17 @@ public class JobsCDEZoomTests : JobsCDETest
         Assert.Equal("6", GameStateManager.gameMode);
         Assert.True(zoom.zoomParent.activeSelf);
         var gamepad = Find<RalveLixInputManager>();
+        var exit = Held<MenuExit>("MenuExit");
+        exit.exitObject = Child("ExitMenu", exit.transform);
+        var leave = Button("Exit", exit.exitObject.transform, exit, nameof(MenuExit.OnExitClick));
+        Wake(exit);
+        Engine.Frame();
 
-        GameStateManager.instace.toTwitchChat();   // as MenuExit's exit does
+        Input.Press(KeyCode.Escape);
+        Engine.Frame();
+        Input.Release(KeyCode.Escape);
+        Engine.Frames(2);
+        leave.Click();
         RunUntilScene("MenuPC");
         Engine.Frame();
         Assert.True(zoom == null);
