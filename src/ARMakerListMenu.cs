@@ -150,7 +150,10 @@ public class ARMakerListMenu : MonoBehaviour
 		{
 			isFlying = false;
 		}
-		autoFlyButton.IsOn = isFlying;
+		if (autoFlyButton != null)
+		{
+			autoFlyButton.IsOn = isFlying;
+		}
 	}
 
 	public void NextPage()

@@ -403,6 +403,8 @@ public class JobsFGMarkerTests : JobsFGTest
         Assert.Equal("1/1", Page);
         Assert.Null(MapItem("7"));
         Assert.False(ARMarkerManager.Instance.GetGPSMarkers.ContainsKey(7));
+        Say("dest_start", Data());
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
     }
 
     [Fact]
