@@ -1843,14 +1843,15 @@ public class JobsFGMissionTests : JobsFGTest
         Assert.Equal("Tower", MissionSelection.missionData["mission_name"].str);
     }
 
-    [Fact]
-    public void WithTheConfigsMarkersTheChosenScanMissionsMarkersAndGroundCamerasShow()
+    /// <summary>With the configuration's markers, signs in and chooses the backend's one scan mission, "Tower", with the given
+    /// markers and a ground camera "Gate" of the given horizontal field of view.</summary>
+    void ChooseTowerWithGate(string markers, string hfov)
     {
         var config = Path.Combine(data, "uiconf.json");
         File.WriteAllText(config, File.ReadAllText(config).Replace("\"cockpit\": [", "\"cockpit\": [{\"key\": \"markers\"}, "));
         Serve("getScanMissionList", "{\"success\": 1, \"info\": {\"CIRCLE\": [{\"missionId\": \"5\", \"mission_name\": \"Tower\", " +
-            "\"markers\": [{\"latitude\": \"0.006\", \"longitude\": \"0.005\", \"short_name\": \"T1\"}, {\"latitude\": \"0.007\", \"longitude\": \"0.005\", \"short_name\": \"T2\"}], " +
-            "\"cameraInfo\": [{\"camerea_name\": \"Gate\", \"publish_url\": \"rtsp://127.0.0.1:8554/gate\", \"hfov\": \"60\", \"vfov\": \"40\"}]}], " +
+            "\"markers\": [" + markers + "], " +
+            "\"cameraInfo\": [{\"camerea_name\": \"Gate\", \"publish_url\": \"rtsp://127.0.0.1:8554/gate\", \"hfov\": \"" + hfov + "\", \"vfov\": \"40\"}]}], " +
             "\"PANORAMA\": [], \"WAYPOINT\": [], \"AREA\": []}}");
         SignIn();
         Peer();
@@ -1858,6 +1859,12 @@ public class JobsFGMissionTests : JobsFGTest
 
         Missions("CIRCLE")[0].GetComponent<Button>().Click();
         Find<Button>("SelectButton").Click();
+    }
+
+    [Fact]
+    public void WithTheConfigsMarkersTheChosenScanMissionsMarkersAndGroundCamerasShow()
+    {
+        ChooseTowerWithGate("{\"latitude\": \"0.006\", \"longitude\": \"0.005\", \"short_name\": \"T1\"}, {\"latitude\": \"0.007\", \"longitude\": \"0.005\", \"short_name\": \"T2\"}", "60");
         Engine.Seconds(0.6f);
 
         Assert.Equal(new[] { "T1", "T2" }, heard.Where(h => h.name == "AddMarker").Select(h => h.data.GetUtfString("name")));
@@ -1869,16 +1876,7 @@ public class JobsFGMissionTests : JobsFGTest
     [Fact]
     public void AGroundCameraWithoutAFieldOfViewKeepsTheDefaultOne()
     {
-        var config = Path.Combine(data, "uiconf.json");
-        File.WriteAllText(config, File.ReadAllText(config).Replace("\"cockpit\": [", "\"cockpit\": [{\"key\": \"markers\"}, "));
-        Serve("getScanMissionList", "{\"success\": 1, \"info\": {\"CIRCLE\": [{\"missionId\": \"5\", \"mission_name\": \"Tower\", \"markers\": [], " +
-            "\"cameraInfo\": [{\"camerea_name\": \"Gate\", \"publish_url\": \"rtsp://127.0.0.1:8554/gate\", \"hfov\": \"\", \"vfov\": \"40\"}]}], " +
-            "\"PANORAMA\": [], \"WAYPOINT\": [], \"AREA\": []}}");
-        SignIn();
-        Peer();
-        Assert.True(Engine.RunUntil(() => Missions("CIRCLE").Length == 1, 100));
-        Missions("CIRCLE")[0].GetComponent<Button>().Click();
-        Find<Button>("SelectButton").Click();
+        ChooseTowerWithGate("", "");
 
         Find<MissionSelection>().groundCamerasParent.GetComponentInChildren<MissionItem>().GetComponent<Button>().Click();
 
