@@ -147,8 +147,7 @@ public class SenseGloveManager : MonoBehaviour {
             {
                 fingerData[i] = flexFingers[i + 1];
             }
-            // The left entry sends the raw flexion array, not the packed eight values.
-            data.PutFloatArray("fingersLeft", flexFingers);
+            data.PutFloatArray("fingersLeft", fingerData);
         }
 
         if (rightSenseGlove != null)

@@ -129,9 +129,9 @@ namespace BansheeGz.BGSpline.Components {
 					mathDataSplitter.Init(math);
 					break;
 			}
-			// Negative values mean "not set". A new SplitOptions has both at 0, so modes other
-			// than UseMathData must set them negative or this throws.
-			if (arg.MinDistance >= 0 || arg.MaxDistance >= 0){
+			// Only positive values set a distance, as in the splitter's setters; a new SplitOptions
+			// has both at 0, which suits every mode.
+			if (arg.MinDistance > 0 || arg.MaxDistance > 0){
 				if (mode!=BGCcSplitterPolyline.SplitMode.UseMathData){throw new Exception("DistanceMin and DistanceMax supported by SplitModeEnum.UseMathData mode only");}
 			}
 			splitterRef.MinDistance = arg.MinDistance;
