@@ -609,7 +609,8 @@ public class GameStateManager : MonoBehaviour
         AvatarManager.Instance.SetVisible(false);
 
         // The map is fetched on the first transition only. isMapLoaded is set at the end of a
-        // successful load, so every transition before that starts another fetch.
+        // successful load, so every transition before that starts another fetch, and a failed
+        // fetch is made again while the transition waits.
         if (!isMapLoaded)
             StartCoroutine(_Load_MapInfo());
 
@@ -871,8 +872,8 @@ public class GameStateManager : MonoBehaviour
             UnityEngine.Debug.Log("loading Map result  " + newMap["success"].n.ToString());
 
             // Every later step, including the mset command and isMapLoaded, depends on success
-            // being 1. On any other value or an HTTP error, nothing is stored and the next
-            // transition fetches again.
+            // being 1. On any other value or an HTTP error, nothing is stored and the map is
+            // fetched again while a transition waits for it, or at the next transition.
             if ((int)newMap["success"].n == 1)
             {
                 MissionData missionData = new MissionData();
@@ -1018,6 +1019,13 @@ public class GameStateManager : MonoBehaviour
         else
         {
             UnityEngine.Debug.Log("loading Map failed");
+        }
+        // A failed or unsuccessful fetch is made again a second later while a transition still
+        // waits for the map.
+        if (!isMapLoaded && Loading())
+        {
+            yield return new WaitForSeconds(1f);
+            StartCoroutine(_Load_MapInfo());
         }
     }
 

@@ -199,8 +199,9 @@ public class JobsCDEAppFlowTests : JobsCDETest
         Assert.Equal(RoomView.MissionRoom, GameStateManager.instace.gameState);
     }
 
+    // The map is asked for again while the loading screen waits, so the room opens once the backend gives it.
     [Fact]
-    public void AMapTheBackendDoesNotGiveKeepsTheLoadingScreenUp()
+    public void AMapTheBackendDoesNotGiveKeepsTheLoadingScreenUpUntilItGivesIt()
     {
         EditData("getmaps.json", "\"success\": 1", "\"success\": 0");
         ReachCodeEntry();
@@ -212,6 +213,9 @@ public class JobsCDEAppFlowTests : JobsCDETest
         Assert.True(GameStateManager.instace.Loading());
         Assert.Equal(1f, GameStateManager.instace.loadingGroup.alpha);
         Assert.False(GameStateManager.isMapLoaded);
+
+        EditData("getmaps.json", "\"success\": 0", "\"success\": 1");
+        RunUntilScene("mission2d");
     }
 
     [Fact]
