@@ -263,8 +263,8 @@ public class ScanSettings : MonoBehaviour
             // selection while panoramaMode still takes the new string.
             if (prevPanoValue != modeIndex)
             {
-                panoDropdown.value = modeIndex;
                 prevPanoValue = modeIndex;
+                panoDropdown.value = modeIndex;
             }
         }
 
