@@ -833,5 +833,6 @@ public class PresetSettings : MonoBehaviour
         presetsObject.SetActive(false);
         ResetSelectPreset();
         SynchronizeState();
+        dim();
     }
 }
