@@ -643,9 +643,10 @@ public class PresetSettings : MonoBehaviour
     }
 
     /// <summary>
-    /// Ends the modal state after ScanSettings on this object has closed its own popup: with
-    /// controller navigation the main canvas takes input again and focus returns to the settings
-    /// button, as at the end of ClosePresetPopup. The presets panel itself is left as it is.
+    /// Ends the modal state after ScanSettings on this object has closed its own popup, or after
+    /// the presets were closed anyway: with controller navigation the main canvas takes input
+    /// again and focus returns to the settings button, as at the end of ClosePresetPopup. The
+    /// presets panel itself is left as it is.
     /// </summary>
     public void dim()
     {
