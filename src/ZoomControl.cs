@@ -129,9 +129,9 @@ public class ZoomControl : MonoBehaviour
 
     public void OnSliderValueChange(float val)
     {
-        // Truncated to a whole percent, so 42.7 becomes 42.
-        zoomValue = (int)val;
-        zoomText.text = zoomValue.ToString() + "%";
+        // Shown and sent as a whole percent, so 42.7 shows as 42; the fraction is kept for the next step.
+        zoomValue = val;
+        zoomText.text = ((int)zoomValue).ToString() + "%";
         if (iSDragHold == 1)
         {
             SendCameraFOV();

@@ -1510,6 +1510,23 @@ public class JobsCDEZoomTests : JobsCDETest
         Assert.Equal(Camera.HorizontalToVerticalFieldOfView(fovH, 16f / 9f), Find<CameraProjection>("VirtualCamera").GetComponent<Camera>().fieldOfView, 2);
     }
 
+    // E6: a mouse wheel notch up adds half a percent, so two notches zoom in by one.
+    [Fact]
+    public void TwoWheelNotchesUpZoomInByOnePercent()
+    {
+        var zoom = ((GameObject)ConfiguredCockpit(Zoom).Get("camerazoomButton")).GetComponent<ZoomControl>();
+        for (int notch = 0; notch < 2; notch++)
+        {
+            Input.SetAxis("Mouse ScrollWheel", 0.1f);
+            Engine.Frame();
+            Input.SetAxis("Mouse ScrollWheel", 0f);
+            Engine.Frame();
+        }
+
+        Assert.Equal(1, Heard("zoom").GetInt("val"));
+        Assert.Equal("1%", zoom.zoomText.text);
+    }
+
     // E6: in the gimbal mode (game mode 6) the zoom control takes the gamepad; once the cockpit is left for the menu,
     // the gamepad's select and button one no longer reach it.
     [Fact]
