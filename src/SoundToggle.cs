@@ -51,8 +51,8 @@ public class SoundToggle : Button3D
     #region OTHER_FUNCTIONS
 
     /// <summary>
-    /// Any nonzero value means on; only the objects are switched, so GameManager.soundEnabled and the
-    /// material are not updated here.
+    /// Any nonzero value means on; the look is refreshed, so GameManager.soundEnabled, the objects and
+    /// the material follow.
     /// </summary>
     public override void SetOption(int value)
     {
@@ -62,8 +62,7 @@ public class SoundToggle : Button3D
         else
             isOn = true;
 
-        onObject.SetActive(isOn);
-        offObject.SetActive(!isOn);
+        UpdateLook();
     }
 
     public override void SendButtonClick()

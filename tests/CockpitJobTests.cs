@@ -164,16 +164,19 @@ public abstract class JobsCDETest : SignedInTest
     protected const string Zoom = "{ \"key\": \"buttons\", \"elements\": [ { \"key\": \"camerazoom\" } ] }";
 
     /// <summary>The cockpit's sound toggle, on: its look sets the sound setting that every effect checks.</summary>
-    protected static void SoundOn()
+    protected static void SoundOn() => AddSoundToggle(true);
+
+    /// <summary>The cockpit's sound toggle, on or off as the scene holds it.</summary>
+    protected static SoundToggle AddSoundToggle(bool on)
     {
         var toggle = Held<SoundToggle>("SoundToggle");
-        toggle.isOn = true;
+        toggle.isOn = on;
         toggle.onObject = Child("On", toggle.transform);
         toggle.onObject.AddComponent<MeshRenderer>();
         toggle.offObject = Child("Off", toggle.transform);
         toggle.offObject.AddComponent<MeshRenderer>();
         toggle.gameObject.AddComponent<AudioSource>();
-        Wake(toggle);
+        return Wake(toggle);
     }
 
     protected static void Click(GameObject target) =>
@@ -929,6 +932,22 @@ public class JobsCDESoundTests : JobsCDETest
         Engine.Seconds(0.1f);
         Say("pt_vset", Obj(("tilt", -10), ("pan", 0)));
         Assert.Equal("tiltDownClip", SoundManager.instance.efxSource.clip.name);
+    }
+
+    // D8: the other seat's press on the sound toggle (its button message) switches this seat's sound on, so cues play.
+    [Fact]
+    public void TheOtherSeatsPressOnTheSoundToggleTurnsTheSoundOn()
+    {
+        SignInWithDrone();
+        var toggle = AddSoundToggle(false);
+        Wake(Wire(Held<VoiceCommandsManager>("VoiceCommands")));
+        Engine.Frame();
+
+        Say("button", Obj(("id", toggle.buttonID), ("op", 1)));
+        Engine.Seconds(0.5f);
+        Assert.True(toggle.onObject.activeSelf);
+        Say("pt_vset", Obj(("tilt", 10), ("pan", 0)));
+        Assert.Equal("tiltUpClip", SoundManager.instance.efxSource.clip?.name);
     }
 }
 
