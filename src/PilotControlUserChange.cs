@@ -46,10 +46,10 @@ public class PilotControlUserChange : MonoBehaviour, ISelectHandler, IDeselectHa
 		if (GameManager.iAmLeft && SmartfoxManager.instance.isTakeOff)
 		{
 			SoundManager.instance.PlayButtonClick();
-			// The shared GameManager flag and the local isOn are flipped separately, so a server user
-			// change can make them disagree until the next OnUserChange.
+			// isOn follows the flipped shared GameManager flag, so the sprite shows the control state
+			// sent even after a server user change.
 			GameManager.shareAllCommands = !GameManager.shareAllCommands;
-			isOn = !isOn;
+			isOn = GameManager.shareAllCommands;
 			SmartfoxManager.instance.SetPilotStatus(GameManager.shareAllCommands);
 			ChangeSprite();
 		}

@@ -1434,10 +1434,10 @@ public class JobsCDECockpitStickTests : JobsCDEPilotTest
 }
 
 /// <summary>E4: handing control to the other pilot seat.</summary>
-public class JobsCDEControlHandoverTests : JobsCDETest
+public class JobsCDEControlHandoverTests : JobsCDEPilotTest
 {
-    [Fact]
-    public void AfterTakeOffThePilotHandsControlToTheOtherSeatAndTheDiskIconFollows()
+    /// <summary>Signs in as the left-seat pilot with the handover toggle (a button wired to its OnClicked).</summary>
+    Button SignInWithHandover()
     {
         SignInWithDrone();
         SetRoomVar("left_seat_pilot_type", "pilot");
@@ -1446,6 +1446,13 @@ public class JobsCDEControlHandoverTests : JobsCDETest
         var button = handover.gameObject.AddComponent<Button>();
         button.onClick.AddPersistentListener(handover, nameof(PilotControlUserChange.OnClicked));
         Wake(Wire(handover));
+        return button;
+    }
+
+    [Fact]
+    public void AfterTakeOffThePilotHandsControlToTheOtherSeatAndTheDiskIconFollows()
+    {
+        var button = SignInWithHandover();
         var disk = Held<DroneDiskControl>("DiskControl");
         disk.Set("joyStickControlImage", AddUI<Image>("Control", disk.transform)).Set("joyStickImage", AddUI<Image>("Stick", disk.transform));
         Wake(Wire(disk));
@@ -1460,12 +1467,32 @@ public class JobsCDEControlHandoverTests : JobsCDETest
         Assert.Equal(1, varsHeard.Last(v => v.name == "control").room.GetVariable("control").GetIntValue());
         Assert.False(GameManager.shareAllCommands);
         Assert.Equal("rightSprite", ((Image)disk.Get("joyStickImage")).sprite.name);
-        Assert.Equal("imageOff", handover.GetComponent<Image>().sprite.name);
+        Assert.Equal("imageOff", button.GetComponent<Image>().sprite.name);
 
         SetRoomVar("control", 0);
         Assert.True(GameManager.shareAllCommands);
         Assert.Equal("leftSprite", ((Image)disk.Get("joyStickImage")).sprite.name);
-        Assert.Equal("imageOn", handover.GetComponent<Image>().sprite.name);
+        Assert.Equal("imageOn", button.GetComponent<Image>().sprite.name);
+    }
+
+    // E4: after the server turns the controls off (which takes the control from this seat), the pilot's click takes
+    // control back, and the toggle shows it at once.
+    [Fact]
+    public void AClickAfterTheServerTurnedTheControlsOffShowsTheControlTakenBack()
+    {
+        var button = SignInWithHandover();
+        AddPilotPanel();
+        Say("takeoffstatus", Obj(("s", 1), ("t", 1)));
+        Say("cmdstatus", Obj(("s", 0)));
+        Assert.False(GameManager.shareAllCommands);
+        int sent = varsHeard.Count(v => v.name == "control");
+
+        button.Click();
+        Assert.Equal("imageOn", button.GetComponent<Image>().sprite.name);
+        Engine.Frames(2);
+        Assert.Equal(sent + 1, varsHeard.Count(v => v.name == "control"));
+        Assert.Equal(0, varsHeard.Last(v => v.name == "control").room.GetVariable("control").GetIntValue());
+        Assert.Equal("imageOn", button.GetComponent<Image>().sprite.name);
     }
 }
 
