@@ -38,9 +38,13 @@ public class CockpitLoader : MonoBehaviour
     {
         instance = this;
         isVideoLoaded = false;
-        // The handler is never removed in this class, so the static event keeps this loader alive
-        // after it is destroyed.
+        // OnDestroy removes the handler, so the static event never reaches a destroyed loader.
         CockpitChangeButton.CockpitModeChange += OnCockpitChange;
+    }
+
+    private void OnDestroy()
+    {
+        CockpitChangeButton.CockpitModeChange -= OnCockpitChange;
     }
 
     void OnCockpitChange(bool isActive)
