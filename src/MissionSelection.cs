@@ -310,6 +310,7 @@ public class MissionSelection : MonoBehaviour
         if (scanModeIndex == selectedOldScanModeDataIndex) { return; }
         selectedOldScanModeDataIndex = scanModeIndex;
         // Markers of the previous mission are removed before the new ones are requested.
+        if (markersLoading != null) StopCoroutine(markersLoading);
         foreach (int id in loadedMarkers)
         {
             ARMarkerManager.Instance.RemoveMarker(id);
@@ -317,7 +318,7 @@ public class MissionSelection : MonoBehaviour
         loadedMarkers.Clear();
         if (missionESObj["info"][scanMode][scanModeIndex]["markers"].Count > 0)
         {
-            StartCoroutine(LoadMarkers(scanMode, scanModeIndex));
+            markersLoading = StartCoroutine(LoadMarkers(scanMode, scanModeIndex));
         }
     }
 
@@ -409,6 +410,7 @@ public class MissionSelection : MonoBehaviour
     }
 
     int currentCameraIndex = 0;
+    Coroutine markersLoading;
     /// <summary>
     /// Static, so marker ids and the last shown index outlive this instance. A later instance
     /// removes markers added by an earlier one.

@@ -1843,34 +1843,63 @@ public class JobsFGMissionTests : JobsFGTest
         Assert.Equal("Tower", MissionSelection.missionData["mission_name"].str);
     }
 
-    /// <summary>With the configuration's markers, signs in and chooses the backend's one scan mission, "Tower", with the given
-    /// markers and a ground camera "Gate" of the given horizontal field of view.</summary>
-    void ChooseTowerWithGate(string markers, string hfov)
+    /// <summary>With the configuration's markers, signs in with the backend's scan missions: the given CIRCLE and PANORAMA ones.</summary>
+    void SignInWithMarkedMissions(string circle, string panorama = "")
     {
         var config = Path.Combine(data, "uiconf.json");
         File.WriteAllText(config, File.ReadAllText(config).Replace("\"cockpit\": [", "\"cockpit\": [{\"key\": \"markers\"}, "));
-        Serve("getScanMissionList", "{\"success\": 1, \"info\": {\"CIRCLE\": [{\"missionId\": \"5\", \"mission_name\": \"Tower\", " +
-            "\"markers\": [" + markers + "], " +
-            "\"cameraInfo\": [{\"camerea_name\": \"Gate\", \"publish_url\": \"rtsp://127.0.0.1:8554/gate\", \"hfov\": \"" + hfov + "\", \"vfov\": \"40\"}]}], " +
-            "\"PANORAMA\": [], \"WAYPOINT\": [], \"AREA\": []}}");
+        Serve("getScanMissionList", "{\"success\": 1, \"info\": {\"CIRCLE\": [" + circle + "], \"PANORAMA\": [" + panorama + "], \"WAYPOINT\": [], \"AREA\": []}}");
         SignIn();
         Peer();
-        Assert.True(Engine.RunUntil(() => Missions("CIRCLE").Length == 1, 100));
+        Assert.True(Engine.RunUntil(() => Missions("CIRCLE").Length > 0, 100));
+    }
 
-        Missions("CIRCLE")[0].GetComponent<Button>().Click();
+    static string Mission(int id, string name, string markers, string cameras = "") =>
+        "{\"missionId\": \"" + id + "\", \"mission_name\": \"" + name + "\", \"markers\": [" + markers + "], \"cameraInfo\": [" + cameras + "]}";
+
+    static string Markers(params string[] names) =>
+        string.Join(", ", names.Select(n => "{\"latitude\": \"0.006\", \"longitude\": \"0.005\", \"short_name\": \"" + n + "\"}"));
+
+    /// <summary>Chooses a mission as the user does: its scan mode's tab, its item and the Select button.</summary>
+    static void Choose(string mode, int index)
+    {
+        ExecuteEvents.Execute(Find<MissionSelection>().tabControlScanMode.transform.Find(mode).gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+        Missions(mode)[index].GetComponent<Button>().Click();
         Find<Button>("SelectButton").Click();
+    }
+
+    /// <summary>The names of the markers the program added, as the room heard them.</summary>
+    IEnumerable<string> MarkersAdded => heard.Where(h => h.name == "AddMarker").Select(h => h.data.GetUtfString("name"));
+
+    /// <summary>Chooses the backend's one scan mission, "Tower", with the given markers and a ground camera "Gate" of the
+    /// given horizontal field of view.</summary>
+    void ChooseTowerWithGate(string markers, string hfov)
+    {
+        SignInWithMarkedMissions(Mission(5, "Tower", markers, "{\"camerea_name\": \"Gate\", \"publish_url\": \"rtsp://127.0.0.1:8554/gate\", \"hfov\": \"" + hfov + "\", \"vfov\": \"40\"}"));
+        Choose("CIRCLE", 0);
     }
 
     [Fact]
     public void WithTheConfigsMarkersTheChosenScanMissionsMarkersAndGroundCamerasShow()
     {
-        ChooseTowerWithGate("{\"latitude\": \"0.006\", \"longitude\": \"0.005\", \"short_name\": \"T1\"}, {\"latitude\": \"0.007\", \"longitude\": \"0.005\", \"short_name\": \"T2\"}", "60");
+        ChooseTowerWithGate(Markers("T1", "T2"), "60");
         Engine.Seconds(0.6f);
 
-        Assert.Equal(new[] { "T1", "T2" }, heard.Where(h => h.name == "AddMarker").Select(h => h.data.GetUtfString("name")));
+        Assert.Equal(new[] { "T1", "T2" }, MarkersAdded);
         var selection = Find<MissionSelection>();
         Assert.True(selection.groundCameraTab.activeSelf);
         Assert.Equal("Gate", selection.groundCamerasParent.GetComponentInChildren<MissionItem>().missionNameText.text);
+    }
+
+    [Fact]
+    public void AMissionChosenWhileTheLastOnesMarkersLoadShowsOnlyItsOwn()
+    {
+        SignInWithMarkedMissions(Mission(5, "Tower", Markers("T1", "T2", "T3")) + ", " + Mission(6, "Mast", Markers("M1")));
+        Choose("CIRCLE", 0);
+        Choose("CIRCLE", 1);
+        Engine.Seconds(1.6f);
+
+        Assert.Equal(new[] { "T1", "M1" }, MarkersAdded);
     }
 
     [Fact]
