@@ -305,10 +305,10 @@ public class MissionSelection : MonoBehaviour
     {
 
         if (!GameManager.showMissionMarkers) { return; }
-        // Redraws only when the index differs from the last one shown. The scan mode is not part
-        // of this check.
-        if (scanModeIndex == selectedOldScanModeDataIndex) { return; }
+        // Redraws only when the scan mode or the index differs from the last one shown.
+        if (scanModeIndex == selectedOldScanModeDataIndex && scanMode == selectedOldScanMode) { return; }
         selectedOldScanModeDataIndex = scanModeIndex;
+        selectedOldScanMode = scanMode;
         // Markers of the previous mission are removed before the new ones are requested.
         if (markersLoading != null) StopCoroutine(markersLoading);
         foreach (int id in loadedMarkers)
@@ -417,5 +417,6 @@ public class MissionSelection : MonoBehaviour
     /// </summary>
     static List<int> loadedMarkers = new List<int>();
     static int selectedOldScanModeDataIndex = -1;
+    static string selectedOldScanMode;
 
 }

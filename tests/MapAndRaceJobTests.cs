@@ -1903,6 +1903,17 @@ public class JobsFGMissionTests : JobsFGTest
     }
 
     [Fact]
+    public void AMissionAtTheSameIndexInAnotherScanModeShowsItsOwnMarkers()
+    {
+        SignInWithMarkedMissions(Mission(5, "Tower", Markers("T1")), Mission(8, "Bay", Markers("B1")));
+        Choose("CIRCLE", 0);
+        Choose("PANORAMA", 0);
+        Engine.Seconds(0.1f);
+
+        Assert.Equal(new[] { "T1", "B1" }, MarkersAdded);
+    }
+
+    [Fact]
     public void AGroundCameraWithoutAFieldOfViewKeepsTheDefaultOne()
     {
         ChooseTowerWithGate("", "");
