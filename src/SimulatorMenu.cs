@@ -51,8 +51,8 @@ public class SimulatorMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Buttons are reused across visits: lists only grow, and stale entries beyond the new count
-    /// stay visible with old text.
+    /// Buttons are reused across visits: lists only grow, and entries beyond the new count are
+    /// hidden.
     /// </summary>
     List<LocationButton> lbList = new List<LocationButton>(3);
     List<CourseButton> cbList = new List<CourseButton>(3);
@@ -131,6 +131,7 @@ public class SimulatorMenu : MonoBehaviour
                     tempcb.courseNameText.text = locationData["courses"][i]["courseName"].str;
 
                 }
+                for (int i = 0; i < cbList.Count; i++) cbList[i].gameObject.SetActive(i < locationData["courses"].Count);
 
                 locationMenuTrans.gameObject.SetActive(false);
                 courseMenuTrans.gameObject.SetActive(true);
@@ -153,6 +154,7 @@ public class SimulatorMenu : MonoBehaviour
 
 
                 }
+                for (int i = 0; i < mbList.Count; i++) mbList[i].gameObject.SetActive(i < courseData["missions"].Count);
 
                 missionMenuTrans.gameObject.SetActive(true);
                 courseMenuTrans.gameObject.SetActive(false);

@@ -1654,24 +1654,36 @@ public class JobsFGTourTests : JobsFGTest
 /// <summary>P. Simulator and missions: the simulator menu, the briefing, scan missions and their auto-flight steps.</summary>
 public class JobsFGMissionTests : JobsFGTest
 {
-    /// <summary>Picks the one location (with the given environment), its course and the second mission in the simulator menu, and runs on to the mission room.</summary>
-    void StartSimulatorSession(string locationResource)
+    static string Location(string name, string courses, string resource = "") => "{\"locationName\": \"" + name + "\", \"locationCity\": \"Kiel\", " +
+        "\"locationState\": \"SH\", \"locationResource\": \"" + resource + "\", \"courses\": [" + courses + "]}";
+
+    /// <summary>A course of the backend's simulator locations, its missions numbered from 9 in room 4.</summary>
+    static string Course(string name, params string[] missions) => "{\"courseName\": \"" + name + "\", \"missions\": [" +
+        string.Join(", ", missions.Select((m, i) => "{\"missionName\": \"" + m + "\", \"missionId\": " + (9 + i) + ", \"roomDBId\": 4}")) + "]}";
+
+    /// <summary>Opens the simulator menu (seven clicks on the hidden cheat, then Simulator) on the backend's locations.</summary>
+    SimulatorMenu SimulatorMenuOf(string locations)
     {
-        Serve("start_simulator", "{\"status\": 1, \"info\": [{\"locationName\": \"Harbour\", \"locationCity\": \"Kiel\", \"locationState\": \"SH\", " +
-            "\"locationResource\": \"" + locationResource + "\", \"courses\": [{\"courseName\": \"Loop\", \"missions\": [" +
-            "{\"missionName\": \"Rings\", \"missionId\": 9, \"roomDBId\": 4}, {\"missionName\": \"Gates\", \"missionId\": 10, \"roomDBId\": 4}]}]}]}");
-        var reply = File.ReadAllText(Path.Combine(data, "checkpasscodewithpassword.json")).Replace("\"passcode\": \"123456\",", "\"passcode\": \"123456\",\n    \"rid\": \"77\",");
-        Serve("simulator_code", reply);
+        Serve("start_simulator", "{\"status\": 1, \"info\": [" + locations + "]}");
         Launch();
         ToMenu();
         var sim = Find<SimulatorMenu>();
-        var next = Find<Button>("SimulatorNext");
         Assert.False(Find<GameObject>("Simulator").activeSelf);
         for (int i = 0; i < 7; i++) { Find<Button>("Cheat").Click(); Engine.Frame(); }
         Assert.True(Find<GameObject>("CheatDot").activeSelf);
         Find<Button>("Simulator").Click();
+        Assert.True(Engine.RunUntil(() => sim.locationMenuTrans.childCount > 0, 100));
+        return sim;
+    }
 
-        Assert.True(Engine.RunUntil(() => sim.locationMenuTrans.childCount == 1, 100));
+    /// <summary>Picks the one location (with the given environment), its course and the second mission in the simulator menu, and runs on to the mission room.</summary>
+    void StartSimulatorSession(string locationResource)
+    {
+        var reply = File.ReadAllText(Path.Combine(data, "checkpasscodewithpassword.json")).Replace("\"passcode\": \"123456\",", "\"passcode\": \"123456\",\n    \"rid\": \"77\",");
+        Serve("simulator_code", reply);
+        var sim = SimulatorMenuOf(Location("Harbour", Course("Loop", "Rings", "Gates"), locationResource));
+        var next = Find<Button>("SimulatorNext");
+        Assert.Equal(1, sim.locationMenuTrans.childCount);
         var location = sim.locationMenuTrans.GetComponentInChildren<LocationButton>();
         Assert.Equal(("Harbour", "Kiel , SH"), (location.locationText.text, location.cityandStateText.text));
         next.Click();
@@ -1691,6 +1703,27 @@ public class JobsFGMissionTests : JobsFGTest
         Assert.Equal(3, GameManager.userType);
         Assert.Equal("77", SimulatorMenu.leftCodeRID);
         Assert.True(Engine.RunUntil(() => SmartfoxManager.instance.myRoom != null));
+    }
+
+    [Fact]
+    public void AfterALongerListAShorterOneOfCoursesOrMissionsShowsOnlyItsOwnButtons()
+    {
+        var sim = SimulatorMenuOf(Location("Harbour", Course("Loop", "Rings", "Gates") + ", " + Course("Bay", "Buoys")) + ", " + Location("Lake", Course("Shore", "Reeds")));
+        var next = Find<Button>("SimulatorNext");
+        var back = Find<Button>("SimulatorBack");
+        next.Click();
+        next.Click();
+
+        back.Click();
+        sim.courseMenuTrans.GetComponentsInChildren<CourseButton>()[1].GetComponent<Button>().Click();
+        next.Click();
+        Assert.Equal(new[] { "Buoys" }, sim.missionMenuTrans.GetComponentsInChildren<MissionButton>().Select(b => b.missionNameText.text));
+
+        back.Click();
+        back.Click();
+        sim.locationMenuTrans.GetComponentsInChildren<LocationButton>()[1].GetComponent<Button>().Click();
+        next.Click();
+        Assert.Equal(new[] { "Shore" }, sim.courseMenuTrans.GetComponentsInChildren<CourseButton>().Select(b => b.courseNameText.text));
     }
 
     [Fact]
