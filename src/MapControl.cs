@@ -224,8 +224,8 @@ public class MapControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the detail panel for a place id; the id must be a key of mapTourishItems, and so must
-    /// the previously selected id, else the lookups throw.
+    /// Shows the detail panel for a place id; the id must be a key of mapTourishItems, else the
+    /// lookups throw. A previously selected id that is not a key is skipped.
     /// </summary>
     public void DecriptionDataChanged(int droneId)
     {
@@ -249,7 +249,7 @@ public class MapControl : MonoBehaviour
             displayHeaderText.text = mapTourishItems[droneId].placeName;
         }
         // Moves the highlight border from the old selection to the new one.
-        mapTourishItems[currentSelectedTouristId].ClickButton(false);
+        if (mapTourishItems.TryGetValue(currentSelectedTouristId, out var previous)) previous.ClickButton(false);
         mapTourishItems[droneId].ClickButton(true);
         currentSelectedTouristId = droneId;
     }

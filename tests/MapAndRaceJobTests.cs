@@ -1539,8 +1539,8 @@ public class JobsFGTourTests : JobsFGTest
 {
     static readonly Sprite picked = NewSprite();
 
-    void ServePlaces() => Serve("missionobjects", "{\"audienceCountDown\": 60, \"objects\": [" +
-        "{\"id\": 1, \"objectID\": 3, \"place_name\": \"Castle\", \"place_description\": \"Old castle\", \"place_image\": \"{{backend}}/castle.png\", \"latitude\": \"0.008\", \"longitude\": \"0.002\", \"altitude\": \"5\", \"rotation\": \"45\"}," +
+    void ServePlaces(int castleId = 1) => Serve("missionobjects", "{\"audienceCountDown\": 60, \"objects\": [" +
+        "{\"id\": " + castleId + ", \"objectID\": 3, \"place_name\": \"Castle\", \"place_description\": \"Old castle\", \"place_image\": \"{{backend}}/castle.png\", \"latitude\": \"0.008\", \"longitude\": \"0.002\", \"altitude\": \"5\", \"rotation\": \"45\"}," +
         "{\"id\": 2, \"objectID\": 3, \"place_name\": \"Harbour\", \"place_description\": \"The old harbour\", \"place_image\": \"{{backend}}/harbour.png\", \"latitude\": \"0.002\", \"longitude\": \"0.005\", \"altitude\": \"0\", \"rotation\": \"0\"}," +
         "{\"id\": 3, \"objectID\": 0, \"place_name\": \"Hidden\", \"place_description\": \"\", \"place_image\": \"\", \"latitude\": \"0\", \"longitude\": \"0\", \"altitude\": \"0\", \"rotation\": \"0\"}]}");
 
@@ -1548,9 +1548,9 @@ public class JobsFGTourTests : JobsFGTest
     /// Signs in to a tour. The briefing room is set up as it is shown: the map's place icons and the place list's
     /// rows (their prefabs and sprites) before the room starts, the tour's places as the list's data.
     /// </summary>
-    void SignInToTour()
+    void SignInToTour(int castleId = 1)
     {
-        ServePlaces();
+        ServePlaces(castleId);
         SignInIn("Tour");
         ((GameObject)Find<MapControl>().Get("tourismButtonPrefab")).GetComponent<MapTourishItem>().Set("_buttonSelected", picked);
         var list = ((GameObject)Find<MissionMenu>().Get("placeListObject")).GetComponent<PlaceList>();
@@ -1602,6 +1602,19 @@ public class JobsFGTourTests : JobsFGTest
         Find<MapControl>().CloseDiplayImage();
         Assert.False(PanelObject.activeSelf);
         Assert.Equal(new[] { "tmap", "placeClose" }, heard.Select(h => h.name).Where(n => n != "sendNext" && n != "mouse"));
+    }
+
+    [Fact]
+    public void WithoutAPlaceNumberOneTheFirstPickOnTheMapShowsThePlace()
+    {
+        SignInToTour(castleId: 4);
+        UnityEngine.Object.Destroy(Find<PlaceList>().gameObject);   // the map alone, without the place list
+        Engine.Frame();
+
+        MapButton("4").mapButton.Click();
+
+        Assert.Equal("Castle", Panel("displayHeaderText"));
+        Assert.Same(picked, ((Image)MapButton("4").Get("_image")).sprite);
     }
 
     [Fact]
