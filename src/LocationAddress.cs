@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Networking;
 using TMPro;
@@ -89,10 +90,9 @@ public class LocationAddress : MonoBehaviour
 
     IEnumerator GetAddress(double longi, double lat, Vector3 position_in_esuit, Vector3 screenPoint)
     {
-        // lat/lng use ToString with the current culture, so a comma decimal separator can appear
-        // in the query.
-        Debug.Log("location  " + GameManager.GetApiUrl("LocationAddress", "lat=" + lat.ToString() + "&lng=" + longi.ToString()));
-        using (UnityWebRequest uwr = UnityWebRequest.Get(GameManager.GetApiUrl("LocationAddress", "lat=" + lat.ToString() + "&lng=" + longi.ToString())))
+        // lat/lng are written with the invariant culture, so the query always has a decimal point.
+        Debug.Log("location  " + GameManager.GetApiUrl("LocationAddress", "lat=" + lat.ToString(CultureInfo.InvariantCulture) + "&lng=" + longi.ToString(CultureInfo.InvariantCulture)));
+        using (UnityWebRequest uwr = UnityWebRequest.Get(GameManager.GetApiUrl("LocationAddress", "lat=" + lat.ToString(CultureInfo.InvariantCulture) + "&lng=" + longi.ToString(CultureInfo.InvariantCulture))))
         {
             yield return uwr.SendWebRequest();
             if (uwr.isNetworkError || uwr.isHttpError)

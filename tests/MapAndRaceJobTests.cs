@@ -144,6 +144,21 @@ public abstract class JobsFGTest : SignedInTest
         return p;
     }
 
+    /// <summary>The mouse tool bar with its tools; the one named is chosen with a click.</summary>
+    protected static void ChooseTool(string tool)
+    {
+        var bar = Add<MouseFuntionSelection>("MouseTools", Find<Canvas>().transform);
+        foreach (var f in new[] { "noneButton", "drawingButton", "locationButton", "addmarkerButton", "removeMarkerButton", "videoFocusButton" })
+        {
+            var b = Child(f, bar.transform);
+            b.AddComponent<Image>(); b.AddComponent<Button>();
+            bar.Set(f, b.AddComponent<ToggleButtonImage>());
+        }
+        bar.Fill();
+        Engine.Frame();
+        ((ToggleButtonImage)bar.Get(tool)).GetComponent<Button>().Click();
+    }
+
     /// <summary>The cockpit's warning banner: the written warnings and the box that shows the current one.</summary>
     protected static TMP_Text Banner()
     {
@@ -181,21 +196,6 @@ public class JobsFGMarkerTests : JobsFGTest
         // The map's marker icon shows a highlight sprite when selected.
         ((GameObject)Find<ARMarkerMap>().Get("ARMakerMapItemLPrefab")).GetComponent<ARMarkerMapItem>().Set("_buttonSelected", selected);
         return o;
-    }
-
-    /// <summary>The mouse tool bar with its tools; the one named is chosen with a click.</summary>
-    static void ChooseTool(string tool)
-    {
-        var bar = Add<MouseFuntionSelection>("MouseTools", Find<Canvas>().transform);
-        foreach (var f in new[] { "noneButton", "drawingButton", "locationButton", "addmarkerButton", "removeMarkerButton", "videoFocusButton" })
-        {
-            var b = Child(f, bar.transform);
-            b.AddComponent<Image>(); b.AddComponent<Button>();
-            bar.Set(f, b.AddComponent<ToggleButtonImage>());
-        }
-        bar.Fill();
-        Engine.Frame();
-        ((ToggleButtonImage)bar.Get(tool)).GetComponent<Button>().Click();
     }
 
     static GameObject RowPrefab(string name)
@@ -790,8 +790,11 @@ public class JobsFGMapTests : JobsFGTest
         Assert.Equal(12 * 3.28084f, camera.transform.localPosition.y, 1);
     }
 
-    [Fact]
-    public void OnceTheDroneReportsItsPositionAnMgiConfigurationShowsAnotherSeatsAddressForFiveSeconds()
+    /// <summary>
+    /// With an MGI configuration, signs in, has the drone report its position (0.005°E, 0.005°N) and adds the address
+    /// look-up with its label.
+    /// </summary>
+    AddressLabel MgiAddress()
     {
         Config("\"is_mgi\": true");
         SignIn();
@@ -801,6 +804,13 @@ public class JobsFGMapTests : JobsFGTest
         label.addressText = Ui<TextMeshProUGUI>("Address", label.transform);
         Add<LocationAddress>("LocationAddress").addressLabel = label;
         Engine.Frame();
+        return label;
+    }
+
+    [Fact]
+    public void OnceTheDroneReportsItsPositionAnMgiConfigurationShowsAnotherSeatsAddressForFiveSeconds()
+    {
+        var label = MgiAddress();
 
         Say("locAdres", Data(("x", 1f), ("y", 2f), ("z", 3f), ("add", "1 Main St")));
 
@@ -808,6 +818,26 @@ public class JobsFGMapTests : JobsFGTest
         Assert.Equal(new Vector3(1, 2, 3), label.transform.localPosition);
         Engine.Seconds(5.1f);
         Assert.False(label.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void OnACommaDecimalDeviceTheGoToToolAsksTheAddressWithDecimalPoints()
+    {
+        MgiAddress();
+        ChooseTool("locationButton");
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            // The ground point under the drone, as PlaceARObject reports a click on the video (the stand-in's physics has no ground to hit).
+            var groundPoint = (Action<Vector3, Vector3>)typeof(PlaceARObject).GetField(nameof(PlaceARObject.PlaceARObjectPoint),
+                System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+            groundPoint(Vector3.zero, GameStateManager.instace.mainDrone.localPosition);
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+
+        Assert.True(Engine.RunUntil(() => backend.Requests.Any(r => r.Contains("getLatLngAddress")), 100));
+        Assert.Contains(backend.Requests, r => r.Contains("getLatLngAddress&lat=0.005&lng=0.005&"));
     }
 }
 
