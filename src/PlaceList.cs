@@ -71,12 +71,12 @@ public class PlaceList : MonoBehaviour
 
     }
     /// <summary>
-    /// Both selectedPlace and id must be keys in items; selectedPlace starts at 1, so a place with
-    /// id 1 must exist.
+    /// id must be a key in items; selectedPlace starts at 1, and a previous place that is not a key
+    /// is skipped.
     /// </summary>
     public void OnPlaceSelected(int id)
     {
-        items[selectedPlace].SetSelected(false);
+        if (items.TryGetValue(selectedPlace, out var previous)) previous.SetSelected(false);
         items[id].SetSelected(true);
         selectedPlace = id;
     }

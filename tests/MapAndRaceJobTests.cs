@@ -1638,13 +1638,12 @@ public class JobsFGTourTests : JobsFGTest
     public void WithoutAPlaceNumberOneTheFirstPickOnTheMapShowsThePlace()
     {
         SignInToTour(castleId: 4);
-        UnityEngine.Object.Destroy(Find<PlaceList>().gameObject);   // the map alone, without the place list
-        Engine.Frame();
 
         MapButton("4").mapButton.Click();
 
         Assert.Equal("Castle", Panel("displayHeaderText"));
         Assert.Same(picked, ((Image)MapButton("4").Get("_image")).sprite);
+        Assert.True(Picked(Row("Castle")));
     }
 
     [Fact]
