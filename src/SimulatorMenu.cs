@@ -51,8 +51,8 @@ public class SimulatorMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Buttons are reused across visits: lists only grow, and entries beyond the new count are
-    /// hidden.
+    /// Buttons are reused across visits: lists only grow, and course and mission entries beyond
+    /// the new count are hidden.
     /// </summary>
     List<LocationButton> lbList = new List<LocationButton>(3);
     List<CourseButton> cbList = new List<CourseButton>(3);
