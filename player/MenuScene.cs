@@ -48,7 +48,8 @@ public static partial class Scenes
         managers.GetComponent<SmartfoxManager>().Set("voipNetwork", voice.AddComponent<SmartfoxDissonanceNetwork>());
         voice.AddComponent<DissonanceComms>();
         states.Fill().gameObject.SetActive(true);
-        Add<CameraController>("CameraRig");
+        // The camera rig with the main camera, which a gunner's cockpit, loaded from here, turns to its layers.
+        Child("Main Camera", Add<CameraController>("CameraRig").transform).AddComponent<Camera>().tag = "MainCamera";
         Add<AvatarManager>("AvatarManager").Fill();
         // The map origin that the AR objects place themselves by when a session starts in the cockpit from here.
         Add<MapLocationOptions>("MapLocationOptions");

@@ -65,6 +65,9 @@ public class CockpitLoader : MonoBehaviour
         if (cockpitObject != null)
             GameObject.Destroy(cockpitObject);
         cockpitObject = null;
+        if (screen360Object != null)
+            GameObject.Destroy(screen360Object);
+        screen360Object = null;
 
         if(groundCameraPlayer != null)
         {

@@ -295,6 +295,31 @@ public class JobsCDEAppFlowTests : JobsCDETest
         Assert.Equal("cockpit", Scene);
         Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
     }
+
+    // C1: a gunner who leaves the cockpit for the menu and signs in again flies in one 360 screen, not in a second
+    // one beside the first session's.
+    [Fact]
+    public void AGunnerWhoSignsInAgainAfterLeavingTheCockpitHasOne360Screen()
+    {
+        Reply("\"is_gunner\": \"0\"", "\"is_gunner\": \"1\"");
+        SignInWithDrone();
+        // The scene's avatar base, which the gunner's cockpit moves into the 360 screen.
+        new GameObject("AvatarBase").AddComponent<AvatarBase>();
+        Say("sendNext");
+        RunUntilScene("cockpit");
+        Button("Exit", new GameObject("Panel").transform, new GameObject("CockpitButtons").AddComponent<CockpitButtons>(), nameof(CockpitButtons.OnExitClicked)).Click();
+        RunUntilScene("MenuPC");
+        Assert.True(Engine.RunUntil(() => Find<GameObject>("Done")?.activeInHierarchy == true));
+        Find<Button>("Done").Click();
+        Find<Button>("EnterCodeButton").Click();
+        new GameObject("AvatarBase").AddComponent<AvatarBase>();
+        Submit("123456", "pw");
+        // The room still has this seat in the cockpit, so the new session goes straight there.
+        RunUntilScene("cockpit");
+
+        Assert.Single(UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(), g => g.name == "Screen360(Clone)");
+        Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception:"));
+    }
 }
 
 /// <summary>C3: the remote UI configuration, its tiers and the cockpit widgets it lists.</summary>
