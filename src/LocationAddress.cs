@@ -37,23 +37,24 @@ public class AddressLabel :MonoBehaviour
 public class LocationAddress : MonoBehaviour
 {
     public AddressLabel addressLabel;
+    bool subscribed;
 
     void Start()
     {
-        // Subscribes only if connected to the drone with is_mgi set; OnDestroy checks the same
-        // condition so unsubscription matches.
+        // Subscribes only if connected to the drone with is_mgi set; OnDestroy unsubscribes when
+        // Start did, even if the configuration has changed since.
         if (GameStateManager.isConnectedToDrone && ConfigLoader.is_mgi)
         {
             PlaceARObject.PlaceARObjectPoint += OnMapSelect;
             TSfsManager.OnLocAdress += OnAddressLoad;
-
+            subscribed = true;
         }
 
     }
 
     private void OnDestroy()
     {
-        if (GameStateManager.isConnectedToDrone && ConfigLoader.is_mgi)
+        if (subscribed)
         {
             PlaceARObject.PlaceARObjectPoint -= OnMapSelect;
             TSfsManager.OnLocAdress -= OnAddressLoad;

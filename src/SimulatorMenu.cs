@@ -242,6 +242,10 @@ public class SimulatorMenu : MonoBehaviour
                 loadingObject.SetActive(false);
                 this.isDataLoaded = true;
             }
+            else
+            {
+                loadingObject.SetActive(false);
+            }
 
         }
 

@@ -839,6 +839,24 @@ public class JobsFGMapTests : JobsFGTest
         Assert.True(Engine.RunUntil(() => backend.Requests.Any(r => r.Contains("getLatLngAddress")), 100));
         Assert.Contains(backend.Requests, r => r.Contains("getLatLngAddress&lat=0.005&lng=0.005&"));
     }
+
+    // F: the address look-up joined under an MGI configuration; after the room switches to one without it and the map
+    // is left, another seat's address reaches no old label.
+    [Fact]
+    public void AfterTheRoomSwitchesToAConfigurationWithoutMgiTheLeftMapsLabelHearsNoMoreAddresses()
+    {
+        Reply("\"pro_uiconf\": \"{{backend}}/admin/apisessions.php?action=uiconf\"", "\"pro_uiconf\": \"{{backend}}/admin/apisessions.php?action=uiconfpro\"");
+        Serve("uiconfpro", File.ReadAllText(Path.Combine(data, "uiconf.json")).Replace("\"presets\": true", "\"presets\": true, \"is_mgi\": false"));
+        var label = MgiAddress();
+        peer.Send(new SetRoomVariablesRequest(new RoomVariable[] { new SFSRoomVariable("appmode", ConfigLoader.CONFIG_PRO) }));
+        Assert.True(Engine.RunUntil(() => !ConfigLoader.is_mgi, 100));
+        Say("sendNext");
+        RunUntilScene("cockpit");
+
+        Say("locAdres", Data(("x", 1f), ("y", 2f), ("z", 3f), ("add", "1 Main St")));
+
+        Assert.NotEqual("1 Main St", label.addressText.text);
+    }
 }
 
 /// <summary>G. Race, weapons and power-ups.</summary>
@@ -1768,10 +1786,13 @@ public class JobsFGMissionTests : JobsFGTest
         Assert.Equal(new[] { "Shore" }, sim.courseMenuTrans.GetComponentsInChildren<CourseButton>().Select(b => b.courseNameText.text));
     }
 
-    [Fact]
-    public void AFailedLocationRequestTakesTheLoadingOverlayAwayAgain()
+    [Theory]
+    [InlineData(null)]                  // the backend answers 404
+    [InlineData("{\"status\": 0}")]     // the backend refuses
+    public void AFailedLocationRequestTakesTheLoadingOverlayAwayAgain(string reply)
     {
-        File.Delete(Path.Combine(data, "start_simulator.json"));   // the backend answers 404
+        File.Delete(Path.Combine(data, "start_simulator.json"));
+        if (reply != null) Serve("start_simulator", reply);
         Launch();
         ToMenu();
         var sim = Find<SimulatorMenu>();
