@@ -769,11 +769,14 @@ public class MainMenu : MonoBehaviour
         string url = GameManager.GetApiUrl("Joincrew", "");
         UnityWebRequest uwr = UnityWebRequest.Get(url);
         yield return uwr.SendWebRequest();
-        // A failed request leaves "Connecting.." on screen and does not bring back the menu.
+        // A failed request shows the connecting error with the loading menu, whose back button
+        // brings back the menu, as code 5 does.
         if (uwr.isNetworkError || uwr.isHttpError)
         {
             // Error
             Debug.Log("Error");
+            connectingStatus.text = "Connecting Error";
+            loadingMenuObject.SetActive(true);
         }
         else
         {

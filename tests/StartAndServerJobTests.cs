@@ -185,10 +185,13 @@ public class JobsABResourceCheckTests : JobsABSignedInTest
 /// <summary>Join a crew from the main menu (job A4): the first time the crew welcome shows, and its button asks the backend.</summary>
 public class JobsABJoinCrewTests : JobsABSignedInTest
 {
-    [Fact]
-    public void JoinCrewWelcomesOnceThenAsksTheBackendAndShowsAFullSession()
+    [Theory]
+    [InlineData("{\"result\": 4}", "Session is full, please try again later. ")]
+    [InlineData(null, "Connecting Error")]     // the backend answers 404
+    public void JoinCrewWelcomesOnceThenAsksTheBackendAndShowsWhyItCannotJoin(string reply, string status)
     {
-        File.WriteAllText(Path.Combine(data, "join_crew.json"), "{\"result\": 4}");
+        File.Delete(Path.Combine(data, "join_crew.json"));
+        if (reply != null) File.WriteAllText(Path.Combine(data, "join_crew.json"), reply);
         Launch();
         ToMenu();
         Find<Button>("JoinCrew").Click();
@@ -197,7 +200,7 @@ public class JobsABJoinCrewTests : JobsABSignedInTest
 
         Find<Button>("CrewNext").Click();
         Assert.True(Engine.RunUntil(() => Find<GameObject>("LoadingMenu").activeSelf, 200));
-        Assert.Equal("Session is full, please try again later. ", Find<Text>("ConnectingStatus").text);
+        Assert.Equal(status, Find<Text>("ConnectingStatus").text);
         Assert.False(Find<GameObject>("CrewWelcome2D").activeSelf);
     }
 }
