@@ -711,7 +711,7 @@ public class PresetSettings : MonoBehaviour
     }
     /// <summary>
     /// previousValue is updated before the POST returns, so if the request fails, Reset still
-    /// treats these values as saved.
+    /// treats these values as saved; Save comes back on then.
     /// </summary>
     public void SaveSelectPresets()
     {
@@ -748,6 +748,9 @@ public class PresetSettings : MonoBehaviour
         //Send the request then wait here until it returns
         yield return uwr.SendWebRequest();
         Debug.Log("Status Code: " + uwr.responseCode);
+        // A failed save turns Save on again, so the edits can be saved again and closing still warns.
+        if (uwr.isNetworkError || uwr.isHttpError)
+            saveButton.interactable = true;
 
     }
     void UpdateValuesOnUI()
