@@ -190,7 +190,6 @@ public class JobsABJoinCrewTests : JobsABSignedInTest
     [InlineData(null, "Connecting Error")]     // the backend answers 404
     public void JoinCrewWelcomesOnceThenAsksTheBackendAndShowsWhyItCannotJoin(string reply, string status)
     {
-        File.Delete(Path.Combine(data, "join_crew.json"));
         if (reply != null) File.WriteAllText(Path.Combine(data, "join_crew.json"), reply);
         Launch();
         ToMenu();
